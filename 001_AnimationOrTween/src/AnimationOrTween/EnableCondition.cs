@@ -1,0 +1,11 @@
+namespace AnimationOrTween
+{
+	/// <summary>
+	/// DoNothing is the zero default.
+	/// </summary>
+	public enum EnableCondition
+	{
+		DoNothing,
+		EnableThenPlay
+	}
+}

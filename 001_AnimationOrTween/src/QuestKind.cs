@@ -1,0 +1,8 @@
+/// <summary>
+/// Two kinds; a default value is Place.
+/// </summary>
+public enum QuestKind : int
+{
+	Place,
+	Route
+}

@@ -1,0 +1,52 @@
+/// <summary>
+/// Error codes are negative and data types run from 0 upward, so a sign test separates failures
+/// from payloads. Inserting a member shifts every later type number.
+/// </summary>
+public enum RES_TYPE : int
+{
+	/// <summary>
+	/// TYPE_ERROR is -3, PROC_ERROR -2 and DATA_ERROR -1.
+	/// </summary>
+	TYPE_ERROR = -3,
+	PROC_ERROR = -2,
+	DATA_ERROR = -1,
+	/// <summary>
+	/// USER_DATA is 0 and UZU_DATA is 35.
+	/// </summary>
+	USER_DATA,
+	CARD_LIST,
+	ITEM_LIST,
+	FRIEND_LIST,
+	PLACE_LIST,
+	MAIN_QUEST_LIST,
+	CHARA_QUEST_LIST,
+	OTHER_QUEST_LIST,
+	HELP_LIST,
+	FRIEND_OFFERED_LIST,
+	RAID_BOSS_LIST,
+	GET_CARD_ID,
+	TMP_DATA,
+	PRESENT_LIST,
+	GAME_DATA,
+	STONE_CNT,
+	EVENT_PLACE_LIST,
+	EVENT_USER_DATA,
+	RAID_USER_DATA,
+	USER_PARAM,
+	USER_DECK,
+	MISSION_LIST,
+	ROULETTE_LIST,
+	PURCHASE_CHECK,
+	REPEAT_MISSION_LIST,
+	CONQUEST_USER_DATA,
+	CONQUEST_BASE_DATA,
+	CONQUEST_PARTY_DATA,
+	TOTALWAR_USER_DATA,
+	TOTALWAR_TARGET_DATA,
+	SEARCH_MATERIAL_USER_DATA,
+	NAVIGATION_DATA,
+	STUDENT_DATA,
+	TEACHER_DATA,
+	CASINO_DATA,
+	UZU_DATA
+}

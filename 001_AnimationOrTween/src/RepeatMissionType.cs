@@ -1,0 +1,9 @@
+/// <summary>
+/// Max is 2.
+/// </summary>
+public enum RepeatMissionType : int
+{
+	DailyMission,
+	WeeklyMission,
+	Max
+}

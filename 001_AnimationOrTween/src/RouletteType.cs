@@ -1,0 +1,12 @@
+/// <summary>
+/// ROULETTE_TYPE_MAX is 5, with NONE at 0.
+/// </summary>
+public enum RouletteType : int
+{
+	ROULETTE_TYPE_NONE,
+	ROULETTE_TYPE_GOLD,
+	ROULETTE_TYPE_SILVER,
+	ROULETTE_TYPE_BRONZE,
+	ROULETTE_TYPE_MINI,
+	ROULETTE_TYPE_MAX
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Implicit ordinals; None is the zero default.
+/// </summary>
+public enum TransitionType : int
+{
+	None,
+	Fade,
+	FadeWait
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Implicit ordinals, not bit values.
+/// </summary>
+public enum WEAK_FLAG : int
+{
+	FIRE,
+	ICE
+}
