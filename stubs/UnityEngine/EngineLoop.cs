@@ -1,0 +1,205 @@
+// Part of the engine stand-in: the frame loop that the player and the tests run. It keeps the scene's
+// objects and scripts, the scene table, and runs one frame per Step.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static class EngineLoop
+	{
+		static readonly List<GameObject> objects = new List<GameObject>();
+
+		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+
+		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
+
+		static readonly Dictionary<string, Type[]> scenes = new Dictionary<string, Type[]>();
+
+		static readonly List<KeyValuePair<string, AsyncOperation>> levelQueue = new List<KeyValuePair<string, AsyncOperation>>();
+
+		// The scene table: Application.LoadLevel(name) makes a root GameObject named name carrying these components.
+		public static void RegisterScene(string name, params Type[] rootComponents)
+		{
+			scenes[name] = rootComponents;
+		}
+
+		public static void Step(float deltaTime = 1f / 30f)
+		{
+			Time.Advance(deltaTime);
+			WWW.AwaitPending(deltaTime);
+			MonoBehaviour[] current = behaviours.ToArray();
+			foreach (MonoBehaviour behaviour in current)
+			{
+				if (!behaviour.started && behaviour && behaviour.isActiveAndEnabled)
+				{
+					behaviour.started = true;
+					Messages.Send(behaviour, "Start");
+				}
+			}
+			Send(current, "FixedUpdate");
+			Send(current, "Update");
+			Invocation.RunDue();
+			Coroutine.RunPass(false);
+			Send(current, "LateUpdate");
+			Coroutine.RunPass(true);
+			foreach (KeyValuePair<Object, float> pending in destroyQueue.ToArray())
+			{
+				if (pending.Value <= Time.time)
+				{
+					destroyQueue.Remove(pending);
+					if (pending.Key)
+					{
+						pending.Key.DestroyNow();
+					}
+				}
+			}
+			LoadQueuedLevels();
+		}
+
+		static void Send(MonoBehaviour[] current, string message)
+		{
+			foreach (MonoBehaviour behaviour in current)
+			{
+				if (behaviour.started && behaviour && behaviour.isActiveAndEnabled)
+				{
+					Messages.Send(behaviour, message);
+				}
+			}
+		}
+
+		public static void Run(int frames, float deltaTime = 1f / 30f)
+		{
+			for (int i = 0; i < frames; i++)
+			{
+				Step(deltaTime);
+			}
+		}
+
+		// Runs frames until done() holds (checked before each frame); false when maxFrames ran out first.
+		public static bool RunUntil(Func<bool> done, int maxFrames, float deltaTime = 1f / 30f)
+		{
+			for (int i = 0; i < maxFrames; i++)
+			{
+				if (done())
+				{
+					return true;
+				}
+				Step(deltaTime);
+			}
+			return done();
+		}
+
+		// Destroys every object and clears the scenes, the clock and the loop's state (between tests).
+		public static void Reset()
+		{
+			foreach (GameObject go in objects.ToArray())
+			{
+				if (go && go.transform.parent == null)
+				{
+					go.DestroyNow();
+				}
+			}
+			objects.Clear();
+			behaviours.Clear();
+			destroyQueue.Clear();
+			scenes.Clear();
+			levelQueue.Clear();
+			Coroutine.Clear();
+			Invocation.Clear();
+			WWW.Clear();
+			Resources.Clear();
+			PlayerPrefs.Reload();
+			Application.Reset();
+			Time.Reset();
+		}
+
+		internal static void AddObject(GameObject go)
+		{
+			objects.Add(go);
+		}
+
+		internal static void RemoveObject(GameObject go)
+		{
+			objects.Remove(go);
+		}
+
+		internal static GameObject[] SceneObjects()
+		{
+			return objects.ToArray();
+		}
+
+		internal static void AddBehaviour(MonoBehaviour behaviour)
+		{
+			behaviours.Add(behaviour);
+		}
+
+		internal static void RemoveBehaviour(MonoBehaviour behaviour)
+		{
+			behaviours.Remove(behaviour);
+		}
+
+		internal static void ScheduleDestroy(Object obj, float delay)
+		{
+			destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+		}
+
+		internal static void QueueLevel(string name, AsyncOperation operation)
+		{
+			levelQueue.Add(new KeyValuePair<string, AsyncOperation>(name, operation));
+		}
+
+		static void LoadQueuedLevels()
+		{
+			foreach (KeyValuePair<string, AsyncOperation> load in levelQueue.ToArray())
+			{
+				if (load.Value != null && !load.Value.allowSceneActivation)
+				{
+					continue;
+				}
+				levelQueue.Remove(load);
+				LoadLevel(load.Key, load.Value != null && load.Value.additive);
+				if (load.Value != null)
+				{
+					load.Value.Finish();
+				}
+			}
+		}
+
+		// Loads a level now: the objects of the previous level go (unless additive or DontDestroyOnLoad).
+		internal static void LoadLevel(string name, bool additive)
+		{
+			if (!additive)
+			{
+				foreach (GameObject go in objects.ToArray())
+				{
+					if (go && go.transform.parent == null && !go.keepOnLoad)
+					{
+						go.DestroyNow();
+					}
+				}
+				Time.timeSinceLevelLoad = 0f;
+			}
+			Application.SetLoadedLevel(name);
+			Type[] rootComponents;
+			if (!scenes.TryGetValue(name, out rootComponents))
+			{
+				Debug.LogWarning("Level '" + name + "' is not in the scene table; it loads empty.");
+				rootComponents = Type.EmptyTypes;
+			}
+			GameObject root = new GameObject(name);
+			root.activeFlag = false;
+			foreach (Type type in rootComponents)
+			{
+				root.AddComponent(type, SceneData.MaxDepth);
+			}
+			root.SetActive(true);
+			foreach (MonoBehaviour behaviour in behaviours.ToArray())
+			{
+				if (behaviour && behaviour.gameObject.activeInHierarchy)
+				{
+					Messages.Call(behaviour, "OnLevelWasLoaded", Application.loadedLevel);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,49 @@
+// Stand-in for UnityEngine.Time: the frame loop's clock.
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float timeScale = 1f;
+
+		public static float fixedDeltaTime = 0.02f;
+
+		public static float maximumDeltaTime = 0.3333333f;
+
+		public static float deltaTime { get; private set; }
+
+		public static float unscaledDeltaTime { get; private set; }
+
+		public static float smoothDeltaTime
+		{
+			get { return deltaTime; }
+		}
+
+		public static float time { get; private set; }
+
+		public static float unscaledTime { get; private set; }
+
+		public static float realtimeSinceStartup { get; private set; }
+
+		public static float timeSinceLevelLoad { get; internal set; }
+
+		public static int frameCount { get; private set; }
+
+		internal static void Advance(float step)
+		{
+			unscaledDeltaTime = step;
+			deltaTime = step * timeScale;
+			unscaledTime += step;
+			realtimeSinceStartup += step;
+			time += deltaTime;
+			timeSinceLevelLoad += deltaTime;
+			frameCount++;
+		}
+
+		internal static void Reset()
+		{
+			deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
+			timeScale = 1f;
+			frameCount = 0;
+		}
+	}
+}
