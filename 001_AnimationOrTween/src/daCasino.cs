@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using MiniJSON;
-using MemShuffle;
+using static MemShuffle;
 
 public class daCasinoRace
 {
