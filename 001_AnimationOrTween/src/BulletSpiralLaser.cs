@@ -1,8 +1,6 @@
 using UnityEngine;
-using MemoryPack;
 using System.Collections.Generic;
 using chUtils;
-using ValraLix.Audio;
 
 
 public class BulletSpiralLaser : Bullet

@@ -1,6 +1,4 @@
 using UnityEngine;
-using MemoryPack;
-using ValraLix.Audio;
 
 
 public class BulletYoYo : Bullet

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SmartPhone;
 
 /// <summary>
 /// List row for one casino game, filled by one of the InitCasinoItem overloads; only the CasinoData

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SmartPhone;
 
 public class CasinoState : MonoBehaviour {
 	public GameObject	_btnInfo;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using StatusInfo;
 
 // ユニットの動作に関する処理をまとめたクラス
 // 自機も敵もこのクラスで処理している

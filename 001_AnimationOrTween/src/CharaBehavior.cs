@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Aura2API;
 using Ability;
 using AttackFlag;
 using UnityEngine;
 using ConditionArg;
 using BattleConfig;
-using sound_id;
-using UniLinq;
 
 public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using AppJson = MiniJSON;
-using Deserializer = aqua.MiniJsonDeserializer;
-using BasicRES = PartsHelper.BasicFormatRES;
 
 /// <summary>
 /// 戦闘時のキャラクター操作リスト

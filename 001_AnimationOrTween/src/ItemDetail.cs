@@ -1,9 +1,4 @@
 using UnityEngine;
-#if UNITY_2017_4_OR_NEWER
-using SmartNativeJSON;
-#else
-using System.Json;
-#endif
 
 public class ItemDetail {
     public TreasureType treasure;

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Ionic.Zip;
-using Galap.DataDefine;
 
 /// <summary>
 /// 勝利演出画面Root.

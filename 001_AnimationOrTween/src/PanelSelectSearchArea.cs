@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SerializeData;
 
 public class PanelSelectSearchArea : MonoBehaviour
 {

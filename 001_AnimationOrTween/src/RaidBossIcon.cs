@@ -1,5 +1,4 @@
 using UnityEngine;
-using SM;
 
 /// <summary>
 /// Header icon for the raid feature: shows the discovered-boss count, the soul (energy) bar and the

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SM;
 
 /// <summary>
 /// Event panel: event name, defeat count, bosses left until the next reward and that reward's icon;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SM;
 
 /// <summary>
 /// One entry in the raid boss list; each visual element exists twice (indices 0 and 1) and both

@@ -2,14 +2,8 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-using Jig;
-using Jig.Battle;
-using Jig.UI.NGUI;
 
 using UnityEngine;
-using Quest = GachaList.Content.Quest;
-using GachaList.Content;
-using GachaContents;
 using ContentId = System.Int32;
 
 

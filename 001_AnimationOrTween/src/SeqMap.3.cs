@@ -1,5 +1,3 @@
-using AsyncTask;
-using Mast;
 using System;
 using UnityEngine;
 

@@ -2,11 +2,6 @@ using UnityEngine;
 
 using Ionic.Zip;
 
-using jp.brarovik.lib;
-using jp.brarovik.util;
-using jp.co.cyberz.fw;
-using jp.co.cyberz.fw.urlscheme;
-using Startup;
 
 
 public partial class SeqMap : MonoBehaviour

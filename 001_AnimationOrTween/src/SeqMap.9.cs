@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using Ionic.Zlib;
-using GameDataEditor;
-using stcLib;
 
 public partial class SeqMap : MonoBehaviour
 {

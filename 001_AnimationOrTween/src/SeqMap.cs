@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Ionic.Zlib;
 using Ionic.Zip;
-using TABLE;
 
 
 /*==========================================================================*/

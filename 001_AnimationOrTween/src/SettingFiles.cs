@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Threading;
-using DeviceKit;
 using Ionic.Zip;
 public class SettingFiles
 {

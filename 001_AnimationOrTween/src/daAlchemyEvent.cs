@@ -1,8 +1,3 @@
-#if UNITY_2017_4_OR_NEWER
-using SmartNativeJSON;
-#else
-using System.Json;
-#endif
 using UnityEngine;
 
 public class daAlchemyEvent {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using AppJson = MiniJSON;
-using Deserializer = aqua.MiniJsonDeserializer;
-using BasicRES = PartsHelper.BasicFormatRES;
 
 // ミッション関連データ
 public class daMission

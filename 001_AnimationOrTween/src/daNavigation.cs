@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using AppJson = MiniJSON;
-using Deserializer = aqua.MiniJsonDeserializer;
-using BasicRES = PartsHelper.BasicFormatRES;
 
 public class ExpBonus
 {
