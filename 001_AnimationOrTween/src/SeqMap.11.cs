@@ -742,7 +742,6 @@ public partial class SeqMap : MonoBehaviour
 	}
 	
 	// タリア情報表示
-	private SeqMap.NotifyMode _notifyMode;
 	/// <summary>
 	/// isStartday only changes the wording, adding that requests come daily.
 	/// </summary>
@@ -786,7 +785,6 @@ public partial class SeqMap : MonoBehaviour
 	}
 	
 	// タリアのカットイン
-	private PanelTotalWarCutIn _panelTotalWarCutIn;
 	/// <summary>
 	/// The null guard keeps the cut-in and its sound from starting twice while one is on screen.
 	/// </summary>
@@ -1274,6 +1272,4 @@ public partial class SeqMap : MonoBehaviour
 		this._modeCoinShop = mode;
 	}
 
-	private CoinShopMode _modeCoinShop;
-	private PanelCardNumOver _panelCardNumOver;
 }

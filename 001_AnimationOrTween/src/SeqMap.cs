@@ -11,52 +11,6 @@ using Ionic.Zip;
 /// </summary>
 public partial class SeqMap : MonoBehaviour
 {
-	// マップ状態
-	enum MapSeqState
-	{
-		None,
-		SelectQuest,
-		AreaMap,
-		WorldAreaInformation,
-		SelectHelper,
-		ConfirmStamina,
-		InTown,
-		ExecEvent,
-		Exchange,
-		BoxFullWarning,
-		CharaQuestInformation,
-		Restore,
-		RaidBossEffect,
-		AccessoryBoxFullWarning,
-		CoinShop,
-		CoverFeverEffect,
-		AreaCompensation,
-		CasinoEffect,
-		ConquestEffect,
-		TotalWarCutIn,
-		AreaConquestMap,
-		EventLoginBonus,
-		LoginBonus,
-		ReturnLoginBonus,
-		TeacherOpenInfo,
-		StudentOpenInfo,
-		SelectTeacher,
-		Lost_Student,
-		Release_Connection,
-		Teacher_NotLogin,
-		Get_Student,
-		StudentAchievementT,
-		StudentProgress,
-		Get_Item,
-		StudentAchievementS,
-		Max,
-	};
-
-	public enum	MapType
-	{
-		Town = 0,
-		Area,
-	};
 
 	MapSeqState		_state;
 	public Camera	_camera;
@@ -147,17 +101,7 @@ public partial class SeqMap : MonoBehaviour
 	public static int		_selectedQuestId = -1;
 	public static int		_selectedConquestId = -1;
 	
-	enum TownExecMode
-	{
-		None,
-		NextQuestStart,
-		NextMainQuest,
-		NextChainQuest,
-		NextCoverQuest,
-		NextSideQuest,
-	}
-
-	static TownExecMode _execMode = TownExecMode.None;
+	static TownExecMode _execMode = TownExecMode.Quest;
 	public	static bool			_showNextMainInfo = false;
 	public	static bool			_showNextChainInfo = false;
 	public	static bool			_showNextCoverInfo = false;
