@@ -485,7 +485,7 @@ public class PanelHome : MonoBehaviour
             TopBannerItem banner = null;
 
             // タイプが未設定
-            if(info.type == BannerType.None) {
+            if(info.type == BannerType.Unknown) {
                 continue;
             }
 

@@ -272,7 +272,7 @@ public class PanelWorldMap : MonoBehaviour {
 		bool hasSQ = false;
 		foreach(BannerInfo bInfo in banners)
 		{
-			if (bInfo.type == BannerType.NOP) continue;
+			if (bInfo.type == BannerType.Unknown) continue;
 			// Zero start or end means no limit on that side; otherwise the banner shows only
 			// inside its window.
 			if (bInfo.start > 0 && DataManager.getServerTime() < bInfo.start) continue;

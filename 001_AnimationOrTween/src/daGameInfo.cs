@@ -1,24 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Ordinary types run from 0 up to below maximum. announce lies outside that range.
-/// </summary>
-public enum BannerType : int {
-	quest=0,			// クエストバナー
-	exchange=1,			// イベント交換所バナー
-	gacha=2,			// アルカナ召喚バナー
-	capaign=3,			// 開放などキャンペーン
-	event_login=4,		// イベントログインボーナス
-	urllink=5,			// URLにリンク
-	maximum=6,			// 最大値
-
-	announce=9999		// お知らせの更新
-};
-public enum BannerTarget : int {
-	all		= 0,
-	android		,
-	ios
-};
 
 
 // バナー情報
