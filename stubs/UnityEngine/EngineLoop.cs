@@ -17,6 +17,8 @@ namespace UnityEngine
 
 		static readonly List<KeyValuePair<string, AsyncOperation>> levelQueue = new List<KeyValuePair<string, AsyncOperation>>();
 
+		static float fixedTime;
+
 		// The scene table: Application.LoadLevel(name) makes a root GameObject named name carrying these components.
 		public static void RegisterScene(string name, params Type[] rootComponents)
 		{
@@ -36,7 +38,14 @@ namespace UnityEngine
 					Messages.Send(behaviour, "Start");
 				}
 			}
-			Send(current, "FixedUpdate");
+			fixedTime += Time.deltaTime;
+			while (fixedTime >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f)
+			{
+				fixedTime -= Time.fixedDeltaTime;
+				Time.inFixedStep = true;
+				Send(current, "FixedUpdate");
+				Time.inFixedStep = false;
+			}
 			Send(current, "Update");
 			Invocation.RunDue();
 			Coroutine.RunPass(false);
@@ -104,6 +113,7 @@ namespace UnityEngine
 			destroyQueue.Clear();
 			scenes.Clear();
 			levelQueue.Clear();
+			fixedTime = 0f;
 			Coroutine.Clear();
 			Invocation.Clear();
 			WWW.Clear();

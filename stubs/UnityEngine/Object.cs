@@ -101,11 +101,7 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
 		{
-			Object copy = ObjectCloner.Clone(original, parent);
-			Transform placed = copy is GameObject ? ((GameObject)copy).transform : ((Component)copy).transform;
-			placed.position = position;
-			placed.rotation = rotation;
-			return copy;
+			return ObjectCloner.Clone(original, parent, position, rotation);
 		}
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object

@@ -16,6 +16,12 @@ namespace UnityEngine
 
 		internal static Object Clone(Object original, Transform parent)
 		{
+			return Clone(original, parent, null, Quaternion.identity);
+		}
+
+		// A given position places the copy (world position and rotation) before its Awake, as Unity does.
+		internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion rotation)
+		{
 			if (!original)
 			{
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -47,7 +53,12 @@ namespace UnityEngine
 				Lifecycle.Added(component);
 			}
 			root.transform.SetParentInternal(parent);
-			if (parent == null)
+			if (position.HasValue)
+			{
+				root.transform.position = position.Value;
+				root.transform.rotation = rotation;
+			}
+			else if (parent == null)
 			{
 				root.transform.position = sourceObject.transform.position;
 				root.transform.rotation = sourceObject.transform.rotation;

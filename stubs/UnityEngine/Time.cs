@@ -9,7 +9,15 @@ namespace UnityEngine
 
 		public static float maximumDeltaTime = 0.3333333f;
 
-		public static float deltaTime { get; private set; }
+		static float frameDeltaTime;
+
+		internal static bool inFixedStep;
+
+		// Inside FixedUpdate the step is the fixed one, as in Unity.
+		public static float deltaTime
+		{
+			get { return inFixedStep ? fixedDeltaTime : frameDeltaTime; }
+		}
 
 		public static float unscaledDeltaTime { get; private set; }
 
@@ -31,18 +39,19 @@ namespace UnityEngine
 		internal static void Advance(float step)
 		{
 			unscaledDeltaTime = step;
-			deltaTime = step * timeScale;
+			frameDeltaTime = step * timeScale;
 			unscaledTime += step;
 			realtimeSinceStartup += step;
-			time += deltaTime;
-			timeSinceLevelLoad += deltaTime;
+			time += frameDeltaTime;
+			timeSinceLevelLoad += frameDeltaTime;
 			frameCount++;
 		}
 
 		internal static void Reset()
 		{
-			deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
+			frameDeltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
 			timeScale = 1f;
+			fixedDeltaTime = 0.02f;
 			frameCount = 0;
 		}
 	}
