@@ -1,0 +1,66 @@
+// Stand-in for UnityEngine.AnimationState: the play state of one clip inside an Animation
+// (time, speed, wrap mode, enabled); its time runs on with Time.time while enabled.
+namespace UnityEngine
+{
+	public class AnimationState
+	{
+		internal readonly Animation owner;
+		float stateTime;
+		float syncedAt;
+		bool stateEnabled;
+
+		public string name;
+		public AnimationClip clip;
+		public float speed = 1f;
+		public float weight;
+		public int layer;
+		public WrapMode wrapMode;
+		public AnimationBlendMode blendMode;
+
+		internal AnimationState(Animation owner, AnimationClip clip, string name)
+		{
+			this.owner = owner;
+			this.clip = clip;
+			this.name = name;
+			wrapMode = clip.wrapMode != WrapMode.Default ? clip.wrapMode : owner.wrapMode;
+		}
+
+		public float length { get { return clip.length; } }
+
+		public bool enabled
+		{
+			get { Advance(); return stateEnabled; }
+			set { Advance(); stateEnabled = value; }
+		}
+
+		public float time
+		{
+			get { Advance(); return stateTime; }
+			set { Advance(); stateTime = value; }
+		}
+
+		public float normalizedTime
+		{
+			get { return length > 0f ? time / length : 0f; }
+			set { time = value * length; }
+		}
+
+		// brings the time up to the engine clock; a clip that plays once stops (and rewinds) at its end,
+		// seen from the next frame on
+		void Advance()
+		{
+			float now = Time.time;
+			if (stateEnabled && owner.enabled && now != syncedAt)
+			{
+				stateTime += (now - syncedAt) * speed;
+				WrapMode mode = wrapMode == WrapMode.Default ? WrapMode.Once : wrapMode;
+				if ((mode == WrapMode.Once || mode == WrapMode.Clamp) && (speed >= 0f ? stateTime >= length : stateTime <= 0f))
+				{
+					stateEnabled = false;
+					stateTime = 0f;
+				}
+			}
+			syncedAt = now;
+		}
+	}
+}

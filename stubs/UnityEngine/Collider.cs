@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.Collider: a physics shape that can be switched on and off; nothing collides.
+namespace UnityEngine
+{
+	public class Collider : Component
+	{
+		public bool enabled = true;
+		public bool isTrigger;
+
+		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+	}
+}

@@ -1,0 +1,59 @@
+// Stand-in for UnityEngine.Renderer: holds the materials and render settings; draws nothing.
+// Like the engine, `material`/`materials` hand out this renderer's own copies of the shared materials.
+namespace UnityEngine
+{
+	public class Renderer : Component
+	{
+		Material[] shared = new Material[0];
+		bool instanced;
+		public bool enabled = true;
+		public bool receiveShadows = true;
+		public bool useLightProbes = true;
+		public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
+		public Rendering.ReflectionProbeUsage reflectionProbeUsage = Rendering.ReflectionProbeUsage.BlendProbes;
+
+		public Material sharedMaterial
+		{
+			get { return shared.Length > 0 ? shared[0] : null; }
+			set { shared = new Material[] { value }; instanced = false; }
+		}
+		public Material[] sharedMaterials
+		{
+			get { return (Material[])shared.Clone(); }
+			set { shared = (Material[])value.Clone(); instanced = false; }
+		}
+
+		public Material material
+		{
+			get
+			{
+				if (shared.Length == 0) shared = new Material[] { new Material((Shader)null) };
+				return materials[0];
+			}
+			set { sharedMaterial = value; instanced = true; }
+		}
+		public Material[] materials
+		{
+			get
+			{
+				if (!instanced)
+				{
+					for (int i = 0; i < shared.Length; i++)
+						if (shared[i] != null) shared[i] = Instance(shared[i]);
+					instanced = true;
+				}
+				return (Material[])shared.Clone();
+			}
+			set { sharedMaterials = value; instanced = true; }
+		}
+
+		static Material Instance(Material source)
+		{
+			Material copy = new Material(source);
+			copy.name = source.name + " (Instance)";
+			return copy;
+		}
+
+		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+	}
+}
