@@ -22,6 +22,16 @@ namespace UnityEngine
 			get { return owner == null ? null : owner.transform; }
 		}
 
+		public Collider collider
+		{
+			get { return owner.collider; }
+		}
+
+		public Animation animation
+		{
+			get { return owner.animation; }
+		}
+
 		public override string name
 		{
 			get { return owner == null ? base.name : owner.name; }

@@ -67,6 +67,16 @@ namespace UnityEngine
 			get { return this; }
 		}
 
+		public Collider collider
+		{
+			get { return GetComponent<Collider>(); }
+		}
+
+		public Animation animation
+		{
+			get { return GetComponent<Animation>(); }
+		}
+
 		public bool activeSelf
 		{
 			get { return activeFlag; }

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -117,7 +118,7 @@ namespace UnityEngine
 			}
 			else if (!systemTypeInstance.IsAbstract)
 			{
-				asset = (Object)Activator.CreateInstance(systemTypeInstance, true);
+				asset = Blank(systemTypeInstance);
 			}
 			if (asset != null)
 			{
@@ -125,6 +126,16 @@ namespace UnityEngine
 				loaded[key] = asset;
 			}
 			return asset;
+		}
+
+		// A blank asset of the type, made by its shortest constructor with empty arguments.
+		internal static Object Blank(Type type)
+		{
+			ConstructorInfo[] constructors = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			Array.Sort(constructors, (a, b) => a.GetParameters().Length - b.GetParameters().Length);
+			ParameterInfo[] parameters = constructors[0].GetParameters();
+			object[] arguments = Array.ConvertAll(parameters, p => p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null);
+			return (Object)constructors[0].Invoke(arguments);
 		}
 
 		public static Object[] LoadAll(string path)

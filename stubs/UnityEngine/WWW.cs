@@ -156,6 +156,27 @@ namespace UnityEngine
 			get { return task.IsCompleted ? headers : new Dictionary<string, string>(); }
 		}
 
+		public Texture2D texture
+		{
+			get
+			{
+				Texture2D image = new Texture2D(2, 2);
+				image.LoadImage(bytes);
+				return image;
+			}
+		}
+
+		public AudioClip audioClip
+		{
+			get { return (AudioClip)Resources.Blank(typeof(AudioClip)); }
+		}
+
+		// The bundle's art is not here: what it gives is a blank asset of the asked type.
+		public AssetBundle assetBundle
+		{
+			get { return task.IsCompleted && errorText == null ? new AssetBundle() : null; }
+		}
+
 		public void Dispose()
 		{
 			pending.Remove(this);
