@@ -1,0 +1,90 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in keeps one scene and one clock for the process: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class EngineTests : IDisposable
+{
+	public EngineTests()
+	{
+		EngineLoop.Reset();
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+	}
+
+	[Fact]
+	public void FadeObjectHidesInAwakeAndDestroysItselfWhenTheFadeEnds()
+	{
+		GameObject go = new GameObject("fade", typeof(BoxCollider));
+		FadeObject fade = go.AddComponent<FadeObject>();
+		Assert.False(go.activeSelf);
+
+		fade.FadeStart(0.5f, Color.black, Color.clear, true);
+		Assert.True(go.activeSelf && go.collider.enabled);
+		Assert.True(EngineLoop.RunUntil(() => go == null, 60));
+		Assert.InRange(Time.frameCount, 15, 16);
+	}
+
+	[Fact]
+	public void InstantiatedEffectCountsWithItsOwnParticleAndDiesAtTheEndOfItsLife()
+	{
+		GameObject prefab = new GameObject("effect");
+		GameObject particle = new GameObject("particle", typeof(ParticleSystem));
+		particle.transform.parent = prefab.transform;
+		BattleEffectParticleLifeCtrl life = prefab.AddComponent<BattleEffectParticleLifeCtrl>();
+		life._particle = particle.GetComponent<ParticleSystem>();
+		life._LifeTime = 0.2f;
+
+		GameObject copy = (GameObject)UnityEngine.Object.Instantiate(prefab);
+		BattleEffectParticleLifeCtrl copyLife = copy.GetComponent<BattleEffectParticleLifeCtrl>();
+		Assert.Same(copy.transform.GetChild(0).GetComponent<ParticleSystem>(), copyLife._particle);
+
+		UnityEngine.Object.Destroy(particle);
+		EngineLoop.Step();
+		Assert.True(life._particle == null);
+		Assert.True(EngineLoop.RunUntil(() => copy == null, 10));
+		Assert.False(prefab == null);
+		// The destroyed particle still counted in the frame it was destroyed in, and never after.
+		Assert.Equal(1f / 30f, life._LifeCount, 4);
+	}
+
+	[Fact]
+	public void LoadedLevelFillsTheRootScriptsFieldsAndDropsTheOldLevel()
+	{
+		GameObject kept = new GameObject("kept");
+		UnityEngine.Object.DontDestroyOnLoad(kept);
+		GameObject dropped = new GameObject("dropped");
+		EngineLoop.RegisterScene("Battle", typeof(BattleEffectParticleLifeCtrl));
+
+		Application.LoadLevel("Battle");
+		EngineLoop.Step();
+		GameObject root = GameObject.Find("Battle");
+		BattleEffectParticleLifeCtrl life = root.GetComponent<BattleEffectParticleLifeCtrl>();
+		Assert.Equal("Battle", Application.loadedLevelName);
+		Assert.True(dropped == null);
+		Assert.False(kept == null);
+		Assert.Same(root.transform, life._particle.transform.parent);
+
+		EngineLoop.Step();
+		Assert.True(root == null);
+	}
+
+	[Fact]
+	public void SimpleXformMovesAlongItsOwnAxesFromTheSecondFrame()
+	{
+		GameObject go = new GameObject("xform");
+		go.transform.rotation = Quaternion.Euler(0f, 0f, 90f);
+		SimpleXform xform = go.AddComponent<SimpleXform>();
+		xform.offset = new Vector3(0f, 3f, 0f);
+
+		EngineLoop.Step();
+		Assert.Equal(Vector3.zero, go.transform.position);
+		EngineLoop.Run(30);
+		Assert.True(Vector3.Distance(new Vector3(-3f, 0f, 0f), go.transform.position) < 0.001f);
+	}
+}
