@@ -23,6 +23,8 @@ namespace UnityEngine
 
 		public int layer;
 
+		public bool isStatic;
+
 		public string tag = "Untagged";
 
 		public GameObject()
@@ -132,6 +134,11 @@ namespace UnityEngine
 				child.gameObject.SetActiveRecursively(state);
 			}
 			SetActive(state);
+		}
+
+		public void SampleAnimation(AnimationClip clip, float time)
+		{
+			clip.SampleAnimation(this, time);
 		}
 
 		public bool CompareTag(string tag)

@@ -138,6 +138,11 @@ namespace UnityEngine
 			get { return task.IsCompleted ? body : new byte[0]; }
 		}
 
+		public int size
+		{
+			get { return bytes.Length; }
+		}
+
 		public string text
 		{
 			get
