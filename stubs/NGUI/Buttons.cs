@@ -431,19 +431,14 @@ public class UIEventListener : MonoBehaviour
 	}
 }
 
-/// <summary>A checkbox, or a radio button when it has a radioButtonRoot: a click flips it and
-/// shows or hides its check sprite; a change is sent to eventReceiver and onStateChange.</summary>
+/// <summary>A checkbox: a click flips it and shows or hides its check sprite; a change is sent
+/// to eventReceiver's functionName.</summary>
 public class UICheckbox : NGUIBehaviour
 {
-	public delegate void OnStateChange(bool state);
-
 	public UISprite checkSprite;
 	public bool startsChecked = true;
-	public Transform radioButtonRoot;
-	public bool optionCanBeNone = false;
 	public GameObject eventReceiver;
 	public string functionName = "OnActivate";
-	public OnStateChange onStateChange;
 
 	bool mChecked = true;
 	bool mStarted = false;
@@ -451,7 +446,7 @@ public class UICheckbox : NGUIBehaviour
 	public bool isChecked
 	{
 		get { return mChecked; }
-		set { if (radioButtonRoot == null || value || optionCanBeNone || !mStarted) Set(value); }
+		set { Set(value); }
 	}
 
 	void Awake()
@@ -479,16 +474,9 @@ public class UICheckbox : NGUIBehaviour
 			return;
 		}
 		if (mChecked == state) return;
-
-		if (radioButtonRoot != null && state)
-		{
-			foreach (UICheckbox cb in radioButtonRoot.GetComponentsInChildren<UICheckbox>())
-				if (cb != this && cb.radioButtonRoot == radioButtonRoot) cb.Set(false);
-		}
 		mChecked = state;
 		if (checkSprite != null) TweenAlpha.Begin(checkSprite.gameObject, 0.15f, mChecked ? 1f : 0f);
 		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
 			eventReceiver.SendMessage(functionName, mChecked, SendMessageOptions.DontRequireReceiver);
-		if (onStateChange != null) onStateChange(mChecked);
 	}
 }

@@ -5,17 +5,11 @@ using UnityEngine;
 
 public class UIPanel : NGUIBehaviour
 {
-	public enum Clipping { None, HardClip, AlphaClip, SoftClip }
-
-	[SerializeField] Clipping mClipping = Clipping.None;
 	[SerializeField] Vector4 mClipRange = Vector4.zero;
-	[SerializeField] Vector2 mClipSoftness = new Vector2(40f, 40f);
 	[SerializeField] float mAlpha = 1f;
 
-	public Clipping clipping { get { return mClipping; } set { mClipping = value; } }
 	/// <summary>The visible area in the panel's local space: x, y its centre, z, w its width and height.</summary>
 	public Vector4 clipRange { get { return mClipRange; } set { mClipRange = value; } }
-	public Vector2 clipSoftness { get { return mClipSoftness; } set { mClipSoftness = value; } }
 	public float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
 }
 
@@ -29,7 +23,7 @@ public class UIRoot : NGUIBehaviour
 	public int maximumHeight = 1536;
 
 	/// <summary>The screen height the UI is laid out for.</summary>
-	public int activeHeight
+	int activeHeight
 	{
 		get
 		{
@@ -62,11 +56,6 @@ public class UICamera : NGUIBehaviour
 	/// <summary>State of the touch (or mouse) being handled.</summary>
 	public class MouseOrTouch
 	{
-		public Vector2 pos;
-		public Vector2 delta;
-		public Vector2 totalDelta;
-		public GameObject current;
-		public GameObject pressed;
 		public ClickNotification clickNotification = ClickNotification.Always;
 	}
 

@@ -39,7 +39,6 @@ public abstract class UIWidget : NGUIBehaviour
 			return new Vector2(p % 3 == 0 ? 0f : (p % 3 == 1 ? -0.5f : -1f), p / 3 == 0 ? 0f : (p / 3 == 1 ? 0.5f : 1f));
 		}
 	}
-	public bool hasChanged { get { return mChanged; } }
 
 	public void MarkAsChanged() { mChanged = true; }
 	public void MarkAsChangedLite() { mChanged = true; }
@@ -58,9 +57,12 @@ public class UISprite : UIWidget
 {
 	[SerializeField] UIAtlas mAtlas;
 	[SerializeField] string mSpriteName;
+	[SerializeField] float mFillAmount = 1f;
 
 	public UIAtlas atlas { get { return mAtlas; } set { if (mAtlas != value) { mAtlas = value; mChanged = true; } } }
 	public string spriteName { get { return mSpriteName; } set { if (mSpriteName != value) { mSpriteName = value; mChanged = true; } } }
+	/// <summary>The part of the sprite that is drawn, 0..1.</summary>
+	public float fillAmount { get { return mFillAmount; } set { float v = Mathf.Clamp01(value); if (mFillAmount != v) { mFillAmount = v; mChanged = true; } } }
 	public UIAtlas.Sprite sprite { get { return mAtlas != null ? mAtlas.GetSprite(mSpriteName) : null; } }
 	public override Material material { get { return mAtlas != null ? mAtlas.spriteMaterial : null; } set { } }
 	/// <summary>The sprite's outer rectangle in texture coordinates (0..1), or an empty rectangle without one.</summary>
@@ -102,17 +104,9 @@ public class UISlicedSprite : UISprite
 	}
 }
 
+/// <summary>A sprite drawn only in part, by fillAmount.</summary>
 public class UIFilledSprite : UISprite
 {
-	public enum FillDirection { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-
-	[SerializeField] FillDirection mFillDirection = FillDirection.Radial360;
-	[SerializeField] float mFillAmount = 1f;
-	[SerializeField] bool mInvert = false;
-
-	public FillDirection fillDirection { get { return mFillDirection; } set { if (mFillDirection != value) { mFillDirection = value; mChanged = true; } } }
-	public float fillAmount { get { return mFillAmount; } set { float v = Mathf.Clamp01(value); if (mFillAmount != v) { mFillAmount = v; mChanged = true; } } }
-	public bool invert { get { return mInvert; } set { if (mInvert != value) { mInvert = value; mChanged = true; } } }
 }
 
 public class UITexture : UIWidget
@@ -145,16 +139,12 @@ public class UITexture : UIWidget
 
 public class UILabel : UIWidget
 {
-	public enum Effect { None, Shadow, Outline }
-
 	[SerializeField] UIFont mFont;
 	[SerializeField] string mText = "";
 	[SerializeField] int mMaxLineWidth = 0;
-	[SerializeField] int mMaxLineCount = 0;
 	[SerializeField] bool mEncoding = true;
-	[SerializeField] Effect mEffectStyle = Effect.None;
+	[SerializeField] bool mPassword = false;
 	[SerializeField] Color mEffectColor = Color.black;
-	[SerializeField] UIFont.SymbolStyle mSymbols = UIFont.SymbolStyle.Uncolored;
 
 	string mProcessedText;
 	Vector2 mSize;
@@ -168,15 +158,12 @@ public class UILabel : UIWidget
 	}
 	/// <summary>Width in pixels at which lines wrap; 0 never wraps.</summary>
 	public int lineWidth { get { return mMaxLineWidth; } set { if (mMaxLineWidth != value) { mMaxLineWidth = value; Changed(); } } }
-	public int maxLineCount { get { return mMaxLineCount; } set { if (mMaxLineCount != value) { mMaxLineCount = value; Changed(); } } }
-	public bool multiLine { get { return mMaxLineCount != 1; } set { if ((mMaxLineCount != 1) != value) { mMaxLineCount = value ? 0 : 1; Changed(); } } }
-	public bool supportEncoding { get { return mEncoding; } set { if (mEncoding != value) { mEncoding = value; Changed(); } } }
-	public UIFont.SymbolStyle symbolStyle { get { return mSymbols; } set { if (mSymbols != value) { mSymbols = value; Changed(); } } }
-	public Effect effectStyle { get { return mEffectStyle; } set { if (mEffectStyle != value) { mEffectStyle = value; mChanged = true; } } }
+	/// <summary>Shows every character as an asterisk.</summary>
+	public bool password { get { return mPassword; } set { if (mPassword != value) { mPassword = value; Changed(); } } }
 	public Color effectColor { get { return mEffectColor; } set { if (mEffectColor != value) { mEffectColor = value; mChanged = true; } } }
 	public override Material material { get { return mFont != null ? mFont.material : null; } set { } }
 
-	/// <summary>The text as it is shown: wrapped to lineWidth and cut to maxLineCount lines.</summary>
+	/// <summary>The text as it is shown: wrapped to lineWidth.</summary>
 	public string processedText { get { Process(); return mProcessedText; } }
 	/// <summary>The printed size of the shown text in font-size units; the transform's scale gives pixels.</summary>
 	public override Vector2 relativeSize { get { Process(); return mSize; } }
@@ -189,8 +176,9 @@ public class UILabel : UIWidget
 		mShouldProcess = false;
 		float scale = cachedTransform.localScale.x;
 		float width = (mMaxLineWidth > 0 && scale > 0f) ? mMaxLineWidth / scale : 0f;
-		mProcessedText = UIFont.WrapText(mText, width, mMaxLineCount, mEncoding);
-		mSize = UIFont.PrintedSize(mProcessedText, mEncoding);
+		string shown = mPassword ? new string('*', mText.Length) : mText;
+		mProcessedText = UIFont.WrapText(shown, width, mEncoding && !mPassword);
+		mSize = UIFont.PrintedSize(mProcessedText, mEncoding && !mPassword);
 		if (mSize.x < 1f) mSize.x = 1f;
 		if (mSize.y < 1f) mSize.y = 1f;
 	}
@@ -222,8 +210,6 @@ public class UIAtlas : MonoBehaviour
 
 	public Material spriteMaterial;
 	public List<Sprite> spriteList = new List<Sprite>();
-
-	public Texture texture { get { return spriteMaterial != null ? spriteMaterial.mainTexture : null; } }
 
 	/// <summary>The sprite of that name, or null when the atlas has none.</summary>
 	public Sprite GetSprite(string name)
@@ -287,10 +273,9 @@ public class UIFont : MonoBehaviour
 		return new Vector2(width, lines);
 	}
 
-	/// <summary>Wraps text so no line is wider than width units (0: no limit) and keeps at most
-	/// maxLines lines (0: no limit). A line breaks at the last space before the limit when the
+	/// <summary>Wraps text so no line is wider than width units (0: no limit). A line breaks at the last space before the limit when the
 	/// line has one, otherwise before the glyph that passes it.</summary>
-	internal static string WrapText(string text, float width, int maxLines, bool encoding)
+	internal static string WrapText(string text, float width, bool encoding)
 	{
 		if (string.IsNullOrEmpty(text)) return "";
 		List<string> lines = new List<string>();
@@ -331,7 +316,6 @@ public class UIFont : MonoBehaviour
 			}
 			lines.Add(line.ToString());
 		}
-		if (maxLines > 0 && lines.Count > maxLines) lines.RemoveRange(maxLines, lines.Count - maxLines);
 		return string.Join("\n", lines);
 	}
 }
@@ -348,11 +332,6 @@ public class UISpriteAnimation : NGUIBehaviour
 	int mIndex = 0;
 	bool mActive = true;
 	List<string> mSpriteNames = new List<string>();
-
-	public int framesPerSecond { get { return mFPS; } set { mFPS = value; } }
-	public string namePrefix { get { return mPrefix; } set { if (mPrefix != value) { mPrefix = value; RebuildSpriteList(); } } }
-	public bool loop { get { return mLoop; } set { mLoop = value; } }
-	public bool isPlaying { get { return mActive; } }
 
 	void Start() { RebuildSpriteList(); }
 
