@@ -23,6 +23,8 @@ namespace UnityEngine
 
 		public int layer;
 
+		public bool isStatic;
+
 		public string tag = "Untagged";
 
 		public GameObject()
@@ -65,6 +67,16 @@ namespace UnityEngine
 		public GameObject gameObject
 		{
 			get { return this; }
+		}
+
+		public Collider collider
+		{
+			get { return GetComponent<Collider>(); }
+		}
+
+		public Animation animation
+		{
+			get { return GetComponent<Animation>(); }
 		}
 
 		public bool activeSelf
@@ -122,6 +134,11 @@ namespace UnityEngine
 				child.gameObject.SetActiveRecursively(state);
 			}
 			SetActive(state);
+		}
+
+		public void SampleAnimation(AnimationClip clip, float time)
+		{
+			clip.SampleAnimation(this, time);
 		}
 
 		public bool CompareTag(string tag)

@@ -138,6 +138,11 @@ namespace UnityEngine
 			get { return task.IsCompleted ? body : new byte[0]; }
 		}
 
+		public int size
+		{
+			get { return bytes.Length; }
+		}
+
 		public string text
 		{
 			get
@@ -154,6 +159,27 @@ namespace UnityEngine
 		public Dictionary<string, string> responseHeaders
 		{
 			get { return task.IsCompleted ? headers : new Dictionary<string, string>(); }
+		}
+
+		public Texture2D texture
+		{
+			get
+			{
+				Texture2D image = new Texture2D(2, 2);
+				image.LoadImage(bytes);
+				return image;
+			}
+		}
+
+		public AudioClip audioClip
+		{
+			get { return (AudioClip)Resources.Blank(typeof(AudioClip)); }
+		}
+
+		// The bundle's art is not here: what it gives is a blank asset of the asked type.
+		public AssetBundle assetBundle
+		{
+			get { return task.IsCompleted && errorText == null ? new AssetBundle() : null; }
 		}
 
 		public void Dispose()
