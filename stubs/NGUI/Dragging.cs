@@ -176,7 +176,7 @@ public class UIDraggablePanel : NGUIBehaviour
 	void LateUpdate()
 	{
 		if (mScroll == 0f || !mShouldMove) return;
-		float delta = Time.deltaTime;
+		float delta = Time.unscaledDeltaTime;
 		MoveRelative(scale * (-mScroll * 500f * delta));
 		mScroll *= 1f - NGUIMath.SpringFactor(20f, delta);
 		if (Mathf.Abs(mScroll) < 0.0001f)
@@ -244,7 +244,7 @@ public class SpringPanel : NGUIBehaviour
 	{
 		Transform trans = transform;
 		Vector3 before = trans.localPosition;
-		Vector3 after = Vector3.Lerp(before, target, NGUIMath.SpringFactor(strength, Time.deltaTime));
+		Vector3 after = Vector3.Lerp(before, target, NGUIMath.SpringFactor(strength, Time.unscaledDeltaTime));
 		bool finished = (after - target).magnitude < 0.01f;
 		if (finished) after = target;
 		trans.localPosition = after;

@@ -48,12 +48,10 @@ public abstract class UITweener : NGUIBehaviour
 
 	public Direction direction { get { return mAmountPerDelta < 0f ? Direction.Reverse : Direction.Forward; } }
 
-	void Start() { Update(); }
-
 	void Update()
 	{
-		float delta = ignoreTimeScale && Time.timeScale > 0f ? Time.deltaTime / Time.timeScale : Time.deltaTime;
-		float time = Time.time;
+		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+		float time = ignoreTimeScale ? Time.unscaledTime : Time.time;
 		if (!mStarted)
 		{
 			mStarted = true;
