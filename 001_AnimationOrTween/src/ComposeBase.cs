@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using PartyManager;
+using static PartyManager;
 
 public class ComposeBase : MonoBehaviour 
 {

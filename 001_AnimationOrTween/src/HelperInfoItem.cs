@@ -197,6 +197,16 @@ public class HelperInfoItem : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// 押せるかどうか（選んだ後の二度押しを防ぐ）
+	/// </summary>
+	public void SetEnabledButtons(bool enable)
+	{
+		foreach (Collider col in GetComponentsInChildren<Collider>(true)) {
+			col.enabled = enable;
+		}
+	}
+
 	public void SetAnimation()
 	{
 		_animation.Play();

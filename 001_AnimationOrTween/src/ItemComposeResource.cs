@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-using PartyManager;
+using static PartyManager;
 
 /// <summary>
 /// One material card slot in the compose screen; reads of _memberData assume SetResourceInfo was

@@ -122,6 +122,7 @@ public class PartyManager
 		Party,
 		Sub,
 		SP,
+		Member = Party,
 	}
 
 	public enum ComposeType

@@ -170,7 +170,7 @@ public class SeqCompose : MonoBehaviour
 		_partyManager.IsLockMemberChanged();
 		DataManager.accessor.changeCardLockState((DP_RESULT res) => {
 			if (this == null) { return; }
-			if (res == DP_RESULT.NoError) {
+			if (res == DP_RESULT.OK) {
 				_partyManager.GetCurLockedCards();
 			}
 		}, _partyManager.setLocked, _partyManager.setUnlocked);
@@ -280,7 +280,7 @@ public class SeqCompose : MonoBehaviour
 		DataManager.accessor.execCompose((DP_RESULT res) => {
 			SequenceManager.ShowProgressIcon(false);
 			if (this == null) { return; }
-			if (res == DP_RESULT.SUCCESS) {
+			if (res == DP_RESULT.OK) {
 				_partyManager.ResetComposeState();
 				_state = State.End;
 				SequenceManager.ChangeSequence("ComposeResult");
@@ -313,7 +313,7 @@ public class SeqCompose : MonoBehaviour
 		DataManager.accessor.sellCard((DP_RESULT res) => {
 			SequenceManager.ShowProgressIcon(false);
 			if (this == null) { return; }
-			if (res == DP_RESULT.SUCCESS) {
+			if (res == DP_RESULT.OK) {
 				_partyManager.RemoveComposedCards(PartyManager.ComposeType.Sell);
 				_sellPrice = 0;
 				_panelCardList.CreateCardList(PartyManager.ListType.Selling, _partyManager.MainPartyIdx);

@@ -5,6 +5,11 @@ using System;
 /// </summary>
 public class charaParameter
 {
+	// 合成で同じキャラクターにしか使えない特別なキャラクターのID. マスターに定めが無いので -1（該当なし）
+	public static readonly int HERO_CID = -1;
+	public static readonly int HERO_CID_2 = -1;
+	public static readonly int FINA_CID = -1;
+
 	public int cid;						// キャラクターID
 	public string name = string.Empty;	// 名前
 	public string title = string.Empty;	// 称号
@@ -35,6 +40,10 @@ public class charaParameter
 	public int master_flag;
 	public int bgm;
 	public string spmotname = string.Empty;
+	public string chargemotion = string.Empty;	// スキルの溜めモーション
+	public float charge;						// 溜め時間
+	public string str0 = string.Empty;			// スキルのモーション名
+	public string str1 = string.Empty;
 	public int pattern0;
 	public int pattern1;
 	public int pattern2;

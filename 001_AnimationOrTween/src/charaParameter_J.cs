@@ -36,6 +36,10 @@ public class charaParameter_J
 	public int master_flag;
 	public int bgm;
 	public string spmotname = string.Empty;
+	public string chargemotion = string.Empty;
+	public float charge;
+	public string str0 = string.Empty;
+	public string str1 = string.Empty;
 	public int pattern0;
 	public int pattern1;
 	public int pattern2;
@@ -78,6 +82,10 @@ public class charaParameter_J
 		obj.master_flag = master_flag;
 		obj.bgm = bgm;
 		obj.spmotname = spmotname;
+		obj.chargemotion = chargemotion;
+		obj.charge = charge;
+		obj.str0 = str0;
+		obj.str1 = str1;
 		obj.pattern0 = pattern0;
 		obj.pattern1 = pattern1;
 		obj.pattern2 = pattern2;
