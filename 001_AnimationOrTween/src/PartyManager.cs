@@ -1436,6 +1436,7 @@ public class PartyManager
 		}
 		form[slot] = card.idx;
 		sup[slot] = supporterIdx;
+		Compact(f);
 		_changedParty = true;
 		_changedOther = true;
 		return true;
@@ -1468,6 +1469,7 @@ public class PartyManager
 		}
 		form[slot] = -1;
 		sup[slot] = -1;
+		Compact(_forms[partyIdx]);
 		_changedParty = true;
 		_changedOther = true;
 		return true;
@@ -1491,9 +1493,32 @@ public class PartyManager
 				}
 			}
 		}
+		Compact(f);
 		_changedParty |= changed;
 		_changedOther |= changed;
 		return changed;
+	}
+
+	/// <summary>
+	/// 主力・控えを前に詰める（一覧は前から順に並べるので空きを残さない）. サポーターも一緒に動かす
+	/// </summary>
+	private static void Compact(PartyForm form)
+	{
+		long[][] forms = { form.mainForm, form.subForm };
+		long[][] sups = { form.supMainForm, form.supSubForm };
+		for (int k = 0; k < forms.Length; k++) {
+			int n = 0;
+			for (int i = 0; i < forms[k].Length; i++) {
+				if (forms[k][i] <= 0) { continue; }
+				long idx = forms[k][i];
+				long sup = sups[k][i];
+				forms[k][i] = -1;
+				sups[k][i] = -1;
+				forms[k][n] = idx;
+				sups[k][n] = sup;
+				n++;
+			}
+		}
 	}
 
 	public bool RemoveFromPartySupporterAll(int partyIdx, int charaId)
