@@ -1,0 +1,9 @@
+// ヒーラー回復パラメータ
+public partial class BattleParam
+{
+	//! ヒーラー回復パラメータ(sHealerParam の値を持つ)
+	private class cHealerParam
+	{
+		internal sHealerParam _param;
+	}
+}
