@@ -179,4 +179,62 @@ public partial class CharaBehavior : MonoBehaviour ,
         internal float _thrownPassTime;		//!< 投げられた際の経過時間
         internal float _thrownAllTime;		//!< 投げられた際の移動にかかる時間
     }
+
+	internal CharaMotionEvent charaMotionEvent;			//!< モーションイベント
+	internal CharaMaterial charaMat;					//!< キャラのマテリアル
+	internal Transform BodyTransform;					//!< 体のトランスフォーム
+	internal CharaWeaponModel _weaponModelCtrl1 = new CharaWeaponModel();	//!< 武器1のモデル
+	internal CharaWeaponModel _weaponModelCtrl2 = new CharaWeaponModel();	//!< 武器2のモデル
+	private baseBehavior _behavior;						//!< 実行中の振舞い
+
+	//! モーションイベントを設定する
+	public void setCharaMotionEvent(CharaMotionEvent v)
+	{
+		charaMotionEvent = v;
+	}
+
+	//! 登録されているスキルの種類
+	public SKILL_TYPE getSkillType()
+	{
+		return _param.atvSkillID;
+	}
+
+	public GameObject getGameObject()
+	{
+		return gameObject;
+	}
+
+	public Transform getTransform()
+	{
+		return transform;
+	}
+
+	//! モーションのアクションイベントを実行中の振舞いに渡す
+	public void ExecActionEvent()
+	{
+		if (_behavior != null)
+		{
+			_behavior.ExecActionEvent();
+		}
+	}
+
+	public Transform getBodyTransform()
+	{
+		return BodyTransform;
+	}
+
+	public CharaWeaponModel WeaponModelCtrl1
+	{
+		get { return _weaponModelCtrl1; }
+	}
+
+	public CharaWeaponModel WeaponModelCtrl2
+	{
+		get { return _weaponModelCtrl2; }
+	}
+
+	public CharaMaterial getCharaMaterial()
+	{
+		return charaMat;
+	}
 }
