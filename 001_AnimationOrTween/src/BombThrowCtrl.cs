@@ -192,7 +192,7 @@ public class BombThrowCtrl : MonoBehaviour
 		Vector3 pos = cachedTransform.position;
 
 		// Foes are the opposite side from the attacker.
-		eCharaType chara_type = (_attacker._type == eCharaType.ALLY) ? eCharaType.ENEMY : eCharaType.ALLY;
+		eCharaType chara_type = (_attacker._type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
 		List<CharaBehavior> array_chara = battle_manager.GetMemberList(chara_type, IsAlive: true);
 
 		if (_bBombReq)

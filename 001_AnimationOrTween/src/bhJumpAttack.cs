@@ -119,7 +119,7 @@ public class bhJumpAttack : baseBehavior
 			{
 				// Facing is left unchanged when the target is within 0.01 horizontally, to avoid
 				// flipping on a tie.
-				_chara.charaMat.SetDirection(x_len < 0 ? eCharaType.NONE : eCharaType.ENEMY);
+				_chara.charaMat.SetDirection(x_len < 0 ? eCharaType.PLAYER : eCharaType.ENEMY);
 			}
 
 			// The move request is saved and cleared for the jump, and restored in Execute when the

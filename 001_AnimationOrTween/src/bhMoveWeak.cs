@@ -49,7 +49,7 @@ public class bhMoveWeak : baseBehavior
 			CharaBehavior 	weakChara	= null;
 
 			// 敵キャラの種類
-			eCharaType targetType 		= (_chara._type == eCharaType.Left)?eCharaType.Right:eCharaType.Left;
+			eCharaType targetType 		= (_chara._type == eCharaType.PLAYER)?eCharaType.ENEMY:eCharaType.PLAYER;
 
 			List<CharaBehavior> targetList = _battleManager.GetAllCharaList(targetType);
 			int weakLife = 0;

@@ -57,7 +57,7 @@ public class bhMoveWrap : baseBehavior
 
         // キャラリスト取ってくる
         List<CharaBehavior> friendList = _battleManager.GetMemberList(
-                                        (_chara._type == eCharaType.Left) ? eCharaType.Right : eCharaType.Left,
+                                        (_chara._type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER,
                                         true, true, true, true);
         CharaBehavior frontChara = null;    // 前にいるキャラ
         CharaBehavior sideChara  = null;    // 隣にいるキャラ

@@ -50,7 +50,7 @@ public class bhSaveField : baseBehavior
         }
 
         // キャラタイプ
-        eCharaType type = ( _chara._type == eCharaType.Left ) ? eCharaType.Right : eCharaType.Left;
+        eCharaType type = ( _chara._type == eCharaType.PLAYER ) ? eCharaType.ENEMY : eCharaType.PLAYER;
 
         // 視界に敵がいるので中断する
         if( _chara.GetNearEnemy() != null ) {

@@ -56,7 +56,7 @@ public class bhSearchLine : baseBehavior
 	        int  currentLineX = _chara.GroundX();
 	        int  currentLineZ = _chara.GroundZ();
 
-	        eCharaType findType = (_chara._type == eCharaType.Left) ? eCharaType.Right : eCharaType.Left;
+	        eCharaType findType = (_chara._type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
 	        List<CharaBehavior> list = _battleManager.GetAllCharaList();
 	        list.ForEach(delegate(CharaBehavior chr) {
 	            if (chr._type == findType)

@@ -133,7 +133,7 @@ public partial class bhSkillUtil
     {
         // Enemies face the negative x direction, so the breath origin is placed on the side the
         // attacker faces.
-        float dir_scale = ((_type == eCharaType.Enemy) ? (-1f) : 1f);
+        float dir_scale = ((_type == eCharaType.ENEMY) ? (-1f) : 1f);
         Vector3 effpos = GroundManager.GetPos(0, depth);
         float offset = 0f;
         // Non-boss attackers get an extra 2 units of offset; big bosses start the breath at their
@@ -168,14 +168,14 @@ public partial class bhSkillUtil
         {
             effName = "Prefab/BtEffect_EN_BreathDD_Slow";
         }
-        bool bDirForward = _type != eCharaType.Enemy;
+        bool bDirForward = _type != eCharaType.ENEMY;
         BattleEffectManager.Get().SetParticleSystem(bTarget: true, effName, effpos + GroundManager.GetOffsetEffect(), Vector3.one, bDirForward);
         // Damage waits half a second after the breath effect, and is skipped entirely if the
         // attacker died or was destroyed meanwhile.
         yield return new WaitForSeconds(0.5f);
         if (!(_attacker == null) && _attacker.IsAlive())
         {
-            eCharaType target_type = ((_type != eCharaType.Enemy) ? eCharaType.Enemy : eCharaType.Human);
+            eCharaType target_type = ((_type != eCharaType.ENEMY) ? eCharaType.ENEMY : eCharaType.PLAYER);
             float basic_skill_attack = getBasicSkillAttack(_bMine: true);
             // Damage is the base skill attack scaled by _skillparam1 and floored, so 100 times
             // 1.25 gives 125 and 100 times 0.99 gives 99.
@@ -229,12 +229,12 @@ public partial class bhSkillUtil
         {
             effName = "Prefab/BtEffect_EN_BreathB_Slow";
         }
-        bool bDirForward = _type != eCharaType.Enemy;
+        bool bDirForward = _type != eCharaType.ENEMY;
         BattleEffectManager.Get().SetParticleSystem(bTarget: true, effName, effpos + GroundManager.GetOffsetEffect(), Vector3.one, bDirForward);
         yield return new WaitForSeconds(0.5f);
         if (!(_attacker == null) && _attacker.IsAlive())
         {
-            eCharaType target_type = ((_type != eCharaType.Enemy) ? eCharaType.Enemy : eCharaType.Human);
+            eCharaType target_type = ((_type != eCharaType.ENEMY) ? eCharaType.ENEMY : eCharaType.PLAYER);
             float basic_skill_attack = getBasicSkillAttack(_bMine: true);
             int atkVal = Mathf.FloorToInt(basic_skill_attack * _skillparam1);
             float push_power = _skillparam2 * _skillChainRate;
@@ -314,7 +314,7 @@ public partial class bhSkillUtil
         BattleEffectManager.Get().SetParticleSystem(bTarget: true, explosionName, effpos, Vector3.one);
         if (!(_attacker == null) && _attacker.IsAlive())
         {
-            eCharaType target_type = ((_type != eCharaType.Enemy) ? eCharaType.Enemy : eCharaType.Human);
+            eCharaType target_type = ((_type != eCharaType.ENEMY) ? eCharaType.ENEMY : eCharaType.PLAYER);
             // Splash damage hits every opponent within _skillparam4 of the impact point, including
             // the original target, each with the same atkVal.
             List<Pair<CharaBehavior, float>> enemyList = BattleManager.Get().FindNearPosition(_attacker, target_type, attack_pos, _skillparam4);
@@ -358,7 +358,7 @@ public partial class bhSkillUtil
             {
                 zrate = 1f;
             }
-            eCharaType target_type = ((_type != eCharaType.Enemy) ? eCharaType.Enemy : eCharaType.Human);
+            eCharaType target_type = ((_type != eCharaType.ENEMY) ? eCharaType.ENEMY : eCharaType.PLAYER);
             List<Pair<CharaBehavior, float>> list = null;
             // When both rates are 1 the strike is a plain circle of radius _skillparam2; any other
             // rate switches to the rectangular test below. For example, _skillparam2 = 3 with
@@ -550,7 +550,7 @@ public partial class bhSkillUtil
         }
         if (!(_attacker == null) && _attacker.IsAlive())
         {
-            eCharaType target_type = ((_type != eCharaType.Enemy) ? eCharaType.Enemy : eCharaType.Human);
+            eCharaType target_type = ((_type != eCharaType.ENEMY) ? eCharaType.ENEMY : eCharaType.PLAYER);
             List<Pair<CharaBehavior, float>> enemyList = BattleManager.Get().FindNearPosition(_attacker, target_type, attack_pos, bomb_radius);
             if (enemyList != null && enemyList.Count > 0)
             {

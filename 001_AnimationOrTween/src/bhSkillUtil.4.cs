@@ -16,7 +16,7 @@ public partial class bhSkillUtil {
 		if (motionEnd || _bAttackReq) {
 			_attacker._isLastNormalAttack = true;
 			// ターゲットは反対陣営
-			eCharaType target = (_type == eCharaType.HERO) ? eCharaType.DEVIL : eCharaType.HERO;
+			eCharaType target = (_type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
 
 			// ダメージはスキルパラメータの威力*レベル補正+
 			int hp = _attacker._param.hpMax;
@@ -111,7 +111,7 @@ public partial class bhSkillUtil {
 			string shotName = BattleEffectManager.Get().getBulletName_ShootNormal(_attacker._param);
 
 			// Heroes face left, so their shots travel along negative x.
-			float vecX = (_type == eCharaType.HERO) ? -1f : 1f;
+			float vecX = (_type == eCharaType.PLAYER) ? -1f : 1f;
 			long attackFlag = AttackSkill_AttackFlag (_attacker, skillflag, true) | weaponTypeAttackFlag;
 			// MULTIHITがあれば_nSkillTargetNum,なければ1
 			int maxTarget = 1;
@@ -232,10 +232,10 @@ public partial class bhSkillUtil {
 		if (motionEnd || _bAttackReq) {
 			_attacker._isLastNormalAttack = true;
 			// 前
-			float vecX = (_type == eCharaType.HERO) ? -1f : 1f;	
+			float vecX = (_type == eCharaType.PLAYER) ? -1f : 1f;	
 
 			// ターゲットは反対陣営
-			eCharaType target = (_type == eCharaType.HERO) ? eCharaType.DEVIL : eCharaType.HERO;
+			eCharaType target = (_type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
 			// 攻撃力はスキルパラメータの威力*レベル補正+
 			float basicDamage = getBasicSkillAttack (true);
 			int damage = Mathf.FloorToInt (basicDamage * _skillparam1);
@@ -393,7 +393,7 @@ public partial class bhSkillUtil {
             long curseFlag = this.skillflag;
             _bAttackReq = false;
             // 敵すべてを妨害
-            eCharaType type = (_type == eCharaType.HERO) ? eCharaType.DEVIL : eCharaType.HERO;
+            eCharaType type = (_type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
             List<CharaBehavior> el = BattleManager.Get().GetMemberList(type, true, false, true, false);
 
             for (int i = 0; i < el.Count; ++i) {
@@ -465,7 +465,7 @@ public partial class bhSkillUtil {
 		if (_initFlag == false) {
 			_targetList.Clear ();
 			Transform trans = _attacker.cachedTransform;
-			float vecX = (_type == eCharaType.HERO) ? -_skillparam2 : _skillparam2;
+			float vecX = (_type == eCharaType.PLAYER) ? -_skillparam2 : _skillparam2;
 			Vector3 pos = trans.position;
 			_backPosition = pos;	// 記憶しておくよ
 			pos.x += vecX;
@@ -639,7 +639,7 @@ public partial class bhSkillUtil {
 
 			// The strike center lies _skillparam3 in front of the attacker and is clamped to the
 			// ground's x range.
-			float vecX = (_type == eCharaType.HERO) ? -_skillparam3 : _skillparam3;
+			float vecX = (_type == eCharaType.PLAYER) ? -_skillparam3 : _skillparam3;
 
 			Vector3 pos = _attacker.cachedTransform.position;
 			pos.x += vecX;
@@ -682,12 +682,12 @@ public partial class bhSkillUtil {
 			attackFlag = Constants.AddAttackFlag(attackFlag, ATTACK_FLAG.ISAIRSTRIKE);	// 当るのだ
 
 			// ターゲットは反対陣営
-			eCharaType target = (_type == eCharaType.HERO) ? eCharaType.DEVIL : eCharaType.HERO;
+			eCharaType target = (_type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
 			// 攻撃力はスキルパラメータの威力*レベル補正+
 			float basicDamage = getBasicSkillAttack(true);
 			int damage = Mathf.FloorToInt(basicDamage * _skillparam1);
 
-			float vecX = (_type == eCharaType.HERO) ? -_skillparam2 : _skillparam2;
+			float vecX = (_type == eCharaType.PLAYER) ? -_skillparam2 : _skillparam2;
 
 			Vector3 pos = _attacker.cachedTransform.position;
 			pos.x += vecX;
@@ -868,7 +868,7 @@ public partial class bhSkillUtil {
 			attackFlag = Constants.AddAttackFlag(attackFlag, ATTACK_FLAG.ISAIRSTRIKE);	// 当るのだ
 
 			// ターゲットは反対陣営
-			eCharaType target = (_type == eCharaType.HERO) ? eCharaType.DEVIL : eCharaType.HERO;
+			eCharaType target = (_type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
 			// 攻撃力はスキルパラメータの威力*レベル補正+
 			float basicDamage = getBasicSkillAttack(true);
 			int damage = Mathf.FloorToInt(basicDamage * _skillparam1);
@@ -1016,7 +1016,7 @@ public partial class bhSkillUtil {
 			int damage = Mathf.FloorToInt(basicDamage * _skillparam1);
 
 			BattleParam prm = _attacker._param;
-			float vecX = (_type == eCharaType.HERO)? -1f : 1f;	// 左向きなら左に撃つ
+			float vecX = (_type == eCharaType.PLAYER)? -1f : 1f;	// 左向きなら左に撃つ
 
 			string shotName = BattleEffectManager.Get().getBulletName_ShootNormal(prm);
 			// str0 may replace the default bullet effect name.
@@ -1105,7 +1105,7 @@ public partial class bhSkillUtil {
 						float ext=  chara.cachedTransform.position.x - _attacker.cachedTransform.position.x;
 						if (Mathf.Abs(ext) > 0.01f) {
 							// 左右判定はあり
-							_attacker.charaMat.SetDirection( (ext< 0) ? eCharaType.HERO : eCharaType.DEVIL);
+							_attacker.charaMat.SetDirection( (ext< 0) ? eCharaType.PLAYER : eCharaType.ENEMY);
 						}
 						_attacker.Attack(eDamageType.Skill, chara, damage, atkDist, attackFlag);
 					}

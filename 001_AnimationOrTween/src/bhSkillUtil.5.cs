@@ -18,13 +18,13 @@ public partial class bhSkillUtil
 			_attacker._isLastNormalAttack = true;
 			float attack = getBasicSkillAttack (true);
 			int iDamage = Mathf.FloorToInt (attack* _skillparam1 );
-            float sign = (_type == eCharaType.Enemy) ? -1.0f : 1.0f;
+            float sign = (_type == eCharaType.ENEMY) ? -1.0f : 1.0f;
             string effectStr = "Prefab/BtEffect_NM_MagicFloating";
-			float offsetX = (_type == eCharaType.Enemy) ? -_skillparam2 : _skillparam2;
+			float offsetX = (_type == eCharaType.ENEMY) ? -_skillparam2 : _skillparam2;
             BattleParam bossBattleParam = _attacker._param;
 			// The projectile starts at the edge of the attacker's scaled body rather than its
 			// center, mirrored for enemies so it always leaves from the front.
-			float offsetFromX = (_type == eCharaType.Enemy) ? - bossBattleParam.bodyRadius * bossBattleParam.statusBodyRadius : bossBattleParam.bodyRadius * bossBattleParam.statusBodyRadius;
+			float offsetFromX = (_type == eCharaType.ENEMY) ? - bossBattleParam.bodyRadius * bossBattleParam.statusBodyRadius : bossBattleParam.bodyRadius * bossBattleParam.statusBodyRadius;
             Vector3 effectFromPos = _attacker.cachedTransform.position;
             if(_attacker._param.isBitBossRandomZLine()){
                 effectFromPos.z = randomLinePosZ();
@@ -61,7 +61,7 @@ public partial class bhSkillUtil
 			float attack = getBasicSkillAttack (true);
             int iDamage = Mathf.FloorToInt(attack * _skillparam1);
 			GameObject effectObj = BattleEffectManager.getBullet_MAGIC_CIRCLE(_attacker._param);
-			float sign = (_type == eCharaType.Enemy) ? -1.0f : 1.0f;
+			float sign = (_type == eCharaType.ENEMY) ? -1.0f : 1.0f;
 
 			long atkFlag = AttackSkill_AttackFlag(_attacker, skillflag, true) | weaponTypeAttackFlag;
 			atkFlag = Constants.AddAttackFlag(atkFlag, ATTACK_FLAG.GUARDABLE);
@@ -241,7 +241,7 @@ public partial class bhSkillUtil
 						if (bossLine > 0)
 						{
 							int barrierX = GroundManager.GetGroundX(bossLine);
-							if(this._type == eCharaType.Enemy)
+							if(this._type == eCharaType.ENEMY)
 							{
 								// Enemies strike only columns in front of them, toward lower X,
 								// and humans toward higher X. The barrier column itself is
@@ -260,7 +260,7 @@ public partial class bhSkillUtil
 						Vector3 pos = _attacker.cachedTransform.position;
 						int barrierX = GroundManager.GetGroundX(pos.x);
 
-						if (this._type == eCharaType.Enemy)
+						if (this._type == eCharaType.ENEMY)
 						{
 							right = barrierX - 1;
 						}
@@ -279,7 +279,7 @@ public partial class bhSkillUtil
 						if (bossLine > 0)
 						{
 							int barrierX = GroundManager.GetGroundX(bossLine);
-							if(this._type == eCharaType.Enemy)
+							if(this._type == eCharaType.ENEMY)
 							{
 								// A nonzero type hits exactly one column, type steps in front of
 								// the barrier. For an enemy at column 10 with type 3, that is
@@ -300,7 +300,7 @@ public partial class bhSkillUtil
 						Vector3 pos = _attacker.cachedTransform.position;
 						int barrierX = GroundManager.GetGroundX(pos.x);
 						
-						if (this._type == eCharaType.Enemy)
+						if (this._type == eCharaType.ENEMY)
 						{
 							left = barrierX - (type - 1 + 1);
 							right = left;
@@ -441,9 +441,9 @@ public partial class bhSkillUtil
 				effectStr = "Prefab/BtEffect_SP_Shoutei_Slow";
 			}
 
-			float sign = (_type == eCharaType.Enemy) ? -1.0f : 1.0f;
+			float sign = (_type == eCharaType.ENEMY) ? -1.0f : 1.0f;
 
-			eCharaType enemyType = (_type == eCharaType.Enemy) ? eCharaType.Human : eCharaType.Enemy;
+			eCharaType enemyType = (_type == eCharaType.ENEMY) ? eCharaType.PLAYER : eCharaType.ENEMY;
 			// The list is re-queried at burst time, so enemies that arrived during the pause can
 			// also be caught.
 			var outerMembers = BattleManager.Get().GetMemberList (enemyType , true, false, true, false);
@@ -641,7 +641,7 @@ public partial class bhSkillUtil
 								// Turning is skipped when the attacker and target are nearly on
 								// the same X, which avoids flipping on tiny offsets.
 								if (Mathf.Abs (moveX) > 0.01f) {
-									_attacker.charaMat.SetDirection ((moveX < 0.0f) ? eCharaType.Enemy : eCharaType.Human);
+									_attacker.charaMat.SetDirection ((moveX < 0.0f) ? eCharaType.ENEMY : eCharaType.PLAYER);
 								}
 								
 								_attacker.Attack (eDamageType.Skill, cb, iDamage, add_supPower + supPower, atkFlag, null, false, numLimit);
@@ -688,7 +688,7 @@ public partial class bhSkillUtil
 
 					float attack = getBasicSkillAttack (true);
 					int iDamage = Mathf.FloorToInt (attack * _skillparam1);
-					float sign = (_type == eCharaType.Enemy) ? -1.0f : 1.0f;
+					float sign = (_type == eCharaType.ENEMY) ? -1.0f : 1.0f;
 
 					long atkFlag = AttackSkill_AttackFlag (_attacker, skillflag, true) | weaponTypeAttackFlag;
 
@@ -816,7 +816,7 @@ public partial class bhSkillUtil
 			}
 
 			string effect = BattleEffectManager.CheckOverrideEffectName(BattleEffectManager.Get().getBulletName_ShootNormal(_attacker._param),this.str0);
-			float sign = (_type == eCharaType.Enemy) ? -1.0f : 1.0f;
+			float sign = (_type == eCharaType.ENEMY) ? -1.0f : 1.0f;
 
 			long atkFlag = AttackSkill_AttackFlag (_attacker, skillflag, true) | weaponTypeAttackFlag;
 
@@ -956,7 +956,7 @@ public partial class bhSkillUtil
 
 			string effect = BattleEffectManager.Get().getBulletName_ShootNormal (_attacker._param);
 
-			float sign = (_type == eCharaType.Enemy) ? -1.0f : 1.0f;
+			float sign = (_type == eCharaType.ENEMY) ? -1.0f : 1.0f;
 
 			//スキル用のエフェクト
 			string effectStr = this.str0;
@@ -1023,7 +1023,7 @@ public partial class bhSkillUtil
 			string effect = BattleEffectManager.Get().getBulletName_ShootNormal (_attacker._param);
 
 			//撃ったキャラが撃つ方向に向きを合わせる
-			float sign = (_type == eCharaType.Enemy) ? -1.0f : 1.0f;
+			float sign = (_type == eCharaType.ENEMY) ? -1.0f : 1.0f;
 
 			//バッドステータスのフラグを分け、弾は回復だけの対象にする
 			long atkFlag = skillflag;
@@ -1085,7 +1085,7 @@ public partial class bhSkillUtil
 		if (motionEnd || _bAttackReq) {
 
 			_attacker._isLastNormalAttack = true;
-			int sign = (_type == eCharaType.Enemy) ? -1 : 1;
+			int sign = (_type == eCharaType.ENEMY) ? -1 : 1;
 
 			// Range is packed in decimal digits, each pair in tenths: 123045 gives ahead 4.5,
 			// height 3.0, back 1.2. Negative values lose their sign on the back and height parts
