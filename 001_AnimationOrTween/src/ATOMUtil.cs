@@ -54,7 +54,7 @@ public class ATOMUtil : MonoBehaviour
       string atomReward = atomScheme.Substring(schemeHead.Length);
       DataManager.accessor.checkATOMReward((res, msg) => {
         SequenceManager.ShowProgressIcon(false);
-        if (res == DP_RESULT.Success && msg != null)
+        if (res == DP_RESULT.OK && msg != null)
         {
           showDialog(dlg, callback, msg);
         }

@@ -3142,14 +3142,14 @@ public class CharaInfo : MonoBehaviour {
 			SequenceManager.ShowProgressIcon(true);
 			DataManager.accessor.changeCurrentWeapon( (DP_RESULT resChangeWeapon)=>
 			{
-				if (resChangeWeapon == DP_RESULT.NO_ERROR) {
+				if (resChangeWeapon == DP_RESULT.OK) {
 					// _cardInfo.locked is updated before the server replies, so a failed request
 					// leaves the local flag already changed.
 					if( _cardInfo.locked != _isCardLocked ) {
 						_cardInfo.locked = _isCardLocked;
 						DataManager.accessor.changeCardLockState( (DP_RESULT resChangeLock)=>{
 							SequenceManager.ShowProgressIcon(false);
-							if (resChangeLock == DP_RESULT.NO_ERROR) {
+							if (resChangeLock == DP_RESULT.OK) {
 								callback(true);									
 							} else {
 								string message = "[D61900]ネットワークエラー[-]\n";
@@ -3192,7 +3192,7 @@ public class CharaInfo : MonoBehaviour {
 				_cardInfo.locked = _isCardLocked;
 				DataManager.accessor.changeCardLockState( (DP_RESULT resChangeLock)=>{
 					SequenceManager.ShowProgressIcon(false);
-					if (resChangeLock == DP_RESULT.NO_ERROR) {
+					if (resChangeLock == DP_RESULT.OK) {
 						callback(true);
 					} else {
 						string message = "[D61900]ネットワークエラー[-]\n";
@@ -3219,7 +3219,7 @@ public class CharaInfo : MonoBehaviour {
 			SequenceManager.ShowProgressIcon(true);
 			DataManager.accessor.changeWeaponLockState( (DP_RESULT changeResult)=>{
 				SequenceManager.ShowProgressIcon(false);
-				if (changeResult == DP_RESULT.NO_ERROR) {
+				if (changeResult == DP_RESULT.OK) {
 					callback(true);
 				} else {
 					string message = "[D61900]ネットワークエラー[-]\n";

@@ -222,7 +222,7 @@ public class CommonStatusCheck : MonoBehaviour {
 					{
 						return;
 					}
-					if (res == DP_RESULT.NORMAL)
+					if (res == DP_RESULT.OK)
 					{
 						CreateCommonDialog();
 						_commonDialog.SetCommonDialog(delegate (bool r)

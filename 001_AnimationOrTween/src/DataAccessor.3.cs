@@ -19,7 +19,7 @@ public partial class DataAccessor : MonoBehaviour
 		{
 			var retDict = _callback as Dictionary<string, object>;
 			DP_RESULT ret = getAPIResult(retDict);
-			if (ret == DP_RESULT.SUCCESS)
+			if (ret == DP_RESULT.OK)
 			{
 				// レイドイベント参加コイン報酬処理
 				if (retDict.ContainsKey("reward"))
@@ -232,7 +232,7 @@ public partial class DataAccessor : MonoBehaviour
 		{
 			var retDict = _callback as Dictionary<string, object>;
 			DP_RESULT ret = getAPIResult(retDict);
-			if (ret == DP_RESULT.SUCCESS)
+			if (ret == DP_RESULT.OK)
 			{
 				// サーバから返却された値を保存する
 				dispatchServerData(retDict);
@@ -260,7 +260,7 @@ public partial class DataAccessor : MonoBehaviour
 		{
 			var retDict = _callback as Dictionary<string, object>;
 			DP_RESULT ret = getAPIResult(retDict);
-			if (ret == DP_RESULT.SUCCESS)
+			if (ret == DP_RESULT.OK)
 			{
 				// サーバから返却された値を保存する
 				dispatchServerData(retDict);
@@ -550,7 +550,7 @@ public partial class DataAccessor : MonoBehaviour
 					var retDict = _callback as Dictionary<string, object>;
 					DP_RESULT ret = getAPIResult(retDict);
 
-					if (ret == DP_RESULT.SUCCESS)
+					if (ret == DP_RESULT.OK)
 					{
 						// 猛火モード
 						if (retDict.ContainsKey("fever"))
@@ -657,7 +657,7 @@ public partial class DataAccessor : MonoBehaviour
 					var retDict = _callback as Dictionary<string, object>;
 					DP_RESULT ret = getAPIResult(retDict);
 
-					if (ret == DP_RESULT.SUCCESS)
+					if (ret == DP_RESULT.OK)
 					{
 						// 猛火モード
 						if (retDict.ContainsKey("fever"))
@@ -730,7 +730,7 @@ public partial class DataAccessor : MonoBehaviour
 					var retDict = _callback as Dictionary<string, object>;
 					DP_RESULT ret = getAPIResult(retDict);
 
-					if (ret == DP_RESULT.SUCCESS)
+					if (ret == DP_RESULT.OK)
 					{
 						// 遠征報酬計算用に現在クリア済みの拠点数を再取得する
 						DataManager.conquest.setPreReachedExpeditionCnt();
@@ -806,7 +806,7 @@ public partial class DataAccessor : MonoBehaviour
 				var retDict = _callback as Dictionary<string, object>;
 				DP_RESULT ret = getAPIResult(retDict);
 
-				if (ret == DP_RESULT.SUCCESS)
+				if (ret == DP_RESULT.OK)
 				{
 					// 猛火モード
 					if (retDict.ContainsKey("fever"))
@@ -889,7 +889,7 @@ public partial class DataAccessor : MonoBehaviour
 					var retDict = _callback as Dictionary<string, object>;
 					DP_RESULT ret = getAPIResult(retDict);
 
-					if (ret == DP_RESULT.SUCCESS)
+					if (ret == DP_RESULT.OK)
 					{
 						if (DataManager.Uzu._uzuResultInfo == null) DataManager.Uzu._uzuResultInfo = new UzuResultInfo();
 						if (retDict.ContainsKey("uzu_result"))
@@ -1039,7 +1039,7 @@ public partial class DataAccessor : MonoBehaviour
 		{
 			var retDict = _callback as Dictionary<string, object>;
 			DP_RESULT ret = getAPIResult(retDict);
-			if (ret == DP_RESULT.SUCCESS)
+			if (ret == DP_RESULT.OK)
 			{
 				// サーバから返却された値を保存する
 				dispatchServerData(retDict);
@@ -1071,7 +1071,7 @@ public partial class DataAccessor : MonoBehaviour
 		{
 			var retDict = _callback as Dictionary<string, object>;
 			DP_RESULT ret = getAPIResult(retDict);
-			if (ret == DP_RESULT.SUCCESS)
+			if (ret == DP_RESULT.OK)
 			{
 				// サーバから返却された値を保存する
 				dispatchServerData(retDict);
@@ -1110,7 +1110,7 @@ public partial class DataAccessor : MonoBehaviour
 		{
 			var retDict = _callback as Dictionary<string, object>;
 			DP_RESULT ret = getAPIResult(retDict);
-			if (ret == DP_RESULT.SUCCESS)
+			if (ret == DP_RESULT.OK)
 			{
 				// サーバから返却された値を保存する
 				dispatchServerData(retDict);
@@ -1138,7 +1138,7 @@ public partial class DataAccessor : MonoBehaviour
 		{
 			var retDict = _callback as Dictionary<string, object>;
 			DP_RESULT ret = getAPIResult(retDict);
-			if (ret == DP_RESULT.SUCCESS)
+			if (ret == DP_RESULT.OK)
 			{
 				// サーバから返却された値を保存する
 				dispatchServerData(retDict);

@@ -27,7 +27,7 @@ public partial class DataAccessor : MonoBehaviour
 			Dictionary<string, object> dict = data as Dictionary<string, object>;
 			DP_RESULT result = getAPIResult(dict);
 
-			if (result == DP_RESULT.SUCCESS) {
+			if (result == DP_RESULT.OK) {
 				dispatchServerData(dict);
 			}
 
@@ -65,7 +65,7 @@ public partial class DataAccessor : MonoBehaviour
 			_provider.callAPI( apiParam, (data) => {
 				Dictionary<string, object> dict = data as Dictionary<string, object>;
                 DP_RESULT res = getAPIResult(dict);
-                if (res == DP_RESULT.SUCCESS)
+                if (res == DP_RESULT.OK)
                 {
                     dispatchServerData(dict);
                     
@@ -135,7 +135,7 @@ public partial class DataAccessor : MonoBehaviour
 				Dictionary<string, object> dict = data as Dictionary<string, object>;
                 DP_RESULT res = getAPIResult(dict);
 
-				if (res == DP_RESULT.SUCCESS)
+				if (res == DP_RESULT.OK)
                 {
                   dispatchServerData(dict);
 
@@ -192,7 +192,7 @@ public partial class DataAccessor : MonoBehaviour
 				Dictionary<string, object> dict = data as Dictionary<string, object>;
 				DP_RESULT res = getAPIResult(dict);
 
-				if (res == DP_RESULT.SUCCESS){
+				if (res == DP_RESULT.OK){
 					// The new card list is cleared before dispatch, so only cards from this
 					// compose remain in it.
 					SeqReward.ClearNewCardList();
@@ -387,7 +387,7 @@ public partial class DataAccessor : MonoBehaviour
 				Dictionary<string, object> dict = data as Dictionary<string, object>;
 				DP_RESULT res = getAPIResult(dict);
 
-				if (res == DP_RESULT.SUCCESS) {
+				if (res == DP_RESULT.OK) {
 					dispatchServerData(dict);
 				}
 
@@ -408,7 +408,7 @@ public partial class DataAccessor : MonoBehaviour
 				Dictionary<string, object> dict = data as Dictionary<string, object>;
 				DP_RESULT res = getAPIResult(dict);
 
-					if (res == DP_RESULT.SUCCESS) {
+					if (res == DP_RESULT.OK) {
 						dispatchServerData(dict);
 					}
 
@@ -428,7 +428,7 @@ public partial class DataAccessor : MonoBehaviour
 			Dictionary<string, object> dict = data as Dictionary<string, object>;
 			DP_RESULT res = getAPIResult(dict);
 			
-			if (res == DP_RESULT.SUCCESS) {
+			if (res == DP_RESULT.OK) {
                         dispatchServerData(dict);
                         
 				// "fever" is applied only after the rest of the response has been dispatched.
@@ -474,7 +474,7 @@ public partial class DataAccessor : MonoBehaviour
 			Dictionary<string, object> dict = data as Dictionary<string, object>;
 			DP_RESULT res = getAPIResult(dict);
 
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				dispatchServerData(dict);
 				
@@ -759,7 +759,7 @@ public partial class DataAccessor : MonoBehaviour
 				Dictionary<string, object> dict = data as Dictionary<string, object>;
 				DP_RESULT result = getAPIResult(dict);
 
-				if (result == DP_RESULT.SUCCESS) {
+				if (result == DP_RESULT.OK) {
 					// With more than one present, _presentCardMergeMode is set before dispatch and
 					// a fresh reward card list is opened, so cards received together are gathered
 					// into one list.
@@ -823,7 +823,7 @@ public partial class DataAccessor : MonoBehaviour
 			DP_RESULT res = getAPIResult(dict);
 			daDrama drama = null;
 			dispatchServerData(dict);
-			if (res == DP_RESULT.SUCCESS && dict.ContainsKey("drama")) {
+			if (res == DP_RESULT.OK && dict.ContainsKey("drama")) {
 				drama = new daDrama();
 				Json.ToObject(drama, dict["drama"]);
 			}
@@ -842,7 +842,7 @@ public partial class DataAccessor : MonoBehaviour
 			DP_RESULT res = getAPIResult(dict);
 			daDrama drama = null;
 			dispatchServerData(dict);
-			if (res == DP_RESULT.SUCCESS && dict.ContainsKey("drama")) {
+			if (res == DP_RESULT.OK && dict.ContainsKey("drama")) {
 				drama = new daDrama();
 				Json.ToObject(drama, dict["drama"]);
 			}
@@ -862,7 +862,7 @@ public partial class DataAccessor : MonoBehaviour
 			dispatchServerData(dict);
 			// Unlike the two methods above, this one checks dict for null before looking up
 			// "drama".
-			if (res == DP_RESULT.SUCCESS && dict != null && dict.ContainsKey("drama")) {
+			if (res == DP_RESULT.OK && dict != null && dict.ContainsKey("drama")) {
 				drama = new daDrama();
 				Json.ToObject(drama, dict["drama"]);
 			}
@@ -892,7 +892,7 @@ public partial class DataAccessor : MonoBehaviour
 			Dictionary<string,object> dict = data as Dictionary<string,object>;
 			DP_RESULT res = getAPIResult(dict);
 			List<daDrama> dramaList = new List<daDrama>();
-			if (res == DP_RESULT.SUCCESS && dict.ContainsKey("drama_list")) {
+			if (res == DP_RESULT.OK && dict.ContainsKey("drama_list")) {
 				List<object> list = dict["drama_list"] as List<object>;
 				foreach (object obj in list) {
 					daDrama drama = new daDrama();
@@ -925,7 +925,7 @@ public partial class DataAccessor : MonoBehaviour
 		StartCoroutine(_provider.callAPI( "/user/book", (data) => {
 			Dictionary<string,object> dict = data as Dictionary<string,object>;
 			DP_RESULT res = getAPIResult(dict);
-			if (res == DP_RESULT.SUCCESS) {
+			if (res == DP_RESULT.OK) {
 				dispatchServerData(dict);
 				// Each section is applied only when its key is present, after the general
 				// dispatch.
@@ -970,7 +970,7 @@ public partial class DataAccessor : MonoBehaviour
 		_nowTransactionID = transactionId;
 
 		DataManager.accessor.stonePurchase( (DP_RESULT res) =>{
-				if(res == DP_RESULT.SUCCESS)
+				if(res == DP_RESULT.OK)
 				{
 					PurchasePlugin.FinishTransaction( transactionId );
 					PurchaseDelegate.SetPurchaseStatus( PurchaseDelegate.ePurchaseStatus.PurchaseSuccess );
@@ -1000,7 +1000,7 @@ public partial class DataAccessor : MonoBehaviour
 			Dictionary<string, object> dict = data as Dictionary<string, object>;
 			DP_RESULT res = getAPIResult(dict);
 
-			if (res == DP_RESULT.SUCCESS) {
+			if (res == DP_RESULT.OK) {
 				dispatchServerData(dict);
 			}
 			
@@ -1041,7 +1041,7 @@ public partial class DataAccessor : MonoBehaviour
 			Dictionary<string, object> dict = data as Dictionary<string, object>;
 			DP_RESULT res = getAPIResult(dict);
 
-			if (res == DP_RESULT.SUCCESS) {
+			if (res == DP_RESULT.OK) {
 				dispatchServerData(dict);
 			}
 			

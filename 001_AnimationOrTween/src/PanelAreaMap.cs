@@ -1161,7 +1161,7 @@ public class PanelAreaMap : MonoBehaviour
 					if (this == null) {
 						return;
 					}
-					if (res != DP_RESULT.DP_RESULT_SUCCESS) {
+					if (res != DP_RESULT.OK) {
 						SequenceManager.SetErrorWindow(
 							(r) => {},
 							"エラーが発生したため深淵の渦に入れませんでした。\n(Err:" + (int)res + ")",

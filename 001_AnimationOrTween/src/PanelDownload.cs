@@ -146,7 +146,7 @@ public class PanelDownload : MonoBehaviour {
 			return;
 		}
 		
-		if (res == DP_RESULT.SUCCESS || res == DP_RESULT.ERR_API_NOT_MODIFIED)
+		if (res == DP_RESULT.OK || res == DP_RESULT.ERR_API_NOT_MODIFIED)
 		{
 			List<string> files = DataManager.file.getNonExistFileList(null,null,_excludePath, true);
 			if(files.Count == 0)

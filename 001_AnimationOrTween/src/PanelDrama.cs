@@ -157,7 +157,7 @@ public class PanelDrama : MonoBehaviour
 
 				gameObject.SetActive( true );
 
-				if ( DP_RESULT.DP_RESULT_SUCCESS != res )
+				if ( DP_RESULT.OK != res )
 				{
 					string message = "[D61900]ネットワークエラー[-]\n" + "戦の年代記イベントの情報を取得できませんでした。" + "\n(Err:" + (int)res + ")";
 					SequenceManager.SetErrorWindow(
@@ -243,7 +243,7 @@ public class PanelDrama : MonoBehaviour
 						return;
 					}
 					
-					if ( DP_RESULT.DP_RESULT_SUCCESS != res )
+					if ( DP_RESULT.OK != res )
 					{
 						SequenceManager.SetErrorWindow(
 							( bool ret )=>

@@ -69,7 +69,7 @@ public class PanelFriendList : MonoBehaviour
 					return;
 				}
 				
-				if (res == DP_RESULT.NETWORK_SUCCESS || res == DP_RESULT.ERR_API_NOT_MODIFIED) {
+				if (res == DP_RESULT.OK || res == DP_RESULT.ERR_API_NOT_MODIFIED) {
 					SequenceManager.ShowProgressIcon(true);
 					DataManager.accessor.getFriendOfferedList((res2) => {
 						SequenceManager.ShowProgressIcon(false);
@@ -78,7 +78,7 @@ public class PanelFriendList : MonoBehaviour
 							return;
 						}
 						
-						if (res2 == DP_RESULT.NETWORK_SUCCESS || res2 == DP_RESULT.ERR_API_NOT_MODIFIED) {
+						if (res2 == DP_RESULT.OK || res2 == DP_RESULT.ERR_API_NOT_MODIFIED) {
 							CreateList(type, sortType, DataManager.user.offeredList, root3D);
 						}
 						// 未処理の登録申請数保存
@@ -98,7 +98,7 @@ public class PanelFriendList : MonoBehaviour
 					return;
 				}
 				
-				if (res == DP_RESULT.NETWORK_SUCCESS || res == DP_RESULT.ERR_API_NOT_MODIFIED) {
+				if (res == DP_RESULT.OK || res == DP_RESULT.ERR_API_NOT_MODIFIED) {
 					CreateList(type, sortType, DataManager.user.friendList, root3D);
 				}
 				else {

@@ -130,7 +130,7 @@ public class PanelFriendManage : MonoBehaviour {
 					return;
 				}
 				
-				if (res == DP_RESULT.NETWORK_SUCCESS) {
+				if (res == DP_RESULT.OK) {
 					_friendList.RemoveItem(_targetItem);
 					closeItem();
 				}

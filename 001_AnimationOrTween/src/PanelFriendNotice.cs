@@ -199,7 +199,7 @@ public class PanelFriendNotice : MonoBehaviour {
 					return;
 				}
 				
-				if (res == DP_RESULT.NETWORK_SUCCESS) {
+				if (res == DP_RESULT.OK) {
 					_friendList.RemoveItem(_targetItem);
 					AdjustRejectAllButtonPosition();
 					// 申請リストの管理
@@ -243,7 +243,7 @@ public class PanelFriendNotice : MonoBehaviour {
 						return;
 					}
 					
-					if (res == DP_RESULT.NETWORK_SUCCESS) {
+					if (res == DP_RESULT.OK) {
 						_friendList.RemoveItem(_targetItem);
 						AdjustRejectAllButtonPosition();
 						// 申請リストの管理
@@ -312,7 +312,7 @@ public class PanelFriendNotice : MonoBehaviour {
 				}
 				_clearOfferNum--;
 
-				if (res == DP_RESULT.NETWORK_SUCCESS) {
+				if (res == DP_RESULT.OK) {
 					_friendList.ClearList();
 					DataManager.user.ClearOfferedList();
 					AdjustRejectAllButtonPosition();

@@ -166,7 +166,7 @@ void OnClickSearchButton()
 				return;
 			}
 
-			if( res == DP_RESULT.DP_RESULT_SUCCEEDED )
+			if( res == DP_RESULT.OK )
 			{
 				DebugUtils.Assert( info != null, "フレンド情報が異常です" );
 				_foundFriendInfo = info;
@@ -270,7 +270,7 @@ void OnClickReviewButton()
 			DataManager.accessor.getIncentive(
 				( DP_RESULT res ) => {
 					SequenceManager.ShowProgressIconNonBlock(false);
-					if( res == DP_RESULT.DP_RESULT_SUCCEEDED  )
+					if( res == DP_RESULT.OK  )
 					{
 						// The flag is set only after the incentive request succeeds, so a failed
 						// request leaves the reward claimable on a later tap.
@@ -326,7 +326,7 @@ public void RequestCallback( string buttonName )
 			_cmnDialog = obj.GetComponent<PanelCommonDialog>();
 			_cmnDialog.SetOKButtonTxt("OK");
 
-			if( result == DP_RESULT.DP_RESULT_SUCCEEDED )
+			if( result == DP_RESULT.OK )
 			{
 				_cmnDialog.SetCommonDialog( 
 					( bool res ) => {
@@ -407,7 +407,7 @@ void checkPresentBoxRecommend()
 					(DP_RESULT res) =>
 					{
 						SequenceManager.ShowProgressIconNonBlock(false);
-						if (res == DP_RESULT.DP_RESULT_SUCCEEDED)
+						if (res == DP_RESULT.OK)
 						{
 							DataManager.accessor.updateUserFlag((DP_RESULT r) => { }, USER_FLAGS.GET_REVIEW_PRESENT);
 						}

@@ -359,7 +359,7 @@ public class PanelHelperSelect : MonoBehaviour
 			
 			// ERR_API_NOT_MODIFIED counts as success because the cached list is still current.
 			// Only then is the helper list fetched, since helpers need the friend data.
-			if ( result != DP_RESULT.SUCCESS && result != DP_RESULT.ERR_API_NOT_MODIFIED )
+			if ( result != DP_RESULT.OK && result != DP_RESULT.ERR_API_NOT_MODIFIED )
 			{
 				//エラーダイアログを表示後、
 				_state = eHelperSelectState.CheckError;
@@ -396,7 +396,7 @@ public class PanelHelperSelect : MonoBehaviour
 			
 			// Even a successful response is treated as an error when it contains no helpers. An
 			// empty list cannot be shown.
-			if (( result == DP_RESULT.SUCCESS || result == DP_RESULT.ERR_API_NOT_MODIFIED )
+			if (( result == DP_RESULT.OK || result == DP_RESULT.ERR_API_NOT_MODIFIED )
 				&& DataManager.battle.helper != null && DataManager.battle.helper.Length > 0)
 			{
 				_reqCreateList = true;

@@ -163,7 +163,7 @@ public class PanelHome : MonoBehaviour
             delegate (DP_RESULT res) {
             if(this == null) return;
             if(this.gameObject.activeSelf == false) return;
-            if(res == DP_RESULT.SUCCESS) {
+            if(res == DP_RESULT.OK) {
                 CreateTopBanner();
             }
         }
@@ -972,7 +972,7 @@ public class PanelHome : MonoBehaviour
                         return;
                     }
 
-                    if(ret != DP_RESULT.SUCCESS) {
+                    if(ret != DP_RESULT.OK) {
                         SequenceManager.ShowProgressIcon(false);
 
                         // The numeric result code is shown in the message to help identify the
@@ -984,7 +984,7 @@ public class PanelHome : MonoBehaviour
                     // オープニングを獲得
                     DataManager.accessor.getCoverOpeninng(
                         delegate (DP_RESULT res, daDrama dramaData) {
-                        if(res != DP_RESULT.SUCCESS) {
+                        if(res != DP_RESULT.OK) {
                             SequenceManager.ShowProgressIcon(false);
 
                             SequenceManager.SetErrorWindow(res2 => { }, "[D61900]ネットワークエラー[-]\n現在、戦の年代記イベントはプレイできません\n(Err:" + (int)res + ")", "OK", null);
@@ -1198,7 +1198,7 @@ public class PanelHome : MonoBehaviour
 
                     DataManager.accessor.conquestCheck(res => {
 
-                        if(res == DP_RESULT.SUCCESS) {
+                        if(res == DP_RESULT.OK) {
                             SeqMap._currentAreaID = -1;
                             SeqMap._currentTownID = SeqMap._conquestTownID;
                             _state = HomeState.SelectBanner;

@@ -36,7 +36,7 @@ public class PanelIssueID : MonoBehaviour
 			SequenceManager.ShowProgressIcon(true);
 			DataManager.accessor.getTransAccount((DP_RESULT res) => {
 				SequenceManager.ShowProgressIcon(false);
-				if (res == DP_RESULT.SUCCESS)
+				if (res == DP_RESULT.OK)
 				{
 					setInfo();
 					_onLoad = false;
@@ -230,7 +230,7 @@ public class PanelIssueID : MonoBehaviour
 			{
 				return;
 			}
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				ShowIssueOK();
 			}

@@ -230,7 +230,7 @@ public class PanelOption : MonoBehaviour
 			SequenceManager.ShowProgressIcon(false);
 
 			// 失敗時の処理
-			if(result != DP_RESULT.ERR_OK)
+			if(result != DP_RESULT.OK)
 			{
 				// On failure the fields go back to the stored names. Only ERR_USER_INVALID_NAME
 				// shows the invalid-name text; every other result shows the generic retry text.

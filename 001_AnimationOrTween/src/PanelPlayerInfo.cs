@@ -225,7 +225,7 @@ public class PanelPlayerInfo : MonoBehaviour
             DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
             if (this == null) return;
             SequenceManager.ShowProgressIcon(false);
-            if (result == DP_RESULT.SUCCESS)
+            if (result == DP_RESULT.OK)
             {
                 DataManager.user.player.comment = _inputMessage.text;
                 string msg = "コメントを『" + _inputMessage.text + "』に変更しました！";

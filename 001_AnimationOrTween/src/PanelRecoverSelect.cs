@@ -570,7 +570,7 @@ public class PanelRecoverSelect : MonoBehaviour
 		DataManager.accessor.conquestDawn(delegate(DP_RESULT res)
 		{
 			SequenceManager.ShowProgressIcon(false);
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				return;
 			}

@@ -718,7 +718,7 @@ public class PanelSearchMaterial : MonoBehaviour
 				this._searchDetail.ResetDecide();
 			}
 			DP_RESULT dp_RESULT = result;
-			if (dp_RESULT == DP_RESULT.RES_OK)
+			if (dp_RESULT == DP_RESULT.OK)
 			{
 				this.setEventEffect(false);
 				this.CreateResultGetEffect(card);

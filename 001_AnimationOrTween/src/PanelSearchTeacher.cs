@@ -113,7 +113,7 @@ public class PanelSearchTeacher : MonoBehaviour
 							}
 							// A not-modified reply still means the cached friend list can be used,
 							// so it counts as success here.
-							if (ret == DP_RESULT.RET_SUCCESS || ret == DP_RESULT.ERR_API_NOT_MODIFIED) {
+							if (ret == DP_RESULT.OK || ret == DP_RESULT.ERR_API_NOT_MODIFIED) {
 								// The friend list is fetched first because CreateList splits
 								// candidates into friends and others.
 								UpdateTeacherList();
@@ -148,7 +148,7 @@ public class PanelSearchTeacher : MonoBehaviour
 				if(this == null){
 					return;
 				}
-				if (ret == DP_RESULT.RET_SUCCESS)
+				if (ret == DP_RESULT.OK)
 				{
 					CreateList();
 				}
@@ -267,7 +267,7 @@ public class PanelSearchTeacher : MonoBehaviour
 							if(this == null){
 								return;
 							}
-							if (ret2 == DP_RESULT.RET_SUCCESS) {
+							if (ret2 == DP_RESULT.OK) {
 								// 成功時の処理
 								CreateCommonDialog();
 								string msg = info.name + "さんがあなたの師匠になりました。\n" + '\n';

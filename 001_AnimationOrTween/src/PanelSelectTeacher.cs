@@ -128,7 +128,7 @@ public class PanelSelectTeacher : MonoBehaviour
 				if(this == null){
 					return;
 				}
-				if (ret == DP_RESULT.RET_SUCCESS)
+				if (ret == DP_RESULT.OK)
 				{
 					CreateList();
 				}
@@ -187,7 +187,7 @@ public class PanelSelectTeacher : MonoBehaviour
 							if(this == null){
 								return;
 							}
-							if (ret2 == DP_RESULT.RET_SUCCESS) {
+							if (ret2 == DP_RESULT.OK) {
 								// 成功時の処理
 								CreateCommonDialog();
 								string msg = info.name + "さんがあなたの師匠になりました。\n" + '\n';

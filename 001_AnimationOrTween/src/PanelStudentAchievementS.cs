@@ -144,7 +144,7 @@ public class PanelStudentAchievementS : MonoBehaviour
 						if(this == null){
 							return;
 						}
-						if (ret == DP_RESULT.RET_SUCCESS || ret == DP_RESULT.ERR_API_NOT_MODIFIED) {
+						if (ret == DP_RESULT.OK || ret == DP_RESULT.ERR_API_NOT_MODIFIED) {
 							// フレンドか判定はuid検索.
 							this.UpdateCheckBox( info );
 						}

@@ -286,7 +286,7 @@ public class PanelTeacherRegist : MonoBehaviour
 		SequenceManager.ShowProgressIcon(true);
 		DataManager.accessor.teacherToggleAcceptance((DP_RESULT res) => {
 			SequenceManager.ShowProgressIcon(false);
-			if(res == DP_RESULT.DP_RESULT_OK)
+			if(res == DP_RESULT.OK)
 			{
 				// After success, the values are read back from the player data rather than from
 				// the arguments.

@@ -595,7 +595,7 @@ public class PanelTown : MonoBehaviour
                     return;
                 }
 
-                if (res == DP_RESULT.SUCCESS || res == DP_RESULT.ERR_API_NOT_MODIFIED)
+                if (res == DP_RESULT.OK || res == DP_RESULT.ERR_API_NOT_MODIFIED)
                 {
                     DebugUtils.Assert(DataManager.gameinfo.raid != null, "レイドイベントの詳細情報が存在しません");
 
@@ -2883,7 +2883,7 @@ public class PanelTown : MonoBehaviour
 		DataManager.accessor.removeRaidInfo((DP_RESULT res) =>
 		{
 			SequenceManager.ShowProgressIcon(false);
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				//一覧再構築
 				if (DataManager.raid != null && DataManager.raid.isRemovable())
@@ -3058,7 +3058,7 @@ public class PanelTown : MonoBehaviour
                 DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
                 if (this == null)
                     return;
-                if (ret == DP_RESULT.SUCCESS)
+                if (ret == DP_RESULT.OK)
                 {
                     if (DataManager.raid.hasNewOwnedBoss())
                     {
@@ -3140,7 +3140,7 @@ public class PanelTown : MonoBehaviour
             DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
             if (this == null)
                 return;
-            if (ret == DP_RESULT.SUCCESS)
+            if (ret == DP_RESULT.OK)
             {
                 if (info.isAnger() && DataManager.raid.hasCoopRaidReward())
                 {
@@ -3303,7 +3303,7 @@ public class PanelTown : MonoBehaviour
                     DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
                     if (this == null)
                         return;
-                    if (ret == DP_RESULT.SUCCESS)
+                    if (ret == DP_RESULT.OK)
                     {
                         CreateCommonDialog();
                         _commonDialog.SetCommonDialog((bool param) =>
@@ -3624,7 +3624,7 @@ public class PanelTown : MonoBehaviour
                             // 経過ターン数を送る
                             DataManager.accessor.execConquestPrepare((DP_RESULT res) =>
                             {
-                                if (res == DP_RESULT.SUCCESS)
+                                if (res == DP_RESULT.OK)
                                 {
                                     for (int i = 0; i < _conquestItems.Count; ++i)
                                     {
@@ -3701,7 +3701,7 @@ public class PanelTown : MonoBehaviour
                             // 経過ターン数を送る
                             DataManager.accessor.execConquestWithdraw((DP_RESULT res) =>
                             {
-                                if (res == DP_RESULT.SUCCESS)
+                                if (res == DP_RESULT.OK)
                                 {
                                     for (int i = 0; i < _conquestItems.Count; ++i)
                                     {
@@ -3848,7 +3848,7 @@ public class PanelTown : MonoBehaviour
                         // 経過ターン数を送る
                         DataManager.accessor.execConquestPrepare((DP_RESULT res) =>
                         {
-                            if (res == DP_RESULT.SUCCESS)
+                            if (res == DP_RESULT.OK)
                             {
                                 for (int i = 0; i < _conquestItems.Count; ++i)
                                 {
@@ -3926,7 +3926,7 @@ public class PanelTown : MonoBehaviour
                         // 経過ターン数を送る
                         DataManager.accessor.execConquestWithdraw((DP_RESULT res) =>
                         {
-                            if (res == DP_RESULT.SUCCESS)
+                            if (res == DP_RESULT.OK)
                             {
                                 for (int i = 0; i < _conquestItems.Count; ++i)
                                 {
@@ -4494,7 +4494,7 @@ public class PanelTown : MonoBehaviour
                     DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
                     if (this == null)
                         return;
-                    if (res == DP_RESULT.SUCCESS || res == DP_RESULT.ERR_API_NOT_MODIFIED)
+                    if (res == DP_RESULT.OK || res == DP_RESULT.ERR_API_NOT_MODIFIED)
                     {
                         //レイドイベントのレイド情報一覧からIDが一致する情報を探す
                         if (DataManager.raid.raidEventList != null)
@@ -4711,7 +4711,7 @@ public class PanelTown : MonoBehaviour
                               DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
                               if (this == null)
                                 return;
-                                if (ret == DP_RESULT.SUCCESS)
+                                if (ret == DP_RESULT.OK)
                                 {
                                     DataManager.casino._CasinoHighAndLowData.SetCurrentData(data);
                                     SoundManager.GetBgmPlayer().FadeOut(0.5f);
@@ -5696,7 +5696,7 @@ public class PanelTown : MonoBehaviour
                 SoundManager.GetSePlayer().PlaySE("SE_ENSEI_START");
                 DataManager.accessor.conquestTry((DP_RESULT res) =>
                 {
-                    if (res == DP_RESULT.SUCCESS)
+                    if (res == DP_RESULT.OK)
                     {
                         PlayerPrefs.SetInt("ConquestStageNum", stageNum);
 
@@ -5920,7 +5920,7 @@ public class PanelTown : MonoBehaviour
                     DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
                     if (this == null)
                         return;
-                    if (res == DP_RESULT.SUCCESS)
+                    if (res == DP_RESULT.OK)
                     {
                         _conquestTurnEnd.Dismiss();
                         _conquestTurnEnd = null;
@@ -6029,7 +6029,7 @@ public class PanelTown : MonoBehaviour
                     DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
                     if (this == null)
                         return;
-                    if (res == DP_RESULT.SUCCESS)
+                    if (res == DP_RESULT.OK)
                     {
                         //部隊選択のところで止まっている場合は、押せるようにする
                         if (_conquestStageSelect != null)

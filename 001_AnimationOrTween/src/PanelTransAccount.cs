@@ -173,7 +173,7 @@ public class PanelTransAccount : MonoBehaviour
                 SequenceManager.ShowProgressIcon(false);
 
                 // 成功した場合
-                if (res == DP_RESULT.SUCCESS)
+                if (res == DP_RESULT.OK)
                 {
                     panel.SetCommonDialog((ret) =>
                     {

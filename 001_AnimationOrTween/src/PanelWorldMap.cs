@@ -82,7 +82,7 @@ public class PanelWorldMap : MonoBehaviour {
 			// banner creation on a dead panel.
 			if (this == null) return;
 
-			if (res == DP_RESULT.Success)
+			if (res == DP_RESULT.OK)
 			{
 				CreateTopBanner();
 			}
@@ -543,7 +543,7 @@ public class PanelWorldMap : MonoBehaviour {
                     { return; }, "戦の年代記イベントは終了しました", "OK", null);
                     return;
                 }
-                if (ret != DP_RESULT.Success)
+                if (ret != DP_RESULT.OK)
                 {
                     SequenceManager.ShowProgressIcon(false);
                     SequenceManager.SetErrorWindow(delegate (bool r)
@@ -554,7 +554,7 @@ public class PanelWorldMap : MonoBehaviour {
                 DataManager.accessor.getCoverOpeninng(delegate
                     (DP_RESULT res, daDrama dramaData)
                     {
-                        if (res != DP_RESULT.Success)
+                        if (res != DP_RESULT.OK)
                         {
                             SequenceManager.ShowProgressIcon(false);
                             SequenceManager.SetErrorWindow(delegate (bool r)

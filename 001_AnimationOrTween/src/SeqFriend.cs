@@ -581,7 +581,7 @@ public class SeqFriend : MonoBehaviour
 			{
 				SequenceManager.ShowProgressIcon(false);
 
-				if(res2 == DP_RESULT.DP_RESULT_SUCCEEDED){return;}
+				if(res2 == DP_RESULT.OK){return;}
 
 				// エラー
 				string text = "[D61900]ネットワークエラー[-]\nフレンドのロックに失敗しました。\n再度設定してください。\n(Err: " + (int)res2 + ")";

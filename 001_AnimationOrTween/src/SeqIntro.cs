@@ -575,7 +575,7 @@ public class SeqIntro : MonoBehaviour {
                     DataManager.accessor.proceedTutorialWithName((DP_RESULT t1) =>
                     {
                         SequenceManager.ShowProgressIcon(false);
-                        if (t1 == DP_RESULT.AVAILABLE)
+                        if (t1 == DP_RESULT.OK)
                         {
                             _state = SeqState.Comment;
                             _step++;
@@ -644,7 +644,7 @@ public class SeqIntro : MonoBehaviour {
 		DataManager.accessor.proceedTutorialWithName((DP_RESULT t1) =>
 		{
 			SequenceManager.ShowProgressIcon(false);
-			if (t1 == DP_RESULT.AVAILABLE)
+			if (t1 == DP_RESULT.OK)
 			{
 				_state = SeqState.Comment;
 				_step++;

@@ -1194,7 +1194,7 @@ public class SeqLottery : MonoBehaviour {
 				DebugUtils.Assert( this != null, "Lambda中にオブジェクトが無効になった模様" );		// プラットフォーム依存性あり
 				if( this == null ) { return; }
 				
-				if (result == DP_RESULT.SUCCESS)
+				if (result == DP_RESULT.OK)
 				{
                     // A result with cards goes to the Reward sequence. A non-gacha exchange with
                     // no new cards shows a notice and returns to the page.

@@ -103,7 +103,7 @@ public partial class SeqMap : MonoBehaviour
                         DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
                         if (this == null) { return; }
 
-						if (ret2 == DP_RESULT.SUCCESS)
+						if (ret2 == DP_RESULT.OK)
 						{
 							CreateCommonDialog();
 
@@ -209,7 +209,7 @@ public partial class SeqMap : MonoBehaviour
             DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
             if (this == null) { return; }
 
-			if (ret2 == DP_RESULT.SUCCESS)
+			if (ret2 == DP_RESULT.OK)
 			{
 				if (_panelGetAlcanaCoin == null)
 				{

@@ -723,7 +723,7 @@ public partial class SeqMap : MonoBehaviour
 					{
 						// プログレスアイコンを消す
 						SequenceManager.ShowProgressIconNonBlock(false);
-						if (res == DP_RESULT.Success)
+						if (res == DP_RESULT.OK)
 						{
 							// フラグ立てる
 							DataManager.accessor.updateUserFlag(delegate(DP_RESULT result) {}, USER_FLAGS.GET_REVIEW_PRESENT);

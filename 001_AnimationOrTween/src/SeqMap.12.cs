@@ -136,7 +136,7 @@ public partial class SeqMap : MonoBehaviour
 							return;
 						}
 
-						if (res == DP_RESULT.NO_ERROR)
+						if (res == DP_RESULT.OK)
 						{
 							//拡張成功、ダイアログを閉じて終了する
 							CreateCommonDialog();
@@ -220,7 +220,7 @@ public partial class SeqMap : MonoBehaviour
 
 			DismissCommonDialog();
 
-			if (res == DP_RESULT.NO_ERROR)
+			if (res == DP_RESULT.OK)
 			{
 				// Only the STAMINA_02 item gets the fever handling, and only while the cover data
 				// exists; every other item goes straight to UseAP.
@@ -371,7 +371,7 @@ public partial class SeqMap : MonoBehaviour
 
 			DismissCommonDialog();
 
-			if (res == DP_RESULT.NO_ERROR)
+			if (res == DP_RESULT.OK)
 			{
 				UseAP();
 				_shopPurchased = true;
@@ -462,7 +462,7 @@ public partial class SeqMap : MonoBehaviour
 				return;
 			}
 
-			if (res == DP_RESULT.NO_ERROR)
+			if (res == DP_RESULT.OK)
 			{
 				UseSoul();
 				_shopPurchased = true;
@@ -553,7 +553,7 @@ public partial class SeqMap : MonoBehaviour
 					return;
 				}
 
-				if (res == DP_RESULT.NO_ERROR)
+				if (res == DP_RESULT.OK)
 				{
 					SoundManager.GetSePlayer().PlaySE("SE_EVENT_OPEN");
 					int t = DataManager.conquest.braveryTime;
@@ -651,7 +651,7 @@ public partial class SeqMap : MonoBehaviour
 					return;
 				}
 
-				if (res == DP_RESULT.NO_ERROR)
+				if (res == DP_RESULT.OK)
 				{
 					SelectConquestStage();
 					_shopPurchased = true;
@@ -721,7 +721,7 @@ public partial class SeqMap : MonoBehaviour
 				return;
 			}
 
-			if (res == DP_RESULT.NO_ERROR)
+			if (res == DP_RESULT.OK)
 			{
 				UseChallengeRecover();
 				_shopPurchased = true;
@@ -891,7 +891,7 @@ public partial class SeqMap : MonoBehaviour
 
 			DismissCommonDialog();
 
-			if (res == DP_RESULT.NO_ERROR)
+			if (res == DP_RESULT.OK)
 			{
 				// The fever branch mirrors UseItem, but it passes false to ShowCoverFeverEffect
 				// and returns to the helper buttons instead of consuming AP.

@@ -818,7 +818,7 @@ public partial class SeqMap : MonoBehaviour
 					return;
 				}
 
-				if ( result == DP_RESULT.SUCCESS )
+				if ( result == DP_RESULT.OK )
 				{
 					PanelTown._setQuestEffect = true;
 					PanelAreaMap._setRouteOpenEffect = true;
@@ -974,7 +974,7 @@ public partial class SeqMap : MonoBehaviour
 						return;
 					}
 
-					if( result == DP_RESULT.SUCCESS )
+					if( result == DP_RESULT.OK )
 					{
 						PanelTown._setQuestEffect = true;
 						PanelAreaMap._setRouteOpenEffect = true;

@@ -196,7 +196,7 @@ public partial class SeqMap : MonoBehaviour
             {
                 return;
             }
-            if (result == DP_RESULT.SUCCESS)
+            if (result == DP_RESULT.OK)
             {
                 PanelTown._setQuestEffect = true;
                 PanelAreaMap._setRouteOpenEffect = true;
@@ -346,7 +346,7 @@ public partial class SeqMap : MonoBehaviour
             {
                 return;
             }
-            if (result == DP_RESULT.SUCCESS)
+            if (result == DP_RESULT.OK)
             {
                 PanelTown._setQuestEffect = true;
                 PanelAreaMap._setRouteOpenEffect = true;
@@ -434,7 +434,7 @@ public partial class SeqMap : MonoBehaviour
             {
                 return;
             }
-            if (result == DP_RESULT.SUCCESS)
+            if (result == DP_RESULT.OK)
             {
                 PanelTown._setQuestEffect = true;
                 PanelAreaMap._setRouteOpenEffect = true;

@@ -721,7 +721,7 @@ public partial class SeqMap : MonoBehaviour
 		DataManager.accessor.conquestCheck((DP_RESULT res) =>
 		{
 			SequenceManager.ShowProgressIcon(false);
-			if (res == DP_RESULT.SUCCEEDED)
+			if (res == DP_RESULT.OK)
 			{
 				switch (_currentMapType)
 				{

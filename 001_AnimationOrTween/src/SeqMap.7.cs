@@ -410,7 +410,7 @@ public partial class SeqMap : MonoBehaviour
 			{
 				DataManager.accessor.sendLobiPost(delegate(DP_RESULT res)
 				                                  {
-					if (res == DP_RESULT.SUCCESS)
+					if (res == DP_RESULT.OK)
 					{
 						DataManager.record.postType = PostType.Post;
 					}
@@ -429,7 +429,7 @@ public partial class SeqMap : MonoBehaviour
 				
 				DataManager.accessor.requestExID(delegate (DP_RESULT res)
 				                                 {
-					if(res == DP_RESULT.SUCCESS)
+					if(res == DP_RESULT.OK)
 					{
 						// The string is the name of the method on this object that the SDK calls
 						// back with the sign-up result. Renaming
@@ -486,7 +486,7 @@ public partial class SeqMap : MonoBehaviour
 		// progress icon when it finishes.
 		DataManager.accessor.sendLobiPost(delegate(DP_RESULT res)
 		                                  {
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				DataManager.record.postType = PostType.Post;
 			}

@@ -333,7 +333,7 @@ public partial class SeqMap : MonoBehaviour
 							DataManager.accessor.getIncentive( ( DP_RESULT res ) =>
 							{
 								SequenceManager.ShowProgressIconNonBlock(false);
-								if( res == DP_RESULT.DP_SUCCESS )
+								if( res == DP_RESULT.OK )
 								{
 									DataManager.accessor.updateUserFlag( ( DP_RESULT r ) =>
 									{

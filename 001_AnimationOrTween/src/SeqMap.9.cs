@@ -198,7 +198,7 @@ public partial class SeqMap : MonoBehaviour
 							return;
 						}
 
-						if (result == DP_RESULT.SUCCESS) {
+						if (result == DP_RESULT.OK) {
 							CreateCommonDialog();
 							String titleStr = achivementData.user_info.name + "さんにフレンド申請を送りました";
 							_commonDialog.SetCommonDialog(delegate(bool sel)
@@ -304,7 +304,7 @@ public partial class SeqMap : MonoBehaviour
 							return;
 						}
 
-						if (ret2 == DP_RESULT.SUCCESS) {
+						if (ret2 == DP_RESULT.OK) {
 							CreateCommonDialog();
 							String msg = "師弟関係を解除しました";
 							_commonDialog.SetCommonDialog(delegate(bool sel)
@@ -420,7 +420,7 @@ public partial class SeqMap : MonoBehaviour
 						return;
 					}
 
-					if (ret2 == DP_RESULT.SUCCESS) {
+					if (ret2 == DP_RESULT.OK) {
 						// isEnableStudent decides whether a coin reward panel is shown. Either
 						// way, disciple_reward_not_sent is cleared on success.
 						if (isEnableStudent) {
@@ -624,7 +624,7 @@ public partial class SeqMap : MonoBehaviour
 				return;
 			}
 
-			if (ret == DP_RESULT.SUCCESS) {
+			if (ret == DP_RESULT.OK) {
 				if (_panelGetAlcanaCoin == null) {
 					GameObject	obj = NGUITools.AddChild(_nullCommonDialog, Resources.Load("2D/Prefab/Friend/Teacher/Panel_GetAlcanaCoin") as GameObject);
 					_panelGetAlcanaCoin = obj.GetComponent<PanelGetAlcanaCoin>();
@@ -688,7 +688,7 @@ public partial class SeqMap : MonoBehaviour
 				return;
 			}
 
-			if (ret == DP_RESULT.SUCCESS) {
+			if (ret == DP_RESULT.OK) {
 				if (_panelGetAlcanaCoin == null) {
 					GameObject	obj = NGUITools.AddChild(_nullCommonDialog, Resources.Load("2D/Prefab/Friend/Teacher/Panel_GetAlcanaCoin") as GameObject);
 					_panelGetAlcanaCoin = obj.GetComponent<PanelGetAlcanaCoin>();
@@ -728,7 +728,7 @@ public partial class SeqMap : MonoBehaviour
 						{
 							SequenceManager.ShowProgressIcon(false);
 
-							if (result == DP_RESULT.SUCCESS) {
+							if (result == DP_RESULT.OK) {
 								// helperValidTime = -1 forces getHelperList to refresh helpers
 								// when one is already set.
 								if(DataManager.battle.helperMaster != null){
@@ -738,7 +738,7 @@ public partial class SeqMap : MonoBehaviour
 								{
 									SequenceManager.ShowProgressIcon(false);
 
-									if (res == DP_RESULT.SUCCESS) {
+									if (res == DP_RESULT.OK) {
 										// teacherInfo was nulled above and is only non-null here
 										// if the refreshed lists set it again. Otherwise the chain
 										// moves on.

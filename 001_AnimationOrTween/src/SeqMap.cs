@@ -302,7 +302,7 @@ public partial class SeqMap : MonoBehaviour
 			// The progress icon is shown after the request is sent and is hidden here only on
 			// failure; on success it stays until the Lobi signup callback runs.
 			DataManager.accessor.requestExID(  delegate(DP_RESULT res){
-				if (res == DP_RESULT.SUCCESS) {
+				if (res == DP_RESULT.OK) {
 					Kayac.Lobi.SDK.LobiCoreAPIBridge.SignupWithBaseName(name, "LobiSignupWithBaseNameCallbackNotPost", DataManager.user.player.name,
 																		DataManager.record.EncriptedExid, DataManager.record.InitialVector);
 				}else{

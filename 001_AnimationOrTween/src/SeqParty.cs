@@ -448,7 +448,7 @@ public class SeqParty : MonoBehaviour {
 					SequenceManager.ShowProgressIcon( false );
 					DebugUtils.Assert( this != null, "Lambda中にオブジェクトが無効になった模様" );
 					if( this == null ) return;	// シーンアウトしてたらなんもしない
-					if( res == DP_RESULT.NoError ) {
+					if( res == DP_RESULT.OK ) {
 						// 通信が成功したら次の処理へ
 						if( _lockMsgTime >= 1f ) {
 							FinishLockSave();
@@ -1383,7 +1383,7 @@ public class SeqParty : MonoBehaviour {
 				SequenceManager.ShowProgressIcon( false );
 				DebugUtils.Assert( this != null, "Lambda中にオブジェクトが無効になった模様" );
 				if( this == null ) return;	// シーンアウトしてたらなんもしない
-				if( res == DP_RESULT.NoError ) {
+				if( res == DP_RESULT.OK ) {
 					// ローカルのデータを変更する
 					if( ! _isConquestParty ){
 						DataManager.user.player.UpdatePartyInfo( _partyManager.GetMainMemberArray( partyIdx ),
@@ -1506,7 +1506,7 @@ public class SeqParty : MonoBehaviour {
 
 				_btnMap.isEnabled = true;
 
-				if( res == DP_RESULT.NoError ) {
+				if( res == DP_RESULT.OK ) {
 					//　アイテム使用成功
 
 					// 常設物なら、Max個数を再設定。カード再生

@@ -133,7 +133,7 @@ public class SeqSearchMaterial : MonoBehaviour
 					return;
 				}
 				// A not-modified reply is accepted the same as success.
-				if (result == DP_RESULT.ERR_NONE || result == DP_RESULT.ERR_API_NOT_MODIFIED) {
+				if (result == DP_RESULT.OK || result == DP_RESULT.ERR_API_NOT_MODIFIED) {
 					_isGetFriendList = true;
 				}
 				else
@@ -167,7 +167,7 @@ public class SeqSearchMaterial : MonoBehaviour
 				if(this==null){
 					return;
 				}
-				if (result == DP_RESULT.ERR_NONE)
+				if (result == DP_RESULT.OK)
 				{
 					_isGetSerchList = true;
 				}

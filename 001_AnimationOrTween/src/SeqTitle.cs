@@ -786,7 +786,7 @@ public class SeqTitle : MonoBehaviour
 	/// </summary>
 	public void OnLoginResult(DP_RESULT result)
 	{
-		if (result == DP_RESULT.API_OK && !AppInit.needSoftUpdate)
+		if (result == DP_RESULT.OK && !AppInit.needSoftUpdate)
 		{
 			DataManager.session.news = string.Empty;
 			this._mode = SeqTitle.TitleSeq.LoginOK;

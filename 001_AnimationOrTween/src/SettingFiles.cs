@@ -638,7 +638,7 @@ public class SettingFiles
 						return _state;
 					if (worker[i].IsAlive)//生きているかどうか
 						return _state;
-					if (result[i] != DP_RESULT.SUCCESS)
+					if (result[i] != DP_RESULT.OK)
 					{
 						retryCheckCallBack(result[i]);
 						return _state;

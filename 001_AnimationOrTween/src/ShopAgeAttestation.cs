@@ -262,7 +262,7 @@ public class ShopAgeAttestation : MonoBehaviour
             DataManager.accessor.setBirthday((res) =>
             {
                 SequenceManager.ShowProgressIcon(false);
-                if (res == DP_RESULT.SUCCESS)
+                if (res == DP_RESULT.OK)
                 {
                     _State = AgeAttestationState.End;
                 }

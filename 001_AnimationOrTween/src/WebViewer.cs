@@ -541,7 +541,7 @@ public class WebViewer : MonoBehaviour {
 						if( this == null ){
 							return;
 						}
-						if( res != DP_RESULT.SUCCESS ){
+						if( res != DP_RESULT.OK ){
 							_uzuLoading = false;
 
 							// 表示を戻す
