@@ -998,7 +998,7 @@ public partial class DataAccessor : MonoBehaviour
 			int len = detail.Length;
 			for( int i=0; i<len; ++i ){
 				TreasureKind	kind	= detail[ i ].type;
-				if( kind == TreasureKind.chara ||
+				if( kind == TreasureKind.card ||
 				    kind == TreasureKind.chara_rf ||
 				    kind == TreasureKind.weapon_rf ||
 				    kind == TreasureKind.weapon_ev ||

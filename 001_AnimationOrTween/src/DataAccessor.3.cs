@@ -509,7 +509,7 @@ public partial class DataAccessor : MonoBehaviour
 			form.AddField("exb", exBattleData);
 		}
 
-		if (mode == BattleMode.Normal)
+		if (mode == BattleMode.Quest)
 		{
 			int qid = 0;
 			if (DataManager.quest != null && DataManager.quest.lastPlayedQuest != null)

@@ -461,7 +461,7 @@ public class PanelMissionBase : MonoBehaviour
       if (!mission.IsRepeatMission())
       {
         MissionDigest digest = DataManager.missionlist.FindDigest(mission.GetMissionId());
-        if (digest != null && digest.type == MissionType.Mission)
+        if (digest != null && digest.type == (int)MissionType.NormalMission)
         {
           DataManager.user.player.IncrementMissionClearCnt();
         }

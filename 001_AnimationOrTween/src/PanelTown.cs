@@ -5146,7 +5146,7 @@ public class PanelTown : MonoBehaviour
         if (digest != null)
         {
             PanelQuickInfo.InfoType type = PanelQuickInfo.InfoType.EventMission;
-            if (digest.type == (int)MissionType.NORMAL)
+            if (digest.type == (int)MissionType.NormalMission)
             {
                 type = PanelQuickInfo.InfoType.NormalMission;
             }

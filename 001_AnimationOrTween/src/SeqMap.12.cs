@@ -750,11 +750,11 @@ public partial class SeqMap : MonoBehaviour
 						return;
 					}
 					// Inside the vortex the town id is not valid, so it is cleared, and the map
-					// type falls back to Shop when the current area is missing or disabled, before
+					// type falls back to World when the current area is missing or disabled, before
 					// the Map sequence reloads.
 					_currentTownID = -1;      //深淵の渦の中では不正な状態のためIDをクリア
 					daAreaInfo areaInfo = DataManager.map.getAreaInfo(_currentAreaID);
-					_currentMapType = (areaInfo != null && areaInfo.enable ? MapType.Area : MapType.Shop);
+					_currentMapType = (areaInfo != null && areaInfo.enable ? MapType.Area : MapType.World);
 
 					// The selected vortex is cleared both in the data and on this screen so the
 					// reloaded map does not point at a vortex that has vanished.

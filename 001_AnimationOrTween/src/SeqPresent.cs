@@ -1076,7 +1076,7 @@ public class SeqPresent : MonoBehaviour
 
 			switch(type) {
 			case PanelPresentFilter.FilterType.Type_Character:
-				if( presentInfo.data.type == TreasureKind.chara ) {
+				if( presentInfo.data.type == TreasureKind.card ) {
 					isHitType = true;
 				}
 				isCheckTypeFilter = true;
@@ -1278,7 +1278,7 @@ public class SeqPresent : MonoBehaviour
 	{
 		if (itemDatail == null) return false;
 
-		if(itemDatail.type != TreasureKind.chara
+		if(itemDatail.type != TreasureKind.card
 			&& itemDatail.type != TreasureKind.chara_rf
 			&& itemDatail.type != TreasureKind.weapon_rf
 			&& itemDatail.type != TreasureKind.weapon_ev) {

@@ -77,7 +77,7 @@ public class daMission
 
 		for( int i = 0;i < _missionList.Count;++i)
 		{
-			if(_missionList[i].type != (int)MissionType.NORMAL)
+			if(_missionList[i].type != (int)MissionType.NormalMission)
 			{
 				continue;
 			}
@@ -120,7 +120,7 @@ public class daMission
 		int total = 0;
 		for(int i = 0; i < _missionList.Count; i++)
 		{
-			if(_missionList[i].type == (int)MissionType.NORMAL)
+			if(_missionList[i].type == (int)MissionType.NormalMission)
 			{
 				total ++;
 			}
@@ -142,7 +142,7 @@ public class daMission
 		for( int i = 0;i < _missionList.Count;++i)
 		{
 			MissionDigest tmp	= _missionList[i];
-			if(tmp.type != (int)MissionType.EVENT)
+			if(tmp.type != (int)MissionType.EventMission)
 			{
 				continue;
 			}
@@ -528,7 +528,7 @@ public class daMission
 	// 新規ミッションIDのリストの初期化
 	public void ClearNewMissionList(MissionType type)
 	{
-		if(type == MissionType.NORMAL)
+		if(type == MissionType.NormalMission)
 		{
 			// ノーマルミッションリストの初期化
 			if(_newNormalMission != null)
@@ -545,7 +545,7 @@ public class daMission
 	// 新規ミッションIDのリストの取得
 	public List<int> GetNewMissionList(MissionType type)
 	{
-		if(type == MissionType.NORMAL)
+		if(type == MissionType.NormalMission)
 		{
 			// ノーマルミッションリストの取得
 			return _newNormalMission;
@@ -560,7 +560,7 @@ public class daMission
 	// 新規のミッションIDが入っているかを確認
 	public bool IsExistNewMission( MissionType type)
 	{
-		if(type == MissionType.NORMAL)
+		if(type == MissionType.NormalMission)
 		{
 			return _newNormalMission.Count > 0;
 		}
@@ -607,7 +607,7 @@ public class daMission
 				MissionDigest existflg = FindDigest(tmp.mission_id);
 				if(existflg != null)
 				{
-					if(existflg.type == (int)MissionType.NORMAL)
+					if(existflg.type == (int)MissionType.NormalMission)
 					{
 						_newNormalMission.Add(tmp.mission_id);
 					}
