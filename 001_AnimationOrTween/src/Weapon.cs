@@ -29,9 +29,9 @@ public class weaponParameter {
 
 	public int GetWeaponTypeIconID() {
 		int index = (int)type;
-		// Entries from ARROW onward sit two places further down than their icon index, so 2 is
-		// subtracted; values below ARROW are used as they are.
-		if ( (int)type >= (int)WeaponKind.ARROW ) {
+		// Entries from FIST onward sit two places further down than their icon index, so 2 is
+		// subtracted; values below FIST are used as they are.
+		if ( (int)type >= (int)WeaponKind.FIST ) {
 			index -= 2;
 		}
 

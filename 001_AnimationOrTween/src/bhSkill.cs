@@ -1770,7 +1770,7 @@ public class bhSkill : baseBehavior
 			if ( motionEnd || bSEHit ){
 				if ( !this._bSeHit ){
 					string soundname = "SE_HISSATSU_HIT_01";
-					WeaponKind weapon_type = this._chara._param.WeaponParam != null ? this._chara._param.WeaponParam.type : WeaponKind.NONE;
+					WeaponKind weapon_type = this._chara._param.WeaponParam != null ? this._chara._param.WeaponParam.type : WeaponKind.OTHER;
 					if ( this._chara._param.genderType == GENDER_TYPE.Kraken ){
 						// イカ
 						soundname = "SE_IKA_SUMI2";
@@ -1805,7 +1805,7 @@ public class bhSkill : baseBehavior
 						// イカ
 						soundname = "SE_GIANTSQUID_SHOOT_R";
 					}else{
-						WeaponKind weapon_type = this._chara._param.WeaponParam != null ? this._chara._param.WeaponParam.type : WeaponKind.NONE;
+						WeaponKind weapon_type = this._chara._param.WeaponParam != null ? this._chara._param.WeaponParam.type : WeaponKind.OTHER;
 						// 銃
 						if ( weapon_type == WeaponKind.GUN ){
 							soundname = "SE_GUN_WAZA";
@@ -2178,7 +2178,7 @@ public class bhSkill : baseBehavior
 				if ( motionEnd || bSEHit )
 				{
 					string soundname = "SE_HISSATSU_HIT_01";
-					WeaponKind weapon_type = this._chara._param.WeaponParam != null ? this._chara._param.WeaponParam.type : WeaponKind.NONE;
+					WeaponKind weapon_type = this._chara._param.WeaponParam != null ? this._chara._param.WeaponParam.type : WeaponKind.OTHER;
 					if ( this._chara._param.genderType == GENDER_TYPE.Kraken ){
 						// イカ
 						soundname = "SE_GIANTSQUID_SHOOT_R";
@@ -2212,7 +2212,7 @@ public class bhSkill : baseBehavior
 				if ( motionEnd || bSEHit )
 				{
 					string soundname = "SE_HISSATSU_HIT_01";
-					WeaponKind weapon_type = this._chara._param.WeaponParam != null ? this._chara._param.WeaponParam.type : WeaponKind.NONE;
+					WeaponKind weapon_type = this._chara._param.WeaponParam != null ? this._chara._param.WeaponParam.type : WeaponKind.OTHER;
 					if ( this._chara._param.genderType == GENDER_TYPE.Kraken ){
 						// イカ
 						soundname = "SE_GIANTSQUID_SHOOT_R";
@@ -2328,7 +2328,7 @@ public class bhSkill : baseBehavior
 			// SE.
 			if ( bSENormal ){
 				string soundname = "SE_HISSATSU_HIT_01";
-				WeaponKind weapon_type = this._chara._param.WeaponParam != null ? this._chara._param.WeaponParam.type : WeaponKind.NONE;
+				WeaponKind weapon_type = this._chara._param.WeaponParam != null ? this._chara._param.WeaponParam.type : WeaponKind.OTHER;
 				if ( this._chara._param.genderType == GENDER_TYPE.Kraken ){
 					// イカ
 					soundname = "SE_IKA_SUMI2";
@@ -2458,7 +2458,7 @@ public class bhSkill : baseBehavior
 			if ( motionEnd || bSEHit ){
 				if ( !this._bSeHit ){
 					string soundname = "SE_HISSATSU_HIT_01";
-					WeaponKind weapon_type = this._chara._param.WeaponParam != null ? this._chara._param.WeaponParam.type : WeaponKind.NONE;
+					WeaponKind weapon_type = this._chara._param.WeaponParam != null ? this._chara._param.WeaponParam.type : WeaponKind.OTHER;
 					if ( this._chara._param.genderType == GENDER_TYPE.Kraken ){
 						// イカ
 						soundname = "SE_GIANTSQUID_SHOOT_R";

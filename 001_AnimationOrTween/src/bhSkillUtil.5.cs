@@ -588,7 +588,7 @@ public partial class bhSkillUtil
 					bool bCounterAttack = (_numCounter > numLimit);
 
 					//リズムに合わせて音をつけるため、ここで武器に沿ってSEを切り替える
-					WeaponKind weaponKind = (_attacker._param.WeaponParam == null) ? WeaponKind.UNARMED : _attacker._param.WeaponParam.type;
+					WeaponKind weaponKind = (_attacker._param.WeaponParam == null) ? WeaponKind.OTHER : _attacker._param.WeaponParam.type;
 
 					switch(weaponKind)
 					{
