@@ -131,7 +131,7 @@ public class AlchemyMaterialItem : MonoBehaviour
 			int id = cardInfo.ID;
 			if (id > 0) {
 				_nullItemRoot.SetActive (true);
-				if (CardType.Charactor == cardInfo.type) {
+				if (CardType.Chara == cardInfo.type) {
 					// キャラのデータ
 					charaParameter chara = DataManager.chara.get( id );
 					if( chara == null ) {
@@ -285,7 +285,7 @@ public class AlchemyMaterialItem : MonoBehaviour
 
 				// Encounter-only characters are greyed out and lose their button colour feedback;
 				// SetSelectState keeps this state.
-				if( CardType.Charactor == cardInfo.type
+				if( CardType.Chara == cardInfo.type
 				 && CardFlag.Encount == cardInfo.flag ) {
 					_isMeetChara = true;
 					_btnColor.enabled = false;

@@ -688,7 +688,7 @@ public class CardInfo{
         if(weaponBP != null && weaponBP.Length > index){
             WeaponBP bp = weaponBP[index];
             if(bp != null){
-                if(bp.bpID0 != WeaponParamType.BLANK){
+                if(bp.bpID0 != WeaponParamType.None){
                     result = bp.bpID0;
                 }
             }
@@ -710,7 +710,7 @@ public class CardInfo{
         if(weaponBP != null && weaponBP.Length > index){
             WeaponBP bp = weaponBP[index];
             if(bp != null){
-                if(bp.bpID0 != WeaponParamType.BLANK){
+                if(bp.bpID0 != WeaponParamType.None){
                     result = bp.bpID1;
                 }
             }
@@ -728,7 +728,7 @@ public class CardInfo{
         if(weaponBP != null && weaponBP.Length > index){
             WeaponBP bp = weaponBP[index];
             if(bp != null){
-                if(bp.bpID0 != WeaponParamType.BLANK){
+                if(bp.bpID0 != WeaponParamType.None){
                     result = bp.bpID2;
                 }
             }
@@ -750,7 +750,7 @@ public class CardInfo{
         if(weaponBP != null && weaponBP.Length > index){
             WeaponBP bp = weaponBP[index];
             if(bp != null){
-                if(bp.bpID0 != WeaponParamType.BLANK){
+                if(bp.bpID0 != WeaponParamType.None){
 					type0 = bp.bpID0;
 					type1 = bp.bpID1;
 					type2 = bp.bpID2;
@@ -773,7 +773,7 @@ public class CardInfo{
         if(weaponBP != null && weaponBP.Length > index){
             WeaponBP bp = weaponBP[index];
             if(bp != null){
-                if(bp.bpID0 != WeaponParamType.BLANK){
+                if(bp.bpID0 != WeaponParamType.None){
                     result = true;
                 }
             }

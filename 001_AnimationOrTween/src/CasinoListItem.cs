@@ -699,7 +699,7 @@ public class CasinoListItem : MonoBehaviour {
 
 		// Cost limits always use the "or below" badge even when compare is join.
 		if ( _questDigest.entry_limited.category != LimitBattleType.home ) {
-			if ( _questDigest.entry_limited.param.compare == LimitParamType.join &&
+			if ( _questDigest.entry_limited.param.compare == LimitParamType.only &&
 				 _questDigest.entry_limited.category != LimitBattleType.cost ) {
 				string ichi = "com_Logo_Gentei_01";
 				if ( _questDigest.entry_limited.category == LimitBattleType.job ) {

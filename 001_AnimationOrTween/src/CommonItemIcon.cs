@@ -60,7 +60,7 @@ public class CommonItemIcon : MonoBehaviour {
         // Character-style kinds take this path only when a texture manager was given; with null
         // they fall through to the sprite path.
         if (_texManager != null &&
-        (kind == TreasureKind.unknown || kind == TreasureKind.chara_rf
+        (kind == TreasureKind.card || kind == TreasureKind.chara_rf
          || kind == TreasureKind.weapon_ev || kind == TreasureKind.weapon_rf || kind == TreasureKind.chara_lb))
         {
             _spriteIcon.gameObject.SetActive(false);

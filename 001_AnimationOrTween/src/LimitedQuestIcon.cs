@@ -299,9 +299,9 @@ public class LimitedQuestIcon : MonoBehaviour
 		{
 			LimitBattleData temp = questDigest.entry_limited;
 			// The order of these branches matters. An "under" compare with a real category is
-			// caught here first, so the next branch only sees "under" with category none, or any
-			// compare with category none.
-			if ( temp.param.compare == LimitParamType.under && temp.category != LimitBattleType.none )
+			// caught here first, so the next branch only sees "under" with category cost, or any
+			// compare with category cost.
+			if ( temp.param.compare == LimitParamType.under && temp.category != LimitBattleType.cost )
 			{
 				string spriteName = "com_Logo_Gentei_01";
 				if ( temp.category == LimitBattleType.job )
@@ -318,7 +318,7 @@ public class LimitedQuestIcon : MonoBehaviour
 				_limitedCompare.spriteName = spriteName;
 				_limitedCompare.MakePixelPerfect();
 			}
-			else if ( temp.param.compare == LimitParamType.under || temp.category == LimitBattleType.none )
+			else if ( temp.param.compare == LimitParamType.under || temp.category == LimitBattleType.cost )
 			{
 				string spriteName = "com_Logo_IkaGentei_01";
 				_limitedCompare.spriteName = spriteName;

@@ -1658,9 +1658,9 @@ public class PanelCardList : MonoBehaviour
 		}
 		weaponParameter baseWeapon = DataManager.weapon.get(baseCard.weaponid);
 		weaponParameter evolvedWeapon = DataManager.weapon.get(evolve.evol_dst);
-		// Result weapons whose equip_type is at least NONE, other than ALMIGHTY, need the base
+		// Result weapons whose equip_type is at least WARRIOR, other than ALMIGHTY, need the base
 		// character's job to match.
-		if (evolvedWeapon.equip_type >= JOB_TYPE.NONE && evolvedWeapon.equip_type != JOB_TYPE.ALMIGHTY)
+		if (evolvedWeapon.equip_type >= JOB_TYPE.WARRIOR && evolvedWeapon.equip_type != JOB_TYPE.ALMIGHTY)
 		{
 			charaParameter chara = DataManager.chara.get(baseCard.ID);
 			if (chara != null && chara.jobtype != evolvedWeapon.equip_type)

@@ -630,7 +630,7 @@ public class PanelCharaQuestJump : MonoBehaviour
 				RewardBoxData reward_data = questDigest.reward_data;
 				// Quests with no reward, a Zel reward or a Max reward count as Arousal, but only
 				// for Chara quests. All other quests count as Item.
-				if ( reward_data == null || reward_data.box == TreasureType.Zel || reward_data.box == TreasureType.Max ) {
+				if ( reward_data == null || reward_data.box == TreasureType.None || reward_data.box == TreasureType.Max ) {
 					if ( questDigest.type == QuestType.Chara ) {
 						// アロウザルになる
 						result = true;

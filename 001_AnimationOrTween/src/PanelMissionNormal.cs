@@ -130,7 +130,7 @@ public class PanelMissionNormal : PanelMissionBase {
     
 	protected override void OnUpdate() {
 		// A rebuild waits until the panel is READY.
-		if (_updateList && _state == PanelState.READY) {
+		if (_updateList && _state == PanelState.Update) {
 			CreateMissionList();
 			_updateList = false;
 		}

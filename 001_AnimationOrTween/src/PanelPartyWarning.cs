@@ -123,7 +123,7 @@ public class PanelPartyWarning : MonoBehaviour
 			strWarn += "パーティ内にいます。\n";
 			break;
 		case LimitBattleType.rarity:
-			if (limitData.param.compare == LimitParamType.equal)
+			if (limitData.param.compare == LimitParamType.only)
 			{
 				strTitle = this._rarityTxt[(int)limitData.param.rarity] + "アルカナ限定のクエストです";
 			}
@@ -136,7 +136,7 @@ public class PanelPartyWarning : MonoBehaviour
 			break;
 		// Any compare value other than equal or under is treated as a lower bound.
 		case LimitBattleType.characost:
-			if (limitData.param.compare == LimitParamType.equal)
+			if (limitData.param.compare == LimitParamType.only)
 			{
 				strTitle = "キャラコスト" + limitData.param.border + "限定のクエストです";
 				strWarn = "コストが出撃条件と異なるキャラが含まれているため\n";

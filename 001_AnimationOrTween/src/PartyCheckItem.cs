@@ -1069,7 +1069,7 @@ public class PartyCheckItem : MonoBehaviour {
 			for ( int i = 0; i < partyList.Count; i++ ) {
 				// With "equal", every member must have exactly this rarity. Any other compare
 				// value means at most this rarity.
-				if ( limitData.param.compare == LimitParamType.equal ) {
+				if ( limitData.param.compare == LimitParamType.only ) {
 					// 含む
 					if ( partyList [i].rarity != limitData.param.rarity ) {
 						return false;
@@ -1102,7 +1102,7 @@ public class PartyCheckItem : MonoBehaviour {
 		//-----------------------------------------------
 		case LimitBattleType.characost:
 			for ( int i = 0; i < partyList.Count; i++ ) {
-				if ( limitData.param.compare == LimitParamType.equal ) {
+				if ( limitData.param.compare == LimitParamType.only ) {
 					// 含む
 					if ( partyList [i].cost != limitData.param.border ) {
 						return false;

@@ -1074,7 +1074,7 @@ public class PlayerManager : MonoBehaviour
                     {
                         //アイコンタイプ情報を構築して、所持アイコンリストと比較
                         int bit = skill_param.iParam0;
-                        ELEMENT_TYPE_FLAG manaType = ELEMENT_TYPE_FLAG.NONE;
+                        ELEMENT_TYPE_FLAG manaType = 0;
                         // Only bits 0 to 4 of the job mask are read as jobs.
                         for( int mix = 0; mix < 5; ++mix )
                         {
@@ -1084,7 +1084,7 @@ public class PlayerManager : MonoBehaviour
                                 manaType = ManaIcon.addELEMENT_TYPE_FLAG( manaType, elemType );
                             }
                         }
-                        if (manaType != ELEMENT_TYPE_FLAG.NONE && ManaIcon.isManaContains(manaType, activeFlagList))
+                        if (manaType != 0 && ManaIcon.isManaContains(manaType, activeFlagList))
                         {
                             flagList.Add(manaType);
                         }

@@ -1626,7 +1626,7 @@ public class QuestListItem : MonoBehaviour {
             // Cost limits always show the "IkaGentei" logo, whatever their compare value, because
             // both this branch and the next one test category != cost. A home limit skips the
             // compare logic and uses its own logo.
-            if (_questDigest.entry_limited.param.compare == LimitParamType.equal && _questDigest.entry_limited.category != LimitBattleType.cost)
+            if (_questDigest.entry_limited.param.compare == LimitParamType.only && _questDigest.entry_limited.category != LimitBattleType.cost)
             {
                 string spriteName = "com_Logo_Gentei_01";
                 if (_questDigest.entry_limited.category == LimitBattleType.job)

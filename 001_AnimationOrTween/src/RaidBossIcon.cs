@@ -85,7 +85,7 @@ public class RaidBossIcon : MonoBehaviour
 
         // While a transition is Closed nothing here changes, so the last button and switch state
         // stays as it was.
-        if( SequenceManager.GetTransitionState() != TransitionState.Closed )
+        if( SequenceManager.GetTransitionState() != LoadingTransition.TransitionState.WaitTransition )
         {
             bool isRaidTown = SeqMap.isRaidTown;
             SetButtonActive( !isRaidTown );

@@ -281,7 +281,7 @@ public class RecWrapper {
 			// suffix, whatever the compare value. An equal-compare job limit is suffixed only when
 			// it lists excluded jobs, which is the three- or four-job case.
 			if (quest.entry_limited.category != LimitBattleType.home) {
-				if (quest.entry_limited.param.compare == LimitParamType.equal && quest.entry_limited.category != LimitBattleType.cost) {
+				if (quest.entry_limited.param.compare == LimitParamType.only && quest.entry_limited.category != LimitBattleType.cost) {
 					if (quest.entry_limited.category == LimitBattleType.job) {
 						if (quest.entry_limited.param.enable_jobs.Length == 4 || quest.entry_limited.param.enable_jobs.Length == 3) {
 							limitedParam += "不可";

@@ -213,7 +213,7 @@ public class RewardItemIcon : MonoBehaviour
             // Only a missing box or a box rank of 0 or Max counts here, so an ability-release
             // quest that carries a ranked box falls through to the box icons.
             if (rewardBox == null || rewardBox.box == 0 || rewardBox.box == TreasureType.Max)
-                if (questType == QuestType.ABILITY_RELEASE)
+                if (questType == QuestType.Chara)
                 {
                     iconType = IconType.AbilityArousal;
                     // Ability icons are the one case shown grey, and only when not closed; every

@@ -1109,7 +1109,7 @@ public class SeqPresent : MonoBehaviour
 
 			case PanelPresentFilter.FilterType.Job_Warrior:
 				JOB_TYPE job = daCharacter.GetJobType(presentInfo.data);
-				if(job == JOB_TYPE.AMAZON || job == JOB_TYPE.ALMIGHTY) {
+				if(job == JOB_TYPE.WARRIOR || job == JOB_TYPE.ALMIGHTY) {
 					isHitJob = true;
 				}
 				isCheckJobFilter = true;

@@ -96,8 +96,8 @@ public class SlotDrumItem : MonoBehaviour
 		this._state = eDrumState.Stop;
 		this._ManaIcon = this.GetComponent<ManaIcon>();
 		this._valueIndex = 0;
-		this._value = ELEMENT_TYPE_FLAG.NON;
-		this._target = ELEMENT_TYPE_FLAG.NON;
+		this._value = 0;
+		this._target = 0;
 
 		this._basePosition = this._myTransform.localPosition;
 		this._baseScale = this._myTransform.localScale;
@@ -207,7 +207,7 @@ public class SlotDrumItem : MonoBehaviour
 				float scl = Mathf.Sin( ( this._counter / 0.2f ) * Mathf.PI );
 				
 				//効果を絞る
-				if(_value==ELEMENT_TYPE_FLAG.NON)	this._myTransform.localScale = _baseScale * (1+scl*0.30f);
+				if(_value==0)	this._myTransform.localScale = _baseScale * (1+scl*0.30f);
 				else								this._myTransform.localScale = _baseScale * (1+scl*1.00f);
 				
 			} else {
@@ -253,7 +253,7 @@ public class SlotDrumItem : MonoBehaviour
 		CameraManager.Get().SetShake( 0.2f, 0.5f );
 		
 		// エフェクト生成処理
-		if(this._value!=ELEMENT_TYPE_FLAG.NON) {
+		if(this._value!=0) {
 			GameObject		spawnObj	= NGUITools.AddChild( this._myTransform.gameObject, _objPanelWaveBonusEffectPrefab );
 			Transform	trans		= spawnObj.transform;
 			
@@ -302,7 +302,7 @@ public class SlotDrumItem : MonoBehaviour
 		// 止まる前にそれっぽい見た目に変更しておく
 		if( this._state == eDrumState.Rotate || this._state == eDrumState.StopTo ) {
 			// A reel still showing NON is shown its intended value before it settles.
-			if(this._value == ELEMENT_TYPE_FLAG.NON && this._target != ELEMENT_TYPE_FLAG.NON)
+			if(this._value == 0 && this._target != 0)
 				NextValue();
 			Vector3 StopTo = this._myTransform.localPosition;
 			StopTo.y = this._basePosition.y;

@@ -451,7 +451,7 @@ public class TimeAttackListItem : MonoBehaviour {
 		}
 		// ここで条件毎で処理を分岐
 		// 限定タイプがtotal(0)だったらキャラのコストで条件判断
-		if (_questDigest.entry_limited.category == LimitBattleType.total) {
+		if (_questDigest.entry_limited.category == LimitBattleType.cost) {
 			_limitedQuestIcon.SetLimitedTotalCost(_questDigest);
 		}
 		// 限定タイプがレアリティだったらレアリティで条件判断

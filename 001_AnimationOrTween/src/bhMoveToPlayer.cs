@@ -54,7 +54,7 @@ public class bhMoveToPlayer : baseBehavior
         eCharaState state = _chara.GetState();
         // If a non-standby state's animation has finished, Walk is set again so the unit keeps
         // moving.
-        if (state != eCharaState.Standby)
+        if (state != eCharaState.Wait)
         {
             bool ret = _chara.isStatePlaying(state);
             if (!ret)

@@ -195,7 +195,7 @@ public class bhSkill : baseBehavior
 				if( flagSkillTime )
 				{
 					// ポーズ中以外に、時間を減らす
-					if ( this._chara.GetState() != eCharaState.Pause ){
+					if ( !BattleManager.Get().IsPause() ){
 						this._skillTime -= BattleManager.GetDeltaTime();
 					}
 

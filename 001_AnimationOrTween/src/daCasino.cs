@@ -263,7 +263,7 @@ public class daCasinoTimeAttack
 	{
 		bool result = false;
 		daPlaceInfo place_info = null;
-		if( type == CasinoType.Land){
+		if( type == CasinoType.Normal){
 			place_info = DataManager.map.getAreaInfo( SeqMap._casinoAreaID ).getPlace( SeqMap._casinoTownID );
 		}else if( type == CasinoType.Preson ){
 			place_info = DataManager.map.getAreaInfo( SeqMap._prisonCasinoAreaID ).getPlace( SeqMap._prisonCasinoTownID );

@@ -136,7 +136,7 @@ public class daRouteInfo
 			_stepType = new RouteStepType[_steps];
 			for (int i= 0; i < _steps; i++) {
 				// A chapter value of 0 means a quest step; any other value means a battle step.
-				_stepType [i]   = q.chapter_list [chp] == 0 ? RouteStepType.Quest : RouteStepType.Battle;
+				_stepType [i]   = q.chapter_list [chp] == 0 ? RouteStepType.Chapter : RouteStepType.Battle;
 				if (q.route_treasure != null && q.route_treasure.Length > tre) {
 					if (chp == q.route_treasure [tre].pre) {
 						// The treasure fills the next slot, and the loop's ++i then skips past it.

@@ -137,7 +137,7 @@ public class daQuest
 			if(digest == null){
 				continue;
 			}
-			if(digest.type == QuestType.CHARA || QuestType.Campaign == digest.type){
+			if(digest.type == QuestType.Chara || QuestType.Campaign == digest.type){
 				result.Add(digest);
 			}
 		}
@@ -287,13 +287,13 @@ public class daQuest
 					}
 				}
 				else if(type == RES_TYPE.CHARA_QUEST_LIST) {
-					if(dic.Value.type == QuestType.CHARA || dic.Value.type == QuestType.Campaign){
+					if(dic.Value.type == QuestType.Chara || dic.Value.type == QuestType.Campaign){
 						removeQid.Add(dic.Key);
 					}
 				}
 				else{
 					if(dic.Value.type != QuestType.Main && dic.Value.type != QuestType.Sub &&
-					   dic.Value.type != QuestType.CHARA && dic.Value.type != QuestType.Campaign)
+					   dic.Value.type != QuestType.Chara && dic.Value.type != QuestType.Campaign)
 					{
 						removeQid.Add(dic.Key);
 					}
@@ -489,7 +489,7 @@ public class daQuest
 					_nextMainQuest = getDigestProgress(dic.Key);
 				}
 				daAreaInfo areaInfo = DataManager.map.getAreaInfo(digest.area_id);
-				if(digest.kind == QuestKind.Area){
+				if(digest.kind == QuestKind.Place){
 					// areaInfo is not null-checked; a digest whose area is unknown throws here.
 					daPlaceInfo placeInfo = areaInfo.places.Find(delegate(daPlaceInfo it){return it.placeId == digest.place_id;});
 					//Assert不要。宿泊情報とクエスト情報の不整合時にNullになる
