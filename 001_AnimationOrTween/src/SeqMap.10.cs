@@ -43,7 +43,7 @@ public partial class SeqMap : MonoBehaviour
                 // scene object is gone returns without touching its fields.
                 if (this == null) { return; }
 
-				_panelDiscHisReward.Dismiss();
+				_panelDiscHisReward.Dismiss(true);
 				_panelDiscHisReward = null;
 				
 				// Storing the remaining rewards makes an emptied queue an array of length zero, so
@@ -87,7 +87,7 @@ public partial class SeqMap : MonoBehaviour
                 DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
                 if (this == null) { return; }
 
-				_panelReleaseConnection01.Dismiss();
+				_panelReleaseConnection01.Dismiss(true);
 				_panelReleaseConnection01 = null;
 
 				// A true result requests the release. Any other choice cheers the teacher instead.
@@ -186,7 +186,7 @@ public partial class SeqMap : MonoBehaviour
                 DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
                 if (this == null) { return; }
 
-				_panelTeacherNotLogin.Dismiss();
+				_panelTeacherNotLogin.Dismiss(true);
 				_panelTeacherNotLogin = null;
 
 				CheerTeacher();
@@ -284,7 +284,7 @@ public partial class SeqMap : MonoBehaviour
                 DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
                 if (this == null) { return; }
 
-				_panelUzuOpenInfo.Dismiss();
+				_panelUzuOpenInfo.Dismiss(true);
 				_panelUzuOpenInfo = null;
 				_notifyMode = NextNotifyMode();
                 // Saving the seen flag on close keeps the notice from showing on later visits.

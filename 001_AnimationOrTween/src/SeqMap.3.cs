@@ -29,7 +29,7 @@ public partial class SeqMap : MonoBehaviour
             // The tutorial keeps the static map values when leaving to the title. Every other path
             // clears them.
             if (!SequenceManager.IsTutorial())
-              this.ClearMapStaticValues();
+              SeqMap.ClearMapStaticValues();
             SequenceManager.ChangeSequence("TitleTop");
             return;
           }
@@ -44,7 +44,7 @@ public partial class SeqMap : MonoBehaviour
             this._panelAreaMap.DismissDigestPanel();
             return;
           }
-          if ((UnityEngine.Object) this._panelTown != (UnityEngine.Object) null && this._panelTown.IsCasinoQuestListShow() && this.isNormalCasinoTown)
+          if ((UnityEngine.Object) this._panelTown != (UnityEngine.Object) null && this._panelTown.IsCasinoQuestListShow() && SeqMap.isNormalCasinoTown)
           {
             this._panelTown.OnTapBack();
           }
@@ -81,7 +81,7 @@ public partial class SeqMap : MonoBehaviour
     if (!this.IsEnableTotalWarCutInDate())
     {
       DataManager.totalwar.clientData.cutin = false;
-      DataManager.totalwar.clientData.unixTime = 0L;
+      DataManager.totalwar.clientData.unixTime = 0;
     }
     switch (this._state)
     {
@@ -187,7 +187,7 @@ public partial class SeqMap : MonoBehaviour
         PanelAreaMap.AreaMapState currentState1 = this._panelAreaMap.GetCurrentState();
         // While fading, loading textures, or with no panel state, touches stay blocked. Recording
         // is still handled in that window, but only when the last quest is incomplete.
-        if (!SequenceManager.IsFinishTransition(TransitionType.FadeWait) || this._panelAreaMap.IsLoadingTexture() || currentState1 == PanelAreaMap.AreaMapState.None)
+        if (!SequenceManager.IsFinishTransition(TransitionType.FadeWait) || this._panelAreaMap.IsLoadingTexture() || currentState1 == PanelAreaMap.AreaMapState.Max)
         {
           if (DataManager.quest.lastPlayedQuest != null && !DataManager.quest.lastPlayedQuest.isComplete)
           {
@@ -402,7 +402,7 @@ public partial class SeqMap : MonoBehaviour
         PanelTown.LandmarkState currentState2 = this._panelTown.GetCurrentState();
         // In the quest screen the recording follow-up also runs during a fade, with no panel
         // state, or during the RaidResult state, whenever a quest or raid was last played.
-        if (!SequenceManager.IsFinishTransition(TransitionType.FadeWait) || currentState2 == PanelTown.LandmarkState.None || currentState2 == PanelTown.LandmarkState.RaidResult)
+        if (!SequenceManager.IsFinishTransition(TransitionType.FadeWait) || currentState2 == PanelTown.LandmarkState.Max || currentState2 == PanelTown.LandmarkState.RaidResult)
         {
           if (DataManager.quest.lastPlayedQuest != null || DataManager.record.lastPlayedRaid != null)
           {
@@ -515,7 +515,7 @@ public partial class SeqMap : MonoBehaviour
             this._btnCharaQuest.cachedGameObject.SetActive(false);
         }
         // In a raid town, with a playable cover, the area info button is hidden.
-        if (this.isRaidTown && DataManager.gameinfo.cover != null && (DataManager.gameinfo.cover.isPlayable && (UnityEngine.Object) this._areaCompState != (UnityEngine.Object) null))
+        if (SeqMap.isRaidTown && DataManager.gameinfo.cover != null && (DataManager.gameinfo.cover.isPlayable && (UnityEngine.Object) this._areaCompState != (UnityEngine.Object) null))
           this._areaCompState.HideInfoButton(true);
         if (currentState2 == PanelTown.LandmarkState.Update)
         {
@@ -622,18 +622,18 @@ public partial class SeqMap : MonoBehaviour
               }
               // Next-content notices take turns by priority: main, then chain, then cover, then
               // side, then plain notifications. Only the cover notice ends the frame early.
-              if (this._showNextMainInfo)
+              if (SeqMap._showNextMainInfo)
                 this.InformNextMain();
-              else if (this._showNextChainInfo)
+              else if (SeqMap._showNextChainInfo)
                 this.InfoNextChain();
               else
               {
-                if (this._showNextCoverInfo)
+                if (SeqMap._showNextCoverInfo)
                 {
                   this.InformNextCoverEvent();
                   break;
                 }
-                if (this._showNextSideInfo)
+                if (SeqMap._showNextSideInfo)
                   this.InfoNextSide();
                 else
                   this.CheckNotification();
@@ -658,37 +658,37 @@ public partial class SeqMap : MonoBehaviour
         // afterwards. The state then becomes Max so Update stops, which prevents a second start.
         if (state == PanelHelperSelect.eHelperSelectState.Decide)
         {
-          if (this._execMode == SeqMap.TownExecMode.Raid)
+          if (SeqMap._execMode == SeqMap.TownExecMode.Raid)
           {
             DebugUtils.Assert(this._selectedRaidInfo != null, "SeqMap: Raidが選ばれているのにRaidInfoがnullです");
             PanelTown.lastMode = PanelTown.LastMode.AfterRaid;
             this.ExecRaid();
           }
-          else if (this._execMode == SeqMap.TownExecMode.Casino)
+          else if (SeqMap._execMode == SeqMap.TownExecMode.Casino)
           {
             DebugUtils.Assert(this._selectedQuest != null, "SeqMap: Casinoが選ばれているのに、_selectedQuestがnullです");
             PanelTown.lastMode = PanelTown.LastMode.AfterQuest;
             this.ExecCasino();
           }
-          else if (this._execMode == SeqMap.TownExecMode.Conquest)
+          else if (SeqMap._execMode == SeqMap.TownExecMode.Conquest)
           {
             DebugUtils.Assert(this._selectedConquest != null, "SeqMap: Conquestが選ばれているのに、_selectedConquestがnullです");
             PanelTown.lastMode = PanelTown.LastMode.AfterConquest;
             this.ExecConquest();
           }
-          else if (this._execMode == SeqMap.TownExecMode.TotalWar)
+          else if (SeqMap._execMode == SeqMap.TownExecMode.TotalWar)
           {
             DebugUtils.Assert(this._selectedTotalWarTargetInfo != null, "SeqMap: TotalWarが選ばれているのに、_selectedTotalWarTargetInfoがnullです");
             PanelTown.lastMode = PanelTown.LastMode.AfterTotalWar;
             this.ExecTotalWar();
           }
-          else if (this._execMode == SeqMap.TownExecMode.TimeAttack)
+          else if (SeqMap._execMode == SeqMap.TownExecMode.TimeAttack)
           {
             DebugUtils.Assert(this._selectedQuest != null, "SeqMap: TimeAttackが選ばれているのに、_selectedQuestがnullです");
             PanelTown.lastMode = PanelTown.LastMode.AfterQuest;
             this.ExecTimeAttack();
           }
-          else if (this._execMode == SeqMap.TownExecMode.Uzu)
+          else if (SeqMap._execMode == SeqMap.TownExecMode.Uzu)
           {
             DebugUtils.Assert(this._selectedUzu != null, "SeqMap: Uzuが選ばれているのに、_selectedUzuがnullです");
             PanelTown.lastMode = PanelTown.LastMode.AfterUzu;
@@ -702,7 +702,7 @@ public partial class SeqMap : MonoBehaviour
           }
           this._state = SeqMap.MapSeqState.Max;
         }
-        else if (state == PanelHelperSelect.eHelperSelectState.Exit || state == PanelHelperSelect.eHelperSelectState.None)
+        else if (state == PanelHelperSelect.eHelperSelectState.Exit || state == PanelHelperSelect.eHelperSelectState.Disable)
           this.CloseHelperSelect();
         // The side cover is shown only while the helper panel is in the CheckChara state.
         if (state == PanelHelperSelect.eHelperSelectState.CheckChara)
@@ -729,7 +729,7 @@ public partial class SeqMap : MonoBehaviour
           this.CreateItemGetEffect(treasureItem);
           this._treasureBox.gameObject.SetActive(false);
           NGUITools.Destroy((UnityEngine.Object) this._treasureBox.gameObject);
-          this._treasureBox = (TreasureBox) null;
+          this._treasureBox = (ItemTreasureBox) null;
           break;
         }
         break;
@@ -738,10 +738,10 @@ public partial class SeqMap : MonoBehaviour
         {
           this._touchBlock.enabled = false;
           this._panelGetItem.DestroyEffect();
-          this._panelGetItem = (PanelItemGet) null;
+          this._panelGetItem = (PanelGetItem) null;
           // After the item effect ends, control returns to the area or town view, depending on
           // _currentMapType, with the selection cleared.
-          if (this._currentMapType == SeqMap.MapType.Area)
+          if (SeqMap._currentMapType == SeqMap.MapType.Area)
           {
             this._panelAreaMap.ClearSelectedState();
             this._state = SeqMap.MapSeqState.AreaMap;
@@ -764,7 +764,7 @@ public partial class SeqMap : MonoBehaviour
       case SeqMap.MapSeqState.ConquestResultEffect:
         if (this._panelTown.isConquestResultEnd())
         {
-          if (this._currentMapType == SeqMap.MapType.Area)
+          if (SeqMap._currentMapType == SeqMap.MapType.Area)
           {
             this._state = SeqMap.MapSeqState.AreaMap;
             break;
@@ -782,22 +782,22 @@ public partial class SeqMap : MonoBehaviour
         PanelTown.LandmarkState currentState3 = this._panelTown.GetCurrentState();
         // Touches stay blocked until the town panel leaves the None state. The raid boss town and
         // the conquest town then open their own selection, ahead of the normal town map.
-        if (currentState3 != PanelTown.LandmarkState.None)
+        if (currentState3 != PanelTown.LandmarkState.Max)
         {
           this._touchBlock.enabled = false;
-          if (this._currentTownID == this._raidBossTownID)
+          if (SeqMap._currentTownID == SeqMap._raidBossTownID)
           {
-            this._currentMapType = SeqMap.MapType.Area;
+            SeqMap._currentMapType = SeqMap.MapType.Area;
             this.SelectRaidBoss();
             break;
           }
-          if (this._currentTownID == this._conquestTownID)
+          if (SeqMap._currentTownID == SeqMap._conquestTownID)
           {
-            this._currentMapType = SeqMap.MapType.Area;
+            SeqMap._currentMapType = SeqMap.MapType.Area;
             this.SelectConquestTown();
             break;
           }
-          if (this._currentMapType == SeqMap.MapType.Area)
+          if (SeqMap._currentMapType == SeqMap.MapType.Area)
           {
             if ((UnityEngine.Object) this._conquestIcon != (UnityEngine.Object) null)
             {
