@@ -353,9 +353,9 @@ public partial class SeqMap : MonoBehaviour
             }
             if (this._showCoverFeverEffect)
             {
-              // Only a fever mode other than Intro shows the effect. Intro just clears the fever
+              // Only a fever mode other than None shows the effect. None just clears the fever
               // effect flag and goes on to notifications.
-              if (DataManager.cover.feverMode != Cover.FeverMode.Intro)
+              if (DataManager.cover.feverMode != FeverType.None)
               {
                 this.ShowCoverFeverEffect(false);
                 break;
