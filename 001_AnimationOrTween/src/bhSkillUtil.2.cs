@@ -169,20 +169,20 @@ public partial class bhSkillUtil
             effName = "Prefab/BtEffect_EN_BreathDD_Slow";
         }
         bool bDirForward = _type != eCharaType.ENEMY;
-        BattleEffectManager.Get().SetParticleSystem(bTarget: true, effName, effpos + GroundManager.GetOffsetEffect(), Vector3.one, bDirForward);
+        BattleEffectManager.Get().SetParticleSystem(bHighPriority: true, effName, effpos + GroundManager.GetOffsetEffect(), Vector3.one, bDirForward);
         // Damage waits half a second after the breath effect, and is skipped entirely if the
         // attacker died or was destroyed meanwhile.
         yield return new WaitForSeconds(0.5f);
         if (!(_attacker == null) && _attacker.IsAlive())
         {
             eCharaType target_type = ((_type != eCharaType.ENEMY) ? eCharaType.ENEMY : eCharaType.PLAYER);
-            float basic_skill_attack = getBasicSkillAttack(_bMine: true);
+            float basic_skill_attack = getBasicSkillAttack(true);
             // Damage is the base skill attack scaled by _skillparam1 and floored, so 100 times
             // 1.25 gives 125 and 100 times 0.99 gives 99.
             int atkVal = Mathf.FloorToInt(basic_skill_attack * _skillparam1);
             // Push scales with the chain rate, so chained skills push harder.
             float push_power = _skillparam2 * _skillChainRate;
-            long skill_flag = AttackSkill_AttackFlag(_attacker, skillflag) | weaponTypeAttackFlag;
+            long skill_flag = AttackSkill_AttackFlag(_attacker, skillflag, true) | weaponTypeAttackFlag;
             // Stone units are included; stopped and sleeping units are skipped.
             List<CharaBehavior> targetList = BattleManager.Get().GetMemberList(target_type, bStone: true, bSkipStop: true, bSkipSleep: true);
             for (int i = 0; i < targetList.Count; i++)
@@ -230,15 +230,15 @@ public partial class bhSkillUtil
             effName = "Prefab/BtEffect_EN_BreathB_Slow";
         }
         bool bDirForward = _type != eCharaType.ENEMY;
-        BattleEffectManager.Get().SetParticleSystem(bTarget: true, effName, effpos + GroundManager.GetOffsetEffect(), Vector3.one, bDirForward);
+        BattleEffectManager.Get().SetParticleSystem(bHighPriority: true, effName, effpos + GroundManager.GetOffsetEffect(), Vector3.one, bDirForward);
         yield return new WaitForSeconds(0.5f);
         if (!(_attacker == null) && _attacker.IsAlive())
         {
             eCharaType target_type = ((_type != eCharaType.ENEMY) ? eCharaType.ENEMY : eCharaType.PLAYER);
-            float basic_skill_attack = getBasicSkillAttack(_bMine: true);
+            float basic_skill_attack = getBasicSkillAttack(true);
             int atkVal = Mathf.FloorToInt(basic_skill_attack * _skillparam1);
             float push_power = _skillparam2 * _skillChainRate;
-            long skill_flag = AttackSkill_AttackFlag(_attacker, skillflag) | weaponTypeAttackFlag;
+            long skill_flag = AttackSkill_AttackFlag(_attacker, skillflag, true) | weaponTypeAttackFlag;
             List<CharaBehavior> targetList = BattleManager.Get().GetMemberList(target_type, bStone: true, bSkipStop: true, bSkipSleep: true);
             for (int i = 0; i < targetList.Count; i++)
             {
@@ -272,14 +272,14 @@ public partial class bhSkillUtil
         // still appears where it was aimed.
         Vector3 effpos = ((!(target == null)) ? target.cachedTransform.position : attack_pos);
         effpos = (GroundManager.GetOffsetEffect() + effpos);
-        BattleEffectManager.Get().SetParticleSystem(bTarget: true, effName, effpos, Vector3.one, start_time);
+        BattleEffectManager.Get().SetParticleSystem(bHighPriority: true, effName, effpos, Vector3.one, start_time);
         yield return new WaitForSeconds(0.4f);
         if (!(_attacker == null) && _attacker.IsAlive())
         {
             // Support push power from the attacker's status is added on top of the skill's own
             // push.
             float ppower = _attacker._charaStatus.GetSupportAtkPushPower_long();
-            _attacker.Attack(eDamageType.Skill, target, atkVal, push_power + ppower, atkFlag, null, bMiss: false, target_num);
+            _attacker.Attack(eDamageType.Skill, target, atkVal, push_power + ppower, atkFlag, null, false, target_num);
         }
     }
 
@@ -299,7 +299,7 @@ public partial class bhSkillUtil
         attack_pos = ((!(target_chara == null) && target_chara.IsAlive()) ? target_chara.cachedTransform.position : attack_pos);
         Vector3 eff_offset = GroundManager.GetOffsetEffect();
         Vector3 effpos = attack_pos + eff_offset;
-        Transform eff_obj = BattleEffectManager.Get().SetParticleSystem(bTarget: true, effName, effpos, Vector3.one);
+        Transform eff_obj = BattleEffectManager.Get().SetParticleSystem(bHighPriority: true, effName, effpos, Vector3.one);
         if (eff_obj != null)
         {
             HomingEffect3 scrpt = eff_obj.gameObject.AddComponent<HomingEffect3>();
@@ -311,7 +311,7 @@ public partial class bhSkillUtil
         attack_pos = ((!(target_chara == null) && target_chara.IsAlive()) ? target_chara.cachedTransform.position : attack_pos);
         eff_offset = GroundManager.GetOffsetEffect();
         effpos = attack_pos + eff_offset;
-        BattleEffectManager.Get().SetParticleSystem(bTarget: true, explosionName, effpos, Vector3.one);
+        BattleEffectManager.Get().SetParticleSystem(bHighPriority: true, explosionName, effpos, Vector3.one);
         if (!(_attacker == null) && _attacker.IsAlive())
         {
             eCharaType target_type = ((_type != eCharaType.ENEMY) ? eCharaType.ENEMY : eCharaType.PLAYER);
@@ -328,7 +328,7 @@ public partial class bhSkillUtil
                     {
                         continue;
                     }
-                    _attacker.Attack(eDamageType.Skill, target, atkVal, push_power, atkFlag, null, bMiss: false, target_num);
+                    _attacker.Attack(eDamageType.Skill, target, atkVal, push_power, atkFlag, null, false, target_num);
                 }
             }
         }
@@ -340,7 +340,7 @@ public partial class bhSkillUtil
         {
             yield return new WaitForSeconds(delay);
         }
-        BattleEffectManager.Get().SetParticleSystem(bTarget: true, effName, attack_pos, Vector3.one);
+        BattleEffectManager.Get().SetParticleSystem(bHighPriority: true, effName, attack_pos, Vector3.one);
         // Damage is applied 1.8 seconds after the effect starts so it lines up with the visual
         // impact.
         yield return new WaitForSeconds(1.8f);
@@ -433,10 +433,10 @@ public partial class bhSkillUtil
             }
             if (list != null)
             {
-                float basic_skill_attack = getBasicSkillAttack(_bMine: true);
+                float basic_skill_attack = getBasicSkillAttack(true);
                 int atkVal = Mathf.FloorToInt(basic_skill_attack * _skillparam1);
                 float ppower = _attacker._charaStatus.GetSupportAtkPushPower_long();
-                long skill_flag = AttackSkill_AttackFlag(_attacker, skillflag) | weaponTypeAttackFlag;
+                long skill_flag = AttackSkill_AttackFlag(_attacker, skillflag, true) | weaponTypeAttackFlag;
                 for (int j = 0; j < list.Count; j++)
                 {
                     Pair<CharaBehavior, float> pair = list[j];
@@ -445,7 +445,7 @@ public partial class bhSkillUtil
                     {
                         continue;
                     }
-                    _attacker.Attack(eDamageType.Skill, target, atkVal, ppower, skill_flag, null, bMiss: false, target_num);
+                    _attacker.Attack(eDamageType.Skill, target, atkVal, ppower, skill_flag, null, false, target_num);
                 }
                 // A stronger shake marks a strike that hit at least one unit; an empty area still
                 // gives a light shake.
@@ -474,7 +474,7 @@ public partial class bhSkillUtil
         {
             yield return new WaitForSeconds(delay);
         }
-        BattleEffectManager.Get().SetParticleSystem(bTarget: true, effName, pos, Vector3.one, 0f);
+        BattleEffectManager.Get().SetParticleSystem(bHighPriority: true, effName, pos, Vector3.one, 0f);
     }
 
     private IEnumerator AirStrikePosition(Vector3 pos, int effect_flag, float delay, string effName, float start_time)
@@ -483,7 +483,7 @@ public partial class bhSkillUtil
         {
             yield return new WaitForSeconds(delay);
         }
-        BattleEffectManager.Get().SetParticleSystem(bTarget: true, effName, pos, Vector3.one, start_time);
+        BattleEffectManager.Get().SetParticleSystem(bHighPriority: true, effName, pos, Vector3.one, start_time);
     }
 
     /// <summary>
@@ -494,7 +494,7 @@ public partial class bhSkillUtil
     {
         Vector3 pos = GroundManager.GetPos(xi, zi);
         Vector3 eff_pos = pos + GroundManager.GetOffsetEffect();
-        BattleEffectManager.Get().SetParticleSystem(bTarget: true, "Prefab/EnemyIn01", eff_pos, Vector3.one, bDirForward: true, bCenterOn: true);
+        BattleEffectManager.Get().SetParticleSystem(bHighPriority: true, "Prefab/EnemyIn01", eff_pos, Vector3.one, bDirForward: true);
         if (delay > 0f)
         {
             yield return new WaitForSeconds(delay);
@@ -526,7 +526,7 @@ public partial class bhSkillUtil
         attack_pos = ((!(target_chara == null) && target_chara.IsAlive()) ? target_chara.cachedTransform.position : attack_pos);
         Vector3 eff_offset = GroundManager.GetOffsetEffect();
         Vector3 effpos = attack_pos + eff_offset;
-        Transform eff_obj = BattleEffectManager.Get().SetParticleSystem(bTarget: true, effName, effpos, Vector3.one, effect_start_time);
+        Transform eff_obj = BattleEffectManager.Get().SetParticleSystem(bHighPriority: true, effName, effpos, Vector3.one, effect_start_time);
         if (eff_obj != null)
         {
             HomingEffect3 scrpt = eff_obj.gameObject.AddComponent<HomingEffect3>();
@@ -539,7 +539,7 @@ public partial class bhSkillUtil
         attack_pos = (bTargetValid ? target_chara.cachedTransform.position : attack_pos);
         eff_offset = GroundManager.GetOffsetEffect();
         effpos = attack_pos + eff_offset;
-        BattleEffectManager.Get().SetParticleSystem(bTarget: true, explosionName, effpos, Vector3.one);
+        BattleEffectManager.Get().SetParticleSystem(bHighPriority: true, explosionName, effpos, Vector3.one);
         // The direct hit is not guarded by the attacker's own liveness check, unlike the splash
         // damage below it.
         if (bTargetValid)
