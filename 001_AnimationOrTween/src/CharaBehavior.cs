@@ -185,11 +185,11 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
             {
                 // When both elements end up set, the weapon's own element wins: an ice weapon
                 // keeps ICE and drops FIRE, any other weapon keeps FIRE and drops ICE.
-                attackFlag &= ~ATTACK_FLAG.FIRE;
+                attackFlag &= ~(1L << (int)ATTACK_FLAG.FIRE);
             }
             else
             {
-                attackFlag &= ~ATTACK_FLAG.ICE;
+                attackFlag &= ~(1L << (int)ATTACK_FLAG.ICE);
             }
         }
 
