@@ -135,7 +135,7 @@ public class AreaCompState : MonoBehaviour
 		{
 			return;
 		}
-		SoundManager.GetSePlayer().PlaySE("SE_TOUCH", 0f, null);
+		SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
 		this._isInfoOpen = true;
 		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("2D/Prefab/Common/Panel_Web")) as GameObject;
 		gameObject.name = "Panel_Web";

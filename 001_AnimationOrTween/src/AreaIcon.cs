@@ -190,7 +190,7 @@ public class AreaIcon : MonoBehaviour
 
 	private void Tap()
 	{
-		SoundManager.GetSePlayer().PlaySE("SE_TOUCH", 0f, null);
+		SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
 		this._parentObj.SendMessage("SelectArea", base.gameObject, SendMessageOptions.DontRequireReceiver);
 	}
 

@@ -46,7 +46,7 @@ public class CoverIcon : MonoBehaviour
 
 	public void OnTouch()
 	{
-		SoundManager.GetSePlayer().PlaySE("SE_FIX", 0f, null);
+		SoundManager.GetSePlayer().PlaySE("SE_FIX");
 		// A missing SelectCoverIcon receiver is ignored.
 		this._owner.SendMessage("SelectCoverIcon", SendMessageOptions.DontRequireReceiver);
 	}

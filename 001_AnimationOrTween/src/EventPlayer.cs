@@ -2745,8 +2745,8 @@ public class EventPlayer : MonoBehaviour
 			}
 			
 			int depth = 0;
-			// A negative window type or Null puts the fade plate behind the characters (z = -7).
-			if ( eventItem._windowType < 0 || eventItem._windowType == (int)EventParser.Window_CmmandType.Null )
+			// A negative window type or None puts the fade plate behind the characters (z = -7).
+			if ( eventItem._windowType < 0 || eventItem._windowType == (int)EventParser.Window_CmmandType.None )
 			{ // フェードイン/アウトで表示入れ替えを行ったらキャラアニメーションが再生されないので、デフォルト指定の場合は最背面に表示しておく
 				depth = -1;
 			}
@@ -3161,11 +3161,11 @@ public class EventPlayer : MonoBehaviour
 		}
 		else
 		{// 最後のタグが特殊な記述方法に変化したため追加
-			// A Wait with WaitAndMessage keeps the current dialog on screen instead of clearing
+			// A Wait with DontClearDialog keeps the current dialog on screen instead of clearing
 			// it.
 			if ( command == EventParser.Normal_CommandType.Wait )
 			{
-				if ( eventItem._windowType == (int)EventParser.Window_CmmandType.WaitAndMessage )
+				if ( eventItem._windowType == (int)EventParser.Window_CmmandType.DontClearDialog )
 				{
 					return;
 				}

@@ -206,8 +206,8 @@ public class PanelCharaQuestJump : MonoBehaviour
 		QuestJumpSelectFilter.SortType ret = QuestJumpSelectFilter.SortType.Rarity_High;
 		if (PlayerPrefs.HasKey(PrefNameSort)) {
 			int val = PlayerPrefs.GetInt(PrefNameSort, 0);
-			// A value at or above Num falls back to Rarity_High. Negative values are not checked.
-			if ( val < (int)QuestJumpSelectFilter.SortType.Num ) {
+			// A value at or above Max falls back to Rarity_High. Negative values are not checked.
+			if ( val < (int)QuestJumpSelectFilter.SortType.Max ) {
 				ret = (QuestJumpSelectFilter.SortType)val;
 			}
 		}
@@ -249,8 +249,8 @@ public class PanelCharaQuestJump : MonoBehaviour
 					for ( int i=1; i < tmpArray.Length; ++i ) {
 						int num;
 						bool success = int.TryParse(tmpArray[i], out num);
-						// Entries that fail to parse or are at or above Num are dropped.
-						if ( success && num < (int)QuestJumpSelectFilter.FilterType.Num ) {
+						// Entries that fail to parse or are at or above Max are dropped.
+						if ( success && num < (int)QuestJumpSelectFilter.FilterType.Max ) {
 							ret.Add((QuestJumpSelectFilter.FilterType)num);
 						}
 					}

@@ -310,7 +310,7 @@ public class PanelIssueID : MonoBehaviour
 			SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
 			panel.Dismiss( true );
 			panel = null;
-		} ), title == string.Empty ? PanelCommonDialog.TitleType.None : PanelCommonDialog.TitleType.Text, title, msg, true , false );
+		} ), title == string.Empty ? PanelCommonDialog.TitleType.None : PanelCommonDialog.TitleType.TextOnly, title, msg, true , false );
 		panel.SetOKButtonTxt("OK");
 	}
 }

@@ -122,7 +122,7 @@ public class PanelLotteryWorld : MonoBehaviour
 			{
 				continue;
 			}
-			daPlaceInfo[] places = daAreaInfo.places;
+			List<daPlaceInfo> places = daAreaInfo.places;
 			foreach (daPlaceInfo daPlaceInfo in places)
 			{
 				if (daPlaceInfo.gacha > 0)
