@@ -1651,7 +1651,7 @@ public class CharaInfo : MonoBehaviour {
 			yield return new WaitForSeconds(0);
 		}
 		// A failed download leaves the existing texture in place.
-		if (wc == null || wc.getLastError() != WebClient.LastError.OK) {
+		if (wc == null || wc.getLastError() != DP_RESULT.OK) {
 			yield break;
 		}
 		byte[] uncryptedData = ServerProvider.DecodeRotData(wc.bytes);

@@ -327,7 +327,7 @@ public class PanelNewCommer : MonoBehaviour
         _setCharaTexture = false;
         _animNewComer.gameObject.SetActive(true);
         SoundManager.GetSePlayer().PlaySE("SE_NEW_COMER");
-        SoundManager.GetSePlayer().PlayVoice(_voiceName, Vector3.zero);
+        SoundManager.GetSePlayer().PlayVoice(_voiceName, Vector3.zero, 1.0f);
         SequenceManager.FinishTransition();
     }
 

@@ -85,17 +85,17 @@ public class PanelScenarioTop : MonoBehaviour
 				_isMenuActive[i] = isActive;
 				if (isActive == true)
 				{
-					_menuSprite[i].spriteName = MainMenuItem._menuFrameName[(int)MainMenuItem.MenuType.Home];
+					_menuSprite[i].spriteName = MainMenuItem._menuFrameName[(int)MainMenuItem.MenuState.Active];
 				}
 				else
 				{
-					_menuSprite[i].spriteName = MainMenuItem._menuFrameName[(int)MainMenuItem.MenuType.Close];
+					_menuSprite[i].spriteName = MainMenuItem._menuFrameName[(int)MainMenuItem.MenuState.Disable];
 				}
 			}
 			else
 			{
 				_isMenuActive[i] = true;
-				_menuSprite[i].spriteName = MainMenuItem._menuFrameName[(int)MainMenuItem.MenuType.Home];
+				_menuSprite[i].spriteName = MainMenuItem._menuFrameName[(int)MainMenuItem.MenuState.Active];
 			}
 
 			_menuSprite[i].MakePixelPerfect();

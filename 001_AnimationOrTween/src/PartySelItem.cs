@@ -121,8 +121,8 @@ public class PartySelItem : MonoBehaviour
 					cData = DataManager.chara.get(cInfo.ID);
 					// jobtype is used directly as an index into the five-entry tables, so it must
 					// be 0–4.
-					_charaPlate[i].spriteName = _jobPanelTable[cData.jobtype];
-					_charaJob[i].spriteName = _jobIconTable[cData.jobtype];
+					_charaPlate[i].spriteName = _jobPanelTable[(int)cData.jobtype];
+					_charaJob[i].spriteName = _jobIconTable[(int)cData.jobtype];
 					_charaJob[i].MakePixelPerfect();
 					_charaLevel[i].text = cInfo.lv.ToString();
 					// A blank texture is shown until SetTexture loads the real icon.
@@ -151,8 +151,8 @@ public class PartySelItem : MonoBehaviour
 				{
 					charaIndex = cInfo.ID;
 					cData = DataManager.chara.get(cInfo.ID);
-					_charaPlate[i+mainNum].spriteName = _jobPanelTable[cData.jobtype];
-					_charaJob[i+mainNum].spriteName = _jobIconTable[cData.jobtype];
+					_charaPlate[i+mainNum].spriteName = _jobPanelTable[(int)cData.jobtype];
+					_charaJob[i+mainNum].spriteName = _jobIconTable[(int)cData.jobtype];
 					_charaJob[i+mainNum].MakePixelPerfect();
 					_charaLevel[i+mainNum].text = cInfo.lv.ToString();
 					_charaIcon[i+mainNum].mainTexture = _texBlank;
@@ -172,8 +172,8 @@ public class PartySelItem : MonoBehaviour
 		// The helper must not be null, and its card is always shown, with no empty-slot fallback.
 		_idList[_iconNum-1] = helper.card.ID;
 		cData = DataManager.chara.get(helper.card.ID);
-		_charaPlate[_iconNum-1].spriteName = _jobPanelTable[cData.jobtype];
-		_charaJob[_iconNum-1].spriteName = _jobIconTable[cData.jobtype];
+		_charaPlate[_iconNum-1].spriteName = _jobPanelTable[(int)cData.jobtype];
+		_charaJob[_iconNum-1].spriteName = _jobIconTable[(int)cData.jobtype];
 		_charaJob[_iconNum-1].MakePixelPerfect();
 		_charaLevel[_iconNum-1].text = helper.card.lv.ToString();
 		_charaIcon[_iconNum-1].mainTexture = _texBlank;

@@ -516,7 +516,7 @@ public class SeqOption : MonoBehaviour
 				EnableBackButton(false);
 				// Only from the chapter selection page does back flip the book to the settings
 				// page; deeper pages are handled by the scenario panel alone.
-				if (_panelScenario.GetMenuType() == PanelScenario.MenuType.ScenarioSelect)
+				if (_panelScenario.GetMenuType() == PanelScenarioBase.MenuType.SelectEpisode)
 				{
 					_panelBook.FlipPage(PanelPageEffect.PageSide.LeftSide, PanelBook.BookPageType.White, 0.2f);
 					_panelBook.StartPageFadeIn(0.2f, 0.0f, 0.3f);

@@ -233,7 +233,7 @@ public class SupporterSelectItem : MonoBehaviour
             else
             {
                 this._nullItemRoot.SetActive(true);
-                if (cardData.type == CardInfo.CardType.Normal)
+                if (cardData.type == CardType.Chara)
                 {
                     charaParameter chara = DataManager.chara.get(id);
                     // The assert only reports the problem. Execution continues, and chara.rarity
