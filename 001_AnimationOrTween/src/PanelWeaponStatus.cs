@@ -144,7 +144,7 @@ public class PanelWeaponStatus : MonoBehaviour
             {
                 // An empty bonus (Nothing) shows the default parameter name i + 1. bp needs at
                 // least as many entries as _labelBonus.
-                _labelBonus[i].text = info.bp[i] != (int)WeaponRecipeData.BonusType.Nothing ? WeaponInfo._paraNameList[info.bp[i]] : WeaponInfo._paraNameList[i+1];
+                _labelBonus[i].text = info.bp[i] != (int)WeaponParamType.None ? WeaponInfo._paraNameList[info.bp[i]] : WeaponInfo._paraNameList[i+1];
 
                 Vector3 scale = _labelBonus[i].cachedTransform.localScale;
                 Vector2 size = _labelBonus[i].font.CalculatePrintedSize(_labelBonus[i].text, true, UIFont.SymbolStyle.None);

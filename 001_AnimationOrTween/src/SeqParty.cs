@@ -441,7 +441,7 @@ public class SeqParty : MonoBehaviour {
 			_partyManager.IsLockMemberChanged();
 			CreateCommonDialog();
 			_panelCommon.SetCommonDialog(this.gameObject, string.Empty, PanelCommonDialog.TitleType.None,
-										 string.Empty, "ロック情報を更新中です", false);
+										 string.Empty, "ロック情報を更新中です", false, false);
 			SequenceManager.ShowProgressIcon( true );
 			DataManager.accessor.changeCardLockState(
 				delegate( DP_RESULT res ) {
