@@ -140,9 +140,9 @@ public class BombThrowCtrl : MonoBehaviour
 				Vector3 BodyPos = _bodyTrans.localPosition;
 				BodyPos.y = _startH + 2.0f * Mathf.Sin(Mathf.PI * rate);
 				_bodyTrans.localPosition = BodyPos;
-				Vector3 pos = _startPos + (_endPos - _startPos) * rate;
+				Vector3 throwPos = _startPos + (_endPos - _startPos) * rate;
 
-				cachedTransform.position = pos;
+				cachedTransform.position = throwPos;
 			}
 			else
 			{

@@ -252,14 +252,14 @@ public class ConquestListItem : MonoBehaviour {
 					if( DataManager.conquest.isDusk() ){
 						// These colours use alpha 0. UpdateConquestItem copies the sprite's
 						// existing alpha instead.
-						Color	col = new Color(0.5f,0.5f,0.5f,0.0f);
+						col = new Color(0.5f,0.5f,0.5f,0.0f);
 						_Flag.color =		col;
 						_namePlate.color =	col;
 						_txtField.color =	col;
 					
 					// そうでなければ白くしておく
 					} else {
-						Color	col = new Color(1.0f,1.0f,1.0f,0.0f);
+						col = new Color(1.0f,1.0f,1.0f,0.0f);
 						_Flag.color =		col;
 						_namePlate.color =	col;
 						_txtField.color =	col;
@@ -279,7 +279,7 @@ public class ConquestListItem : MonoBehaviour {
 					if( _conquestInfo.turn_end || DataManager.conquest.isDusk()  ){
 						
 						// boss用(色を暗く)
-						Color	col = new Color(0.5f, 0.5f, 0.5f,0.0f);
+						col = new Color(0.5f, 0.5f, 0.5f,0.0f);
 						_BossBody.color =	col;
 						_BossHead.color =	col;
 						_namePlate.color =	col;
@@ -287,7 +287,7 @@ public class ConquestListItem : MonoBehaviour {
 						
 					} else {
 						
-						Color	col = new Color(1.0f,1.0f,1.0f,0.0f);
+						col = new Color(1.0f,1.0f,1.0f,0.0f);
 						_BossBody.color =	col;
 						_BossHead.color =	col;
 						_namePlate.color =	col;
@@ -307,7 +307,7 @@ public class ConquestListItem : MonoBehaviour {
 					// ターンエンドをしているか、夜になっていた場合
 					if( _conquestInfo.turn_end || DataManager.conquest.isDusk() ){
 						
-						Color col = new Color(0.5f, 0.5f, 0.5f, 0.0f);
+						col = new Color(0.5f, 0.5f, 0.5f, 0.0f);
 						_RareBody.color =		col;
 						_RareEffect01.color =	col;
 						_RareEffect02.color =	col;
@@ -315,7 +315,7 @@ public class ConquestListItem : MonoBehaviour {
 						
 					} else {
 						
-						Color	col = new Color(1.0f, 1.0f, 1.0f, 0.0f);
+						col = new Color(1.0f, 1.0f, 1.0f, 0.0f);
 						_RareBody.color =		col;
 						_RareEffect01.color =	col;
 						_RareEffect02.color =	col;
@@ -333,7 +333,7 @@ public class ConquestListItem : MonoBehaviour {
 					
 					// ターンエンドをしているか、夜になっていた場合
 					if( _conquestInfo.turn_end || DataManager.conquest.isDusk() ){
-						Color	col =	new Color(0.5f,0.5f,0.5f,0.0f);
+						col =	new Color(0.5f,0.5f,0.5f,0.0f);
 						_Zako00.color =		col;
 						_Zako01.color =		col;
 						_Zako02.color =		col;
@@ -341,7 +341,7 @@ public class ConquestListItem : MonoBehaviour {
 						_txtField.color =	col;
 					} else {
 						
-						Color	col =	new Color(1.0f, 1.0f, 1.0f,0.0f);
+						col =	new Color(1.0f, 1.0f, 1.0f,0.0f);
 						_Zako00.color =		col;
 						_Zako01.color =		col;
 						_Zako02.color =		col;

@@ -135,12 +135,12 @@ public class SeqShop : MonoBehaviour
 	void InitializeShopItem()
 	{
 		//アイテム表示の初期化
-		foreach (GameObject item in _itemObjList)
+		foreach (GameObject itemObj in _itemObjList)
 		{
 			// DestroyImmediate rather than Destroy, because Reposition at the end of this method
 			// runs in the same frame and would still lay out children queued for deferred
 			// destruction.
-			DestroyImmediate(item);
+			DestroyImmediate(itemObj);
 		}
 		_itemObjList.Clear();
 
