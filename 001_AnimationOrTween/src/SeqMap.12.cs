@@ -136,7 +136,7 @@ public partial class SeqMap : MonoBehaviour
 							return;
 						}
 
-						if (res == DP_RESULT.NO_ERROR)
+						if (res == DP_RESULT.OK)
 						{
 							//拡張成功、ダイアログを閉じて終了する
 							CreateCommonDialog();
@@ -220,7 +220,7 @@ public partial class SeqMap : MonoBehaviour
 
 			DismissCommonDialog();
 
-			if (res == DP_RESULT.NO_ERROR)
+			if (res == DP_RESULT.OK)
 			{
 				// Only the STAMINA_02 item gets the fever handling, and only while the cover data
 				// exists; every other item goes straight to UseAP.
@@ -371,7 +371,7 @@ public partial class SeqMap : MonoBehaviour
 
 			DismissCommonDialog();
 
-			if (res == DP_RESULT.NO_ERROR)
+			if (res == DP_RESULT.OK)
 			{
 				UseAP();
 				_shopPurchased = true;
@@ -462,7 +462,7 @@ public partial class SeqMap : MonoBehaviour
 				return;
 			}
 
-			if (res == DP_RESULT.NO_ERROR)
+			if (res == DP_RESULT.OK)
 			{
 				UseSoul();
 				_shopPurchased = true;
@@ -553,7 +553,7 @@ public partial class SeqMap : MonoBehaviour
 					return;
 				}
 
-				if (res == DP_RESULT.NO_ERROR)
+				if (res == DP_RESULT.OK)
 				{
 					SoundManager.GetSePlayer().PlaySE("SE_EVENT_OPEN");
 					int t = DataManager.conquest.braveryTime;
@@ -651,7 +651,7 @@ public partial class SeqMap : MonoBehaviour
 					return;
 				}
 
-				if (res == DP_RESULT.NO_ERROR)
+				if (res == DP_RESULT.OK)
 				{
 					SelectConquestStage();
 					_shopPurchased = true;
@@ -721,7 +721,7 @@ public partial class SeqMap : MonoBehaviour
 				return;
 			}
 
-			if (res == DP_RESULT.NO_ERROR)
+			if (res == DP_RESULT.OK)
 			{
 				UseChallengeRecover();
 				_shopPurchased = true;
@@ -750,11 +750,11 @@ public partial class SeqMap : MonoBehaviour
 						return;
 					}
 					// Inside the vortex the town id is not valid, so it is cleared, and the map
-					// type falls back to Shop when the current area is missing or disabled, before
+					// type falls back to World when the current area is missing or disabled, before
 					// the Map sequence reloads.
 					_currentTownID = -1;      //深淵の渦の中では不正な状態のためIDをクリア
 					daAreaInfo areaInfo = DataManager.map.getAreaInfo(_currentAreaID);
-					_currentMapType = (areaInfo != null && areaInfo.enable ? MapType.Area : MapType.Shop);
+					_currentMapType = (areaInfo != null && areaInfo.enable ? MapType.Area : MapType.World);
 
 					// The selected vortex is cleared both in the data and on this screen so the
 					// reloaded map does not point at a vortex that has vanished.
@@ -891,7 +891,7 @@ public partial class SeqMap : MonoBehaviour
 
 			DismissCommonDialog();
 
-			if (res == DP_RESULT.NO_ERROR)
+			if (res == DP_RESULT.OK)
 			{
 				// The fever branch mirrors UseItem, but it passes false to ShowCoverFeverEffect
 				// and returns to the helper buttons instead of consuming AP.

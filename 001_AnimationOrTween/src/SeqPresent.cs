@@ -1076,7 +1076,7 @@ public class SeqPresent : MonoBehaviour
 
 			switch(type) {
 			case PanelPresentFilter.FilterType.Type_Character:
-				if( presentInfo.data.type == TreasureKind.chara ) {
+				if( presentInfo.data.type == TreasureKind.card ) {
 					isHitType = true;
 				}
 				isCheckTypeFilter = true;
@@ -1109,7 +1109,7 @@ public class SeqPresent : MonoBehaviour
 
 			case PanelPresentFilter.FilterType.Job_Warrior:
 				JOB_TYPE job = daCharacter.GetJobType(presentInfo.data);
-				if(job == JOB_TYPE.AMAZON || job == JOB_TYPE.ALMIGHTY) {
+				if(job == JOB_TYPE.WARRIOR || job == JOB_TYPE.ALMIGHTY) {
 					isHitJob = true;
 				}
 				isCheckJobFilter = true;
@@ -1278,7 +1278,7 @@ public class SeqPresent : MonoBehaviour
 	{
 		if (itemDatail == null) return false;
 
-		if(itemDatail.type != TreasureKind.chara
+		if(itemDatail.type != TreasureKind.card
 			&& itemDatail.type != TreasureKind.chara_rf
 			&& itemDatail.type != TreasureKind.weapon_rf
 			&& itemDatail.type != TreasureKind.weapon_ev) {
