@@ -1,0 +1,75 @@
+// The start: does the Unity player's part on the engine stand-in. It starts the game server
+// stand-in, gives the engine the table of scene names to the sequence components that root them,
+// makes the game's boot object (AppInit) and runs frames in real time, printing each sequence
+// change. Usage: Player [frames] [sequence to stop at]
+using System;
+using System.Diagnostics;
+using System.Threading;
+using UnityEngine;
+
+public static class Player
+{
+    // Each sequence name that the game passes to ChangeSequence, to the class that runs it.
+    public static readonly string[,] Scenes =
+    {
+        { "Title", "SeqTitle" }, { "TitleTop", "SeqTitle" }, { "Intro", "SeqIntro" }, { "Map", "SeqMap" },
+        { "Party", "SeqParty" }, { "Compose", "SeqCompose" }, { "ComposeResult", "SeqComposeResult" },
+        { "Lottery", "SeqLottery" }, { "Shop", "SeqShop" }, { "Present", "SeqPresent" }, { "Reward", "SeqReward" },
+        { "MultiReward", "SeqMultiReward" }, { "UzuReward", "SeqUzuReward" }, { "Option", "SeqOption" },
+        { "Friend", "SeqFriend" }, { "Alchemy", "SeqAlchemy" }, { "Blacksmith", "SeqBlacksmith" }, { "Event", "SeqEvent" },
+        { "SearchMaterial", "SeqSearchMaterial" }, { "CasinoRoot", "SeqCasino" }, { "SelectBattle", "SelectBattle" },
+    };
+
+    // The Game assembly, found through a class of the first commit that every build holds.
+    static readonly System.Reflection.Assembly Game = typeof(IntegerComparer).Assembly;
+
+    public static void RegisterScenes()
+    {
+        for (int i = 0; i < Scenes.GetLength(0); i++)
+        {
+            Type type = Game.GetType(Scenes[i, 1]);
+            if (type != null)
+            {
+                EngineLoop.RegisterScene(Scenes[i, 0], type);
+            }
+        }
+    }
+
+    // Makes the boot object and runs frames until the sequence `stopAt` is loaded (true) or the
+    // frames run out (false); each loaded sequence is handed to `changed`.
+    public static bool Run(int frames, string stopAt, Action<string> changed)
+    {
+        RegisterScenes();
+        GameObject boot = new GameObject("AppInit");
+        boot.AddComponent(Game.GetType("AppInit", true));
+        string last = Application.loadedLevelName;
+        Stopwatch clock = Stopwatch.StartNew();
+        for (int i = 0; i < frames; i++)
+        {
+            Thread.Sleep(Math.Max(0, 16 - (int)clock.ElapsedMilliseconds));
+            float delta = Math.Max(0.001f, (float)clock.Elapsed.TotalSeconds);
+            clock.Restart();
+            EngineLoop.Step(delta);
+            string now = Application.loadedLevelName;
+            if (now != last)
+            {
+                last = now;
+                changed(now);
+                if (now == stopAt)
+                {
+                    return true;
+                }
+            }
+        }
+        return stopAt == null;
+    }
+
+    public static int Main(string[] args)
+    {
+        int frames = args.Length > 0 ? int.Parse(args[0]) : 3000;
+        string stopAt = args.Length > 1 ? args[1] : null;
+        using var server = GameServer.Start(GameServer.Port);
+        bool done = Run(frames, stopAt, name => Console.WriteLine("Player: sequence " + name));
+        return done ? 0 : 1;
+    }
+}
