@@ -28,7 +28,7 @@ namespace UnityEngine
 
 		public static bool runInBackground;
 
-		public static bool isQuitting { get; private set; }
+		internal static bool isQuitting;
 
 		public static string loadedLevelName
 		{
@@ -40,21 +40,9 @@ namespace UnityEngine
 			get { return levelIndex; }
 		}
 
-		public static bool isLoadingLevel { get; private set; }
-
 		public static bool isPlaying
 		{
 			get { return true; }
-		}
-
-		public static bool isEditor
-		{
-			get { return false; }
-		}
-
-		public static bool isMobilePlatform
-		{
-			get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; }
 		}
 
 		public static RuntimePlatform platform
@@ -86,26 +74,6 @@ namespace UnityEngine
 				Directory.CreateDirectory(path);
 				return path;
 			}
-		}
-
-		public static string temporaryCachePath
-		{
-			get
-			{
-				string path = Path.Combine(persistentDataPath, "cache");
-				Directory.CreateDirectory(path);
-				return path;
-			}
-		}
-
-		public static string dataPath
-		{
-			get { return AppContext.BaseDirectory; }
-		}
-
-		public static string streamingAssetsPath
-		{
-			get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); }
 		}
 
 		public static void LoadLevel(string name)

@@ -25,8 +25,13 @@ namespace UnityEngine
 			scenes[name] = rootComponents;
 		}
 
+		// After Application.Quit no frame runs.
 		public static void Step(float deltaTime = 1f / 30f)
 		{
+			if (Application.isQuitting)
+			{
+				return;
+			}
 			Time.Advance(deltaTime);
 			WWW.AwaitPending(deltaTime);
 			MonoBehaviour[] current = behaviours.ToArray();
@@ -187,7 +192,6 @@ namespace UnityEngine
 						go.DestroyNow();
 					}
 				}
-				Time.timeSinceLevelLoad = 0f;
 			}
 			Application.SetLoadedLevel(name);
 			Type[] rootComponents;

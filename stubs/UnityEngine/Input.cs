@@ -58,26 +58,14 @@ namespace UnityEngine
 	{
 		static readonly Gyroscope gyroscope = new Gyroscope();
 
-		public static bool multiTouchEnabled = true;
-
 		public static Gyroscope gyro
 		{
 			get { return gyroscope; }
 		}
 
-		public static int touchCount
-		{
-			get { return 0; }
-		}
-
 		public static Touch[] touches
 		{
 			get { return new Touch[0]; }
-		}
-
-		public static Touch GetTouch(int index)
-		{
-			return touches[index];
 		}
 
 		public static Vector3 mousePosition
@@ -110,14 +98,5 @@ namespace UnityEngine
 			return false;
 		}
 
-		public static bool GetKeyUp(KeyCode key)
-		{
-			return false;
-		}
-
-		public static bool anyKeyDown
-		{
-			get { return false; }
-		}
 	}
 }

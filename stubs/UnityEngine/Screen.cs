@@ -9,10 +9,6 @@ namespace UnityEngine
 
 		public static int height = Size("GAME_SCREEN_HEIGHT", 1136);
 
-		public static float dpi = 326f;
-
-		public static int sleepTimeout;
-
 		static int Size(string variable, int fallback)
 		{
 			int value;

@@ -11,24 +11,9 @@ namespace UnityEngine
 			get { return RuntimeInformation.OSDescription; }
 		}
 
-		public static string deviceName
-		{
-			get { return Environment.MachineName; }
-		}
-
-		public static string operatingSystem
-		{
-			get { return RuntimeInformation.OSDescription; }
-		}
-
 		public static string processorType
 		{
 			get { return RuntimeInformation.ProcessArchitecture.ToString(); }
-		}
-
-		public static int processorCount
-		{
-			get { return Environment.ProcessorCount; }
 		}
 
 		public static string graphicsDeviceName

@@ -7,8 +7,6 @@ namespace UnityEngine
 
 		public static float fixedDeltaTime = 0.02f;
 
-		public static float maximumDeltaTime = 0.3333333f;
-
 		static float frameDeltaTime;
 
 		internal static bool inFixedStep;
@@ -19,37 +17,24 @@ namespace UnityEngine
 			get { return inFixedStep ? fixedDeltaTime : frameDeltaTime; }
 		}
 
-		public static float unscaledDeltaTime { get; private set; }
-
-		public static float smoothDeltaTime
-		{
-			get { return deltaTime; }
-		}
-
 		public static float time { get; private set; }
 
-		public static float unscaledTime { get; private set; }
-
+		// The frames' unscaled time: the loop's frames stand for real time.
 		public static float realtimeSinceStartup { get; private set; }
-
-		public static float timeSinceLevelLoad { get; internal set; }
 
 		public static int frameCount { get; private set; }
 
 		internal static void Advance(float step)
 		{
-			unscaledDeltaTime = step;
 			frameDeltaTime = step * timeScale;
-			unscaledTime += step;
 			realtimeSinceStartup += step;
 			time += frameDeltaTime;
-			timeSinceLevelLoad += frameDeltaTime;
 			frameCount++;
 		}
 
 		internal static void Reset()
 		{
-			frameDeltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
+			frameDeltaTime = time = realtimeSinceStartup = 0f;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
 			frameCount = 0;
