@@ -17,7 +17,11 @@ namespace UnityEngine
 			get { return inFixedStep ? fixedDeltaTime : frameDeltaTime; }
 		}
 
+		public static float unscaledDeltaTime { get; private set; }
+
 		public static float time { get; private set; }
+
+		public static float unscaledTime { get; private set; }
 
 		// The frames' unscaled time: the loop's frames stand for real time.
 		public static float realtimeSinceStartup { get; private set; }
@@ -27,6 +31,8 @@ namespace UnityEngine
 		internal static void Advance(float step)
 		{
 			frameDeltaTime = step * timeScale;
+			unscaledDeltaTime = step;
+			unscaledTime += step;
 			realtimeSinceStartup += step;
 			time += frameDeltaTime;
 			frameCount++;
@@ -34,7 +40,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			frameDeltaTime = time = realtimeSinceStartup = 0f;
+			frameDeltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = 0f;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
 			frameCount = 0;
