@@ -87,4 +87,22 @@ public class EngineTests : IDisposable
 		EngineLoop.Run(30);
 		Assert.True(Vector3.Distance(new Vector3(-3f, 0f, 0f), go.transform.position) < 0.001f);
 	}
+
+	[Fact]
+	public void SearchStartEffectFromAPlaceholderPrefabCallsBackByNameAndGoes()
+	{
+		GameObject prefab = Resources.Load("2D/Prefab/Common/Panel_SearchStart") as GameObject;
+		GameObject effectObject = NGUITools.AddChild(new GameObject("panel"), prefab);
+		PanelSearchStartEffect effect = effectObject.GetComponent<PanelSearchStartEffect>();
+		Assert.Same(effectObject.transform, effect._animation.transform.parent);
+		GameObject sequence = (GameObject)UnityEngine.Object.Instantiate(prefab);
+		sequence.GetComponent<PanelSearchStartEffect>();
+		effect.Initialize(sequence, "Dismiss");
+
+		EngineLoop.Step();
+		Assert.False(effectObject == null || sequence == null);
+		EngineLoop.Step();
+		Assert.True(effectObject == null && sequence == null);
+		Assert.False(prefab == null);
+	}
 }
