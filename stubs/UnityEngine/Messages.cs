@@ -105,10 +105,14 @@ namespace UnityEngine
 			}
 		}
 
-		// SendMessage: every script on the object (enabled or not) that has the method receives it.
+		// SendMessage: every script on an active object (enabled or not) that has the method receives it.
 		internal static bool SendToObject(GameObject gameObject, string name, object value)
 		{
 			bool received = false;
+			if (!gameObject.activeInHierarchy)
+			{
+				return false;
+			}
 			foreach (Component component in gameObject.components.ToArray())
 			{
 				MonoBehaviour behaviour = component as MonoBehaviour;

@@ -110,11 +110,15 @@ namespace UnityEngine
 				string file = FindFile(path);
 				asset = file == null ? null : new TextAsset(File.ReadAllBytes(file));
 			}
-			else if (typeof(Component).IsAssignableFrom(systemTypeInstance) || systemTypeInstance == typeof(GameObject) || systemTypeInstance == typeof(Object))
+			else if (typeof(Component).IsAssignableFrom(systemTypeInstance))
+			{
+				return ((GameObject)Load(path, typeof(GameObject))).GetComponent(systemTypeInstance);
+			}
+			else if (systemTypeInstance == typeof(GameObject) || systemTypeInstance == typeof(Object))
 			{
 				GameObject placeholder = new GameObject(Path.GetFileName(path), true);
 				placeholder.isPlaceholder = true;
-				asset = systemTypeInstance == typeof(GameObject) || systemTypeInstance == typeof(Object) ? placeholder : placeholder.GetComponent(systemTypeInstance);
+				asset = placeholder;
 			}
 			else if (!systemTypeInstance.IsAbstract)
 			{
