@@ -1,15 +1,13 @@
 // Stand-in for UnityEngine.Animation (legacy): keeps the clip states and their play time so that
 // isPlaying turns false once a clip that plays once has run its length; it moves nothing.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Animation : Behaviour, IEnumerable
+	public class Animation : Behaviour
 	{
 		readonly List<AnimationState> states = new List<AnimationState>();
 		public AnimationClip clip;
-		public bool playAutomatically = true;
 		public WrapMode wrapMode = WrapMode.Default;
 
 		// a clip the component does not hold is a blank one (its art is not here), added when first named
@@ -22,30 +20,18 @@ namespace UnityEngine
 				if (name == null) return null;
 				AnimationClip blank = new AnimationClip();
 				blank.name = name;
-				return AddState(blank, name);
+				AnimationState added = new AnimationState(this, blank, name);
+				states.Add(added);
+				return added;
 			}
 		}
 
-		AnimationState AddState(AnimationClip newClip, string name)
-		{
-			AnimationState state = new AnimationState(this, newClip, name);
-			states.Add(state);
-			return state;
-		}
-
-		public void AddClip(AnimationClip newClip, string newName)
-		{
-			RemoveClip(newName);
-			AddState(newClip, newName);
-		}
-		public void RemoveClip(string clipName) { states.RemoveAll(s => s.name == clipName); }
 		public AnimationClip GetClip(string name)
 		{
 			foreach (AnimationState state in states)
 				if (state.name == name) return state.clip;
 			return null;
 		}
-		public int GetClipCount() { return states.Count; }
 
 		public bool isPlaying
 		{
@@ -63,35 +49,31 @@ namespace UnityEngine
 			return false;
 		}
 
-		string DefaultName() { return clip != null ? clip.name : null; }
-
-		public bool Play() { return Play(DefaultName()); }
+		public bool Play() { return Play(clip != null ? clip.name : null); }
 		public bool Play(string animation)
 		{
 			AnimationState target = animation != null ? this[animation] : null;
 			if (target == null) return false;
 			foreach (AnimationState state in states)
-				if (state != target && state.layer == target.layer) state.enabled = false;
+				if (state != target) state.enabled = false;
 			if (!target.enabled) target.time = 0f;
 			target.enabled = true;
-			target.weight = 1f;
 			return true;
 		}
-		public bool Play(PlayMode mode) { return Play(DefaultName()); }
-		public bool Play(string animation, PlayMode mode) { return Play(animation); }
 
 		// nothing is blended here: fading in amounts to playing
 		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation); }
 
-		// queued behind the clips playing now: starts at once when nothing plays, else waits its turn
-		public AnimationState CrossFadeQueued(string animation) { return PlayQueued(animation); }
-		public AnimationState CrossFadeQueued(string animation, float fadeLength) { return PlayQueued(animation); }
-		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue) { return queue == QueueMode.PlayNow ? PlayNow(animation) : PlayQueued(animation); }
-		public AnimationState PlayQueued(string animation)
+		// queued behind the clips playing now: starts at once when nothing plays, else after the longest
+		// of them has run out
+		public AnimationState CrossFadeQueued(string animation)
 		{
-			if (!isPlaying) return PlayNow(animation);
+			if (!isPlaying)
+			{
+				Play(animation);
+				return this[animation];
+			}
 			float remaining = 0f;
 			foreach (AnimationState state in states)
 				if (state.enabled) remaining = Mathf.Max(remaining, state.speed > 0f ? (state.length - state.time) / state.speed : 0f);
@@ -99,11 +81,6 @@ namespace UnityEngine
 			queued.enabled = true;
 			queued.time = -remaining;
 			return queued;
-		}
-		AnimationState PlayNow(string animation)
-		{
-			Play(animation);
-			return this[animation];
 		}
 
 		public void Stop()
@@ -113,15 +90,6 @@ namespace UnityEngine
 				state.enabled = false;
 				state.time = 0f;
 			}
-		}
-		public void Stop(string name)
-		{
-			foreach (AnimationState state in states)
-				if (state.name == name)
-				{
-					state.enabled = false;
-					state.time = 0f;
-				}
 		}
 		public void Rewind()
 		{
@@ -135,7 +103,5 @@ namespace UnityEngine
 
 		// the states hold no curves, so sampling poses nothing
 		public void Sample() { }
-
-		public IEnumerator GetEnumerator() { return new List<AnimationState>(states).GetEnumerator(); }
 	}
 }

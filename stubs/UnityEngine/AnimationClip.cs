@@ -4,11 +4,7 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length;
-		public float frameRate = 60f;
 		public WrapMode wrapMode = WrapMode.Default;
-		public bool legacy = true;
-
-		public AnimationClip() { }
 
 		// the clip holds no curves here, so sampling leaves the object where it is
 		public void SampleAnimation(GameObject go, float time) { }

@@ -11,7 +11,6 @@ namespace UnityEngine
 		public float inTangent;
 		public float outTangent;
 
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
 		public Keyframe(float time, float value, float inTangent, float outTangent)
 		{
 			this.time = time;
@@ -25,29 +24,10 @@ namespace UnityEngine
 	{
 		readonly List<Keyframe> keyList = new List<Keyframe>();
 
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-		public Keyframe[] keys
+		public AnimationCurve(params Keyframe[] keys)
 		{
-			get { return keyList.ToArray(); }
-			set
-			{
-				keyList.Clear();
-				keyList.AddRange(value);
-				keyList.Sort((a, b) => a.time.CompareTo(b.time));
-			}
-		}
-		public int length { get { return keyList.Count; } }
-		public Keyframe this[int index] { get { return keyList[index]; } }
-
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-		public int AddKey(Keyframe key)
-		{
-			int index = keyList.FindIndex(k => k.time >= key.time);
-			if (index >= 0 && keyList[index].time == key.time) return -1;
-			if (index < 0) index = keyList.Count;
-			keyList.Insert(index, key);
-			return index;
+			keyList.AddRange(keys);
+			keyList.Sort((a, b) => a.time.CompareTo(b.time));
 		}
 
 		public float Evaluate(float time)
@@ -65,16 +45,6 @@ namespace UnityEngine
 			float s2 = s * s, s3 = s2 * s;
 			return (2f * s3 - 3f * s2 + 1f) * k0.value + (s3 - 2f * s2 + s) * dt * k0.outTangent
 				+ (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * dt * k1.inTangent;
-		}
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 	}
 }

@@ -4,18 +4,15 @@ namespace UnityEngine
 {
 	public class AnimationState
 	{
-		internal readonly Animation owner;
+		readonly Animation owner;
 		float stateTime;
 		float syncedAt;
 		bool stateEnabled;
 
-		public string name;
-		public AnimationClip clip;
+		internal readonly string name;
+		internal readonly AnimationClip clip;
 		public float speed = 1f;
-		public float weight;
-		public int layer;
 		public WrapMode wrapMode;
-		public AnimationBlendMode blendMode;
 
 		internal AnimationState(Animation owner, AnimationClip clip, string name)
 		{
@@ -27,7 +24,7 @@ namespace UnityEngine
 
 		public float length { get { return clip.length; } }
 
-		public bool enabled
+		internal bool enabled
 		{
 			get { Advance(); return stateEnabled; }
 			set { Advance(); stateEnabled = value; }
@@ -39,12 +36,6 @@ namespace UnityEngine
 			set { Advance(); stateTime = value; }
 		}
 
-		public float normalizedTime
-		{
-			get { return length > 0f ? time / length : 0f; }
-			set { time = value * length; }
-		}
-
 		// brings the time up to the engine clock; a clip that plays once stops (and rewinds) at its end,
 		// seen from the next frame on
 		void Advance()
@@ -54,7 +45,7 @@ namespace UnityEngine
 			{
 				stateTime += (now - syncedAt) * speed;
 				WrapMode mode = wrapMode == WrapMode.Default ? WrapMode.Once : wrapMode;
-				if ((mode == WrapMode.Once || mode == WrapMode.Clamp) && (speed >= 0f ? stateTime >= length : stateTime <= 0f))
+				if (mode == WrapMode.Once && (speed >= 0f ? stateTime >= length : stateTime <= 0f))
 				{
 					stateEnabled = false;
 					stateTime = 0f;

@@ -4,9 +4,5 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length;
-		public int frequency = 44100;
-		public int channels = 2;
-
-		public int samples { get { return (int)(length * frequency); } }
 	}
 }

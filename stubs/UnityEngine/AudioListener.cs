@@ -4,9 +4,6 @@ namespace UnityEngine
 {
 	public class AudioListener : Behaviour
 	{
-		public static float volume = 1f;
-		public static bool pause;
-
 		public static void GetSpectrumData(float[] samples, int channel, FFTWindow window)
 		{
 			System.Array.Clear(samples, 0, samples.Length);

@@ -5,14 +5,5 @@ namespace UnityEngine
 	{
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
-
-		public override Bounds bounds
-		{
-			get
-			{
-				Vector3 worldSize = Vector3.Scale(size, transform.lossyScale);
-				return new Bounds(transform.TransformPoint(center), new Vector3(Mathf.Abs(worldSize.x), Mathf.Abs(worldSize.y), Mathf.Abs(worldSize.z)));
-			}
-		}
 	}
 }

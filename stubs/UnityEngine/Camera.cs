@@ -13,27 +13,21 @@ namespace UnityEngine
 		public float orthographicSize = 5f;
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
-		public float depth;
-		public int cullingMask = -1;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture;
 		float fixedAspect;
 
 		public Camera() { cameras.Add(this); }
 
-		// the enabled cameras of active objects, lowest depth first
+		// the enabled cameras of active objects
 		public static Camera[] allCameras
 		{
 			get
 			{
 				cameras.RemoveAll(c => c == null);
-				List<Camera> live = cameras.FindAll(c => c.enabled && c.gameObject.activeInHierarchy);
-				live.Sort((a, b) => a.depth.CompareTo(b.depth));
-				return live.ToArray();
+				return cameras.FindAll(c => c.isActiveAndEnabled).ToArray();
 			}
 		}
-		public static int allCamerasCount { get { return allCameras.Length; } }
 		public static Camera main
 		{
 			get
@@ -43,9 +37,8 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public static Camera current { get { return null; } }
 
-		public Rect pixelRect
+		Rect pixelRect
 		{
 			get
 			{
@@ -54,10 +47,8 @@ namespace UnityEngine
 				return new Rect(rect.x * w, rect.y * h, rect.width * w, rect.height * h);
 			}
 		}
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
 
-		// width over height of the view unless set by hand (ResetAspect goes back to the view)
+		// width over height of the view unless set by hand
 		public float aspect
 		{
 			get
@@ -68,47 +59,34 @@ namespace UnityEngine
 			}
 			set { fixedAspect = value; }
 		}
-		public void ResetAspect() { fixedAspect = 0f; }
 
-		// half the view's height and width at distance 1 (perspective) or in world units (orthographic)
+		// half the view's width and height at the given distance (perspective) or in world units (orthographic)
 		Vector2 HalfExtents(float distance)
 		{
 			float halfHeight = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * distance;
 			return new Vector2(halfHeight * aspect, halfHeight);
 		}
 
-		public Vector3 WorldToViewportPoint(Vector3 position)
+		// screen point to world: x, y in pixels, z the distance in front of the camera
+		public Vector3 ScreenToWorldPoint(Vector3 position)
 		{
-			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-			Vector2 half = HalfExtents(local.z);
-			return new Vector3(local.x / half.x * 0.5f + 0.5f, local.y / half.y * 0.5f + 0.5f, local.z);
-		}
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
+			Rect r = pixelRect;
 			Vector2 half = HalfExtents(position.z);
-			Vector3 local = new Vector3((position.x - 0.5f) * 2f * half.x, (position.y - 0.5f) * 2f * half.y, position.z);
+			Vector3 local = new Vector3(((position.x - r.x) / r.width - 0.5f) * 2f * half.x, ((position.y - r.y) / r.height - 0.5f) * 2f * half.y, position.z);
 			return transform.position + transform.rotation * local;
 		}
-		public Vector3 ViewportToScreenPoint(Vector3 position)
+		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Rect r = pixelRect;
-			return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
+			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+			Vector2 half = HalfExtents(local.z);
+			return new Vector3(r.x + (local.x / half.x * 0.5f + 0.5f) * r.width, r.y + (local.y / half.y * 0.5f + 0.5f) * r.height, local.z);
 		}
-		public Vector3 ScreenToViewportPoint(Vector3 position)
+		// from the near plane through the screen point (along the view axis when orthographic)
+		public Ray ScreenPointToRay(Vector3 position)
 		{
-			Rect r = pixelRect;
-			return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z);
-		}
-		public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
-
-		public Ray ViewportPointToRay(Vector3 position)
-		{
-			Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+			Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
 			return new Ray(near, orthographic ? transform.forward : near - transform.position);
 		}
-		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
-
-		public void Render() { }
 	}
 }

@@ -4,8 +4,5 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
-
-		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 }

@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine.LayerMask: a bit mask of layers and the layer name table. The engine's
-// built-in layers keep their numbers; the project's own layer names (its settings are not here)
-// get the free numbers from 8 up in the order they are first asked for.
+// Stand-in for UnityEngine.LayerMask's layer name table. The engine's built-in layers keep their
+// numbers; the project's own layer names (its settings are not here) get the free numbers from 8
+// up in the order they are first asked for.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,13 +8,6 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null };
-
-		int mask;
-
-		public int value { get { return mask; } set { mask = value; } }
-
-		public static implicit operator int(LayerMask mask) { return mask.mask; }
-		public static implicit operator LayerMask(int intVal) { LayerMask result = new LayerMask(); result.mask = intVal; return result; }
 
 		public static int NameToLayer(string layerName)
 		{
@@ -25,6 +18,5 @@ namespace UnityEngine
 			names.Add(layerName);
 			return names.Count - 1;
 		}
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] ?? "" : ""; }
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 		Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
 
 		public Shader shader;
-		public int renderQueue = -1;
 		public string[] shaderKeywords = new string[0];
 
 		// a blank placeholder for a material asset that is not here (Resources.Load)
@@ -35,12 +34,15 @@ namespace UnityEngine
 			textures = new Dictionary<string, Texture>(mat.textures);
 			offsets = new Dictionary<string, Vector2>(mat.offsets);
 			scales = new Dictionary<string, Vector2>(mat.scales);
-			renderQueue = mat.renderQueue;
 			shaderKeywords = (string[])mat.shaderKeywords.Clone();
 		}
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+		public Texture mainTexture
+		{
+			get { Texture value; textures.TryGetValue("_MainTex", out value); return value; }
+			set { textures["_MainTex"] = value; }
+		}
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
@@ -51,15 +53,9 @@ namespace UnityEngine
 		}
 
 		public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
-		public float GetFloat(string propertyName) { float value; floats.TryGetValue(propertyName, out value); return value; }
-		public void SetInt(string propertyName, int value) { SetFloat(propertyName, value); }
-		public int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
 		public void SetColor(string propertyName, Color value) { colors[propertyName] = value; }
 		public Color GetColor(string propertyName) { Color value; colors.TryGetValue(propertyName, out value); return value; }
 		public void SetVector(string propertyName, Vector4 value) { vectors[propertyName] = value; }
-		public Vector4 GetVector(string propertyName) { Vector4 value; vectors.TryGetValue(propertyName, out value); return value; }
-		public void SetTexture(string propertyName, Texture value) { textures[propertyName] = value; }
-		public Texture GetTexture(string propertyName) { Texture value; textures.TryGetValue(propertyName, out value); return value; }
 		public void SetTextureOffset(string propertyName, Vector2 offset) { offsets[propertyName] = offset; }
 		public Vector2 GetTextureOffset(string propertyName) { Vector2 value; offsets.TryGetValue(propertyName, out value); return value; }
 		public void SetTextureScale(string propertyName, Vector2 scale) { scales[propertyName] = scale; }

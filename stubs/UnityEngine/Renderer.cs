@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Renderer: holds the materials and render settings; draws nothing.
-// Like the engine, `material`/`materials` hand out this renderer's own copies of the shared materials.
+// Like the engine, `material`/`materials` hand out this renderer's own copies of its materials.
 namespace UnityEngine
 {
 	public class Renderer : Component
@@ -12,17 +12,6 @@ namespace UnityEngine
 		public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
 		public Rendering.ReflectionProbeUsage reflectionProbeUsage = Rendering.ReflectionProbeUsage.BlendProbes;
 
-		public Material sharedMaterial
-		{
-			get { return shared.Length > 0 ? shared[0] : null; }
-			set { shared = new Material[] { value }; instanced = false; }
-		}
-		public Material[] sharedMaterials
-		{
-			get { return (Material[])shared.Clone(); }
-			set { shared = (Material[])value.Clone(); instanced = false; }
-		}
-
 		public Material material
 		{
 			get
@@ -30,7 +19,11 @@ namespace UnityEngine
 				if (shared.Length == 0) shared = new Material[] { new Material((Shader)null) };
 				return materials[0];
 			}
-			set { sharedMaterial = value; instanced = true; }
+			set
+			{
+				shared = new Material[] { value };
+				instanced = true;
+			}
 		}
 		public Material[] materials
 		{
@@ -44,7 +37,11 @@ namespace UnityEngine
 				}
 				return (Material[])shared.Clone();
 			}
-			set { sharedMaterials = value; instanced = true; }
+			set
+			{
+				shared = (Material[])value.Clone();
+				instanced = true;
+			}
 		}
 
 		static Material Instance(Material source)
@@ -54,6 +51,6 @@ namespace UnityEngine
 			return copy;
 		}
 
-		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 }

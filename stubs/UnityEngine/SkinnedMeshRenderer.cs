@@ -3,8 +3,5 @@ namespace UnityEngine
 {
 	public class SkinnedMeshRenderer : Renderer
 	{
-		public Mesh sharedMesh;
-		public Transform[] bones = new Transform[0];
-		public Transform rootBone;
 	}
 }

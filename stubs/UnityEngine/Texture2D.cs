@@ -1,12 +1,9 @@
-// Stand-in for UnityEngine.Texture2D: a texture that knows its size and format. LoadImage reads the
+// Stand-in for UnityEngine.Texture2D: a texture that knows its size. LoadImage reads the
 // size from PNG or JPEG data; no pixels are decoded or drawn.
 namespace UnityEngine
 {
 	public class Texture2D : Texture
 	{
-		public TextureFormat format = TextureFormat.RGBA32;
-		public int mipmapCount = 1;
-
 		// a blank placeholder for an image that is not here (Resources.Load)
 		Texture2D() { }
 
@@ -15,10 +12,7 @@ namespace UnityEngine
 			textureWidth = width;
 			textureHeight = height;
 		}
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height)
-		{
-			this.format = format;
-		}
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 
 		// takes the image's size like the engine does; false (size kept) when the data is no PNG or JPEG
 		public bool LoadImage(byte[] data)
@@ -61,9 +55,5 @@ namespace UnityEngine
 			}
 			return false;
 		}
-
-		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 	}
 }
