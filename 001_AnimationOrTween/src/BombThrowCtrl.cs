@@ -140,9 +140,9 @@ public class BombThrowCtrl : MonoBehaviour
 				Vector3 BodyPos = _bodyTrans.localPosition;
 				BodyPos.y = _startH + 2.0f * Mathf.Sin(Mathf.PI * rate);
 				_bodyTrans.localPosition = BodyPos;
-				Vector3 pos = _startPos + (_endPos - _startPos) * rate;
+				Vector3 throwPos = _startPos + (_endPos - _startPos) * rate;
 
-				cachedTransform.position = pos;
+				cachedTransform.position = throwPos;
 			}
 			else
 			{
@@ -192,7 +192,7 @@ public class BombThrowCtrl : MonoBehaviour
 		Vector3 pos = cachedTransform.position;
 
 		// Foes are the opposite side from the attacker.
-		eCharaType chara_type = (_attacker._type == eCharaType.ALLY) ? eCharaType.ENEMY : eCharaType.ALLY;
+		eCharaType chara_type = (_attacker._type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
 		List<CharaBehavior> array_chara = battle_manager.GetMemberList(chara_type, IsAlive: true);
 
 		if (_bBombReq)

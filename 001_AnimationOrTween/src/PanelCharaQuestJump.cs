@@ -206,8 +206,8 @@ public class PanelCharaQuestJump : MonoBehaviour
 		QuestJumpSelectFilter.SortType ret = QuestJumpSelectFilter.SortType.Rarity_High;
 		if (PlayerPrefs.HasKey(PrefNameSort)) {
 			int val = PlayerPrefs.GetInt(PrefNameSort, 0);
-			// A value at or above Num falls back to Rarity_High. Negative values are not checked.
-			if ( val < (int)QuestJumpSelectFilter.SortType.Num ) {
+			// A value at or above Max falls back to Rarity_High. Negative values are not checked.
+			if ( val < (int)QuestJumpSelectFilter.SortType.Max ) {
 				ret = (QuestJumpSelectFilter.SortType)val;
 			}
 		}
@@ -249,8 +249,8 @@ public class PanelCharaQuestJump : MonoBehaviour
 					for ( int i=1; i < tmpArray.Length; ++i ) {
 						int num;
 						bool success = int.TryParse(tmpArray[i], out num);
-						// Entries that fail to parse or are at or above Num are dropped.
-						if ( success && num < (int)QuestJumpSelectFilter.FilterType.Num ) {
+						// Entries that fail to parse or are at or above Max are dropped.
+						if ( success && num < (int)QuestJumpSelectFilter.FilterType.Max ) {
 							ret.Add((QuestJumpSelectFilter.FilterType)num);
 						}
 					}
@@ -630,7 +630,7 @@ public class PanelCharaQuestJump : MonoBehaviour
 				RewardBoxData reward_data = questDigest.reward_data;
 				// Quests with no reward, a Zel reward or a Max reward count as Arousal, but only
 				// for Chara quests. All other quests count as Item.
-				if ( reward_data == null || reward_data.box == TreasureType.Zel || reward_data.box == TreasureType.Max ) {
+				if ( reward_data == null || reward_data.box == TreasureType.None || reward_data.box == TreasureType.Max ) {
 					if ( questDigest.type == QuestType.Chara ) {
 						// アロウザルになる
 						result = true;

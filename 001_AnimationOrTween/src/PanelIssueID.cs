@@ -36,7 +36,7 @@ public class PanelIssueID : MonoBehaviour
 			SequenceManager.ShowProgressIcon(true);
 			DataManager.accessor.getTransAccount((DP_RESULT res) => {
 				SequenceManager.ShowProgressIcon(false);
-				if (res == DP_RESULT.SUCCESS)
+				if (res == DP_RESULT.OK)
 				{
 					setInfo();
 					_onLoad = false;
@@ -230,7 +230,7 @@ public class PanelIssueID : MonoBehaviour
 			{
 				return;
 			}
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				ShowIssueOK();
 			}
@@ -310,7 +310,7 @@ public class PanelIssueID : MonoBehaviour
 			SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
 			panel.Dismiss( true );
 			panel = null;
-		} ), title == string.Empty ? PanelCommonDialog.TitleType.None : PanelCommonDialog.TitleType.Text, title, msg, true , false );
+		} ), title == string.Empty ? PanelCommonDialog.TitleType.None : PanelCommonDialog.TitleType.TextOnly, title, msg, true , false );
 		panel.SetOKButtonTxt("OK");
 	}
 }

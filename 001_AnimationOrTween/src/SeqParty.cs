@@ -441,14 +441,14 @@ public class SeqParty : MonoBehaviour {
 			_partyManager.IsLockMemberChanged();
 			CreateCommonDialog();
 			_panelCommon.SetCommonDialog(this.gameObject, string.Empty, PanelCommonDialog.TitleType.None,
-										 string.Empty, "ロック情報を更新中です", false);
+										 string.Empty, "ロック情報を更新中です", false, false);
 			SequenceManager.ShowProgressIcon( true );
 			DataManager.accessor.changeCardLockState(
 				delegate( DP_RESULT res ) {
 					SequenceManager.ShowProgressIcon( false );
 					DebugUtils.Assert( this != null, "Lambda中にオブジェクトが無効になった模様" );
 					if( this == null ) return;	// シーンアウトしてたらなんもしない
-					if( res == DP_RESULT.NoError ) {
+					if( res == DP_RESULT.OK ) {
 						// 通信が成功したら次の処理へ
 						if( _lockMsgTime >= 1f ) {
 							FinishLockSave();
@@ -1383,7 +1383,7 @@ public class SeqParty : MonoBehaviour {
 				SequenceManager.ShowProgressIcon( false );
 				DebugUtils.Assert( this != null, "Lambda中にオブジェクトが無効になった模様" );
 				if( this == null ) return;	// シーンアウトしてたらなんもしない
-				if( res == DP_RESULT.NoError ) {
+				if( res == DP_RESULT.OK ) {
 					// ローカルのデータを変更する
 					if( ! _isConquestParty ){
 						DataManager.user.player.UpdatePartyInfo( _partyManager.GetMainMemberArray( partyIdx ),
@@ -1506,7 +1506,7 @@ public class SeqParty : MonoBehaviour {
 
 				_btnMap.isEnabled = true;
 
-				if( res == DP_RESULT.NoError ) {
+				if( res == DP_RESULT.OK ) {
 					//　アイテム使用成功
 
 					// 常設物なら、Max個数を再設定。カード再生
