@@ -17,6 +17,8 @@ public class UIDraggablePanel : NGUIBehaviour
 	public UIScrollBar horizontalScrollBar;
 	public UIScrollBar verticalScrollBar;
 	public OnDragFinished onDragFinished;
+	/// <summary>Set to put the contents back at relativePositionOnReset on the next LateUpdate.</summary>
+	public bool repositionClipping = false;
 	/// <summary>Whether a touch is holding the contents.</summary>
 	public bool mPressed = false;
 
@@ -172,9 +174,15 @@ public class UIDraggablePanel : NGUIBehaviour
 		mScroll += delta * scrollWheelFactor;
 	}
 
-	/// <summary>Turns scrolling into movement, fading it out, and keeps the contents in bounds.</summary>
+	/// <summary>Repositions when asked; turns scrolling into movement, fading it out, and keeps the
+	/// contents in bounds.</summary>
 	void LateUpdate()
 	{
+		if (repositionClipping)
+		{
+			repositionClipping = false;
+			SetDragAmount(relativePositionOnReset.x, relativePositionOnReset.y, true);
+		}
 		if (mScroll == 0f || !mShouldMove) return;
 		float delta = Time.unscaledDeltaTime;
 		MoveRelative(scale * (-mScroll * 500f * delta));
