@@ -41,11 +41,11 @@ public class UIDraggablePanel : NGUIBehaviour
 	}
 
 	/// <summary>The contents' bounds in the panel's local space.</summary>
-	public Bounds bounds { get { return NGUIMath.CalculateRelativeWidgetBounds(transform, transform); } }
+	internal Bounds bounds { get { return NGUIMath.CalculateRelativeWidgetBounds(transform, transform); } }
 
 	void Start()
 	{
-		UpdateScrollbars(true);
+		UpdateScrollbars();
 		if (horizontalScrollBar != null) horizontalScrollBar.onChange += OnScrollBar;
 		if (verticalScrollBar != null) verticalScrollBar.onChange += OnScrollBar;
 	}
@@ -66,7 +66,7 @@ public class UIDraggablePanel : NGUIBehaviour
 		cr.x -= relative.x;
 		cr.y -= relative.y;
 		panel.clipRange = cr;
-		UpdateScrollbars(false);
+		UpdateScrollbars();
 	}
 
 	/// <summary>Stops a spring that is moving the panel.</summary>
@@ -77,7 +77,7 @@ public class UIDraggablePanel : NGUIBehaviour
 	}
 
 	/// <summary>Shows the part of the contents at x, y (0..1 from the top left).</summary>
-	public void SetDragAmount(float x, float y, bool updateScrollbars)
+	internal void SetDragAmount(float x, float y, bool updateScrollbars)
 	{
 		DisableSpring();
 		Bounds b = bounds;
@@ -102,7 +102,7 @@ public class UIDraggablePanel : NGUIBehaviour
 	}
 
 	/// <summary>Sets the scroll bars from where the contents stand in the clip area.</summary>
-	public void UpdateScrollbars(bool recalculateBounds)
+	internal void UpdateScrollbars()
 	{
 		if (horizontalScrollBar == null && verticalScrollBar == null) return;
 		Bounds b = bounds;
@@ -129,7 +129,7 @@ public class UIDraggablePanel : NGUIBehaviour
 	}
 
 	/// <summary>Brings the contents back inside the clip area, at once or with a spring.</summary>
-	public bool RestrictWithinBounds(bool instant)
+	internal bool RestrictWithinBounds(bool instant)
 	{
 		Bounds b = bounds;
 		Vector4 cr = panel.clipRange;
@@ -144,7 +144,7 @@ public class UIDraggablePanel : NGUIBehaviour
 	}
 
 	/// <summary>A touch holds or lets go of the contents; letting go keeps them in bounds.</summary>
-	public void Press(bool pressed)
+	internal void Press(bool pressed)
 	{
 		if (!enabled || !gameObject.activeInHierarchy) return;
 		mPressed = pressed;
@@ -158,7 +158,7 @@ public class UIDraggablePanel : NGUIBehaviour
 	}
 
 	/// <summary>A held touch moved by delta (panel units): the contents follow along their axes.</summary>
-	public void Drag(Vector2 delta)
+	internal void Drag(Vector2 delta)
 	{
 		if (!enabled || !mPressed || !gameObject.activeInHierarchy) return;
 		MoveRelative(Vector3.Scale(new Vector3(delta.x, delta.y, 0f), scale));
@@ -264,7 +264,7 @@ public class SpringPanel : NGUIBehaviour
 			cr.y -= offset.y;
 			mPanel.clipRange = cr;
 		}
-		if (mDrag != null) mDrag.UpdateScrollbars(false);
+		if (mDrag != null) mDrag.UpdateScrollbars();
 		if (finished)
 		{
 			enabled = false;

@@ -55,7 +55,7 @@ public class UIGrid : NGUIBehaviour
 		}
 
 		UIDraggablePanel drag = NGUITools.FindInParents<UIDraggablePanel>(gameObject);
-		if (drag != null) drag.UpdateScrollbars(true);
+		if (drag != null) drag.UpdateScrollbars();
 	}
 }
 
@@ -142,7 +142,7 @@ public class UITable : NGUIBehaviour
 		}
 
 		UIDraggablePanel drag = NGUITools.FindInParents<UIDraggablePanel>(gameObject);
-		if (drag != null) drag.UpdateScrollbars(true);
+		if (drag != null) drag.UpdateScrollbars();
 		if (onReposition != null) onReposition();
 	}
 }

@@ -130,7 +130,7 @@ public abstract class UITweener : NGUIBehaviour
 
 	static float BounceLogic(float val)
 	{
-		if (val < 0.363636f) return 7.5685f * val * val;
+		if (val < 0.363636f) return 7.5625f * val * val;
 		if (val < 0.727272f) { val -= 0.545454f; return 7.5625f * val * val + 0.75f; }
 		if (val < 0.90909f) { val -= 0.818181f; return 7.5625f * val * val + 0.9375f; }
 		val -= 0.9545454f;

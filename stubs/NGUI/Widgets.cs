@@ -31,7 +31,7 @@ public abstract class UIWidget : NGUIBehaviour
 	/// <summary>The widget's size before the transform's scale: one unit square for most widgets.</summary>
 	public virtual Vector2 relativeSize { get { return Vector2.one; } }
 	/// <summary>Offset of the widget's rectangle from its pivot, in relative size units.</summary>
-	public Vector2 pivotOffset
+	internal Vector2 pivotOffset
 	{
 		get
 		{
@@ -203,7 +203,7 @@ public class UIAtlas : MonoBehaviour
 	[System.Serializable]
 	public class Sprite
 	{
-		public string name = "Unity Bug";
+		public string name;
 		public Rect outer = new Rect(0f, 0f, 1f, 1f);
 		public Rect inner = new Rect(0f, 0f, 1f, 1f);
 	}
