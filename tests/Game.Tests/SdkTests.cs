@@ -1,0 +1,23 @@
+using System.IO;
+using Xunit;
+
+public class SdkTests
+{
+	[Fact]
+	public void NativePluginWritesAndReadsAFileBack()
+	{
+		string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+		byte[] data = { 1, 2, 3, 250 };
+		NativePlugin.WriteBinary(path, data);
+		Assert.Equal(data, NativePlugin.ReadBinary(path));
+		File.Delete(path);
+	}
+
+	[Fact]
+	public void ResponseChecksumLeavesOutTheResField()
+	{
+		string hash = NativePlugin.GetHashRace("{\"a\":1}");
+		Assert.True(NativePlugin.CheckHashM(hash, "{\"a\":1,\"res\":-3}"));
+		Assert.False(NativePlugin.CheckHashM(hash, "{\"a\":2,\"res\":-3}"));
+	}
+}
