@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using MiniJSON;
+using UnityEngine;
 using Xunit;
 
 public class FrameworkTests
@@ -31,5 +34,57 @@ public class FrameworkTests
         Assert.Null(Json.Deserialize("{\"res\":0} x"));
         var big = Json.Deserialize("[3000000000,1.5,-2]") as List<object>;
         Assert.Equal(new object[] { 3000000000L, 1.5f, -2 }, big.ToArray());
+    }
+
+    [Fact]
+    public void CardTexturesComeFromTheBundleManagerUntilUnloaded()
+    {
+        var manager = new GameObject("cards").AddComponent<CardResourceManager>();
+        manager.LoadIconTexture("cha_2d_icon_00042");
+        Texture2D icon = manager.GetTexture("cha_2d_icon_00042");
+        Assert.NotNull(icon);
+        Assert.Same(icon, AssetBundleManager.Get().GetObject(typeof(Texture2D), "cha_2d_icon_00042", "Bundle/Card_Icon"));
+
+        manager.UnloadResouces(0, true);
+        Assert.Null(manager.GetTexture("cha_2d_icon_00042"));
+        Assert.Null(AssetBundleManager.Get().GetObject(typeof(Texture2D), "cha_2d_icon_00042"));
+    }
+
+    [Fact]
+    public void MapIconsNotAskedForAgainAreReleased()
+    {
+        var manager = new GameObject("map").AddComponent<MapTextureManager>();
+        manager.CreateIconTextures(new List<int> { 7, MapTextureManager._iconIdCasino }, null);
+        Assert.NotNull(manager.GetIconTexture("cha_2d_icon_00007"));
+        Assert.NotNull(manager.GetIconTexture("QI_casino01"));
+
+        manager.CreateIconTextures(new List<int> { MapTextureManager._iconIdCasino }, new List<string> { "QI_000123" });
+        Assert.Null(manager.GetIconTexture("cha_2d_icon_00007"));
+        Assert.NotNull(manager.GetIconTexture("QI_casino01"));
+        Assert.NotNull(manager.GetIconTexture("QI_000123"));
+    }
+
+    [Fact]
+    public void LineStartPunctuationMovesUpALine()
+    {
+        Assert.Equal("攻撃力が上がる。\n効果", StringExtensions.ReProcessText("攻撃力が上がる\n。効果"));
+        Assert.Equal("あいう", StringExtensions.ReProcessText("あいう"));
+    }
+
+    [Fact]
+    public void MissingSubjugationMasterIsLogged()
+    {
+        TextWriter before = Console.Error;
+        var log = new StringWriter();
+        Console.SetError(log);
+        try
+        {
+            Assert.Null(new ConquestExpenditionData().findStageData(0));
+        }
+        finally
+        {
+            Console.SetError(before);
+        }
+        Assert.Contains("subjugation master == null", log.ToString());
     }
 }

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Where the game keeps its own files on the device.
+/// </summary>
+public static class FileLoader
+{
+	public static string GetDocumentsPath()
+	{
+		return Application.persistentDataPath;
+	}
+}

@@ -1,0 +1,180 @@
+using UnityEngine;
+
+/// <summary>
+/// Where the player is in the tutorial. The step is the server's tutorial value (steps below 21
+/// resume the tutorial from the title); within a step the drama goes on chapter by chapter, and the
+/// chapter counts on through the steps of one drama part. Step and chapter are kept in PlayerPrefs
+/// so that a restart resumes in the same chapter.
+/// </summary>
+public static class TutorialManager
+{
+	public enum TutorialStep
+	{
+		Start = 0,
+		IntroDrama,
+		UserNameEntry,
+		IntroEnd,
+		TutorialQuest_1,
+		TutorialQuest_2,
+		SelectRouteQuest,
+		RouteBattle_1,
+		MainQuest_1_1,
+		MainQuest_1_2,
+		TownEvent_IntroToMainQuest,
+		TownEvent_ChapterInfo,
+		TownEvent_HelperActive,
+		MainQuest_2_1,
+		MainQuest_2_2,
+		RouteBattle_2,
+		PartyEdit,
+		Compose,
+		FortuneTellerComment,
+		QuestEnd,
+		OPEN_INTRODUCTION_Drama,
+		ROUGH_START_TUTORIAL_END,
+		REMAIN_LOOK_SEASONAL_BOSS,
+		Max
+	}
+
+	/// The quest the two tutorial battles are fought in.
+	public static int _tutorialQuestID = 100001;
+
+	/// Set when the tutorial ends; the map shows its closing message once and clears it.
+	public static bool _showTutorialEndMsg = false;
+
+	private const string PrefStep = "TutorialStep";
+	private const string PrefChapter = "TutorialChapter";
+
+	private static bool _active = false;
+
+	// The sequence (scene) and drama part of each step, in step order.
+	private static readonly string[] _seqNames = {
+		"Intro", "Intro", "Intro", "Intro", "Event", "Event", "Map", "Map", "Map", "Map", "Map", "Map",
+		"Map", "Map", "Map", "Map", "Party", "Compose", "Lottery", "Map", "Event", "Map", "Map", "Map" };
+	private static readonly string[] _partNames = {
+		"A", "A", "A", "A", "B", "B", "C", "C", "C", "C", "C", "C",
+		"C", "C", "C", "C", "D", "D", "D", "D", "D", "D", "D", "D" };
+
+	public static void StartTutorial(bool changeSequence)
+	{
+		StartTutorial((TutorialStep)DataManager.user.player.tutorial, changeSequence);
+	}
+
+	/// <summary>
+	/// A step other than the one kept on the device starts at the first chapter of its part;
+	/// the same step resumes in the chapter kept.
+	/// </summary>
+	public static void StartTutorial(TutorialStep step, bool changeSequence)
+	{
+		_active = true;
+		if (step != GetCurrentTutorialStep() || !PlayerPrefs.HasKey(PrefChapter))
+		{
+			SetStep(step);
+		}
+		if (changeSequence)
+		{
+			SequenceManager.ChangeSequence(GetTutorialSeqName(step));
+		}
+	}
+
+	public static void FinishTutorial()
+	{
+		_active = false;
+		_showTutorialEndMsg = true;
+		PlayerPrefs.SetInt(PrefStep, (int)TutorialStep.Max);
+		PlayerPrefs.Save();
+	}
+
+	public static bool IsTutorial()
+	{
+		return _active && GetCurrentTutorialStep() < TutorialStep.Max;
+	}
+
+	/// <summary>
+	/// True while the tutorial runs in a step that a sequence of its own plays.
+	/// </summary>
+	public static bool IsTutorialSequence()
+	{
+		return IsTutorial() && GetTutorialSeqName(GetCurrentTutorialStep()) != null;
+	}
+
+	public static TutorialStep GetCurrentTutorialStep()
+	{
+		return (TutorialStep)PlayerPrefs.GetInt(PrefStep, (int)TutorialStep.Start);
+	}
+
+	public static string GetTutorialSeqName(TutorialStep step)
+	{
+		int index = (int)step;
+		if (index < 0 || index >= _seqNames.Length)
+		{
+			return null;
+		}
+		return _seqNames[index];
+	}
+
+	public static int GetCurrentChapterNo()
+	{
+		return PlayerPrefs.GetInt(PrefChapter, 1);
+	}
+
+	public static string GetCurrentPartName()
+	{
+		int index = (int)GetCurrentTutorialStep();
+		return (index >= 0 && index < _partNames.Length) ? _partNames[index] : null;
+	}
+
+	public static void NextChapter()
+	{
+		PlayerPrefs.SetInt(PrefChapter, GetCurrentChapterNo() + 1);
+		PlayerPrefs.Save();
+	}
+
+	/// <summary>
+	/// With stepUp the next step begins: the server is told, and when it is played in another
+	/// sequence the game changes to it. Without, the step stays as it is.
+	/// </summary>
+	public static void NextTutorialSequence(bool stepUp)
+	{
+		if (!stepUp)
+		{
+			return;
+		}
+		TutorialStep before = GetCurrentTutorialStep();
+		TutorialStep next = before + 1;
+		SetStep(next);
+		DataManager.accessor.proceedTutorial(delegate(DP_RESULT result)
+		{
+		}, (int)next);
+		string seqName = GetTutorialSeqName(next);
+		if (seqName != null && seqName != GetTutorialSeqName(before))
+		{
+			SequenceManager.ChangeSequence(seqName);
+		}
+	}
+
+	/// <summary>
+	/// Forgets the step and chapter kept on the device, as for a new player.
+	/// </summary>
+	public static void InitPlayerPrefs()
+	{
+		_active = false;
+		PlayerPrefs.DeleteKey(PrefStep);
+		PlayerPrefs.DeleteKey(PrefChapter);
+		PlayerPrefs.Save();
+	}
+
+	/// <summary>
+	/// A step in the same drama part keeps counting chapters; a new part starts at chapter 1.
+	/// </summary>
+	private static void SetStep(TutorialStep step)
+	{
+		string partBefore = GetCurrentPartName();
+		PlayerPrefs.SetInt(PrefStep, (int)step);
+		if (!PlayerPrefs.HasKey(PrefChapter) || GetCurrentPartName() != partBefore)
+		{
+			PlayerPrefs.SetInt(PrefChapter, 1);
+		}
+		PlayerPrefs.Save();
+	}
+}
