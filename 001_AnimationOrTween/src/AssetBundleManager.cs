@@ -154,6 +154,17 @@ public class AssetBundleManager
 	}
 
 	/// <summary>
+	/// Releases the asset a load callback was given.
+	/// </summary>
+	public void ReleaseObject(AssetInfo info)
+	{
+		_assets.RemoveAll(delegate(AssetInfo held)
+		{
+			return held == info || (held.assetName == info.assetName && (info.path == null || held.path == info.path));
+		});
+	}
+
+	/// <summary>
 	/// Releases a static asset as well when withStatic is set.
 	/// </summary>
 	public void ReleaseObject(Type type, string path, string name, bool withStatic)

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Where the game keeps its own files on the device.
 /// </summary>
-public static class FileLoader
+public class FileLoader
 {
 	public static string GetDocumentsPath()
 	{
