@@ -377,7 +377,7 @@ public class CardListItem : MonoBehaviour
 	{
 		bool active = false;
 		if (set && _memData != null && _memData._charaParam != null) {
-			CharaSearchPickUpParam pickUp = DataManager.search.getPickUpData(areaId);
+			PickUpArea pickUp = DataManager.search.getPickUpData(areaId);
 			weaponParameter wp = DataManager.weapon.get(_memData._cardInfo.weaponid);
 			if (pickUp != null && !(pickUp.home == -1 && pickUp.jobtype == -1 && pickUp.weapontype == -1)) {
 				active = (pickUp.home == -1 || _memData._charaParam.home == pickUp.home)
