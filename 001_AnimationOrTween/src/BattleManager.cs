@@ -52,10 +52,10 @@ public class BattleManager : MonoBehaviour
 	List<CharaBehavior> _charaList = new List<CharaBehavior>();
 	List<BombThrowCtrl> _bombList = new List<BombThrowCtrl>();
 	List<Transform> _wallList = new List<Transform>();
-	List<CoveringFirePoint> _firePointList = new List<CoveringFirePoint>();
-	List<EchoArea> _echoAreaList = new List<EchoArea>();
-	List<BulletYoYo> _contRemoveBulletList = new List<BulletYoYo>();
-	List<PutMapWeapon> _putMapWeaponList = new List<PutMapWeapon>();
+	List<MonoBehaviour> _firePointList = new List<MonoBehaviour>();
+	List<MonoBehaviour> _echoAreaList = new List<MonoBehaviour>();
+	List<MonoBehaviour> _contRemoveBulletList = new List<MonoBehaviour>();
+	List<MonoBehaviour> _putMapWeaponList = new List<MonoBehaviour>();
 	List<string> _assetBundleLoadEffectList = new List<string>();
 
 	string _resultCharacter;
@@ -534,43 +534,43 @@ public class BattleManager : MonoBehaviour
 		_wallList.Remove(wall);
 	}
 
-	public void addFirePointTransform(CoveringFirePoint point)
+	public void addFirePointTransform(MonoBehaviour point)
 	{
 		_firePointList.Add(point);
 	}
 
-	public void deleteFirePointTransform(CoveringFirePoint point)
+	public void deleteFirePointTransform(MonoBehaviour point)
 	{
 		_firePointList.Remove(point);
 	}
 
-	public void addEchoAreaTransform(EchoArea area)
+	public void addEchoAreaTransform(MonoBehaviour area)
 	{
 		_echoAreaList.Add(area);
 	}
 
-	public void deleteEchoAreaTransform(EchoArea area)
+	public void deleteEchoAreaTransform(MonoBehaviour area)
 	{
 		_echoAreaList.Remove(area);
 	}
 
 	//! ウェーブが変わる時に消す弾
-	public void addContRemoveBullet(BulletYoYo bullet)
+	public void addContRemoveBullet(MonoBehaviour bullet)
 	{
 		_contRemoveBulletList.Add(bullet);
 	}
 
-	public void removeContRemoveBullet(BulletYoYo bullet)
+	public void removeContRemoveBullet(MonoBehaviour bullet)
 	{
 		_contRemoveBulletList.Remove(bullet);
 	}
 
-	public void addPutMapWeapon(PutMapWeapon weapon)
+	public void addPutMapWeapon(MonoBehaviour weapon)
 	{
 		_putMapWeaponList.Add(weapon);
 	}
 
-	public void removePutMapWeapon(PutMapWeapon weapon)
+	public void removePutMapWeapon(MonoBehaviour weapon)
 	{
 		_putMapWeaponList.Remove(weapon);
 	}
