@@ -406,27 +406,21 @@ public class BattleManager : MonoBehaviour
 		return FindNearPosition(chara, type, chara.cachedTransform.position, radius);
 	}
 
-	public List<Pair<CharaBehavior, float>> FindLine(CharaBehavior chara, eCharaType type, float distance, bool bTeam, bool bEnemy)
+	public List<Pair<CharaBehavior, float>> FindLine(CharaBehavior chara, eCharaType type, float distance, bool bCtrl, bool bAi)
 	{
-		return FindLine(chara, type, chara.cachedTransform.position, distance, bTeam, bEnemy);
+		return FindLine(chara, type, chara.cachedTransform.position, distance, bCtrl, bAi);
 	}
 
-	//! pos のライン上で前方 distance 以内のキャラを近い順に。前方は味方なら -x、敵なら +x
-	public List<Pair<CharaBehavior, float>> FindLine(CharaBehavior chara, eCharaType type, Vector3 pos, float distance, bool bTeam, bool bEnemy)
+	//! pos のライン上で前方 distance 以内のキャラを近い順に。前方は bAi(味方の操作)なら -x、bCtrl(敵の操作)なら +x
+	public List<Pair<CharaBehavior, float>> FindLine(CharaBehavior chara, eCharaType type, Vector3 pos, float distance, bool bCtrl, bool bAi)
 	{
 		List<Pair<CharaBehavior, float>> list = new List<Pair<CharaBehavior, float>>();
-		float dir = (chara._type == eCharaType.PLAYER) ? -1.0f : 1.0f;
+		float dir = bAi ? -1.0f : (bCtrl ? 1.0f : ((chara._type == eCharaType.PLAYER) ? -1.0f : 1.0f));
 		int line = GroundManager.GetGroundZ(pos.z);
 		List<CharaBehavior> members = GetMemberList(type, true, true, false, false);
 		for (int i = 0; i < members.Count; i++) {
 			CharaBehavior target = members[i];
 			if (target == chara) {
-				continue;
-			}
-			if (!bTeam && target._type == chara._type) {
-				continue;
-			}
-			if (!bEnemy && target._type != chara._type) {
 				continue;
 			}
 			Vector3 tpos = target.cachedTransform.position;
