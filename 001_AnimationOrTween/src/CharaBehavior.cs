@@ -8,7 +8,7 @@ using BattleConfig;
 
 public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
 {
-    public void Attack(eDamageType damageType, CharaBehavior target, int damage, float pushPower, long attackFlag, Decoy.Bullet bullet, bool bNoSkillShock, int target_num)
+    public void Attack(eDamageType damageType, CharaBehavior target, int damage, float pushPower, long attackFlag, Bullet bullet, bool bNoSkillShock, int target_num)
     {
         if (target == null)
         {
