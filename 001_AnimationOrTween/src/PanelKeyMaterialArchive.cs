@@ -76,7 +76,7 @@ public class PanelKeyMaterialArchive : MonoBehaviour
 				continue;
 			}
 
-			N2DItem	n2dItem		= DataManager.item.find( item_id );
+			ItemDesc	n2dItem		= DataManager.item.find( item_id );
 
 			if( n2dItem == null )
 			{	// アイテムデータ無い

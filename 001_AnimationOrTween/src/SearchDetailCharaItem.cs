@@ -453,7 +453,7 @@ public class SearchDetailCharaItem : MonoBehaviour
 			{
 				cardInfo = _memData._cardInfo;
 			}
-			CharaSearchPickUpParam pickUpData = DataManager.search.getPickUpData(areaId);
+			PickUpArea pickUpData = DataManager.search.getPickUpData(areaId);
 			if (pickUpData != null)
 			{
 				if (_searchListData != null)

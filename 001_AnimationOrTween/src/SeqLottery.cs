@@ -712,7 +712,7 @@ public class SeqLottery : MonoBehaviour {
 
     private void UpdateInfo()
     {
-        DP_Player player = DataManager.user.player;
+        PlayerInfo player = DataManager.user.player;
 
         // カード枚数
         foreach( UILabel label in _cardNumTxt )
@@ -954,7 +954,7 @@ public class SeqLottery : MonoBehaviour {
         RefreshUpperMenu(WEBVIEW_RING);
         ChangeBGToTop();      // 背景を戻す
 
-        DP_Player player = DataManager.user.player;
+        PlayerInfo player = DataManager.user.player;
         // The first ring visit shows a description first. OpenDescRingExchange then loads the
         // token page.
         if ( !player.CheckClientFlag( USER_FLAGS.READ_FORTUNE_RING ) )
