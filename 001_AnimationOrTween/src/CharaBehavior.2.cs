@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 // ユニットの動作に関する処理をまとめたクラス
 // 自機も敵もこのクラスで処理している
@@ -76,6 +77,43 @@ public partial class CharaBehavior : MonoBehaviour ,
         internal CharaBehavior _HomingChara;							//!< _bPosHomingChara が true 時の目標となるキャラ。
         internal Vector3 _endPos;										//!< 移動目標の座標。_bPosHomingChara が true 時は無視される
         internal eMoveAxis _moveAxis;									//!< 移動軸
+        internal float _fMoveParam_time;								//!< 移動時間ないし待機時間
+        internal float _fMovePassTime;									//!< 移動・待機の経過時間
+        internal Vector3 _startPos;										//!< 移動開始の座標
+        internal bool _bSavePos;										//!< 位置を取得済みか
+        internal Vector3 _savePos;										//!< 取得した位置
+        internal Vector3 _HomingOffset;									//!< Homing対象からのずれ
+        internal List<CharaBehavior> _listCharaList;					//!< Homing対象のリスト
+        internal int _nHomingIndex;										//!< 次のHoming対象の番号
+        internal bool _bForceFinish;									//!< Homing対象が尽きて終了するか
+
+        //! 位置を取得する
+        internal void setSavePos(Vector3 pos)
+        {
+            _bSavePos = true;
+            _savePos = pos;
+        }
+
+        //! 移動を時間で指定する
+        internal void setMoveTime(float time)
+        {
+            _bMoveTimeType = true;
+            _fMoveParam_time = time;
+        }
+
+        //! 移動を速度で指定する
+        internal void setMoveSpeed(float speed)
+        {
+            _bMoveTimeType = false;
+            _fMoveParam_speed = speed;
+        }
+
+        //! 待機を時間で指定する
+        internal void setWaitTime(float time)
+        {
+            _bWaitTimeType = true;
+            _fMoveParam_time = time;
+        }
 
         //! パラメータを初期化する
         internal void initialize()
@@ -95,6 +133,12 @@ public partial class CharaBehavior : MonoBehaviour ,
             // Unlike every other flag here, this resets to true, so a fresh command keeps that
             // setting unless cleared explicitly.
             _bMoveDirFix = true;
+            _fMoveParam_time = 0;
+            _fMovePassTime = 0;
+            _bSavePos = false;
+            _listCharaList = null;
+            _nHomingIndex = 0;
+            _bForceFinish = false;
         }
     }
 
