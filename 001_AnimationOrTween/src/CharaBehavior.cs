@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Ability;
-using AttackFlag;
 using UnityEngine;
-using ConditionArg;
-using BattleConfig;
 
 public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
 {

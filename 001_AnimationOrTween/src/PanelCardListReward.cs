@@ -1,4 +1,3 @@
-using UIExtensionMethod;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SerializableUtil;
 
 /// <summary>
 /// Lists the weapon recipes whose key material the player holds, sorted and filtered by the choice

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SerializableUtil;
 
 /// <summary>
 /// Popup for choosing the ordinary materials of one recipe slot; counts are kept per list item and

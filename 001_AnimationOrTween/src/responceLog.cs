@@ -1,6 +1,5 @@
 using UnityEngine;
 using MiniJSON;
-using Util;
 
 #region CLASS responceLog
 
