@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MemShuffle;
 
 public partial class bhSkillUtil
 {
