@@ -120,7 +120,7 @@ public partial class SeqMap : MonoBehaviour
                 this._commonDialog.Dismiss(true);
                 this._commonDialog = (PanelCommonDialog) null;
                 DataManager.record.ClearProgress();
-              }), PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。");
+              }), PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
           }
@@ -153,7 +153,7 @@ public partial class SeqMap : MonoBehaviour
                 this._commonDialog = (PanelCommonDialog) null;
                 DataManager.record.ClearProgress();
                 this.DismissCommonDialog("SE_TOUCH");
-              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。");
+              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
             else if (DataManager.record.postType == PostType.NotPost)
@@ -172,7 +172,7 @@ public partial class SeqMap : MonoBehaviour
                 this._commonDialog = (PanelCommonDialog) null;
                 DataManager.record.ClearProgress();
                 this.DismissCommonDialog("SE_TOUCH");
-              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。");
+              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
           }
@@ -206,7 +206,7 @@ public partial class SeqMap : MonoBehaviour
                   this._commonDialog.Dismiss(true);
                   this._commonDialog = (PanelCommonDialog) null;
                   DataManager.record.ClearProgress();
-                }), PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。");
+                }), PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。", true, false);
                 this._commonDialog.SetOKButtonTxt("OK");
               }
             }
@@ -239,7 +239,7 @@ public partial class SeqMap : MonoBehaviour
                   this._commonDialog = (PanelCommonDialog) null;
                   DataManager.record.ClearProgress();
                   this.DismissCommonDialog("SE_TOUCH");
-                }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。");
+                }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。", true, false);
                 this._commonDialog.SetOKButtonTxt("OK");
               }
               else if (DataManager.record.postType == PostType.NotPost)
@@ -258,7 +258,7 @@ public partial class SeqMap : MonoBehaviour
                   this._commonDialog = (PanelCommonDialog) null;
                   DataManager.record.ClearProgress();
                   this.DismissCommonDialog("SE_TOUCH");
-                }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。");
+                }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。", true, false);
                 this._commonDialog.SetOKButtonTxt("OK");
               }
             }
@@ -287,7 +287,7 @@ public partial class SeqMap : MonoBehaviour
                 this._commonDialog.Dismiss(true);
                 this._commonDialog = (PanelCommonDialog) null;
                 DataManager.record.ClearProgress();
-              }), PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。");
+              }), PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
           }
@@ -318,7 +318,7 @@ public partial class SeqMap : MonoBehaviour
                 this._commonDialog = (PanelCommonDialog) null;
                 DataManager.record.ClearProgress();
                 this.DismissCommonDialog("SE_TOUCH");
-              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。");
+              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
             else if (DataManager.record.postType == PostType.NotPost)
@@ -337,7 +337,7 @@ public partial class SeqMap : MonoBehaviour
                 this._commonDialog = (PanelCommonDialog) null;
                 DataManager.record.ClearProgress();
                 this.DismissCommonDialog("SE_TOUCH");
-              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。");
+              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
           }
@@ -421,7 +421,7 @@ public partial class SeqMap : MonoBehaviour
                   this._commonDialog.Dismiss(true);
                   this._commonDialog = (PanelCommonDialog) null;
                   DataManager.record.ClearProgress();
-                }), PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。");
+                }), PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。", true, false);
                 this._commonDialog.SetOKButtonTxt("OK");
               }
             }
@@ -470,7 +470,7 @@ public partial class SeqMap : MonoBehaviour
                   this._commonDialog = (PanelCommonDialog) null;
                   DataManager.record.ClearProgress();
                   this.DismissCommonDialog("SE_TOUCH");
-                }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。");
+                }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。", true, false);
                 this._commonDialog.SetOKButtonTxt("OK");
               }
               else if (DataManager.record.postType == PostType.NotPost)
@@ -489,7 +489,7 @@ public partial class SeqMap : MonoBehaviour
                   this._commonDialog = (PanelCommonDialog) null;
                   DataManager.record.ClearProgress();
                   this.DismissCommonDialog("SE_TOUCH");
-                }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。");
+                }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。", true, false);
                 this._commonDialog.SetOKButtonTxt("OK");
               }
             }
@@ -534,7 +534,7 @@ public partial class SeqMap : MonoBehaviour
                 this._commonDialog.Dismiss(true);
                 this._commonDialog = (PanelCommonDialog) null;
                 DataManager.record.ClearProgress();
-              }), PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。");
+              }), PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
           }
@@ -565,7 +565,7 @@ public partial class SeqMap : MonoBehaviour
                 this._commonDialog = (PanelCommonDialog) null;
                 DataManager.record.ClearProgress();
                 this.DismissCommonDialog("SE_TOUCH");
-              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。");
+              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
             else if (DataManager.record.postType == PostType.NotPost)
@@ -584,7 +584,7 @@ public partial class SeqMap : MonoBehaviour
                 this._commonDialog = (PanelCommonDialog) null;
                 DataManager.record.ClearProgress();
                 this.DismissCommonDialog("SE_TOUCH");
-              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。");
+              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
           }
