@@ -625,7 +625,7 @@ public partial class DataAccessor : MonoBehaviour
 		{
 			Thread subThread = null;
 			Dictionary<string, object> json = data as Dictionary<string, object>;
-			DP_RESULT result = DataAccessor.getAPIResult( json );
+			DP_RESULT result = getAPIResult( json );
 			if( result == DP_RESULT.OK )
 			{
 				// Either casino section is enough. The error is set only when both "casino_race"
@@ -672,7 +672,7 @@ public partial class DataAccessor : MonoBehaviour
 
 		StartCoroutine(( _provider.callAPI( to, ( data ) => {
 			Dictionary<string, object> json = data as Dictionary<string, object>;
-			DP_RESULT result = DataAccessor.getAPIResult( json );
+			DP_RESULT result = getAPIResult( json );
 			dispatchServerData( json );
 			resultCallBack( result );
 		},null, ErrorRetry.Infinite, null )));
@@ -688,7 +688,7 @@ public partial class DataAccessor : MonoBehaviour
 
 		StartCoroutine(( _provider.callAPI( to, ( data ) => {
 			Dictionary<string, object> json = data as Dictionary<string, object>;
-			DP_RESULT result = DataAccessor.getAPIResult( json );
+			DP_RESULT result = getAPIResult( json );
 			dispatchServerData( json );
 			// Only the race calls skip a null callback. Every other call here invokes it
 			// unconditionally.
@@ -707,7 +707,7 @@ public partial class DataAccessor : MonoBehaviour
 
 		StartCoroutine(( _provider.callAPI( to, ( data ) => {
 			Dictionary<string, object> json = data as Dictionary<string, object>;
-			DP_RESULT result = DataAccessor.getAPIResult( json );
+			DP_RESULT result = getAPIResult( json );
 			dispatchServerData( json );
 			if( resultCallBack != null ){ resultCallBack( result, json ); }
 		},form, ErrorRetry.Infinite, null )));
@@ -722,7 +722,7 @@ public partial class DataAccessor : MonoBehaviour
 
 		StartCoroutine(( _provider.callAPI( to, ( data ) => {
 			Dictionary<string, object> json = data as Dictionary<string, object>;
-			DP_RESULT result = DataAccessor.getAPIResult( json );
+			DP_RESULT result = getAPIResult( json );
 			dispatchServerData( json );
 			if( resultCallBack != null ){ resultCallBack( result, json ); }
 		},null, ErrorRetry.Infinite, null )));
@@ -736,7 +736,7 @@ public partial class DataAccessor : MonoBehaviour
 
 		StartCoroutine(( _provider.callAPI( to, ( data ) => {
 			Dictionary<string, object> json = data as Dictionary<string, object>;
-			DP_RESULT result = DataAccessor.getAPIResult( json );
+			DP_RESULT result = getAPIResult( json );
 			dispatchServerData( json );
 			// The high-and-low data is overwritten only when "entry" is present, so a failed call
 			// keeps the previous state.
@@ -756,7 +756,7 @@ public partial class DataAccessor : MonoBehaviour
 
 		StartCoroutine(( _provider.callAPI( to, ( data ) => {
 			Dictionary<string, object> json = data as Dictionary<string, object>;
-			DP_RESULT result = DataAccessor.getAPIResult( json );
+			DP_RESULT result = getAPIResult( json );
 			dispatchServerData( json );
 			// Same rule as entry, keyed on "game_result".
 			if( json.ContainsKey("game_result") )
@@ -775,7 +775,7 @@ public partial class DataAccessor : MonoBehaviour
 
 		StartCoroutine(( _provider.callAPI( to, ( data ) => {
 			Dictionary<string, object> json = data as Dictionary<string, object>;
-			DP_RESULT result = DataAccessor.getAPIResult( json );
+			DP_RESULT result = getAPIResult( json );
 			dispatchServerData( json );
 			// The data is cleared whatever the result, so a failed end call still drops the local
 			// game state.
@@ -792,7 +792,7 @@ public partial class DataAccessor : MonoBehaviour
 
 		StartCoroutine(( _provider.callAPI( to, ( data ) => {
 			Dictionary<string, object> json = data as Dictionary<string, object>;
-			DP_RESULT result = DataAccessor.getAPIResult( json );
+			DP_RESULT result = getAPIResult( json );
 			dispatchServerData( json );
 			// casino_data is refreshed only when a lot result came back.
 			if( json.ContainsKey("lot_data") )
