@@ -263,7 +263,7 @@ public class PanelBlacksmith : MonoBehaviour
                         _commonDialog = null;
                     }
                 }
-            }, PanelCommonDialog.TitleType.CommonBase, title, message, true);
+            }, PanelCommonDialog.TitleType.CommonBase, title, message, true, false);
             _commonDialog.SetOKButtonTxt("OK");
 
             // Marked as seen as soon as it is shown, even if the dialog is never confirmed.

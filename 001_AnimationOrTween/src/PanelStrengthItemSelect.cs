@@ -355,7 +355,7 @@ public class PanelStrengthItemSelect : MonoBehaviour {
 				// then opens it again.
 				ReturnToSelect();
 			}
-		}, PanelCommonDialog.TitleType.None, "", msg);
+		}, PanelCommonDialog.TitleType.None, "", msg, true, true);
 
 		string okTxt = "使う";
 		ItemCode itemCode = _selectedItem.GetItemCode();

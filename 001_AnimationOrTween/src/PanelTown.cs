@@ -676,7 +676,7 @@ public class PanelTown : MonoBehaviour
 	                                        PanelCommonDialog.TitleType.None,
 	                                        string.Empty,
 	                                        "あなたの発見した魔神クエストが終了しています",
-	                                        true);
+	                                        true, false);
 	                                    _commonDialog.SetOKButtonTxt("履歴を確認");
 	                                    break;
 	                                }
@@ -967,7 +967,7 @@ public class PanelTown : MonoBehaviour
 			PanelCommonDialog.TitleType.None,
 			string.Empty,
 			DataManager.gameinfo.raid.isBefore ? "魔神討伐イベント開催まで\nしばらくお待ちください" : "魔神討伐イベントは終了しました",
-			true);
+			true, false);
         _commonDialog.SetOKButtonTxt("OK");
 	}
 
@@ -988,7 +988,7 @@ public class PanelTown : MonoBehaviour
             PanelCommonDialog.TitleType.None,
             string.Empty,
             "現在カジノは準備中です\n次回の開催をお待ちください",
-            true);
+            true, false);
         _commonDialog.SetOKButtonTxt("OK");
     }
 
@@ -1014,7 +1014,7 @@ public class PanelTown : MonoBehaviour
             PanelCommonDialog.TitleType.None,
             string.Empty,
             noLimitText,
-            true);
+            true, false);
         _commonDialog.SetOKButtonTxt("OK");
     }
 
@@ -1048,7 +1048,7 @@ public class PanelTown : MonoBehaviour
                 PanelCommonDialog.TitleType.None,
                 string.Empty,
                 "現在カジノは準備中です\n次回の開催をお待ちください",
-                true);
+                true, false);
         _commonDialog.SetOKButtonTxt("OK");
     }
 
@@ -1203,7 +1203,7 @@ public class PanelTown : MonoBehaviour
                     PanelCommonDialog.TitleType.CommonBase,
                         "発見撃破報酬",
                         DataManager.raid.record.defeatBonus,
-                        true);
+                        true, false);
                     _commonDialog.SetOKButtonTxt("OK");
                     return;
                 }
@@ -2700,7 +2700,7 @@ public class PanelTown : MonoBehaviour
                 PanelCommonDialog.TitleType.CommonBase,
                 "Tips：全ての敵拠点を撃破せよ！",
                 "討伐戦では、マップに複数の敵軍が出てきます。\n敵拠点をタップし、討伐隊を出撃させましょう！",
-                true);
+                true, false);
             _commonDialog.SetOKButtonTxt("OK");
             PlayerPrefs.SetInt("ConquestMapFirstIn", 3);
         }
@@ -2739,7 +2739,7 @@ public class PanelTown : MonoBehaviour
                         PanelCommonDialog.TitleType.CommonBase,
                         title,
                         message,
-                        true);
+                        true, false);
                     _commonDialog.SetOKButtonTxt("OK");
                 }
             }
@@ -2908,7 +2908,7 @@ public class PanelTown : MonoBehaviour
                             PanelCommonDialog.TitleType.None,
                             string.Empty,
                             message,
-                            true);
+                            true, false);
                     _commonDialog.SetOKButtonTxt("OK");
 				}
 				else
@@ -3321,7 +3321,7 @@ public class PanelTown : MonoBehaviour
                             PanelCommonDialog.TitleType.None,
                             string.Empty,
                             "フレンドに救援依頼を出しました！",
-                            true);
+                            true, false);
                         _commonDialog.SetOKButtonTxt("OK");
                     }
                     else
@@ -4291,7 +4291,7 @@ public class PanelTown : MonoBehaviour
                 PanelCommonDialog.TitleType.None,
                 string.Empty,
                 message,
-                true);
+                true, false);
             _commonDialog.SetOKButtonTxt("OK");
         }
         else
@@ -4320,7 +4320,7 @@ public class PanelTown : MonoBehaviour
                 PanelCommonDialog.TitleType.None,
                 string.Empty,
                 message,
-                true);
+                true, false);
                 _commonDialog.SetOKButtonTxt("OK");
             }
             else
@@ -4373,7 +4373,7 @@ public class PanelTown : MonoBehaviour
                                     PanelCommonDialog.TitleType.CommonBase,
                                     title,
                                     message,
-                                    true);
+                                    true, false);
                                 _commonDialog.SetOKButtonTxt("OK");
                             }
                         }
@@ -4998,7 +4998,7 @@ public class PanelTown : MonoBehaviour
                 PanelCommonDialog.TitleType.None,
                 string.Empty,
                 "深淵の渦は消えてしまったようだ…",
-                true);
+                true, false);
             _commonDialog.SetOKButtonTxt("OK");
 
             return;
@@ -6065,7 +6065,7 @@ public class PanelTown : MonoBehaviour
                             PanelCommonDialog.TitleType.CommonBase,
                             "ＢＲＡＶＥＬＹ　ＴＩＭＥ発動！",
                             message1,
-                            true);
+                            true, false);
                         _commonDialog.SetOKButtonTxt("OK");
                     }
                     else
@@ -6096,7 +6096,7 @@ public class PanelTown : MonoBehaviour
                                 PanelCommonDialog.TitleType.None,
                                 string.Empty,
                                 "討伐戦イベントの参加条件を満たしていません。\n指定のクエストをクリアして\n討伐戦の参加条件を満たしてください。",
-                                true);
+                                true, false);
                             _commonDialog.SetOKButtonTxt("OK");
                         }
                         else if (res == DP_RESULT.ERR_SUBJUGATION_EVENT_FINISHED)
@@ -6118,7 +6118,7 @@ public class PanelTown : MonoBehaviour
                                 PanelCommonDialog.TitleType.None,
                                 string.Empty,
                                 "ブレイブが回復して、必要消費数が変わったため\nもう一度選択してください。",
-                                true);
+                                true, false);
                             _commonDialog.SetOKButtonTxt("OK");
                         }
                     }
@@ -6343,7 +6343,7 @@ public class PanelTown : MonoBehaviour
             PanelCommonDialog.TitleType.None,
             string.Empty,
             "深淵の渦は消えてしまったようだ…",
-            true);
+            true, false);
         _commonDialog.SetOKButtonTxt("OK");
     }
 }
