@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Ability;
-using AttackFlag;
 using UnityEngine;
-using ConditionArg;
-using BattleConfig;
 
 public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
 {
-    public void Attack(eDamageType damageType, CharaBehavior target, int damage, float pushPower, long attackFlag, Decoy.Bullet bullet, bool bNoSkillShock, int target_num)
+    public void Attack(eDamageType damageType, CharaBehavior target, int damage, float pushPower, long attackFlag, Bullet bullet, bool bNoSkillShock, int target_num)
     {
         if (target == null)
         {
