@@ -38,8 +38,9 @@ public class BattleTests : IDisposable
 		GameObject panel = new GameObject("effect", typeof(Animation));
 		PanelRaidBossEffect effect = panel.AddComponent<PanelRaidBossEffect>();
 		effect._anim = panel.GetComponent<Animation>();
-		effect._anim.AddClip(new AnimationClip { name = "start", length = 1f, wrapMode = WrapMode.Once }, "start");
-		effect._anim.clip = effect._anim.GetClip("start");
+		effect._anim.clip = effect._anim.GetClip(effect._anim["start"] != null ? "start" : null);
+		effect._anim.clip.length = 1f;
+		effect._anim.clip.wrapMode = WrapMode.Once;
 		effect.Initialize(1, 10, target, "EndRaidEffect");
 
 		EngineLoop.Run(3);
