@@ -191,6 +191,11 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type)
 		{
+			return FindComponent(type) ?? AddToPlaceholder(type);
+		}
+
+		Component FindComponent(Type type)
+		{
 			foreach (Component component in components)
 			{
 				if (type.IsInstanceOfType(component) && !component.isDestroyed)
@@ -198,6 +203,12 @@ namespace UnityEngine
 					return component;
 				}
 			}
+			return null;
+		}
+
+		// A placeholder prefab (or a copy of one) has whatever component is asked of it.
+		Component AddToPlaceholder(Type type)
+		{
 			if (isPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
 			{
 				return AddComponent(type, SceneData.MaxDepth);
@@ -246,23 +257,12 @@ namespace UnityEngine
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
-			if (includeInactive || activeInHierarchy)
+			Component[] found = GetComponentsInChildren(type, includeInactive);
+			if (found.Length > 0)
 			{
-				Component own = GetComponent(type);
-				if (own != null)
-				{
-					return own;
-				}
+				return found[0];
 			}
-			foreach (Transform child in ownTransform)
-			{
-				Component found = child.gameObject.GetComponentInChildren(type, includeInactive);
-				if (found != null)
-				{
-					return found;
-				}
-			}
-			return null;
+			return includeInactive || activeInHierarchy ? AddToPlaceholder(type) : null;
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -319,14 +319,14 @@ namespace UnityEngine
 			{
 				if (t.gameObject.activeInHierarchy)
 				{
-					Component found = t.gameObject.GetComponent(type);
+					Component found = t.gameObject.FindComponent(type);
 					if (found != null)
 					{
 						return found;
 					}
 				}
 			}
-			return null;
+			return activeInHierarchy ? AddToPlaceholder(type) : null;
 		}
 
 		public T[] GetComponentsInParent<T>()
