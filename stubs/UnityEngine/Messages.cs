@@ -13,6 +13,8 @@ namespace UnityEngine
 
 		static readonly Dictionary<(Type, string), MethodInfo[]> cache = new Dictionary<(Type, string), MethodInfo[]>();
 
+		static readonly Dictionary<(Type, string), MethodInfo> messageCache = new Dictionary<(Type, string), MethodInfo>();
+
 		static MethodInfo[] Methods(Type type, string name)
 		{
 			MethodInfo[] methods;
@@ -91,14 +93,20 @@ namespace UnityEngine
 			}
 		}
 
-		// A message of the frame loop (Awake, Start, Update ...); Start may be a coroutine.
+		// A message of the frame loop (Awake, Start, Update ..., taking nothing); Start may be a coroutine.
 		internal static void Send(MonoBehaviour behaviour, string name)
 		{
-			if (Methods(behaviour.GetType(), name).Length == 0)
+			MethodInfo method;
+			if (!messageCache.TryGetValue((behaviour.GetType(), name), out method))
+			{
+				method = Array.Find(Methods(behaviour.GetType(), name), m => m.GetParameters().Length == 0);
+				messageCache[(behaviour.GetType(), name)] = method;
+			}
+			if (method == null)
 			{
 				return;
 			}
-			IEnumerator routine = Call(behaviour, name) as IEnumerator;
+			IEnumerator routine = Invoke(behaviour, method, null) as IEnumerator;
 			if (routine != null && behaviour.gameObject.activeInHierarchy && !behaviour.isDestroyed)
 			{
 				Coroutine.Start(behaviour, routine, null);
