@@ -14,6 +14,8 @@ namespace UnityEngine
 
 		public Shader shader;
 		public string[] shaderKeywords = new string[0];
+		// the renderer this material was copied for by Renderer.material(s)
+		internal Renderer instanceOwner;
 
 		// a blank placeholder for a material asset that is not here (Resources.Load)
 		Material() { }

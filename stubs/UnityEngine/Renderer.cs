@@ -5,7 +5,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material[] shared = new Material[0];
-		bool instanced;
 		public bool enabled = true;
 		public bool receiveShadows = true;
 		public bool useLightProbes = true;
@@ -19,35 +18,25 @@ namespace UnityEngine
 				if (shared.Length == 0) shared = new Material[] { new Material((Shader)null) };
 				return materials[0];
 			}
-			set
-			{
-				shared = new Material[] { value };
-				instanced = true;
-			}
+			set { shared = new Material[] { value }; }
 		}
+		// a material made for another renderer (this one's original, when it was copied) is copied again
 		public Material[] materials
 		{
 			get
 			{
-				if (!instanced)
-				{
-					for (int i = 0; i < shared.Length; i++)
-						if (shared[i] != null) shared[i] = Instance(shared[i]);
-					instanced = true;
-				}
+				for (int i = 0; i < shared.Length; i++)
+					if (shared[i] != null && shared[i].instanceOwner != this) shared[i] = Instance(shared[i]);
 				return (Material[])shared.Clone();
 			}
-			set
-			{
-				shared = (Material[])value.Clone();
-				instanced = true;
-			}
+			set { shared = (Material[])value.Clone(); }
 		}
 
-		static Material Instance(Material source)
+		Material Instance(Material source)
 		{
 			Material copy = new Material(source);
 			copy.name = source.name + " (Instance)";
+			copy.instanceOwner = this;
 			return copy;
 		}
 
