@@ -52,10 +52,10 @@ public class BattleManager : MonoBehaviour
 	List<CharaBehavior> _charaList = new List<CharaBehavior>();
 	List<BombThrowCtrl> _bombList = new List<BombThrowCtrl>();
 	List<Transform> _wallList = new List<Transform>();
-	List<CoveringFirePoint> _firePointList = new List<CoveringFirePoint>();
-	List<EchoArea> _echoAreaList = new List<EchoArea>();
-	List<BulletYoYo> _contRemoveBulletList = new List<BulletYoYo>();
-	List<PutMapWeapon> _putMapWeaponList = new List<PutMapWeapon>();
+	List<MonoBehaviour> _firePointList = new List<MonoBehaviour>();
+	List<MonoBehaviour> _echoAreaList = new List<MonoBehaviour>();
+	List<MonoBehaviour> _contRemoveBulletList = new List<MonoBehaviour>();
+	List<MonoBehaviour> _putMapWeaponList = new List<MonoBehaviour>();
 	List<string> _assetBundleLoadEffectList = new List<string>();
 
 	string _resultCharacter;
@@ -406,27 +406,21 @@ public class BattleManager : MonoBehaviour
 		return FindNearPosition(chara, type, chara.cachedTransform.position, radius);
 	}
 
-	public List<Pair<CharaBehavior, float>> FindLine(CharaBehavior chara, eCharaType type, float distance, bool bTeam, bool bEnemy)
+	public List<Pair<CharaBehavior, float>> FindLine(CharaBehavior chara, eCharaType type, float distance, bool bCtrl, bool bAi)
 	{
-		return FindLine(chara, type, chara.cachedTransform.position, distance, bTeam, bEnemy);
+		return FindLine(chara, type, chara.cachedTransform.position, distance, bCtrl, bAi);
 	}
 
-	//! pos のライン上で前方 distance 以内のキャラを近い順に。前方は味方なら -x、敵なら +x
-	public List<Pair<CharaBehavior, float>> FindLine(CharaBehavior chara, eCharaType type, Vector3 pos, float distance, bool bTeam, bool bEnemy)
+	//! pos のライン上で前方 distance 以内のキャラを近い順に。前方は bAi(味方の操作)なら -x、bCtrl(敵の操作)なら +x
+	public List<Pair<CharaBehavior, float>> FindLine(CharaBehavior chara, eCharaType type, Vector3 pos, float distance, bool bCtrl, bool bAi)
 	{
 		List<Pair<CharaBehavior, float>> list = new List<Pair<CharaBehavior, float>>();
-		float dir = (chara._type == eCharaType.PLAYER) ? -1.0f : 1.0f;
+		float dir = bAi ? -1.0f : (bCtrl ? 1.0f : ((chara._type == eCharaType.PLAYER) ? -1.0f : 1.0f));
 		int line = GroundManager.GetGroundZ(pos.z);
 		List<CharaBehavior> members = GetMemberList(type, true, true, false, false);
 		for (int i = 0; i < members.Count; i++) {
 			CharaBehavior target = members[i];
 			if (target == chara) {
-				continue;
-			}
-			if (!bTeam && target._type == chara._type) {
-				continue;
-			}
-			if (!bEnemy && target._type != chara._type) {
 				continue;
 			}
 			Vector3 tpos = target.cachedTransform.position;
@@ -534,43 +528,43 @@ public class BattleManager : MonoBehaviour
 		_wallList.Remove(wall);
 	}
 
-	public void addFirePointTransform(CoveringFirePoint point)
+	public void addFirePointTransform(MonoBehaviour point)
 	{
 		_firePointList.Add(point);
 	}
 
-	public void deleteFirePointTransform(CoveringFirePoint point)
+	public void deleteFirePointTransform(MonoBehaviour point)
 	{
 		_firePointList.Remove(point);
 	}
 
-	public void addEchoAreaTransform(EchoArea area)
+	public void addEchoAreaTransform(MonoBehaviour area)
 	{
 		_echoAreaList.Add(area);
 	}
 
-	public void deleteEchoAreaTransform(EchoArea area)
+	public void deleteEchoAreaTransform(MonoBehaviour area)
 	{
 		_echoAreaList.Remove(area);
 	}
 
 	//! ウェーブが変わる時に消す弾
-	public void addContRemoveBullet(BulletYoYo bullet)
+	public void addContRemoveBullet(MonoBehaviour bullet)
 	{
 		_contRemoveBulletList.Add(bullet);
 	}
 
-	public void removeContRemoveBullet(BulletYoYo bullet)
+	public void removeContRemoveBullet(MonoBehaviour bullet)
 	{
 		_contRemoveBulletList.Remove(bullet);
 	}
 
-	public void addPutMapWeapon(PutMapWeapon weapon)
+	public void addPutMapWeapon(MonoBehaviour weapon)
 	{
 		_putMapWeaponList.Add(weapon);
 	}
 
-	public void removePutMapWeapon(PutMapWeapon weapon)
+	public void removePutMapWeapon(MonoBehaviour weapon)
 	{
 		_putMapWeaponList.Remove(weapon);
 	}
