@@ -4,5 +4,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider;
+		public Vector3 point;
 	}
 }
