@@ -20,10 +20,21 @@ namespace UnityEngine
 				if (name == null) return null;
 				AnimationClip blank = new AnimationClip();
 				blank.name = name;
-				AnimationState added = new AnimationState(this, blank, name);
-				states.Add(added);
-				return added;
+				return AddState(blank, name);
 			}
+		}
+
+		AnimationState AddState(AnimationClip newClip, string name)
+		{
+			AnimationState state = new AnimationState(this, newClip, name);
+			states.Add(state);
+			return state;
+		}
+
+		public void AddClip(AnimationClip newClip, string newName)
+		{
+			states.RemoveAll(s => s.name == newName);
+			AddState(newClip, newName);
 		}
 
 		public AnimationClip GetClip(string name)
