@@ -72,6 +72,12 @@ public class FrameworkTests
     }
 
     [Fact]
+    public void NamesGoToTheServerFullWidth()
+    {
+        Assert.Equal("ガイド　Ａ１パ", "ｶﾞｲﾄﾞ A1ﾊﾟ".ToZenkaku());
+    }
+
+    [Fact]
     public void MissingSubjugationMasterIsLogged()
     {
         TextWriter before = Console.Error;
