@@ -63,7 +63,7 @@ public class FriendInfoPlate : MonoBehaviour
 		_friendRank.text = info.lv.ToString();
 		
 		// 最終プレイ日時.
-		_lastPlayTime.text = DataManager.getDiffTime(info.lasttime);
+		_lastPlayTime.text = DataManager.getDiffTime(info.lasttime, false);
 
 		//FriendInfoIconを動的に作る.
 		if(_friendInfoIcon == null)

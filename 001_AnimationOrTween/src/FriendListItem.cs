@@ -244,7 +244,7 @@ public class FriendListItem : MonoBehaviour
 		if(_myInfo != null)
 		{
 			// 最終プレイ日時.
-			_lastPlayTime.text = DataManager.getDiffTime(_myInfo.lasttime);
+			_lastPlayTime.text = DataManager.getDiffTime(_myInfo.lasttime, false);
 		}
 	}
 
@@ -367,7 +367,7 @@ public class FriendListItem : MonoBehaviour
 			{
 				_movieButton.SetActive(true);
 				_nullMovieLastUpdate.SetActive(true);
-				_movieLastUpdate.text = DataManager.getDiffTime(info.lobi_last_update);
+				_movieLastUpdate.text = DataManager.getDiffTime(info.lobi_last_update, false);
 			}
 			else
 			{

@@ -579,7 +579,7 @@ public class PanelCharacter :  PanelScenarioBase
 	{
 		// Card textures in this resource group are dropped before new icons are assigned to the
 		// recycled row.
-		_texManager.UnloadResouces( (int)CardResourceId.Clear50 );
+		_texManager.UnloadResouces( (int)CardResourceId.Clear50, false );
 
 		int tgtInstIdx;
 		int charaIdx;

@@ -27,7 +27,7 @@ public class PanelGetCardList : MonoBehaviour
 	{
 		_parentObj = parentObj;
 		// Resources held by the manager are released before a new list loads.
-		_resourceManager.UnloadResouces();
+		_resourceManager.UnloadResouces(0, false);
 		List< PartyManager.MemberData > memberList = new List<PartyManager.MemberData>(getList.Count);
 		foreach (var card in getList)
 		{

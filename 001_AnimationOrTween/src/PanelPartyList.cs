@@ -67,7 +67,7 @@ public class PanelPartyList : MonoBehaviour {
 	public void CreatePartyList( int partyIdx )
     {
         // ロード済みリソースをクリーンアップ
-        _resourceManager.UnloadResouces();
+        _resourceManager.UnloadResouces(0, false);
 
         // 表示更新
         _tweenParty.gameObject.SetActive( true );
@@ -834,7 +834,7 @@ public class PanelPartyList : MonoBehaviour {
 			
 			// Textures are released before the supporter screen opens; they are reloaded when this
 			// list is shown again.
-			_resourceManager.UnloadResouces();
+			_resourceManager.UnloadResouces(0, false);
 
             _seqObj.SendMessage( "SelectSupporter" );
         }
