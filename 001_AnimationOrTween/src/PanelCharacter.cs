@@ -748,12 +748,12 @@ public class PanelCharacter :  PanelScenarioBase
 				{
 					if( _cvFilterDrum.gameObject.activeSelf == true )
 					{
-						_cvFilterDrum.Dismiss();
+						_cvFilterDrum.Dismiss(false);
 					}
 
 					if( _illustFilterDrum.gameObject.activeSelf == true )
 					{
-						_illustFilterDrum.Dismiss();
+						_illustFilterDrum.Dismiss(false);
 					}
 
 					_isSubFilterListIn = false;
@@ -902,14 +902,14 @@ public class PanelCharacter :  PanelScenarioBase
 	{
 		if( _filterSelectRoll != null )
 		{
-			_filterSelectRoll.Dismiss();
+			_filterSelectRoll.Dismiss(false);
 		}
 
 		if( _cvFilterDrum != null )
 		{
 			if( _cvFilterDrum.gameObject.activeSelf == true )
 			{
-				_cvFilterDrum.Dismiss();
+				_cvFilterDrum.Dismiss(false);
 			}
 		}
 
@@ -917,7 +917,7 @@ public class PanelCharacter :  PanelScenarioBase
 		{
 			if( _illustFilterDrum.gameObject.activeSelf == true )
 			{
-				_illustFilterDrum.Dismiss();
+				_illustFilterDrum.Dismiss(false);
 			}
 		}
 

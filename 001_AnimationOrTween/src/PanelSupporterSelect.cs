@@ -298,12 +298,12 @@ public class PanelSupporterSelect : MonoBehaviour
 		_nullSelector.SetActive(false);		
 		if( _filterSelectRoll != null )
 		{
-			_filterSelectRoll.Dismiss();
+			_filterSelectRoll.Dismiss(false);
 		}
 		
 		if( _sortSelectRoll != null )
 		{
-			_sortSelectRoll.Dismiss();
+			_sortSelectRoll.Dismiss(false);
 		}
 		
 		if( _fadeBG != null )
@@ -1073,12 +1073,12 @@ public class PanelSupporterSelect : MonoBehaviour
 		
 		if( _filterSelectRoll != null )
 		{
-			_filterSelectRoll.Dismiss();
+			_filterSelectRoll.Dismiss(false);
 		}
 		
 		if( _sortSelectRoll != null )
 		{
-			_sortSelectRoll.Dismiss();
+			_sortSelectRoll.Dismiss(false);
 		}
 		
 		if( _fadeBG != null )

@@ -1078,7 +1078,7 @@ public class PanelTown : MonoBehaviour
 
             if (_conquestTurnEnd != null)
             {
-                _conquestTurnEnd.Dismiss();
+                _conquestTurnEnd.Dismiss(true);
                 _conquestTurnEnd = null;
             }
 
@@ -2976,7 +2976,7 @@ public class PanelTown : MonoBehaviour
                 DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
                 if (this == null)
                   return;
-                raidWindow.Dismiss();
+                raidWindow.Dismiss(true);
                 raidWindow = null;
                     //発見報酬情報がサーバー上から消えているので消去
                     DataManager.raid.removeRaidInfo(info.boss_id);
@@ -3112,7 +3112,7 @@ public class PanelTown : MonoBehaviour
                 DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
                 if (this == null)
                     return;
-                raidWindow.Dismiss();
+                raidWindow.Dismiss(true);
                 raidWindow = null;
 
                 DataManager.raid.removeRaidInfo(info.boss_id);
@@ -3288,7 +3288,7 @@ public class PanelTown : MonoBehaviour
                 return;
             if (sel == PanelRaidBossWindow.SelectType.OK)
             {
-                raidWindow.Dismiss();
+                raidWindow.Dismiss(true);
                 raidWindow = null;
 
                 SequenceManager.ShowProgressIcon(true);
@@ -3351,7 +3351,7 @@ public class PanelTown : MonoBehaviour
                     DataManager.accessor.updateRaidInfo((DP_RESULT res) =>
                     {
                         SequenceManager.ShowProgressIcon(false);
-                        raidWindow.Dismiss();
+                        raidWindow.Dismiss(true);
                         raidWindow = null;
                         // Result表示してClear（リトライする）
                         _state = LandmarkState.RaidResult;
@@ -3362,7 +3362,7 @@ public class PanelTown : MonoBehaviour
             }
             else
             {
-					raidWindow.Dismiss();
+					raidWindow.Dismiss(true);
 					raidWindow = null;
 					ClearSelectedState();
 					lastMode = LastMode.FromMap;
@@ -3400,7 +3400,7 @@ public class PanelTown : MonoBehaviour
                                  DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
                                  if (this == null)
                                    return;
-                                   raidWindow.Dismiss();
+                                   raidWindow.Dismiss(true);
                                    raidWindow = null;
 
                                    switch (sel)
@@ -3471,7 +3471,7 @@ public class PanelTown : MonoBehaviour
             DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
             if (this == null)
                 return;
-            raidWindow.Dismiss();
+            raidWindow.Dismiss(true);
             raidWindow = null;
             if (sel == PanelRaidBossWindow.SelectType.Close)
             {
@@ -3564,7 +3564,7 @@ public class PanelTown : MonoBehaviour
                 DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
                 if (this == null)
                   return;
-            conqWindow.Dismiss();
+            conqWindow.Dismiss(true);
             conqWindow = null;
 
             // 操作終了で戻す
@@ -4194,7 +4194,7 @@ public class PanelTown : MonoBehaviour
               DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
               if (this == null)
                 return;
-              conqWindow.Dismiss();
+              conqWindow.Dismiss(true);
               conqWindow = null;
               _isShowConquestClearWindow = false;
 
@@ -4848,7 +4848,7 @@ public class PanelTown : MonoBehaviour
             DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
             if (this == null)
                 return;
-            conqWindow.Dismiss();
+            conqWindow.Dismiss(true);
             conqWindow = null;
 
             if (sel == PanelConquestHome.ConquestHomeSelectType.Close)
@@ -5705,7 +5705,7 @@ public class PanelTown : MonoBehaviour
 
                         if (_conquestTurnEnd != null)
                         {
-                            _conquestTurnEnd.Dismiss();
+                            _conquestTurnEnd.Dismiss(true);
                             _conquestTurnEnd = null;
                         }
 
@@ -5922,7 +5922,7 @@ public class PanelTown : MonoBehaviour
                         return;
                     if (res == DP_RESULT.OK)
                     {
-                        _conquestTurnEnd.Dismiss();
+                        _conquestTurnEnd.Dismiss(true);
                         _conquestTurnEnd = null;
                     }
                     else
@@ -6192,7 +6192,7 @@ public class PanelTown : MonoBehaviour
 
         if (_conquestTurnEnd != null)
         {
-            _conquestTurnEnd.Dismiss();
+            _conquestTurnEnd.Dismiss(true);
             _conquestTurnEnd = null;
         }
 
