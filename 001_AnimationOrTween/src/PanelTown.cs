@@ -3086,7 +3086,7 @@ public class PanelTown : MonoBehaviour
 
                         ClearSelectedState();
                         lastMode = LastMode.FromMap;
-                    }, errorMsg);
+                    }, errorMsg, "OK", null);
                 }
             }, info.boss_id);
         }
@@ -3187,7 +3187,7 @@ public class PanelTown : MonoBehaviour
 
                     ClearSelectedState();
                     lastMode = LastMode.FromMap;
-                }, errorMsg);
+                }, errorMsg, "OK", null);
             }
         }, info.boss_id);
     }
