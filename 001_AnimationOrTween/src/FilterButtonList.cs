@@ -38,7 +38,7 @@ public class FilterButtonList : MonoBehaviour
 			itemObj.name = string.Format("FilterItem_{0:D3}" , index);
 			FilterSelItem filterSelItem = itemObj.GetComponent<FilterSelItem>();
 			filterSelItem.Initialize(FilterSelItem.FilterItemType.NormalFilter, keyvalue.Key, keyvalue.Value, itemWidth, true);
-			filterSelItem.EnableDrag(true);
+			filterSelItem.EnableDrag(true, 0f);
 
 			if (toggle)
 			{

@@ -170,7 +170,7 @@ public class PanelScenario : MonoBehaviour
                         }
                         SetScenarioPanel();
                     }
-                    _panelBook.StartPageFadeOut(0.3f);
+                    _panelBook.StartPageFadeOut(0.3f, 0.0f, 0.0f);
                     _effectState = EffectState.PageFadeOut;
                 }
                 break;

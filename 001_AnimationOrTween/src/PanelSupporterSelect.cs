@@ -782,7 +782,7 @@ public class PanelSupporterSelect : MonoBehaviour
 		}
 		replaceItem.cachedGameObject.name = string.Format("CardListItem_{0:D3}", nameIdx );
 		replaceItem.SetCardInfo( _cardList[nameIdx], _baseJobType, _baseHomeId );
-		replaceItem.SetCardTex();
+		replaceItem.SetCardTex(true);
 		
 		ResetCardState(replaceIdx);
 	}

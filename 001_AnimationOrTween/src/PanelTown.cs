@@ -2794,7 +2794,7 @@ public class PanelTown : MonoBehaviour
             }
 
             target.name = string.Format("{0:D2}_ConquestListItem_{1:D7}", setCnt, conquest.base_id);
-            target.InitConquestItem(_mapTexManager, gameObject, conquest);
+            target.InitConquestItem(_mapTexManager, gameObject, conquest, false);
 
             Vector3 enemyPos = new Vector3(0.0f, 0.0f, 0.0f);
             enemyPos.Set(conquest.x, conquest.y, 0.0f);

@@ -120,7 +120,7 @@ public class QuestJumpSelectFilter : MonoBehaviour
 			_sortSelItem[j].Initialize( FilterSelItem.FilterItemType.SortItem, j, string.Empty );
 			// Each sort item reports taps through "SelectedSort", routed to the int overload by
 			// index.
-			_sortSelItem[j].SetParentObj( this.gameObject, "SelectedSort" );
+			_sortSelItem[j].SetParentObj( this.gameObject, "SelectedSort", true );
 		}
 		SelectedSort( selectedSort );
 	}

@@ -1260,7 +1260,7 @@ public class SeqLottery : MonoBehaviour {
         _fader.gameObject.SetActive(true);
         // Fades from transparent to black over 0.3s. Update's Effect branch changes the sequence
         // when the fade is done.
-        _fader.FadeStart(0.3f, new Color(0f, 0f, 0f, 0f), Color.black);
+        _fader.FadeStart(0.3f, new Color(0f, 0f, 0f, 0f), Color.black, false);
 
         _currentState = SeqState.Effect;
         // Tells the Reward sequence whether this was a lottery draw or an exchange.

@@ -798,7 +798,7 @@ public class SeqReward : MonoBehaviour
                     if (Regex.IsMatch(_lastSeq, @"^Battle.*") && chapterStart)
                     {
                         bool isAppearEntranceMap = TutorialManager.GetCurrentTutorialStep() != TutorialManager.TutorialStep.TutorialQuest_1;
-                        SeqEvent.SetDramaInfo(DataManager.battle.drama.dramaID, DataManager.battle.drama.chapter, isAppearEntranceMap,DataManager.battle.drama);
+                        SeqEvent.SetDramaInfo(DataManager.battle.drama.dramaID, DataManager.battle.drama.chapter, isAppearEntranceMap,DataManager.battle.drama, null);
                         SequenceManager.ChangeSequence("Event", TransitionType.FadeWait);
                         progress = false;
                     }
@@ -846,7 +846,7 @@ public class SeqReward : MonoBehaviour
                     }
                     else if (Regex.IsMatch(_lastSeq, @"^Battle.*") && chapterStart)
                     {
-                        SeqEvent.SetDramaInfo(DataManager.battle.drama.dramaID, DataManager.battle.drama.chapter, true, DataManager.battle.drama);
+                        SeqEvent.SetDramaInfo(DataManager.battle.drama.dramaID, DataManager.battle.drama.chapter, true, DataManager.battle.drama, null);
                         SequenceManager.ChangeSequence("Event", TransitionType.FadeWait);
                     }
                     else
