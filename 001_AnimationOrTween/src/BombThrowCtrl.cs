@@ -267,7 +267,7 @@ public class BombThrowCtrl : MonoBehaviour
 
 		Vector3 bodyPos = _bodyTrans.position;
 
-		SoundManager.GetSePlayer().PlaySE("SE_TS_BOMB_01", bodyPos);
+		SoundManager.GetSePlayer().PlaySE("SE_TS_BOMB_01", bodyPos, 1.0f, false);
 
 		string poolName = BattleEffectManager.getBombEffect_SPREAD(0, _attacker._param.effectFlag);
 		// The effect is pulled 5 units toward the camera so it draws in front of the bomb.

@@ -183,7 +183,7 @@ public class BulletSpiralLaser : Bullet
 			string key		= "SE_MAGIC_LAZOR_01";
 			AudioClip clip	= sePlayer.GetSE(key);
 			Vector3 position= cachedTransform.position;
-			_LaserSeCtrl = sePlayer.PlaySoundEffect(clip, key, position, 1f, true);
+			_LaserSeCtrl = sePlayer.PlaySoundEffect(clip, key, position, 1f, true, 1f);
 			if (_LaserSeCtrl != null)
 				_LaserSeCtrl.AutoDestroy(false);
 			
