@@ -298,8 +298,8 @@ public class SearchDetailCharaItem : MonoBehaviour
 					_attack.text = num2.ToString();
 				}
 				_name.text = memberData._cardName;
-				_lv.text = cardInfo.LevelPerMaxText(isLevel: true);
-				_lvShadow.text = cardInfo.LevelPerMaxText(isLevel: false);
+				_lv.text = cardInfo.LevelPerMaxText(isColored: true);
+				_lvShadow.text = cardInfo.LevelPerMaxText(isColored: false);
 				// Both experience values are cast to int before dividing. If next_exp is 0, the
 				// float division yields infinity or NaN instead of throwing.
 				_growthGage.fillAmount = (float)(int)cardInfo.disp_exp / (float)(int)cardInfo.next_exp;
@@ -960,8 +960,8 @@ public class SearchDetailCharaItem : MonoBehaviour
 			_growthGage.cachedGameObject.SetActive(value: true);
 		}
 		// This needs _memData and its card to be set, so call it only on a tile showing a card.
-		_lv.text = _memData._cardInfo.LevelGrowthText(isLevelView: true, upLvNum, upLimitBreakNum);
-		_lvShadow.text = _memData._cardInfo.LevelGrowthText(isLevelView: false, upLvNum, upLimitBreakNum);
+		_lv.text = _memData._cardInfo.LevelGrowthText(isColor: true, upLvNum, upLimitBreakNum);
+		_lvShadow.text = _memData._cardInfo.LevelGrowthText(isColor: false, upLvNum, upLimitBreakNum);
 	}
 
 	public enum SwitchArrowType
