@@ -90,8 +90,8 @@ public class PartyCheckItem : MonoBehaviour {
 	//----------------------------------------------------------------------------------------------------
 	void Awake() {
 		_texManager		= null;
-		_mainPartyItem	= new List<PartyCharaItem>( PartyForm.MAIN_CHARA_NUM );
-		_subPartyItem	= new List<PartyCharaItem>( PartyForm.SUB_CHARA_NUM );
+		_mainPartyItem	= new List<PartyCharaItem>( Constants.MAX_FIELD_CHARA_NUM );
+		_subPartyItem	= new List<PartyCharaItem>( Constants.MAX_SUB_CHARA_NUM );
 		_helperItem		= null;
 
 		_partyIdx		= 0;
@@ -415,7 +415,7 @@ public class PartyCheckItem : MonoBehaviour {
 		// メインパーティ
 		//----------------------------------------------------------------------------------------------------
 		int		mainPartyItemNum			= _mainPartyItem.Count;
-		for ( int mainIdx = 0; mainIdx < PartyForm.MAIN_CHARA_NUM; mainIdx++ ) {
+		for ( int mainIdx = 0; mainIdx < Constants.MAX_FIELD_CHARA_NUM; mainIdx++ ) {
 			// 表示オブジェクト準備
 			if ( mainIdx >= mainPartyItemNum ) {
 				obj		= NGUITools.AddChild ( _gridCharaItem.gameObject, prefab );
@@ -481,13 +481,13 @@ public class PartyCheckItem : MonoBehaviour {
 			// main and sub slots. Otherwise the helper takes the name that comes right after the
 			// mains, and the subs are numbered after it. Example: with 4 mains, the helper is _04
 			// and the subs start at _05.
-			helperIdx	= PartyForm.MAIN_CHARA_NUM + PartyForm.SUB_CHARA_NUM;
+			helperIdx	= Constants.MAX_FIELD_CHARA_NUM + Constants.MAX_SUB_CHARA_NUM;
 		}else {
 			helperIdx	= itemIdx;
 			itemIdx++;
 		}
 		int		subPartyItemNum			= _subPartyItem.Count;
-		for ( int subIdx = 0; subIdx < PartyForm.SUB_CHARA_NUM; subIdx++ ) {
+		for ( int subIdx = 0; subIdx < Constants.MAX_SUB_CHARA_NUM; subIdx++ ) {
 			// 表示オブジェクト準備
 			if ( subIdx >= subPartyItemNum ) {
 				obj		= NGUITools.AddChild ( _gridCharaItem.gameObject, prefab );
@@ -973,7 +973,7 @@ public class PartyCheckItem : MonoBehaviour {
 		charaParameter			supCharaData = null;
 
 		// メンバー
-		for ( int mainIdx = 0; mainIdx < PartyForm.MAIN_CHARA_NUM; mainIdx++ ) {
+		for ( int mainIdx = 0; mainIdx < Constants.MAX_FIELD_CHARA_NUM; mainIdx++ ) {
 			int		cost		= 0;
 			cardInfo			= null;
 			supCardInfo			= null;
@@ -1012,7 +1012,7 @@ public class PartyCheckItem : MonoBehaviour {
 		}
 
 		// サブ
-		for ( int subIdx = 0; subIdx < PartyForm.SUB_CHARA_NUM; subIdx++ ) {
+		for ( int subIdx = 0; subIdx < Constants.MAX_SUB_CHARA_NUM; subIdx++ ) {
 			int		cost		= 0;
 			cardInfo			= null;
 			supCardInfo			= null;
