@@ -135,7 +135,13 @@ public partial class CharaBehavior : MonoBehaviour ,
             _bMoveDirFix = true;
             _fMoveParam_time = 0;
             _fMovePassTime = 0;
+        }
+
+        //! スキル開始時に、コマンドをまたいで使う取得位置とHoming対象を初期化する
+        internal void initializeSkill()
+        {
             _bSavePos = false;
+            _savePos = Vector3.zero;
             _listCharaList = null;
             _nHomingIndex = 0;
             _bForceFinish = false;
