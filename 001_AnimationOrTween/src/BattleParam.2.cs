@@ -377,4 +377,16 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 		internal float _healRangeOffsetX;
 		internal bool _isShortWaitTime;
 	}
+
+	//! 敵パターン
+	internal class BossPatternCtrl
+	{
+		internal BattleBossPattern _pattern;		//!< パターン
+	}
+
+	//! 敵パターン用データ
+	internal List<BossPatternCtrl> getListPattern()
+	{
+		return _listPattern;
+	}
 }
