@@ -1298,6 +1298,466 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 			}
 		}
 	}
+	/// <summary>
+	/// パラメータ4
+	/// </summary>
+	internal float skillparam4
+	{
+		get { return null != _skillparam4 ? _skillparam4.Value : 0f; }
+		set
+		{
+			if (0f == value) {
+				_skillparam4 = null;
+			} else {
+				if (null != _skillparam4) {
+					_skillparam4.Value = value;
+				} else if (null == _skillparam4) {
+					_skillparam4 = new MemShuffle.ParamS_float(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// パラメータ5
+	/// </summary>
+	internal float skillparam5
+	{
+		get { return null != _skillparam5 ? _skillparam5.Value : 0f; }
+		set
+		{
+			if (0f == value) {
+				_skillparam5 = null;
+			} else {
+				if (null != _skillparam5) {
+					_skillparam5.Value = value;
+				} else if (null == _skillparam5) {
+					_skillparam5 = new MemShuffle.ParamS_float(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// パラメータ6
+	/// </summary>
+	internal float skillparam6
+	{
+		get { return null != _skillparam6 ? _skillparam6.Value : 0f; }
+		set
+		{
+			if (0f == value) {
+				_skillparam6 = null;
+			} else {
+				if (null != _skillparam6) {
+					_skillparam6.Value = value;
+				} else if (null == _skillparam6) {
+					_skillparam6 = new MemShuffle.ParamS_float(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// パラメータ7
+	/// </summary>
+	internal float skillparam7
+	{
+		get { return null != _skillparam7 ? _skillparam7.Value : 0f; }
+		set
+		{
+			if (0f == value) {
+				_skillparam7 = null;
+			} else {
+				if (null != _skillparam7) {
+					_skillparam7.Value = value;
+				} else if (null == _skillparam7) {
+					_skillparam7 = new MemShuffle.ParamS_float(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// パラメータ8
+	/// </summary>
+	internal float skillparam8
+	{
+		get { return null != _skillparam8 ? _skillparam8.Value : 0f; }
+		set
+		{
+			if (0f == value) {
+				_skillparam8 = null;
+			} else {
+				if (null != _skillparam8) {
+					_skillparam8.Value = value;
+				} else if (null == _skillparam8) {
+					_skillparam8 = new MemShuffle.ParamS_float(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// パラメータ9
+	/// </summary>
+	internal float skillparam9
+	{
+		get { return null != _skillparam9 ? _skillparam9.Value : 0f; }
+		set
+		{
+			if (0f == value) {
+				_skillparam9 = null;
+			} else {
+				if (null != _skillparam9) {
+					_skillparam9.Value = value;
+				} else if (null == _skillparam9) {
+					_skillparam9 = new MemShuffle.ParamS_float(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// スキルフラグ
+	/// </summary>
+	internal long skillflag
+	{
+		get { return null != _skillflag ? _skillflag.Value : 0L; }
+		set
+		{
+			if (0L == value) {
+				_skillflag = null;
+			} else {
+				if (null != _skillflag) {
+					_skillflag.Value = value;
+				} else if (null == _skillflag) {
+					_skillflag = new MemShuffle.ParamS_long(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// スキルフラグ1
+	/// </summary>
+	internal long skillflag1
+	{
+		get { return null != _skillflag1 ? _skillflag1.Value : 0L; }
+		set
+		{
+			if (0L == value) {
+				_skillflag1 = null;
+			} else {
+				if (null != _skillflag1) {
+					_skillflag1.Value = value;
+				} else if (null == _skillflag1) {
+					_skillflag1 = new MemShuffle.ParamS_long(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// パラメータ0 整数版
+	/// </summary>
+	internal int iparam0
+	{
+		get { return null != _iparam0 ? _iparam0.Value : 0; }
+		set
+		{
+			if (0 == value) {
+				_iparam0 = null;
+			} else {
+				if (null != _iparam0) {
+					_iparam0.Value = value;
+				} else if (null == _iparam0) {
+					_iparam0 = new MemShuffle.ParamS_int(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// パラメータ1 整数版
+	/// </summary>
+	internal int iparam1
+	{
+		get { return null != _iparam1 ? _iparam1.Value : 0; }
+		set
+		{
+			if (0 == value) {
+				_iparam1 = null;
+			} else {
+				if (null != _iparam1) {
+					_iparam1.Value = value;
+				} else if (null == _iparam1) {
+					_iparam1 = new MemShuffle.ParamS_int(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// データ文字列0
+	/// </summary>
+	internal string str0
+	{
+		get { return null != _str0 ? _str0.Value : string.Empty; }
+		set
+		{
+			if (string.IsNullOrEmpty(value)) {
+				_str0 = null;
+			} else {
+				if (null != _str0) {
+					_str0.Value = value;
+				} else if (null == _str0) {
+					_str0 = new MemShuffle.ParamS_string(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// データ文字列1
+	/// </summary>
+	internal string str1
+	{
+		get { return null != _str1 ? _str1.Value : string.Empty; }
+		set
+		{
+			if (string.IsNullOrEmpty(value)) {
+				_str1 = null;
+			} else {
+				if (null != _str1) {
+					_str1.Value = value;
+				} else if (null == _str1) {
+					_str1 = new MemShuffle.ParamS_string(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// データ文字列2
+	/// </summary>
+	internal string str2
+	{
+		get { return null != _str2 ? _str2.Value : string.Empty; }
+		set
+		{
+			if (string.IsNullOrEmpty(value)) {
+				_str2 = null;
+			} else {
+				if (null != _str2) {
+					_str2.Value = value;
+				} else if (null == _str2) {
+					_str2 = new MemShuffle.ParamS_string(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// データ文字列3
+	/// </summary>
+	internal string str3
+	{
+		get { return null != _str3 ? _str3.Value : string.Empty; }
+		set
+		{
+			if (string.IsNullOrEmpty(value)) {
+				_str3 = null;
+			} else {
+				if (null != _str3) {
+					_str3.Value = value;
+				} else if (null == _str3) {
+					_str3 = new MemShuffle.ParamS_string(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// データ文字列4
+	/// </summary>
+	internal string str4
+	{
+		get { return null != _str4 ? _str4.Value : string.Empty; }
+		set
+		{
+			if (string.IsNullOrEmpty(value)) {
+				_str4 = null;
+			} else {
+				if (null != _str4) {
+					_str4.Value = value;
+				} else if (null == _str4) {
+					_str4 = new MemShuffle.ParamS_string(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// データ文字列5
+	/// </summary>
+	internal string str5
+	{
+		get { return null != _str5 ? _str5.Value : string.Empty; }
+		set
+		{
+			if (string.IsNullOrEmpty(value)) {
+				_str5 = null;
+			} else {
+				if (null != _str5) {
+					_str5.Value = value;
+				} else if (null == _str5) {
+					_str5 = new MemShuffle.ParamS_string(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// ジニーID
+	/// </summary>
+	internal int weaponID
+	{
+		get { return _weaponID.Value; }
+		set { _weaponID.Value = value; }
+	}
+	/// <summary>
+	/// エフェクトフラグ
+	/// </summary>
+	internal int effectFlag
+	{
+		get { return null != _effectFlag ? _effectFlag.Value : 0; }
+		set
+		{
+			if (0 == value) {
+				_effectFlag = null;
+			} else {
+				if (null != _effectFlag) {
+					_effectFlag.Value = value;
+				} else if (null == _effectFlag) {
+					_effectFlag = new MemShuffle.ParamS_int(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// 元の攻撃力倍率
+	/// </summary>
+	internal float statusAtk
+	{
+		get { return null != _statusAtk ? _statusAtk.Value : 0f; }
+		set
+		{
+			if (0f == value) {
+				_statusAtk = null;
+			} else {
+				if (null != _statusAtk) {
+					_statusAtk.Value = value;
+				} else if (null == _statusAtk) {
+					_statusAtk = new MemShuffle.ParamS_float(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// 元の移動速度倍率
+	/// </summary>
+	internal float statusMov
+	{
+		get { return null != _statusMov ? _statusMov.Value : 0f; }
+		set
+		{
+			if (0f == value) {
+				_statusMov = null;
+			} else {
+				if (null != _statusMov) {
+					_statusMov.Value = value;
+				} else if (null == _statusMov) {
+					_statusMov = new MemShuffle.ParamS_float(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// 元の防御力倍率
+	/// </summary>
+	internal float statusDef
+	{
+		get { return null != _statusDef ? _statusDef.Value : 0f; }
+		set
+		{
+			if (0f == value) {
+				_statusDef = null;
+			} else {
+				if (null != _statusDef) {
+					_statusDef.Value = value;
+				} else if (null == _statusDef) {
+					_statusDef = new MemShuffle.ParamS_float(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// 本体にくっついているコリジョンの半径の基本値
+	/// </summary>
+	internal float statusBodyRadius
+	{
+		get { return null != _statusBodyRadius ? _statusBodyRadius.Value : 0f; }
+		set
+		{
+			if (0f == value) {
+				_statusBodyRadius = null;
+			} else {
+				if (null != _statusBodyRadius) {
+					_statusBodyRadius.Value = value;
+				} else if (null == _statusBodyRadius) {
+					_statusBodyRadius = new MemShuffle.ParamS_float(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// 攻撃コリジョンの半径の基本値
+	/// </summary>
+	internal float statusAtkRadius
+	{
+		get { return null != _statusAtkRadius ? _statusAtkRadius.Value : 0f; }
+		set
+		{
+			if (0f == value) {
+				_statusAtkRadius = null;
+			} else {
+				if (null != _statusAtkRadius) {
+					_statusAtkRadius.Value = value;
+				} else if (null == _statusAtkRadius) {
+					_statusAtkRadius = new MemShuffle.ParamS_float(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// ダメージを受けた時のカウント
+	/// </summary>
+	internal int damageAutoCount
+	{
+		get { return null != _damageAutoCount ? _damageAutoCount.Value : 0; }
+		set
+		{
+			if (0 == value) {
+				_damageAutoCount = null;
+			} else {
+				if (null != _damageAutoCount) {
+					_damageAutoCount.Value = value;
+				} else if (null == _damageAutoCount) {
+					_damageAutoCount = new MemShuffle.ParamS_int(value);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// 自身のキャラクター動作部のインスタンス
+	/// </summary>
+	internal CharaBehavior myCharaBehavior
+	{
+		get { return _myCharaBehavior; }
+		set { _myCharaBehavior = value; }
+	}
+	/// <summary>
+	/// チャラパラメータ
+	/// </summary>
+	internal charaParameter getCharaParameter()
+	{
+		return _CharaParameter;
+	}
 	#endregion
 
 }
