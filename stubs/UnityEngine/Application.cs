@@ -16,8 +16,28 @@ namespace UnityEngine
 		LinuxPlayer = 13
 	}
 
+	public enum LogType
+	{
+		Error = 0,
+		Assert = 1,
+		Warning = 2,
+		Log = 3,
+		Exception = 4
+	}
+
 	public static class Application
 	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		internal static LogCallback logCallback;
+
+		public static void RegisterLogCallback(LogCallback handler)
+		{
+			logCallback = handler;
+		}
+
+		public static string bundleIdentifier = "com.example.game";
+
 		static string levelName = string.Empty;
 
 		static int levelIndex = -1;

@@ -25,6 +25,10 @@ namespace UnityEngine
 		public static void LogException(Exception exception)
 		{
 			Console.Error.WriteLine("Exception: " + exception);
+			if (Application.logCallback != null)
+			{
+				Application.logCallback(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
+			}
 		}
 
 		public static void Assert(bool condition)
