@@ -3757,7 +3757,7 @@ public class PanelTown : MonoBehaviour
                     _commonDialog.SetOKButtonTxt("はい");
                     _commonDialog.SetCancelButtonTxt("いいえ");
                 }
-                else if (sel == PanelConquestWindow.ConquestWindowSelectType.OnTimeEvent)
+                else if (sel == PanelConquestWindow.ConquestWindowSelectType.Max)
                 {
                     if (DataManager.conquest.isDusk())
                     {
@@ -3982,7 +3982,7 @@ public class PanelTown : MonoBehaviour
                 _commonDialog.SetOKButtonTxt("はい");
                 _commonDialog.SetCancelButtonTxt("いいえ");
             }
-            else if (sel == PanelConquestWindow.ConquestWindowSelectType.OnTimeEvent)
+            else if (sel == PanelConquestWindow.ConquestWindowSelectType.Max)
             {
                 if (DataManager.conquest.isDusk())
                 {
@@ -4224,7 +4224,7 @@ public class PanelTown : MonoBehaviour
                       attack = true;
                   }
 
-                  if (sel == PanelConquestWindow.ConquestWindowSelectType.OnTimeEvent && DataManager.conquest.isTurnEnd())
+                  if (sel == PanelConquestWindow.ConquestWindowSelectType.Max && DataManager.conquest.isTurnEnd())
                   {
                       CreateConquestTurnEnd();
                   }
