@@ -119,7 +119,7 @@ public class PanelFriendList : MonoBehaviour
 
 		for (int i = 0; i < list.Length; ++i) {
 			if (prefabAsset == null) {
-				if(type == SeqFriend.PageType.Recommend) {
+				if(type == SeqFriend.PageType.Default) {
 					prefabAsset = Resources.Load("2D/Prefab/Friend/FriendlListItem02") as GameObject;
 				}
 				else {

@@ -287,7 +287,7 @@ public class PanelLvUpChara : MonoBehaviour
 			}, 
 			eFirstDescID.LVUP_QUEST,
 			transform.parent.gameObject
-		);
+		, false);
 	}
 	
 	public bool IsDone()

@@ -120,7 +120,7 @@ public class PanelLvUpUser : MonoBehaviour
 			},
 			eFirstDescID.USER_LVUP,
 			transform.parent.gameObject
-		);
+		, false);
 	}
 	
 	public bool IsDone()

@@ -477,7 +477,7 @@ public class PanelNewCommer : MonoBehaviour
 			if(this == null){ return; }
 			
 			_state = SeqState.Drama_Done;
-		}, id, transform.parent.gameObject );
+		}, id, transform.parent.gameObject, false);
 
 	}
 

@@ -1468,7 +1468,7 @@ public class SeqLottery : MonoBehaviour {
 			DisplayWebView( true );
             ProcViewerLoadURL("/web/token");
 
-        }, eFirstDescID.FORTUNE_RING, _panelLottery );
+        }, eFirstDescID.FORTUNE_RING, _panelLottery, false );
     }
 
 // 変更イベント関係

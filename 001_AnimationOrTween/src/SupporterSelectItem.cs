@@ -705,7 +705,7 @@ public class SupporterSelectItem : MonoBehaviour
                 || state == CardSelectState.SelectState.InOtherParty
                 || state == CardSelectState.SelectState.InOtherPartySupporter
 				|| state == CardSelectState.SelectState.InExpeditionrParty
-                || state == CardSelectState.SelectState.Distance
+                || state == CardSelectState.SelectState.Max
                 || state == CardSelectState.SelectState.NowSearching)
             {
                 this._cardTex.color = Color.white;
@@ -779,7 +779,7 @@ public class SupporterSelectItem : MonoBehaviour
         this.GetComponent<Collider>().enabled = enable;
         // The select button's collider is only toggled for selectable states. Greyed-out states
         // keep their button collider as it is while the item's own collider changes.
-        if (state == CardSelectState.SelectState.IsSupporter || state == CardSelectState.SelectState.Distance
+        if (state == CardSelectState.SelectState.IsSupporter || state == CardSelectState.SelectState.Max
             || state == CardSelectState.SelectState.None
             || state == CardSelectState.SelectState.Max)
         {
