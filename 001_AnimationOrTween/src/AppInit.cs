@@ -26,17 +26,40 @@ public class AppInit : MonoBehaviour
 
 	public static string stackMsg = string.Empty;
 
+	public PanelDorbetorLogo _panelLogo;
+
 	private void Awake()
 	{
 		DontDestroyOnLoad(gameObject);
 		Application.RegisterLogCallback(HandleLog);
+	}
+
+	/// <summary>
+	/// The opening logo runs first; it calls back DoneFadeLogo and then SetFinishLogo.
+	/// </summary>
+	private void Start()
+	{
+		if (_panelLogo == null)
+		{
+			GameObject logo = NGUITools.AddChild(gameObject, Resources.Load("2D/Prefab/Common/Panel_DorbetorLogo") as GameObject);
+			_panelLogo = logo.GetComponent<PanelDorbetorLogo>();
+		}
+		_panelLogo._appInit = this;
+	}
+
+	/// <summary>
+	/// While the logo stays on screen the singletons are made.
+	/// </summary>
+	public void DoneFadeLogo()
+	{
 		DataManager.CreateInstance();
 		SequenceManager.CreateInstance();
 	}
 
-	private void Start()
+	public void SetFinishLogo()
 	{
-		SequenceManager.ChangeSequence("Title", TransitionType.None);
+		Destroy(_panelLogo.gameObject);
+		SequenceManager.ChangeSequence("Title", TransitionType.Fade);
 	}
 
 	/// <summary>

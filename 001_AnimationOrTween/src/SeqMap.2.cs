@@ -231,7 +231,7 @@ public partial class SeqMap : MonoBehaviour
 		}
 
 		//マップ画面からの移行カーテン中は非表示に変更
-		if (SequenceManager.GetTransitionState() == SequenceManager.Transition.In)
+		if (SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.FadeIn)
 		{
 			return;
 		}

@@ -798,7 +798,7 @@ public partial class SeqMap : MonoBehaviour
 		if( _currentAreaID == DataManager.gameinfo.cover.area_id ){
 			return;
 		}
-		if( SequenceManager.GetTransitionState() == SequenceManager.TransitionState.None ){
+		if( SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max ){
 			return;
 		}
 		if( _coverIcon != null ){
