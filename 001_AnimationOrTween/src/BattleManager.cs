@@ -33,7 +33,7 @@ public class BattleManager : MonoBehaviour
 		public string _assetName;		//!< イベントデータのアセット名("el_"～)
 	}
 
-	const string MotionEventPath = "MotionEvent/";
+	const string MotionEventPath = "Bundle/MotionEvent";	//!< モーションイベントデータのバンドル
 
 	static BattleManager _instance;
 
@@ -627,15 +627,19 @@ public class BattleManager : MonoBehaviour
 		}
 	}
 
-	//! 要求したモーションイベントデータを読み、読めたものごとに callback を呼ぶ
+	//! 要求したモーションイベントデータをアセットバンドルから読み、読めたものごとに callback を呼ぶ
 	public static void loadReqCharaMotionEventData(Dictionary<string, MotionEventLoadRequestData> dic, System.Action<object, AssetBundleManager.AssetInfo> callback)
 	{
+		AssetBundleManager manager = AssetBundleManager.Get();
 		foreach (MotionEventLoadRequestData req in dic.Values) {
-			TextAsset text = Resources.Load(MotionEventPath + req._assetName) as TextAsset;
+			manager.LoadRequest(typeof(TextAsset), MotionEventPath, req._assetName);
+			TextAsset text = manager.GetObject(typeof(TextAsset), req._assetName, MotionEventPath) as TextAsset;
 			if (text == null) {
 				continue;
 			}
 			AssetBundleManager.AssetInfo info = new AssetBundleManager.AssetInfo();
+			info.type = typeof(TextAsset);
+			info.path = MotionEventPath;
 			info.assetName = req._assetName;
 			info.assetObject = text;
 			callback(req, info);
