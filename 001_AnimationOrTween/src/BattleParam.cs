@@ -1760,4 +1760,173 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 	}
 	#endregion
 
+
+	#region アビリティ参照
+
+	internal long Aparam { get { return null != _Aparam ? _Aparam.Value : 0; } }
+	internal string SPChargeMotionName { get { return null != _SPChargeMotionName ? _SPChargeMotionName.Value : string.Empty; } }
+	internal float SPChargeTime { get { return null != _SPChargeTime ? _SPChargeTime.Value : 0.0f; } }
+	internal float EnesetRate { get { return null != _EnesetRate ? _EnesetRate.Value : 1.0f; } }
+	internal weaponParameter WeaponParam { get { return _weaponParameter; } }
+	internal bool isDownPerformance { get { return _uzuDown; } }
+	internal int sskillGauge
+	{
+		get { return null != _sskillGauge ? _sskillGauge.Value : 0; }
+		set { if (null != _sskillGauge) { _sskillGauge.Value = value; } else { _sskillGauge = new MemShuffle.ParamS_int(value); } }
+	}
+	internal int SkillUsedMana { get { return _SkillUsedMana.Value; } set { _SkillUsedMana.Value = value; } }
+	internal int PtSkillUsedMana { get { return _PtSkillUsedMana.Value; } set { _PtSkillUsedMana.Value = value; } }
+	internal int ExecExtraResourse { get { return _ExecExtraResourse.Value; } set { _ExecExtraResourse.Value = value; } }
+
+	//! スキルを使えるか(スキルが登録されているか)
+	internal bool IsEnableUseSkill { get { return atvSkillID != SKILL_TYPE.NONE; } }
+
+	//! 巨大ボスか
+	internal bool isBigBossType() { return moveType == MOVE_TYPE.BOSS || moveType == MOVE_TYPE.BOSS2; }
+
+	//! 弾をランダムなZラインに出すボスか
+	internal bool isBitBossRandomZLine() { return moveType == MOVE_TYPE.BOSS2; }
+
+	internal sHealerParam getHealerParam() { return _healerParam._param; }
+	internal sHealerParam getHealerParamAdd() { return _healerParamAdd._param; }
+
+	//! アビリティ type を持っているか
+	internal bool haveAbility(ABILITY_TYPE type)
+	{
+		int index = System.Array.BinarySearch(Constants.ABILITY_TYPE_ENUM_ARRAY, type, this);
+		return index >= 0 && _abilityHaveFlag[index];
+	}
+
+	//! アビリティが今効くか(持ち主が倒れている間は効かない)
+	private bool isAbilityEnable()
+	{
+		return _myCharaBehavior == null || _myCharaBehavior.IsAlive();
+	}
+
+	//! アビリティ type の一覧を list に足す
+	internal void GetAbilityList(List<skillParameter> list, ABILITY_TYPE type)
+	{
+		if (!isAbilityEnable()) { return; }
+		GetAbilityListNotEnableCheck(list, type);
+	}
+
+	internal List<skillParameter> GetAbilityList(ABILITY_TYPE type)
+	{
+		List<skillParameter> list = new List<skillParameter>();
+		GetAbilityList(list, type);
+		return list;
+	}
+
+	internal List<skillParameter> GetAbilityListNotEnableCheck(ABILITY_TYPE type)
+	{
+		List<skillParameter> list = new List<skillParameter>();
+		GetAbilityListNotEnableCheck(list, type);
+		return list;
+	}
+
+	private void GetAbilityListNotEnableCheck(List<skillParameter> list, ABILITY_TYPE type)
+	{
+		if (!haveAbility(type)) { return; }
+		for (int i = 0; i < _listSkill.Length; i++)
+		{
+			if (_listSkill[i] != null && _listSkill[i].ability == type) { list.Add(_listSkill[i]); }
+		}
+	}
+
+	//! アビリティ type の最初の一つ
+	internal skillParameter GetAbility(ABILITY_TYPE type, CharaBehavior target = null)
+	{
+		List<skillParameter> list = GetAbilityList(type);
+		return list.Count > 0 ? list[0] : null;
+	}
+
+	//! アビリティ type のうち param(index) が最大(bMax)または最小のもの
+	private skillParameter GetAbility_Param(ABILITY_TYPE type, int index, bool bMax)
+	{
+		skillParameter result = null;
+		List<skillParameter> list = GetAbilityList(type);
+		for (int i = 0; i < list.Count; i++)
+		{
+			float[] v = { list[i].param0, list[i].param1, list[i].param2, list[i].param3 };
+			float[] r = (result == null) ? null : new float[] { result.param0, result.param1, result.param2, result.param3 };
+			if (result == null || (bMax ? v[index] > r[index] : v[index] < r[index])) { result = list[i]; }
+		}
+		return result;
+	}
+
+	internal skillParameter GetAbility_Param0(ABILITY_TYPE type, CharaBehavior target = null, bool bMax = true) { return GetAbility_Param(type, 0, bMax); }
+	internal skillParameter GetAbility_Param1(ABILITY_TYPE type, CharaBehavior target = null, bool bMax = true) { return GetAbility_Param(type, 1, bMax); }
+	internal skillParameter GetAbility_Param2(ABILITY_TYPE type, CharaBehavior target = null, bool bMax = true) { return GetAbility_Param(type, 2, bMax); }
+	internal skillParameter GetAbility_Param3(ABILITY_TYPE type, CharaBehavior target = null, bool bMax = true) { return GetAbility_Param(type, 3, bMax); }
+
+	//! 攻撃力アビリティの倍率(味方のみ、パーティのアビリティを PlayerManager が集計)
+	internal float GetAbilityAttack(eCharaType type, CharaBehavior target, bool notCalc, eDamageType damageType)
+	{
+		return (type == eCharaType.PLAYER) ? PlayerManager.Get().GetAbilityAttack(this, target, notCalc, damageType) : 1.0f;
+	}
+
+	//! クリティカル率アビリティの加算値
+	internal float GetAbilityCritical(eCharaType type, CharaBehavior target, bool notCalc, eDamageType damageType)
+	{
+		return (type == eCharaType.PLAYER) ? PlayerManager.Get().GetAbilityCritical(this) : 0.0f;
+	}
+
+	//! クリティカルダメージアビリティの加算値
+	internal float GetAbilityCriticalDmgRate(eCharaType type, CharaBehavior target, bool notCalc, eDamageType damageType)
+	{
+		return (type == eCharaType.PLAYER) ? PlayerManager.Get().GetAbilityCriticalDmg(this) : 0.0f;
+	}
+
+	//! 移動速度アビリティの倍率
+	internal float GetAbilityWalkSpeed(eCharaType type)
+	{
+		return (type == eCharaType.PLAYER) ? PlayerManager.Get().GetAbilityWalkSpeed(this) : 1.0f;
+	}
+
+	//! 通常攻撃・スキル攻撃の回数を数える
+	internal void incAttackNum(eDamageType damageType)
+	{
+		_nAttackNum++;
+		if (damageType == eDamageType.Skill) { _nSkillAttackNum++; } else { _nNomalAttackNum++; }
+	}
+
+	//! ターゲットの種類 type (0:同じ側 1:反対側 それ以外:全員)に other が入るか
+	internal static bool IsTargetType(int type, CharaBehavior me, CharaBehavior other)
+	{
+		if (me == null || other == null) { return type > 1; }
+		switch (type)
+		{
+		case 0: return other._type == me._type;
+		case 1: return other._type != me._type;
+		default: return true;
+		}
+	}
+
+	//! 職業フラグ job_flag (0 は全職業)に chr が入るか
+	internal static bool IsAbilityTarget(int job_flag, CharaBehavior owner, CharaBehavior chr)
+	{
+		return job_flag == 0 || (chr != null && (job_flag & (1 << (int)chr._param.jobType)) != 0);
+	}
+
+	//! 今のステージの背景フラグが bg_flag に入るか
+	internal static bool IsTargetStage(int bg_flag)
+	{
+		return (DataManager.battleinfo.GetBgFlag(GroundManager.Get().GetStageNo()) & bg_flag) != 0;
+	}
+
+	//! chara_type から見た type(cAbilityStateCountWork と同じ) の、job_flag と sub の職業に入る生存キャラの数
+	internal static int CalcCharaNum(eCharaType chara_type, int type, long job_flag, int type_sub, List<CharaBehavior> list)
+	{
+		eCharaType target = cAbilityStateCountWork.TargetCharaCountType(chara_type, type);
+		int num = 0;
+		for (int i = 0; i < list.Count; i++)
+		{
+			CharaBehavior chr = list[i];
+			if (chr == null || !chr.IsAlive() || (target != eCharaType.ALL && chr._type != target)) { continue; }
+			if (job_flag == 0 || (job_flag & (1L << (int)chr._param.jobType)) != 0) { num++; }
+		}
+		return num;
+	}
+
+	#endregion
 }

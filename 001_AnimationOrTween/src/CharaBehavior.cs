@@ -456,4 +456,30 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         int effectiveDamage = Attacked(damageType, attacker, damage, pushPower, attackFlag, null, false, effDmgFlag);
         return effectiveDamage;
     }
+
+    internal BattleParam _param;                        //!< キャラのパラメータ
+    internal eCharaType _type;                          //!< 味方か敵か
+    internal CharaStatus _charaStatus;                  //!< 状態異常・支援などのステータス
+    internal int _index;                                //!< 味方・敵の通し番号
+    internal uint attackVal;                            //!< 与えたダメージの合計
+    private BattleManager _battleManager;
+    private PlayerManager _playerManager;
+    private GroundManager _groundManager;
+    private InterfaceManager _interfaceManager;
+    private readonly List<skillParameter> _listSkillParameterListBuf = new List<skillParameter>();
+    private readonly LinkedList<cAttackedData> _attackerList = new LinkedList<cAttackedData>();
+    private bool _isCounterAttack;                      //!< 反撃中か
+    private float _counterRate = 0.5f;                  //!< 反撃時のダメージ倍率
+    private CharaBehavior _AbilityHuntTarget;           //!< ハントアビリティの対象
+    private CharaBehavior _PreAbilityHuntTarget;        //!< 前回のハントアビリティの対象
+
+    //! 自分を攻撃したキャラの記録
+    private class cAttackedData
+    {
+        internal CharaBehavior _attacker;
+        internal float _time;
+        internal JOB_TYPE _jobType;
+    }
+
+    internal Transform cachedTransform { get { return transform; } }
 }
