@@ -1862,7 +1862,8 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 	//! 攻撃力アビリティの倍率(味方のみ、パーティのアビリティを PlayerManager が集計)
 	internal float GetAbilityAttack(eCharaType type, CharaBehavior target, bool notCalc, eDamageType damageType)
 	{
-		return (type == eCharaType.PLAYER) ? PlayerManager.Get().GetAbilityAttack(this, target, notCalc, damageType) : 1.0f;
+		_AbilityAttackValue = (type == eCharaType.PLAYER) ? PlayerManager.Get().GetAbilityAttack(this, target, notCalc, damageType) : 1.0f;
+		return _AbilityAttackValue;
 	}
 
 	//! クリティカル率アビリティの加算値
@@ -1926,6 +1927,122 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 			if (job_flag == 0 || (job_flag & (1L << (int)chr._param.jobType)) != 0) { num++; }
 		}
 		return num;
+	}
+
+	//! 特技コストダウンとチェインコスト削減で減るスキルのマナ数
+	internal int GetAbilityManaCostCut()
+	{
+		int cut = (_cAbilityChainConstCutWork != null) ? _cAbilityChainConstCutWork._cutCost : 0;
+		List<skillParameter> list = GetAbilityList(ABILITY_TYPE.SpCostdown);
+		for (int i = 0; i < list.Count; i++) { cut += (int)list[i].param0; }
+		return cut;
+	}
+
+	//! チェインが param0 に達していれば param1 だけスキルのマナを減らす
+	internal void StartAbilityChainConstCut(CharaBehavior attacker, int chainNum)
+	{
+		List<skillParameter> list = GetAbilityList(ABILITY_TYPE.ChainCostCut);
+		if (list.Count == 0) { return; }
+		if (_cAbilityChainConstCutWork == null) { _cAbilityChainConstCutWork = new cAbilityChainConstCutWork(); }
+		_cAbilityChainConstCutWork.Init();
+		for (int i = 0; i < list.Count; i++)
+		{
+			if (chainNum >= (int)list[i].param0) { _cAbilityChainConstCutWork._cutCost += (int)list[i].param1; }
+		}
+	}
+
+	//! スキルを使ったのでチェインコスト削減を終える
+	internal void DeleteReqAbilityChainConstCut()
+	{
+		if (_cAbilityChainConstCutWork != null) { _cAbilityChainConstCutWork.Init(); }
+	}
+
+	//! 発動ペースアップ(param0 だけ速く)による行動間隔の倍率
+	internal float GetAbilityAtkSpeedRate()
+	{
+		float up = 0.0f;
+		List<skillParameter> list = GetAbilityList(ABILITY_TYPE.FastAttack);
+		for (int i = 0; i < list.Count; i++) { up += list[i].param0; }
+		return 1.0f / (1.0f + up);
+	}
+
+	//! 回復範囲を広げるヒーラーか
+	internal bool isHealerParamAdd() { return haveAbility(ABILITY_TYPE.RengeHealer); }
+
+	internal bool isBattleConditionUp() { return _bBattleConditionPowerup; }
+
+	//! アビリティで攻撃力が上がっているか(最後に計算した倍率)
+	internal bool isAbilityAttackPowerUp() { return _AbilityAttackValue > 1.0f; }
+	//! アビリティで防御力が上がっているか(被ダメージ倍率が1未満)
+	internal bool isAbilityDefencePowerUp() { return _AbilityDefenceValue < 1.0f; }
+
+	//! 戦闘開始時、アビリティで攻撃力が上がっているか(今計算する)
+	internal bool isAbilityAttackPowerUp_First()
+	{
+		return _CharaType == eCharaType.PLAYER && PlayerManager.Get().GetAbilityAttack(this, null, true, eDamageType.Normal) > 1.0f;
+	}
+
+	//! 戦闘開始時、アビリティで防御力が上がっているか(今計算する)
+	internal bool isAbilityDefencePowerUp_First()
+	{
+		return _CharaType == eCharaType.PLAYER && PlayerManager.Get().GetAbilityDefence(this, null, true, eDamageType.Normal) < 1.0f;
+	}
+
+	//! 耐久値消費攻撃の溜めをスキル攻撃の倍率に入れる。倍率を読んだら resetAbilityChargeAttack で戻す
+	internal void calcAbilityChargeAttack()
+	{
+		_abilityChargeAttackDataTemp = _abilityChargeAttackData;
+		_abilityChargeAttackData.init();
+		for (int i = 0; _abilityChargeAttackList != null && i < _abilityChargeAttackList.Count; i++)
+		{
+			_abilityChargeAttackData._attackNormal += _abilityChargeAttackList[i]._attackNormal;
+			_abilityChargeAttackData._attackSkill += _abilityChargeAttackList[i]._attackSkill;
+		}
+	}
+
+	internal void resetAbilityChargeAttack() { _abilityChargeAttackData = _abilityChargeAttackDataTemp; }
+
+	internal float getAbilitySkillAttackRate() { return _abilityChargeAttackData._attackSkill; }
+
+	//! 耐久値消費攻撃中は、スキルの属性がその攻撃の属性で置き換わる
+	internal bool isAbilityAttackFlagSkill_OW() { return _abilityChargeAttackData._bAttack; }
+
+	internal long getAbilityAttackFlagSkill_OW()
+	{
+		long flag = 0;
+		List<skillParameter> list = GetAbilityList(ABILITY_TYPE.ChargeAttack);
+		for (int i = 0; i < list.Count; i++) { flag |= list[i].flag; }
+		return flag;
+	}
+
+	//! いつも付くアビリティの攻撃属性
+	internal long getAbilityAttackFlagSkill()
+	{
+		long flag = 0;
+		for (int i = 0; i < _listSkill_AbilityPowupFlag.Length; i++) { flag |= _listSkill_AbilityPowupFlag[i].flag; }
+		return flag;
+	}
+
+	//! 攻撃が当たったら、相手の攻撃力を param0 だけ奪って param1 秒自分に足す
+	internal void OnAttackAbilityPowerDrain(CharaBehavior target, eDamageType damageType)
+	{
+		List<skillParameter> list = GetAbilityList(ABILITY_TYPE.PowerDrain);
+		for (int i = 0; i < list.Count && target != null && _myCharaBehavior != null; i++)
+		{
+			skillParameter ability = list[i];
+			CharaStatus.TimePowerUpData down = new CharaStatus.TimePowerUpData();
+			down._attack = -ability.param0;
+			target._charaStatus.setSupport2(_myCharaBehavior, ability, ability.skillid, ability.ability, SKILL_TYPE.NONE, down, ability.param1, true);
+			CharaStatus.TimePowerUpData up = new CharaStatus.TimePowerUpData();
+			up._attack = ability.param0;
+			_myCharaBehavior._charaStatus.setSupport2(_myCharaBehavior, ability, ability.skillid, ability.ability, SKILL_TYPE.NONE, up, ability.param1, true);
+		}
+	}
+
+	//! 必殺技ゲージのアビリティ(ゲージ全快・必殺技強化)を持っているか
+	internal bool HasSuperSkillAbility()
+	{
+		return haveAbility(ABILITY_TYPE.AddSuperSkill) || haveAbility(ABILITY_TYPE.SuperSkillFull) || haveAbility(ABILITY_TYPE.SuperSkillFull2);
 	}
 
 	#endregion

@@ -482,4 +482,650 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
     }
 
     internal Transform cachedTransform { get { return transform; } }
+
+    internal StatusGage _statusGage;                    //!< 頭上のステータス表示
+    internal CharaMarker _marker;                       //!< 足元のマーカー
+    internal List<chUtils.Pair<CharaBehavior, float>> _nearEnemyList = new List<chUtils.Pair<CharaBehavior, float>>();	//!< 近い敵(近い順)
+    internal Vector3 _moveTarget;                       //!< 移動目標
+    internal Vector3 _returnTarget;                     //!< 戻る位置
+    internal CharaBehavior _enemyTarget;                //!< 指定された攻撃対象
+    internal CharaBehavior _enemyTargetSub;             //!< 指定された攻撃対象(補助)
+    internal CharaBehavior _attackTarget;               //!< 直前の攻撃対象
+    internal bool _isActive = true;                     //!< 戦場に出ているか(控えは false)
+    internal bool _isVisible = true;                    //!< 表示中か
+    internal bool _isLastNormalAttack;                  //!< 直前の攻撃が通常攻撃か
+    internal bool _isMoveReq;                           //!< 移動のリクエスト
+    internal bool _isCounterReq;                        //!< 反撃のリクエスト
+    internal bool _isDownReq;                           //!< ダウン中
+    internal bool _isMoveManaBreak;                     //!< マナブレイクへの移動中
+    internal bool _berserk;                             //!< 暴走中
+    internal bool _skillRequest;                        //!< スキル発動のリクエスト
+    internal bool _skillUsedExRes;                      //!< スキルに追加リソースを使ったか
+    internal bool _bNearBullet;                         //!< 近くに弾があるか
+    internal float _fNearBulletLen;                     //!< 近くの弾までの距離
+    internal float _skillChainRate = 1.0f;              //!< スキルチェインの倍率
+    internal float _walkTime;                           //!< この時刻まで歩かない
+    internal float _actionTime;                         //!< この時刻まで次の行動をしない
+    internal float _behaviorTime;                       //!< 今の振舞いを始めた時刻
+    internal float _bodySphereColliderRadius;           //!< 体のコライダーの元の半径
+    internal Vector3 _bodyLocalPosition;                //!< 体の元のローカル位置
+    internal string _damageSE;                          //!< 被ダメージSE
+    internal eCharaState _state = eCharaState.None;     //!< 今の状態
+    private eCharaState _reqState = eCharaState.None;   //!< 次のフレームに移る状態
+    internal AnimationState _animState;                 //!< 再生中のモーション
+    private string _animName;                           //!< 再生中のモーションの名前
+    internal Animation charaAnim;                       //!< モデルのアニメーション
+    internal bhSkillUtil skillUtil;                     //!< 実行中のスキル
+    internal BitBulletCtrl BitBulletCtrl;               //!< 周りを回るビット
+    internal bool isSkillAction;                        //!< スキル実行中か
+    internal bool isSkillAccumulate;                    //!< スキルの溜め中か
+    internal bool isGutsInvincibility;                  //!< 根性で無敵中か
+    internal int SuperArmorDamage;                      //!< スーパーアーマー中に受けたダメージ
+    private sJumpWork _jumpWork;
+    private sMutateWork _mutateWork;
+    private sResurrectWork _resurrectWork;
+    private sShadowImageWork _shadowImageWork;
+    private sThrownWork _thrownWork;
+    private readonly cPCommandParam _pCommandParam = new cPCommandParam();
+    private readonly List<TouchPanelCallbackData> _listTouchPanelCallback = new List<TouchPanelCallbackData>();
+    private readonly List<BulletSpiralLaser> _listBulletSpiralLaser = new List<BulletSpiralLaser>();
+    private readonly List<baseBehavior> _behaviorList = new List<baseBehavior>();
+    private readonly Transform[] _dispBodies = new Transform[(int)eCharaDispBodyType.Num];
+    private readonly bool[] _enableDispBody = new bool[(int)eCharaDispBodyType.Num];
+
+    internal Vector3 bodyLocalScale { get { return BodyTransform != null ? BodyTransform.localScale : Vector3.one; } }
+    //! 体の中心(狙いの位置)
+    internal Transform ScopeObject { get { return BodyTransform != null ? BodyTransform : cachedTransform; } }
+    //! 地面からの高さ
+    internal float JumpHeight { get { return cachedTransform.position.y; } }
+
+    internal bool charaAnimationEnable
+    {
+        get { return charaAnim == null || charaAnim.enabled; }
+        set { if (charaAnim != null) { charaAnim.enabled = value; } }
+    }
+
+    void Awake()
+    {
+        _battleManager = BattleManager.Get();
+        _playerManager = PlayerManager.Get();
+        _groundManager = GroundManager.Get();
+        _interfaceManager = InterfaceManager.Get();
+        charaAnim = GetComponentInChildren<Animation>();
+        if (BodyTransform == null) { BodyTransform = cachedTransform.childCount > 0 ? cachedTransform.GetChild(0) : cachedTransform; }
+        _bodyLocalPosition = BodyTransform.localPosition;
+        _dispBodies[(int)eCharaDispBodyType.Default] = BodyTransform;
+    }
+
+    void Start()
+    {
+        _charaStatus = new CharaStatus(this);
+        _moveTarget = _returnTarget = cachedTransform.position;
+        _bodySphereColliderRadius = _param.bodyRadius;
+        sBehaviorMode[] modes = Constants._BehaviorModeArray;
+        for (int i = 0; i < modes.Length; i++)
+        {
+            if (modes[i]._charaType == _type && modes[i]._moveType == _param.moveType && modes[i]._battleType == _param.battleType)
+            {
+                for (int m = 0; m < modes[i]._modeArray.Length; m++)
+                {
+                    baseBehavior bh = createBehavior(modes[i]._modeArray[m]);
+                    if (bh != null) { _behaviorList.Add(bh); }
+                }
+                break;
+            }
+        }
+        SetState(eCharaState.Wait);
+    }
+
+    //! 振舞いの種類から振舞いを作る(この版にない振舞いは null)
+    private baseBehavior createBehavior(eBehaviorMode mode)
+    {
+        switch (mode)
+        {
+        case eBehaviorMode.Skill: return new bhSkill(this);
+        case eBehaviorMode.MoveToPlayer: return new bhMoveToPlayer(this);
+        case eBehaviorMode.MoveAlone: return new bhMoveAlone(this);
+        case eBehaviorMode.MoveWrap: return new bhMoveWrap(this);
+        case eBehaviorMode.MoveWeak: return new bhMoveWeak(this);
+        case eBehaviorMode.MoveGuard: return new bhMoveGuard(this);
+        case eBehaviorMode.MoveAvoid2: return new bhMoveAvoid2(this);
+        case eBehaviorMode.SaveField: return new bhSaveField(this);
+        case eBehaviorMode.SearchLine: return new bhSearchLine(this);
+        case eBehaviorMode.JumpAttack: return new bhJumpAttack(this);
+        case eBehaviorMode.JumpSkip: return new bhJumpSkip(this);
+        case eBehaviorMode.ManaBreak: return new bhManaBreak(this);
+        default: return null;
+        }
+    }
+
+    void Update()
+    {
+        if (_charaStatus == null || !_isActive) { return; }
+        UpdateSub();
+        if (_reqState != eCharaState.None)
+        {
+            SetState(_reqState);
+            _reqState = eCharaState.None;
+        }
+        float delta_time = BattleManager.GetDeltaTime();
+        updateJump(delta_time);
+        updateThrown(delta_time);
+        updateMutate(delta_time);
+        if (_shadowImageWork._bShadowImage && (_shadowImageWork._fTimeCount += delta_time) >= _shadowImageWork._fTime) { endShadowImage(); }
+        if (charaMotionEvent != null && _animState != null) { charaMotionEvent.Update(_animState.time); }
+        if (!IsAlive() || _battleManager.GetBattleSequence() != BattleManager.eBattleSeq.Battle) { return; }
+
+        // 実行中の振舞いを続け、終わったら入れる振舞いを前から探す
+        if (_behavior != null && _behavior.Execute())
+        {
+            _behavior.finishTask();
+            _behavior = null;
+        }
+        if (_behavior == null || (_skillRequest && _behavior.mode != eBehaviorMode.Skill && _behavior.Interrupted()))
+        {
+            _behavior = null;
+            for (int i = 0; i < _behaviorList.Count; i++)
+            {
+                if (_behaviorList[i].CheckEntry())
+                {
+                    _behavior = _behaviorList[i];
+                    _behaviorTime = _battleManager.GetBattleTime();
+                    break;
+                }
+            }
+        }
+    }
+
+    //! ステータスの時間経過と、攻撃してきたキャラの記録の経過時間
+    internal void UpdateSub()
+    {
+        _charaStatus.UpdateParameter();
+        _charaStatus.UpdateParameterFrame();
+        float delta_time = BattleManager.GetDeltaTime();
+        for (var current = _attackerList.First; null != current; current = current.Next)
+        {
+            current.Value._time += delta_time;
+        }
+    }
+
+    internal bool IsAlive()
+    {
+        return _param != null && _param.hp > 0;
+    }
+
+    //! 攻撃を受ける。防御と状態で減らしたダメージを HP から引き、受けたダメージを返す
+    private int Attacked(eDamageType damageType, CharaBehavior attacker, int damage, float pushPower, long attackFlag, Bullet bullet, bool bNoSkillShock, int effDmgFlag)
+    {
+        if (!IsAlive() || _jumpWork._nNoDamage > 0.0f || isGutsInvincibility)
+        {
+            return 0;
+        }
+        long resistFlag = 0;
+        float dmgRate = 1.0f;
+        float dmgRate2 = 1.0f;
+        long defenseFlag = 0;
+        int defenseValue = 0;
+        _charaStatus.CalcAttackedPre(ref damage, ref attackFlag, ref resistFlag, ref dmgRate, ref dmgRate2, ref defenseFlag, ref defenseValue, damageType, attacker, this);
+        damage = Mathf.FloorToInt(damage * dmgRate * dmgRate2);
+        if (isSkillAction) { SuperArmorDamage += damage; }
+        _param.hp = Mathf.Max(0, _param.hp - damage);
+        _charaStatus.CalcAttackedPost(damage, pushPower, attackFlag, resistFlag, bNoSkillShock, attacker, damageType);
+        if (_statusGage != null && damage > 0) { _statusGage.AddTextDamage(damage, (damageType == eDamageType.Critical) ? Color.yellow : Color.white); }
+        if (!IsAlive())
+        {
+            SetState(eCharaState.Dead);
+            if (_type == eCharaType.ENEMY) { _playerManager.checkKillPartyAbility(attacker, this); }
+        }
+        return damage;
+    }
+
+    public void Attack(eDamageType damageType, CharaBehavior target, int damage, float pushPower, long attackFlag)
+    {
+        Attack(damageType, target, damage, pushPower, attackFlag, null, false, 0);
+    }
+
+    public void Attack(eDamageType damageType, CharaBehavior target, int damage, float pushPower, long attackFlag, Bullet bullet)
+    {
+        Attack(damageType, target, damage, pushPower, attackFlag, bullet, false, 0);
+    }
+
+    //! 回復する。回復反転中はダメージになり、回復カット中は回復しない
+    internal void Heal(int value, long healFlag, float healRegistTime, bool bSkill, CharaBehavior healer, eDamageType damageType)
+    {
+        if (!IsAlive()) { return; }
+        _charaStatus.CalcHeal(healFlag, healRegistTime);
+        if (_charaStatus.isHealCut()) { return; }
+        if (_charaStatus.isHealReverse()) { value = -value; }
+        _param.hp = Mathf.Clamp(_param.hp + value, 0, _param.hpMax);
+        if (_statusGage != null && value != 0) { _statusGage.AddTextDamage(Mathf.Abs(value), (value > 0) ? Color.green : Color.white); }
+        if (!IsAlive()) { SetState(eCharaState.Dead); }
+    }
+
+    //! ハントの職業 huntType で自分を攻撃したキャラの数
+    internal int countHuntAttacked(int huntType)
+    {
+        int count = 0;
+        for (var current = _attackerList.First; null != current; current = current.Next)
+        {
+            if ((int)current.Value._jobType == huntType) { count++; }
+        }
+        return count;
+    }
+
+    //! ミラー(コピー)できるキャラか
+    internal bool IsAvailableCopy()
+    {
+        return IsAlive() && !Constants.GetActionFlag(_param.Aparam, ACTION_FLAG.NOTCOPY);
+    }
+
+    //! ウェーブ終了時の自分への回復
+    internal void ExecWaveBonus()
+    {
+        List<skillParameter> list = _param.GetAbilityList(ABILITY_TYPE.WaveHeal);
+        for (int i = 0; i < list.Count; i++)
+        {
+            Heal((int)(_param.hpMax * list[i].param0), 0, 0.0f, false, this, eDamageType.Normal);
+        }
+    }
+
+    //! ----- 状態とモーション -----
+
+    internal static string getCharaMotionStateName(eCharaMotionState state)
+    {
+        return state.ToString();
+    }
+
+    internal static string GetSkillVoiceName(charaParameter param, BattleBossPattern pattern)
+    {
+        return param.SkillVoice;
+    }
+
+    internal eCharaState GetState() { return _state; }
+
+    //! 状態を変え、その状態のモーションを再生する
+    internal void SetState(eCharaState state)
+    {
+        _state = state;
+        playMotion(getCharaMotionStateName((eCharaMotionState)Enum.Parse(typeof(eCharaMotionState), "Motion" + state)), 0.1f);
+    }
+
+    //! 次のフレームで状態を変える
+    internal void reqState(eCharaState state) { _reqState = state; }
+
+    //! 名前で指定したモーションを再生する状態
+    internal void SetExtraState(string motionName, float fadeTime)
+    {
+        _state = eCharaState.Extra;
+        playMotion(motionName, fadeTime);
+    }
+
+    private void playMotion(string motionName, float fadeTime)
+    {
+        if (charaAnim == null) { return; }
+        charaAnim.CrossFade(motionName, fadeTime);
+        _animState = charaAnim[motionName];
+        _animName = motionName;
+    }
+
+    internal bool isStatePlaying(eCharaState state)
+    {
+        return _state == state && isMotionPlaying(_animName);
+    }
+
+    internal bool isMotionPlaying(string motionName)
+    {
+        return charaAnim != null && charaAnim.IsPlaying(motionName);
+    }
+
+    internal eBehaviorMode GetBehaviorMode()
+    {
+        return (_behavior != null) ? _behavior.mode : eBehaviorMode.Base;
+    }
+
+    //! 特別な振舞い(登場・結果など)に切り替える。この版にない振舞いなら今の振舞いを止めるだけ
+    internal baseBehavior SetExBehaviorMode(eBehaviorMode mode)
+    {
+        if (_behavior != null) { _behavior.Interrupted(); }
+        _behavior = createBehavior(mode);
+        _behaviorTime = _battleManager.GetBattleTime();
+        return _behavior;
+    }
+
+    internal void SetActive(bool flag)
+    {
+        _isActive = flag;
+        if (_marker != null) { _marker.SetVisible(flag); }
+    }
+
+    internal void SetVisible(bool flag)
+    {
+        _isVisible = flag;
+        Renderer[] renderers = GetComponentsInChildren<Renderer>();
+        for (int i = 0; i < renderers.Length; i++) { renderers[i].enabled = flag; }
+    }
+
+    //! 表示する体の種類を切り替える(骨 > 変身 > 変異 > 通常の順に優先)
+    internal void SetEnableDispBodyType(eCharaDispBodyType type, bool enable)
+    {
+        _enableDispBody[(int)type] = enable;
+        _enableDispBody[(int)eCharaDispBodyType.Default] = true;
+        bool shown = false;
+        for (int i = 0; i < (int)eCharaDispBodyType.Num; i++)
+        {
+            bool show = !shown && _enableDispBody[i] && _dispBodies[i] != null;
+            if (_dispBodies[i] != null) { _dispBodies[i].gameObject.SetActive(show); }
+            shown |= show;
+        }
+    }
+
+    internal void initializeBoneBody() { initializeBody(eCharaDispBodyType.Bone, "Bone"); }
+
+    internal void initializeChangeFormBody(string modelName, int motionId) { initializeBody(eCharaDispBodyType.ChangeForm, modelName); }
+
+    private void initializeBody(eCharaDispBodyType type, string modelName)
+    {
+        if (_dispBodies[(int)type] != null && _dispBodies[(int)type].name == modelName) { return; }
+        if (_dispBodies[(int)type] != null) { Destroy(_dispBodies[(int)type].gameObject); }
+        Transform body = new GameObject(modelName).transform;
+        body.parent = cachedTransform;
+        body.localPosition = _bodyLocalPosition;
+        body.localScale = Vector3.one;
+        body.gameObject.SetActive(false);
+        _dispBodies[(int)type] = body;
+    }
+
+    //! ----- 行動の要求と時間 -----
+
+    internal void RequestSkill(float chainRate, bool isUsedExRes)
+    {
+        _skillRequest = true;
+        _skillChainRate = chainRate;
+        _skillUsedExRes = isUsedExRes;
+    }
+
+    //! 新しく発動したスキルに、Chainループ率増加(param0)を足す
+    internal void execSkill_ability()
+    {
+        List<skillParameter> list = _param.GetAbilityList(ABILITY_TYPE.ExtraChainRate);
+        for (int i = 0; i < list.Count; i++) { _skillChainRate += list[i].param0; }
+    }
+
+    internal void RequestMoveTarget(Vector3 pos, bool bReturn = true, bool bNow = false)
+    {
+        _moveTarget = pos;
+        if (bReturn) { _returnTarget = pos; }
+        _isMoveReq = true;
+        if (bNow) { MoveTo(pos, true); }
+    }
+
+    internal void RequestEnemyTarget(CharaBehavior target, bool bMain, bool bSub)
+    {
+        if (bMain) { _enemyTarget = target; }
+        if (bSub) { _enemyTargetSub = target; }
+    }
+
+    //! 次の攻撃まで time 待つ(delay はそれに足す回数分の待ち)
+    internal void ResetActionTime(float time, int delay)
+    {
+        _actionTime = _battleManager.GetBattleTime() + time * (1 + delay);
+    }
+
+    internal void SetActionTime(float time)
+    {
+        _actionTime = _battleManager.GetBattleTime() + time;
+    }
+
+    //! 戻る位置を今の位置にする
+    internal void ResetReturnTime()
+    {
+        _returnTarget = cachedTransform.position;
+    }
+
+    internal cPCommandParam getPCommandParamWork() { return _pCommandParam; }
+
+    internal void deleteAllListener(eTouchPanelCallbackType type)
+    {
+        _listTouchPanelCallback.RemoveAll(data => data._type == type);
+    }
+
+    //! ----- 索敵 -----
+
+    private eCharaType enemyType { get { return (_type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER; } }
+
+    //! range 以内の敵を近い順に _nearEnemyList に入れる
+    internal void UpdateNearEnemyListF(float range)
+    {
+        _nearEnemyList = _battleManager.FindNear(this, enemyType, range);
+    }
+
+    //! pos から攻撃半径以内の敵を list に足す
+    internal void UpdateNearEnemyListF2(List<chUtils.Pair<CharaBehavior, float>> list, Vector3 pos)
+    {
+        list.AddRange(_battleManager.FindNearPosition(this, enemyType, pos, _param.attackRadius * _param.statusAtkRadius));
+    }
+
+    //! 攻撃半径以内でいちばん近い敵
+    internal CharaBehavior GetNearEnemy()
+    {
+        UpdateNearEnemyListF(_param.attackRadius * _param.statusAtkRadius);
+        return (_nearEnemyList.Count > 0) ? _nearEnemyList[0].Chara : null;
+    }
+
+    //! target が攻撃半径の rate 倍以内にいれば target
+    internal CharaBehavior GetNearEnemy(CharaBehavior target, float rate)
+    {
+        if (target == null || !target.IsAlive()) { return null; }
+        List<chUtils.Pair<CharaBehavior, float>> list = _battleManager.FindNear(this, target._type, _param.attackRadius * _param.statusAtkRadius * rate);
+        for (int i = 0; i < list.Count; i++)
+        {
+            if (list[i].Chara == target) { return target; }
+        }
+        return null;
+    }
+
+    //! ----- 移動 -----
+
+    internal int GroundX() { return GroundManager.GetGroundX(cachedTransform.position.x); }
+    internal int GroundZ() { return GroundManager.GetGroundZ(cachedTransform.position.z); }
+
+    //! 自分の歩く速さで target に向かう。bWarp ならすぐ target に置く。残りの距離を返す
+    internal float MoveTo(Vector3 target, bool bWarp)
+    {
+        return MoveTo_Speed(target, bWarp, _param.moveSpeed * _charaStatus.calcMoveRate(), true);
+    }
+
+    internal float MoveTo_Speed(Vector3 target, bool bWarp, float speed, bool bChangeDir)
+    {
+        Vector3 pos = cachedTransform.position;
+        Vector3 move = target - pos;
+        float step = speed * BattleManager.GetDeltaTime();
+        if (!bWarp && move.magnitude > step) { move = move.normalized * step; }
+        if (bChangeDir && charaMat != null && Mathf.Abs(move.x) > Mathf.Epsilon)
+        {
+            charaMat.SetDirection((move.x < 0) ? eCharaType.ENEMY : eCharaType.PLAYER);
+        }
+        MoveCore(move, false);
+        return Vector3.Distance(cachedTransform.position, target);
+    }
+
+    //! move だけ動かす。bFree でなければ地面の中に収める
+    internal void MoveCore(Vector3 move, bool bFree)
+    {
+        Vector3 pos = cachedTransform.position + move;
+        if (!bFree)
+        {
+            pos.x = GroundManager.ClampPosX(pos.x);
+            pos.z = GroundManager.ClampPosZ(pos.z);
+        }
+        cachedTransform.position = pos;
+    }
+
+    //! 壁(地面の端)にめり込んでいたら押し戻す
+    internal void checkPushWall()
+    {
+        MoveCore(Vector3.zero, false);
+    }
+
+    //! ----- ジャンプ -----
+
+    internal void setJump(float time, float height)
+    {
+        Vector3 pos = cachedTransform.position;
+        setJump(time, height, ref pos, null);
+    }
+
+    //! time 秒で高さ height の放物線を描いて target(targetChara があればその位置)へ跳ぶ。target は地面の中に収める
+    internal void setJump(float time, float height, ref Vector3 target, CharaBehavior targetChara, float noDamageTime = 0.0f, float startRate = 0.0f)
+    {
+        target.x = GroundManager.ClampPosX(target.x);
+        target.z = GroundManager.ClampPosZ(target.z);
+        _jumpWork._bJump = true;
+        _jumpWork._bSetjumpTarget = true;
+        _jumpWork._fJumpAllTime = Mathf.Max(time, Mathf.Epsilon);
+        _jumpWork._fJumpPassTime = _jumpWork._fJumpAllTime * startRate;
+        _jumpWork._fJumpMaxHeight = height;
+        _jumpWork._posJumpStart = cachedTransform.position;
+        _jumpWork._posJumpTarget = target;
+        _jumpWork._targetChara = targetChara;
+        _jumpWork._nNoDamage = noDamageTime;
+    }
+
+    internal bool isJump() { return _jumpWork._bJump; }
+
+    //! ジャンプを今の着地点で終える
+    internal void jumpForceEnd()
+    {
+        if (!_jumpWork._bJump) { return; }
+        _jumpWork._fJumpPassTime = _jumpWork._fJumpAllTime;
+        updateJump(0.0f);
+    }
+
+    private void updateJump(float delta_time)
+    {
+        if (!_jumpWork._bJump) { return; }
+        _jumpWork._nNoDamage -= delta_time;
+        _jumpWork._fJumpPassTime += delta_time;
+        _jumpWork._fJumpRate = Mathf.Clamp01(_jumpWork._fJumpPassTime / _jumpWork._fJumpAllTime);
+        Vector3 target = (_jumpWork._targetChara != null) ? _jumpWork._targetChara.cachedTransform.position : _jumpWork._posJumpTarget;
+        Vector3 pos = Vector3.Lerp(_jumpWork._posJumpStart, target, _jumpWork._fJumpRate);
+        pos.y += _jumpWork._fJumpMaxHeight * Mathf.Sin(Mathf.PI * _jumpWork._fJumpRate);
+        cachedTransform.position = pos;
+        if (_jumpWork._fJumpRate >= 1.0f)
+        {
+            _jumpWork._bJump = false;
+            _jumpWork._nNoDamage = 0.0f;
+        }
+    }
+
+    //! ----- 変異・復活・持ち上げ・残像・落下傘 -----
+
+    //! source を写した姿に time 秒かけて変わり、duration 秒その姿でいる(HP は最大の copyHP 倍)
+    internal void setMutate(CharaBehavior source, float time, float copyHP, float reflectRate, float duration, skillParameter autoSkill)
+    {
+        _mutateWork._bMutate = true;
+        _mutateWork._playerCharaBehavior = source;
+        _mutateWork._fMutateAllTime = time;
+        _mutateWork._fMutatePassTime = 0.0f;
+        _mutateWork._fHP = duration;
+        _mutateWork._fAttack = reflectRate;
+        _mutateWork._autoSkill = autoSkill;
+        _mutateWork._nCount++;
+        _param.hp = Mathf.Max(1, Mathf.FloorToInt(_param.hpMax * copyHP));
+        SetEnableDispBodyType(eCharaDispBodyType.Mutate, true);
+    }
+
+    private void updateMutate(float delta_time)
+    {
+        if (!_mutateWork._bMutate) { return; }
+        _mutateWork._fMutatePassTime += delta_time;
+        _mutateWork._fMutateRate = (_mutateWork._fMutateAllTime > 0.0f) ? Mathf.Clamp01(_mutateWork._fMutatePassTime / _mutateWork._fMutateAllTime) : 1.0f;
+        if (_mutateWork._fMutatePassTime >= _mutateWork._fMutateAllTime + _mutateWork._fHP)
+        {
+            _mutateWork._bMutate = false;
+            SetEnableDispBodyType(eCharaDispBodyType.Mutate, false);
+        }
+    }
+
+    internal bool isMutating() { return _mutateWork._bMutate && _mutateWork._fMutateRate < 1.0f; }
+    internal bool isMutated() { return _mutateWork._bMutate && _mutateWork._fMutateRate >= 1.0f; }
+    internal bool isResurrecting() { return _resurrectWork._bResurrect; }
+
+    //! この版には落下傘で降りてくる登場がない
+    internal bool isParachuting() { return false; }
+
+    //! 変異させたことを示す「！」を頭上に出す
+    internal void dispExclamation()
+    {
+        if (_statusGage != null) { _statusGage.SetResultText("!", Color.yellow); }
+    }
+
+    //! parent(持ち上げたキャラの武器)に持ち上げられる
+    internal void startThrown(Transform parent, CharaBehavior parentBehavior)
+    {
+        _thrownWork._bThrown = true;
+        _thrownWork._kState = sThrownWork.eThrowState.kGrasped;
+        _thrownWork._parentTransform = parent;
+        _thrownWork._parentBehavior = parentBehavior;
+    }
+
+    //! 投げられて、0.5秒で元の地面に落ちる
+    internal void nextThrown()
+    {
+        _thrownWork._kState = sThrownWork.eThrowState.kThrown;
+        _thrownWork._thrownStart = cachedTransform.position;
+        _thrownWork._thrownPassTime = 0.0f;
+        _thrownWork._thrownAllTime = 0.5f;
+    }
+
+    internal bool isThrown() { return _thrownWork._bThrown; }
+
+    private void updateThrown(float delta_time)
+    {
+        if (!_thrownWork._bThrown) { return; }
+        if (_thrownWork._kState == sThrownWork.eThrowState.kGrasped)
+        {
+            if (_thrownWork._parentTransform != null) { cachedTransform.position = _thrownWork._parentTransform.position; }
+            return;
+        }
+        _thrownWork._thrownPassTime += delta_time;
+        float rate = Mathf.Clamp01(_thrownWork._thrownPassTime / _thrownWork._thrownAllTime);
+        Vector3 ground = GroundManager.GetGroundPos(_thrownWork._thrownStart);
+        cachedTransform.position = Vector3.Lerp(_thrownWork._thrownStart, ground, rate);
+        _thrownWork._bThrown = rate < 1.0f;
+    }
+
+    //! time 秒のあいだ、dispTime 秒ごとの残像を出す
+    internal void startShadowImage(float time, float dispTime)
+    {
+        _shadowImageWork._bShadowImage = true;
+        _shadowImageWork._fTimeCount = 0.0f;
+        _shadowImageWork._fTime = time;
+        _shadowImageWork._fDispTime = dispTime;
+    }
+
+    internal void endShadowImage() { _shadowImageWork._bShadowImage = false; }
+    internal bool isShadowImage() { return _shadowImageWork._bShadowImage; }
+
+    //! ----- 弾 -----
+
+    internal void addBulletSpiralLaser(BulletSpiralLaser laser) { _listBulletSpiralLaser.Add(laser); }
+
+    internal void stopBulletSpiralLaser()
+    {
+        for (int i = 0; i < _listBulletSpiralLaser.Count; i++)
+        {
+            if (_listBulletSpiralLaser[i] != null) { _listBulletSpiralLaser[i].forceStop(); }
+        }
+        _listBulletSpiralLaser.Clear();
+    }
+
+    //! 周りを半径 rotRadius で回るビットの親を作る。射出すると半径 2 倍に広がり、lifeTime 秒で一周する
+    internal void createBitBulletCtrl(float rotRadius, float lifeTime, Vector2 velocity, CharaBehavior attacker)
+    {
+        GameObject obj = new GameObject("BitBulletCtrl");
+        obj.transform.parent = _battleManager.transform;
+        BitBulletCtrl = obj.AddComponent<BitBulletCtrl>();
+        BitBulletCtrl.initialize(this, attacker, velocity, rotRadius, rotRadius * 2.0f, 360.0f / Mathf.Max(lifeTime, Mathf.Epsilon));
+    }
 }
