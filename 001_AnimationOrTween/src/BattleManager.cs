@@ -334,8 +334,8 @@ public class BattleManager : MonoBehaviour
 		case (int)TARGET_TYPE.HP_HIGHT: list.Sort((a, b) => b._param.hp.CompareTo(a._param.hp)); break;
 		case (int)TARGET_TYPE.HPMAX_LOW: list.Sort((a, b) => a._param.hpMax.CompareTo(b._param.hpMax)); break;
 		case (int)TARGET_TYPE.HPMAX_HIGHT: list.Sort((a, b) => b._param.hpMax.CompareTo(a._param.hpMax)); break;
-		case (int)TARGET_TYPE.ATK_LOW: list.Sort((a, b) => a._param.atk.CompareTo(b._param.atk)); break;
-		case (int)TARGET_TYPE.ATK_HIGHT: list.Sort((a, b) => b._param.atk.CompareTo(a._param.atk)); break;
+		case (int)TARGET_TYPE.ATK_LOW: list.Sort((a, b) => a._param.normalAtk.CompareTo(b._param.normalAtk)); break;
+		case (int)TARGET_TYPE.ATK_HIGHT: list.Sort((a, b) => b._param.normalAtk.CompareTo(a._param.normalAtk)); break;
 		case (int)TARGET_TYPE.LEVEL_LOW: list.Sort((a, b) => a._param.lv.CompareTo(b._param.lv)); break;
 		case (int)TARGET_TYPE.LEVEL_HIGHT: list.Sort((a, b) => b._param.lv.CompareTo(a._param.lv)); break;
 		case (int)TARGET_TYPE.DISTANCE_LOW:

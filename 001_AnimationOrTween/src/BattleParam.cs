@@ -2045,5 +2045,71 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 		return haveAbility(ABILITY_TYPE.AddSuperSkill) || haveAbility(ABILITY_TYPE.SuperSkillFull) || haveAbility(ABILITY_TYPE.SuperSkillFull2);
 	}
 
+	//! スキルが変身のスキルか(変身中は使えない)
+	internal bool IsOnlyChangeFormSkill()
+	{
+		return atvSkillID == SKILL_TYPE.CHANGE_FORM || atvSkillID == SKILL_TYPE.CHANGE_FORM2;
+	}
+
+	//! 回復強化の範囲(param0、強化なしは 3.5)による通常回復範囲の倍率
+	internal float GetAbilityNormalHealRange()
+	{
+		skillParameter ability = GetAbility_Param0(ABILITY_TYPE.StrengthHealer, null, true);
+		return (ability != null) ? ability.param0 / 3.5f : 1.0f;
+	}
+
+	//! ウェーブ終了時に自分で働くアビリティ(友情属性の回復)を持っているか
+	internal bool haveWaveBonusAbility() { return haveAbility(ABILITY_TYPE.ArtsHealFlag); }
+
+	//! スキルの時に働くパーティアビリティ(マナ消費・チェイン開始時マナ獲得)を持っているか
+	internal bool havePartyAbility() { return haveAbility(ABILITY_TYPE.ManaSpend) || haveAbility(ABILITY_TYPE.ChainManaGet); }
+
+	//! ウェーブ wave の開始に、背景 _bgId (0 はどこでも)のステージなら自分の職業のマナを _getCount 個出す(1ウェーブ1回)
+	internal void OnExecWaveBonusAbilityWaveManaGet(int wave)
+	{
+		if (_cAbilityWaveManaGet == null)
+		{
+			_cAbilityWaveManaGet = new List<cAbilityWaveManaGetWork>();
+			GetAbilityList(ABILITY_TYPE.WaveManaGet).ForEach(ability => _cAbilityWaveManaGet.Add(new cAbilityWaveManaGetWork(ability)));
+		}
+		ELEMENT_TYPE_FLAG manaType = ManaIcon.transELEMENT_TYPE_FLAG(Constants.GetJobMana(jobType));
+		for (int i = 0; i < _cAbilityWaveManaGet.Count; i++)
+		{
+			cAbilityWaveManaGetWork work = _cAbilityWaveManaGet[i];
+			if (work._waveNum == wave || (work._bgId != 0 && !IsTargetStage(work._bgId))) { continue; }
+			work._waveNum = wave;
+			for (int n = 0; n < work._getCount; n++) { InterfaceManager.Get().GetManaGagePanel().ProduceMana(manaType); }
+		}
+	}
+
+	//! スキルが発動してチェインが chainNum になったとき、チェイン数ごとの確率で自分の職業のマナを1チェインに1個出す
+	internal void OnExecSkillAbilityCommon(CharaBehavior attacker, int chainNum, bool bChained)
+	{
+		if (_cAbilityChainManaGetList == null)
+		{
+			_cAbilityChainManaGetList = new List<cAbilityCharaManaGetWork>();
+			GetAbilityList(ABILITY_TYPE.ChainManaGet).ForEach(ability => _cAbilityChainManaGetList.Add(new cAbilityCharaManaGetWork(ability)));
+		}
+		for (int i = 0; i < _cAbilityChainManaGetList.Count; i++)
+		{
+			cAbilityCharaManaGetWork work = _cAbilityChainManaGetList[i];
+			if (chainNum <= 1) { work._isGottenMana = false; }
+			if (work._isGottenMana || UnityEngine.Random.Range(0f, 1f) >= work.GetRate(chainNum)) { continue; }
+			work._isGottenMana = true;
+			InterfaceManager.Get().GetManaGagePanel().ProduceMana(ManaIcon.transELEMENT_TYPE_FLAG(Constants.GetJobMana(jobType)));
+		}
+	}
+
+	//! スキルが当たった相手に、弱点(iParam0 の WEAK_FLAG)を param0 秒、倍率 param1 で付ける
+	internal void OnAttackAbilityWeakPoint(CharaBehavior target, eDamageType damageType, long registFlag)
+	{
+		if (damageType != eDamageType.Skill || target == null) { return; }
+		List<skillParameter> list = GetAbilityList(ABILITY_TYPE.WealPoint);
+		for (int i = 0; i < list.Count; i++)
+		{
+			target._charaStatus.SetWeakPoint(_myCharaBehavior, list[i].skillid, (WEAK_FLAG)list[i].iParam0, list[i].param0, list[i].param1, registFlag, false);
+		}
+	}
+
 	#endregion
 }

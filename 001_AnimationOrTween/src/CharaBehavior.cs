@@ -719,10 +719,11 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         return IsAlive() && !Constants.GetActionFlag(_param.Aparam, ACTION_FLAG.NOTCOPY);
     }
 
-    //! ウェーブ終了時の自分への回復
+    //! ウェーブ終了時の自分への回復(Wave中回復と友情属性の回復、最大HPの param0 倍)
     internal void ExecWaveBonus()
     {
         List<skillParameter> list = _param.GetAbilityList(ABILITY_TYPE.WaveHeal);
+        list.AddRange(_param.GetAbilityList(ABILITY_TYPE.ArtsHealFlag));
         for (int i = 0; i < list.Count; i++)
         {
             Heal((int)(_param.hpMax * list[i].param0), 0, 0.0f, false, this, eDamageType.Normal);

@@ -19,7 +19,7 @@ public class PanelSpSkillCutIn : MonoBehaviour
 			_root.SetActive(true);
 		}
 		if (_nameLabel != null) {
-			_nameLabel.text = param.name;
+			_nameLabel.text = param.dispName;
 		}
 		if (_chainLabel != null) {
 			_chainLabel.gameObject.SetActive(chain_num >= 2);
