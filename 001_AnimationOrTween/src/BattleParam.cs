@@ -1979,13 +1979,13 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 	//! 戦闘開始時、アビリティで攻撃力が上がっているか(今計算する)
 	internal bool isAbilityAttackPowerUp_First()
 	{
-		return _CharaType == eCharaType.PLAYER && PlayerManager.Get().GetAbilityAttack(this, null, true, eDamageType.Normal) > 1.0f;
+		return _myCharaBehavior != null && _myCharaBehavior._type == eCharaType.PLAYER && PlayerManager.Get().GetAbilityAttack(this, null, true, eDamageType.Normal) > 1.0f;
 	}
 
 	//! 戦闘開始時、アビリティで防御力が上がっているか(今計算する)
 	internal bool isAbilityDefencePowerUp_First()
 	{
-		return _CharaType == eCharaType.PLAYER && PlayerManager.Get().GetAbilityDefence(this, null, true, eDamageType.Normal) < 1.0f;
+		return _myCharaBehavior != null && _myCharaBehavior._type == eCharaType.PLAYER && PlayerManager.Get().GetAbilityDefence(this, null, true, eDamageType.Normal) < 1.0f;
 	}
 
 	//! 耐久値消費攻撃の溜めをスキル攻撃の倍率に入れる。倍率を読んだら resetAbilityChargeAttack で戻す
@@ -2109,6 +2109,53 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 		{
 			target._charaStatus.SetWeakPoint(_myCharaBehavior, list[i].skillid, (WEAK_FLAG)list[i].iParam0, list[i].param0, list[i].param1, registFlag, false);
 		}
+	}
+
+	//! 戦闘中のマナのたまり具合(職業マナの数 / マナの枠の数)
+	internal static float GetManaSlotUpRate(skillParameter ability)
+	{
+		PanelManaGage panel = InterfaceManager.Get().GetManaGagePanel();
+		int max = panel.GetMaxManaNum();
+		return (max > 0) ? Mathf.Clamp01((float)panel.GetCurrnetJobManaNum() / max) : 0.0f;
+	}
+
+	//! card のキャラで戦うパラメータを作る。HP・攻撃力・レベルはカード、名前・職業・スキルのモーションはキャラデータ、アビリティはカードのスキルから
+	internal void CreatePlayer(CardInfo card, bool isHelper, bool isFriend, bool isMaster, bool isDisciple, bool isSPHelper, FriendInfo friendInfo)
+	{
+		this.isHelper = isHelper;
+		this.isFriend = isFriend;
+		this.isMaster = isMaster;
+		this.isDisciple = isDisciple;
+		this.isSPHelper = isSPHelper;
+		cardIndex = card.idx;
+		cid = card.ID;
+		lv = card.lv;
+		hpMax = card.HP;
+		hp = card.HP;
+		inv_hpMax = (card.HP > 0) ? 1.0f / card.HP : 0.0f;
+		normalAtk = card.ATK;
+		skillAtk = card.ATK;
+		_CharaParameter = DataManager.chara.get(card.ID);
+		int[] skillIds = card.skillid;
+		if (_CharaParameter != null)
+		{
+			dispName = _CharaParameter.name;
+			jobType = _CharaParameter.jobtype;
+			_SPMotionName = new MemShuffle.ParamS_string(_CharaParameter.spmotname);
+			_SPChargeMotionName = new MemShuffle.ParamS_string(_CharaParameter.chargemotion);
+			_SPChargeTime = new MemShuffle.ParamS_float(_CharaParameter.charge);
+			if (skillIds == null) { skillIds = _CharaParameter.skillid; }
+		}
+		List<skillParameter> abilities = new List<skillParameter>();
+		for (int i = 0; skillIds != null && i < skillIds.Length; i++)
+		{
+			skillParameter skill = DataManager.skill.get(skillIds[i]);
+			if (skill == null || skill.ability == ABILITY_TYPE.NONE) { continue; }
+			abilities.Add(skill);
+			int index = System.Array.BinarySearch(Constants.ABILITY_TYPE_ENUM_ARRAY, skill.ability, this);
+			if (index >= 0) { _abilityHaveFlag[index] = true; }
+		}
+		_listSkill = abilities.ToArray();
 	}
 
 	#endregion

@@ -747,8 +747,15 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
     //! 状態を変え、その状態のモーションを再生する
     internal void SetState(eCharaState state)
     {
+        SetState(state, 0, 0.1f);
+    }
+
+    //! motionNo が1以上なら、その状態の別のモーション(atk2 のような2つ目以降)を fadeTime 秒で切り替えて再生する
+    internal void SetState(eCharaState state, int motionNo, float fadeTime)
+    {
         _state = state;
-        playMotion(getCharaMotionStateName((eCharaMotionState)Enum.Parse(typeof(eCharaMotionState), "Motion" + state)), 0.1f);
+        string motionName = getCharaMotionStateName((eCharaMotionState)Enum.Parse(typeof(eCharaMotionState), "Motion" + state));
+        playMotion((motionNo > 0) ? motionName + (motionNo + 1) : motionName, fadeTime);
     }
 
     //! 次のフレームで状態を変える
@@ -977,7 +984,7 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
     }
 
     //! time 秒で高さ height の放物線を描いて target(targetChara があればその位置)へ跳ぶ。target は地面の中に収める
-    internal void setJump(float time, float height, ref Vector3 target, CharaBehavior targetChara, float noDamageTime = 0.0f, float startRate = 0.0f)
+    internal void setJump(float time, float height, ref Vector3 target, CharaBehavior targetChara = null, float noDamageTime = 0.0f, float startRate = 0.0f)
     {
         target.x = GroundManager.ClampPosX(target.x);
         target.z = GroundManager.ClampPosZ(target.z);
