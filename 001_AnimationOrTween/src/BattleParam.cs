@@ -2039,10 +2039,24 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 		}
 	}
 
-	//! 必殺技ゲージのアビリティ(ゲージ全快・必殺技強化)を持っているか
+	//! 必殺技ゲージを持つアビリティ(ゲージ全快)を持っているか
 	internal bool HasSuperSkillAbility()
 	{
-		return haveAbility(ABILITY_TYPE.AddSuperSkill) || haveAbility(ABILITY_TYPE.SuperSkillFull) || haveAbility(ABILITY_TYPE.SuperSkillFull2);
+		return haveAbility(ABILITY_TYPE.AddSuperSkill);
+	}
+
+	//! 味方がスキルを使ったら、ゲージ全快アビリティごとに必殺技ゲージ(満タン1000)へ _addValue を足す
+	internal void OnUseSkillAbilitySuperSkill(CharaBehavior attacker)
+	{
+		if (_cAbilityAddSuperSkillList == null)
+		{
+			_cAbilityAddSuperSkillList = new List<cAbilityAddSuperSkillWork>();
+			GetAbilityList(ABILITY_TYPE.AddSuperSkill).ForEach(ability => _cAbilityAddSuperSkillList.Add(new cAbilityAddSuperSkillWork(ability)));
+		}
+		for (int i = 0; i < _cAbilityAddSuperSkillList.Count; i++)
+		{
+			sskillGauge = Mathf.Clamp(sskillGauge + (int)_cAbilityAddSuperSkillList[i]._addValue, 0, 1000);
+		}
 	}
 
 	//! スキルが変身のスキルか(変身中は使えない)

@@ -561,6 +561,11 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
     {
         _charaStatus = new CharaStatus(this);
         _moveTarget = _returnTarget = cachedTransform.position;
+        charaMat = GetComponentInChildren<CharaMaterial>();
+        if (charaMat != null) { charaMat.InitDirection(_type); }
+        _marker = gameObject.AddComponent<CharaMarker>();
+        _statusGage = InterfaceManager.CreateStatusGage();
+        _statusGage.transform.parent = cachedTransform;
         _bodySphereColliderRadius = _param.bodyRadius;
         sBehaviorMode[] modes = Constants._BehaviorModeArray;
         for (int i = 0; i < modes.Length; i++)
@@ -670,12 +675,12 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         damage = Mathf.FloorToInt(damage * dmgRate * dmgRate2);
         if (isSkillAction) { SuperArmorDamage += damage; }
         _param.hp = Mathf.Max(0, _param.hp - damage);
-        _charaStatus.CalcAttackedPost(damage, pushPower, attackFlag, resistFlag, bNoSkillShock, attacker, damageType);
+        _charaStatus.CalcAttackedPost(damage, pushPower, attackFlag, resistFlag, isSkillAction, attacker, damageType);
         if (_statusGage != null && damage > 0) { _statusGage.AddTextDamage(damage, (damageType == eDamageType.Critical) ? Color.yellow : Color.white); }
         if (!IsAlive())
         {
             SetState(eCharaState.Dead);
-            if (_type == eCharaType.ENEMY) { _playerManager.checkKillPartyAbility(attacker, this); }
+            _playerManager.checkKillPartyAbility(attacker, this);
         }
         return damage;
     }
