@@ -2172,5 +2172,30 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 		_listSkill = abilities.ToArray();
 	}
 
+	//! パーティがスキルで使ったマナ(PtSkillUsedMana)が param0 増えるごとに、攻撃 param1・移動 param2・防御 param3 を param4 秒上げる
+	internal void OnUseSkillAbilityManaSpend(CharaBehavior user)
+	{
+		if (_abilityManaSpendList == null)
+		{
+			_abilityManaSpendList = new List<cAbilityManaSpendWork>();
+			GetAbilityList(ABILITY_TYPE.ManaSpend).ForEach(ability => _abilityManaSpendList.Add(new cAbilityManaSpendWork(ability)));
+		}
+		for (int i = 0; i < _abilityManaSpendList.Count && _myCharaBehavior != null; i++)
+		{
+			cAbilityManaSpendWork work = _abilityManaSpendList[i];
+			int need = (int)work._ability.param0;
+			while (need > 0 && PtSkillUsedMana - work.UseManaSpend >= need)
+			{
+				work.UseManaSpend += need;
+				work.ManaSpend_ExecMana++;
+				CharaStatus.TimePowerUpData data = new CharaStatus.TimePowerUpData();
+				data._attack = work._ability.param1;
+				data._move = work._ability.param2;
+				data._defense = work._ability.param3;
+				_myCharaBehavior._charaStatus.setSupport2(_myCharaBehavior, work._ability, work._ability.skillid, work._ability.ability, SKILL_TYPE.NONE, data, work._ability.param4, true);
+			}
+		}
+	}
+
 	#endregion
 }
