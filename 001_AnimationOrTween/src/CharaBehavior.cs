@@ -619,7 +619,17 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         updateMutate(delta_time);
         if (_shadowImageWork._bShadowImage && (_shadowImageWork._fTimeCount += delta_time) >= _shadowImageWork._fTime) { endShadowImage(); }
         if (charaMotionEvent != null && _animState != null) { charaMotionEvent.Update(_animState.time); }
-        if (!IsAlive() || _battleManager.GetBattleSequence() != BattleManager.eBattleSeq.Battle) { return; }
+        if (!IsAlive() || _battleManager.GetBattleSequence() != BattleManager.eBattleSeq.Battle || _charaStatus.isStop()) { return; }
+
+        // ダウン中は _downTime が尽きるまで動かない
+        if (_isDownReq)
+        {
+            if (_state != eCharaState.Stun) { SetState(eCharaState.Stun); }
+            _charaStatus._downTime -= delta_time;
+            if (_charaStatus._downTime > 0.0f) { return; }
+            _isDownReq = false;
+            SetState(eCharaState.Wait);
+        }
 
         // 実行中の振舞いを続け、終わったら入れる振舞いを前から探す
         if (_behavior != null && _behavior.Execute())
