@@ -534,8 +534,15 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
     private readonly bool[] _enableDispBody = new bool[(int)eCharaDispBodyType.Num];
 
     internal Vector3 bodyLocalScale { get { return BodyTransform != null ? BodyTransform.localScale : Vector3.one; } }
-    //! 体の中心(狙いの位置)
-    internal Transform ScopeObject { get { return BodyTransform != null ? BodyTransform : cachedTransform; } }
+    //! キャラに付いている照準("Scope")。なければキャラ自身
+    internal Transform ScopeObject
+    {
+        get
+        {
+            Transform scope = cachedTransform.FindChild("Scope");
+            return (scope != null) ? scope : cachedTransform;
+        }
+    }
     //! 地面からの高さ
     internal float JumpHeight { get { return cachedTransform.position.y; } }
 
