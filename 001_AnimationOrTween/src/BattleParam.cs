@@ -1847,11 +1847,20 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 		List<skillParameter> list = GetAbilityList(type);
 		for (int i = 0; i < list.Count; i++)
 		{
-			float[] v = { list[i].param0, list[i].param1, list[i].param2, list[i].param3 };
-			float[] r = (result == null) ? null : new float[] { result.param0, result.param1, result.param2, result.param3 };
-			if (result == null || (bMax ? v[index] > r[index] : v[index] < r[index])) { result = list[i]; }
+			if (result == null || (bMax ? getParam(list[i], index) > getParam(result, index) : getParam(list[i], index) < getParam(result, index))) { result = list[i]; }
 		}
 		return result;
+	}
+
+	private static float getParam(skillParameter skill, int index)
+	{
+		switch (index)
+		{
+		case 0: return skill.param0;
+		case 1: return skill.param1;
+		case 2: return skill.param2;
+		default: return skill.param3;
+		}
 	}
 
 	internal skillParameter GetAbility_Param0(ABILITY_TYPE type, CharaBehavior target = null, bool bMax = true) { return GetAbility_Param(type, 0, bMax); }
