@@ -105,4 +105,20 @@ public class EngineTests : IDisposable
 		Assert.True(effectObject == null && sequence == null);
 		Assert.False(prefab == null);
 	}
+
+	[Fact]
+	public void TextureManagerLoadsALocalImageThroughWwwInItsCoroutine()
+	{
+		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "engine-tests-" + Guid.NewGuid().ToString("N"));
+		System.IO.Directory.CreateDirectory(folder);
+		byte[] png = new byte[24] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 64, 0, 0, 0, 32 };
+		System.IO.File.WriteAllBytes(System.IO.Path.Combine(folder, "banner.png"), png);
+		TextureManager manager = new GameObject("textures").AddComponent<TextureManager>();
+
+		Assert.Equal(0, manager.LoadTexture(folder + "/banner.png"));
+		Assert.True(EngineLoop.RunUntil(() => manager.GetTexture("banner") != null, 60));
+		Assert.Equal(64, manager.GetTexture("banner").width);
+		Assert.True(Time.frameCount >= 2);
+		System.IO.Directory.Delete(folder, true);
+	}
 }
