@@ -10,7 +10,8 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public WrapMode wrapMode = WrapMode.Default;
 
-		// a clip the component does not hold is a blank one (its art is not here), added when first named
+		// a clip the component does not hold (its art is not here) is added when first named: the
+		// default clip when it has that name, else a blank one
 		public AnimationState this[string name]
 		{
 			get
@@ -18,6 +19,7 @@ namespace UnityEngine
 				foreach (AnimationState state in states)
 					if (state.name == name) return state;
 				if (name == null) return null;
+				if (clip != null && clip.name == name) return AddState(clip, name);
 				AnimationClip blank = new AnimationClip();
 				blank.name = name;
 				return AddState(blank, name);
