@@ -42,7 +42,13 @@ public abstract class UIWidget : NGUIBehaviour
 
 	public void MarkAsChanged() { mChanged = true; }
 	public void MarkAsChangedLite() { mChanged = true; }
-	public void UpdateGeometry() { mChanged = false; }
+	/// <summary>Rebuilds the widget's geometry for its panel if it changed; says whether it did.</summary>
+	public bool UpdateGeometry(UIPanel p, bool forceVisible)
+	{
+		bool changed = mChanged;
+		mChanged = false;
+		return changed;
+	}
 	public virtual void MakePixelPerfect()
 	{
 		Vector3 pos = cachedTransform.localPosition;
