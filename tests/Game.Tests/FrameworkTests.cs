@@ -28,6 +28,21 @@ public class FrameworkTests
     }
 
     [Fact]
+    public void AreaMapFileFillsNestedLandmarksAndPaths()
+    {
+        var map = new AreaMapInfo();
+        map.CreateAreaInfo(3, "{\"AreaMapInfo\":[{\"id\":3,\"maptex\":\"map_03\",\"sizex\":1024,\"sizey\":512.5,"
+            + "\"landmarks\":[{\"placeid\":31,\"xpos\":-10,\"ypos\":20.25}],\"path\":[{\"fromid\":31,\"toid\":32,\"dist\":\"7.5\",\"rot\":90}]}]}");
+
+        Assert.Equal("map_03", map.GetMapTextureName());
+        Assert.Equal(new Vector3(1024f, 512.5f, 1f), map.GetMapSize());
+        float dist, rot;
+        Assert.Equal(new Vector3(-10f, 20.25f, 0f), map.GetPathInfo(31, 32, out dist, out rot));
+        Assert.Equal(7.5f, dist);
+        Assert.Equal(90f, rot);
+    }
+
+    [Fact]
     public void JsonRejectsBrokenTextAndKeepsLargeNumbers()
     {
         Assert.Null(Json.Deserialize("{\"res\":0"));
