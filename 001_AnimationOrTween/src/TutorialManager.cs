@@ -14,6 +14,7 @@ public static class TutorialManager
 		IntroDrama,
 		UserNameEntry,
 		IntroEnd,
+		OPEN_INTRODUCTION_Drama0002,
 		TutorialQuest_1,
 		TutorialQuest_2,
 		SelectRouteQuest,
@@ -30,7 +31,6 @@ public static class TutorialManager
 		Compose,
 		FortuneTellerComment,
 		QuestEnd,
-		OPEN_INTRODUCTION_Drama,
 		ROUGH_START_TUTORIAL_END,
 		REMAIN_LOOK_SEASONAL_BOSS,
 		Max
@@ -49,11 +49,11 @@ public static class TutorialManager
 
 	// The sequence (scene) and drama part of each step, in step order.
 	private static readonly string[] _seqNames = {
-		"Intro", "Intro", "Intro", "Intro", "Event", "Event", "Map", "Map", "Map", "Map", "Map", "Map",
-		"Map", "Map", "Map", "Map", "Party", "Compose", "Lottery", "Map", "Event", "Map", "Map", "Map" };
+		"Intro", "Intro", "Intro", "Intro", "Event", "Event", "Event", "Map", "Map", "Map", "Map", "Map",
+		"Map", "Map", "Map", "Map", "Map", "Party", "Compose", "Lottery", "Map", "Map", "Map", "Map" };
 	private static readonly string[] _partNames = {
-		"A", "A", "A", "A", "B", "B", "C", "C", "C", "C", "C", "C",
-		"C", "C", "C", "C", "D", "D", "D", "D", "D", "D", "D", "D" };
+		"A", "A", "A", "A", "A", "B", "B", "C", "C", "C", "C", "C",
+		"C", "C", "C", "C", "C", "D", "D", "D", "D", "D", "D", "D" };
 
 	public static void StartTutorial(bool changeSequence)
 	{
@@ -61,8 +61,8 @@ public static class TutorialManager
 	}
 
 	/// <summary>
-	/// A step other than the one kept on the device starts at the first chapter of its part;
-	/// the same step resumes in the chapter kept.
+	/// A step other than the one kept on the device is taken on as in SetStep; the same step
+	/// resumes in the chapter kept.
 	/// </summary>
 	public static void StartTutorial(TutorialStep step, bool changeSequence)
 	{
