@@ -8,16 +8,12 @@ using MiniJSON;
 /// Talks to the game server for DataAccessor: every request goes out through WebClient (signed POST
 /// with the session cookie, retry and error dialogs in WaitAPIResponse) and the decoded reply, a
 /// Dictionary holding at least "res", is handed to the callback. The host comes from the setting
-/// GAME_SERVER_HOST, the paths are the ones the callers give.
+/// GAME_SERVER_HOST / GAME_SERVER_PORT, the paths are the ones the callers give.
 /// </summary>
 public class ServerProvider : MonoBehaviour
 {
 	/// True while a login request is on its way; WebClient holds back resends until it is over.
 	public static bool onLogin = false;
-
-	private const string DefaultServerHost = "http://127.0.0.1:8931";
-
-	private static readonly string _serverHost = ReadServerHost();
 
 	private bool _needRelogin = false;
 
@@ -31,16 +27,21 @@ public class ServerProvider : MonoBehaviour
 	{
 		get
 		{
-			return _serverHost;
+			return ReadServerHost();
 		}
 	}
 
+	/// <summary>
+	/// GAME_SERVER_HOST ("host:port" or a URL) when set, else 127.0.0.1 at the server stand-in's
+	/// port (GAME_SERVER_PORT, default 8931).
+	/// </summary>
 	private static string ReadServerHost()
 	{
 		string host = Environment.GetEnvironmentVariable("GAME_SERVER_HOST");
 		if (string.IsNullOrEmpty(host))
 		{
-			return DefaultServerHost;
+			string port = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
+			host = "127.0.0.1:" + (string.IsNullOrEmpty(port) ? "8931" : port);
 		}
 		if (!host.Contains("://"))
 		{
