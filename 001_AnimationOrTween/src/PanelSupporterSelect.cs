@@ -298,12 +298,12 @@ public class PanelSupporterSelect : MonoBehaviour
 		_nullSelector.SetActive(false);		
 		if( _filterSelectRoll != null )
 		{
-			_filterSelectRoll.Dismiss();
+			_filterSelectRoll.Dismiss(false);
 		}
 		
 		if( _sortSelectRoll != null )
 		{
-			_sortSelectRoll.Dismiss();
+			_sortSelectRoll.Dismiss(false);
 		}
 		
 		if( _fadeBG != null )
@@ -782,7 +782,7 @@ public class PanelSupporterSelect : MonoBehaviour
 		}
 		replaceItem.cachedGameObject.name = string.Format("CardListItem_{0:D3}", nameIdx );
 		replaceItem.SetCardInfo( _cardList[nameIdx], _baseJobType, _baseHomeId );
-		replaceItem.SetCardTex();
+		replaceItem.SetCardTex(true);
 		
 		ResetCardState(replaceIdx);
 	}
@@ -1073,12 +1073,12 @@ public class PanelSupporterSelect : MonoBehaviour
 		
 		if( _filterSelectRoll != null )
 		{
-			_filterSelectRoll.Dismiss();
+			_filterSelectRoll.Dismiss(false);
 		}
 		
 		if( _sortSelectRoll != null )
 		{
-			_sortSelectRoll.Dismiss();
+			_sortSelectRoll.Dismiss(false);
 		}
 		
 		if( _fadeBG != null )
