@@ -45,8 +45,6 @@ public static class TutorialManager
 	private const string PrefStep = "TutorialStep";
 	private const string PrefChapter = "TutorialChapter";
 
-	private static bool _active = false;
-
 	// The sequence (scene) and drama part of each step, in step order.
 	private static readonly string[] _seqNames = {
 		"Intro", "Intro", "Intro", "Intro", "Event", "Event", "Event", "Map", "Map", "Map", "Map", "Map",
@@ -66,7 +64,6 @@ public static class TutorialManager
 	/// </summary>
 	public static void StartTutorial(TutorialStep step, bool changeSequence)
 	{
-		_active = true;
 		if (step != GetCurrentTutorialStep() || !PlayerPrefs.HasKey(PrefChapter))
 		{
 			SetStep(step);
@@ -79,15 +76,18 @@ public static class TutorialManager
 
 	public static void FinishTutorial()
 	{
-		_active = false;
 		_showTutorialEndMsg = true;
 		PlayerPrefs.SetInt(PrefStep, (int)TutorialStep.Max);
 		PlayerPrefs.Save();
 	}
 
+	/// <summary>
+	/// A device that keeps no step counts as a new player's, in the tutorial until the title has
+	/// taken on the server's step.
+	/// </summary>
 	public static bool IsTutorial()
 	{
-		return _active && GetCurrentTutorialStep() < TutorialStep.Max;
+		return GetCurrentTutorialStep() < TutorialStep.Max;
 	}
 
 	/// <summary>
@@ -158,7 +158,6 @@ public static class TutorialManager
 	/// </summary>
 	public static void InitPlayerPrefs()
 	{
-		_active = false;
 		PlayerPrefs.DeleteKey(PrefStep);
 		PlayerPrefs.DeleteKey(PrefChapter);
 		PlayerPrefs.Save();
