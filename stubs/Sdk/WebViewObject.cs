@@ -1,0 +1,56 @@
+// Stand-in for the web-view plugin's WebViewObject component: there is no web view on this machine,
+// so it shows nothing; it keeps the page, margins, cookies and visibility it is given, and keeps a
+// history of loaded pages so that CanGoBack answers as a browser would.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class WebViewObject : MonoBehaviour
+{
+	Action<string> _callback;
+	bool _visibility;
+	string _userAgent;
+	readonly List<string> _history = new List<string>();
+	readonly Dictionary<string, string> _cookies = new Dictionary<string, string>();
+	int[] _margins = new int[4];
+
+	public void Init(Action<string> callback, bool transparent, string userAgent)
+	{
+		_callback = callback;
+		_userAgent = userAgent;
+	}
+
+	public void SetMargins(int left, int top, int right, int bottom)
+	{
+		_margins = new int[] { left, top, right, bottom };
+	}
+
+	public void SetCookie(string name, string value, string path, string domain)
+	{
+		_cookies[domain + path + name] = value;
+	}
+
+	public void LoadURL(string url)
+	{
+		_history.Add(url);
+	}
+
+	public void Reload()
+	{
+	}
+
+	public bool CanGoBack()
+	{
+		return _history.Count > 1;
+	}
+
+	public void SetVisibility(bool visibility)
+	{
+		_visibility = visibility;
+	}
+
+	public bool GetVisibility()
+	{
+		return _visibility;
+	}
+}
