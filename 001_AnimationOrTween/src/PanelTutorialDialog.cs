@@ -24,7 +24,7 @@ public class PanelTutorialDialog : MonoBehaviour
 	public GameObject _fadeBG;
 
 	/// "※※※※※※" in a script stands for the player's name, as in the story player.
-	public static readonly string PlayerNameTag = "※※※※※※";
+	private const string PlayerNameTag = "※※※※※※";
 
 	private EventParser _eventParser;
 	private EventParser.QuestData _questData;

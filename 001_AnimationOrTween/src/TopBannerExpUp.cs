@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The experience bonus campaign's banner on the home banner list: its art, the campaign's time
-/// left, and SelectBanner with its info to the parent when tapped. It is limited while the campaign runs.
+/// left, and SelectBanner with its info to the parent when tapped. It is limited when it has an end
+/// time; the home screen makes it with none.
 /// </summary>
 public class TopBannerExpUp : MonoBehaviour
 {
@@ -53,8 +54,7 @@ public class TopBannerExpUp : MonoBehaviour
 
 	public bool isLimited()
 	{
-		ExpBonus bonus = DataManager.navigation.data.exp_bonus;
-		return bonus != null && bonus.isValid();
+		return _info.end > 0;
 	}
 
 	public void setTextureActive(bool active)

@@ -5,13 +5,14 @@ using UnityEngine;
 /// A banner of the home and world map banner lists. It shows the placeholder texture until the
 /// banner art named by the info is loaded (an info without a name keeps the texture it is given),
 /// and sends SelectBanner with its info to the parent when tapped. A banner with an end time is a
-/// limited one.
+/// limited one. The navigation banner takes its page from the navigation data and shows the event
+/// notice at its left end when the navigation data asks for it.
 /// </summary>
 public class TopBannerItem : MonoBehaviour
 {
 	public GameObject _nullBanner;
 	public UITexture _bannerTex;
-	public GameObject _newIcon;
+	public GameObject _eventNotice;
 
 	private GameObject _parent;
 	private BannerInfo _info;
@@ -27,12 +28,15 @@ public class TopBannerItem : MonoBehaviour
 		Initialize(parent, dummyTex, info, false);
 	}
 
-	public void Initialize(GameObject parent, Texture2D dummyTex, BannerInfo info, bool showNew)
+	public void Initialize(GameObject parent, Texture2D dummyTex, BannerInfo info, bool isNavigation)
 	{
 		_parent = parent;
 		_info = info;
-		if (_newIcon != null) {
-			_newIcon.SetActive(showNew);
+		if (isNavigation) {
+			_eventNotice.SetActive(DataManager.navigation.data.isEvent);
+			if (!string.IsNullOrEmpty(DataManager.navigation.data.url)) {
+				info.url = DataManager.navigation.data.url;
+			}
 		}
 		_bannerTex.mainTexture = dummyTex;
 		_isTextureReady = string.IsNullOrEmpty(info.name);
