@@ -154,16 +154,21 @@ public class PanelTutorialDialog : MonoBehaviour
 
 	void Update()
 	{
-		// Types the current line out one character per interval.
+		// Types the current line out one character per interval; a colour tag such as "[FFCC00]"
+		// comes in whole, and furigana is kept closed the way the story player keeps it.
 		if (_currentOffset >= _currentTxt.Length) {
 			return;
 		}
 		_counter -= Time.deltaTime;
-		while (_counter <= 0f && _currentOffset < _currentTxt.Length) {
-			_currentOffset++;
-			_counter += EventPlayer._msgWaitTime;
+		if (_counter > 0f) {
+			return;
 		}
-		_dialogTxt.text = _currentTxt.Substring(0, _currentOffset);
+		_counter = EventPlayer._msgWaitTime;
+		int tagEnd = (_currentTxt[_currentOffset] == '[') ? _currentTxt.IndexOf(']', _currentOffset) : -1;
+		_currentOffset = (tagEnd > 0) ? tagEnd + 1 : _currentOffset + 1;
+		string dialog = _currentTxt.Substring(0, _currentOffset);
+		EventPlayer.rubiTextUpdate(ref _currentTxt, ref _currentOffset, ref dialog);
+		_dialogTxt.text = dialog;
 		_nextIcon.SetActive(_currentOffset >= _currentTxt.Length);
 	}
 
