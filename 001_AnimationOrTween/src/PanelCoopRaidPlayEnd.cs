@@ -13,13 +13,11 @@ public class PanelCoopRaidPlayEnd : MonoBehaviour
 
 	private System.Action<bool> _callback;
 	private MapTextureManager _texManager;
-	private RaidInfo _raidInfo;
 	private bool _destroy;
 
 	public void Initialize(MapTextureManager mapTexManager, RaidInfo info)
 	{
 		_texManager = mapTexManager;
-		_raidInfo = info;
 		// With null info the labels keep their prefab contents.
 		if (info == null || info.boss_param == null) {
 			return;
@@ -65,7 +63,6 @@ public class PanelCoopRaidPlayEnd : MonoBehaviour
 			return;
 		}
 		_texManager = null;
-		_raidInfo = null;
 		gameObject.SetActive(false);
 		NGUITools.Destroy(gameObject);
 	}

@@ -17,8 +17,6 @@ public class PanelGetUzuPoint : MonoBehaviour
 	[SerializeField]
 	private GameObject _nullLevelUp = null;
 
-	private GameObject _parent;
-	private CardResourceManager _resourceManager;
 	private PanelGetUzuBand _getBand;
 	private bool _isResultLast;
 	private bool _isLevelUp;
@@ -40,8 +38,6 @@ public class PanelGetUzuPoint : MonoBehaviour
 
 	public void Initialize(GameObject parent, CardResourceManager resourceManager, PanelGetUzuBand getBand, UzuResultInfo resultInfo, bool isResultLast)
 	{
-		_parent = parent;
-		_resourceManager = resourceManager;
 		_getBand = getBand;
 		_isResultLast = isResultLast;
 
