@@ -39,6 +39,14 @@ public class PanelConquestStageSelect : MonoBehaviour
 	private bool _destroyOnDismiss;
 	private bool _isDone;
 
+	private void Update()
+	{
+		// The back key acts like the back button.
+		if (SequenceManager.IsAndroidBack() && !SequenceManager.GetBlockFlag()) {
+			OnTapBack();
+		}
+	}
+
 	public void InitWindow(GameObject parent, MapTextureManager mapTexManager, eWindowType type, string titleIconName, List<ItemDetail> rewardItem, int viewMinStageNum)
 	{
 		_parent = parent;

@@ -31,6 +31,14 @@ public class PanelCoopRaidPlayEnd : MonoBehaviour
 		}
 	}
 
+	void Update()
+	{
+		// The back key acts like close while the window is shown.
+		if (SequenceManager.IsAndroidBack() && !SequenceManager.GetBlockFlag() && _tweener.direction == AnimationOrTween.Direction.Forward) {
+			OnTapClose();
+		}
+	}
+
 	public void BringIn(System.Action<bool> callback)
 	{
 		_callback = callback;

@@ -35,6 +35,14 @@ public class PanelCoopRaidResult : MonoBehaviour
 		_labelAttackers.text = attackers.ToString().TrimEnd('\n');
 	}
 
+	void Update()
+	{
+		// The back key acts like close while the window is shown.
+		if (SequenceManager.IsAndroidBack() && !SequenceManager.GetBlockFlag() && _tweener.direction == AnimationOrTween.Direction.Forward) {
+			OnTapClose();
+		}
+	}
+
 	public void BringIn(System.Action<bool> callback)
 	{
 		_callback = callback;
