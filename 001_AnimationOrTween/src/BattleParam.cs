@@ -1760,4 +1760,356 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 	}
 	#endregion
 
+
+	#region アビリティ参照
+
+	internal long Aparam { get { return null != _Aparam ? _Aparam.Value : 0; } }
+	internal string SPChargeMotionName { get { return null != _SPChargeMotionName ? _SPChargeMotionName.Value : string.Empty; } }
+	internal float SPChargeTime { get { return null != _SPChargeTime ? _SPChargeTime.Value : 0.0f; } }
+	internal float EnesetRate { get { return null != _EnesetRate ? _EnesetRate.Value : 1.0f; } }
+	internal weaponParameter WeaponParam { get { return _weaponParameter; } }
+	internal bool isDownPerformance { get { return _uzuDown; } }
+	internal int sskillGauge
+	{
+		get { return null != _sskillGauge ? _sskillGauge.Value : 0; }
+		set { if (null != _sskillGauge) { _sskillGauge.Value = value; } else { _sskillGauge = new MemShuffle.ParamS_int(value); } }
+	}
+	internal int SkillUsedMana { get { return _SkillUsedMana.Value; } set { _SkillUsedMana.Value = value; } }
+	internal int PtSkillUsedMana { get { return _PtSkillUsedMana.Value; } set { _PtSkillUsedMana.Value = value; } }
+	internal int ExecExtraResourse { get { return _ExecExtraResourse.Value; } set { _ExecExtraResourse.Value = value; } }
+
+	//! スキルを使えるか(スキルが登録されているか)
+	internal bool IsEnableUseSkill { get { return atvSkillID != SKILL_TYPE.NONE; } }
+
+	//! 巨大ボスか
+	internal bool isBigBossType() { return moveType == MOVE_TYPE.BOSS || moveType == MOVE_TYPE.BOSS2; }
+
+	//! 弾をランダムなZラインに出すボスか
+	internal bool isBitBossRandomZLine() { return moveType == MOVE_TYPE.BOSS2; }
+
+	internal sHealerParam getHealerParam() { return _healerParam._param; }
+	internal sHealerParam getHealerParamAdd() { return _healerParamAdd._param; }
+
+	//! アビリティ type を持っているか
+	internal bool haveAbility(ABILITY_TYPE type)
+	{
+		int index = System.Array.BinarySearch(Constants.ABILITY_TYPE_ENUM_ARRAY, type, this);
+		return index >= 0 && _abilityHaveFlag[index];
+	}
+
+	//! アビリティが今効くか(持ち主が倒れている間は効かない)
+	private bool isAbilityEnable()
+	{
+		return _myCharaBehavior == null || _myCharaBehavior.IsAlive();
+	}
+
+	//! アビリティ type の一覧を list に足す
+	internal void GetAbilityList(List<skillParameter> list, ABILITY_TYPE type)
+	{
+		if (!isAbilityEnable()) { return; }
+		GetAbilityListNotEnableCheck(list, type);
+	}
+
+	internal List<skillParameter> GetAbilityList(ABILITY_TYPE type)
+	{
+		List<skillParameter> list = new List<skillParameter>();
+		GetAbilityList(list, type);
+		return list;
+	}
+
+	internal List<skillParameter> GetAbilityListNotEnableCheck(ABILITY_TYPE type)
+	{
+		List<skillParameter> list = new List<skillParameter>();
+		GetAbilityListNotEnableCheck(list, type);
+		return list;
+	}
+
+	private void GetAbilityListNotEnableCheck(List<skillParameter> list, ABILITY_TYPE type)
+	{
+		if (!haveAbility(type)) { return; }
+		for (int i = 0; i < _listSkill.Length; i++)
+		{
+			if (_listSkill[i] != null && _listSkill[i].ability == type) { list.Add(_listSkill[i]); }
+		}
+	}
+
+	//! アビリティ type の最初の一つ
+	internal skillParameter GetAbility(ABILITY_TYPE type, CharaBehavior target = null)
+	{
+		List<skillParameter> list = GetAbilityList(type);
+		return list.Count > 0 ? list[0] : null;
+	}
+
+	//! アビリティ type のうち param(index) が最大(bMax)または最小のもの
+	private skillParameter GetAbility_Param(ABILITY_TYPE type, int index, bool bMax)
+	{
+		skillParameter result = null;
+		List<skillParameter> list = GetAbilityList(type);
+		for (int i = 0; i < list.Count; i++)
+		{
+			float[] v = { list[i].param0, list[i].param1, list[i].param2, list[i].param3 };
+			float[] r = (result == null) ? null : new float[] { result.param0, result.param1, result.param2, result.param3 };
+			if (result == null || (bMax ? v[index] > r[index] : v[index] < r[index])) { result = list[i]; }
+		}
+		return result;
+	}
+
+	internal skillParameter GetAbility_Param0(ABILITY_TYPE type, CharaBehavior target = null, bool bMax = true) { return GetAbility_Param(type, 0, bMax); }
+	internal skillParameter GetAbility_Param1(ABILITY_TYPE type, CharaBehavior target = null, bool bMax = true) { return GetAbility_Param(type, 1, bMax); }
+	internal skillParameter GetAbility_Param2(ABILITY_TYPE type, CharaBehavior target = null, bool bMax = true) { return GetAbility_Param(type, 2, bMax); }
+	internal skillParameter GetAbility_Param3(ABILITY_TYPE type, CharaBehavior target = null, bool bMax = true) { return GetAbility_Param(type, 3, bMax); }
+
+	//! 攻撃力アビリティの倍率(味方のみ、パーティのアビリティを PlayerManager が集計)
+	internal float GetAbilityAttack(eCharaType type, CharaBehavior target, bool notCalc, eDamageType damageType)
+	{
+		_AbilityAttackValue = (type == eCharaType.PLAYER) ? PlayerManager.Get().GetAbilityAttack(this, target, notCalc, damageType) : 1.0f;
+		return _AbilityAttackValue;
+	}
+
+	//! クリティカル率アビリティの加算値
+	internal float GetAbilityCritical(eCharaType type, CharaBehavior target, bool notCalc, eDamageType damageType)
+	{
+		return (type == eCharaType.PLAYER) ? PlayerManager.Get().GetAbilityCritical(this) : 0.0f;
+	}
+
+	//! クリティカルダメージアビリティの加算値
+	internal float GetAbilityCriticalDmgRate(eCharaType type, CharaBehavior target, bool notCalc, eDamageType damageType)
+	{
+		return (type == eCharaType.PLAYER) ? PlayerManager.Get().GetAbilityCriticalDmg(this) : 0.0f;
+	}
+
+	//! 移動速度アビリティの倍率
+	internal float GetAbilityWalkSpeed(eCharaType type)
+	{
+		return (type == eCharaType.PLAYER) ? PlayerManager.Get().GetAbilityWalkSpeed(this) : 1.0f;
+	}
+
+	//! 通常攻撃・スキル攻撃の回数を数える
+	internal void incAttackNum(eDamageType damageType)
+	{
+		_nAttackNum++;
+		if (damageType == eDamageType.Skill) { _nSkillAttackNum++; } else { _nNomalAttackNum++; }
+	}
+
+	//! ターゲットの種類 type (0:同じ側 1:反対側 それ以外:全員)に other が入るか
+	internal static bool IsTargetType(int type, CharaBehavior me, CharaBehavior other)
+	{
+		if (me == null || other == null) { return type > 1; }
+		switch (type)
+		{
+		case 0: return other._type == me._type;
+		case 1: return other._type != me._type;
+		default: return true;
+		}
+	}
+
+	//! 職業フラグ job_flag (0 は全職業)に chr が入るか
+	internal static bool IsAbilityTarget(int job_flag, CharaBehavior owner, CharaBehavior chr)
+	{
+		return job_flag == 0 || (chr != null && (job_flag & (1 << (int)chr._param.jobType)) != 0);
+	}
+
+	//! 今のステージの背景フラグが bg_flag に入るか
+	internal static bool IsTargetStage(int bg_flag)
+	{
+		return (DataManager.battleinfo.GetBgFlag(GroundManager.Get().GetStageNo()) & bg_flag) != 0;
+	}
+
+	//! chara_type から見た type(cAbilityStateCountWork と同じ) の、job_flag と sub の職業に入る生存キャラの数
+	internal static int CalcCharaNum(eCharaType chara_type, int type, long job_flag, int type_sub, List<CharaBehavior> list)
+	{
+		eCharaType target = cAbilityStateCountWork.TargetCharaCountType(chara_type, type);
+		int num = 0;
+		for (int i = 0; i < list.Count; i++)
+		{
+			CharaBehavior chr = list[i];
+			if (chr == null || !chr.IsAlive() || (target != eCharaType.ALL && chr._type != target)) { continue; }
+			if (job_flag == 0 || (job_flag & (1L << (int)chr._param.jobType)) != 0) { num++; }
+		}
+		return num;
+	}
+
+	//! 特技コストダウンとチェインコスト削減で減るスキルのマナ数
+	internal int GetAbilityManaCostCut()
+	{
+		int cut = (_cAbilityChainConstCutWork != null) ? _cAbilityChainConstCutWork._cutCost : 0;
+		List<skillParameter> list = GetAbilityList(ABILITY_TYPE.SpCostdown);
+		for (int i = 0; i < list.Count; i++) { cut += (int)list[i].param0; }
+		return cut;
+	}
+
+	//! チェインが param0 に達していれば param1 だけスキルのマナを減らす
+	internal void StartAbilityChainConstCut(CharaBehavior attacker, int chainNum)
+	{
+		List<skillParameter> list = GetAbilityList(ABILITY_TYPE.ChainCostCut);
+		if (list.Count == 0) { return; }
+		if (_cAbilityChainConstCutWork == null) { _cAbilityChainConstCutWork = new cAbilityChainConstCutWork(); }
+		_cAbilityChainConstCutWork.Init();
+		for (int i = 0; i < list.Count; i++)
+		{
+			if (chainNum >= (int)list[i].param0) { _cAbilityChainConstCutWork._cutCost += (int)list[i].param1; }
+		}
+	}
+
+	//! スキルを使ったのでチェインコスト削減を終える
+	internal void DeleteReqAbilityChainConstCut()
+	{
+		if (_cAbilityChainConstCutWork != null) { _cAbilityChainConstCutWork.Init(); }
+	}
+
+	//! 発動ペースアップ(param0 だけ速く)による行動間隔の倍率
+	internal float GetAbilityAtkSpeedRate()
+	{
+		float up = 0.0f;
+		List<skillParameter> list = GetAbilityList(ABILITY_TYPE.FastAttack);
+		for (int i = 0; i < list.Count; i++) { up += list[i].param0; }
+		return 1.0f / (1.0f + up);
+	}
+
+	//! 回復範囲を広げるヒーラーか
+	internal bool isHealerParamAdd() { return haveAbility(ABILITY_TYPE.RengeHealer); }
+
+	internal bool isBattleConditionUp() { return _bBattleConditionPowerup; }
+
+	//! アビリティで攻撃力が上がっているか(最後に計算した倍率)
+	internal bool isAbilityAttackPowerUp() { return _AbilityAttackValue > 1.0f; }
+	//! アビリティで防御力が上がっているか(被ダメージ倍率が1未満)
+	internal bool isAbilityDefencePowerUp() { return _AbilityDefenceValue < 1.0f; }
+
+	//! 戦闘開始時、アビリティで攻撃力が上がっているか(今計算する)
+	internal bool isAbilityAttackPowerUp_First()
+	{
+		return _CharaType == eCharaType.PLAYER && PlayerManager.Get().GetAbilityAttack(this, null, true, eDamageType.Normal) > 1.0f;
+	}
+
+	//! 戦闘開始時、アビリティで防御力が上がっているか(今計算する)
+	internal bool isAbilityDefencePowerUp_First()
+	{
+		return _CharaType == eCharaType.PLAYER && PlayerManager.Get().GetAbilityDefence(this, null, true, eDamageType.Normal) < 1.0f;
+	}
+
+	//! 耐久値消費攻撃の溜めをスキル攻撃の倍率に入れる。倍率を読んだら resetAbilityChargeAttack で戻す
+	internal void calcAbilityChargeAttack()
+	{
+		_abilityChargeAttackDataTemp = _abilityChargeAttackData;
+		_abilityChargeAttackData.init();
+		for (int i = 0; _abilityChargeAttackList != null && i < _abilityChargeAttackList.Count; i++)
+		{
+			_abilityChargeAttackData._attackNormal += _abilityChargeAttackList[i]._attackNormal;
+			_abilityChargeAttackData._attackSkill += _abilityChargeAttackList[i]._attackSkill;
+		}
+	}
+
+	internal void resetAbilityChargeAttack() { _abilityChargeAttackData = _abilityChargeAttackDataTemp; }
+
+	internal float getAbilitySkillAttackRate() { return _abilityChargeAttackData._attackSkill; }
+
+	//! 耐久値消費攻撃中は、スキルの属性がその攻撃の属性で置き換わる
+	internal bool isAbilityAttackFlagSkill_OW() { return _abilityChargeAttackData._bAttack; }
+
+	internal long getAbilityAttackFlagSkill_OW()
+	{
+		long flag = 0;
+		List<skillParameter> list = GetAbilityList(ABILITY_TYPE.ChargeAttack);
+		for (int i = 0; i < list.Count; i++) { flag |= list[i].flag; }
+		return flag;
+	}
+
+	//! いつも付くアビリティの攻撃属性
+	internal long getAbilityAttackFlagSkill()
+	{
+		long flag = 0;
+		for (int i = 0; i < _listSkill_AbilityPowupFlag.Length; i++) { flag |= _listSkill_AbilityPowupFlag[i].flag; }
+		return flag;
+	}
+
+	//! 攻撃が当たったら、相手の攻撃力を param0 だけ奪って param1 秒自分に足す
+	internal void OnAttackAbilityPowerDrain(CharaBehavior target, eDamageType damageType)
+	{
+		List<skillParameter> list = GetAbilityList(ABILITY_TYPE.PowerDrain);
+		for (int i = 0; i < list.Count && target != null && _myCharaBehavior != null; i++)
+		{
+			skillParameter ability = list[i];
+			CharaStatus.TimePowerUpData down = new CharaStatus.TimePowerUpData();
+			down._attack = -ability.param0;
+			target._charaStatus.setSupport2(_myCharaBehavior, ability, ability.skillid, ability.ability, SKILL_TYPE.NONE, down, ability.param1, true);
+			CharaStatus.TimePowerUpData up = new CharaStatus.TimePowerUpData();
+			up._attack = ability.param0;
+			_myCharaBehavior._charaStatus.setSupport2(_myCharaBehavior, ability, ability.skillid, ability.ability, SKILL_TYPE.NONE, up, ability.param1, true);
+		}
+	}
+
+	//! 必殺技ゲージのアビリティ(ゲージ全快・必殺技強化)を持っているか
+	internal bool HasSuperSkillAbility()
+	{
+		return haveAbility(ABILITY_TYPE.AddSuperSkill) || haveAbility(ABILITY_TYPE.SuperSkillFull) || haveAbility(ABILITY_TYPE.SuperSkillFull2);
+	}
+
+	//! スキルが変身のスキルか(変身中は使えない)
+	internal bool IsOnlyChangeFormSkill()
+	{
+		return atvSkillID == SKILL_TYPE.CHANGE_FORM || atvSkillID == SKILL_TYPE.CHANGE_FORM2;
+	}
+
+	//! 回復強化の範囲(param0、強化なしは 3.5)による通常回復範囲の倍率
+	internal float GetAbilityNormalHealRange()
+	{
+		skillParameter ability = GetAbility_Param0(ABILITY_TYPE.StrengthHealer, null, true);
+		return (ability != null) ? ability.param0 / 3.5f : 1.0f;
+	}
+
+	//! ウェーブ終了時に自分で働くアビリティ(友情属性の回復)を持っているか
+	internal bool haveWaveBonusAbility() { return haveAbility(ABILITY_TYPE.ArtsHealFlag); }
+
+	//! スキルの時に働くパーティアビリティ(マナ消費・チェイン開始時マナ獲得)を持っているか
+	internal bool havePartyAbility() { return haveAbility(ABILITY_TYPE.ManaSpend) || haveAbility(ABILITY_TYPE.ChainManaGet); }
+
+	//! ウェーブ wave の開始に、背景 _bgId (0 はどこでも)のステージなら自分の職業のマナを _getCount 個出す(1ウェーブ1回)
+	internal void OnExecWaveBonusAbilityWaveManaGet(int wave)
+	{
+		if (_cAbilityWaveManaGet == null)
+		{
+			_cAbilityWaveManaGet = new List<cAbilityWaveManaGetWork>();
+			GetAbilityList(ABILITY_TYPE.WaveManaGet).ForEach(ability => _cAbilityWaveManaGet.Add(new cAbilityWaveManaGetWork(ability)));
+		}
+		ELEMENT_TYPE_FLAG manaType = ManaIcon.transELEMENT_TYPE_FLAG(Constants.GetJobMana(jobType));
+		for (int i = 0; i < _cAbilityWaveManaGet.Count; i++)
+		{
+			cAbilityWaveManaGetWork work = _cAbilityWaveManaGet[i];
+			if (work._waveNum == wave || (work._bgId != 0 && !IsTargetStage(work._bgId))) { continue; }
+			work._waveNum = wave;
+			for (int n = 0; n < work._getCount; n++) { InterfaceManager.Get().GetManaGagePanel().ProduceMana(manaType); }
+		}
+	}
+
+	//! スキルが発動してチェインが chainNum になったとき、チェイン数ごとの確率で自分の職業のマナを1チェインに1個出す
+	internal void OnExecSkillAbilityCommon(CharaBehavior attacker, int chainNum, bool bChained)
+	{
+		if (_cAbilityChainManaGetList == null)
+		{
+			_cAbilityChainManaGetList = new List<cAbilityCharaManaGetWork>();
+			GetAbilityList(ABILITY_TYPE.ChainManaGet).ForEach(ability => _cAbilityChainManaGetList.Add(new cAbilityCharaManaGetWork(ability)));
+		}
+		for (int i = 0; i < _cAbilityChainManaGetList.Count; i++)
+		{
+			cAbilityCharaManaGetWork work = _cAbilityChainManaGetList[i];
+			if (chainNum <= 1) { work._isGottenMana = false; }
+			if (work._isGottenMana || UnityEngine.Random.Range(0f, 1f) >= work.GetRate(chainNum)) { continue; }
+			work._isGottenMana = true;
+			InterfaceManager.Get().GetManaGagePanel().ProduceMana(ManaIcon.transELEMENT_TYPE_FLAG(Constants.GetJobMana(jobType)));
+		}
+	}
+
+	//! スキルが当たった相手に、弱点(iParam0 の WEAK_FLAG)を param0 秒、倍率 param1 で付ける
+	internal void OnAttackAbilityWeakPoint(CharaBehavior target, eDamageType damageType, long registFlag)
+	{
+		if (damageType != eDamageType.Skill || target == null) { return; }
+		List<skillParameter> list = GetAbilityList(ABILITY_TYPE.WealPoint);
+		for (int i = 0; i < list.Count; i++)
+		{
+			target._charaStatus.SetWeakPoint(_myCharaBehavior, list[i].skillid, (WEAK_FLAG)list[i].iParam0, list[i].param0, list[i].param1, registFlag, false);
+		}
+	}
+
+	#endregion
 }
