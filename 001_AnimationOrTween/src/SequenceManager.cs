@@ -117,7 +117,7 @@ public class SequenceManager : MonoBehaviour
 		_inst._transition.EnableInput(enable);
 	}
 
-	public static void SetErrorWindow(Action<bool> callback, string message, string okButton, string cancelButton = null)
+	public static void SetErrorWindow(Action<bool> callback, string message, string okButton = "OK", string cancelButton = null)
 	{
 		SystemWindow.SetErrorWindow(callback, message, okButton, cancelButton);
 	}

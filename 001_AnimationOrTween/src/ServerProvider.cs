@@ -32,6 +32,17 @@ public class ServerProvider : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The host name of ServerHost, the domain of the session cookie.
+	/// </summary>
+	public string ServerDomain
+	{
+		get
+		{
+			return new Uri(ServerHost).Host;
+		}
+	}
+
+	/// <summary>
 	/// GAME_SERVER_HOST ("host:port" or a URL) when set, else 127.0.0.1 at the server stand-in's
 	/// port (GAME_SERVER_PORT, default 8931).
 	/// </summary>

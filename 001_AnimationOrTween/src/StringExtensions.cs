@@ -10,7 +10,7 @@ public static class StringExtensions
 {
 	private const string NotAtLineStart = "、。，．,.・：；？！?!）)」』】〕〉》］]｝}ー～ぁぃぅぇぉっゃゅょゎァィゥェォッャュョヮヵヶ";
 
-	public static string ReProcessText(string text)
+	public static string ReProcessText(this string text)
 	{
 		if (string.IsNullOrEmpty(text))
 		{

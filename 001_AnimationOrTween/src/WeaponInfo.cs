@@ -315,7 +315,7 @@ public class WeaponInfo : MonoBehaviour
 			// アビリティ
 			int skid = w.skill;
 			skillParameter s = DataManager.skill.get( skid );
-			if( skid > 0 && s != null && s.ability != SkillAbility.None )
+			if( skid > 0 && s != null && s.ability != ABILITY_TYPE.NONE )
 			{
 				// Only the literal two-character "\n" sequence is removed, so a name consisting
 				// only of those sequences counts as empty.
