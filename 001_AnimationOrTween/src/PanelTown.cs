@@ -1088,7 +1088,7 @@ public class PanelTown : MonoBehaviour
             PanelCommonDialog.TitleType.None,
             string.Empty,
             message,
-            true);
+            true, false);
         _commonDialog.SetOKButtonTxt("OK");
     }
 
@@ -4428,7 +4428,7 @@ public class PanelTown : MonoBehaviour
                 PanelCommonDialog.TitleType.None,
                 string.Empty,
                 "戦の年代記イベントは終了しました。\nホームに戻ります。",
-                true);
+                true, false);
             _commonDialog.SetOKButtonTxt("OK");
 
             return;
