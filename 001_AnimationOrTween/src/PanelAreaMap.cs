@@ -437,7 +437,7 @@ public class PanelAreaMap : MonoBehaviour
 						// A running event story quest in this area with more than one chapter
 						// overrides the main quest marker. Only the first match is used.
 						if (targetQuest.area_id == _areaID && targetQuest.chapter_cnt > 1) {
-							if (targetQuest.kind == QuestData.QuestKind.EventStory) {
+							if (targetQuest.kind == QuestKind.Place) {
 								currentNextTown = targetQuest.place_id;
 								break;
 							}

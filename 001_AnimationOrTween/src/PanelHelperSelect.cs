@@ -974,7 +974,7 @@ public class PanelHelperSelect : MonoBehaviour
 			return;
 		}
 
-		if ( _isConquest && DataManager.conquest.fullAttack == Conquest.eFullAttack.NotVisitedCamp ) {
+		if ( _isConquest && DataManager.conquest.fullAttack == 1 ) {
 			SoundManager.GetSePlayer().PlaySE( "SE_FIX_SPECIAL" );
 		}	else {
 			SoundManager.GetSePlayer().PlaySE( "SE_FIX" );

@@ -2712,7 +2712,7 @@ public class PanelTown : MonoBehaviour
             {
                 for (int i = 0; i < currentQuestNum; i++)
                 {
-                    if (DataManager.conquest.conquestEventList[i].status == (int)eConquestStatus.STATUS_RARE)
+                    if (DataManager.conquest.conquestEventList[i].status == (int)User_conquestMap.ConquestStatus.PRE_BATTLE)
                     {
                         isRare = true;
                         break;
@@ -4140,7 +4140,7 @@ public class PanelTown : MonoBehaviour
 
 		if ( targetItem != null )
 		{
-      if (info.status == (int)eConquestStatus.STATUS_SMASHED)
+      if (info.status == (int)User_conquestMap.ConquestStatus.WIN_BATTLE)
 			{
         if ( targetItem.isEndSmashedEffect() == false || 
             targetItem.isSmashedEffect() == false)
