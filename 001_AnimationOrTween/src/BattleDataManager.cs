@@ -5,6 +5,9 @@ using System.Runtime.InteropServices;
 
 
 public class BattleDataManager : ScriptableObject {
+	// The kind of battle field (daBattle.field_type): the map's own, or a field of its own scene.
+	public enum BATTLE_FILE_TYPE { MAP, FIELD }
+
 
 	//***************************************************
 	static int	_enesetID;

@@ -406,17 +406,17 @@ public class ItemTreasureBox : MonoBehaviour
             if (item.type == TreasureKind.item && item.val > 1)
             {
                 this._itemNum.cachedGameObject.SetActive(true);
-                if (item.id == (int)ItemCode.TICKET_NORMAL ||
-                    item.id == (int)ItemCode.TICKET_EXP ||
-                    item.id == (int)ItemCode.TICKET_SP ||
-                    item.id == (int)ItemCode.SELL_TICKET ||
-                    item.id == (int)ItemCode.LEVER_ARTS ||
-                    item.id == (int)ItemCode.COIN_05 ||
+                if (item.id == (int)ItemCode.TICKET_01 ||
+                    item.id == (int)ItemCode.TICKET_02 ||
+                    item.id == (int)ItemCode.TICKET_03 ||
+                    item.id == (int)ItemCode.TICKET_04 ||
+                    item.id == (int)ItemCode.TICKET_05 ||
+                    item.id == (int)ItemCode.COIN_04 ||
                     ((1001 <= item.id) && (item.id < 1018)))
                 {
                     this._itemNum.text = item.val + "枚獲得";
                 }
-                else if (item.id == (int)ItemCode.HONOR)
+                else if (item.id == (int)ItemCode.HORNOR_01)
                 {
                     this._itemNum.text = item.val + "pts獲得";
                 }
@@ -430,7 +430,7 @@ public class ItemTreasureBox : MonoBehaviour
                 this._itemNum.cachedGameObject.SetActive(true);
                 this._itemNum.text = item.val + "個獲得";
             }
-            else if ((item.type == TreasureKind.item) && (item.id == (int)ItemCode.SOULPIECE))
+            else if ((item.type == TreasureKind.item) && (item.id == (int)ItemCode.SOUL_PIECE))
             {
                 this._itemNum.cachedGameObject.SetActive(true);
                 this._itemNum.text = item.val + "個獲得";

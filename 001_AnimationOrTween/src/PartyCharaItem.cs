@@ -399,7 +399,7 @@ public class PartyCharaItem : MonoBehaviour {
                 _commonDialog.Dismiss(true);
                 _commonDialog = null;
             }
-        }, _texManager, titleType, string.Empty, strText, isPlayer:true, loadExpItemImage:true, charaId:_cardInfo.ID);
+        }, titleType, string.Empty, strText, true, true);
         _commonDialog.SetOKButtonTxt("はい");
         _commonDialog.SetCancelButtonTxt("いいえ");
     }

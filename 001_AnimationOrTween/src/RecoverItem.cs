@@ -102,7 +102,7 @@ public class RecoverItem : MonoBehaviour
         _isFeverTime = false;
         // The fever ticket is usable only while the cover event is open; inside it, _isFeverTime
         // records whether fever is running and is reported by FeverParam.
-        if( itemType == TreasureKind.item && id == (int)ItemCode.ticket)
+        if( itemType == TreasureKind.item && id == (int)ItemCode.STAMINA_02)
         {
             if( DataManager.cover != null && DataManager.cover.isOpen )
             {
@@ -125,7 +125,7 @@ public class RecoverItem : MonoBehaviour
         string infoText = string.Empty;
         string reqText = string.Empty;
 
-        if ( itemType == TreasureKind.item && id == (int)ItemCode.ticket)
+        if ( itemType == TreasureKind.item && id == (int)ItemCode.STAMINA_02)
         {
             bool isFever = ( DataManager.cover != null && DataManager.cover.feverMode != FeverType.None );
             if( isFever )
@@ -147,7 +147,7 @@ public class RecoverItem : MonoBehaviour
                 }
             }
         }
-        else if ( itemType == TreasureKind.item && id == (int)ItemCode.statuechange) // 像チェンジ
+        else if ( itemType == TreasureKind.item && id == (int)ItemCode.STATUE_01) // 像チェンジ
         {
             reqText = "消費数 x ";
             if( active )
@@ -162,7 +162,7 @@ public class RecoverItem : MonoBehaviour
         }
         else if( useType == PanelRecoverSelect.ItemUseType.Conquest )
         {
-            if( itemType == TreasureKind.item && id == (int)ItemCode.HPmedal)
+            if( itemType == TreasureKind.item && id == (int)ItemCode.PIPE_02)
             {
                 infoText = "BRAVELY TIMEが発動する";
             }
@@ -185,7 +185,7 @@ public class RecoverItem : MonoBehaviour
         }
         else if( useType == PanelRecoverSelect.ItemUseType.Raid )
         {
-            if( itemType == TreasureKind.item && id == (int)ItemCode.raidsoulmedal)
+            if( itemType == TreasureKind.item && id == (int)ItemCode.GUTS_02)
             {
                 infoText = "ソウルを全回復する";
             }
@@ -210,7 +210,7 @@ public class RecoverItem : MonoBehaviour
                 }
                 reqText = reqText + _reqNum.ToString() + "[-]";
             }
-            else if(itemType == TreasureKind.item && id == (int)(ItemCode.BossUraItem)){
+            else if(itemType == TreasureKind.item && id == (int)(ItemCode.RING_01)){
                 // うずたんの指輪ならなし
             }
 

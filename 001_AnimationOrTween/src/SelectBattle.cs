@@ -6,7 +6,7 @@ public class SelectBattle : MonoBehaviour
 	public void Awake()
 	{
 		// Any field type other than FIELD, including MAP, loads "Battle".
-		switch (DataManager.battle.field_type) {
+		switch ((BattleDataManager.BATTLE_FILE_TYPE)DataManager.battle.field_type) {
 			case BattleDataManager.BATTLE_FILE_TYPE.MAP:
 			default:_nextScene = "Battle";break;
 			case BattleDataManager.BATTLE_FILE_TYPE.FIELD: _nextScene = "Battle6";break;

@@ -13,6 +13,10 @@ public class TotalWarData
 		NoContinuous = 2,		// 連日でない
 		GetReward = 3,			// 清算済み
 		Chance = 4,				// 最後の1日チャージ挑戦日
+		// Client-side states of the menu: no stored state, the event's first day, a later day.
+		Default = -1,
+		First = 5,
+		Update = 6,
 	}
 
 	public int totalwar_id = -1;						// 総合勢力戦ID
