@@ -121,4 +121,33 @@ public class EngineTests : IDisposable
 		Assert.True(Time.frameCount >= 2);
 		System.IO.Directory.Delete(folder, true);
 	}
+
+	[Fact]
+	public void RaceHelpShowsOnlyOnTheFirstVisitEvenAfterARestart()
+	{
+		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "engine-tests-" + Guid.NewGuid().ToString("N"));
+		string saved = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder);
+		try
+		{
+			EngineLoop.Reset();
+			Assert.True(VisitRace());
+			EngineLoop.Reset();
+			Assert.False(VisitRace());
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", saved);
+			EngineLoop.Reset();
+			System.IO.Directory.Delete(folder, true);
+		}
+	}
+
+	static bool VisitRace()
+	{
+		RaceInterfaceCtrl race = new GameObject("race").AddComponent<RaceInterfaceCtrl>();
+		race._firstHelp = new GameObject("help");
+		EngineLoop.Step();
+		return race._firstHelp.activeSelf;
+	}
 }
