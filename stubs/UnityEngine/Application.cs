@@ -44,10 +44,6 @@ namespace UnityEngine
 
 		static int levelCount;
 
-		public static int targetFrameRate = -1;
-
-		public static bool runInBackground;
-
 		internal static bool isQuitting;
 
 		public static string loadedLevelName
@@ -55,7 +51,7 @@ namespace UnityEngine
 			get { return levelName; }
 		}
 
-		public static int loadedLevel
+		internal static int loadedLevel
 		{
 			get { return levelIndex; }
 		}
@@ -75,11 +71,6 @@ namespace UnityEngine
 				}
 				return OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 			}
-		}
-
-		public static string version
-		{
-			get { return Environment.GetEnvironmentVariable("GAME_VERSION") ?? "1.0.0"; }
 		}
 
 		public static string persistentDataPath
@@ -146,6 +137,7 @@ namespace UnityEngine
 			levelIndex = -1;
 			levelCount = 0;
 			isQuitting = false;
+			logCallback = null;
 		}
 	}
 }

@@ -1,25 +1,34 @@
-// Stand-in for UnityEngine.Debug: logs to the console (warnings and errors to stderr), draws nothing.
+// Stand-in for UnityEngine.Debug: logs to the console (warnings and errors to stderr) and hands each
+// message to the callback set by Application.RegisterLogCallback.
 using System;
+using System.IO;
 
 namespace UnityEngine
 {
 	public static class Debug
 	{
-		public static bool isDebugBuild = true;
+		static void Write(TextWriter writer, string prefix, string message, string stackTrace, LogType type)
+		{
+			writer.WriteLine(prefix + message);
+			if (Application.logCallback != null)
+			{
+				Application.logCallback(message, stackTrace ?? Environment.StackTrace, type);
+			}
+		}
 
 		public static void Log(object message)
 		{
-			Console.Out.WriteLine(message);
+			Write(Console.Out, string.Empty, message == null ? "Null" : message.ToString(), null, LogType.Log);
 		}
 
 		public static void LogWarning(object message)
 		{
-			Console.Error.WriteLine("Warning: " + message);
+			Write(Console.Error, "Warning: ", message == null ? "Null" : message.ToString(), null, LogType.Warning);
 		}
 
 		public static void LogError(object message)
 		{
-			Console.Error.WriteLine("Error: " + message);
+			Write(Console.Error, "Error: ", message == null ? "Null" : message.ToString(), null, LogType.Error);
 		}
 
 		public static void LogException(Exception exception)
@@ -27,7 +36,7 @@ namespace UnityEngine
 			Console.Error.WriteLine("Exception: " + exception);
 			if (Application.logCallback != null)
 			{
-				Application.logCallback(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
+				Application.logCallback(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? string.Empty, LogType.Exception);
 			}
 		}
 
@@ -35,29 +44,8 @@ namespace UnityEngine
 		{
 			if (!condition)
 			{
-				LogError("Assertion failed");
+				Write(Console.Error, "Error: ", "Assertion failed", null, LogType.Assert);
 			}
 		}
-
-		public static void Assert(bool condition, object message)
-		{
-			if (!condition)
-			{
-				LogError("Assertion failed: " + message);
-			}
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
-		{
-		}
-
 	}
 }
