@@ -210,7 +210,7 @@ public class TweenAlpha : UITweener
 	UIWidget mWidget;
 	UIPanel mPanel;
 
-	/// <summary>The alpha of the widget on this object, or else of its panel.</summary>
+	/// <summary>The alpha of the panel on this object, or else of the first widget on it or below it.</summary>
 	public float alpha
 	{
 		get
@@ -230,8 +230,8 @@ public class TweenAlpha : UITweener
 	{
 		if (mWidget == null && mPanel == null)
 		{
-			mWidget = GetComponent<UIWidget>();
-			if (mWidget == null) mPanel = GetComponent<UIPanel>();
+			mPanel = GetComponent<UIPanel>();
+			if (mPanel == null) mWidget = GetComponentInChildren<UIWidget>();
 		}
 		return mWidget != null || mPanel != null;
 	}
@@ -256,7 +256,7 @@ public class TweenColor : UITweener
 	UIWidget mWidget;
 	Renderer mRenderer;
 
-	/// <summary>The colour of the widget on this object, or else of its renderer's material.</summary>
+	/// <summary>The colour of the first widget on or below this object, or else of its renderer's material.</summary>
 	public Color color
 	{
 		get
@@ -278,7 +278,7 @@ public class TweenColor : UITweener
 	{
 		if (mWidget == null && mRenderer == null)
 		{
-			mWidget = GetComponent<UIWidget>();
+			mWidget = GetComponentInChildren<UIWidget>();
 			if (mWidget == null) mRenderer = GetComponent<Renderer>();
 		}
 	}
