@@ -36,6 +36,8 @@ public class NguiTests : IDisposable
 	{
 		GameObject go = new GameObject("button");
 		CommonColorButton button = go.AddComponent<CommonColorButton>();
+		button.tweenTarget = NGUITools.AddChild(go);
+		button.tweenTarget.AddComponent<UISprite>();
 		UISprite frame = NGUITools.AddChild(go).AddComponent<UISprite>();
 		button._sprites = new[] { frame };
 
