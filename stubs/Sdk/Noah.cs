@@ -18,42 +18,7 @@ namespace NoahUnity
 			K_ERR_BANNER_CLICK_OFFER,
 			K_ERR_BANNER_NOT_PATCHED,
 			K_ERR_BANNER_NOT_DEFINED,
-			K_ERR_OFFER_NOT_AVAILABLE,
-			CONNECT_OK,
-			CONNECT_NG,
-			CONNECT_PENDING,
-			COMMIT_OK,
-			DELETE_OK,
-			GET_POINT_OK,
-			GET_POINT_NG,
-			GET_POINT_PENDING,
-			GUID_SET_OK,
-			GUID_SET_NG,
-			GUID_SET_PENDING,
-			PURCHASED_OK,
-			PURCHASED_NG,
-			PURCHASED_PENDING,
-			USED_POINT_OK,
-			USED_POINT_NG,
-			USED_POINT_PENDING,
-			USED_POINT_NOT_ENOUGH,
-			BANNER_VIEW_OK,
-			BANNER_VIEW_NG,
-			BANNER_VIEW_PENDING,
-			BANNER_VIEW_NOT_FOUND,
-			BANNER_VIEW_NOT_ENOUGH,
-			BANNER_VIEW_CLOSE,
-			REVIEW_POINT_OK,
-			REVIEW_POINT_NG,
-			REVIEW_POINT_PENDING,
-			REVIEW_POINT_NOT_FOUND,
-			REVIEW_POINT_NOT_ENOUGH,
-			VIDEO_REWARDS_VIEW_OK,
-			VIDEO_REWARDS_VIEW_NG,
-			VIDEO_REWARDS_VIEW_PENDING,
-			OFFERWALL_VIEW_PENDING,
-			OFFERWALL_VIEW_CLOSE,
-			SHOP_PENDING
+			K_ERR_OFFER_NOT_AVAILABLE
 		}
 
 		public enum BannerSize
@@ -108,12 +73,9 @@ namespace NoahUnity
 		{
 		}
 
-		public void Connect(string consumer_key, string secret_key, string action_id, ConnectCallback callback = null)
+		public void Connect(string consumer_key, string secret_key, string action_id, ConnectCallback callback)
 		{
-			if (callback != null)
-			{
-				connectCallback = callback;
-			}
+			connectCallback = callback;
 		}
 
 		public void Suspend()
@@ -136,7 +98,7 @@ namespace NoahUnity
 			return null;
 		}
 
-		public void SetGUID(string guid, GUIDCallback callback = null)
+		public void SetGUID(string guid, GUIDCallback callback)
 		{
 			if (callback != null)
 			{
