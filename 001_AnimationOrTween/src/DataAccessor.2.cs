@@ -42,6 +42,238 @@ public partial class DataAccessor : MonoBehaviour
 		return result;
 	}
 
+	/**
+	 * サーバーデータ1件を各マネージャーに渡す。
+	 * 1件は {"type":RES_TYPE, "proc":RES_PROC(省略時はREPLACE), "data":内容, "validtime":リストの有効期限(省略可)}。
+	 * REPLACEは置き換え、OVERRIDEとAPPENDは同じものを更新して無いものを足し、REMOVEは取り除く。
+	 */
+	private RES_TYPE processServerData(Dictionary<string, object> record)
+	{
+		if (!record.ContainsKey("type") || !record.ContainsKey("data")) {
+			DebugUtils.LogError("[processServerData] type/data がありません");
+			return RES_TYPE.DATA_ERROR;
+		}
+		RES_TYPE	type	= (RES_TYPE)Json.ToConvertInt32(record["type"]);
+		RES_PROC	proc	= record.ContainsKey("proc") ? (RES_PROC)Json.ToConvertInt32(record["proc"]) : RES_PROC.REPLACE;
+		if (proc < RES_PROC.REPLACE || proc > RES_PROC.REMOVE) {
+			return RES_TYPE.PROC_ERROR;
+		}
+		object			data		= record["data"];
+		List<object>	list		= (data as List<object>) ?? new List<object> { data };
+		int				validtime	= record.ContainsKey("validtime") ? Json.ToConvertInt32(record["validtime"]) : -1;
+		daUser			user		= DataManager.user;
+		if (user.player == null) {
+			user.player = new PlayerInfo();
+		}
+		switch (type) {
+		case RES_TYPE.USER_DATA:
+		case RES_TYPE.USER_PARAM:
+		case RES_TYPE.TMP_DATA:
+			Json.ToObject(user.player, data);
+			break;
+		case RES_TYPE.CARD_LIST:
+			processCardList(proc, Json.ToObjectArray2<CardInfo>(list));
+			break;
+		case RES_TYPE.ITEM_LIST:
+			if (proc == RES_PROC.REPLACE || user.player.item == null) {
+				user.player.item = new PlayerItemData[0];
+			}
+			foreach (PlayerItemData item in Json.ToObjectArray2<PlayerItemData>(list)) {
+				user.player.SetItemNum((ItemCode)item.item_id, proc == RES_PROC.REMOVE ? 0 : item.cnt);
+			}
+			break;
+		case RES_TYPE.STONE_CNT:
+			user.player.soulStone = Json.ToConvertInt32(data);
+			break;
+		case RES_TYPE.GET_CARD_ID:
+			user.player.ownedCard = mergeIds(proc, user.player.ownedCard, Json.ToObjectArray2<int>(list));
+			break;
+		case RES_TYPE.USER_DECK:
+			PartyDeck	deck	= new PartyDeck();
+			deck.nowFormIdx	= user.player.nowFormIdx;
+			Json.ToObject(deck, data);
+			deck.update(proc == RES_PROC.REPLACE);
+			break;
+		case RES_TYPE.PRESENT_LIST:
+			user.player.presentList = Json.ToObjectArray2<PresentInfo>(list);
+			user.player.presentCnt = user.player.presentList.Length;
+			break;
+		case RES_TYPE.PURCHASE_CHECK:
+			user.purchaseHistory = new PurchaseHistory();
+			Json.ToObject(user.purchaseHistory, data);
+			break;
+		case RES_TYPE.FRIEND_LIST:
+			user.friendList = mergeFriends(proc, user.friendList, list);
+			user.FriendListExpire = validtime;
+			user.CheckRelationship();
+			break;
+		case RES_TYPE.FRIEND_OFFERED_LIST:
+			user.offeredList = mergeFriends(proc, user.offeredList, list);
+			user.offereds = user.offeredList.Length;
+			user.OfferedListExpire = validtime;
+			break;
+		case RES_TYPE.HELP_LIST:
+			DataManager.battle.helperMaster = mergeFriends(proc, DataManager.battle.helperMaster, list);
+			DataManager.battle.helperValidTime = validtime;
+			break;
+		case RES_TYPE.GAME_DATA:
+			Json.ToObject(DataManager.gameinfo, data);
+			break;
+		case RES_TYPE.PLACE_LIST:
+		case RES_TYPE.EVENT_PLACE_LIST:
+			DataManager.map.updatePlaceFlag(list);
+			break;
+		case RES_TYPE.MAIN_QUEST_LIST:
+		case RES_TYPE.CHARA_QUEST_LIST:
+		case RES_TYPE.OTHER_QUEST_LIST:
+			if (proc == RES_PROC.REPLACE) {
+				DataManager.quest.clearCurrent(type);
+			}
+			if (proc == RES_PROC.REMOVE) {
+				DataManager.quest.removeCurrent(type, list);
+			} else {
+				DataManager.quest.updateCurrent(type, list);
+			}
+			break;
+		case RES_TYPE.MISSION_LIST:
+			if (proc == RES_PROC.REPLACE) {
+				DataManager.missionlist.ClearCurrent(type);
+			}
+			if (proc == RES_PROC.REMOVE) {
+				DataManager.missionlist.RemoveCurrent(type, list);
+			} else {
+				DataManager.missionlist.UpdateCurrent(type, list);
+			}
+			break;
+		case RES_TYPE.REPEAT_MISSION_LIST:
+			if (proc == RES_PROC.REPLACE) {
+				DataManager.missionlist.ClearRepeatCurrent(type);
+			}
+			if (proc == RES_PROC.REMOVE) {
+				DataManager.missionlist.RemoveRepeatCurrent(type, data);
+			} else {
+				DataManager.missionlist.UpdateRepeatCurrent(type, data);
+			}
+			break;
+		case RES_TYPE.RAID_BOSS_LIST:
+			if (proc == RES_PROC.REMOVE) {
+				foreach (RaidInfo info in Json.ToObjectArray2<RaidInfo>(list)) {
+					DataManager.raid.removeRaidInfo(info.boss_id);
+				}
+			} else {
+				DataManager.raid.raidEventList = Json.ToObjectArray2<RaidInfo>(list);
+				DataManager.raid.SetListUpdateTime(DataManager.getServerTime());
+			}
+			break;
+		case RES_TYPE.RAID_USER_DATA:
+			Json.ToObject(DataManager.raid, data);
+			break;
+		case RES_TYPE.EVENT_USER_DATA:
+			Json.ToObject(DataManager.gameinfo, data);
+			break;
+		case RES_TYPE.ROULETTE_LIST:
+			DataManager.casino.time_attack.SetResult(type, list);
+			break;
+		case RES_TYPE.CASINO_DATA:
+			Json.ToObject(DataManager.casino.casino_data, data);
+			break;
+		case RES_TYPE.CONQUEST_USER_DATA:
+			DataManager.conquest.data = new ConquestData();
+			Json.ToObject(DataManager.conquest.data, data);
+			break;
+		case RES_TYPE.CONQUEST_BASE_DATA:
+			DataManager.conquest.conquestEventList = Json.ToObjectArray2<ConquestParam>(list);
+			break;
+		case RES_TYPE.CONQUEST_PARTY_DATA:
+			Json.ToObject(DataManager.conquest, data);
+			break;
+		case RES_TYPE.TOTALWAR_USER_DATA:
+			DataManager.totalwar.data = new TotalWarData();
+			Json.ToObject(DataManager.totalwar.data, data);
+			break;
+		case RES_TYPE.TOTALWAR_TARGET_DATA:
+			DataManager.totalwar.targetdata = new TotalWarTargetData();
+			Json.ToObject(DataManager.totalwar.targetdata, data);
+			break;
+		case RES_TYPE.SEARCH_MATERIAL_USER_DATA:
+			DataManager.search.explorer_list = Json.ToObjectArray2<SearchMaterialList>(list);
+			break;
+		case RES_TYPE.NAVIGATION_DATA:
+			DataManager.navigation.data = new NavigationData();
+			Json.ToObject(DataManager.navigation.data, data);
+			break;
+		case RES_TYPE.STUDENT_DATA:
+			DataManager.teacher.data.studentList = mergeFriends(proc, DataManager.teacher.data.studentList, list);
+			user.CheckRelationship();
+			break;
+		case RES_TYPE.TEACHER_DATA:
+			DataManager.teacher.data.teacherInfo = (proc == RES_PROC.REMOVE) ? null : mergeFriends(RES_PROC.REPLACE, null, list)[0];
+			user.SetFriendTeacher(proc == RES_PROC.REMOVE ? 0 : DataManager.teacher.data.teacherInfo.uid);
+			break;
+		case RES_TYPE.UZU_DATA:
+			DataManager.Uzu.uzuUser = Json.ToObjectArray2<UzuUserData>(list);
+			break;
+		default:
+			DebugUtils.LogError("[processServerData] 不明なtype:" + type);
+			return RES_TYPE.TYPE_ERROR;
+		}
+		return type;
+	}
+
+	// 所持カードの置き換え・更新・追加・削除。まとめ受け取り中の追加カードは報酬リストに積む
+	private void processCardList(RES_PROC proc, CardInfo[] cards)
+	{
+		PlayerInfo	player	= DataManager.user.player;
+		foreach (CardInfo card in cards) {
+			card.update();
+		}
+		if (proc == RES_PROC.REPLACE) {
+			player.card = cards;
+			return;
+		}
+		List<CardInfo>	added	= new List<CardInfo>();
+		foreach (CardInfo card in cards) {
+			if (proc == RES_PROC.REMOVE) {
+				player.RemoveCard(card.idx);
+			}
+			else if (player.card == null || !player.SetCardInfo(card)) {
+				player.AddCard(card);
+				added.Add(card);
+				if (_presentCardMergeMode) {
+					SeqReward.AddCardList(card);
+				}
+			}
+		}
+		_addCardArray = added.ToArray();
+	}
+
+	// 友達形式のリストの置き換え・更新・削除(uidで照合)
+	private FriendInfo[] mergeFriends(RES_PROC proc, FriendInfo[] current, List<object> list)
+	{
+		List<FriendInfo>	result	= new List<FriendInfo>((proc == RES_PROC.REPLACE || current == null) ? new FriendInfo[0] : current);
+		foreach (FriendInfo info in Json.ToObjectArray2<FriendInfo>(list)) {
+			result.RemoveAll((FriendInfo f) => f.uid == info.uid);
+			if (proc != RES_PROC.REMOVE) {
+				info.UpdateCard();
+				result.Add(info);
+			}
+		}
+		return result.ToArray();
+	}
+
+	// IDリストの置き換え・追加・削除
+	private static int[] mergeIds(RES_PROC proc, int[] current, int[] ids)
+	{
+		List<int>	result	= new List<int>((proc == RES_PROC.REPLACE || current == null) ? new int[0] : current);
+		foreach (int id in ids) {
+			result.Remove(id);
+			if (proc != RES_PROC.REMOVE) {
+				result.Add(id);
+			}
+		}
+		return result.ToArray();
+	}
+
 	//===========================================================================
 
 	// チュートリアルの進行
