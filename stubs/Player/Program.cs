@@ -1,7 +1,7 @@
 // The start: does the Unity player's part on the engine stand-in. It starts the game server
 // stand-in, gives the engine the table of scene names to the sequence components that root them,
 // makes the game's boot object (AppInit) and runs frames in real time, printing each sequence
-// change. Usage: Player [frames] [sequence to stop at]
+// change. It also does the person's part: now and then it taps what the screen waits for. Usage: Player [frames] [sequence to stop at]
 using System;
 using System.Diagnostics;
 using System.Threading;
@@ -18,6 +18,13 @@ public static class Player
         { "MultiReward", "SeqMultiReward" }, { "UzuReward", "SeqUzuReward" }, { "Option", "SeqOption" },
         { "Friend", "SeqFriend" }, { "Alchemy", "SeqAlchemy" }, { "Blacksmith", "SeqBlacksmith" }, { "Event", "SeqEvent" },
         { "SearchMaterial", "SeqSearchMaterial" }, { "CasinoRoot", "SeqCasino" }, { "SelectBattle", "SelectBattle" },
+    };
+
+    // The person's part: the taps that the screens wait for, each sent as the message that the
+    // tapped button names, to every object of that class. A screen that does not wait ignores it.
+    public static readonly string[,] Taps =
+    {
+        { "SeqTitle", "OnTouchScreen" }, { "PanelAgreement", "Accept" },
     };
 
     // The Game assembly, found through a class of the first commit that every build holds.
@@ -50,6 +57,10 @@ public static class Player
             float delta = Math.Max(0.001f, (float)clock.Elapsed.TotalSeconds);
             clock.Restart();
             EngineLoop.Step(delta);
+            if (i % 30 == 29)
+            {
+                Tap();
+            }
             string now = Application.loadedLevelName;
             if (now != last)
             {
@@ -62,6 +73,18 @@ public static class Player
             }
         }
         return stopAt == null;
+    }
+
+    static void Tap()
+    {
+        for (int i = 0; i < Taps.GetLength(0); i++)
+        {
+            Type type = Game.GetType(Taps[i, 0]);
+            foreach (UnityEngine.Object found in type == null ? new UnityEngine.Object[0] : UnityEngine.Object.FindObjectsOfType(type))
+            {
+                ((Component)found).SendMessage(Taps[i, 1], SendMessageOptions.DontRequireReceiver);
+            }
+        }
     }
 
     public static int Main(string[] args)
