@@ -5779,7 +5779,7 @@ public class PanelTown : MonoBehaviour
                                 PanelCommonDialog.TitleType.None,
                                 string.Empty,
                                 "討伐戦イベントの参加条件を満たしていません。\n指定のクエストをクリアして\n討伐戦の参加条件を満たしてください。",
-                                true);
+                                true, false);
                             _commonDialog.SetOKButtonTxt("OK");
                         }
                         else if (res == DP_RESULT.ERR_SUBJUGATION_BRAVELY_TIME_EXPIRED)
@@ -5797,7 +5797,7 @@ public class PanelTown : MonoBehaviour
                              PanelCommonDialog.TitleType.None, 
                              "ＢＲＡＶＥＬＹ　ＴＩＭＥ終了", 
                              "ＢＲＡＶＥＬＹ　ＴＩＭＥが終了しました。", 
-                             true);
+                             true, false);
                             _commonDialog.SetOKButtonTxt("もどる");
                         }
                     }
@@ -5956,7 +5956,7 @@ public class PanelTown : MonoBehaviour
                              PanelCommonDialog.TitleType.None, 
                              "ＢＲＡＶＥＬＹ　ＴＩＭＥ終了", 
                              "ＢＲＡＶＥＬＹ　ＴＩＭＥが終了しました。", 
-                             true);
+                             true, false);
                             _commonDialog.SetOKButtonTxt("もどる");
                         }
 

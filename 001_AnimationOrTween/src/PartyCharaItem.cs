@@ -399,7 +399,7 @@ public class PartyCharaItem : MonoBehaviour {
                 _commonDialog.Dismiss(true);
                 _commonDialog = null;
             }
-        }, titleType, string.Empty, strText, true, true);
+        }, _texManager, titleType, string.Empty, strText, true, true, _cardInfo.ID);
         _commonDialog.SetOKButtonTxt("はい");
         _commonDialog.SetCancelButtonTxt("いいえ");
     }

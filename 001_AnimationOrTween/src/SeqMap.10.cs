@@ -153,7 +153,7 @@ public partial class SeqMap : MonoBehaviour
 
 								_notifyMode = NextNotifyMode();
 							},
-							txt, "OK");
+							txt, "OK", null);
 						}
 					});
 				}
@@ -234,7 +234,7 @@ public partial class SeqMap : MonoBehaviour
                         DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
                         if (this == null) { return; }
 
-						_panelGetAlcanaCoin.Dismiss();
+						_panelGetAlcanaCoin.Dismiss(true);
 						_panelGetAlcanaCoin = null;
 
 						// Cleared only after the reward panel closes on success.
@@ -262,7 +262,7 @@ public partial class SeqMap : MonoBehaviour
 
 					_notifyMode = NextNotifyMode();
 				},
-				txt, "OK");
+				txt, "OK", null);
 			}
 		});
 	}
