@@ -327,6 +327,25 @@ public partial class DataAccessor : MonoBehaviour
 		}));
 	}
 
+	// チュートリアルで先に落とすファイル("dir/name.ext")の一覧
+	public void getTutorialBundleFiles(Action<DP_RESULT, List<string>> resultCallBack)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/tutorial/bundle_files", (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT		result	= getAPIResult(dic);
+			List<string>	files	= new List<string>();
+			if (result == DP_RESULT.OK && dic.ContainsKey("files")) {
+				foreach (object file in dic["files"] as List<object>) {
+					files.Add(file.ToString());
+				}
+			}
+			resultCallBack(result, files);
+		}));
+	}
+
 	//===========================================================================
 
 	// 日付更新処理
@@ -400,6 +419,193 @@ public partial class DataAccessor : MonoBehaviour
 
 			UpdateTeacherData(dic);
 
+			resultCallBack(result);
+		}));
+	}
+
+	// 師匠候補一覧の取得
+	public void teacherCandidateList(Action<DP_RESULT> resultCallBack, int num)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/teacher/candidate?num=" + num, (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dic);
+				if (dic.ContainsKey("candidate")) {
+					DataManager.teacher.data.teacherCandidateList = Json.ToObjectArray2<FriendInfo>(dic["candidate"]);
+					foreach (FriendInfo info in DataManager.teacher.data.teacherCandidateList) {
+						info.UpdateCard();
+					}
+					DataManager.teacher.data.RemoveFriendInTeacherCandidate();
+				}
+			}
+			resultCallBack(result);
+		}));
+	}
+
+	// 師匠への弟子入り
+	public void teacherApply(Action<DP_RESULT> resultCallBack, int teacherID)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/teacher/apply?tid=" + teacherID, (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dic);
+				UpdateTeacherData(dic);
+			}
+			resultCallBack(result);
+		}));
+	}
+
+	// 弟子の受け入れ設定(accept, friendは1か0)
+	public void teacherToggleAcceptance(Action<DP_RESULT> resultCallBack, int accept, int friend)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/teacher/acceptance?accept=" + accept + "&friend=" + friend, (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dic);
+			}
+			resultCallBack(result);
+		}));
+	}
+
+	// 師匠の卒業へのお礼
+	public void teacherThanksGraduate(Action<DP_RESULT> resultCallBack, bool friend)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/teacher/thanks_graduate?friend=" + (friend ? 1 : 0), (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dic);
+				UpdateTeacherData(dic);
+			}
+			resultCallBack(result);
+		}));
+	}
+
+	// 師匠の行き止まりへのお礼
+	public void teacherThanksAchievement(Action<DP_RESULT> resultCallBack, int lv)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/teacher/thanks_achievement?lv=" + lv, (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dic);
+				UpdateTeacherData(dic);
+			}
+			resultCallBack(result);
+		}));
+	}
+
+	// 弟子の日々の達成報酬の送信
+	public void teacherRewardsDailyAchievement(Action<DP_RESULT> resultCallBack, string rewardJSON)
+	{
+		CheckInstance();
+		WWWForm	form	= new WWWForm();
+		form.AddField("reward", rewardJSON);
+		StartCoroutine(_provider.callAPI("/teacher/rewards_daily", (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dic);
+				UpdateTeacherData(dic);
+			}
+			resultCallBack(result);
+		}, form));
+	}
+
+	// 弟子の状況の確認。消えた弟子と戻った弟子の一覧が入る
+	public void teacherConfirmDisciple(Action<DP_RESULT> resultCallBack)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/teacher/confirm_disciple", (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dic);
+				UpdateTeacherData(dic);
+				if (dic.ContainsKey("lost_student")) {
+					DataManager.teacher.data.CreateLostStudentList(dic["lost_student"]);
+				}
+				if (dic.ContainsKey("get_student")) {
+					DataManager.teacher.data.CreateGetStudentList(dic["get_student"]);
+				}
+			}
+			resultCallBack(result);
+		}));
+	}
+
+	// 師匠からの師弟関係の解除
+	public void teacherResetFromTeacher(Action<DP_RESULT> resultCallBack, int studentID)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/teacher/reset_student?sid=" + studentID, (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dic);
+				UpdateTeacherData(dic);
+			}
+			resultCallBack(result);
+		}));
+	}
+
+	// 弟子からの師弟関係の解除
+	public void teacherResetFromStudent(Action<DP_RESULT> resultCallBack)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/teacher/reset_teacher", (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dic);
+				UpdateTeacherData(dic);
+			}
+			resultCallBack(result);
+		}));
+	}
+
+	// 弟子から師匠への応援。報酬は cheer_reward に入る
+	public void teacherCheerByDisciple(Action<DP_RESULT> resultCallBack)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/teacher/cheer", (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dic);
+				UpdateTeacherData(dic);
+				if (dic.ContainsKey("cheer_reward") && DataManager.teacher.clientData != null) {
+					DataManager.teacher.clientData.cheer_reward = new ItemDetail();
+					Json.ToObject(DataManager.teacher.clientData.cheer_reward, dic["cheer_reward"]);
+				}
+			}
 			resultCallBack(result);
 		}));
 	}

@@ -991,6 +991,193 @@ public partial class DataAccessor : MonoBehaviour
 		));
 	}
 
+	// インセンティブ(レビューなど)の報酬の受け取り
+	public void getIncentive(Action<DP_RESULT> resultCallBack, string kind)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/user/incentive?kind=" + kind, (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			dispatchServerData(dic);
+			resultCallBack(result);
+		}));
+	}
+
+	// 生年月の登録(購入制限の年齢確認)
+	public void setBirthday(Action<DP_RESULT> resultCallBack, string year, string month)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/user/birthday?year=" + year + "&month=" + month, (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			dispatchServerData(dic);
+			resultCallBack(result);
+		}));
+	}
+
+	// 引き継ぎIDの取得。"account" が DataManager.user.account に入る
+	public void getTransAccount(Action<DP_RESULT> resultCallBack)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/user/trans_account", (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			if (result == DP_RESULT.OK) {
+				if (dic.ContainsKey("account")) {
+					DataManager.user.account = new UserAccount();
+					Json.ToObject(DataManager.user.account, dic["account"]);
+				} else {
+					result = DP_RESULT.ERR_NOT_FOUND;
+				}
+			}
+			resultCallBack(result);
+		}));
+	}
+
+	// 引き継ぎパスワードの設定。有効期限は "account" で返る
+	public void setTransPassword(Action<DP_RESULT> resultCallBack, string password)
+	{
+		CheckInstance();
+		WWWForm	form	= new WWWForm();
+		form.AddField("pass", password);
+		StartCoroutine(_provider.callAPI("/user/trans_password", (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			if (result == DP_RESULT.OK && dic.ContainsKey("account")) {
+				Json.ToObject(DataManager.user.account, dic["account"]);
+			}
+			resultCallBack(result);
+		}, form));
+	}
+
+	// アカウントの引き継ぎ。成功すると引き継いだアカウントのUUIDがこの端末のものになる
+	public void transAccount(Action<DP_RESULT> resultCallBack, string id, string password)
+	{
+		CheckInstance();
+		WWWForm	form	= new WWWForm();
+		form.AddField("id", id);
+		form.AddField("pass", password);
+		StartCoroutine(_provider.callAPI("/user/trans", (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			if (result == DP_RESULT.OK && dic.ContainsKey("uuid")) {
+				NativePlugin.SetUuid(dic["uuid"].ToString());
+			}
+			resultCallBack(result);
+		}, form));
+	}
+
+	// NoahIDの登録
+	public void sendNoahID(Action<DP_RESULT> resultCallBack, string noahID)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI_ErrorIgnore("/user/noah?nid=" + noahID, (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			resultCallBack(result);
+		}));
+	}
+
+	// LobiのExIDの発行。暗号化したExIDと初期化ベクトルは DataManager.record に入る
+	public void requestExID(Action<DP_RESULT> resultCallBack)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/lobi/exid", (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			if (result == DP_RESULT.OK) {
+				if (dic.ContainsKey("exid") && dic.ContainsKey("iv")) {
+					DataManager.record.setEncriptedExid(dic["exid"].ToString());
+					DataManager.record.setInitialVector(dic["iv"].ToString());
+				} else {
+					result = DP_RESULT.ERR_NOT_FOUND;
+				}
+			}
+			resultCallBack(result);
+		}));
+	}
+
+	// Lobiに登録したExIDの確定
+	public void sendLobiExID(Action<DP_RESULT> resultCallBack)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/lobi/set_exid", (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			dispatchServerData(dic);
+			resultCallBack(result);
+		}));
+	}
+
+	// Lobiへの投稿の結果(status_code)の送信
+	public void sendLobiPost(Action<DP_RESULT> resultCallBack, int statusCode)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/lobi/post?status=" + statusCode, (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			dispatchServerData(dic);
+			resultCallBack(result);
+		}));
+	}
+
+	// ATOMのリワードの確認。表示する文言は "message" で返る
+	public void checkATOMReward(Action<DP_RESULT, string> resultCallBack, string code)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/atom/reward?code=" + Uri.EscapeDataString(code), (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			string		message	= null;
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dic);
+				if (dic.ContainsKey("message")) {
+					message = dic["message"].ToString();
+				}
+			}
+			resultCallBack(result, message);
+		}));
+	}
+
+	// イベントバナーの取得。"banner" が DataManager.gameinfo.banner に入る
+	public void getEventBanner(Action<DP_RESULT> resultCallBack)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/event/banner", (object data) =>
+		{
+			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
+
+			DP_RESULT	result	= getAPIResult(dic);
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dic);
+				if (dic.ContainsKey("banner")) {
+					DataManager.gameinfo.banner = Json.ToObjectArray2<BannerInfo>(dic["banner"]);
+				}
+			}
+			resultCallBack(result);
+		}));
+	}
+
 	public void battleContinue(Action<DP_RESULT> resultCallBack, int qid, int bid, ITEMUSE_TYPE type)
 	{
 		CheckInstance();

@@ -36,6 +36,116 @@ public partial class DataAccessor : MonoBehaviour
 	}
 
     // --------------------------------------------------------------------
+    // 討伐戦
+    // --------------------------------------------------------------------
+	// 開催中の討伐戦のID(無ければ空)
+	private string currentConquestID()
+	{
+		ConquestEvent	current	= DataManager.conquest.getCurrentCoquestEventData();
+		return (current != null) ? current.subjugation_id.ToString() : string.Empty;
+	}
+
+	// 討伐戦に入れるかの確認
+	public void conquestCheck(Action<DP_RESULT> resultCallBack)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/subjugation/check?jid=" + currentConquestID(), (data) => {
+			Dictionary<string, object> dict = data as Dictionary<string, object>;
+			DP_RESULT result = getAPIResult(dict);
+
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dict);
+			}
+
+			resultCallBack(result);
+		}));
+	}
+
+	// 遠征の開始(部隊と段階の決定)
+	public void conquestTry(Action<DP_RESULT> resultCallBack, int conqID, int stage, int brave)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/subjugation/try?jid=" + conqID + "&st=" + stage + "&brave=" + brave, (data) => {
+			Dictionary<string, object> dict = data as Dictionary<string, object>;
+			DP_RESULT result = getAPIResult(dict);
+
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dict);
+			}
+
+			resultCallBack(result);
+		}));
+	}
+
+	// 次のターンへ進む
+	public void conquestProceed(Action<DP_RESULT> resultCallBack, int brave)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/subjugation/proceed?jid=" + currentConquestID() + "&brave=" + brave, (data) => {
+			Dictionary<string, object> dict = data as Dictionary<string, object>;
+			DP_RESULT result = getAPIResult(dict);
+
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dict);
+			}
+
+			resultCallBack(result);
+		}));
+	}
+
+	// 経過ターンを送って夜明けまで待機する
+	public void execConquestPrepare(Action<DP_RESULT> resultCallBack)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/subjugation/prepare?jid=" + currentConquestID(), (data) => {
+			Dictionary<string, object> dict = data as Dictionary<string, object>;
+			DP_RESULT result = getAPIResult(dict);
+
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dict);
+			}
+
+			resultCallBack(result);
+		}));
+	}
+
+	// 経過ターンを送って撤退する
+	public void execConquestWithdraw(Action<DP_RESULT> resultCallBack)
+	{
+		CheckInstance();
+		StartCoroutine(_provider.callAPI("/subjugation/withdraw?jid=" + currentConquestID(), (data) => {
+			Dictionary<string, object> dict = data as Dictionary<string, object>;
+			DP_RESULT result = getAPIResult(dict);
+
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dict);
+			}
+
+			resultCallBack(result);
+		}));
+	}
+
+	// 天命石かアイテムで夜明けを早める
+	public void conquestDawn(Action<DP_RESULT> resultCallBack, ITEMUSE_TYPE type, int itemID)
+	{
+		CheckInstance();
+		string param = "/subjugation/dawn?jid=" + currentConquestID() + "&type=" + (int)type;
+		if (type == ITEMUSE_TYPE.USE_ITEM) {
+			param += "&item_id=" + itemID;
+		}
+		StartCoroutine(_provider.callAPI(param, (data) => {
+			Dictionary<string, object> dict = data as Dictionary<string, object>;
+			DP_RESULT result = getAPIResult(dict);
+
+			if (result == DP_RESULT.OK) {
+				dispatchServerData(dict);
+			}
+
+			resultCallBack(result);
+		}, null, ErrorRetry.Infinite, null));
+	}
+
+    // --------------------------------------------------------------------
 	/// <summary>
 	/// ガチャ、合成、進化
 	/// </summary>
@@ -1038,6 +1148,54 @@ public partial class DataAccessor : MonoBehaviour
 		}
 
 		StartCoroutine(_provider.callAPI(param, (data) => {
+			Dictionary<string, object> dict = data as Dictionary<string, object>;
+			DP_RESULT res = getAPIResult(dict);
+
+			if (res == DP_RESULT.OK) {
+				dispatchServerData(dict);
+			}
+			
+			resultCallBack(res);
+		}, form));
+	}
+
+	/// <summary>
+	/// 装備中の武器のロック状態変更
+	/// </summary>
+	public void changeWeaponLockState(Action<DP_RESULT> resultCallBack, long cardIdx, int lockState)
+	{
+		CheckInstance();
+
+		string param = "/user/weapon_lock?i=" + cardIdx + "&l=" + lockState;
+
+		StartCoroutine(_provider.callAPI(param, (data) => {
+			Dictionary<string, object> dict = data as Dictionary<string, object>;
+			DP_RESULT res = getAPIResult(dict);
+
+			if (res == DP_RESULT.OK) {
+				dispatchServerData(dict);
+			}
+			
+			resultCallBack(res);
+		}));
+	}
+
+	/// <summary>
+	/// フレンドのロック状態変更
+	/// </summary>
+	public void changeFriendLockState(Action<DP_RESULT> resultCallBack, int[] lockFriends, int[] unlockFriends)
+	{
+		CheckInstance();
+
+		WWWForm form = new WWWForm();
+		foreach (int uid in lockFriends ?? new int[0]) {
+			form.AddField ("lk", uid.ToString ());
+		}
+		foreach (int uid in unlockFriends ?? new int[0]) {
+			form.AddField ("ul", uid.ToString ());
+		}
+
+		StartCoroutine(_provider.callAPI("/friend/lock", (data) => {
 			Dictionary<string, object> dict = data as Dictionary<string, object>;
 			DP_RESULT res = getAPIResult(dict);
 

@@ -853,6 +853,179 @@ public partial class DataAccessor : MonoBehaviour
 
 
 	//---------------------------------------------------------------------
+	// マスター共通: key のマスターを取得し、dataKey があれば別スレッドで convert に渡す
+	private void getMasterData( Action<DP_RESULT, Thread> resultCallBack, string key, int version, string dataKey, Action<Dictionary<string, object>> convert )
+	{
+		CheckInstance();
+		StartCoroutine( _provider.masterDataGet( ( data ) =>
+		{
+			Thread subThread = null;
+			Dictionary<string, object> json = data as Dictionary<string, object>;
+			DP_RESULT result = getAPIResult( json );
+			if( result == DP_RESULT.OK )
+			{
+				if( json.ContainsKey( dataKey ) == true )		// マスターの存在をチェック
+				{
+					GC.Collect();
+					// 変換作業はいったん別スレッドに処理させる
+					subThread = new Thread( new ThreadStart( ( ) => { 
+						try
+						{
+							convert( json );
+						}
+						catch( System.Exception ex )
+						{ 
+							DebugUtils.LogError( "Exception message:" + ex.Message + "\n stack:" + ex.StackTrace );
+						}
+					} ) );
+					subThread.Start();
+					// 確実にスレッドを開始させるために実行権を譲る
+					Thread.Sleep( 0 );
+				}
+				else
+				{
+					DebugUtils.LogError( key + " のマスター情報が異常です" );
+					result = DP_RESULT.ERR_DATA_MISMATCH;
+				}
+			}
+			resultCallBack.Invoke( result, subThread );
+		}, key, version ) );
+	}
+
+	// 定数設定(毎回取得する)
+	public void getConstConfig( Action<DP_RESULT, Thread> resultCallBack )
+	{
+		getMasterData( resultCallBack, "config", 0, "config", ( json ) => Json.ToObject( DataManager.config, json[ "config" ] ) );
+	}
+
+	// ダウンロードファイル一覧
+	public void getMasterFileList2( Action<DP_RESULT, Thread> resultCallBack )
+	{
+		getMasterData( resultCallBack, "bundleinfo", DataManager.gameinfo.version.bundleinfo, "bundleinfo", ( json ) => DataManager.file.FromObject( json[ "bundleinfo" ] ) );
+	}
+
+	// ダウンロードファイル一覧(一括ダウンロード用。いつも最新を取得する)
+	public void getMasterFileList( Action<DP_RESULT> resultCallBack, ErrorRetry retry )
+	{
+		CheckInstance();
+		StartCoroutine( _provider.callAPI( "/master/bundleinfo", ( data ) =>
+		{
+			Dictionary<string, object> json = data as Dictionary<string, object>;
+			DP_RESULT result = getAPIResult( json );
+			if( result == DP_RESULT.OK )
+			{
+				DataManager.file.FromObject( json.ContainsKey( "bundleinfo" ) ? json[ "bundleinfo" ] : null );
+			}
+			resultCallBack( result );
+		}, null, retry, null ) );
+	}
+
+	// キャラクター
+	public void getMasterCharaInfo( Action<DP_RESULT, Thread> resultCallBack )
+	{
+		getMasterData( resultCallBack, "charainfo", DataManager.gameinfo.version.charainfo, "charainfo", ( json ) => {
+			daCharacter_J datJson = new daCharacter_J();
+			Json.ToObject( datJson, json );
+			datJson.ToObject( DataManager.chara );
+			DataManager.chara.SortList();
+		} );
+	}
+
+	// エピソード
+	public void getMasterEpisodeData( Action<DP_RESULT, Thread> resultCallBack )
+	{
+		getMasterData( resultCallBack, "episodeinfo", DataManager.gameinfo.version.episodeinfo, "episodeinfo", ( json ) => DataManager.episode.createEpisodeList( json ) );
+	}
+
+	// キャラクターのモーション
+	public void getMasterMotionList( Action<DP_RESULT, Thread> resultCallBack )
+	{
+		getMasterData( resultCallBack, "motionlist", DataManager.gameinfo.version.motionlist, "motionlist", ( json ) => DataManager.motionlist.ToObject( json[ "motionlist" ] ) );
+	}
+
+	// 武器(weaponlist, evolve, reinforce がそろっていること)
+	public void getMasterWeaponList( Action<DP_RESULT, Thread> resultCallBack )
+	{
+		getMasterData( resultCallBack, "weaponlist", DataManager.gameinfo.version.weaponlist, "weaponlist", ( json ) => {
+			Json.ToObject( DataManager.weapon, json );
+			DataManager.weapon.SortList();
+		} );
+	}
+
+	// スキル
+	public void getMasterSkillList( Action<DP_RESULT, Thread> resultCallBack )
+	{
+		getMasterData( resultCallBack, "skilllist", DataManager.gameinfo.version.skilllist, "skilllist", ( json ) => {
+			daSkill_J datJson = new daSkill_J();
+			Json.ToObject( datJson, json );
+			datJson.ToObject( DataManager.skill );
+			DataManager.skill.SortList();
+		} );
+	}
+
+	// アイテム
+	public void getMasterItemList( Action<DP_RESULT, Thread> resultCallBack )
+	{
+		getMasterData( resultCallBack, "itemlist", DataManager.gameinfo.version.itemlist, "itemlist", ( json ) => Json.ToObject( DataManager.item, json ) );
+	}
+
+	// ワールド・エリア・場所
+	public void getMasterPlaceInfo( Action<DP_RESULT, Thread> resultCallBack )
+	{
+		getMasterData( resultCallBack, "worldinfo", DataManager.gameinfo.version.worldinfo, "worldinfo", ( json ) => DataManager.map.createAreaInfo( json[ "worldinfo" ] as Dictionary<string, object> ) );
+	}
+
+	// クエスト(種類ごとのリストのリスト)。キャラクターとエピソードの後に読む
+	public void getMasterQuestData( Action<DP_RESULT, Thread> resultCallBack )
+	{
+		getMasterData( resultCallBack, "questdigest", DataManager.gameinfo.version.questdigest, "questdigest", ( json ) => {
+			List<object> questAllList = json[ "questdigest" ] as List<object>;
+			DataManager.quest.createQuestDigest( questAllList );
+			DataManager.episode.mergeQuestInfo( questAllList );
+		} );
+	}
+
+	// ミッション
+	public void getMasterMissionData( Action<DP_RESULT, Thread> resultCallBack )
+	{
+		getMasterData( resultCallBack, "missionlist", DataManager.gameinfo.version.missionlist, "missionlist", ( json ) => DataManager.missionlist.CreateMissionList( json[ "missionlist" ] ) );
+	}
+
+	// 繰り返しミッション
+	public void getMasterRepeatMissionData( Action<DP_RESULT, Thread> resultCallBack )
+	{
+		getMasterData( resultCallBack, "repeatmissionlist", DataManager.gameinfo.version.repeatmissionlist, "repeatmissionlist", ( json ) => DataManager.missionlist.CreateRepeatMissionList( json[ "repeatmissionlist" ] ) );
+	}
+
+	// 図鑑
+	public void getMasterBookData( Action<DP_RESULT, Thread> resultCallBack )
+	{
+		getMasterData( resultCallBack, "booklist", DataManager.gameinfo.version.booklist, "booklist", ( json ) => Json.ToObject( DataManager.booklist, json ) );
+	}
+
+	// バトル背景
+	public void getMasterBattleInfo( Action<DP_RESULT, Thread> resultCallBack )
+	{
+		getMasterData( resultCallBack, "battleinfo", DataManager.gameinfo.version.battleinfo, "battleinfo", ( json ) => {
+			DataManager.battleinfo.ToObject( json[ "battleinfo" ] );
+			DataManager.battleinfo.SortList();
+		} );
+	}
+
+	// ボスの行動・スキル
+	public void getMasterBossInfo( Action<DP_RESULT, Thread> resultCallBack )
+	{
+		getMasterData( resultCallBack, "bossinfo", DataManager.gameinfo.version.bossinfo, "bosspattern", ( json ) => {
+			daBattleBossParameter_J datJson = new daBattleBossParameter_J();
+			Json.ToObject( datJson, json );
+			datJson.ToObject( DataManager.bossparameter );
+			DataManager.bossparameter.SortList();
+		} );
+	}
+
+
+
+	//---------------------------------------------------------------------
 	// 課金 -デバッグ版
 	public void debugPurchase( Action<DP_RESULT> resultCallBack, int stoneNum )
 	{
