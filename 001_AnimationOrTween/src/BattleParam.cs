@@ -1847,11 +1847,20 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 		List<skillParameter> list = GetAbilityList(type);
 		for (int i = 0; i < list.Count; i++)
 		{
-			float[] v = { list[i].param0, list[i].param1, list[i].param2, list[i].param3 };
-			float[] r = (result == null) ? null : new float[] { result.param0, result.param1, result.param2, result.param3 };
-			if (result == null || (bMax ? v[index] > r[index] : v[index] < r[index])) { result = list[i]; }
+			if (result == null || (bMax ? getParam(list[i], index) > getParam(result, index) : getParam(list[i], index) < getParam(result, index))) { result = list[i]; }
 		}
 		return result;
+	}
+
+	private static float getParam(skillParameter skill, int index)
+	{
+		switch (index)
+		{
+		case 0: return skill.param0;
+		case 1: return skill.param1;
+		case 2: return skill.param2;
+		default: return skill.param3;
+		}
 	}
 
 	internal skillParameter GetAbility_Param0(ABILITY_TYPE type, CharaBehavior target = null, bool bMax = true) { return GetAbility_Param(type, 0, bMax); }
@@ -1979,13 +1988,13 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 	//! 戦闘開始時、アビリティで攻撃力が上がっているか(今計算する)
 	internal bool isAbilityAttackPowerUp_First()
 	{
-		return _CharaType == eCharaType.PLAYER && PlayerManager.Get().GetAbilityAttack(this, null, true, eDamageType.Normal) > 1.0f;
+		return _myCharaBehavior != null && _myCharaBehavior._type == eCharaType.PLAYER && PlayerManager.Get().GetAbilityAttack(this, null, true, eDamageType.Normal) > 1.0f;
 	}
 
 	//! 戦闘開始時、アビリティで防御力が上がっているか(今計算する)
 	internal bool isAbilityDefencePowerUp_First()
 	{
-		return _CharaType == eCharaType.PLAYER && PlayerManager.Get().GetAbilityDefence(this, null, true, eDamageType.Normal) < 1.0f;
+		return _myCharaBehavior != null && _myCharaBehavior._type == eCharaType.PLAYER && PlayerManager.Get().GetAbilityDefence(this, null, true, eDamageType.Normal) < 1.0f;
 	}
 
 	//! 耐久値消費攻撃の溜めをスキル攻撃の倍率に入れる。倍率を読んだら resetAbilityChargeAttack で戻す
@@ -2039,10 +2048,24 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 		}
 	}
 
-	//! 必殺技ゲージのアビリティ(ゲージ全快・必殺技強化)を持っているか
+	//! 必殺技ゲージを持つアビリティ(ゲージ全快)を持っているか
 	internal bool HasSuperSkillAbility()
 	{
-		return haveAbility(ABILITY_TYPE.AddSuperSkill) || haveAbility(ABILITY_TYPE.SuperSkillFull) || haveAbility(ABILITY_TYPE.SuperSkillFull2);
+		return haveAbility(ABILITY_TYPE.AddSuperSkill);
+	}
+
+	//! 味方がスキルを使ったら、ゲージ全快アビリティごとに必殺技ゲージ(満タン1000)へ _addValue を足す
+	internal void OnUseSkillAbilitySuperSkill(CharaBehavior attacker)
+	{
+		if (_cAbilityAddSuperSkillList == null)
+		{
+			_cAbilityAddSuperSkillList = new List<cAbilityAddSuperSkillWork>();
+			GetAbilityList(ABILITY_TYPE.AddSuperSkill).ForEach(ability => _cAbilityAddSuperSkillList.Add(new cAbilityAddSuperSkillWork(ability)));
+		}
+		for (int i = 0; i < _cAbilityAddSuperSkillList.Count; i++)
+		{
+			sskillGauge = Mathf.Clamp(sskillGauge + (int)_cAbilityAddSuperSkillList[i]._addValue, 0, 1000);
+		}
 	}
 
 	//! スキルが変身のスキルか(変身中は使えない)
@@ -2108,6 +2131,78 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 		for (int i = 0; i < list.Count; i++)
 		{
 			target._charaStatus.SetWeakPoint(_myCharaBehavior, list[i].skillid, (WEAK_FLAG)list[i].iParam0, list[i].param0, list[i].param1, registFlag, false);
+		}
+	}
+
+	//! 戦闘中のマナのたまり具合(職業マナの数 / マナの枠の数)
+	internal static float GetManaSlotUpRate(skillParameter ability)
+	{
+		PanelManaGage panel = InterfaceManager.Get().GetManaGagePanel();
+		int max = panel.GetMaxManaNum();
+		return (max > 0) ? Mathf.Clamp01((float)panel.GetCurrnetJobManaNum() / max) : 0.0f;
+	}
+
+	//! card のキャラで戦うパラメータを作る。HP・攻撃力・レベルはカード、名前・職業・スキルのモーションはキャラデータ、アビリティはカードのスキルから
+	internal void CreatePlayer(CardInfo card, bool isHelper, bool isFriend, bool isMaster, bool isDisciple, bool isSPHelper, FriendInfo friendInfo)
+	{
+		this.isHelper = isHelper;
+		this.isFriend = isFriend;
+		this.isMaster = isMaster;
+		this.isDisciple = isDisciple;
+		this.isSPHelper = isSPHelper;
+		cardIndex = card.idx;
+		cid = card.ID;
+		lv = card.lv;
+		hpMax = card.HP;
+		hp = card.HP;
+		inv_hpMax = (card.HP > 0) ? 1.0f / card.HP : 0.0f;
+		normalAtk = card.ATK;
+		skillAtk = card.ATK;
+		_CharaParameter = DataManager.chara.get(card.ID);
+		int[] skillIds = card.skillid;
+		if (_CharaParameter != null)
+		{
+			dispName = _CharaParameter.name;
+			jobType = _CharaParameter.jobtype;
+			_SPMotionName = new MemShuffle.ParamS_string(_CharaParameter.spmotname);
+			_SPChargeMotionName = new MemShuffle.ParamS_string(_CharaParameter.chargemotion);
+			_SPChargeTime = new MemShuffle.ParamS_float(_CharaParameter.charge);
+			if (skillIds == null) { skillIds = _CharaParameter.skillid; }
+		}
+		List<skillParameter> abilities = new List<skillParameter>();
+		for (int i = 0; skillIds != null && i < skillIds.Length; i++)
+		{
+			skillParameter skill = DataManager.skill.get(skillIds[i]);
+			if (skill == null || skill.ability == ABILITY_TYPE.NONE) { continue; }
+			abilities.Add(skill);
+			int index = System.Array.BinarySearch(Constants.ABILITY_TYPE_ENUM_ARRAY, skill.ability, this);
+			if (index >= 0) { _abilityHaveFlag[index] = true; }
+		}
+		_listSkill = abilities.ToArray();
+	}
+
+	//! パーティがスキルで使ったマナ(PtSkillUsedMana)が param0 増えるごとに、攻撃 param1・移動 param2・防御 param3 を param4 秒上げる
+	internal void OnUseSkillAbilityManaSpend(CharaBehavior user)
+	{
+		if (_abilityManaSpendList == null)
+		{
+			_abilityManaSpendList = new List<cAbilityManaSpendWork>();
+			GetAbilityList(ABILITY_TYPE.ManaSpend).ForEach(ability => _abilityManaSpendList.Add(new cAbilityManaSpendWork(ability)));
+		}
+		for (int i = 0; i < _abilityManaSpendList.Count && _myCharaBehavior != null; i++)
+		{
+			cAbilityManaSpendWork work = _abilityManaSpendList[i];
+			int need = (int)work._ability.param0;
+			while (need > 0 && PtSkillUsedMana - work.UseManaSpend >= need)
+			{
+				work.UseManaSpend += need;
+				work.ManaSpend_ExecMana++;
+				CharaStatus.TimePowerUpData data = new CharaStatus.TimePowerUpData();
+				data._attack = work._ability.param1;
+				data._move = work._ability.param2;
+				data._defense = work._ability.param3;
+				_myCharaBehavior._charaStatus.setSupport2(_myCharaBehavior, work._ability, work._ability.skillid, work._ability.ability, SKILL_TYPE.NONE, data, work._ability.param4, true);
+			}
 		}
 	}
 

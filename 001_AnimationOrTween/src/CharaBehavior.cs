@@ -534,8 +534,15 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
     private readonly bool[] _enableDispBody = new bool[(int)eCharaDispBodyType.Num];
 
     internal Vector3 bodyLocalScale { get { return BodyTransform != null ? BodyTransform.localScale : Vector3.one; } }
-    //! 体の中心(狙いの位置)
-    internal Transform ScopeObject { get { return BodyTransform != null ? BodyTransform : cachedTransform; } }
+    //! キャラに付いている照準("Scope")。なければキャラ自身
+    internal Transform ScopeObject
+    {
+        get
+        {
+            Transform scope = cachedTransform.FindChild("Scope");
+            return (scope != null) ? scope : cachedTransform;
+        }
+    }
     //! 地面からの高さ
     internal float JumpHeight { get { return cachedTransform.position.y; } }
 
@@ -561,6 +568,11 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
     {
         _charaStatus = new CharaStatus(this);
         _moveTarget = _returnTarget = cachedTransform.position;
+        charaMat = GetComponentInChildren<CharaMaterial>();
+        if (charaMat != null) { charaMat.InitDirection(_type); }
+        _marker = gameObject.AddComponent<CharaMarker>();
+        _statusGage = InterfaceManager.CreateStatusGage();
+        _statusGage.transform.parent = cachedTransform;
         _bodySphereColliderRadius = _param.bodyRadius;
         sBehaviorMode[] modes = Constants._BehaviorModeArray;
         for (int i = 0; i < modes.Length; i++)
@@ -614,7 +626,17 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         updateMutate(delta_time);
         if (_shadowImageWork._bShadowImage && (_shadowImageWork._fTimeCount += delta_time) >= _shadowImageWork._fTime) { endShadowImage(); }
         if (charaMotionEvent != null && _animState != null) { charaMotionEvent.Update(_animState.time); }
-        if (!IsAlive() || _battleManager.GetBattleSequence() != BattleManager.eBattleSeq.Battle) { return; }
+        if (!IsAlive() || _battleManager.GetBattleSequence() != BattleManager.eBattleSeq.Battle || _charaStatus.isStop()) { return; }
+
+        // ダウン中は _downTime が尽きるまで動かない
+        if (_isDownReq)
+        {
+            if (_state != eCharaState.Stun) { SetState(eCharaState.Stun); }
+            _charaStatus._downTime -= delta_time;
+            if (_charaStatus._downTime > 0.0f) { return; }
+            _isDownReq = false;
+            SetState(eCharaState.Wait);
+        }
 
         // 実行中の振舞いを続け、終わったら入れる振舞いを前から探す
         if (_behavior != null && _behavior.Execute())
@@ -670,12 +692,12 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         damage = Mathf.FloorToInt(damage * dmgRate * dmgRate2);
         if (isSkillAction) { SuperArmorDamage += damage; }
         _param.hp = Mathf.Max(0, _param.hp - damage);
-        _charaStatus.CalcAttackedPost(damage, pushPower, attackFlag, resistFlag, bNoSkillShock, attacker, damageType);
+        _charaStatus.CalcAttackedPost(damage, pushPower, attackFlag, resistFlag, isSkillAction, attacker, damageType);
         if (_statusGage != null && damage > 0) { _statusGage.AddTextDamage(damage, (damageType == eDamageType.Critical) ? Color.yellow : Color.white); }
         if (!IsAlive())
         {
             SetState(eCharaState.Dead);
-            if (_type == eCharaType.ENEMY) { _playerManager.checkKillPartyAbility(attacker, this); }
+            _playerManager.checkKillPartyAbility(attacker, this);
         }
         return damage;
     }
@@ -747,8 +769,15 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
     //! 状態を変え、その状態のモーションを再生する
     internal void SetState(eCharaState state)
     {
+        SetState(state, 0, 0.1f);
+    }
+
+    //! motionNo が1以上なら、その状態の別のモーション(atk2 のような2つ目以降)を fadeTime 秒で切り替えて再生する
+    internal void SetState(eCharaState state, int motionNo, float fadeTime)
+    {
         _state = state;
-        playMotion(getCharaMotionStateName((eCharaMotionState)Enum.Parse(typeof(eCharaMotionState), "Motion" + state)), 0.1f);
+        string motionName = getCharaMotionStateName((eCharaMotionState)Enum.Parse(typeof(eCharaMotionState), "Motion" + state));
+        playMotion((motionNo > 0) ? motionName + (motionNo + 1) : motionName, fadeTime);
     }
 
     //! 次のフレームで状態を変える
@@ -977,7 +1006,7 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
     }
 
     //! time 秒で高さ height の放物線を描いて target(targetChara があればその位置)へ跳ぶ。target は地面の中に収める
-    internal void setJump(float time, float height, ref Vector3 target, CharaBehavior targetChara, float noDamageTime = 0.0f, float startRate = 0.0f)
+    internal void setJump(float time, float height, ref Vector3 target, CharaBehavior targetChara = null, float noDamageTime = 0.0f, float startRate = 0.0f)
     {
         target.x = GroundManager.ClampPosX(target.x);
         target.z = GroundManager.ClampPosZ(target.z);
