@@ -2134,6 +2134,32 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 		}
 	}
 
+	//! 相手側のキャラ target が倒されたら、ゲージ全快アビリティごとに必殺技ゲージ(満タン1000)へ _addValue を足す
+	internal void OnKilledAbilityCommon(CharaBehavior target, CharaBehavior attacker)
+	{
+		if (target == null || _myCharaBehavior == null || target._type == _myCharaBehavior._type) { return; }
+		if (_cAbilityAddSuperSkillList == null)
+		{
+			_cAbilityAddSuperSkillList = new List<cAbilityAddSuperSkillWork>();
+			GetAbilityList(ABILITY_TYPE.AddSuperSkill).ForEach(ability => _cAbilityAddSuperSkillList.Add(new cAbilityAddSuperSkillWork(ability)));
+		}
+		for (int i = 0; i < _cAbilityAddSuperSkillList.Count; i++)
+		{
+			sskillGauge = Mathf.Clamp(sskillGauge + (int)_cAbilityAddSuperSkillList[i]._addValue, 0, 1000);
+		}
+	}
+
+	//! スキルが target に damage 当たったら、必殺技強化アビリティごとにダメージの param0 倍を必殺技ゲージ(満タン1000)へ足す
+	internal void OnAttackAbilitySuperSkill(CharaBehavior target, int damage, eDamageType damageType)
+	{
+		if (damageType != eDamageType.Skill || target == null || damage <= 0) { return; }
+		List<skillParameter> list = GetAbilityList(ABILITY_TYPE.SuperSkillFull);
+		for (int i = 0; i < list.Count; i++)
+		{
+			sskillGauge = Mathf.Clamp(sskillGauge + Mathf.FloorToInt(damage * list[i].param0), 0, 1000);
+		}
+	}
+
 	//! 戦闘中のマナのたまり具合(職業マナの数 / マナの枠の数)
 	internal static float GetManaSlotUpRate(skillParameter ability)
 	{

@@ -253,7 +253,7 @@ public class BitBulletCtrl : MonoBehaviour
 			{
 				continue;
 			}
-			Destroy(obj.cachedGameObject);
+			Destroy(obj.gameObject);
 		}
 	}
 }

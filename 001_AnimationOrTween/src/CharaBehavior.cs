@@ -508,6 +508,7 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
     internal float _actionTime;                         //!< この時刻まで次の行動をしない
     internal float _behaviorTime;                       //!< 今の振舞いを始めた時刻
     internal float _bodySphereColliderRadius;           //!< 体のコライダーの元の半径
+    internal SphereCollider sphereCollider;             //!< 体の当たり判定
     internal Vector3 _bodyLocalPosition;                //!< 体の元のローカル位置
     internal string _damageSE;                          //!< 被ダメージSE
     internal eCharaState _state = eCharaState.None;     //!< 今の状態
@@ -559,6 +560,7 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         _groundManager = GroundManager.Get();
         _interfaceManager = InterfaceManager.Get();
         charaAnim = GetComponentInChildren<Animation>();
+        sphereCollider = GetComponentInChildren<SphereCollider>();
         if (BodyTransform == null) { BodyTransform = cachedTransform.childCount > 0 ? cachedTransform.GetChild(0) : cachedTransform; }
         _bodyLocalPosition = BodyTransform.localPosition;
         _dispBodies[(int)eCharaDispBodyType.Default] = BodyTransform;
@@ -607,6 +609,7 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         case eBehaviorMode.JumpAttack: return new bhJumpAttack(this);
         case eBehaviorMode.JumpSkip: return new bhJumpSkip(this);
         case eBehaviorMode.ManaBreak: return new bhManaBreak(this);
+        case eBehaviorMode.exResult: return new exResult(this);
         default: return null;
         }
     }

@@ -399,6 +399,11 @@ public class SePlayer : MonoBehaviour , IComparer<SePlayer.AudioClipWrapData>
 		return PlaySE2D( name , volume , loop , pitch );
 	}
 
+	public float PlaySE(string name, Vector3 position)
+	{
+		return PlaySE (name, position, 1.0f, false);
+	}
+
 	public float PlaySE(string name, Vector3 position, float volume, bool loop)
 	{
 		return PlaySE (name, position, volume, loop, 1.0f);

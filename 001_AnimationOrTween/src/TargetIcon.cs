@@ -52,6 +52,11 @@ public class TargetIcon : MonoBehaviour
 		return _state;
 	}
 
+	public daRouteInfo GetRouteInfo()
+	{
+		return _route;
+	}
+
 	public MapPath GetPath()
 	{
 		return _path;

@@ -12,6 +12,9 @@ public class baseBehavior
 
 	protected CharaBehavior _chara;				//!< 振舞うキャラ
 	protected BattleManager _battleManager;		//!< バトルマネージャ
+	protected GroundManager _groundManager;		//!< 地面マネージャ
+	protected BattleEffectManager _battleEffectManager;	//!< エフェクトマネージャ
+	protected SePlayer _sePlayer;				//!< SE再生
 	protected bool _onProcess;					//!< 実行中か
 	protected float _animetionTime;				//!< 再生中モーションの残り時間
 
@@ -19,6 +22,9 @@ public class baseBehavior
 	{
 		_chara = chr;
 		_battleManager = BattleManager.Get();
+		_groundManager = GroundManager.Get();
+		_battleEffectManager = BattleEffectManager.Get();
+		_sePlayer = SoundManager.GetSePlayer();
 	}
 
 	//! 振舞いに入れるか。入れるなら true
@@ -69,5 +75,8 @@ public class baseBehavior
 	{
 		_chara = null;
 		_battleManager = null;
+		_groundManager = null;
+		_battleEffectManager = null;
+		_sePlayer = null;
 	}
 }

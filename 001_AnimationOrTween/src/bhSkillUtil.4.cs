@@ -1116,4 +1116,50 @@ public partial class bhSkillUtil {
 			_bAttackReq = false;
 		}
 	}
+
+	/// <summary>
+	/// スキルタイプ：ATTACK_HIGHJUMP2。param2 前方へ跳び、着地点の半径 param4(0なら通常攻撃の半径)の相手全員を叩いて戻る
+	/// </summary>
+	internal void Exec_ATTACK_HIGHJUMP2(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq, ref bool _bEndReq)
+	{
+		if (_initFlag == false) {
+			jumpForward(_skillparam2);
+			return;
+		}
+		slamAndReturn(_skillparam4, true, ref _bAttack, ref _bEndReq);
+	}
+
+	/// <summary>
+	/// スキルタイプ：DAMAGED_ATTACK_ALL。ダメージを受けたら、自分の最大HP x param1 のダメージを相手全員に与える
+	/// </summary>
+	internal void Exec_DAMAGED_ATTACK_ALL(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			_attacker._isLastNormalAttack = true;
+			int damage = Mathf.FloorToInt(_attacker._param.hpMax * _skillparam1 * getBasicSkillAttack(false));
+			List<CharaBehavior> list = BattleManager.Get().GetMemberList(opponentType(), true, false, true, false);
+			attackList(list, damage, _skillparam3, AttackSkill_AttackFlag(_attacker, skillflag, false) | weaponTypeAttackFlag);
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：STEEL_GUARD_MOVE。param3 の TARGET_TYPE で選んだ param1 体(武器 skillflag で絞る)を param2 秒鉄壁にする。自分は行動を続ける
+	/// </summary>
+	internal void Exec_STEEL_GUARD_MOVE(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq, ref bool _bEndReq)
+	{
+		if (!_bAttack && (motionEnd || _bAttackReq)) {
+			List<CharaBehavior> list = getTargetFriends(_skillparam3);
+			checkWeaponFlag(ref list, skillflag);
+			list = pickRandom(list, (int)_skillparam1);
+			for (int i = 0; i < list.Count; ++i) {
+				list[i]._charaStatus.SetSteelGuard(_skillparam2 * _skillChainRate);
+			}
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+		if (motionEnd) _bEndReq = true;
+	}
 }

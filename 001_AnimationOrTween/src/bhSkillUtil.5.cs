@@ -1158,5 +1158,23 @@ public partial class bhSkillUtil
 		}
 	}
 
-
+	/// <summary>
+	/// スキルタイプ：CHARGE_SPREAD。溜めを放すと前方へ _nSkillTargetNum 発の弾を奥行き方向に広げて撃ち、モーションが終わったら終了
+	/// param1:攻撃力 param2:広がる速さ param3:PUSH力
+	/// </summary>
+	internal void Exec_CHARGE_SPREAD(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq, ref bool _bEndReq)
+	{
+		if (!_bAttack && (motionEnd || _bAttackReq)) {
+			_attacker._isLastNormalAttack = true;
+			int damage = Mathf.FloorToInt(getBasicSkillAttack(true) * _skillparam1);
+			long attackFlag = AttackSkill_AttackFlag(_attacker, skillflag, true) | weaponTypeAttackFlag;
+			int num = Mathf.Max(1, _nSkillTargetNum);
+			for (int i = 0; i < num; ++i) {
+				shootForward(damage, attackFlag, _skillparam3 * _skillChainRate, (i - (num - 1) * 0.5f) * _skillparam2);
+			}
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+		if (motionEnd) _bEndReq = true;
+	}
 }

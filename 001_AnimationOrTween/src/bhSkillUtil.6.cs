@@ -1088,4 +1088,644 @@ public partial class bhSkillUtil
 			}
 		}
 	}
+
+	//----------------------------------------------------------
+	// CSDX スキルの共通処理
+
+	//! 相手側の陣営
+	private eCharaType opponentType()
+	{
+		return (_type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
+	}
+
+	//! side の生きているキャラのうち center から radius 以内のもの(近い順)
+	private List<CharaBehavior> findInCircle(eCharaType side, Vector3 center, float radius)
+	{
+		List<CharaBehavior> list = new List<CharaBehavior>();
+		var near = BattleManager.Get().FindNearPosition(_attacker, side, center, radius);
+		for (int i = 0; i < near.Count; ++i) {
+			if (near[i].Chara != null) list.Add(near[i].Chara);
+		}
+		return list;
+	}
+
+	//! rangeXXYY(百の位から上:半径、下2桁:前方距離。各0.1単位)の円の中心。前方は -x(範囲表示と同じ)
+	private Vector3 getCircleXXYY(float rangeXXYY, out float radius)
+	{
+		radius = (int)rangeXXYY / 100 / 10.0f;
+		Vector3 pos = _attacker.cachedTransform.position;
+		pos.x = GroundManager.ClampPosX(pos.x - (int)rangeXXYY % 100 / 10.0f);
+		return pos;
+	}
+
+	//! side の生きているキャラのうち xxyyzzv の矩形に入るもの
+	private List<CharaBehavior> findInRectXXYYZZV(eCharaType side, int xxyyzzv)
+	{
+		Rect rect = BattleHitUtil.ConvXXYYZZVtoRect(xxyyzzv, _attacker.cachedTransform.position, true);
+		List<CharaBehavior> list = BattleManager.Get().GetMemberList(side, true, false, true, false);
+		BattleHitUtil.CheckHitList_Rect(ref list, ref rect, 1.0f);
+		return list;
+	}
+
+	//! list の相手にスキル攻撃する
+	private void attackList(List<CharaBehavior> list, int damage, float push, long attackFlag)
+	{
+		int maxTarget = (_nSkillTargetNum > 0) ? _nSkillTargetNum : 1;
+		for (int i = 0; i < list.Count; ++i) {
+			if (list[i] == null) continue;
+			_attacker.Attack(eDamageType.Skill, list[i], damage, push, attackFlag, null, false, maxTarget);
+		}
+	}
+
+	//! 前方へ通常の弾を1発撃つ(vz は奥行き方向の速さ)
+	private Bullet shootForward(int damage, long attackFlag, float push, float vz)
+	{
+		float sign = (_type == eCharaType.PLAYER) ? -1.0f : 1.0f;
+		GameObject root = new GameObject("bullet");
+		root.transform.parent = BattleManager.Get().Group_Bullet;
+		string name = BattleEffectManager.CheckOverrideEffectName(BattleEffectManager.Get().getBulletName_ShootNormal(_attacker._param), this.str0);
+		Bullet bullet = root.AddComponent<Bullet>();
+		int targetNum = Constants.GetAttackFlag(attackFlag, ATTACK_FLAG.MULTIHIT) ? Mathf.Max(1, _nSkillTargetNum) : 1;
+		bullet.Initialize(BattleEffectManager.Get().CreateEffectObject(name), _attacker, _type, new Vector2(_attacker._param.shotSpeed * sign, vz), damage, attackFlag, push, eDamageType.Skill, true, targetNum);
+		return bullet;
+	}
+
+	//! 前方 distance の位置(地面内)へ跳ぶ。跳んだ後は _initFlag が立つ
+	private void jumpForward(float distance)
+	{
+		Vector3 pos = _attacker.cachedTransform.position;
+		_backPosition = pos;
+		pos.x = GroundManager.ClampPosX(pos.x + ((_type == eCharaType.PLAYER) ? -distance : distance));
+		float animTime = _attacker._animState.length;
+		_attacker.setJump(animTime - 0.5f, animTime * 8f, ref pos, null);
+		_initFlag = true;
+	}
+
+	//! 着地したら radius 以内の相手を叩き、元の位置へ戻る。戻り終えたら終了
+	private void slamAndReturn(float radius, bool allInRange, ref bool _bAttack, ref bool _bEndReq)
+	{
+		if (_attacker.isJump()) return;
+		if (_bAttack) {
+			_bEndReq = true;
+			return;
+		}
+		_attacker._isLastNormalAttack = true;
+		float rng = (radius < Mathf.Epsilon) ? _attacker._param.attackRadius : radius;
+		List<CharaBehavior> list = findInCircle(opponentType(), _attacker.cachedTransform.position, rng * _attacker._param.statusAtkRadius);
+		if (!allInRange && list.Count > 1) list.RemoveRange(1, list.Count - 1);
+		int damage = Mathf.FloorToInt(getBasicSkillAttack(true) * _skillparam1);
+		long attackFlag = AttackSkill_AttackFlag(_attacker, skillflag, true) | weaponTypeAttackFlag;
+		attackList(list, damage, _skillparam3 + _attacker._charaStatus.GetSupportAtkPushPower_near(), attackFlag);
+		CameraManager.Get().SetShake(1f, (list.Count > 0) ? 1f : 0.2f);
+		_bAttack = true;
+		_attacker.setJump(0.5f, 1f, ref _backPosition, null);
+	}
+
+	//! skillparam 値を TARGET_TYPE で選んだ味方(職業 _iparam0 で絞る)
+	private List<CharaBehavior> getTargetFriends(float targetType)
+	{
+		bool isGroup;
+		List<CharaBehavior> list = BattleManager.Get().GetMemberList(_type, (TARGET_TYPE)(int)targetType, _attacker, null, out isGroup);
+		checkJobFlag(ref list, _iparam0);
+		return list;
+	}
+
+	//! list からランダムに num 体(num が0以下か足りなければ全員)
+	private static List<CharaBehavior> pickRandom(List<CharaBehavior> list, int num)
+	{
+		List<CharaBehavior> rest = new List<CharaBehavior>(list);
+		if (num <= 0 || num >= rest.Count) return rest;
+		List<CharaBehavior> ret = new List<CharaBehavior>();
+		while (ret.Count < num) {
+			int idx = Random.Range(0, rest.Count);
+			ret.Add(rest[idx]);
+			rest.RemoveAt(idx);
+		}
+		return ret;
+	}
+
+	//----------------------------------------------------------
+
+	/// <summary>
+	/// スキルタイプ：MAGIC_RANDOM。範囲内(param5 が0なら全体)の相手からランダムに選んで魔法を落とす
+	/// param1:攻撃力 param3:PUSH力 param5:範囲(下2桁:前方、次の2桁:奥行き、その次の2桁:横幅。各0.1単位)
+	/// </summary>
+	internal void Exec_MAGIC_RANDOM(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			_attacker._isLastNormalAttack = true;
+			List<CharaBehavior> list = BattleManager.Get().GetMemberList(opponentType(), true, false, true, false);
+			int flags = (int)_skillparam5;
+			if (flags != 0) {
+				float sign = (_type == eCharaType.PLAYER) ? -1.0f : 1.0f;
+				Vector3 center = _attacker.cachedTransform.position + Vector3.right * (sign * (flags % 100 * 0.1f));
+				Rect rect = new Rect(center.x - (flags / 10000) % 100 * 0.05f, center.z - (flags / 100) % 100 * 0.05f, (flags / 10000) % 100 * 0.1f, (flags / 100) % 100 * 0.1f);
+				BattleHitUtil.CheckHitList_Rect(ref list, ref rect, 1.0f);
+			}
+			int damage = Mathf.FloorToInt(getBasicSkillAttack(true) * _skillparam1);
+			long attackFlag = Constants.AddAttackFlag(AttackSkill_AttackFlag(_attacker, skillflag, false) | weaponTypeAttackFlag, ATTACK_FLAG.ISAIRSTRIKE);
+			List<CharaBehavior> targets = pickRandom(list, (_nSkillTargetNum > 0) ? _nSkillTargetNum : 1);
+			string effName = getAirStrike_MagicEffName((int)skillflag);
+			for (int i = 0; i < targets.Count; ++i) {
+				_attacker.StartCoroutine(AirStrike(targets[i], damage, attackFlag, _skillparam3, i * 0.1f, effName, targets.Count));
+			}
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：MANA_CYCLE。自分の職業のマナを param1 個作る
+	/// </summary>
+	internal void Exec_MANA_CYCLE(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			PanelManaGage panel = InterfaceManager.Get().GetManaGagePanel();
+			ELEMENT_TYPE_FLAG manaType = ManaIcon.transELEMENT_TYPE_FLAG(Constants.GetJobMana(_attacker._param.jobType));
+			for (int i = 0; i < (int)_skillparam1; ++i) {
+				panel.ProduceMana(manaType);
+			}
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：HIGHJUMP_TARGET。前方へ跳んで着地点の周りを叩き、元の位置へ戻る
+	/// param1:攻撃力 param3:PUSH力 param5:下2桁が跳ぶ距離、次の2桁が半径(各0.1単位)
+	/// </summary>
+	internal void Exec_HIGHJUMP_TARGET(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq, ref bool _bEndReq)
+	{
+		int flags = (int)_skillparam5;
+		if (_initFlag == false) {
+			jumpForward(flags % 100 * 0.1f);
+			return;
+		}
+		slamAndReturn((flags / 100) % 100 * 0.1f, true, ref _bAttack, ref _bEndReq);
+	}
+
+	/// <summary>
+	/// スキルタイプ：SHOOT_ALERT。param1 のマス範囲にいる相手全員に、param2 秒後に上から攻撃する
+	/// param0:攻撃力 param3:PUSH力
+	/// </summary>
+	internal void Exec_SHOOT_ALERT(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			_attacker._isLastNormalAttack = true;
+			Vector3 pos = _attacker.cachedTransform.position;
+			int gx = Mathf.Clamp(GroundManager.GetGroundX(pos.x), 0, GroundManager.groundWidth - 1);
+			int gz = Mathf.Clamp(GroundManager.GetGroundZ(pos.z), 0, GroundManager.groundDepth - 1);
+			bool[][] area = makeFieldBitArea((int)_skillparam1, gx, gz, true);
+			int damage = Mathf.FloorToInt(getBasicSkillAttack(true) * _skillparam0);
+			long attackFlag = Constants.AddAttackFlag(AttackSkill_AttackFlag(_attacker, skillflag, false) | weaponTypeAttackFlag, ATTACK_FLAG.ISAIRSTRIKE);
+			List<CharaBehavior> list = BattleManager.Get().GetMemberList(opponentType(), true, false, true, false);
+			for (int i = 0; i < list.Count; ++i) {
+				Vector3 cpos = list[i].cachedTransform.position;
+				int x = GroundManager.GetGroundX(cpos.x);
+				int z = GroundManager.GetGroundZ(cpos.z);
+				if (z < 0 || x < 0 || z >= area.Length || x >= area[z].Length || !area[z][x]) continue;
+				_attacker.StartCoroutine(AirStrike(list[i], damage, attackFlag, _skillparam3, _skillparam2, getShootAlert_BurstEffectName((int)skillflag), list.Count));
+			}
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：SET_AREA。param2 の円に援護射撃の地点を置く
+	/// param0:攻撃力 param1:PUSH力 param3:撃つ間隔 param4:撃つ回数 param5:置いておく秒数 param6:撃ち方(FIRE_TYPE)
+	/// </summary>
+	internal void Exec_SET_AREA(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			float radius;
+			Vector3 pos = getCircleXXYY(_skillparam2, out radius);
+			int damage = Mathf.FloorToInt(getBasicSkillAttack(true) * _skillparam0);
+			long attackFlag = AttackSkill_AttackFlag(_attacker, skillflag, false) | weaponTypeAttackFlag;
+			GameObject obj = new GameObject("CoveringFirePoint");
+			CoveringFirePoint point = obj.AddComponent<CoveringFirePoint>();
+			point.initialize(_attacker, eDamageType.Skill, opponentType(), damage, attackFlag, _skillparam1, pos, radius, pos, radius, _skillparam3, (int)_skillparam4, _skillparam5, (CoveringFirePoint.FIRE_TYPE)(int)_skillparam6, this.str1, this.str2);
+			BattleManager.Get().addFirePointTransform(point);
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：MODE_LAUNCHER。param0 の円の中の相手全員を撃ち、モーションが終わったら終了
+	/// param1:攻撃力 param3:PUSH力
+	/// </summary>
+	internal void Exec_MODE_LAUNCHER(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq, ref bool _bEndReq)
+	{
+		if (!_bAttack && (motionEnd || _bAttackReq)) {
+			_attacker._isLastNormalAttack = true;
+			float radius;
+			Vector3 pos = getCircleXXYY(_skillparam0, out radius);
+			int damage = Mathf.FloorToInt(getBasicSkillAttack(true) * _skillparam1);
+			long attackFlag = AttackSkill_AttackFlag(_attacker, skillflag, true) | weaponTypeAttackFlag;
+			if (!string.IsNullOrEmpty(this.str2)) {
+				BattleEffectManager.Get().SetParticleSystem(true, "Prefab/" + this.str2, pos, Vector3.one);
+			}
+			attackList(findInCircle(opponentType(), pos, radius), damage, _skillparam3, attackFlag);
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+		if (motionEnd) _bEndReq = true;
+	}
+
+	/// <summary>
+	/// スキルタイプ：ECHO_AREA。param2 の円に、中で受けた攻撃を範囲の相手へ響かせるエリアを置く
+	/// param1:響かせる割合 param3:置いておく秒数 param4:響く間隔 iparam1:響き方
+	/// </summary>
+	internal void Exec_ECHO_AREA(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq, ref bool _bEndReq)
+	{
+		if (!_bAttack && (motionEnd || _bAttackReq)) {
+			float radius;
+			Vector3 pos = getCircleXXYY(_skillparam2, out radius);
+			GameObject obj = new GameObject("EchoArea");
+			EchoArea area = obj.AddComponent<EchoArea>();
+			area.initialize(_attacker, eDamageType.Skill, opponentType(), _skillparam1 * _skillChainRate, pos, radius, _skillparam3, _skillparam4, skillflag, skillflag1, _iparam1, this.str0);
+			BattleManager.Get().addEchoAreaTransform(area);
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+		if (motionEnd) _bEndReq = true;
+	}
+
+	/// <summary>
+	/// スキルタイプ：HEAL_UNION。味方全員の HP を合わせ、同じ割合にならしてから回復する
+	/// </summary>
+	internal void Exec_HEAL_UNION(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq, ref bool _bEndReq)
+	{
+		if (!_bAttack && (motionEnd || _bAttackReq)) {
+			List<CharaBehavior> list = getTargetFriends((float)TARGET_TYPE.GROUP_ALL);
+			long hp = 0, hpMax = 0;
+			for (int i = 0; i < list.Count; ++i) {
+				hp += list[i]._param.hp;
+				hpMax += list[i]._param.hpMax;
+			}
+			for (int i = 0; i < list.Count && hpMax > 0; ++i) {
+				list[i]._param.hp = Mathf.Max(1, (int)(list[i]._param.hpMax * hp / hpMax));
+			}
+			Exec_HEAL_common(list, bhSkill.eHealMode.Life, SKILL_TYPE.HEAL_UNION);
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+		if (motionEnd) _bEndReq = true;
+	}
+
+	/// <summary>
+	/// スキルタイプ：ADD_FUNNEL。自分の周りに param2 個のビットを回す
+	/// param1:攻撃力 param3:ビットの速さ param4:回る半径 param5:ビットの寿命
+	/// </summary>
+	internal void Exec_ADD_FUNNEL(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			addFunnel(_attacker);
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：ADD_FUNNEL2。param6 の TARGET_TYPE で選んだ味方それぞれの周りにビットを回す(数などは ADD_FUNNEL と同じ)
+	/// </summary>
+	internal void Exec_ADD_FUNNEL2(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			List<CharaBehavior> list = getTargetFriends(_skillparam6);
+			for (int i = 0; i < list.Count; ++i) {
+				addFunnel(list[i]);
+			}
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	//! chara の周りのビットを作り直す
+	private void addFunnel(CharaBehavior chara)
+	{
+		float sign = (_type == eCharaType.ENEMY) ? -1.0f : 1.0f;
+		int damage = Mathf.FloorToInt(getBasicSkillAttack(true) * _skillparam1);
+		long attackFlag = Constants.AddAttackFlag(AttackSkill_AttackFlag(_attacker, skillflag, true) | weaponTypeAttackFlag, ATTACK_FLAG.GUARDABLE);
+		GameObject effectObj = BattleEffectManager.getBullet_MAGIC_CIRCLE(_attacker._param);
+		if (chara.BitBulletCtrl != null) {
+			chara.BitBulletCtrl.throwBitBullet();
+		}
+		chara.createBitBulletCtrl(_skillparam4, _skillparam5, new Vector2(_skillparam3 * sign, 0), _attacker);
+		for (int i = 0; i < Mathf.Max(1, (int)_skillparam2); ++i) {
+			GameObject bulletObj = new GameObject("bullet");
+			bulletObj.transform.parent = BattleManager.Get().Group_Bullet;
+			BitBullet bit = bulletObj.AddComponent<BitBullet>();
+			bit.Initialize(UnityEngine.Object.Instantiate(effectObj) as GameObject, _attacker, _type, damage, attackFlag, 0.0f, eDamageType.Skill);
+			chara.BitBulletCtrl.addBitBullet(bit, 0.0f);
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：CHANGE_FORM。param0 秒のあいだ str0 のモデルに変身し、通常攻撃を param1 回増やして param2 倍にする
+	/// param3:スキル終了で戻る(0以外) param4:武器を隠す種類 param5:弾のSE str1:変身エフェクト str2:弾のエフェクト
+	/// </summary>
+	internal void Exec_CHANGE_FORM(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			_attacker._charaStatus.ChangeForm(_skillparam0, this.str0, (int)_skillparam1, _skillparam2, (int)_skillparam3 != 0, (int)_skillparam4, this.str1, this.str2, (BULLET_SE_TYPE)(int)_skillparam5, _SkillType, _iparam0);
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：CHANGE_FORM2。CHANGE_FORM と同じ変身(変身2として記録される)
+	/// </summary>
+	internal void Exec_CHANGE_FORM2(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		Exec_CHANGE_FORM(motionEnd, ref _bAttack, ref _bAttackReq);
+	}
+
+	/// <summary>
+	/// スキルタイプ：INTERVAL_FALL。相手全体から選んだ数だけ、param2 秒ずつずらして上から落とす
+	/// param1:攻撃力 param3:PUSH力
+	/// </summary>
+	internal void Exec_INTERVAL_FALL(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			_attacker._isLastNormalAttack = true;
+			int damage = Mathf.FloorToInt(getBasicSkillAttack(true) * _skillparam1);
+			long attackFlag = Constants.AddAttackFlag(AttackSkill_AttackFlag(_attacker, skillflag, false) | weaponTypeAttackFlag, ATTACK_FLAG.ISAIRSTRIKE);
+			List<CharaBehavior> targets = pickRandom(BattleManager.Get().GetMemberList(opponentType(), true, false, true, false), _nSkillTargetNum);
+			string effName = getAirStrike_ArrowEffName(_attacker._param);
+			for (int i = 0; i < targets.Count; ++i) {
+				_attacker.StartCoroutine(AirStrike(targets[i], damage, attackFlag, _skillparam3, i * _skillparam2, effName, targets.Count));
+			}
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：SHOOT_SEMTEX。一番近い相手に爆弾を付け、param2 秒後に半径 param4 で爆発させる
+	/// param0:付けた相手への攻撃力 param1:爆発の攻撃力 param3:PUSH力 str1:爆発エフェクト
+	/// </summary>
+	internal void Exec_SHOOT_SEMTEX(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			_attacker._isLastNormalAttack = true;
+			CharaBehavior target = GetTargetEnemy(_attacker);
+			if (target != null) {
+				float atk = getBasicSkillAttack(true);
+				long attackFlag = AttackSkill_AttackFlag(_attacker, skillflag, true) | weaponTypeAttackFlag;
+				string effName = BattleEffectManager.CheckOverrideEffectName(BattleEffectManager.Get().getBulletName_ShootNormal(_attacker._param), this.str0);
+				_attacker.StartCoroutine(AirStrike_Bomb(target, Mathf.FloorToInt(atk * _skillparam1), Mathf.FloorToInt(atk * _skillparam0), attackFlag, _skillparam3, _skillparam2, effName, this.str1, "SE_TS_BOMB_01", 0f, _skillparam4));
+			}
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：FLAG_ATTACK。param5 の円の中(0なら全体)の相手全員を攻撃する
+	/// param1:攻撃力 param3:PUSH力
+	/// </summary>
+	internal void Exec_FLAG_ATTACK(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			_attacker._isLastNormalAttack = true;
+			List<CharaBehavior> list;
+			if (Mathf.Abs(_skillparam5) > Mathf.Epsilon) {
+				float radius;
+				Vector3 pos = getCircleXXYY(_skillparam5, out radius);
+				list = findInCircle(opponentType(), pos, radius);
+			} else {
+				list = BattleManager.Get().GetMemberList(opponentType(), true, false, true, false);
+			}
+			int damage = Mathf.FloorToInt(getBasicSkillAttack(true) * _skillparam1);
+			attackList(list, damage, _skillparam3, AttackSkill_AttackFlag(_attacker, skillflag, false) | weaponTypeAttackFlag);
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：SHOOT_CHAIN。一番近い相手から、次々にその相手に一番近い相手へ連鎖して当てる。1体ごとにダメージが param2 倍になる
+	/// param1:攻撃力 param3:PUSH力
+	/// </summary>
+	internal void Exec_SHOOT_CHAIN(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			_attacker._isLastNormalAttack = true;
+			List<CharaBehavior> rest = BattleManager.Get().GetMemberList(opponentType(), true, false, true, false);
+			long attackFlag = AttackSkill_AttackFlag(_attacker, skillflag, true) | weaponTypeAttackFlag;
+			float damage = getBasicSkillAttack(true) * _skillparam1;
+			string effName = getAirStrike_MagicEffNameThunderbolt((int)skillflag);
+			int num = (_nSkillTargetNum > 0) ? _nSkillTargetNum : 1;
+			Vector3 from = _attacker.cachedTransform.position;
+			for (int n = 0; n < num && rest.Count > 0; ++n) {
+				CharaBehavior next = rest[0];
+				for (int i = 1; i < rest.Count; ++i) {
+					if ((rest[i].cachedTransform.position - from).sqrMagnitude < (next.cachedTransform.position - from).sqrMagnitude) next = rest[i];
+				}
+				rest.Remove(next);
+				_attacker.StartCoroutine(AirStrike(next, Mathf.FloorToInt(damage), attackFlag, _skillparam3, n * 0.2f, effName, num));
+				from = next.cachedTransform.position;
+				damage *= _skillparam2;
+			}
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：CHARGE_SHOOT。溜めを放すと前方へ弾を撃ち、モーションが終わったら終了
+	/// param1:攻撃力 param3:PUSH力
+	/// </summary>
+	internal void Exec_CHARGE_SHOOT(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq, ref bool _bEndReq)
+	{
+		if (!_bAttack && (motionEnd || _bAttackReq)) {
+			_attacker._isLastNormalAttack = true;
+			int damage = Mathf.FloorToInt(getBasicSkillAttack(true) * _skillparam1);
+			shootForward(damage, AttackSkill_AttackFlag(_attacker, skillflag, true) | weaponTypeAttackFlag, _skillparam3 * _skillChainRate, 0.0f);
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+		if (motionEnd) _bEndReq = true;
+	}
+
+	/// <summary>
+	/// スキルタイプ：SHOOT_YOYO。行って止まって戻るヨーヨーを投げる
+	/// param1:攻撃力 param2:速さ param3:加速度 param4～6:行き・止まり・戻りの攻撃倍率 param8:止まる秒数 param9:当たり直しの間隔
+	/// iparam1:投げ直す回数 str1:当たりエフェクト
+	/// </summary>
+	internal void Exec_SHOOT_YOYO(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			_attacker._isLastNormalAttack = true;
+			float sign = (_type == eCharaType.PLAYER) ? -1.0f : 1.0f;
+			int damage = Mathf.FloorToInt(getBasicSkillAttack(true) * _skillparam1);
+			long attackFlag = AttackSkill_AttackFlag(_attacker, skillflag, true) | weaponTypeAttackFlag;
+			GameObject root = new GameObject("bullet");
+			root.transform.parent = BattleManager.Get().Group_Bullet;
+			string name = BattleEffectManager.CheckOverrideEffectName(BattleEffectManager.Get().getBulletName_ShootNormal(_attacker._param), this.str0);
+			BulletYoYo yoyo = root.AddComponent<BulletYoYo>();
+			yoyo.Initialize(BattleEffectManager.Get().CreateEffectObject(name), _attacker, _type, new Vector2(sign, 0.0f), damage, attackFlag, 0.0f, eDamageType.Skill,
+				_skillparam2, _skillparam3, this.str1, _skillparam4, _skillparam5, _skillparam6, _skillparam8, _skillparam9, _iparam1);
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：CHARGE_FRONT。溜めを放すと param0 の矩形(XXYYZZV)の中の相手全員に体当たりし、モーションが終わったら終了
+	/// param1:攻撃力 param3:PUSH力
+	/// </summary>
+	internal void Exec_CHARGE_FRONT(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq, ref bool _bEndReq)
+	{
+		if (!_bAttack && (motionEnd || _bAttackReq)) {
+			_attacker._isLastNormalAttack = true;
+			int damage = Mathf.FloorToInt(getBasicSkillAttack(true) * _skillparam1);
+			attackList(findInRectXXYYZZV(opponentType(), (int)_skillparam0), damage, _skillparam3 * _skillChainRate, AttackSkill_AttackFlag(_attacker, skillflag, false) | weaponTypeAttackFlag);
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+		if (motionEnd) _bEndReq = true;
+	}
+
+	/// <summary>
+	/// スキルタイプ：SUPPORT_AREA。param9 の矩形(XXYYZZ)の中の味方を補助する
+	/// param1:攻撃倍率 param2:防御倍率 param3:秒数 param4:移動 param5:クリティカル param6:攻撃速度
+	/// </summary>
+	internal void Exec_SUPPORT_AREA(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			List<CharaBehavior> list = findInRectXXYYZZV(_type, (int)_skillparam9 * 10);
+			checkJobFlag(ref list, _iparam0);
+			for (int i = 0; i < list.Count; ++i) {
+				list[i]._charaStatus.SetSupport(_attacker, _skillparam1 * _skillChainRate, _skillparam2 * _skillChainRate, skillflag, 0, _skillparam4, _skillparam5, _skillparam6, 0f, _skillparam3);
+			}
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：ENCHANT_GUTS。param3 の TARGET_TYPE で選んだ param2 体に根性を付ける(倒れる攻撃を受けても HP の param0 倍で残り、param1 秒無敵)
+	/// str0:根性のエフェクト
+	/// </summary>
+	internal void Exec_ENCHANT_GUTS(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			List<CharaBehavior> list = pickRandom(getTargetFriends(_skillparam3), (int)_skillparam2);
+			for (int i = 0; i < list.Count; ++i) {
+				list[i]._charaStatus.SetEnchantGuts(Mathf.Max(1, Mathf.FloorToInt(list[i]._param.hpMax * _skillparam0)), _skillparam1, this.str0);
+			}
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：MAKE_AREA。ダメージを感知するエリアを置く。param3 が0なら自分の1マス前、それ以外はそのマス範囲(param4 が0以外なら端まで)
+	/// param0:響かせる割合 param1:置いておく秒数 param2:響く間隔 str0:エリアのエフェクト
+	/// </summary>
+	internal void Exec_MAKE_AREA(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			int my_z = Mathf.Clamp(_attacker.GroundZ(), 0, GroundManager.groundDepth - 1);
+			List<Vector3> cells = new List<Vector3>();
+			int create_flag = (int)_skillparam3;
+			if (create_flag == 0) {
+				cells.Add(GroundManager.GetPos(Exec_MAKE_AREA_sub_PositionAdjust(_attacker.GroundX() - 1, my_z), my_z));
+			} else {
+				int my_x = Mathf.Clamp(_attacker.GroundX(), 0, GroundManager.groundWidth - 1);
+				bool[][] area = makeFieldBitArea(create_flag, my_x, my_z, (int)_skillparam4 != 0);
+				for (int z = 0; z < area.Length; ++z) {
+					for (int x = 0; x < area[z].Length; ++x) {
+						int ax = Exec_MAKE_AREA_sub_PositionAdjust(x, z);
+						if (area[z][x] && ax >= 0 && ax < GroundManager.frontLine) cells.Add(GroundManager.GetPos(ax, z));
+					}
+				}
+			}
+			for (int i = 0; i < cells.Count; ++i) {
+				EchoArea echo = new GameObject("EchoArea").AddComponent<EchoArea>();
+				echo.initialize(_attacker, eDamageType.Skill, opponentType(), _skillparam0, cells[i], 0.75f, _skillparam1, _skillparam2, skillflag, skillflag1, _iparam1, this.str0);
+				BattleManager.Get().addEchoAreaTransform(echo);
+			}
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// MAKE_AREA のマスの列 x を、壁のあるマスを避けて前(x の小さい方)へずらす
+	/// </summary>
+	internal static int Exec_MAKE_AREA_sub_PositionAdjust(int x, int z)
+	{
+		List<Transform> walls = BattleManager.Get().getWallTransform();
+		for (int i = 0; i < walls.Count; ++i) {
+			Vector3 pos = walls[i].position;
+			if (GroundManager.GetGroundX(pos.x) == x && GroundManager.GetGroundZ(pos.z) == z) {
+				return Exec_MAKE_AREA_sub_PositionAdjust(x - 1, z);
+			}
+		}
+		return x;
+	}
+
+	/// <summary>
+	/// スキルタイプ：SHOOT_PRIORITY。まだ param の状態異常になっていない相手を優先して1体に弾を当てる
+	/// param1:攻撃力 param3:PUSH力
+	/// </summary>
+	internal void Exec_SHOOT_PRIORITY(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq)
+	{
+		if (_bAttack) return;
+		if (motionEnd || _bAttackReq) {
+			_attacker._isLastNormalAttack = true;
+			long attackFlag = AttackSkill_AttackFlag(_attacker, skillflag, true) | weaponTypeAttackFlag;
+			List<CharaBehavior> list = BattleManager.Get().GetMemberList(opponentType(), true, false, true, false);
+			CharaBehavior target = null;
+			for (int i = 0; i < list.Count && target == null; ++i) {
+				if (!list[i]._charaStatus.isBadState(skillflag)) target = list[i];
+			}
+			if (target == null) target = GetTargetEnemy(_attacker);
+			if (target != null) {
+				int damage = Mathf.FloorToInt(getBasicSkillAttack(true) * _skillparam1);
+				_attacker.StartCoroutine(AirStrike(target, damage, attackFlag, _skillparam3, 0f, getAirStrike_ArrowEffName(_attacker._param), 1));
+			}
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+	}
+
+	/// <summary>
+	/// スキルタイプ：REFLECTION_BARRIER。param6 の TARGET_TYPE で選んだ param4 体(本拠地 param5 で絞る)に、受けたデバフを反射するバリアを張る
+	/// param0:近距離の反射率 param1:遠距離の反射率 param2:防御倍率 param3:反射回数 param7:反射の間隔
+	/// </summary>
+	internal void Exec_REFLECTION_BARRIER(bool motionEnd, ref bool _bAttack, ref bool _bAttackReq, ref bool _bEndReq)
+	{
+		if (!_bAttack && (motionEnd || _bAttackReq)) {
+			List<CharaBehavior> list = getTargetFriends(_skillparam6);
+			checkHome(ref list, (int)_skillparam5);
+			list = pickRandom(list, (int)_skillparam4);
+			for (int i = 0; i < list.Count; ++i) {
+				list[i]._charaStatus.setReflectionGuard(_skillparam0, _skillparam1, _skillparam2, (int)_skillparam3, _skillparam7, skillflag, skillflag1);
+			}
+			_bAttack = true;
+			_bAttackReq = false;
+		}
+		if (motionEnd) _bEndReq = true;
+	}
 }
