@@ -1,23 +1,18 @@
 using UnityEngine;
 
-//! 勝利リザルトの振舞い。キャラはリザルトの並び位置(SetTargetPosition)へ跳んで勝ちポーズのまま待つ
+//! 勝利リザルトの振舞い。キャラをリザルトの並び位置(SetTargetPosition)に立たせ、勝ちポーズのまま待たせる
 public class exResult : baseBehavior
 {
-	const float JUMP_TIME = 0.5f;	//!< 並び位置までの跳躍時間
-
-	Vector3 _targetPos;
-	bool _bJump;
-
 	public exResult(CharaBehavior chr) : base(chr)
 	{
 		mode = eBehaviorMode.exResult;
 	}
 
-	//! pos へ跳ぶ
+	//! pos に立たせて勝ちポーズにする(並び位置はフィールドの外なので跳躍の着地補正はかけない)
 	public void SetTargetPosition(Vector3 pos)
 	{
-		_targetPos = pos;
-		_bJump = true;
+		_chara.cachedTransform.position = pos;
+		_chara.SetState(eCharaState.Win);
 	}
 
 	public override bool CheckEntry()
@@ -25,19 +20,10 @@ public class exResult : baseBehavior
 		return true;
 	}
 
+	//! 終わらない(リザルトの間ずっと続く)
 	public override bool Execute()
 	{
 		_onProcess = true;
-		if (_bJump)
-		{
-			_bJump = false;
-			_chara.setJump(JUMP_TIME, 1.5f, ref _targetPos);
-			return true;
-		}
-		if (_chara.GetState() != eCharaState.Win && !_chara.isJump())
-		{
-			_chara.SetState(eCharaState.Win);
-		}
-		return true;
+		return false;
 	}
 }
