@@ -1126,7 +1126,7 @@ public partial class bhSkillUtil {
 			jumpForward(_skillparam2);
 			return;
 		}
-		slamAndReturn(_skillparam4, true, ref _bAttack, ref _bEndReq);
+		slamAndReturn(_skillparam4, ref _bAttack, ref _bEndReq);
 	}
 
 	/// <summary>

@@ -1121,7 +1121,7 @@ public partial class bhSkillUtil
 	//! side の生きているキャラのうち xxyyzzv の矩形に入るもの
 	private List<CharaBehavior> findInRectXXYYZZV(eCharaType side, int xxyyzzv)
 	{
-		Rect rect = BattleHitUtil.ConvXXYYZZVtoRect(xxyyzzv, _attacker.cachedTransform.position, true);
+		Rect rect = BattleHitUtil.ConvXXYYZZVtoRect(xxyyzzv, _attacker.cachedTransform.position, _type == eCharaType.PLAYER);
 		List<CharaBehavior> list = BattleManager.Get().GetMemberList(side, true, false, true, false);
 		BattleHitUtil.CheckHitList_Rect(ref list, ref rect, 1.0f);
 		return list;
@@ -1161,8 +1161,8 @@ public partial class bhSkillUtil
 		_initFlag = true;
 	}
 
-	//! 着地したら radius 以内の相手を叩き、元の位置へ戻る。戻り終えたら終了
-	private void slamAndReturn(float radius, bool allInRange, ref bool _bAttack, ref bool _bEndReq)
+	//! 着地したら radius(0なら通常攻撃の半径)以内の相手全員を叩き、元の位置へ戻る。戻り終えたら終了
+	private void slamAndReturn(float radius, ref bool _bAttack, ref bool _bEndReq)
 	{
 		if (_attacker.isJump()) return;
 		if (_bAttack) {
@@ -1172,7 +1172,6 @@ public partial class bhSkillUtil
 		_attacker._isLastNormalAttack = true;
 		float rng = (radius < Mathf.Epsilon) ? _attacker._param.attackRadius : radius;
 		List<CharaBehavior> list = findInCircle(opponentType(), _attacker.cachedTransform.position, rng * _attacker._param.statusAtkRadius);
-		if (!allInRange && list.Count > 1) list.RemoveRange(1, list.Count - 1);
 		int damage = Mathf.FloorToInt(getBasicSkillAttack(true) * _skillparam1);
 		long attackFlag = AttackSkill_AttackFlag(_attacker, skillflag, true) | weaponTypeAttackFlag;
 		attackList(list, damage, _skillparam3 + _attacker._charaStatus.GetSupportAtkPushPower_near(), attackFlag);
@@ -1220,13 +1219,13 @@ public partial class bhSkillUtil
 			if (flags != 0) {
 				float sign = (_type == eCharaType.PLAYER) ? -1.0f : 1.0f;
 				Vector3 center = _attacker.cachedTransform.position + Vector3.right * (sign * (flags % 100 * 0.1f));
-				Rect rect = new Rect(center.x - (flags / 10000) % 100 * 0.05f, center.z - (flags / 100) % 100 * 0.05f, (flags / 10000) % 100 * 0.1f, (flags / 100) % 100 * 0.1f);
+				Rect rect = new Rect(center.x, center.z, (flags / 10000) % 100 * 0.1f, (flags / 100) % 100 * 0.1f);	// x,y は中心
 				BattleHitUtil.CheckHitList_Rect(ref list, ref rect, 1.0f);
 			}
 			int damage = Mathf.FloorToInt(getBasicSkillAttack(true) * _skillparam1);
 			long attackFlag = Constants.AddAttackFlag(AttackSkill_AttackFlag(_attacker, skillflag, false) | weaponTypeAttackFlag, ATTACK_FLAG.ISAIRSTRIKE);
 			List<CharaBehavior> targets = pickRandom(list, (_nSkillTargetNum > 0) ? _nSkillTargetNum : 1);
-			string effName = getAirStrike_MagicEffName((int)skillflag);
+			string effName = getAirStrike_MagicEffName(_attacker._param.effectFlag);
 			for (int i = 0; i < targets.Count; ++i) {
 				_attacker.StartCoroutine(AirStrike(targets[i], damage, attackFlag, _skillparam3, i * 0.1f, effName, targets.Count));
 			}
@@ -1263,7 +1262,7 @@ public partial class bhSkillUtil
 			jumpForward(flags % 100 * 0.1f);
 			return;
 		}
-		slamAndReturn((flags / 100) % 100 * 0.1f, true, ref _bAttack, ref _bEndReq);
+		slamAndReturn((flags / 100) % 100 * 0.1f, ref _bAttack, ref _bEndReq);
 	}
 
 	/// <summary>
@@ -1287,7 +1286,7 @@ public partial class bhSkillUtil
 				int x = GroundManager.GetGroundX(cpos.x);
 				int z = GroundManager.GetGroundZ(cpos.z);
 				if (z < 0 || x < 0 || z >= area.Length || x >= area[z].Length || !area[z][x]) continue;
-				_attacker.StartCoroutine(AirStrike(list[i], damage, attackFlag, _skillparam3, _skillparam2, getShootAlert_BurstEffectName((int)skillflag), list.Count));
+				_attacker.StartCoroutine(AirStrike(list[i], damage, attackFlag, _skillparam3, _skillparam2, getShootAlert_BurstEffectName(_attacker._param.effectFlag), list.Count));
 			}
 			_bAttack = true;
 			_bAttackReq = false;
@@ -1528,7 +1527,7 @@ public partial class bhSkillUtil
 			List<CharaBehavior> rest = BattleManager.Get().GetMemberList(opponentType(), true, false, true, false);
 			long attackFlag = AttackSkill_AttackFlag(_attacker, skillflag, true) | weaponTypeAttackFlag;
 			float damage = getBasicSkillAttack(true) * _skillparam1;
-			string effName = getAirStrike_MagicEffNameThunderbolt((int)skillflag);
+			string effName = getAirStrike_MagicEffNameThunderbolt(_attacker._param.effectFlag);
 			int num = (_nSkillTargetNum > 0) ? _nSkillTargetNum : 1;
 			Vector3 from = _attacker.cachedTransform.position;
 			for (int n = 0; n < num && rest.Count > 0; ++n) {
