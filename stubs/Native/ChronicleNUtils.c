@@ -252,3 +252,16 @@ void getExDataNative(void **data, int *len)
     *data = play_log;
     *len = play_log_num * (int)sizeof play_log[0];
 }
+
+/* MemShuffle keeps values masked in memory: a value is stored XORed with its key, and the same
+   XOR gives it back. The random keys come from the C library's generator. */
+uint8_t en_value_byte(uint8_t a, uint8_t b) { return a ^ b; }
+uint8_t de_value_byte(uint8_t a, uint8_t b) { return a ^ b; }
+uint16_t en_value_ushort(uint16_t a, uint16_t b) { return a ^ b; }
+uint16_t de_value_ushort(uint16_t a, uint16_t b) { return a ^ b; }
+uint32_t en_value_uint(uint32_t a, uint32_t b) { return a ^ b; }
+uint32_t de_value_uint(uint32_t a, uint32_t b) { return a ^ b; }
+uint64_t en_value_uint64(uint64_t a, uint64_t b) { return a ^ b; }
+uint64_t de_value_uint64(uint64_t a, uint64_t b) { return a ^ b; }
+uint32_t uint_rand(void) { return ((uint32_t)rand() << 16) ^ (uint32_t)rand(); }
+uint64_t uint64_rand(void) { return ((uint64_t)uint_rand() << 32) | uint_rand(); }

@@ -52,7 +52,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		// The kind of a missing asset, from the folder it lies in (2D/Texture/..., Sound/SE/...); else a prefab.
+		// The kind of a missing asset, from the folder it lies in (2D/Texture/...); else a prefab (the Sound folder holds both clips and player prefabs, so it gives prefabs).
 		static Type KindOf(string path)
 		{
 			foreach (string part in path.Split('/'))
@@ -63,11 +63,6 @@ namespace UnityEngine
 					case "texture":
 					case "textures":
 						kind = "Texture2D";
-						break;
-					case "sound":
-					case "sounds":
-					case "audio":
-						kind = "AudioClip";
 						break;
 					case "font":
 					case "fonts":

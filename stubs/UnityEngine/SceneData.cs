@@ -90,10 +90,11 @@ namespace UnityEngine
 				}
 				else if (typeof(Component).IsAssignableFrom(fieldType))
 				{
-					if (depth > 0 && !fieldType.IsAbstract && !fieldType.ContainsGenericParameters)
+					Type made = Concrete(fieldType);
+					if (depth > 0 && made != null)
 					{
 						GameObject child = NewChild(owner, field.Name);
-						field.SetValue(target, fieldType == typeof(Transform) ? child.transform : child.AddComponent(fieldType, depth - 1));
+						field.SetValue(target, made == typeof(Transform) ? child.transform : child.AddComponent(made, depth - 1));
 					}
 				}
 				else if (!fieldType.IsValueType && !typeof(Object).IsAssignableFrom(fieldType) && depth > 0 && fieldType.GetConstructor(Type.EmptyTypes) != null)
@@ -103,6 +104,31 @@ namespace UnityEngine
 					field.SetValue(target, instance);
 				}
 			}
+		}
+
+		static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type>();
+
+		// The component a field of this type holds in a scene: the type itself, or for an abstract
+		// type (a tween base, say) its first concrete subclass by name.
+		static Type Concrete(Type type)
+		{
+			if (!type.IsAbstract || type.ContainsGenericParameters)
+			{
+				return type.ContainsGenericParameters ? null : type;
+			}
+			Type found;
+			if (!concrete.TryGetValue(type, out found))
+			{
+				foreach (Type candidate in type.Assembly.GetTypes())
+				{
+					if (!candidate.IsAbstract && !candidate.ContainsGenericParameters && type.IsAssignableFrom(candidate) && (found == null || string.CompareOrdinal(candidate.FullName, found.FullName) < 0))
+					{
+						found = candidate;
+					}
+				}
+				concrete[type] = found;
+			}
+			return found;
 		}
 
 		static GameObject NewChild(GameObject owner, string name)
