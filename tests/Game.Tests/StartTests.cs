@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using UnityEngine;
+using Xunit;
+
+// The start: the player boots the game's own AppInit and runs frames against the server stand-in.
+public class StartTests : IDisposable
+{
+	// Boots a fresh game (its own data folder, the server stand-in on a port of its own) and runs
+	// the player until the sequence `stopAt` is loaded; the sequences seen are returned.
+	public static List<string> Boot(string stopAt, out HttpListener server)
+	{
+		EngineLoop.Reset();
+		string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
+		Environment.SetEnvironmentVariable("GAME_SERVER_PORT", "8937");
+		server = GameServer.Start(8937);
+		List<string> seen = new List<string>();
+		Assert.True(Player.Run(3000, stopAt, seen.Add), "the player did not reach " + stopAt);
+		return seen;
+	}
+
+	HttpListener server;
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		server?.Close();
+	}
+
+	[Fact]
+	public void TitleLogsInToTheServerAndOpensTheMap()
+	{
+		List<string> seen = Boot("Map", out server);
+		Assert.Equal(new[] { "Title", "Map" }, seen);
+		Assert.Equal(1, DataManager.session.uid);
+		Assert.Equal("00112233445566778899aabbccddeeff", DataManager.session.getSID());
+		Assert.True(GameServer.Posted.ContainsKey("user/all_data"));
+	}
+}
