@@ -15,8 +15,12 @@ public class StartTests : IDisposable
 		EngineLoop.Reset();
 		string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
-		Environment.SetEnvironmentVariable("GAME_SERVER_PORT", "8937");
-		server = GameServer.Start(8937);
+		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		int port = ((IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER_PORT", port.ToString());
+		server = GameServer.Start(port);
 		List<string> seen = new List<string>();
 		Assert.True(Player.Run(3000, stopAt, seen.Add), "the player did not reach " + stopAt);
 		return seen;
