@@ -206,14 +206,12 @@ namespace UnityEngine
 			return null;
 		}
 
-		// A placeholder prefab (or a copy of one) has whatever component is asked of it.
+		// A placeholder prefab (or a copy of one) has whatever component is asked of it (for an abstract
+		// type, the concrete one a scene field would get).
 		Component AddToPlaceholder(Type type)
 		{
-			if (isPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
-			{
-				return AddComponent(type, SceneData.MaxDepth);
-			}
-			return null;
+			Type made = isPlaceholder && typeof(Component).IsAssignableFrom(type) ? SceneData.Concrete(type) : null;
+			return made == null ? null : AddComponent(made, SceneData.MaxDepth);
 		}
 
 		public Component GetComponent(string type)

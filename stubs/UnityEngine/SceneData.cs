@@ -110,7 +110,7 @@ namespace UnityEngine
 
 		// The component a field of this type holds in a scene: the type itself, or for an abstract
 		// type (a tween base, say) its first concrete subclass by name.
-		static Type Concrete(Type type)
+		internal static Type Concrete(Type type)
 		{
 			if (!type.IsAbstract || type.ContainsGenericParameters)
 			{
