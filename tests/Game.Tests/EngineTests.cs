@@ -150,4 +150,19 @@ public class EngineTests : IDisposable
 		EngineLoop.Step();
 		return race._firstHelp.activeSelf;
 	}
+
+	[Fact]
+	public void LosePanelShowsTheContinuePanelOnlyAfterItsTwoSecondWait()
+	{
+		GameObject prefab = Resources.Load("2D/Prefab/Battle/Panel_ResultLose") as GameObject;
+		PanelResultLose lose = NGUITools.AddChild(new GameObject("battle"), prefab).GetComponent<PanelResultLose>();
+		Assert.False(lose._nullLosePlate.activeSelf || lose._nullContinuePanel.activeSelf);
+
+		lose.SetResult(false, 0, 0, false, 0f, true);
+		Assert.True(lose._nullLosePlate.activeSelf);
+		EngineLoop.Run(58);
+		Assert.False(lose._nullContinuePanel.activeSelf);
+		EngineLoop.Run(3);
+		Assert.True(lose._nullContinuePanel.activeSelf);
+	}
 }
