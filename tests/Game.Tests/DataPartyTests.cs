@@ -22,4 +22,33 @@ public class DataPartyTests
         Assert.Equal(0, tips.tipsList[1].index);
         Assert.Null(tips.tipsList[1].text);
     }
+
+    [Fact]
+    public void PartyManagerFiltersCardsByJobAndSortsThemByRarity()
+    {
+        DataManager.CreateInstance();
+        var master = new daCharacter_J();
+        Json.ToObject(master, Json.Deserialize(
+            "{\"charainfo\":[{\"cid\":101,\"jobtype\":2,\"rarity\":3,\"skillid\":[1]}," +
+            "{\"cid\":102,\"jobtype\":2,\"rarity\":5,\"skillid\":[1]}," +
+            "{\"cid\":103,\"jobtype\":0,\"rarity\":5,\"skillid\":[1]}]}"));
+        master.ToObject(DataManager.chara);
+        DataManager.chara.SortList();
+        DataManager.user.player = new PlayerInfo();
+        DataManager.user.player.card = new[] { Card(1, 101), Card(2, 102), Card(3, 103), Card(4, 101) };
+
+        List<PartyManager.MemberData> list = new PartyManager(false).GetAllCards(
+            PartyManager.SortType.Rarity_High, PartyManager.FilterCategoryType.Filter_Normal,
+            new List<int> { (int)PartyManager.FilterType.Job_Wizard }, null);
+
+        // Wizards only, rarity 5 first, equal rarity newest (highest index) first.
+        Assert.Equal(new long[] { 2, 4, 1 }, list.ConvertAll(m => m._cardInfo.idx));
+    }
+
+    static CardInfo Card(long idx, int cid)
+    {
+        var card = new CardInfo(cid, CardType.Chara);
+        card.idx = idx;
+        return card;
+    }
 }
