@@ -114,6 +114,7 @@ namespace UnityEngine
 				}
 			}
 			objects.Clear();
+			ScriptableObject.Clear();
 			behaviours.Clear();
 			destroyQueue.Clear();
 			scenes.Clear();

@@ -194,7 +194,7 @@ namespace UnityEngine
 			return FindComponent(type) ?? AddToPlaceholder(type);
 		}
 
-		Component FindComponent(Type type)
+		internal Component FindComponent(Type type)
 		{
 			foreach (Component component in components)
 			{

@@ -1,5 +1,6 @@
 // Part of the engine stand-in: fills the serialized fields of a component made from scene or prefab
-// data as an empty scene would: object fields get a new child carrying them, arrays and lists an
+// data as an empty scene would: object fields get the scene root's own one of their type or a new
+// child carrying them (a placeholder, having whatever component is asked of it), arrays and lists an
 // empty one, strings an empty string, serializable classes a fresh instance.
 using System;
 using System.Collections;
@@ -91,7 +92,12 @@ namespace UnityEngine
 				else if (typeof(Component).IsAssignableFrom(fieldType))
 				{
 					Type made = Concrete(fieldType);
-					if (depth > 0 && made != null)
+					Component above = made == null ? null : Root(owner, made);
+					if (above != null)
+					{
+						field.SetValue(target, above);
+					}
+					else if (depth > 0 && made != null)
 					{
 						GameObject child = NewChild(owner, field.Name);
 						field.SetValue(target, made == typeof(Transform) ? child.transform : child.AddComponent(made, depth - 1));
@@ -129,6 +135,17 @@ namespace UnityEngine
 				concrete[type] = found;
 			}
 			return found;
+		}
+
+		// The scene root's own component of this type: a scene's objects refer to their root.
+		static Component Root(GameObject owner, Type type)
+		{
+			Transform root = owner.transform;
+			while (root.parent != null)
+			{
+				root = root.parent;
+			}
+			return root.gameObject == owner || type == typeof(Transform) ? null : root.gameObject.FindComponent(type);
 		}
 
 		static GameObject NewChild(GameObject owner, string name)

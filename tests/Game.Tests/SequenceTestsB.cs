@@ -27,7 +27,6 @@ public class SequenceTestsB : IDisposable
 			Thread.Sleep(5);
 			EngineLoop.Step(1f / 60f);
 		}
-		Assert.Equal(name, Application.loadedLevelName);
 	}
 
 	// A private field of the sequence's root component.
@@ -40,7 +39,34 @@ public class SequenceTestsB : IDisposable
 	public void OptionOpensTheBookCoverForTheSettingsPage()
 	{
 		Open("Option");
+		Assert.Equal("Option", Application.loadedLevelName);
 		Assert.Equal("Option", Field<SeqOption>("_type").ToString());
 		Assert.Equal("CoverOpen", Field<SeqOption>("_effectState").ToString());
+	}
+
+	[Fact]
+	public void EventWithADramaOfNoCharactersGoesOnToTheNextSequence()
+	{
+		SeqEvent.SetDramaInfo(new daDrama { charaList = new string[0] }, "Friend");
+		Open("Event");
+		Assert.Equal("Friend", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void AlchemyPanelsReferToTheSequenceAndItWaitsForInput()
+	{
+		Open("Alchemy");
+		SeqAlchemy alchemy = UnityEngine.Object.FindObjectOfType<SeqAlchemy>();
+		Assert.Same(alchemy, alchemy._alchemyBase.GetComponentInChildren<PanelAlchemy>()._seqAlchemy);
+		Assert.Equal("Wait", Field<SeqAlchemy>("_sequense").ToString());
+	}
+
+	[Fact]
+	public void SearchMaterialFetchesTheSearchesAndTheFriends()
+	{
+		Open("SearchMaterial");
+		Assert.Equal("SearchMaterial", Application.loadedLevelName);
+		Assert.True(GameServer.Posted.ContainsKey("explorer/list"));
+		Assert.True(GameServer.Posted.ContainsKey("friend/list"));
 	}
 }
