@@ -53,6 +53,16 @@ public class SequenceTestsB : IDisposable
 	}
 
 	[Fact]
+	public void IntroLoadsTheFirstChapterOfItsDramaIntoTheTutorialDialog()
+	{
+		Open("Intro");
+		Assert.Equal("Intro", Application.loadedLevelName);
+		EventParser.QuestData chapter = (EventParser.QuestData)Field<PanelTutorialDialog>("_questData");
+		Assert.Equal("1", chapter._tag);
+		Assert.Single(chapter._eventList);
+	}
+
+	[Fact]
 	public void AlchemyPanelsReferToTheSequenceAndItWaitsForInput()
 	{
 		Open("Alchemy");
