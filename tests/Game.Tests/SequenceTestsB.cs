@@ -16,10 +16,12 @@ public class SequenceTestsB : IDisposable
 		server?.Close();
 	}
 
-	// Boots to the map, changes to `name` and runs `frames` frames in real time.
-	void Open(string name, int frames = 300)
+	// Boots to the map, does what a caller does before (`before`), changes to `name` and runs
+	// `frames` frames in real time.
+	void Open(string name, int frames = 300, Action before = null)
 	{
 		StartTests.Boot("Map", out server);
+		before?.Invoke();
 		Console.Error.WriteLine("=== change to " + name);
 		SequenceManager.ChangeSequence(name, TransitionType.FadeWait);
 		for (int i = 0; i < frames; i++)
@@ -63,6 +65,14 @@ public class SequenceTestsB : IDisposable
 	}
 
 	[Fact]
+	public void UzuRewardWithNothingGainedGoesBackToTheMap()
+	{
+		Open("UzuReward", 300, () => DataManager.Uzu._uzuResultInfo = new UzuResultInfo { uzu_result = new UzuBattleResultData() });
+		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.Equal("UzuReward", SequenceManager.GetLastSequenceName());
+	}
+
+	[Fact]
 	public void AlchemyPanelsReferToTheSequenceAndItWaitsForInput()
 	{
 		Open("Alchemy");
@@ -78,5 +88,8 @@ public class SequenceTestsB : IDisposable
 		Assert.Equal("SearchMaterial", Application.loadedLevelName);
 		Assert.True(GameServer.Posted.ContainsKey("explorer/list"));
 		Assert.True(GameServer.Posted.ContainsKey("friend/list"));
+	}
+ });
+		Console.Error.WriteLine("=== now at " + Application.loadedLevelName);
 	}
 }
