@@ -44,6 +44,11 @@ public class SequenceManager : MonoBehaviour
 	/// </summary>
 	public static void ChangeSequence(string name, TransitionType type = TransitionType.Fade)
 	{
+		// A sequence may ask every frame until the change takes over: the repeats are ignored.
+		if (name == _inst._currentName && GetTransitionState() != LoadingTransition.TransitionState.Max)
+		{
+			return;
+		}
 		_inst._lastName = _inst._currentName;
 		_inst._currentName = name;
 		_inst._androidBackEnable = true;

@@ -73,6 +73,13 @@ public class SequenceTestsB : IDisposable
 	}
 
 	[Fact]
+	public void SelectBattleGoesOnToTheFieldBattleSceneForAFieldBattle()
+	{
+		Open("SelectBattle", 300, () => DataManager.battle.field_type = (int)BattleDataManager.BATTLE_FILE_TYPE.FIELD);
+		Assert.Equal("Battle6", Application.loadedLevelName);
+	}
+
+	[Fact]
 	public void AlchemyPanelsReferToTheSequenceAndItWaitsForInput()
 	{
 		Open("Alchemy");
