@@ -22,7 +22,6 @@ public class SequenceTestsB : IDisposable
 	{
 		StartTests.Boot("Map", out server);
 		before?.Invoke();
-		Console.Error.WriteLine("=== change to " + name);
 		SequenceManager.ChangeSequence(name, TransitionType.FadeWait);
 		for (int i = 0; i < frames; i++)
 		{
@@ -95,8 +94,5 @@ public class SequenceTestsB : IDisposable
 		Assert.Equal("SearchMaterial", Application.loadedLevelName);
 		Assert.True(GameServer.Posted.ContainsKey("explorer/list"));
 		Assert.True(GameServer.Posted.ContainsKey("friend/list"));
-	}
- });
-		Console.Error.WriteLine("=== now at " + Application.loadedLevelName);
 	}
 }
