@@ -185,7 +185,9 @@ public partial class DataAccessor : MonoBehaviour
 			DataManager.conquest.conquestEventList = Json.ToObjectArray2<ConquestParam>(list);
 			break;
 		case RES_TYPE.CONQUEST_PARTY_DATA:
-			Json.ToObject(DataManager.conquest, data);
+			ConquestPartyDeck	conquestDeck	= new ConquestPartyDeck();
+			Json.ToObject(conquestDeck, data);
+			conquestDeck.update(proc == RES_PROC.REPLACE);
 			break;
 		case RES_TYPE.TOTALWAR_USER_DATA:
 			DataManager.totalwar.data = new TotalWarData();
