@@ -1,8 +1,9 @@
 // Stand-in for the Noah SDK's JSON decoder (NewJSON): objects come back as Hashtable, arrays as
-// ArrayList, numbers as double, and text, true/false and null as themselves.
+// ArrayList, numbers as double, and text, true/false and null as themselves. The text is parsed by
+// the game's own MiniJSON.
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
-using System.Text;
 
 namespace NoahUnity
 {
@@ -13,200 +14,38 @@ namespace NoahUnity
 		/// </summary>
 		public static object JsonDecode(string json)
 		{
-			if (json == null)
-			{
-				return null;
-			}
-			int index = 0;
-			bool success = true;
-			object value = ParseValue(json, ref index, ref success);
-			SkipWhitespace(json, ref index);
-			return (success && index == json.Length) ? value : null;
+			return json == null ? null : Convert(MiniJSON.Json.Deserialize(json));
 		}
 
-		static void SkipWhitespace(string json, ref int index)
+		static object Convert(object value)
 		{
-			while (index < json.Length && char.IsWhiteSpace(json[index]))
+			if (value is Dictionary<string, object> dictionary)
 			{
-				index++;
-			}
-		}
-
-		static object ParseValue(string json, ref int index, ref bool success)
-		{
-			SkipWhitespace(json, ref index);
-			if (index >= json.Length)
-			{
-				success = false;
-				return null;
-			}
-			char c = json[index];
-			if (c == '{')
-			{
-				return ParseObject(json, ref index, ref success);
-			}
-			if (c == '[')
-			{
-				return ParseArray(json, ref index, ref success);
-			}
-			if (c == '"')
-			{
-				return ParseString(json, ref index, ref success);
-			}
-			if (c == '-' || char.IsDigit(c))
-			{
-				return ParseNumber(json, ref index, ref success);
-			}
-			if (string.CompareOrdinal(json, index, "true", 0, 4) == 0)
-			{
-				index += 4;
-				return true;
-			}
-			if (string.CompareOrdinal(json, index, "false", 0, 5) == 0)
-			{
-				index += 5;
-				return false;
-			}
-			if (string.CompareOrdinal(json, index, "null", 0, 4) == 0)
-			{
-				index += 4;
-				return null;
-			}
-			success = false;
-			return null;
-		}
-
-		static Hashtable ParseObject(string json, ref int index, ref bool success)
-		{
-			Hashtable table = new Hashtable();
-			index++;
-			SkipWhitespace(json, ref index);
-			if (index < json.Length && json[index] == '}')
-			{
-				index++;
+				Hashtable table = new Hashtable();
+				foreach (KeyValuePair<string, object> pair in dictionary)
+				{
+					table[pair.Key] = Convert(pair.Value);
+				}
 				return table;
 			}
-			while (success)
+			if (value is List<object> list)
 			{
-				SkipWhitespace(json, ref index);
-				if (index >= json.Length || json[index] != '"')
+				ArrayList array = new ArrayList();
+				foreach (object item in list)
 				{
-					success = false;
-					break;
+					array.Add(Convert(item));
 				}
-				string key = ParseString(json, ref index, ref success);
-				SkipWhitespace(json, ref index);
-				if (!success || index >= json.Length || json[index] != ':')
-				{
-					success = false;
-					break;
-				}
-				index++;
-				table[key] = ParseValue(json, ref index, ref success);
-				SkipWhitespace(json, ref index);
-				if (index < json.Length && json[index] == ',')
-				{
-					index++;
-				}
-				else if (index < json.Length && json[index] == '}')
-				{
-					index++;
-					break;
-				}
-				else
-				{
-					success = false;
-				}
+				return array;
 			}
-			return table;
-		}
-
-		static ArrayList ParseArray(string json, ref int index, ref bool success)
-		{
-			ArrayList list = new ArrayList();
-			index++;
-			SkipWhitespace(json, ref index);
-			if (index < json.Length && json[index] == ']')
+			if (value is float single)
 			{
-				index++;
-				return list;
+				return double.Parse(single.ToString("R", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
 			}
-			while (success)
+			if (value is int || value is long)
 			{
-				list.Add(ParseValue(json, ref index, ref success));
-				SkipWhitespace(json, ref index);
-				if (index < json.Length && json[index] == ',')
-				{
-					index++;
-				}
-				else if (index < json.Length && json[index] == ']')
-				{
-					index++;
-					break;
-				}
-				else
-				{
-					success = false;
-				}
+				return System.Convert.ToDouble(value);
 			}
-			return list;
-		}
-
-		static string ParseString(string json, ref int index, ref bool success)
-		{
-			StringBuilder text = new StringBuilder();
-			index++;
-			while (index < json.Length)
-			{
-				char c = json[index++];
-				if (c == '"')
-				{
-					return text.ToString();
-				}
-				if (c != '\\')
-				{
-					text.Append(c);
-					continue;
-				}
-				if (index >= json.Length)
-				{
-					break;
-				}
-				c = json[index++];
-				switch (c)
-				{
-				case 'b': text.Append('\b'); break;
-				case 'f': text.Append('\f'); break;
-				case 'n': text.Append('\n'); break;
-				case 'r': text.Append('\r'); break;
-				case 't': text.Append('\t'); break;
-				case 'u':
-					int code;
-					if (index + 4 > json.Length || !int.TryParse(json.Substring(index, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out code))
-					{
-						success = false;
-						return null;
-					}
-					text.Append((char)code);
-					index += 4;
-					break;
-				default: text.Append(c); break;
-				}
-			}
-			success = false;
-			return null;
-		}
-
-		static object ParseNumber(string json, ref int index, ref bool success)
-		{
-			int start = index;
-			while (index < json.Length && "0123456789+-.eE".IndexOf(json[index]) >= 0)
-			{
-				index++;
-			}
-			double number;
-			success = double.TryParse(json.Substring(start, index - start), NumberStyles.Float, CultureInfo.InvariantCulture, out number);
-			return number;
+			return value;
 		}
 	}
 }
