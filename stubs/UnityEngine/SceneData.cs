@@ -134,7 +134,7 @@ namespace UnityEngine
 		static GameObject NewChild(GameObject owner, string name)
 		{
 			GameObject child = new GameObject(name, owner.isAsset);
-			child.isPlaceholder = owner.isPlaceholder;
+			child.isPlaceholder = true;
 			child.transform.SetParentInternal(owner.transform);
 			return child;
 		}

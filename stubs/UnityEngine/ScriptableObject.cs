@@ -5,11 +5,15 @@ namespace UnityEngine
 {
 	public class ScriptableObject : Object
 	{
+		// The live instances, destroyed when the loop is reset (a fresh player holds none).
+		internal static readonly System.Collections.Generic.List<ScriptableObject> instances = new System.Collections.Generic.List<ScriptableObject>();
+
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			ScriptableObject instance = (ScriptableObject)Activator.CreateInstance(type, true);
 			Messages.Call(instance, "Awake");
 			Messages.Call(instance, "OnEnable");
+			instances.Add(instance);
 			return instance;
 		}
 
