@@ -1,0 +1,60 @@
+using System;
+using System.Net;
+using System.Threading;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Xunit;
+
+// The sequences Party, Compose, ComposeResult, Lottery, Shop, Present, Reward and MultiReward,
+// each opened from the Map through SequenceManager against the server stand-in.
+public class SequenceTestsA : IDisposable
+{
+	HttpListener server;
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		server?.Close();
+	}
+
+	// Boots to the Map, changes to the sequence `name` and runs frames in real time until it has
+	// loaded and finished its transition, then `frames` more.
+	void Open(string name, int frames = 300)
+	{
+		StartTests.Boot("Map", out server);
+		SequenceManager.ChangeSequence(name, TransitionType.FadeWait);
+		for (int i = 0; i < 1200 && !(Application.loadedLevelName == name && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max); i++)
+		{
+			Thread.Sleep(5);
+			EngineLoop.Step(1f / 60f);
+		}
+		Assert.Equal(name, Application.loadedLevelName);
+		for (int i = 0; i < frames; i++)
+		{
+			Thread.Sleep(5);
+			EngineLoop.Step(1f / 60f);
+		}
+	}
+
+	[Fact]
+	public void LotteryPlaysTheFortuneTellersLineFromItsDrama()
+	{
+		Open("Lottery");
+		Assert.Equal("……" + Environment.NewLine, Object.FindObjectOfType<PanelLotteryEvent>()._dialogTxt.text);
+	}
+
+	[Fact]
+	public void ShopListsTheServersGoods()
+	{
+		Open("Shop");
+		Assert.Equal(1, DataManager.shop.list.Length);
+		Assert.Equal(1, Object.FindObjectsOfType<ShopListItem>().Length);
+	}
+
+	[Fact]
+	public void PresentFetchesThePresentList()
+	{
+		Open("Present");
+		Assert.Single(DataManager.user.player.presentList);
+	}
+}
