@@ -41,9 +41,8 @@ namespace UnityEngine
 
 		public AnimationClip GetClip(string name)
 		{
-			foreach (AnimationState state in states)
-				if (state.name == name) return state.clip;
-			return null;
+			AnimationState state = this[name];
+			return state == null ? null : state.clip;
 		}
 
 		public bool isPlaying

@@ -1,6 +1,8 @@
 // Part of the engine stand-in: fills the serialized fields of a component made from scene or prefab
-// data as an empty scene would: object fields get a new child carrying them, arrays and lists an
-// empty one, strings an empty string, serializable classes a fresh instance.
+// data as a blank scene would: object fields get a new blank child carrying them (a placeholder: it
+// has whatever component is asked of it) or the game component of their type above them, arrays of
+// objects ArrayLength such children, other arrays and lists an empty one, strings an empty string,
+// serializable classes a fresh instance. An Animation gets a blank default clip.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,7 +12,10 @@ namespace UnityEngine
 {
 	internal static class SceneData
 	{
-		internal const int MaxDepth = 3;
+		internal const int MaxDepth = 4;
+
+		// How many elements a serialized array of objects holds: enough for the slots the screens index.
+		internal const int ArrayLength = 10;
 
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -52,6 +57,11 @@ namespace UnityEngine
 
 		internal static void Fill(Component component, int depth)
 		{
+			Animation animation = component as Animation;
+			if (animation != null && animation.clip == null)
+			{
+				animation.clip = new AnimationClip();	// the scene's default clip, blank as its art is not here
+			}
 			FillFields(component, component.GetType(), component.gameObject, depth);
 		}
 
@@ -75,7 +85,15 @@ namespace UnityEngine
 				}
 				else if (fieldType.IsArray)
 				{
-					field.SetValue(target, Array.CreateInstance(fieldType.GetElementType(), 0));
+					Type element = fieldType.GetElementType();
+					Type made = element == typeof(GameObject) ? element : typeof(Component).IsAssignableFrom(element) ? Concrete(element) : null;
+					Array array = Array.CreateInstance(element, made != null && depth > 0 ? ArrayLength : 0);
+					for (int i = 0; i < array.Length; i++)
+					{
+						GameObject child = NewChild(owner, field.Name + i);
+						array.SetValue(made == typeof(GameObject) ? child : made == typeof(Transform) ? child.transform : child.AddComponent(made, depth - 1), i);
+					}
+					field.SetValue(target, array);
 				}
 				else if (fieldType.IsGenericType)
 				{
@@ -91,7 +109,12 @@ namespace UnityEngine
 				else if (typeof(Component).IsAssignableFrom(fieldType))
 				{
 					Type made = Concrete(fieldType);
-					if (depth > 0 && made != null)
+					Component above = fieldType.Assembly == typeof(Object).Assembly ? null : Above(owner, fieldType);
+					if (above != null)
+					{
+						field.SetValue(target, above);
+					}
+					else if (depth > 0 && made != null)
 					{
 						GameObject child = NewChild(owner, field.Name);
 						field.SetValue(target, made == typeof(Transform) ? child.transform : child.AddComponent(made, depth - 1));
@@ -104,6 +127,21 @@ namespace UnityEngine
 					field.SetValue(target, instance);
 				}
 			}
+		}
+
+		// A scene wires a reference to a game component of a type that an object above holds (a panel's
+		// sequence, a list item's panel) to that one.
+		static Component Above(GameObject owner, Type type)
+		{
+			for (Transform parent = owner.transform.parent; parent != null; parent = parent.parent)
+			{
+				Component[] found = parent.gameObject.GetComponents(type);
+				if (found.Length > 0)
+				{
+					return found[0];
+				}
+			}
+			return null;
 		}
 
 		static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type>();
@@ -134,7 +172,7 @@ namespace UnityEngine
 		static GameObject NewChild(GameObject owner, string name)
 		{
 			GameObject child = new GameObject(name, owner.isAsset);
-			child.isPlaceholder = owner.isPlaceholder;
+			child.isPlaceholder = true;
 			child.transform.SetParentInternal(owner.transform);
 			return child;
 		}
