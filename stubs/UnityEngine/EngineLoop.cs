@@ -113,6 +113,11 @@ namespace UnityEngine
 					go.DestroyNow();
 				}
 			}
+			foreach (ScriptableObject instance in ScriptableObject.instances)
+			{
+				instance.DestroyNow();
+			}
+			ScriptableObject.instances.Clear();
 			objects.Clear();
 			behaviours.Clear();
 			destroyQueue.Clear();

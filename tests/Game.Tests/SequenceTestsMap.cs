@@ -1,0 +1,33 @@
+using System;
+using System.Net;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The Map sequence: after the title's login it comes up on its home screen and idles there.
+public class SequenceTestsMap : IDisposable
+{
+	HttpListener server;
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		server?.Close();
+	}
+
+	[Fact]
+	public void MapComesUpShowingThePlayerFromTheUserData()
+	{
+		StartTests.Boot("Map", out server);
+		for (int i = 0; i < 300; i++)
+		{
+			Thread.Sleep(5);
+			EngineLoop.Step(1f / 60f);
+		}
+		SeqMap map = UnityEngine.Object.FindObjectOfType<SeqMap>();
+		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.Equal("Player", map._gameInfo._playerName.text);
+		Assert.Equal("1", map._gameInfo._playerLv.text);
+		Assert.True(GameServer.Posted.ContainsKey("event/banner"));
+	}
+}
