@@ -26,6 +26,7 @@ public class SequenceTestsMap : IDisposable
 		}
 		SeqMap map = UnityEngine.Object.FindObjectOfType<SeqMap>();
 		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<PanelHome>());
 		Assert.Equal("Player", map._gameInfo._playerName.text);
 		Assert.Equal("1", map._gameInfo._playerLv.text);
 		Assert.True(GameServer.Posted.ContainsKey("event/banner"));
