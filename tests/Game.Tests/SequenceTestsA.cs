@@ -36,6 +36,19 @@ public class SequenceTestsA : IDisposable
 		}
 	}
 
+	// A private field of the sequence's root component.
+	static object Field<T>(string field) where T : Component
+	{
+		return typeof(T).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Object.FindObjectOfType<T>());
+	}
+
+	[Fact]
+	public void PartyTakesTheCostCapFromTheUsersData()
+	{
+		Open("Party");
+		Assert.Equal(50, Field<SeqParty>("_maxPartyCost"));
+	}
+
 	[Fact]
 	public void LotteryPlaysTheFortuneTellersLineFromItsDrama()
 	{
@@ -56,5 +69,21 @@ public class SequenceTestsA : IDisposable
 	{
 		Open("Present");
 		Assert.Single(DataManager.user.player.presentList);
+	}
+
+	[Fact]
+	public void ComposeWaitsWithNoBaseCardChosen()
+	{
+		Open("Compose");
+		Assert.Equal("Wait", Field<SeqCompose>("_state").ToString());
+		Assert.Equal(-1, SeqCompose._baseCharaIdx);
+	}
+
+	[Fact]
+	public void MultiRewardWithoutRewardsGoesToItsEnd()
+	{
+		Open("MultiReward");
+		Assert.Equal(0, DataManager.reward.GetListCount());
+		Assert.Equal("End", Field<SeqMultiReward>("_seq").ToString());
 	}
 }
