@@ -42,6 +42,12 @@ public class PanelTutorialDialog : MonoBehaviour
 	private Vector3 _pointerPos;
 	private readonly List<Texture2D> _loadedTex = new List<Texture2D>();
 
+	void Awake()
+	{
+		// No pointer until the script sets one.
+		HidePointer();
+	}
+
 	void OnDestroy()
 	{
 		StopCoroutine("LoadCharaTexture");
