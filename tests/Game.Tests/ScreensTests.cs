@@ -100,4 +100,35 @@ public class ScreensTests : IDisposable
 		Assert.Equal("420pt", total.text);
 		Assert.False(point.IsFinished());
 	}
+
+	[Fact]
+	public void ConquestClearWindowOpensOnTheStageWithItsRewardsAndPagesUpToOnePastTheFurthest()
+	{
+		DataManager.CreateInstance();
+		DataManager.conquest.data = new ConquestData();
+		DataManager.conquest.data.expedition_cnt = 3;
+		DataManager.conquest.data.reached_expedition_cnt = 4;
+		DataManager.conquest.setRewardPoint(7, 50, 1);
+		DataManager.conquest.setRewardItem(0, 0, TreasureKind.item, TreasureType.Normal);
+		PlayerPrefs.SetInt("ConquestStageNum", 0);
+		GameObject map = new GameObject("map");
+		PanelTown town = NGUITools.AddChild(map, Resources.Load("2D/Prefab/Map/Panel_Town") as GameObject).GetComponent<PanelTown>();
+
+		town.CreateConquestStageSelect(PanelConquestStageSelect.eWindowType.StageClear, DataManager.conquest.data.expedition_cnt);
+		PanelConquestStageSelect window = map.GetComponentInChildren<PanelConquestStageSelect>(true);
+		Assert.Equal(3, window.getCurrentStage());
+		Assert.True(window._nullClear.activeSelf);
+		Assert.Equal("STAGE 3", window._clearStageNum.text);
+		Assert.Equal("STAGE 3", window._stageNum.text);
+		Assert.False(town.isConquestResultEnd());
+
+		window.SendMessage("OnTapNext");
+		window.SendMessage("TweenEnd");
+		window.SendMessage("OnTapNext");
+		window.SendMessage("OnTapNext");
+		Assert.Equal(5, window.getCurrentStage());
+		Assert.False(window._btnNext.isEnabled);
+		Assert.Equal(5, PlayerPrefs.GetInt("ConquestStageNum"));
+		Assert.True(town.isConquestResultEnd());
+	}
 }
