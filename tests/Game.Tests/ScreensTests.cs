@@ -110,6 +110,10 @@ public class ScreensTests : IDisposable
 		DataManager.conquest.data.reached_expedition_cnt = 4;
 		DataManager.conquest.setRewardPoint(7, 50, 1);
 		DataManager.conquest.setRewardItem(0, 0, TreasureKind.item, TreasureType.Normal);
+		ItemDesc point = new ItemDesc();
+		point.item_id = 7;
+		point.name = "討伐ポイント";
+		DataManager.item.itemlist = new ItemDesc[] { point };
 		PlayerPrefs.SetInt("ConquestStageNum", 0);
 		GameObject map = new GameObject("map");
 		PanelTown town = NGUITools.AddChild(map, Resources.Load("2D/Prefab/Map/Panel_Town") as GameObject).GetComponent<PanelTown>();
@@ -119,6 +123,8 @@ public class ScreensTests : IDisposable
 		Assert.Equal(3, window.getCurrentStage());
 		Assert.True(window._nullClear.activeSelf);
 		Assert.Equal("STAGE 3", window._clearStageNum.text);
+		Assert.Equal("×50", window._rewardNum[0].text);
+		Assert.False(window._rewardIcon[1].gameObject.activeSelf);
 		Assert.Equal("STAGE 3", window._stageNum.text);
 		Assert.False(town.isConquestResultEnd());
 
