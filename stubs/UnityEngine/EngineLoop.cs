@@ -113,8 +113,12 @@ namespace UnityEngine
 					go.DestroyNow();
 				}
 			}
+			foreach (ScriptableObject instance in ScriptableObject.instances)
+			{
+				instance.DestroyNow();
+			}
+			ScriptableObject.instances.Clear();
 			objects.Clear();
-			ScriptableObject.Clear();
 			behaviours.Clear();
 			destroyQueue.Clear();
 			scenes.Clear();

@@ -6,17 +6,8 @@ namespace UnityEngine
 {
 	public class ScriptableObject : Object
 	{
-		static readonly List<ScriptableObject> instances = new List<ScriptableObject>();
-
-		// The player's end destroys every instance with the scene objects.
-		internal static void Clear()
-		{
-			foreach (ScriptableObject instance in instances)
-			{
-				instance.DestroyNow();
-			}
-			instances.Clear();
-		}
+		// every instance made, destroyed with the scene objects when the loop is reset
+		internal static readonly List<ScriptableObject> instances = new List<ScriptableObject>();
 
 		public static ScriptableObject CreateInstance(Type type)
 		{
