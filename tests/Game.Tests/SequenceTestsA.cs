@@ -80,10 +80,17 @@ public class SequenceTestsA : IDisposable
 	}
 
 	[Fact]
-	public void MultiRewardWithoutRewardsGoesToItsEnd()
+	public void MultiRewardWithoutRewardsGoesOnToTheMap()
 	{
-		Open("MultiReward");
+		StartTests.Boot("Map", out server);
+		SequenceManager.ChangeSequence("MultiReward", TransitionType.FadeWait);
+		for (int i = 0; i < 1200 && !(SequenceManager.GetLastSequenceName() == "MultiReward" && Application.loadedLevelName == "Map"); i++)
+		{
+			Thread.Sleep(5);
+			EngineLoop.Step(1f / 60f);
+		}
 		Assert.Equal(0, DataManager.reward.GetListCount());
-		Assert.Equal("End", Field<SeqMultiReward>("_seq").ToString());
+		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.Equal("MultiReward", SequenceManager.GetLastSequenceName());
 	}
 }
