@@ -282,7 +282,8 @@ namespace UnityEngine
 		{
 			List<Component> found = new List<Component>();
 			Collect(type, found, true, includeInactive);
-			return found.ToArray();
+			Component made = found.Count == 0 && (includeInactive || activeInHierarchy) ? AddToPlaceholder(type) : null;
+			return made == null ? found.ToArray() : new[] { made };
 		}
 
 		void Collect(Type type, List<Component> found, bool children, bool includeInactive)
