@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using System.Threading;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
@@ -23,30 +22,16 @@ public class SequenceTestsA : IDisposable
 	{
 		StartTests.Boot("Map", out server);
 		SequenceManager.ChangeSequence(name, TransitionType.FadeWait);
-		for (int i = 0; i < 1200 && !(Application.loadedLevelName == name && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max); i++)
-		{
-			Thread.Sleep(5);
-			EngineLoop.Step(1f / 60f);
-		}
+		StartTests.RunFrames(1200, () => Application.loadedLevelName == name && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max);
 		Assert.Equal(name, Application.loadedLevelName);
-		for (int i = 0; i < frames; i++)
-		{
-			Thread.Sleep(5);
-			EngineLoop.Step(1f / 60f);
-		}
-	}
-
-	// A private field of the sequence's root component.
-	static object Field<T>(string field) where T : Component
-	{
-		return typeof(T).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Object.FindObjectOfType<T>());
+		StartTests.RunFrames(frames);
 	}
 
 	[Fact]
 	public void PartyTakesTheCostCapFromTheUsersData()
 	{
 		Open("Party");
-		Assert.Equal(50, Field<SeqParty>("_maxPartyCost"));
+		Assert.Equal(50, StartTests.Field<SeqParty>("_maxPartyCost"));
 	}
 
 	[Fact]
@@ -75,7 +60,7 @@ public class SequenceTestsA : IDisposable
 	public void ComposeWaitsWithNoBaseCardChosen()
 	{
 		Open("Compose");
-		Assert.Equal("Wait", Field<SeqCompose>("_state").ToString());
+		Assert.Equal("Wait", StartTests.Field<SeqCompose>("_state").ToString());
 		Assert.Equal(-1, SeqCompose._baseCharaIdx);
 	}
 
@@ -84,11 +69,7 @@ public class SequenceTestsA : IDisposable
 	{
 		StartTests.Boot("Map", out server);
 		SequenceManager.ChangeSequence("MultiReward", TransitionType.FadeWait);
-		for (int i = 0; i < 1200 && !(SequenceManager.GetLastSequenceName() == "MultiReward" && Application.loadedLevelName == "Map"); i++)
-		{
-			Thread.Sleep(5);
-			EngineLoop.Step(1f / 60f);
-		}
+		StartTests.RunFrames(1200, () => SequenceManager.GetLastSequenceName() == "MultiReward" && Application.loadedLevelName == "Map");
 		Assert.Equal(0, DataManager.reward.GetListCount());
 		Assert.Equal("Map", Application.loadedLevelName);
 		Assert.Equal("MultiReward", SequenceManager.GetLastSequenceName());

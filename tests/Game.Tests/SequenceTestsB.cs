@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -23,17 +22,7 @@ public class SequenceTestsB : IDisposable
 		StartTests.Boot("Map", out server);
 		before?.Invoke();
 		SequenceManager.ChangeSequence(name, TransitionType.FadeWait);
-		for (int i = 0; i < frames; i++)
-		{
-			Thread.Sleep(5);
-			EngineLoop.Step(1f / 60f);
-		}
-	}
-
-	// A private field of the sequence's root component.
-	static object Field<T>(string field) where T : Component
-	{
-		return typeof(T).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<T>());
+		StartTests.RunFrames(frames);
 	}
 
 	[Fact]
@@ -41,8 +30,8 @@ public class SequenceTestsB : IDisposable
 	{
 		Open("Option");
 		Assert.Equal("Option", Application.loadedLevelName);
-		Assert.Equal("Option", Field<SeqOption>("_type").ToString());
-		Assert.Equal("CoverOpen", Field<SeqOption>("_effectState").ToString());
+		Assert.Equal("Option", StartTests.Field<SeqOption>("_type").ToString());
+		Assert.Equal("CoverOpen", StartTests.Field<SeqOption>("_effectState").ToString());
 	}
 
 	[Fact]
@@ -58,7 +47,7 @@ public class SequenceTestsB : IDisposable
 	{
 		Open("Intro");
 		Assert.Equal("Intro", Application.loadedLevelName);
-		EventParser.QuestData chapter = (EventParser.QuestData)Field<PanelTutorialDialog>("_questData");
+		EventParser.QuestData chapter = (EventParser.QuestData)StartTests.Field<PanelTutorialDialog>("_questData");
 		Assert.Equal("1", chapter._tag);
 		Assert.Single(chapter._eventList);
 	}
@@ -84,7 +73,7 @@ public class SequenceTestsB : IDisposable
 		Open("Alchemy");
 		SeqAlchemy alchemy = UnityEngine.Object.FindObjectOfType<SeqAlchemy>();
 		Assert.Same(alchemy, alchemy._alchemyBase.GetComponentInChildren<PanelAlchemy>()._seqAlchemy);
-		Assert.Equal("Wait", Field<SeqAlchemy>("_sequense").ToString());
+		Assert.Equal("Wait", StartTests.Field<SeqAlchemy>("_sequense").ToString());
 	}
 
 	[Fact]

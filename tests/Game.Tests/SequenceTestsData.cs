@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -17,27 +16,11 @@ public class SequenceTestsData : IDisposable
 		server?.Close();
 	}
 
-	// Runs frames in real time until done (WWW is real HTTP).
-	static void RunUntil(Func<bool> done, int frames = 600)
-	{
-		for (int i = 0; i < frames && !done(); i++)
-		{
-			Thread.Sleep(5);
-			EngineLoop.Step(1f / 60f);
-		}
-	}
-
 	static void Open(string name)
 	{
 		SequenceManager.ChangeSequence(name, TransitionType.FadeWait);
-		RunUntil(() => false, 300);
+		StartTests.RunFrames(300);
 		Assert.Equal(name, Application.loadedLevelName);
-	}
-
-	static object Field<T>(string field) where T : Component
-	{
-		var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
-		return typeof(T).GetField(field, flags).GetValue(UnityEngine.Object.FindObjectOfType<T>());
 	}
 
 	[Fact]
@@ -46,12 +29,12 @@ public class SequenceTestsData : IDisposable
 		StartTests.Boot("Map", out server);
 		DP_RESULT? result = null;
 		DataManager.accessor.receivePresent(r => result = r, new long[] { 1, 2 });
-		RunUntil(() => result != null);
+		StartTests.RunFrames(600, () => result != null);
 		Assert.Equal(DP_RESULT.OK, result);
 		Assert.Equal(1, SeqReward.GetCardListNum());
 		Assert.Equal(4, DataManager.user.player.card.Length);
 		Open("Reward");
-		var shown = (List<CardInfo>)Field<SeqReward>("_currentGetCardList");
+		var shown = (List<CardInfo>)StartTests.Field<SeqReward>("_currentGetCardList");
 		Assert.Equal(2, Assert.Single(shown).ID);
 	}
 
@@ -61,11 +44,11 @@ public class SequenceTestsData : IDisposable
 		StartTests.Boot("Map", out server);
 		DP_RESULT? result = null;
 		DataManager.accessor.execCompose(r => result = r, 1, new long[] { 3 }, 0);
-		RunUntil(() => result != null);
+		StartTests.RunFrames(600, () => result != null);
 		Assert.Equal(DP_RESULT.OK, result);
 		Assert.Equal(2, DataManager.user.player.card.Length);
 		Open("ComposeResult");
-		var info = (CharaResultInfo)Field<SeqComposeResult>("_charaResult");
+		var info = (CharaResultInfo)StartTests.Field<SeqComposeResult>("_charaResult");
 		Assert.Equal(1, info.prev.lv);
 		Assert.Equal(2, info.now.lv);
 	}

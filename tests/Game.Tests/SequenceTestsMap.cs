@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -19,11 +18,7 @@ public class SequenceTestsMap : IDisposable
 	public void MapComesUpShowingThePlayerFromTheUserData()
 	{
 		StartTests.Boot("Map", out server);
-		for (int i = 0; i < 300; i++)
-		{
-			Thread.Sleep(5);
-			EngineLoop.Step(1f / 60f);
-		}
+		StartTests.RunFrames(300);
 		SeqMap map = UnityEngine.Object.FindObjectOfType<SeqMap>();
 		Assert.Equal("Map", Application.loadedLevelName);
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<PanelHome>());

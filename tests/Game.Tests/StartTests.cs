@@ -26,6 +26,23 @@ public class StartTests : IDisposable
 		return seen;
 	}
 
+	// Runs frames in real time (WWW is real HTTP) until `done` holds or the frames run out.
+	public static void RunFrames(int frames, Func<bool> done = null)
+	{
+		for (int i = 0; i < frames && (done == null || !done()); i++)
+		{
+			System.Threading.Thread.Sleep(5);
+			EngineLoop.Step(1f / 60f);
+		}
+	}
+
+	// A private field of the first object of type T.
+	public static object Field<T>(string field) where T : Component
+	{
+		System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+		return typeof(T).GetField(field, flags).GetValue(UnityEngine.Object.FindObjectOfType<T>());
+	}
+
 	HttpListener server;
 
 	public void Dispose()
