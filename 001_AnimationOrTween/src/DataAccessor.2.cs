@@ -448,21 +448,29 @@ public partial class DataAccessor : MonoBehaviour
 		}));
 	}
 
-	// 師匠への弟子入り
-	public void teacherApply(Action<DP_RESULT> resultCallBack, int teacherID)
+	// A request whose successful reply is dispatched to the managers, then handed to onOK if given.
+	private void callDispatchAPI(string path, Action<DP_RESULT> resultCallBack, Action<Dictionary<string, object>> onOK = null)
 	{
 		CheckInstance();
-		StartCoroutine(_provider.callAPI("/teacher/apply?tid=" + teacherID, (object data) =>
+		StartCoroutine(_provider.callAPI(path, (object data) =>
 		{
 			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
 
 			DP_RESULT	result	= getAPIResult(dic);
 			if (result == DP_RESULT.OK) {
 				dispatchServerData(dic);
-				UpdateTeacherData(dic);
+				if (onOK != null) {
+					onOK(dic);
+				}
 			}
 			resultCallBack(result);
 		}));
+	}
+
+	// 師匠への弟子入り
+	public void teacherApply(Action<DP_RESULT> resultCallBack, int teacherID)
+	{
+		callDispatchAPI("/teacher/apply?tid=" + teacherID, resultCallBack, UpdateTeacherData);
 	}
 
 	// 弟子の受け入れ設定(accept, friendは1か0)
@@ -484,35 +492,13 @@ public partial class DataAccessor : MonoBehaviour
 	// 師匠の卒業へのお礼
 	public void teacherThanksGraduate(Action<DP_RESULT> resultCallBack, bool friend)
 	{
-		CheckInstance();
-		StartCoroutine(_provider.callAPI("/teacher/thanks_graduate?friend=" + (friend ? 1 : 0), (object data) =>
-		{
-			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
-
-			DP_RESULT	result	= getAPIResult(dic);
-			if (result == DP_RESULT.OK) {
-				dispatchServerData(dic);
-				UpdateTeacherData(dic);
-			}
-			resultCallBack(result);
-		}));
+		callDispatchAPI("/teacher/thanks_graduate?friend=" + (friend ? 1 : 0), resultCallBack, UpdateTeacherData);
 	}
 
 	// 師匠の行き止まりへのお礼
 	public void teacherThanksAchievement(Action<DP_RESULT> resultCallBack, int lv)
 	{
-		CheckInstance();
-		StartCoroutine(_provider.callAPI("/teacher/thanks_achievement?lv=" + lv, (object data) =>
-		{
-			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
-
-			DP_RESULT	result	= getAPIResult(dic);
-			if (result == DP_RESULT.OK) {
-				dispatchServerData(dic);
-				UpdateTeacherData(dic);
-			}
-			resultCallBack(result);
-		}));
+		callDispatchAPI("/teacher/thanks_achievement?lv=" + lv, resultCallBack, UpdateTeacherData);
 	}
 
 	// 弟子の日々の達成報酬の送信
@@ -560,35 +546,13 @@ public partial class DataAccessor : MonoBehaviour
 	// 師匠からの師弟関係の解除
 	public void teacherResetFromTeacher(Action<DP_RESULT> resultCallBack, int studentID)
 	{
-		CheckInstance();
-		StartCoroutine(_provider.callAPI("/teacher/reset_student?sid=" + studentID, (object data) =>
-		{
-			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
-
-			DP_RESULT	result	= getAPIResult(dic);
-			if (result == DP_RESULT.OK) {
-				dispatchServerData(dic);
-				UpdateTeacherData(dic);
-			}
-			resultCallBack(result);
-		}));
+		callDispatchAPI("/teacher/reset_student?sid=" + studentID, resultCallBack, UpdateTeacherData);
 	}
 
 	// 弟子からの師弟関係の解除
 	public void teacherResetFromStudent(Action<DP_RESULT> resultCallBack)
 	{
-		CheckInstance();
-		StartCoroutine(_provider.callAPI("/teacher/reset_teacher", (object data) =>
-		{
-			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
-
-			DP_RESULT	result	= getAPIResult(dic);
-			if (result == DP_RESULT.OK) {
-				dispatchServerData(dic);
-				UpdateTeacherData(dic);
-			}
-			resultCallBack(result);
-		}));
+		callDispatchAPI("/teacher/reset_teacher", resultCallBack, UpdateTeacherData);
 	}
 
 	// 弟子から師匠への応援。報酬は cheer_reward に入る

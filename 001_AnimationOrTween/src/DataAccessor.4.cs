@@ -48,81 +48,31 @@ public partial class DataAccessor : MonoBehaviour
 	// 討伐戦に入れるかの確認
 	public void conquestCheck(Action<DP_RESULT> resultCallBack)
 	{
-		CheckInstance();
-		StartCoroutine(_provider.callAPI("/subjugation/check?jid=" + currentConquestID(), (data) => {
-			Dictionary<string, object> dict = data as Dictionary<string, object>;
-			DP_RESULT result = getAPIResult(dict);
-
-			if (result == DP_RESULT.OK) {
-				dispatchServerData(dict);
-			}
-
-			resultCallBack(result);
-		}));
+		callDispatchAPI("/subjugation/check?jid=" + currentConquestID(), resultCallBack);
 	}
 
 	// 遠征の開始(部隊と段階の決定)
 	public void conquestTry(Action<DP_RESULT> resultCallBack, int conqID, int stage, int brave)
 	{
-		CheckInstance();
-		StartCoroutine(_provider.callAPI("/subjugation/try?jid=" + conqID + "&st=" + stage + "&brave=" + brave, (data) => {
-			Dictionary<string, object> dict = data as Dictionary<string, object>;
-			DP_RESULT result = getAPIResult(dict);
-
-			if (result == DP_RESULT.OK) {
-				dispatchServerData(dict);
-			}
-
-			resultCallBack(result);
-		}));
+		callDispatchAPI("/subjugation/try?jid=" + conqID + "&st=" + stage + "&brave=" + brave, resultCallBack);
 	}
 
 	// 次のターンへ進む
 	public void conquestProceed(Action<DP_RESULT> resultCallBack, int brave)
 	{
-		CheckInstance();
-		StartCoroutine(_provider.callAPI("/subjugation/proceed?jid=" + currentConquestID() + "&brave=" + brave, (data) => {
-			Dictionary<string, object> dict = data as Dictionary<string, object>;
-			DP_RESULT result = getAPIResult(dict);
-
-			if (result == DP_RESULT.OK) {
-				dispatchServerData(dict);
-			}
-
-			resultCallBack(result);
-		}));
+		callDispatchAPI("/subjugation/proceed?jid=" + currentConquestID() + "&brave=" + brave, resultCallBack);
 	}
 
 	// 経過ターンを送って夜明けまで待機する
 	public void execConquestPrepare(Action<DP_RESULT> resultCallBack)
 	{
-		CheckInstance();
-		StartCoroutine(_provider.callAPI("/subjugation/prepare?jid=" + currentConquestID(), (data) => {
-			Dictionary<string, object> dict = data as Dictionary<string, object>;
-			DP_RESULT result = getAPIResult(dict);
-
-			if (result == DP_RESULT.OK) {
-				dispatchServerData(dict);
-			}
-
-			resultCallBack(result);
-		}));
+		callDispatchAPI("/subjugation/prepare?jid=" + currentConquestID(), resultCallBack);
 	}
 
 	// 経過ターンを送って撤退する
 	public void execConquestWithdraw(Action<DP_RESULT> resultCallBack)
 	{
-		CheckInstance();
-		StartCoroutine(_provider.callAPI("/subjugation/withdraw?jid=" + currentConquestID(), (data) => {
-			Dictionary<string, object> dict = data as Dictionary<string, object>;
-			DP_RESULT result = getAPIResult(dict);
-
-			if (result == DP_RESULT.OK) {
-				dispatchServerData(dict);
-			}
-
-			resultCallBack(result);
-		}));
+		callDispatchAPI("/subjugation/withdraw?jid=" + currentConquestID(), resultCallBack);
 	}
 
 	// 天命石かアイテムで夜明けを早める
