@@ -9,7 +9,8 @@ using UnityEngine;
 
 public static class Player
 {
-    // Each sequence name that the game passes to ChangeSequence, to the class that runs it.
+    // Each sequence name that the game passes to ChangeSequence, to the class that runs it (and
+    // the scene's managers on the same root, separated by spaces).
     public static readonly string[,] Scenes =
     {
         { "Title", "SeqTitle" }, { "TitleTop", "SeqTitle" }, { "Intro", "SeqIntro" }, { "Map", "SeqMap" },
@@ -18,6 +19,12 @@ public static class Player
         { "MultiReward", "SeqMultiReward" }, { "UzuReward", "SeqUzuReward" }, { "Option", "SeqOption" },
         { "Friend", "SeqFriend" }, { "Alchemy", "SeqAlchemy" }, { "Blacksmith", "SeqBlacksmith" }, { "Event", "SeqEvent" },
         { "SearchMaterial", "SeqSearchMaterial" }, { "CasinoRoot", "SeqCasino" }, { "SelectBattle", "SelectBattle" },
+    };
+
+    // The scene's other objects that the game's code depends on: scene name, object name, the
+    // classes it carries (separated by spaces).
+    public static readonly string[,] SceneObjects =
+    {
     };
 
     // The person's part: the taps that the screens wait for, each sent as the message that the
@@ -34,12 +41,18 @@ public static class Player
     {
         for (int i = 0; i < Scenes.GetLength(0); i++)
         {
-            Type type = Game.GetType(Scenes[i, 1]);
-            if (type != null)
-            {
-                EngineLoop.RegisterScene(Scenes[i, 0], type);
-            }
+            EngineLoop.RegisterScene(Scenes[i, 0], Types(Scenes[i, 1]));
         }
+        for (int i = 0; i < SceneObjects.GetLength(0); i++)
+        {
+            EngineLoop.RegisterSceneObject(SceneObjects[i, 0], SceneObjects[i, 1], Types(SceneObjects[i, 2]));
+        }
+    }
+
+    // The classes named, separated by spaces, from the game or the engine.
+    static Type[] Types(string names)
+    {
+        return Array.ConvertAll(names.Split(' ', StringSplitOptions.RemoveEmptyEntries), name => Game.GetType(name) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + name, true));
     }
 
     // Makes the boot object and runs frames until the sequence `stopAt` is loaded (true) or the

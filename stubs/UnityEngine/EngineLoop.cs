@@ -15,6 +15,8 @@ namespace UnityEngine
 
 		static readonly Dictionary<string, Type[]> scenes = new Dictionary<string, Type[]>();
 
+		static readonly Dictionary<string, List<KeyValuePair<string, Type[]>>> sceneObjects = new Dictionary<string, List<KeyValuePair<string, Type[]>>>();
+
 		static readonly List<KeyValuePair<string, AsyncOperation>> levelQueue = new List<KeyValuePair<string, AsyncOperation>>();
 
 		static float fixedTime;
@@ -23,6 +25,18 @@ namespace UnityEngine
 		public static void RegisterScene(string name, params Type[] rootComponents)
 		{
 			scenes[name] = rootComponents;
+		}
+
+		// The scene's other objects: loading the scene also makes a top-level GameObject named name
+		// carrying these components (what the game finds by name, or a manager beside the root).
+		public static void RegisterSceneObject(string scene, string name, params Type[] components)
+		{
+			List<KeyValuePair<string, Type[]>> list;
+			if (!sceneObjects.TryGetValue(scene, out list))
+			{
+				sceneObjects[scene] = list = new List<KeyValuePair<string, Type[]>>();
+			}
+			list.Add(new KeyValuePair<string, Type[]>(name, components));
 		}
 
 		// After Application.Quit no frame runs.
@@ -122,6 +136,7 @@ namespace UnityEngine
 			behaviours.Clear();
 			destroyQueue.Clear();
 			scenes.Clear();
+			sceneObjects.Clear();
 			levelQueue.Clear();
 			fixedTime = 0f;
 			Coroutine.Clear();
@@ -185,6 +200,18 @@ namespace UnityEngine
 			}
 		}
 
+		// A scene object, made inactive: all of the scene's objects are there before the first Awake.
+		static GameObject MakeSceneObject(string name, Type[] components)
+		{
+			GameObject go = new GameObject(name);
+			go.activeFlag = false;
+			foreach (Type type in components)
+			{
+				go.AddComponent(type, SceneData.MaxDepth);
+			}
+			return go;
+		}
+
 		// Loads a level now: the objects of the previous level go (unless additive or DontDestroyOnLoad).
 		internal static void LoadLevel(string name, bool additive)
 		{
@@ -205,13 +232,20 @@ namespace UnityEngine
 				Debug.LogWarning("Level '" + name + "' is not in the scene table; it loads empty.");
 				rootComponents = Type.EmptyTypes;
 			}
-			GameObject root = new GameObject(name);
-			root.activeFlag = false;
-			foreach (Type type in rootComponents)
+			List<GameObject> made = new List<GameObject>();
+			List<KeyValuePair<string, Type[]>> others;
+			if (sceneObjects.TryGetValue(name, out others))
 			{
-				root.AddComponent(type, SceneData.MaxDepth);
+				foreach (KeyValuePair<string, Type[]> other in others)
+				{
+					made.Add(MakeSceneObject(other.Key, other.Value));
+				}
 			}
-			root.SetActive(true);
+			made.Add(MakeSceneObject(name, rootComponents));
+			foreach (GameObject go in made)
+			{
+				go.SetActive(true);
+			}
 			foreach (MonoBehaviour behaviour in behaviours.ToArray())
 			{
 				if (behaviour && behaviour.gameObject.activeInHierarchy)
