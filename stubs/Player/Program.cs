@@ -25,6 +25,19 @@ public static class Player
     // classes it carries (separated by spaces).
     public static readonly string[,] SceneObjects =
     {
+        { "Party", "UI_Root", "UIRoot" }, { "Compose", "UI_Root", "UIRoot" }, { "SearchMaterial", "UI_Root", "UIRoot" },
+        { "Option", "UI_Root", "UIRoot" }, { "Reward", "UI_Root", "UIRoot" },
+        { "Map", "MapTextureManager", "MapTextureManager" }, { "Map", "MapBase_Root", "UIRoot NGUIRootCustom" },
+    };
+
+    // The settings that the scenes and prefabs hold and the game's code depends on, one a line: what
+    // carries it (a class: each of its components made from scene or prefab data; or a prefab's path),
+    // the setting (a member path from the component: fields, properties, array indices, an array's
+    // Length; a prefab's child or component), the value (text, a number, an enum's name, true/false;
+    // for an object, the class whose object at or above the component carries it; for a clip's events,
+    // the functions it calls at its end).
+    public static readonly string[,] Settings =
+    {
     };
 
     // The person's part: the taps that the screens wait for, each sent as the message that the
@@ -46,6 +59,10 @@ public static class Player
         for (int i = 0; i < SceneObjects.GetLength(0); i++)
         {
             EngineLoop.RegisterSceneObject(SceneObjects[i, 0], SceneObjects[i, 1], Types(SceneObjects[i, 2]));
+        }
+        for (int i = 0; i < Settings.GetLength(0); i++)
+        {
+            EngineLoop.RegisterSetting(Settings[i, 0], Settings[i, 1], Settings[i, 2]);
         }
     }
 

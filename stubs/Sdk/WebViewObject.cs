@@ -1,6 +1,7 @@
 // Stand-in for the web-view plugin's WebViewObject component: there is no web view on this machine,
 // so it shows nothing; it keeps the page, margins, cookies and visibility it is given, and keeps a
-// history of loaded pages so that CanGoBack answers as a browser would.
+// history of loaded pages so that CanGoBack answers as a browser would. A page asked for by LoadURL or
+// Reload is reported loaded ("FinishLoad" through the callback given to Init) on the next frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,6 +14,7 @@ public class WebViewObject : MonoBehaviour
 	readonly List<string> _history = new List<string>();
 	readonly Dictionary<string, string> _cookies = new Dictionary<string, string>();
 	int[] _margins = new int[4];
+	bool _loading;
 
 	public void Init(Action<string> callback, bool transparent, string userAgent)
 	{
@@ -33,10 +35,21 @@ public class WebViewObject : MonoBehaviour
 	public void LoadURL(string url)
 	{
 		_history.Add(url);
+		_loading = true;
 	}
 
 	public void Reload()
 	{
+		_loading = true;
+	}
+
+	void Update()
+	{
+		if (_loading && _callback != null)
+		{
+			_loading = false;
+			_callback("FinishLoad");
+		}
 	}
 
 	public bool CanGoBack()

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Animation (legacy): keeps the clip states and their play time so that
-// isPlaying turns false once a clip that plays once has run its length; it moves nothing.
+// isPlaying turns false once a clip that plays once has run its length, and a clip's events are sent
+// to the object's scripts as it plays past them; it moves nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -68,10 +69,45 @@ namespace UnityEngine
 			if (target == null) return false;
 			foreach (AnimationState state in states)
 				if (state != target) state.enabled = false;
-			if (!target.enabled) target.time = 0f;
+			if (!target.enabled) Restart(target);
 			target.enabled = true;
 			return true;
 		}
+
+		// a clip started from its beginning: its events are sent again as it plays
+		void Restart(AnimationState state)
+		{
+			state.time = 0f;
+			state.nextEvent = 0;
+			state.ranOut = false;
+			if (state.clip.eventsInOrder.Length > 0 && !withEvents.Contains(this)) withEvents.Add(this);
+		}
+
+		// the animations playing clips with events, sent each frame after Update as the engine does
+		static readonly List<Animation> withEvents = new List<Animation>();
+
+		// sends each event that a playing clip has passed (all that are left once it ran to its end) to
+		// the scripts on its object
+		internal static void SendEvents()
+		{
+			foreach (Animation animation in withEvents.ToArray())
+			{
+				bool pending = false;
+				foreach (AnimationState state in animation ? animation.states.ToArray() : new AnimationState[0])
+				{
+					AnimationEvent[] events = state.clip.eventsInOrder;
+					bool playing = state.enabled;
+					float time = playing ? state.time : state.ranOut ? float.MaxValue : float.MinValue;
+					while (state.nextEvent < events.Length && events[state.nextEvent].time <= time && animation.gameObject.activeInHierarchy)
+						animation.gameObject.SendMessage(events[state.nextEvent++].functionName);
+					if (!playing) state.nextEvent = events.Length;
+					pending |= state.nextEvent < events.Length;
+				}
+				if (!pending) withEvents.Remove(animation);
+			}
+		}
+
+		internal static void ClearEvents() { withEvents.Clear(); }
 
 		// nothing is blended here: fading in amounts to playing
 		public void CrossFade(string animation) { Play(animation); }
@@ -90,6 +126,7 @@ namespace UnityEngine
 			foreach (AnimationState state in states)
 				if (state.enabled) remaining = Mathf.Max(remaining, state.speed > 0f ? (state.length - state.time) / state.speed : 0f);
 			AnimationState queued = this[animation];
+			Restart(queued);
 			queued.enabled = true;
 			queued.time = -remaining;
 			return queued;

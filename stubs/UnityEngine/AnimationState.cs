@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.AnimationState: the play state of one clip inside an Animation
-// (time, speed, wrap mode, enabled); its time runs on with Time.time while enabled.
+// (time, speed, wrap mode, enabled); its time runs on with Time.time while enabled, and the clip's
+// events are sent as it passes them.
 namespace UnityEngine
 {
 	public class AnimationState
@@ -8,6 +9,10 @@ namespace UnityEngine
 		float stateTime;
 		float syncedAt;
 		bool stateEnabled;
+
+		// the clip's events not yet sent since it was last started, and whether it ran to its end
+		internal int nextEvent;
+		internal bool ranOut;
 
 		internal readonly string name;
 		internal readonly AnimationClip clip;
@@ -49,6 +54,7 @@ namespace UnityEngine
 				{
 					stateEnabled = false;
 					stateTime = 0f;
+					ranOut = true;
 				}
 			}
 			syncedAt = now;

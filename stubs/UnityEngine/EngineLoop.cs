@@ -39,6 +39,13 @@ namespace UnityEngine
 			list.Add(new KeyValuePair<string, Type[]>(name, components));
 		}
 
+		// A setting of the scenes and prefabs (SceneSettings): the class or prefab path that carries it,
+		// the setting, its value.
+		public static void RegisterSetting(string target, string setting, string value)
+		{
+			SceneSettings.Add(target, setting, value);
+		}
+
 		// After Application.Quit no frame runs.
 		public static void Step(float deltaTime = 1f / 30f)
 		{
@@ -68,6 +75,7 @@ namespace UnityEngine
 			Send(current, "Update");
 			Invocation.RunDue();
 			Coroutine.RunPass(false);
+			Animation.SendEvents();
 			Send(current, "LateUpdate");
 			Coroutine.RunPass(true);
 			foreach (KeyValuePair<Object, float> pending in destroyQueue.ToArray())
@@ -137,6 +145,8 @@ namespace UnityEngine
 			destroyQueue.Clear();
 			scenes.Clear();
 			sceneObjects.Clear();
+			SceneSettings.Clear();
+			Animation.ClearEvents();
 			levelQueue.Clear();
 			fixedTime = 0f;
 			Coroutine.Clear();

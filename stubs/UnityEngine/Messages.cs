@@ -21,9 +21,10 @@ namespace UnityEngine
 			if (!cache.TryGetValue((type, name), out methods))
 			{
 				List<MethodInfo> found = new List<MethodInfo>();
-				for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
+				for (Type t = type; t != null && t != typeof(Behaviour) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
 				{
-					foreach (MethodInfo method in t.GetMethods(Flags))
+					// MonoBehaviour's own methods are reached too (StopAllCoroutines ...), its public ones
+					foreach (MethodInfo method in t.GetMethods(t == typeof(MonoBehaviour) ? Flags & ~BindingFlags.NonPublic : Flags))
 					{
 						if (method.Name == name && method.GetParameters().Length <= 1 && !method.IsGenericMethodDefinition && found.TrueForAll(m => m.GetBaseDefinition() != method.GetBaseDefinition()))
 						{

@@ -113,6 +113,7 @@ namespace UnityEngine
 			{
 				GameObject placeholder = new GameObject(Path.GetFileName(path), true);
 				placeholder.isPlaceholder = true;
+				SceneSettings.ApplyPrefab(path, placeholder);
 				asset = placeholder;
 			}
 			else if (!systemTypeInstance.IsAbstract)

@@ -2,7 +2,8 @@
 // data as a blank scene would: object fields get a new blank child carrying them (a placeholder: it
 // has whatever component is asked of it) or the game component of their type above them, arrays of
 // objects ArrayLength such children, other arrays and lists an empty one, strings an empty string,
-// serializable classes a fresh instance. An Animation gets a blank default clip.
+// serializable classes a fresh instance. An Animation gets a blank default clip. Then the settings
+// of the Player's table for the component's class are set (SceneSettings).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -63,6 +64,7 @@ namespace UnityEngine
 				animation.clip = new AnimationClip();	// the scene's default clip, blank as its art is not here
 			}
 			FillFields(component, component.GetType(), component.gameObject, depth);
+			SceneSettings.Apply(component, depth);
 		}
 
 		static void FillFields(object target, Type type, GameObject owner, int depth)
@@ -86,14 +88,8 @@ namespace UnityEngine
 				else if (fieldType.IsArray)
 				{
 					Type element = fieldType.GetElementType();
-					Type made = element == typeof(GameObject) ? element : typeof(Component).IsAssignableFrom(element) ? Concrete(element) : null;
-					Array array = Array.CreateInstance(element, made != null && depth > 0 ? ArrayLength : 0);
-					for (int i = 0; i < array.Length; i++)
-					{
-						GameObject child = NewChild(owner, field.Name + i);
-						array.SetValue(made == typeof(GameObject) ? child : made == typeof(Transform) ? child.transform : child.AddComponent(made, depth - 1), i);
-					}
-					field.SetValue(target, array);
+					Array array = Array.CreateInstance(element, 0);
+					field.SetValue(target, Resize(array, element, Made(element) != null && depth > 0 ? ArrayLength : 0, owner, field.Name, depth));
 				}
 				else if (fieldType.IsGenericType)
 				{
@@ -127,6 +123,26 @@ namespace UnityEngine
 					field.SetValue(target, instance);
 				}
 			}
+		}
+
+		// What an array of this element type holds a child for: GameObject or a concrete component; else null.
+		static Type Made(Type element)
+		{
+			return element == typeof(GameObject) ? element : typeof(Component).IsAssignableFrom(element) ? Concrete(element) : null;
+		}
+
+		// The array at a new length: the rows it had, then new children named after the field and their index.
+		internal static Array Resize(Array old, Type element, int length, GameObject owner, string name, int depth)
+		{
+			Type made = Made(element);
+			Array array = Array.CreateInstance(element, length);
+			Array.Copy(old, array, Math.Min(old.Length, length));
+			for (int i = old.Length; i < length && made != null; i++)
+			{
+				GameObject child = NewChild(owner, name + i);
+				array.SetValue(made == typeof(GameObject) ? child : made == typeof(Transform) ? child.transform : child.AddComponent(made, depth - 1), i);
+			}
+			return array;
 		}
 
 		// A scene wires a reference to a game component of a type that an object above holds (a panel's
@@ -169,7 +185,7 @@ namespace UnityEngine
 			return found;
 		}
 
-		static GameObject NewChild(GameObject owner, string name)
+		internal static GameObject NewChild(GameObject owner, string name)
 		{
 			GameObject child = new GameObject(name, owner.isAsset);
 			child.isPlaceholder = true;
