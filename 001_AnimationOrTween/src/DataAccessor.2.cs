@@ -222,7 +222,7 @@ public partial class DataAccessor : MonoBehaviour
 		return type;
 	}
 
-	// 所持カードの置き換え・更新・追加・削除。まとめ受け取り中の追加カードは報酬リストに積む
+	// 所持カードの置き換え・更新・追加・削除。追加カードは報酬リストに積む(まとめ受け取り中は開いてあるリストへ、それ以外は新しいリストへ)
 	private void processCardList(RES_PROC proc, CardInfo[] cards)
 	{
 		PlayerInfo	player	= DataManager.user.player;
@@ -241,11 +241,12 @@ public partial class DataAccessor : MonoBehaviour
 			else if (player.card == null || !player.SetCardInfo(card)) {
 				player.AddCard(card);
 				added.Add(card);
-				if (_presentCardMergeMode) {
-					SeqReward.AddCardList(card);
-				}
 			}
 		}
+		if (added.Count > 0 && !_presentCardMergeMode) {
+			SeqReward.CreateNewCardList();
+		}
+		added.ForEach(SeqReward.AddCardList);
 		_addCardArray = added.ToArray();
 	}
 
