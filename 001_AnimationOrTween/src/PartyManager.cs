@@ -1217,9 +1217,13 @@ public class PartyManager
 		return (cardIdx > 0) ? Array.IndexOf(_forms[partyIdx].mainForm, cardIdx) : -1;
 	}
 
+	/// <summary>
+	/// 控えでの位置（主力の枠の後ろから数える）. いなければ -1
+	/// </summary>
 	public int GetSubPartyIdx(int partyIdx, long cardIdx)
 	{
-		return (cardIdx > 0) ? Array.IndexOf(_forms[partyIdx].subForm, cardIdx) : -1;
+		int pos = (cardIdx > 0) ? Array.IndexOf(_forms[partyIdx].subForm, cardIdx) : -1;
+		return (pos >= 0) ? _forms[partyIdx].mainForm.Length + pos : -1;
 	}
 
 	public int GetPartyMaxCost()
