@@ -93,6 +93,7 @@ public partial class DataAccessor : MonoBehaviour
 			deck.nowFormIdx	= user.player.nowFormIdx;
 			Json.ToObject(deck, data);
 			deck.update(proc == RES_PROC.REPLACE);
+			user.player.deck = deck;
 			break;
 		case RES_TYPE.PRESENT_LIST:
 			user.player.presentList = Json.ToObjectArray2<PresentInfo>(list);
@@ -144,6 +145,7 @@ public partial class DataAccessor : MonoBehaviour
 			} else {
 				DataManager.missionlist.UpdateCurrent(type, list);
 			}
+			DataManager.missionlist.isMissionUpdated = true;
 			break;
 		case RES_TYPE.REPEAT_MISSION_LIST:
 			if (proc == RES_PROC.REPLACE) {
@@ -154,6 +156,7 @@ public partial class DataAccessor : MonoBehaviour
 			} else {
 				DataManager.missionlist.UpdateRepeatCurrent(type, data);
 			}
+			DataManager.missionlist.isRepMissionUpdated = true;
 			break;
 		case RES_TYPE.RAID_BOSS_LIST:
 			if (proc == RES_PROC.REMOVE) {
@@ -195,7 +198,7 @@ public partial class DataAccessor : MonoBehaviour
 			break;
 		case RES_TYPE.TOTALWAR_TARGET_DATA:
 			DataManager.totalwar.targetdata = new TotalWarTargetData();
-			Json.ToObject(DataManager.totalwar.targetdata, data);
+			DataManager.totalwar.targetdata.setData(list);
 			break;
 		case RES_TYPE.SEARCH_MATERIAL_USER_DATA:
 			DataManager.search.explorer_list = Json.ToObjectArray2<SearchMaterialList>(list);
@@ -206,6 +209,7 @@ public partial class DataAccessor : MonoBehaviour
 			break;
 		case RES_TYPE.STUDENT_DATA:
 			DataManager.teacher.data.studentList = mergeFriends(proc, DataManager.teacher.data.studentList, list);
+			DataManager.teacher.data.CreateResetableStudentList();
 			user.CheckRelationship();
 			break;
 		case RES_TYPE.TEACHER_DATA:
@@ -394,6 +398,21 @@ public partial class DataAccessor : MonoBehaviour
 			}
 			if (result.ContainsKey("rankup_presesnt_not_sent")) {
 				DataManager.teacher.data.CreateRankupPresentList(result["rankup_presesnt_not_sent"]);
+			}
+			if (result.ContainsKey("disciple_reward_not_sent")) {
+				DataManager.teacher.data.disciple_reward_not_sent = bool.Parse(result["disciple_reward_not_sent"].ToString());
+			}
+			if (result.ContainsKey("lost_student")) {
+				DataManager.teacher.data.CreateLostStudentList(result["lost_student"]);
+			}
+			if (result.ContainsKey("get_student")) {
+				DataManager.teacher.data.CreateGetStudentList(result["get_student"]);
+			}
+			if (result.ContainsKey("teacher_reward")) {
+				DataManager.teacher.data.CreateRewardDataList(result["teacher_reward"]);
+			}
+			if (result.ContainsKey("student_achievement")) {
+				DataManager.teacher.data.CreateAchivementDataList(result["student_achievement"]);
 			}
 			DataManager.teacher.data.UpdateCard();
 		}

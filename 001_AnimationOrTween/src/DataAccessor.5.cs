@@ -994,7 +994,10 @@ public partial class DataAccessor : MonoBehaviour
 	// 繰り返しミッション
 	public void getMasterRepeatMissionData( Action<DP_RESULT, Thread> resultCallBack )
 	{
-		getMasterData( resultCallBack, "repeatmissionlist", DataManager.gameinfo.version.repeatmissionlist, "repeatmissionlist", ( json ) => DataManager.missionlist.CreateRepeatMissionList( json[ "repeatmissionlist" ] ) );
+		getMasterData( resultCallBack, "repeatmissionlist", DataManager.gameinfo.version.repeatmissionlist, "repeatmissionlist", ( json ) => {
+			DataManager.missionlist.clearRepeatMission();
+			DataManager.missionlist.CreateRepeatMissionList( json[ "repeatmissionlist" ] );
+		} );
 	}
 
 	// 図鑑

@@ -139,6 +139,8 @@ public class PanelQuickInfo : MonoBehaviour
 
     public void UpdateMission()
     {
+		DataManager.missionlist.UpdateMission();
+		DataManager.missionlist.UpdateRepeatMission();
 		_gameInfo.UpdateMissionStatus();
 		_updateMissionIcon = true;
     }

@@ -89,7 +89,7 @@ public class daRecord
 		_category = RecordCategory.MAX;//不定
 		isStarted = false;				//バトル進行中フラグ
 		isCanceled = false;				//バトル途中キャンセルフラグ
-		postType = PostType.None;
+		postType = PostType.Wait;
 		_score = 0;
 		_lastPlayedQuest = null;		//最終プレイクエスト情報
 		_lastPlayedRaidInfo = null;		//最終プレイレイド情報
