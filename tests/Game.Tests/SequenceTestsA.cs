@@ -45,15 +45,15 @@ public class SequenceTestsA : IDisposable
 	public void ShopListsTheServersGoods()
 	{
 		Open("Shop");
-		Assert.Equal(1, DataManager.shop.list.Length);
-		Assert.Equal(1, Object.FindObjectsOfType<ShopListItem>().Length);
+		Assert.Equal(2, DataManager.shop.list.Length);
+		Assert.Equal(2, Object.FindObjectsOfType<ShopListItem>().Length);
 	}
 
 	[Fact]
 	public void PresentFetchesThePresentList()
 	{
 		Open("Present");
-		Assert.Single(DataManager.user.player.presentList);
+		Assert.Equal(3, DataManager.user.player.presentList.Length);
 	}
 
 	[Fact]
