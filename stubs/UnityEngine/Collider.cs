@@ -1,7 +1,8 @@
-// Stand-in for UnityEngine.Collider: a physics shape that can be switched on and off; nothing collides.
+// Stand-in for UnityEngine.Collider: a physics shape that can be switched on and off; nothing collides. Abstract, as
+// no bare Collider exists in Unity: a placeholder asked for one gets the first concrete shape (a box).
 namespace UnityEngine
 {
-	public class Collider : Component
+	public abstract class Collider : Component
 	{
 		public bool enabled = true;
 	}

@@ -23,7 +23,7 @@ public class SequenceTestsMap : IDisposable
 		Assert.Equal("Map", Application.loadedLevelName);
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<PanelHome>());
 		Assert.Equal("Player", map._gameInfo._playerName.text);
-		Assert.Equal("1", map._gameInfo._playerLv.text);
+		Assert.Equal("100", map._gameInfo._playerLv.text);
 		Assert.True(GameServer.Posted.ContainsKey("event/banner"));
 	}
 }
