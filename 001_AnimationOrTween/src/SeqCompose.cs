@@ -49,6 +49,7 @@ public class SeqCompose : MonoBehaviour
 	private CharaInfo _charaInfo = null;
 	private List<ItemComposeResource> _resourceItems = new List<ItemComposeResource>();
 	private int _sellPrice = 0;
+	private int _shownResourceNum = 0;		// 数と枠に出している素材の数
 
 	/// <summary>
 	/// 合成・売却の選択を忘れる
@@ -93,6 +94,10 @@ public class SeqCompose : MonoBehaviour
 	{
 		if (_state != State.Wait) {
 			return;
+		}
+		// 一覧で素材を選び直したら、数・枠・合成ボタンを合わせる
+		if (_partyManager.GetComposeResourceNum() != _shownResourceNum) {
+			UpdateButtons();
 		}
 		if (SequenceManager.IsAndroidBack() && !SequenceManager.GetBlockFlag()) {
 			OnClickBack();
@@ -223,6 +228,7 @@ public class SeqCompose : MonoBehaviour
 	private void UpdateButtons()
 	{
 		int resourceNum = _partyManager.GetComposeResourceNum();
+		_shownResourceNum = resourceNum;
 		_txtResourceNum.text = resourceNum + "/" + _maxComposeResourceNum;
 		_txtSellPrice.text = _sellPrice.ToString("#,0") + "G";
 		_btnCompose.isEnabled = _baseCharaIdx > 0 && resourceNum > 0;
