@@ -134,6 +134,7 @@ public partial class DataAccessor : MonoBehaviour
 			} else {
 				DataManager.quest.updateCurrent(type, list);
 			}
+			DataManager.quest.isQuestUpdated = true;
 			break;
 		case RES_TYPE.MISSION_LIST:
 			if (proc == RES_PROC.REPLACE) {
