@@ -1,0 +1,98 @@
+using System;
+using System.Linq;
+using System.Net;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Xunit;
+
+// Jobs that go on from one screen to the next: a received card reaches Reward, a sub-party member
+// comes out again, materials chosen for Compose, a town's quest list after login.
+public class FollowThroughTests : IDisposable
+{
+	HttpListener server;
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		server?.Close();
+	}
+
+	// Boots to the Map and runs frames until its fade is over and it takes taps.
+	void BootToMap()
+	{
+		StartTests.Boot("Map", out server);
+		StartTests.RunFrames(1200, () => SequenceManager.IsFinishTransition(TransitionType.FadeWait));
+	}
+
+	// Runs frames until the sequence `name` is loaded and its transition is over.
+	static void WaitFor(string name)
+	{
+		StartTests.RunFrames(1200, () => Application.loadedLevelName == name && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max);
+		Assert.Equal(name, Application.loadedLevelName);
+	}
+
+	// The row of the card `idx` (or the slot named `name`) under the panel T.
+	static CardListItem Row<T>(long idx, string name = null) where T : Component
+	{
+		return Object.FindObjectOfType<T>().GetComponentsInChildren<CardListItem>(true)
+			.First(c => name != null ? c.name == name : c.GetCardInfo() != null && c.GetCardInfo().idx == idx);
+	}
+
+	// Taps the row as its button does.
+	static void Tap<T>(long idx, string name = null) where T : Component
+	{
+		Row<T>(idx, name).SendMessage("OnCardTap");
+		StartTests.RunFrames(10);
+	}
+
+	[Fact]
+	public void ReceivingOneCardPresentShowsTheCardOnReward()
+	{
+		BootToMap();
+		Object.FindObjectOfType<PanelHome>().SendMessage("SelectPresent");
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<PresentInfoItem>() != null);
+		Object.FindObjectsOfType<PresentInfoItem>().First(p => p.GetPresentInfo().data.isCardType).OnClickReceive();
+		WaitFor("Reward");
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<RewardedCard>() != null);
+		Assert.True(GameServer.Posted.ContainsKey("present/recv"));
+		Assert.Equal(4, ((CardInfo)StartTests.Field<RewardedCard>("_cardInfo")).idx);
+	}
+
+	[Fact]
+	public void ASubMemberPutInCanBeTakenOutAgain()
+	{
+		BootToMap();
+		Object.FindObjectOfType<PanelMainMenu>().SendMessage("OnTapButton_Party");
+		WaitFor("Party");
+		Tap<PanelPartyList>(0, "CardListItem_Main_0");
+		Tap<PanelCardList>(1);
+		Tap<PanelPartyList>(0, "CardListItem_Sub_0");
+		Tap<PanelCardList>(3);
+		Assert.Equal(3, Row<PanelPartyList>(0, "CardListItem_Sub_0").GetCardInfo().idx);
+		Tap<PanelPartyList>(0, "CardListItem_Sub_0");
+		Tap<PanelCardList>(3);
+		Object.FindObjectOfType<SeqParty>().SendMessage("OnClickMap");
+		WaitFor("Map");
+		Assert.StartsWith("m0=1&sm0=", GameServer.Posted["user/parties"]);
+	}
+
+	[Fact]
+	public void ChosenMaterialsEnableComposeAndTheResultShowsTheBaseBeforeAndAfter()
+	{
+		BootToMap();
+		Object.FindObjectOfType<PanelMainMenu>().SendMessage("OnTapButton_Compose");
+		WaitFor("Compose");
+		Tap<PanelCardList>(1);
+		Tap<PanelCardList>(2);
+		Tap<PanelCardList>(3);
+		SeqCompose compose = Object.FindObjectOfType<SeqCompose>();
+		Assert.Equal("2/10", compose._txtResourceNum.text);
+		Assert.True(compose._btnCompose.isEnabled);
+		compose.SendMessage("OnClickCompose");
+		WaitFor("ComposeResult");
+		StartTests.RunFrames(300, () => StartTests.Field<PanelComposeEffect>("_resultInfo") != null);
+		Assert.True(GameServer.Posted.ContainsKey("card/compose"));
+		Assert.Equal(1, ((CharaLvInfo)StartTests.Field<PanelComposeEffect>("_preInfo")).lv);
+		Assert.Equal(2, ((CharaLvInfo)StartTests.Field<PanelComposeEffect>("_resultInfo")).lv);
+	}
+}
