@@ -609,6 +609,10 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         case eBehaviorMode.JumpAttack: return new bhJumpAttack(this);
         case eBehaviorMode.JumpSkip: return new bhJumpSkip(this);
         case eBehaviorMode.ManaBreak: return new bhManaBreak(this);
+        case eBehaviorMode.MoveToTarget: return new bhMoveToTarget(this);
+        case eBehaviorMode.MoveToEnemy: return new bhMoveToEnemy(this);
+        case eBehaviorMode.AttackNear: return new bhAttackNear(this);
+        case eBehaviorMode.Wait: return new bhWait(this);
         case eBehaviorMode.exResult: return new exResult(this);
         default: return null;
         }
@@ -976,7 +980,7 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         if (!bWarp && move.magnitude > step) { move = move.normalized * step; }
         if (bChangeDir && charaMat != null && Mathf.Abs(move.x) > Mathf.Epsilon)
         {
-            charaMat.SetDirection((move.x < 0) ? eCharaType.ENEMY : eCharaType.PLAYER);
+            charaMat.SetDirection((move.x < 0) ? eCharaType.PLAYER : eCharaType.ENEMY);
         }
         MoveCore(move, false);
         return Vector3.Distance(cachedTransform.position, target);
