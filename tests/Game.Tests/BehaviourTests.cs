@@ -119,4 +119,46 @@ public class BehaviourTests : IDisposable
 		Assert.True(Hp(far) < 100);
 		Assert.InRange(Vector3.Distance(fighter.transform.position, far.transform.position), 0f, 2f);
 	}
+
+	[Fact]
+	public void LineAttackHitsTheFirstFoeOnItsLine()
+	{
+		StartBattle();
+		CharaBehavior archer = Make(eCharaType.PLAYER, MOVE_TYPE.NONE, BATTLE_TYPE.LONG_ATTACK, 8, 1);
+		CharaBehavior nearer = Make(eCharaType.ENEMY, MOVE_TYPE.NONE, BATTLE_TYPE.NONE, 6, 0);
+		CharaBehavior first = Make(eCharaType.ENEMY, MOVE_TYPE.NONE, BATTLE_TYPE.NONE, 4, 1);
+		CharaBehavior behind = Make(eCharaType.ENEMY, MOVE_TYPE.NONE, BATTLE_TYPE.NONE, 2, 1);
+
+		Run(3f, () => Hp(first) < 100);
+		Assert.True(Hp(first) < 100);
+		// the time that shot would take to fly on to the one behind
+		Run(0.3f);
+		Assert.Equal(100, Hp(behind));
+		Assert.Equal(100, Hp(nearer));
+	}
+
+	[Fact]
+	public void HealRaisesTheMostWoundedAllyInItsRange()
+	{
+		StartBattle();
+		CharaBehavior healer = Make(eCharaType.PLAYER, MOVE_TYPE.NONE, BATTLE_TYPE.HEAL, 8, 1);
+		// The healer's circle: 3 around it, a tenth of the ally's most HP a heal, every 2 seconds.
+		object healerParam = Get(Get(healer, "_param"), "_healerParam");
+		object heal = Get(healerParam, "_param");
+		Set(heal, "_healRadius", 3.0f);
+		Set(heal, "_healRate", 0.1f);
+		Set(heal, "_healSpeed", 2.0f);
+		Set(healerParam, "_param", heal);
+		CharaBehavior scratched = Make(eCharaType.PLAYER, MOVE_TYPE.NONE, BATTLE_TYPE.NONE, 7, 1);
+		CharaBehavior wounded = Make(eCharaType.PLAYER, MOVE_TYPE.NONE, BATTLE_TYPE.NONE, 8, 0);
+		CharaBehavior outOfReach = Make(eCharaType.PLAYER, MOVE_TYPE.NONE, BATTLE_TYPE.NONE, 3, 1);
+		Set(Get(scratched, "_param"), "hp", 80);
+		Set(Get(wounded, "_param"), "hp", 50);
+		Set(Get(outOfReach, "_param"), "hp", 30);
+
+		Run(1f, () => Hp(wounded) > 50);
+		Assert.Equal(60, Hp(wounded));
+		Assert.Equal(80, Hp(scratched));
+		Assert.Equal(30, Hp(outOfReach));
+	}
 }
