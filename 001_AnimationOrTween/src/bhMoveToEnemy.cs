@@ -95,22 +95,24 @@ public class bhMoveToEnemy : baseBehavior
 
         Vector3 pos = _target.cachedTransform.position;
 
-        // 長距離攻撃タイプならX座標を合わせない
+        // 長距離攻撃タイプならX座標を合わせず、相手のラインの中央に入る
         if (_chara._param.battleType == BATTLE_TYPE.LONG_ATTACK)
         {
             pos.x = _chara.cachedTransform.position.x;
+            pos.z = GroundManager.GetPosZ(_target.GroundZ());
         }
 
         _chara.MoveTo(pos, false);
         return false;
     }
 
-    // Long-range units reach the target on its lane, the others within their attack radius.
+    // Long-range units reach the target in the middle of its lane, the others within their
+    // attack radius.
     bool isReached()
     {
         if (_chara._param.battleType == BATTLE_TYPE.LONG_ATTACK)
         {
-            return _target.GroundZ() == _chara.GroundZ();
+            return Mathf.Abs(_chara.cachedTransform.position.z - GroundManager.GetPosZ(_target.GroundZ())) < 0.02f;
         }
         return _chara.GetNearEnemy(_target, 1.0f) != null;
     }
