@@ -613,7 +613,9 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         case eBehaviorMode.MoveToEnemy: return new bhMoveToEnemy(this);
         case eBehaviorMode.AttackNear: return new bhAttackNear(this);
         case eBehaviorMode.AttackLine: return new bhAttackLine(this);
+        case eBehaviorMode.AttackDragon: return new bhAttackDragon(this);
         case eBehaviorMode.Heal: return new bhHeal(this);
+        case eBehaviorMode.Explosion: return new bhExplosion(this);
         case eBehaviorMode.Wait: return new bhWait(this);
         case eBehaviorMode.exResult: return new exResult(this);
         default: return null;
