@@ -611,6 +611,7 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         case eBehaviorMode.ManaBreak: return new bhManaBreak(this);
         case eBehaviorMode.MoveToTarget: return new bhMoveToTarget(this);
         case eBehaviorMode.MoveToEnemy: return new bhMoveToEnemy(this);
+        case eBehaviorMode.MoveAvoid: return new bhMoveAvoid(this);
         case eBehaviorMode.AttackNear: return new bhAttackNear(this);
         case eBehaviorMode.AttackLine: return new bhAttackLine(this);
         case eBehaviorMode.AttackDragon: return new bhAttackDragon(this);
