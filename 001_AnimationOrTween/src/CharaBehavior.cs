@@ -618,6 +618,7 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         case eBehaviorMode.Heal: return new bhHeal(this);
         case eBehaviorMode.Explosion: return new bhExplosion(this);
         case eBehaviorMode.Wait: return new bhWait(this);
+        case eBehaviorMode.Mutate: return new bhMutate(this);
         case eBehaviorMode.exResult: return new exResult(this);
         default: return null;
         }
@@ -1091,6 +1092,9 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
 
     internal bool isMutating() { return _mutateWork._bMutate && _mutateWork._fMutateRate < 1.0f; }
     internal bool isMutated() { return _mutateWork._bMutate && _mutateWork._fMutateRate >= 1.0f; }
+    //! 写した相手と、変異した姿の攻撃の倍率
+    internal CharaBehavior GetMutateChara() { return _mutateWork._playerCharaBehavior; }
+    internal float GetMutateAttackRate() { return _mutateWork._fAttack; }
     internal bool isResurrecting() { return _resurrectWork._bResurrect; }
 
     //! この版には落下傘で降りてくる登場がない
