@@ -619,6 +619,7 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         case eBehaviorMode.Explosion: return new bhExplosion(this);
         case eBehaviorMode.Wait: return new bhWait(this);
         case eBehaviorMode.Mutate: return new bhMutate(this);
+        case eBehaviorMode.ExAttack: return new bhExAttack(this);
         case eBehaviorMode.exResult: return new exResult(this);
         default: return null;
         }

@@ -3,8 +3,29 @@ using System.Collections.Generic;
 
 //! 行動パターン(BattleBossPattern)を持つキャラの技選び。パターンは HP の割合(%)が hpend～hpstart の間に
 //! ある時だけ選べ、選べるうちで priority の一番高いもの(bRandom なら priority の重みで抽選)を使う
-public class bhExAttack
+//! 振舞いとしては、行動できる時に今の HP で選べるパターンがあれば、そのパターンの技をスキルとして続けて出す
+public class bhExAttack : bhSkill
 {
+	//! コンストラクタ
+	public bhExAttack(CharaBehavior chr) : base(chr)
+	{
+		mode = eBehaviorMode.ExAttack;
+	}
+
+	public override bool CheckEntry()
+	{
+		// A new pattern is asked for only when the character may act, has a foe left and a pattern
+		// fits its HP now; running it (and each later skill of it) is the skill behaviour's work.
+		eCharaType findType = (_chara._type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
+		if (_battleManager.GetBattleTime() >= _chara._actionTime
+			&& _battleManager.GetMemberCount(findType, true, false, true, false) > 0
+			&& think_attack(_chara._param, false, true, false, false) != null)
+		{
+			_chara.RequestSkill(1.0f, false);
+		}
+		return base.CheckEntry();
+	}
+
 	//! 今使うパターン(無ければ null)。bIgnoreHp なら HP の範囲を見ない
 	//! bView(見せるだけ)・bExec(これから実行する)・bIgnoreCost は呼び出し側の区別で、選び方は変えない
 	internal static BattleBossPattern think_attack(BattleParam param, bool bView, bool bRandom, bool bExec, bool bIgnoreHp, bool bIgnoreCost = false)
