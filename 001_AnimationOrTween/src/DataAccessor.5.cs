@@ -629,8 +629,8 @@ public partial class DataAccessor : MonoBehaviour
 			if( result == DP_RESULT.OK )
 			{
 				// Either casino section is enough. The error is set only when both "casino_race"
-				// and "hight_and_low" are missing.
-				if( (!json.ContainsKey("casino_race") ) && (!json.ContainsKey("hight_and_low") ) )
+				// and "high_and_low" are missing.
+				if( (!json.ContainsKey("casino_race") ) && (!json.ContainsKey("high_and_low") ) )
 				{
 					DebugUtils.LogError( "カジノ情報が異常です -" + json.ToString() );
 					result = DP_RESULT.ERR_DATA_MISMATCH;
