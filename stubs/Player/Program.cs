@@ -19,12 +19,14 @@ public static class Player
         { "MultiReward", "SeqMultiReward" }, { "UzuReward", "SeqUzuReward" }, { "Option", "SeqOption" },
         { "Friend", "SeqFriend" }, { "Alchemy", "SeqAlchemy" }, { "Blacksmith", "SeqBlacksmith" }, { "Event", "SeqEvent" },
         { "SearchMaterial", "SeqSearchMaterial" }, { "CasinoRoot", "SeqCasino" }, { "SelectBattle", "SelectBattle" },
+        { "CasinoRace", "RaceInterfaceCtrl" }, { "HighAndLow", "" },
     };
 
     // The scene's other objects that the game's code depends on: scene name, object name, the
     // classes it carries (separated by spaces).
     public static readonly string[,] SceneObjects =
     {
+        { "CasinoRace", "CasinoManager", "CasinoRaceManager" }, { "HighAndLow", "CasinoManager", "CasinoHighAndLowManager" },
     };
 
     // The person's part: the taps that the screens wait for, each sent as the message that the
