@@ -9,6 +9,7 @@ public class SeqCasino : MonoBehaviour {
         kSceneLoadWait,
         kCasinoResourceLoadWait,
         kCasinoEndWait,
+        kNextSceneWait,
     };
    
     private AsyncOperation _sceneLoad;
@@ -138,7 +139,9 @@ public class SeqCasino : MonoBehaviour {
             bool isCasinoFinish = _casinoManager.isCasinoFinish();            
             if( isCasinoFinish == true ){
                 NextScene();
-                // Returns right after ChangeSequence so nothing else runs on this frame.
+                // The names are cleared by now, so the change is asked for once and this object
+                // waits for the next scene to replace it.
+                _casinoSeq = CasinoSeq.kNextSceneWait;
                 return;
             }
         break;
