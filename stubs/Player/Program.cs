@@ -29,17 +29,21 @@ public static class Player
         { "Party", "UI_Root", "UIRoot" }, { "Compose", "UI_Root", "UIRoot" }, { "SearchMaterial", "UI_Root", "UIRoot" },
         { "Option", "UI_Root", "UIRoot" }, { "Reward", "UI_Root", "UIRoot" },
         { "Map", "MapTextureManager", "MapTextureManager" }, { "Map", "MapBase_Root", "UIRoot NGUIRootCustom" },
-        { "CasinoRace", "CasinoManager", "CasinoRaceManager" }, { "HighAndLow", "CasinoManager", "CasinoHighAndLowManager" },
+        { "CasinoRace", "CasinoManager", "CasinoRaceManager" }, { "CasinoRace", "Main Camera", "Camera CameraManager" },
+        { "CasinoRace", "GroundManager", "GroundManager" },
+        { "HighAndLow", "CasinoManager", "CasinoHighAndLowManager" },
     };
 
     // The settings that the scenes and prefabs hold and the game's code depends on, one a line: what
     // carries it (a class: each of its components made from scene or prefab data; or a prefab's path),
     // the setting (a member path from the component: fields, properties, array indices, an array's
     // Length; a prefab's child or component), the value (text, a number, an enum's name, true/false;
-    // for an object, the class whose object at or above the component carries it; for a clip's events,
-    // the functions it calls at its end).
+    // for a texture, its Resources path; for an object, the class whose object at or above the
+    // component carries it; for a clip's events, the functions it calls at its end).
     public static readonly string[,] Settings =
     {
+        { "CasinoCard", "_cardBack.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
+        { "CasinoCard", "_cardSecret.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
     };
 
     // The person's part: the taps that the screens wait for, each sent as the message that the

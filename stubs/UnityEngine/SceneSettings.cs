@@ -3,7 +3,8 @@
 // whose first column names a class is set on each component of that class (or of a class built on it)
 // made from scene or prefab data, before its Awake; its setting is a member path from the component
 // (fields or properties, array indices; `Length` resizes an array, new rows made as SceneData makes
-// them) and its value is text, a number, an enum's name, true or false, for an object the class whose
+// them) and its value is text, a number, an enum's name, true or false, for a texture its Resources
+// path (a blank texture of that name), for an object the class whose
 // object at or above the component carries it, for a clip's `events` the names of the functions it
 // calls at its end. A row whose first column is a prefab's path is set on the prefab's placeholder as
 // it is loaded: `child` makes a named child, `component` adds the named class.
@@ -136,6 +137,10 @@ namespace UnityEngine
 			{
 				float end = ((AnimationClip)holder).length;
 				return Array.ConvertAll(value.Split(' ', StringSplitOptions.RemoveEmptyEntries), name => new AnimationEvent { functionName = name, time = end });
+			}
+			if (typeof(Texture).IsAssignableFrom(type))
+			{
+				return Resources.Load(value, type);
 			}
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
