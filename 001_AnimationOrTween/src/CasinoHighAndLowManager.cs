@@ -11,7 +11,7 @@ public class CasinoHighAndLowManager : CasinoManager
 	public CasinoCard _openCard;				//!< 表のカード
 	public CasinoCard _closeCard;				//!< 伏せたカード
 	public HighAndLowRewardItem[] _rewardItems;	//!< ステージ順の配当
-	public CasinoState _coinState;				//!< 所持カジノコイン
+	public UILabel _coinLabel;					//!< 所持カジノコイン
 	public UILabel _stageLabel;					//!< ステージ
 	public UILabel _resultLabel;				//!< 当たり外れと獲得コイン
 	public GameObject _btnHighLow;				//!< High / Low
@@ -49,9 +49,7 @@ public class CasinoHighAndLowManager : CasinoManager
 	public override void Init(QuestDigest quest, int casino, int type, int hit, int[] pay_out, int val_up, int[] val_up_list, int[] table_rate, int[] limited_num)
 	{
 		_deck = halData.GetCurrentData();
-		_coinState.Initialize();
-		_coinState.HideInfoButton(true);
-		_coinState.SetTicketNum(coinNum);
+		_coinLabel.text = coinNum + "枚";
 		_btnBack.SetActive(false);
 		Deal(halData.entry);
 	}
@@ -176,7 +174,7 @@ public class CasinoHighAndLowManager : CasinoManager
 	void OnEnd(DP_RESULT result)
 	{
 		int getCoin = coinNum - _coinBefore;
-		_coinState.SetTicketNum(coinNum);
+		_coinLabel.text = coinNum + "枚";
 		_seq = eSeq.Back;
 		if (getCoin <= 0) {
 			_btnBack.SetActive(true);
