@@ -124,7 +124,7 @@ public class BehaviourTests : IDisposable
 	public void LineAttackHitsTheFirstFoeOnItsLine()
 	{
 		StartBattle();
-		CharaBehavior archer = Make(eCharaType.PLAYER, MOVE_TYPE.NONE, BATTLE_TYPE.LONG_ATTACK, 8, 1);
+		Make(eCharaType.PLAYER, MOVE_TYPE.NONE, BATTLE_TYPE.LONG_ATTACK, 8, 1);
 		CharaBehavior nearer = Make(eCharaType.ENEMY, MOVE_TYPE.NONE, BATTLE_TYPE.NONE, 6, 0);
 		CharaBehavior first = Make(eCharaType.ENEMY, MOVE_TYPE.NONE, BATTLE_TYPE.NONE, 4, 1);
 		CharaBehavior behind = Make(eCharaType.ENEMY, MOVE_TYPE.NONE, BATTLE_TYPE.NONE, 2, 1);
@@ -142,7 +142,8 @@ public class BehaviourTests : IDisposable
 	{
 		StartBattle();
 		CharaBehavior healer = Make(eCharaType.PLAYER, MOVE_TYPE.NONE, BATTLE_TYPE.HEAL, 8, 1);
-		// The healer's circle: 3 around it, a tenth of the ally's most HP a heal, every 2 seconds.
+		// The healer's data, which nothing fills from a master yet: a circle of 3 around it, a tenth
+		// of the ally's most HP a heal, every 2 seconds.
 		object healerParam = Get(Get(healer, "_param"), "_healerParam");
 		object heal = Get(healerParam, "_param");
 		Set(heal, "_healRadius", 3.0f);
