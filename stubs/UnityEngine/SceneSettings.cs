@@ -1,12 +1,13 @@
 // Part of the engine stand-in: the settings that the engine's scenes and prefabs hold beyond their
 // blank objects, from the Player's table (one a line: what carries it, the setting, the value). A row
 // whose first column names a class is set on each component of that class (or of a class built on it)
-// made from scene or prefab data, before its Awake; its setting is a member path from the component
-// (fields or properties, array indices; `Length` resizes an array, new rows made as SceneData makes
-// them) and its value is text, a number, an enum's name, true or false, for an object the class whose
-// object at or above the component carries it, for a clip's `events` the names of the functions it
-// calls at its end. A row whose first column is a prefab's path is set on the prefab's placeholder as
-// it is loaded: `child` makes a named child, `component` adds the named class.
+// made from scene or prefab data, before its Awake. Its setting is a member path from the component:
+// fields or properties, array indices, a component of an object by its class; `Length` resizes an
+// array (to a number or an enum member of the class; new rows made as SceneData makes them). Its value
+// is text, a number, an enum's name, true or false; for an object, the class whose object at or above
+// the component carries it; for a clip's `events`, the functions it calls at its end. A row whose
+// first column is a prefab's path is set on the prefab's placeholder as it is loaded: `child` makes a
+// named child, `component` adds the named class.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -87,7 +88,7 @@ namespace UnityEngine
 					return type;
 				}
 			}
-			throw new InvalidOperationException("No class " + name + " for a prefab setting.");
+			throw new InvalidOperationException("No class " + name + " for a setting.");
 		}
 
 		static void Set(Component component, string setting, string value, int depth)
@@ -109,13 +110,26 @@ namespace UnityEngine
 			{
 				Array old = (Array)Get(holder, path[last]);
 				Component owner = holder as Component ?? component;
-				made = SceneData.Resize(old, type.GetElementType(), int.Parse(value, CultureInfo.InvariantCulture), owner.gameObject, path[last], depth);
+				made = SceneData.Resize(old, type.GetElementType(), Count(component, value), owner.gameObject, path[last], depth);
 			}
 			else
 			{
 				made = Convert(component, holder, type, value);
 			}
 			SetMember(holder, path[last], made);
+		}
+
+		// A number, or an enum's member named from the component's class (OptionType.Max).
+		static int Count(Component component, string value)
+		{
+			int count;
+			if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out count))
+			{
+				return count;
+			}
+			int dot = value.LastIndexOf('.');
+			Type type = component.GetType().GetNestedType(value.Substring(0, dot), BindingFlags.Public | BindingFlags.NonPublic);
+			return System.Convert.ToInt32(Enum.Parse(type, value.Substring(dot + 1)), CultureInfo.InvariantCulture);
 		}
 
 		static object Convert(Component component, object holder, Type type, string value)
@@ -174,6 +188,10 @@ namespace UnityEngine
 				return ((IList)holder)[index];
 			}
 			FieldInfo field = Field(holder.GetType(), member);
+			if (field == null && (holder is GameObject || holder is Component) && holder.GetType().GetProperty(member, Flags) == null)
+			{
+				return (holder as GameObject ?? ((Component)holder).gameObject).GetComponent(GameType(member));
+			}
 			return field != null ? field.GetValue(holder) : Property(holder.GetType(), member).GetValue(holder);
 		}
 

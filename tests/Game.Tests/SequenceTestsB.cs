@@ -31,7 +31,7 @@ public class SequenceTestsB : IDisposable
 		Open("Option");
 		Assert.Equal("Option", Application.loadedLevelName);
 		Assert.Equal("Option", StartTests.Field<SeqOption>("_type").ToString());
-		Assert.Equal("CoverOpen", StartTests.Field<SeqOption>("_effectState").ToString());
+		Assert.Equal("Done", StartTests.Field<SeqOption>("_effectState").ToString());
 	}
 
 	[Fact]
