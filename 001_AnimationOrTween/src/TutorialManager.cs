@@ -131,8 +131,8 @@ public static class TutorialManager
 	}
 
 	/// <summary>
-	/// With stepUp the next step begins: the server is told, and when it is played in another
-	/// sequence the game changes to it. Without, the step stays as it is.
+	/// With stepUp the next step begins: the server is told, and the step's sequence is started
+	/// (StartTutorialSequence). Without, the step stays as it is.
 	/// </summary>
 	public static void NextTutorialSequence(bool stepUp)
 	{
@@ -140,14 +140,63 @@ public static class TutorialManager
 		{
 			return;
 		}
-		TutorialStep before = GetCurrentTutorialStep();
-		TutorialStep next = before + 1;
+		TutorialStep next = GetCurrentTutorialStep() + 1;
 		SetStep(next);
 		DataManager.accessor.proceedTutorial(delegate(DP_RESULT result)
 		{
 		}, (int)next);
-		string seqName = GetTutorialSeqName(next);
-		if (seqName != null && seqName != GetTutorialSeqName(before))
+		StartTutorialSequence(next);
+	}
+
+	/// <summary>
+	/// Starts the step's sequence as its callers start it: a tutorial quest by its entry, then its
+	/// drama in Event or SelectBattle (as the title does); the opening drama by the tutorial quest's
+	/// drama in Event; another step by changing to its sequence when that is not the one playing.
+	/// </summary>
+	private static void StartTutorialSequence(TutorialStep step)
+	{
+		if (step == TutorialStep.TutorialQuest_1 || step == TutorialStep.TutorialQuest_2)
+		{
+			DataManager.battle.selectedHelper = null;
+			SequenceManager.ShowProgressIcon(true);
+			DataManager.accessor.questEntry(delegate(DP_RESULT result)
+			{
+				SequenceManager.ShowProgressIcon(false);
+				if (result != DP_RESULT.OK)
+				{
+					throw new System.Exception("ReturnToTitle");
+				}
+				PanelTown._setQuestEffect = true;
+				PanelAreaMap._setRouteOpenEffect = true;
+				if (DataManager.battle.hasDrama)
+				{
+					SeqEvent.SetDramaInfo(DataManager.battle.drama.dramaID, DataManager.battle.drama.chapter, false, DataManager.battle.drama, null);
+					SequenceManager.ChangeSequence("Event", TransitionType.FadeWait);
+				}
+				else
+				{
+					SequenceManager.ChangeSequence("SelectBattle", TransitionType.FadeWait);
+				}
+			}, QuestType.Main, _tutorialQuestID, -1, 0, 0);
+			return;
+		}
+		if (step == TutorialStep.OPEN_INTRODUCTION_Drama0002)
+		{
+			SequenceManager.ShowProgressIcon(true);
+			DataManager.accessor.getDramaData(delegate(DP_RESULT result, System.Collections.Generic.List<daDrama> dramaList)
+			{
+				SequenceManager.ShowProgressIcon(false);
+				if (result != DP_RESULT.OK)
+				{
+					throw new System.Exception("ReturnToTitle");
+				}
+				SeqEvent.SetDramaInfo(dramaList[0].dramaID, dramaList[0].chapter, false, dramaList[0], null);
+				SequenceManager.ChangeSequence("Event", TransitionType.FadeWait);
+			}, _tutorialQuestID);
+			return;
+		}
+		string seqName = GetTutorialSeqName(step);
+		if (seqName != null && seqName != Application.loadedLevelName)
 		{
 			SequenceManager.ChangeSequence(seqName);
 		}
