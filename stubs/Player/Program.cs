@@ -19,12 +19,15 @@ public static class Player
         { "MultiReward", "SeqMultiReward" }, { "UzuReward", "SeqUzuReward" }, { "Option", "SeqOption" },
         { "Friend", "SeqFriend" }, { "Alchemy", "SeqAlchemy" }, { "Blacksmith", "SeqBlacksmith" }, { "Event", "SeqEvent" },
         { "SearchMaterial", "SeqSearchMaterial" }, { "CasinoRoot", "SeqCasino" }, { "SelectBattle", "SelectBattle" },
+        { "Battle", "SeqBattle BattleManager PlayerManager EnemyManager GroundManager InterfaceManager CharaTexManager" },
+        { "Battle6", "SeqBattle BattleManager PlayerManager EnemyManager GroundManager InterfaceManager CharaTexManager" },
     };
 
     // The scene's other objects that the game's code depends on: scene name, object name, the
     // classes it carries (separated by spaces).
     public static readonly string[,] SceneObjects =
     {
+        { "Battle", "Main Camera", "Camera CameraManager" }, { "Battle6", "Main Camera", "Camera CameraManager" },
     };
 
     // The person's part: the taps that the screens wait for, each sent as the message that the
