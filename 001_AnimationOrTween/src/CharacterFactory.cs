@@ -158,8 +158,9 @@ public static class CharacterFactory
 	}
 
 	/// <summary>
-	/// A battle character on ground cell (x, z), carrying the CharaBehavior that fights with param.
-	/// A player's weapon is its card's, an enemy's the one its master names.
+	/// A battle character on ground cell (x, z), carrying the CharaBehavior that fights with param;
+	/// its model is its body, a child holding the collider and the CharaMaterial that finds the
+	/// CharaBehavior above it. A player's weapon is its card's, an enemy's the one its master names.
 	/// </summary>
 	public static GameObject CreateCharacterByParam(eCharaType type, BattleParam param, string name, int x, int z)
 	{
@@ -173,12 +174,14 @@ public static class CharacterFactory
 		{
 			weaponId = DataManager.chara.get(param.cid).weaponid;
 		}
-		GameObject obj = CreateCharacter(type, param.cid, weaponId, null)[0];
-		obj.name = name;
+		GameObject obj = new GameObject(name);
+		GameObject body = CreateCharacter(type, param.cid, weaponId, obj.transform)[0];
+		body.GetComponent<SphereCollider>();
 		obj.transform.position = GroundManager.GetPos(x, z);
 		CharaBehavior behavior = obj.AddComponent<CharaBehavior>();
 		behavior._param = param;
 		behavior._type = type;
+		body.GetComponent<CharaMaterial>();
 		return obj;
 	}
 
