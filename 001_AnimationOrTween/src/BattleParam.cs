@@ -2198,6 +2198,10 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 			_SPChargeTime = new MemShuffle.ParamS_float(_CharaParameter.charge);
 			if (skillIds == null) { skillIds = _CharaParameter.skillid; }
 		}
+		// 状態変化のない1倍の倍率と防御の割合。キャラデータにない攻撃半径は戦士・回復役の定数
+		statusAtk = statusMov = statusDef = statusBodyRadius = statusAtkRadius = 1.0f;
+		defphysics = defmagic = 1.0f;
+		attackRadius = (battleType == BATTLE_TYPE.HEAL) ? Constants.HEALER_RADIUS : Constants.WARRIOR_RADIUS;
 		List<skillParameter> abilities = new List<skillParameter>();
 		for (int i = 0; skillIds != null && i < skillIds.Length; i++)
 		{

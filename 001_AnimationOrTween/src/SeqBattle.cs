@@ -97,16 +97,18 @@ public class SeqBattle : MonoBehaviour
 		}
 	}
 
-	//! 敵1体を、そのキャラのデータと敵構成のHP・攻撃力でマス(px,pz)に出す
+	//! 敵1体を、そのキャラのデータと敵構成のHP・攻撃力・速さでマス(px,pz)に出す
 	void GenerateEnemy(BattleDataManager.EnemyInfoS info)
 	{
 		BattleParam param = new BattleParam();
 		param.CreatePlayer(new CardInfo(info.eneid, CardType.Chara), false, false, false, false, false, null);
 		param.hpMax = info.hpMax;
-		param.hp = info.hpCrnt;
+		param.hp = info.hp;
 		param.inv_hpMax = (info.hpMax > 0) ? 1.0f / info.hpMax : 0.0f;
 		param.normalAtk = info.attack;
 		param.skillAtk = info.attack;
+		param.moveSpeed = info.m_spd;
+		param.attackSpeed = info.atk_spd;
 		GameObject obj = CharacterFactory.CreateCharacterByParam(eCharaType.ENEMY, param, "Enemy #" + _enemyIdx, info.px, info.pz);
 		obj.transform.parent = _battleManager.Group_Chara;
 		CharaBehavior chara = obj.GetComponent<CharaBehavior>();
