@@ -45,6 +45,8 @@ public static class Player
     // component carries it; for a clip's events, the functions it calls at its end).
     public static readonly string[,] Settings =
     {
+        { "PanelWebDialog", "_panelTweener.eventReceiver", "PanelWebDialog" },
+        { "PanelWebDialog", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
         { "CasinoCard", "_cardBack.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
         { "CasinoCard", "_cardSecret.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
     };
