@@ -284,11 +284,6 @@ public partial class DataAccessor : MonoBehaviour
 		if (retDict.ContainsKey("earns"))
 		{
 			Json.ToObject(result, retDict["earns"]);
-			// 獲得カードも所持カードと同じく、サーバの値(id・hp・atk)を移してから使う
-			for (int i = 0; result.card != null && i < result.card.Length; i++)
-			{
-				result.card[i].update();
-			}
 		}
 
 		// スタミナ回復情報

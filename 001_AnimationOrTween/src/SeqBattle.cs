@@ -236,10 +236,7 @@ public class SeqBattle : MonoBehaviour
 			SequenceManager.ChangeSequence("UzuReward");
 		}
 		else if (_earning.card != null && _earning.card.Length > 0) {
-			SeqReward.CreateNewCardList();
-			for (int i = 0; i < _earning.card.Length; i++) {
-				SeqReward.AddCardList(_earning.card[i]);
-			}
+			// 獲得カードは結果の受け取りで報酬画面のリストに積まれている
 			SequenceManager.ChangeSequence("Reward");
 		}
 		else if (DataManager.battle.hasEndingDrama) {

@@ -20,8 +20,8 @@ public static class Player
         { "Friend", "SeqFriend" }, { "Alchemy", "SeqAlchemy" }, { "Blacksmith", "SeqBlacksmith" }, { "Event", "SeqEvent" },
         { "SearchMaterial", "SeqSearchMaterial" }, { "CasinoRoot", "SeqCasino" }, { "SelectBattle", "SelectBattle" },
         { "CasinoRace", "RaceInterfaceCtrl" }, { "HighAndLow", "" },
-        { "Battle", "SeqBattle BattleManager PlayerManager EnemyManager GroundManager InterfaceManager CharaTexManager" },
-        { "Battle6", "SeqBattle BattleManager PlayerManager EnemyManager GroundManager InterfaceManager CharaTexManager" },
+        { "Battle", "SeqBattle BattleManager PlayerManager EnemyManager GroundManager BattleEffectManager InterfaceManager CharaTexManager" },
+        { "Battle6", "SeqBattle BattleManager PlayerManager EnemyManager GroundManager BattleEffectManager InterfaceManager CharaTexManager" },
     };
 
     // The scene's other objects that the game's code depends on: scene name, object name, the
