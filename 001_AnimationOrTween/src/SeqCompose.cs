@@ -18,6 +18,7 @@ public class SeqCompose : MonoBehaviour
 	public UILabel _txtSellPrice;
 	public GameObject _nullCommonDialog;
 	public GameObject _root3D;
+	public SeqComposeTutorial _composeTutorial;
 
 	/// <summary>
 	/// 画面を開いたときに出す一覧. ComposeMain は合成、Disposal は売却
@@ -87,6 +88,9 @@ public class SeqCompose : MonoBehaviour
 		_panelCardList.SetCardTex();
 		UpdateButtons();
 		_state = State.Wait;
+		if (SequenceManager.IsTutorial()) {
+			_composeTutorial.StartTutorial();
+		}
 		SequenceManager.FinishTransition();
 	}
 

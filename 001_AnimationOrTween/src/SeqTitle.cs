@@ -565,6 +565,10 @@ public class SeqTitle : MonoBehaviour
 				{
 					this.StartTutorialQuest();
 				}
+				else if (this._tutorialStep == TutorialManager.TutorialStep.OPEN_INTRODUCTION_Drama0002)
+				{
+					TutorialManager.StartTutorial(this._tutorialStep, true);
+				}
 				else
 				{
 					string tutorialSeqName = TutorialManager.GetTutorialSeqName(this._tutorialStep);

@@ -60,7 +60,8 @@ public static class TutorialManager
 
 	/// <summary>
 	/// A step other than the one kept on the device is taken on as in SetStep; the same step
-	/// resumes in the chapter kept.
+	/// resumes in the chapter kept. A step on or after the map's opens the map on the tutorial's area.
+	/// With changeSequence the step's sequence is started (StartTutorialSequence).
 	/// </summary>
 	public static void StartTutorial(TutorialStep step, bool changeSequence)
 	{
@@ -68,9 +69,13 @@ public static class TutorialManager
 		{
 			SetStep(step);
 		}
+		if (step >= TutorialStep.SelectRouteQuest)
+		{
+			ShowTutorialArea();
+		}
 		if (changeSequence)
 		{
-			SequenceManager.ChangeSequence(GetTutorialSeqName(step));
+			StartTutorialSequence(step);
 		}
 	}
 
@@ -151,7 +156,8 @@ public static class TutorialManager
 	/// <summary>
 	/// Starts the step's sequence as its callers start it: a tutorial quest by its entry, then its
 	/// drama in Event or SelectBattle (as the title does); the opening drama by the tutorial quest's
-	/// drama in Event; another step by changing to its sequence when that is not the one playing.
+	/// drama in Event; another step by changing to its sequence when that is not the one playing
+	/// (the map first shows the tutorial's area).
 	/// </summary>
 	private static void StartTutorialSequence(TutorialStep step)
 	{
@@ -195,11 +201,25 @@ public static class TutorialManager
 			}, _tutorialQuestID);
 			return;
 		}
+		if (step == TutorialStep.SelectRouteQuest)
+		{
+			ShowTutorialArea();
+		}
 		string seqName = GetTutorialSeqName(step);
 		if (seqName != null && seqName != Application.loadedLevelName)
 		{
 			SequenceManager.ChangeSequence(seqName);
 		}
+	}
+
+	/// <summary>
+	/// The map of the tutorial opens on the area map of the tutorial quest's area, where the route
+	/// quest is chosen.
+	/// </summary>
+	private static void ShowTutorialArea()
+	{
+		SeqMap._currentMapType = SeqMap.MapType.Area;
+		SeqMap._currentAreaID = DataManager.quest.findDigest(_tutorialQuestID).area_id;
 	}
 
 	/// <summary>

@@ -42,7 +42,8 @@ public static class Player
     // the setting (a member path from the component: fields, properties, array indices, an array's
     // Length; a prefab's child or component), the value (text, a number, an enum's name, true/false;
     // for a texture, its Resources path; for an object, the class whose object at or above the
-    // component carries it; for a clip's events, the functions it calls at its end).
+    // component carries it, or a member path from its component; for a clip's events, the functions
+    // it calls at its end).
     public static readonly string[,] Settings =
     {
         { "PanelOption", "_nullPanels.Length", "OptionType.Max" },
@@ -87,6 +88,9 @@ public static class Player
         { "PanelUzuOpenInfo", "_tweener.callWhenFinished", "TweenEventReceiver" },
         { "PanelWebDialog", "_panelTweener.eventReceiver", "PanelWebDialog" },
         { "PanelWebDialog", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
+        { "SeqPartyTutorial", "_panelPartyList", "SeqParty._panelPartyList" },
+        { "SeqPartyTutorial", "_panelCardList", "SeqParty._panelCardList" },
+        { "SeqComposeTutorial", "_panelCardList", "SeqCompose._panelCardList" },
         { "CasinoCard", "_cardBack.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
         { "CasinoCard", "_cardSecret.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
     };

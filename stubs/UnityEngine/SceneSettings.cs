@@ -5,7 +5,8 @@
 // fields or properties, array indices, a component of an object by its class; `Length` resizes an
 // array (to a number or an enum member of the class; new rows made as SceneData makes them). Its value
 // is text, a number, an enum's name, true or false; for a texture, its Resources path (a blank texture
-// of that name); for an object, the class whose object at or above the component carries it; for a
+// of that name); for an object, the class whose object at or above the component carries it, or a
+// member path from that class's component (SeqParty._panelCardList, what the scene wires); for a
 // clip's `events`, the functions it calls at its end. A row whose first column is a prefab's path is
 // set on the prefab's placeholder as it is loaded: `child` makes a named child, `component` adds the
 // named class.
@@ -158,17 +159,23 @@ namespace UnityEngine
 			}
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
+				string[] path = value.Split('.');
 				for (Transform t = component.transform; t != null; t = t.parent)
 				{
 					foreach (Component found in t.gameObject.components)
 					{
-						if (IsNamed(found.GetType(), value))
+						if (IsNamed(found.GetType(), path[0]))
 						{
-							return type == typeof(GameObject) ? found.gameObject : found;
+							object member = found;
+							for (int i = 1; i < path.Length; i++)
+							{
+								member = Get(member, path[i]);
+							}
+							return type == typeof(GameObject) && path.Length == 1 ? found.gameObject : member;
 						}
 					}
 				}
-				throw new InvalidOperationException("No " + value + " at or above " + component.GetType().Name + " for its setting.");
+				throw new InvalidOperationException("No " + path[0] + " at or above " + component.GetType().Name + " for its setting.");
 			}
 			throw new InvalidOperationException("A setting of " + component.GetType().Name + " cannot hold a " + type.Name + ".");
 		}
