@@ -1,13 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
 
-// The new player's path: the tutorial from the title through its steps, for a user of tutorial
-// step 0 served from a copy of the server's data.
+// The new player's path: the tutorial from the title through its steps, for a user at a tutorial
+// step (0 for a new user; a later step resumes there from the title) served from a copy of the
+// server's data.
 public class TutorialTests : IDisposable
 {
 	HttpListener server;
@@ -20,8 +23,9 @@ public class TutorialTests : IDisposable
 		GameServer.DataFolder = dataFolder;
 	}
 
-	// Points the server at a copy of its data where the user is at tutorial step 0.
-	void NewUser()
+	// Points the server at a copy of its data where the user is at the tutorial step given (0: a
+	// new user).
+	void User(TutorialManager.TutorialStep step)
 	{
 		string folder = Path.Combine(Path.GetTempPath(), "tutorial-test-" + Guid.NewGuid().ToString("N"));
 		foreach (string file in Directory.GetFiles(dataFolder, "*.json", SearchOption.AllDirectories))
@@ -31,8 +35,66 @@ public class TutorialTests : IDisposable
 			File.Copy(file, copy);
 		}
 		string user = Path.Combine(folder, "user/all_data.json");
-		File.WriteAllText(user, File.ReadAllText(user).Replace("\"tutorial\": 999", "\"tutorial\": 0"));
+		File.WriteAllText(user, File.ReadAllText(user).Replace("\"tutorial\": 999", "\"tutorial\": " + (int)step));
 		GameServer.DataFolder = folder;
+	}
+
+	static object Get(object obj, string field)
+	{
+		return obj.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(obj);
+	}
+
+	// True when the map's tutorial drama waits for a tap.
+	static bool MapDramaWaits()
+	{
+		PanelTutorialDialog dialog = Object.FindObjectOfType<PanelTutorialDialog>();
+		return Application.loadedLevelName == "Map" && dialog != null && (bool)Get(dialog, "_waitTap");
+	}
+
+	// Runs frames until `done`, doing what the person does on each screen: taps the drama window or
+	// the story on, taps through the battle and its rewards, and in the party tutorial opens and
+	// closes the card list when the drama waits for it. Each sequence loaded is added to `seen`.
+	static void Play(List<string> seen, Func<bool> done)
+	{
+		Func<bool> watch = () =>
+		{
+			if (seen[seen.Count - 1] != Application.loadedLevelName)
+			{
+				seen.Add(Application.loadedLevelName);
+			}
+			return done();
+		};
+		for (int i = 0; i < 400 && !watch(); i++)
+		{
+			StartTests.RunFrames(30, watch);
+			if (done())
+			{
+				break;
+			}
+			foreach (PanelTutorialDialog dialog in Object.FindObjectsOfType<PanelTutorialDialog>())
+			{
+				if ((bool)Get(dialog, "_waitTap"))
+				{
+					dialog.SendMessage("OnTap");
+					dialog.SendMessage("OnTap");
+				}
+			}
+			foreach (EventPlayer player in Object.FindObjectsOfType<EventPlayer>())
+			{
+				player.SendMessage("Next");
+			}
+			((Delegate)typeof(FingerGestures).GetField("OnFingerTap", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.DynamicInvoke(0, Vector2.zero);
+			SeqReward reward = Object.FindObjectOfType<SeqReward>();
+			if (reward != null && Get(reward, "_state").ToString() == "ViewCharaInfo")
+			{
+				reward.SendMessage("OnClickExit");
+			}
+			SeqPartyTutorial party = Object.FindObjectOfType<SeqPartyTutorial>();
+			if (party != null && (bool)Get(party, "_isHolding") && Get(party._seqParty, "_state").ToString() == ((string)Get(party, "_holdCommand") == "CardListIn" ? "CardList_Party" : "CardList_Other"))
+			{
+				party._seqParty.SendMessage("Switch");
+			}
+		}
 	}
 
 	// The text of the dialog now open, which is then answered with its OK button.
@@ -45,10 +107,12 @@ public class TutorialTests : IDisposable
 		return text;
 	}
 
+	// The intro's name entry refuses an empty name and takes "Taro" (the server's record comes back
+	// with it), then the opening drama plays in Event with the tutorial quest's drama.
 	[Fact]
 	public void NewUserEntersANameAndGoesOnToTheOpeningDrama()
 	{
-		NewUser();
+		User(TutorialManager.TutorialStep.Start);
 		Assert.Equal(new[] { "Title", "Intro" }, StartTests.Boot("Intro", out server));
 		StartTests.RunFrames(1200, () => StartTests.Field<SeqIntro>("_state").ToString() == "NameEntry");
 		Assert.Equal(TutorialManager.TutorialStep.IntroDrama, TutorialManager.GetCurrentTutorialStep());
@@ -71,5 +135,45 @@ public class TutorialTests : IDisposable
 		Assert.Equal("Event", Application.loadedLevelName);
 		Assert.Equal("PlayingDrama", StartTests.Field<SeqEvent>("_state").ToString());
 		Assert.Equal(TutorialManager._tutorialQuestID, StartTests.Field<SeqEvent>("_questID"));
+	}
+
+	// The opening drama, then the two tutorial quests entered through tutorial/entry and fought, on to
+	// the map's first step.
+	[Fact]
+	public void OpeningDramaAndBothTutorialQuestsLeadToTheMapsFirstStep()
+	{
+		User(TutorialManager.TutorialStep.OPEN_INTRODUCTION_Drama0002);
+		List<string> seen = StartTests.Boot("Event", out server);
+		StartTests.RunFrames(600, () => StartTests.Field<SeqEvent>("_state").ToString() == "PlayingDrama");
+		Assert.Equal(TutorialManager._tutorialQuestID, StartTests.Field<SeqEvent>("_questID"));
+
+		Play(seen, MapDramaWaits);
+		Assert.Equal(new[] { "Title", "Event", "SelectBattle", "Battle", "Reward", "SelectBattle", "Battle", "Reward", "Map" }, seen);
+		Assert.True(GameServer.Posted.ContainsKey("tutorial/entry"));
+		Assert.True(GameServer.Posted.ContainsKey("quest/result"));
+		Assert.Equal(TutorialManager.TutorialStep.SelectRouteQuest, TutorialManager.GetCurrentTutorialStep());
+		// The map opens on the tutorial quest's area and plays the first chapter of its drama.
+		Assert.Equal(SeqMap.MapType.Area, SeqMap._currentMapType);
+		Assert.Equal(1, SeqMap._currentAreaID);
+		Assert.Equal("1", ((EventParser.QuestData)StartTests.Field<PanelTutorialDialog>("_questData"))._tag);
+	}
+
+	// The party tutorial (the card list opened and closed), the compose tutorial, the fortune teller
+	// and the last step on the map, until the server's reply ends the tutorial.
+	[Fact]
+	public void PartyComposeAndTheFortuneTellerRunThroughToTheMapWithTheTutorialFinished()
+	{
+		User(TutorialManager.TutorialStep.PartyEdit);
+		List<string> seen = StartTests.Boot("Party", out server);
+		Play(seen, () => TutorialManager.GetCurrentTutorialStep() == TutorialManager.TutorialStep.QuestEnd && MapDramaWaits());
+		Assert.Equal(new[] { "Title", "Party", "Map", "Compose", "Map", "Lottery", "Map" }, seen);
+		Assert.True(TutorialManager.IsTutorial());
+
+		// The server's record of the user as the last step is told: the tutorial is over.
+		File.WriteAllText(Path.Combine(GameServer.DataFolder, "tutorial.json"), "{\"res\": 0, \"body\": [{\"type\": 0, \"data\": {\"tutorial\": 999}}]}");
+		Play(seen, () => !TutorialManager.IsTutorial());
+		Assert.Equal(TutorialManager.TutorialStep.Max, TutorialManager.GetCurrentTutorialStep());
+		Assert.True(TutorialManager._showTutorialEndMsg);
+		Assert.Equal("Map", Application.loadedLevelName);
 	}
 }
