@@ -5,9 +5,10 @@
 // fields or properties, array indices, a component of an object by its class; `Length` resizes an
 // array (to a number or an enum member of the class; new rows made as SceneData makes them). Its value
 // is text, a number, an enum's name, true or false; for an object, the class whose object at or above
-// the component carries it; for a clip's `events`, the functions it calls at its end. A row whose
-// first column is a prefab's path is set on the prefab's placeholder as it is loaded: `child` makes a
-// named child, `component` adds the named class.
+// the component carries it, else a new child carrying that class (in place of the blank one); for a
+// clip's `events`, the functions it calls at its end. A row whose first column is a prefab's path is
+// set on the prefab's placeholder as it is loaded: `child` makes a named child, `component` adds the
+// named class.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -114,9 +115,16 @@ namespace UnityEngine
 			}
 			else
 			{
-				made = Convert(component, holder, type, value);
+				made = Convert(component, holder, type, value, string.Join(string.Empty, path), depth);
 			}
+			Object replaced = Get(holder, path[last]) as Object;
 			SetMember(holder, path[last], made);
+			// a blank child that the scene data made for the member goes when a new one takes its place
+			GameObject blank = replaced is Component ? ((Component)replaced).gameObject : replaced as GameObject;
+			if (blank && blank.isPlaceholder && blank.transform.parent == component.transform && made is Object && blank != (made as GameObject ?? ((Component)made).gameObject))
+			{
+				blank.DestroyNow();
+			}
 		}
 
 		// A number, or an enum's member named from the component's class (OptionType.Max).
@@ -132,7 +140,7 @@ namespace UnityEngine
 			return System.Convert.ToInt32(Enum.Parse(type, value.Substring(dot + 1)), CultureInfo.InvariantCulture);
 		}
 
-		static object Convert(Component component, object holder, Type type, string value)
+		static object Convert(Component component, object holder, Type type, string value, string name, int depth)
 		{
 			if (type == typeof(string))
 			{
@@ -163,7 +171,12 @@ namespace UnityEngine
 						}
 					}
 				}
-				throw new InvalidOperationException("No " + value + " at or above " + component.GetType().Name + " for its setting.");
+				Type made = GameType(value);
+				if (!type.IsAssignableFrom(made))
+				{
+					throw new InvalidOperationException("No " + value + " at or above " + component.GetType().Name + " for its setting.");
+				}
+				return SceneData.NewChild(component.gameObject, name).AddComponent(made, Math.Max(depth - 1, 0));
 			}
 			throw new InvalidOperationException("A setting of " + component.GetType().Name + " cannot hold a " + type.Name + ".");
 		}
