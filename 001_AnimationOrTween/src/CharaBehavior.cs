@@ -609,6 +609,17 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         case eBehaviorMode.JumpAttack: return new bhJumpAttack(this);
         case eBehaviorMode.JumpSkip: return new bhJumpSkip(this);
         case eBehaviorMode.ManaBreak: return new bhManaBreak(this);
+        case eBehaviorMode.MoveToTarget: return new bhMoveToTarget(this);
+        case eBehaviorMode.MoveToEnemy: return new bhMoveToEnemy(this);
+        case eBehaviorMode.MoveAvoid: return new bhMoveAvoid(this);
+        case eBehaviorMode.AttackNear: return new bhAttackNear(this);
+        case eBehaviorMode.AttackLine: return new bhAttackLine(this);
+        case eBehaviorMode.AttackDragon: return new bhAttackDragon(this);
+        case eBehaviorMode.Heal: return new bhHeal(this);
+        case eBehaviorMode.Explosion: return new bhExplosion(this);
+        case eBehaviorMode.Wait: return new bhWait(this);
+        case eBehaviorMode.Mutate: return new bhMutate(this);
+        case eBehaviorMode.ExAttack: return new bhExAttack(this);
         case eBehaviorMode.exResult: return new exResult(this);
         default: return null;
         }
@@ -976,7 +987,7 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
         if (!bWarp && move.magnitude > step) { move = move.normalized * step; }
         if (bChangeDir && charaMat != null && Mathf.Abs(move.x) > Mathf.Epsilon)
         {
-            charaMat.SetDirection((move.x < 0) ? eCharaType.ENEMY : eCharaType.PLAYER);
+            charaMat.SetDirection((move.x < 0) ? eCharaType.PLAYER : eCharaType.ENEMY);
         }
         MoveCore(move, false);
         return Vector3.Distance(cachedTransform.position, target);
@@ -1082,6 +1093,9 @@ public partial class CharaBehavior : MonoBehaviour, ICharaMotionEvent
 
     internal bool isMutating() { return _mutateWork._bMutate && _mutateWork._fMutateRate < 1.0f; }
     internal bool isMutated() { return _mutateWork._bMutate && _mutateWork._fMutateRate >= 1.0f; }
+    //! 写した相手と、変異した姿の攻撃の倍率
+    internal CharaBehavior GetMutateChara() { return _mutateWork._playerCharaBehavior; }
+    internal float GetMutateAttackRate() { return _mutateWork._fAttack; }
     internal bool isResurrecting() { return _resurrectWork._bResurrect; }
 
     //! この版には落下傘で降りてくる登場がない
