@@ -4,11 +4,11 @@
 // made from scene or prefab data, before its Awake. Its setting is a member path from the component:
 // fields or properties, array indices, a component of an object by its class; `Length` resizes an
 // array (to a number or an enum member of the class; new rows made as SceneData makes them). Its value
-// is text, a number, an enum's name, true or false; for an object, the class whose object at or above
-// the component carries it, else a new child carrying that class (in place of the blank one); for a
-// clip's `events`, the functions it calls at its end. A row whose first column is a prefab's path is
-// set on the prefab's placeholder as it is loaded: `child` makes a named child, `component` adds the
-// named class.
+// is text, a number, an enum's name, true or false; for a texture, its Resources path (a blank texture
+// of that name); for an object, the class whose object at or above the component carries it, else a
+// new child carrying that class (in place of the blank one); for a clip's `events`, the functions it
+// calls at its end. A row whose first column is a prefab's path is set on the prefab's placeholder as
+// it is loaded: `child` makes a named child, `component` adds the named class.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -158,6 +158,10 @@ namespace UnityEngine
 			{
 				float end = ((AnimationClip)holder).length;
 				return Array.ConvertAll(value.Split(' ', StringSplitOptions.RemoveEmptyEntries), name => new AnimationEvent { functionName = name, time = end });
+			}
+			if (typeof(Texture).IsAssignableFrom(type))
+			{
+				return Resources.Load(value, type);
 			}
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
