@@ -65,7 +65,7 @@ public class FollowThroughTests : IDisposable
 		Object.FindObjectOfType<PanelMainMenu>().SendMessage("OnTapButton_Party");
 		WaitFor("Party");
 		Tap<PanelPartyList>(0, "CardListItem_Main_0");
-		Tap<PanelCardList>(1);
+		Tap<PanelCardList>(2);
 		Tap<PanelPartyList>(0, "CardListItem_Sub_0");
 		Tap<PanelCardList>(3);
 		Assert.Equal(3, Row<PanelPartyList>(0, "CardListItem_Sub_0").GetCardInfo().idx);
@@ -73,7 +73,7 @@ public class FollowThroughTests : IDisposable
 		Tap<PanelCardList>(3);
 		Object.FindObjectOfType<SeqParty>().SendMessage("OnClickMap");
 		WaitFor("Map");
-		Assert.StartsWith("m0=1&sm0=", GameServer.Posted["user/parties"]);
+		Assert.StartsWith("m0=2&sm0=", GameServer.Posted["user/parties"]);
 	}
 
 	[Fact]
