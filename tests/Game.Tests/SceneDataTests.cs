@@ -123,4 +123,129 @@ public class SceneDataTests : IDisposable
 		Assert.Equal(Array.FindAll(DataManager.user.player.card, c => c.type == CardType.Chara).Length, Object.FindObjectsOfType<CardListItem>().Length);
 		NoException();
 	}
+
+	// The login's news page loads in its web view, and its dialog closes from its close button, as a
+	// person closes it before going on.
+	static void CloseNews()
+	{
+		StartTests.RunFrames(120, () => Object.FindObjectOfType<WebViewer>()._finishLoad);
+		Assert.True(Object.FindObjectOfType<WebViewer>()._finishLoad);
+		PanelWebDialog news = Object.FindObjectOfType<PanelWebDialog>();
+		news.SendMessage("OnClose", news.gameObject);
+		StartTests.RunFrames(300, () => GameObject.Find("Panel_Web") == null);
+		Assert.Null(GameObject.Find("Panel_Web"));
+	}
+
+	[Fact]
+	public void PartySortsAndFiltersItsCardList()
+	{
+		Boot();
+		Open("Party");
+		Object.FindObjectOfType<SeqParty>().SendMessage("Switch");
+		StartTests.RunFrames(60);
+		PanelCardList list = Object.FindObjectOfType<PanelCardList>();
+		list.SendMessage("BringSortList");
+		PanelFilterSelect filter = Object.FindObjectOfType<PanelFilterSelect>();
+		Assert.True(filter.IsPanelIn());
+		Assert.Equal(daHome.GetIndexNameList().Count, filter._filterHomeList._grid.transform.childCount);
+
+		filter.SendMessage("SelectSort", (int)PartyManager.SortType.Lv_High);
+		filter.SendMessage("OnTapExec");
+		StartTests.RunFrames(30);
+		Assert.False(filter.IsPanelIn());
+		Assert.Equal(PartyManager.SortType.Lv_High, PartyManager._cardSortType[(int)PartyManager.ListType.Party_Other]);
+		NoException();
+	}
+
+	[Fact]
+	public void FriendOffersTabShowsTheOffersReceived()
+	{
+		Boot();
+		Open("Friend");
+		Object.FindObjectOfType<SeqFriend>().SendMessage("OnClickFriendNotice");
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelFriendNotice>() != null && Object.FindObjectOfType<PanelFriendNotice>().IsPanelOpen());
+		PanelFriendNotice notice = Object.FindObjectOfType<PanelFriendNotice>();
+		Assert.True(notice.IsPanelOpen());
+		Assert.Equal(1, notice.GetListNum());
+		Assert.Contains("Offerer", Array.ConvertAll(notice.GetComponentsInChildren<FriendListItem>(), f => f._friendName.text));
+		NoException();
+	}
+
+	// The mission panel from the map's mission button, a cleared mission's reward taken, then the
+	// chronicle event's banner: its opening drama with its character, and back to the event's area.
+	[Fact]
+	public void MapMissionPanelAndEventDramaWithACharacter()
+	{
+		Boot();
+		CloseNews();
+		PanelQuickInfo info = Object.FindObjectOfType<SeqMap>()._quickInfo;
+		info.SendMessage("OnClick_MissionInfo", info.gameObject);
+		StartTests.RunFrames(300, () => info.IsPanelIn());
+		Assert.True(info.IsPanelIn());
+		MissionListItem cleared = Array.Find(info._panelMission[0].GetComponentsInChildren<MissionListItem>(), m => Field(m, "_clearState").ToString() == "Cleared");
+		cleared.SendMessage("OnSelectItem");
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelGetItem>() != null && Object.FindObjectOfType<PanelGetItem>().IsEffectEnd() == false && Field(Object.FindObjectOfType<PanelGetItem>(), "_state").ToString() == "TapWait");
+		Assert.True(GameServer.Posted.ContainsKey("mission/get_reward"));
+		Object.FindObjectOfType<PanelGetItem>().SendMessage("Tap");
+		StartTests.RunFrames(300, () => Field(info._panelMission[0], "_state").ToString() == "Update");
+		Assert.Equal("Update", Field(info._panelMission[0], "_state").ToString());
+		info.SendMessage("OnTapClose");
+		StartTests.RunFrames(300, () => !PanelQuickInfo.onShow);
+		Assert.False(PanelQuickInfo.onShow);
+
+		Object.FindObjectOfType<PanelHome>().SendMessage("SelectBanner", new BannerInfo { type = BannerType.CompMapEvent });
+		StartTests.RunFrames(1200, () => Application.loadedLevelName == "Event" && Object.FindObjectOfType<EventPlayer>()._dialogTxt.text.Length > 0);
+		EventPlayer player = Object.FindObjectOfType<EventPlayer>();
+		Assert.Equal("Chara1", player._charaName.text);
+		Assert.Equal(new[] { false, true, false }, Array.ConvertAll(player._charaSprite, s => s.activeSelf));
+		player.SendMessage("Next");
+		player.SendMessage("Next");
+		StartTests.RunFrames(1200, () => Application.loadedLevelName == "Map" && Object.FindObjectOfType<PanelAreaMap>() != null);
+		StartTests.RunFrames(120);
+		Assert.Equal(DataManager.gameinfo.cover.area_id, (int)StartTests.Field<PanelAreaMap>("_areaID"));
+		NoException();
+	}
+
+	// The world map's first area, its towns, and its first town.
+	[Fact]
+	public void WorldMapOpensAnAreaAndItsTown()
+	{
+		Boot();
+		CloseNews();
+		Object.FindObjectOfType<PanelHome>().SelectArea(1);
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelAreaMap>() != null && !Object.FindObjectOfType<PanelAreaMap>().IsLoadingTexture());
+		PanelAreaMap area = Object.FindObjectOfType<PanelAreaMap>();
+		Assert.Equal(1, (int)StartTests.Field<PanelAreaMap>("_areaID"));
+		List<LandmarkIcon> towns = (List<LandmarkIcon>)StartTests.Field<PanelAreaMap>("_landmarkList");
+		Assert.Equal(DataManager.map.getAreaInfo(1).places.Count, towns.Count);
+
+		area.SendMessage("SelectTown", towns.Find(t => t.GetID() == 1));
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelTown>() != null && StartTests.Field<PanelTown>("_state").ToString() == "Update");
+		Assert.Equal("Update", StartTests.Field<PanelTown>("_state").ToString());
+		Assert.Equal(DataManager.map.getAreaInfo(1).getPlace(1).name, Object.FindObjectOfType<PanelTown>()._placeName.text);
+		NoException();
+	}
+
+	// The raid banner opens the raid town; a boss of its list opens the raid window, which closes
+	// from its close button.
+	[Fact]
+	public void RaidWindowOpensFromTheRaidTownAndCloses()
+	{
+		Boot();
+		CloseNews();
+		Object.FindObjectOfType<PanelHome>().SendMessage("SelectBanner", new BannerInfo { type = BannerType.RaidBoss });
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelTown>() != null && StartTests.Field<PanelTown>("_state").ToString() == "Update");
+		Assert.Equal(SeqMap._raidBossTownID, SeqMap._currentTownID);
+		PanelTown town = Object.FindObjectOfType<PanelTown>();
+		town.SendMessage("SelectRaid", DataManager.raid.raidEventList[0]);
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelRaidBossWindow>() != null && !(bool)Field(Object.FindObjectOfType<PanelRaidBossWindow>(), "_isPlayingTween"));
+		PanelRaidBossWindow window = Object.FindObjectOfType<PanelRaidBossWindow>();
+		Assert.Equal(PanelRaidBossWindow.RaidBossWindowType.SelectSoulNum, Field(window, "_windowType"));
+		Assert.False((bool)Field(window, "_isPlayingTween"));
+		window.SendMessage("Close");
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelRaidBossWindow>() == null);
+		Assert.Null(Object.FindObjectOfType<PanelRaidBossWindow>());
+		Assert.Equal("Update", StartTests.Field<PanelTown>("_state").ToString());
+		NoException();
+	}
 }
