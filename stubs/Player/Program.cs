@@ -39,8 +39,8 @@ public static class Player
 
     // The settings that the scenes and prefabs hold and the game's code depends on, one a line: what
     // carries it (a class: each of its components made from scene or prefab data; or a prefab's path),
-    // the setting (a member path from the component: fields, properties, array indices, an array's
-    // Length; a prefab's child or component), the value (text, a number, an enum's name, true/false;
+    // the setting (a member path from the component: fields, properties, array indices, a component
+    // of an object by its class, an array's Length; a prefab's child or component), the value (text, a number, an enum's name, true/false;
     // for a texture, its Resources path; for an object, the class whose object at or above the
     // component carries it, else a new child carrying it; for a clip's events, the functions it calls
     // at its end).

@@ -131,12 +131,22 @@ namespace UnityEngine
 			return element == typeof(GameObject) ? element : typeof(Component).IsAssignableFrom(element) ? Concrete(element) : null;
 		}
 
-		// The array at a new length: the rows it had, then new children named after the field and their index.
+		// The array at a new length: the rows it had, then new children named after the field and their
+		// index; the blank children of rows cut off go.
 		internal static Array Resize(Array old, Type element, int length, GameObject owner, string name, int depth)
 		{
 			Type made = Made(element);
 			Array array = Array.CreateInstance(element, length);
 			Array.Copy(old, array, Math.Min(old.Length, length));
+			for (int i = length; i < old.Length; i++)
+			{
+				Object row = old.GetValue(i) as Object;
+				GameObject child = row is Component ? ((Component)row).gameObject : row as GameObject;
+				if (child && child.isPlaceholder && child.transform.parent == owner.transform)
+				{
+					child.DestroyNow();
+				}
+			}
 			for (int i = old.Length; i < length && made != null; i++)
 			{
 				GameObject child = NewChild(owner, name + i);
