@@ -20,6 +20,8 @@ public static class Player
         { "Friend", "SeqFriend" }, { "Alchemy", "SeqAlchemy" }, { "Blacksmith", "SeqBlacksmith" }, { "Event", "SeqEvent" },
         { "SearchMaterial", "SeqSearchMaterial" }, { "CasinoRoot", "SeqCasino" }, { "SelectBattle", "SelectBattle" },
         { "CasinoRace", "RaceInterfaceCtrl" }, { "HighAndLow", "" },
+        { "Battle", "SeqBattle BattleManager PlayerManager EnemyManager GroundManager InterfaceManager CharaTexManager" },
+        { "Battle6", "SeqBattle BattleManager PlayerManager EnemyManager GroundManager InterfaceManager CharaTexManager" },
     };
 
     // The scene's other objects that the game's code depends on: scene name, object name, the
@@ -32,6 +34,7 @@ public static class Player
         { "CasinoRace", "CasinoManager", "CasinoRaceManager" }, { "CasinoRace", "Main Camera", "Camera CameraManager" },
         { "CasinoRace", "GroundManager", "GroundManager" },
         { "HighAndLow", "CasinoManager", "CasinoHighAndLowManager" },
+        { "Battle", "Main Camera", "Camera CameraManager" }, { "Battle6", "Main Camera", "Camera CameraManager" },
     };
 
     // The settings that the scenes and prefabs hold and the game's code depends on, one a line: what
@@ -82,6 +85,8 @@ public static class Player
         { "PanelConquestTurnEnd", "_tweener.callWhenFinished", "TweenEnd" },
         { "PanelUzuOpenInfo", "_tweener.eventReceiver", "PanelUzuOpenInfo" },
         { "PanelUzuOpenInfo", "_tweener.callWhenFinished", "TweenEventReceiver" },
+        { "PanelWebDialog", "_panelTweener.eventReceiver", "PanelWebDialog" },
+        { "PanelWebDialog", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
         { "CasinoCard", "_cardBack.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
         { "CasinoCard", "_cardSecret.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
     };

@@ -64,6 +64,8 @@ public class FollowThroughTests : IDisposable
 		BootToMap();
 		Object.FindObjectOfType<PanelMainMenu>().SendMessage("OnTapButton_Party");
 		WaitFor("Party");
+		Tap<PanelPartyList>(0, "CardListItem_Main_0");
+		Tap<PanelCardList>(2);
 		Tap<PanelPartyList>(0, "CardListItem_Sub_0");
 		Tap<PanelCardList>(3);
 		Assert.Equal(3, Row<PanelPartyList>(0, "CardListItem_Sub_0").GetCardInfo().idx);
@@ -71,23 +73,18 @@ public class FollowThroughTests : IDisposable
 		Tap<PanelCardList>(3);
 		Object.FindObjectOfType<SeqParty>().SendMessage("OnClickMap");
 		WaitFor("Map");
-		Assert.StartsWith("m0=1&m0=2&sm0=", GameServer.Posted["user/parties"]);
+		Assert.StartsWith("m0=2&sm0=", GameServer.Posted["user/parties"]);
 	}
 
-	[Fact(Skip = "the server data's user has no two free cards that fit a base as materials (cards 2 and 3 are in the party, weapons 5 and 6 fit no base)")]
+	[Fact]
 	public void ChosenMaterialsEnableComposeAndTheResultShowsTheBaseBeforeAndAfter()
 	{
 		BootToMap();
 		Object.FindObjectOfType<PanelMainMenu>().SendMessage("OnTapButton_Compose");
 		WaitFor("Compose");
 		Tap<PanelCardList>(1);
-		CardListItem[] materials = Object.FindObjectOfType<PanelCardList>().GetComponentsInChildren<CardListItem>(true)
-			.Where(c => c.GetSelectState() == CardSelectState.SelectState.None).Take(2).ToArray();
-		Assert.Equal(2, materials.Length);
-		foreach (CardListItem material in materials)
-		{
-			Tap<PanelCardList>(material.GetCardInfo().idx);
-		}
+		Tap<PanelCardList>(2);
+		Tap<PanelCardList>(3);
 		SeqCompose compose = Object.FindObjectOfType<SeqCompose>();
 		Assert.Equal("2/10", compose._txtResourceNum.text);
 		Assert.True(compose._btnCompose.isEnabled);
