@@ -42,7 +42,8 @@ public static class Player
     // the setting (a member path from the component: fields, properties, array indices, an array's
     // Length; a prefab's child or component), the value (text, a number, an enum's name, true/false;
     // for a texture, its Resources path; for an object, the class whose object at or above the
-    // component carries it; for a clip's events, the functions it calls at its end).
+    // component carries it, else a new child carrying it; for a clip's events, the functions it calls
+    // at its end).
     public static readonly string[,] Settings =
     {
         { "PanelOption", "_nullPanels.Length", "OptionType.Max" },
@@ -55,10 +56,18 @@ public static class Player
         { "PanelCoinShop", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
         { "FilterButtonList", "_grid.maxPerLine", "3" },
         { "PanelFriendNotice", "gameObject.active", "false" },
+        { "PanelFriendNotice", "UITweener.eventReceiver", "PanelFriendNotice" },
+        { "PanelFriendNotice", "UITweener.callWhenFinished", "TweenEventReceiver" },
         { "ArcanaMenuWindow", "_items.2._discriminantValue", "Sell" },
-        { "2D/Prefab/NetEvent/Button_ConquestIcon2", "component", "UIButton" },
+        { "2D/Prefab/NetEvent/Button_ConquestIcon2", "component", "ConquestIcon" },
         { "2D/Prefab/Shop/Panel_DrumRoll_AgeSelect", "child", "DrumRoot01" },
         { "2D/Prefab/Shop/Panel_DrumRoll_AgeSelect", "child", "DrumRoot02" },
+        { "PanelCommonDialog", "_nullPanel.UITweener.eventReceiver", "PanelCommonDialog" },
+        { "PanelCommonDialog", "_nullPanel.UITweener.callWhenFinished", "TweenEventReceiver" },
+        { "PanelAgeAttestation", "_nullPanel.UITweener.eventReceiver", "PanelAgeAttestation" },
+        { "PanelAgeAttestation", "_nullPanel.UITweener.callWhenFinished", "TweenEventReceiver" },
+        { "PanelWebDialog", "_panelTweener.eventReceiver", "PanelWebDialog" },
+        { "PanelWebDialog", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
         { "PanelSearchMaterial", "_tween.eventReceiver", "PanelSearchMaterial" },
         { "PanelSearchMaterial", "_tween.callWhenFinished", "FinishTweenList" },
         { "PanelSearchMaterial", "_baloon.eventReceiver", "PanelSearchMaterial" },
@@ -71,6 +80,11 @@ public static class Player
         { "PanelRaidBossWindow", "_tweener.callWhenFinished", "TweenEnd" },
         { "PanelRecoverSelect", "_nullWindow.TweenScale.eventReceiver", "PanelRecoverSelect" },
         { "PanelRecoverSelect", "_nullWindow.TweenScale.callWhenFinished", "TweenEventReceiver" },
+        { "PanelQuickInfo", "_panelMission.Length", "InfoType.PlayerData" },
+        { "PanelQuickInfo", "_panelMission.0", "PanelMissionNormal" },
+        { "PanelQuickInfo", "_panelMission.1", "PanelMissionEvent" },
+        { "PanelQuickInfo", "_tweenPanel.eventReceiver", "PanelQuickInfo" },
+        { "PanelQuickInfo", "_tweenPanel.callWhenFinished", "TweenEventReceiver" },
         { "MissionListItem", "_itemRoot.eventReceiver", "MissionListItem" },
         { "MissionListItem", "_itemRoot.callWhenFinished", "TweenRootEnd" },
         { "MissionListItem", "_dummyObj.TweenScale.eventReceiver", "MissionListItem" },
@@ -85,8 +99,6 @@ public static class Player
         { "PanelConquestTurnEnd", "_tweener.callWhenFinished", "TweenEnd" },
         { "PanelUzuOpenInfo", "_tweener.eventReceiver", "PanelUzuOpenInfo" },
         { "PanelUzuOpenInfo", "_tweener.callWhenFinished", "TweenEventReceiver" },
-        { "PanelWebDialog", "_panelTweener.eventReceiver", "PanelWebDialog" },
-        { "PanelWebDialog", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
         { "CasinoCard", "_cardBack.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
         { "CasinoCard", "_cardSecret.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
     };
