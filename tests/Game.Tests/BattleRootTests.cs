@@ -28,6 +28,12 @@ public class BattleRootTests : IDisposable
 		return property != null ? property.GetValue(obj) : obj.GetType().GetField(name, Members).GetValue(obj);
 	}
 
+	static void Set(object obj, string name, object value)
+	{
+		PropertyInfo property = obj.GetType().GetProperty(name, Members);
+		if (property != null) property.SetValue(obj, value); else obj.GetType().GetField(name, Members).SetValue(obj, value);
+	}
+
 	static T Find<T>(Func<T, bool> match = null) where T : Object
 	{
 		return Array.Find(Object.FindObjectsOfType<T>(), o => match == null || match(o));
@@ -55,24 +61,39 @@ public class BattleRootTests : IDisposable
 		return (int)Get(Get(chara, "_param"), "hp");
 	}
 
-	// Boots to the map, closes the news, opens the first area and its town, and taps the quest.
-	void TapQuestInTown(int questId)
+	// Boots to the map (what an earlier test posted forgotten), closes the news and opens the
+	// first area.
+	void OpenArea()
 	{
 		StartTests.Boot("Map", out server);
+		lock (GameServer.Posted)
+		{
+			GameServer.Posted.Clear();
+		}
 		StartTests.RunFrames(300, () => Find<PanelWebDialog>() != null);
 		Find<PanelWebDialog>().SendMessage("OnClose", null);
 		StartTests.RunFrames(300, () => GameObject.Find("Panel_Web") == null);
 		Find<PanelHome>().SelectArea(1);
 		StartTests.RunFrames(600, () => Find<LandmarkIcon>() != null);
-		Find<LandmarkIcon>().SendMessage("Tap");
+	}
+
+	static void WaitForTown()
+	{
 		StartTests.RunFrames(600, () => Find<PanelTown>() != null && Get(Find<PanelTown>(), "_state").ToString() == "Update");
+	}
+
+	// Opens the town and taps the quest in its list.
+	void TapQuestInTown(int questId)
+	{
+		OpenArea();
+		Find<LandmarkIcon>().SendMessage("Tap");
+		WaitForTown();
 		Find<QuestListItem>(q => q.name.EndsWith(questId.ToString())).SendMessage("Execute");
 	}
 
-	// Taps the quest, then the first helper, then decides on the party: the map enters the quest.
-	void EnterQuest(int questId)
+	// Taps the first helper, then decides on the party: the map enters the battle.
+	void EnterBattle()
 	{
-		TapQuestInTown(questId);
 		StartTests.RunFrames(600, () => Find<HelperInfoItem>() != null);
 		Find<HelperInfoItem>().SendMessage("OnClickItem");
 		StartTests.RunFrames(600, () => Get(Find<PanelHelperSelect>(), "_state").ToString() == "CheckParty");
@@ -84,7 +105,8 @@ public class BattleRootTests : IDisposable
 	[Fact]
 	public void QuestFromTheTownFightsItsWavesAndRewardsTheCardWon()
 	{
-		EnterQuest(211116);
+		TapQuestInTown(211116);
+		EnterBattle();
 		Assert.Equal("Battle", Application.loadedLevelName);
 		Assert.True(GameServer.Posted.ContainsKey("quest/entry"));
 		// The party of three and the helper, and the first wave's enemy, each under its row of the
@@ -115,5 +137,66 @@ public class BattleRootTests : IDisposable
 		StartTests.RunFrames(300, () => Find<RewardedCard>() != null && Get(Find<RewardedCard>(), "_cardInfo") != null);
 		Assert.Equal(2, ((CardInfo)Get(Find<RewardedCard>(), "_cardInfo")).ID);
 		Assert.Equal(10050, DataManager.user.player.money);
+	}
+
+	[Fact]
+	public void LostBattleShowsTheLosePanelAndGivesUpToTheMap()
+	{
+		TapQuestInTown(211116);
+		EnterBattle();
+		foreach (CharaBehavior chara in Charas(eCharaType.PLAYER))
+		{
+			Set(Get(chara, "_param"), "hp", 0);
+		}
+		StartTests.RunFrames(600, () => Find<PanelResultLose>() != null && Get(Find<PanelResultLose>(), "_state").ToString() == "SelectContinue");
+		PanelResultLose lose = Find<PanelResultLose>();
+		Assert.True(lose._nullLosePlate.activeSelf);
+		Assert.Equal(BattleManager.eBattleSeq.Result, BattleManager.Get().GetBattleSequence());
+		// Nothing is sent while the player may still continue.
+		Assert.False(GameServer.Posted.ContainsKey("quest/result"));
+
+		lose.SendMessage("ContinueGame", "あきらめる");
+		lose.SendMessage("QuitGame", "はい");
+		StartTests.RunFrames(1200, () => Application.loadedLevelName == "Map");
+		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.True(GameServer.Posted.ContainsKey("quest/result"));
+	}
+
+	[Fact]
+	public void QuestOfMoreStaminaThanHeldAsksForRecovery()
+	{
+		TapQuestInTown(211201);
+		StartTests.RunFrames(600, () => Find<PanelRecoverSelect>() != null);
+		Assert.NotNull(Find<PanelRecoverSelect>());
+		Assert.Equal(10, DataManager.user.player.staminaNow);
+		Assert.False(GameServer.Posted.ContainsKey("quest/entry"));
+
+		// The stamina item that the panel offers, used: /user/recover_ap, then the helpers.
+		Find<SeqMap>().SendMessage("RecoverAP", SeqMap.RecoverApItem.Use_Stamina_01);
+		StartTests.RunFrames(600, () => Find<HelperInfoItem>() != null);
+		Assert.True(GameServer.Posted.ContainsKey("user/recover_ap"));
+		Assert.Equal(20, DataManager.user.player.staminaNow);
+		Assert.NotNull(Find<HelperInfoItem>());
+	}
+
+	[Fact]
+	public void RaidBattleEndsThroughTheRaidResult()
+	{
+		// The raid boss's button on the area map opens the raid town and its bosses.
+		OpenArea();
+		Find<SeqMap>().SendMessage("SelectRaidBoss");
+		WaitForTown();
+		StartTests.RunFrames(600, () => Find<RaidListItem>(r => r._raidInfo.boss_id == 1) != null);
+		Find<RaidListItem>(r => r._raidInfo.boss_id == 1).SendMessage("Execute");
+		// One soul spent on the attack.
+		StartTests.RunFrames(300, () => Find<PanelRaidBossWindow>() != null);
+		Find<PanelRaidBossWindow>().SendMessage("Cancel");
+		EnterBattle();
+		Assert.True(GameServer.Posted.ContainsKey("raid/entry"));
+		Assert.Equal(BattleMode.RaidBoss, DataManager.battle.getBattleMode());
+		StartTests.RunFrames(1800, () => GameServer.Posted.ContainsKey("raid/result"));
+		Assert.True(GameServer.Posted.ContainsKey("raid/result"));
+		Assert.False(GameServer.Posted.ContainsKey("quest/result"));
+		Assert.True(DataManager.battle.raidDamage >= 30);
 	}
 }
