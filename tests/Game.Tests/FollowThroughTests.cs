@@ -95,4 +95,15 @@ public class FollowThroughTests : IDisposable
 		Assert.Equal(1, ((CharaLvInfo)StartTests.Field<PanelComposeEffect>("_preInfo")).lv);
 		Assert.Equal(2, ((CharaLvInfo)StartTests.Field<PanelComposeEffect>("_resultInfo")).lv);
 	}
+
+	[Fact]
+	public void AfterLoginATownListsItsQuests()
+	{
+		BootToMap();
+		Object.FindObjectOfType<PanelHome>().SelectArea(1);
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<LandmarkIcon>() != null && SequenceManager.IsFinishTransition(TransitionType.FadeWait));
+		Object.FindObjectsOfType<LandmarkIcon>().First(l => l.GetID() == 1).SendMessage("Tap");
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<QuestListItem>() != null);
+		Assert.Equal(new[] { 211116, 211201 }, Object.FindObjectsOfType<QuestListItem>().Select(q => q.GetQuestDigest().quest_id).OrderBy(id => id));
+	}
 }
