@@ -50,6 +50,8 @@ public static class Player
         { "EventPlayer", "_charaSprite.Length", "3" },
         { "PanelCoinShop", "_panelTweener.eventReceiver", "PanelCoinShop" },
         { "PanelCoinShop", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
+        { "PanelWebDialog", "_panelTweener.eventReceiver", "PanelWebDialog" },
+        { "PanelWebDialog", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
         { "FilterButtonList", "_grid.maxPerLine", "3" },
         { "PanelFriendNotice", "gameObject.active", "false" },
         { "ArcanaMenuWindow", "_items.2._discriminantValue", "Sell" },
