@@ -54,6 +54,8 @@ public static class Player
         { "EventPlayer", "_charaSprite.Length", "3" },
         { "PanelCoinShop", "_panelTweener.eventReceiver", "PanelCoinShop" },
         { "PanelCoinShop", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
+        { "PanelWebDialog", "_panelTweener.eventReceiver", "PanelWebDialog" },
+        { "PanelWebDialog", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
         { "FilterButtonList", "_grid.maxPerLine", "3" },
         { "PanelFriendNotice", "gameObject.active", "false" },
         { "PanelFriendNotice", "UITweener.eventReceiver", "PanelFriendNotice" },
