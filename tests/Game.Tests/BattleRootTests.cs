@@ -109,9 +109,12 @@ public class BattleRootTests : IDisposable
 		EnterBattle();
 		Assert.Equal("Battle", Application.loadedLevelName);
 		Assert.True(GameServer.Posted.ContainsKey("quest/entry"));
-		// The party of three and the helper, and the first wave's enemy, each under its row of the
-		// behaviour table: the enemy walks at the player's side.
-		Assert.Equal(4, Charas(eCharaType.PLAYER).Count);
+		// The party (its leader, card 1) and the helper, and the first wave's enemy, each under its
+		// row of the behaviour table: the enemy walks at the player's side.
+		List<CharaBehavior> party = Charas(eCharaType.PLAYER);
+		Assert.Equal(2, party.Count);
+		Assert.Contains(party, chara => (long)Get(Get(chara, "_param"), "cardIndex") == 1);
+		Assert.Contains(party, chara => (bool)Get(Get(chara, "_param"), "isHelper"));
 		CharaBehavior enemy = Assert.Single(Charas(eCharaType.ENEMY));
 		float start = enemy.transform.position.x;
 		StartTests.RunFrames(30);
