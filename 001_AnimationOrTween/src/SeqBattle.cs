@@ -75,7 +75,6 @@ public class SeqBattle : MonoBehaviour
 		case eState.Battle:		ExecBattle();		break;
 		case eState.ResultWin:		ExecResultWin();	break;
 		case eState.ResultLose:		ExecResultLose();	break;
-		case eState.Continue:		ExecContinue();		break;
 		}
 	}
 
@@ -162,8 +161,9 @@ public class SeqBattle : MonoBehaviour
 		BattleMode mode = DataManager.battle.getBattleMode();
 		GameObject obj = NGUITools.AddChild(_interfaceManager._rootPanel, Resources.Load("2D/Prefab/Battle/Panel_ResultLose") as GameObject);
 		_panelResultLose = obj.GetComponent<PanelResultLose>();
+		// 時間切れは戻る時間がないのでコンティニューできない
 		_panelResultLose.SetResult(false, DataManager.user.player.GetItemNum(ItemCode.REVIVAL_01), DataManager.user.player.soulStone,
-			mode == BattleMode.RaidBoss, 0.0f, !_battleManager.isAngerRaid);
+			mode == BattleMode.RaidBoss, 0.0f, result != BattleResult.TIMEUP && !_battleManager.isAngerRaid);
 		_state = eState.ResultLose;
 	}
 
@@ -210,6 +210,7 @@ public class SeqBattle : MonoBehaviour
 			Destroy(_panelResultLose.gameObject);
 			_panelResultLose = null;
 			_state = eState.Continue;
+			StartCoroutine(ContinueBattle());
 		}
 		else if (_panelResultLose.IsGiveUp()) {
 			Destroy(_panelResultLose.gameObject);
@@ -218,9 +219,10 @@ public class SeqBattle : MonoBehaviour
 		}
 	}
 
-	//! コンティニュー: パーティを出し直して戦闘に戻る
-	void ExecContinue()
+	//! コンティニュー: このフレームの更新が済んでからパーティを出し直し(新しいキャラの Start が次の更新より先になる)、戦闘に戻る
+	IEnumerator ContinueBattle()
 	{
+		yield return null;
 		_playerManager.ContinueParty();
 		_interfaceManager.EnableInput(true, true, true, false);
 		_battleManager.SetBattleSequence(BattleManager.eBattleSeq.Battle);

@@ -8,7 +8,7 @@ using Xunit;
 
 // The battle scene's root (SeqBattle): a quest taken in the map's town through /quest/entry into
 // the battle, the fight under the behaviour table, the result through /quest/result and on to
-// Reward; a lost battle given up; a quest of more stamina than held; a raid ending through
+// Reward; a lost battle continued, then given up; a quest of more stamina than held; a raid ending through
 // /raid/result.
 public class BattleRootTests : IDisposable
 {
@@ -142,22 +142,36 @@ public class BattleRootTests : IDisposable
 		Assert.Equal(10050, DataManager.user.player.money);
 	}
 
-	[Fact]
-	public void LostBattleShowsTheLosePanelAndGivesUpToTheMap()
+	// Puts the party down and waits for the lose panel to offer the continue.
+	static PanelResultLose PartyDown()
 	{
-		TapQuestInTown(211116);
-		EnterBattle();
 		foreach (CharaBehavior chara in Charas(eCharaType.PLAYER))
 		{
 			Set(Get(chara, "_param"), "hp", 0);
 		}
 		StartTests.RunFrames(600, () => Find<PanelResultLose>() != null && Get(Find<PanelResultLose>(), "_state").ToString() == "SelectContinue");
-		PanelResultLose lose = Find<PanelResultLose>();
+		return Find<PanelResultLose>();
+	}
+
+	[Fact]
+	public void LostBattleShowsTheLosePanelContinuesAndGivesUpToTheMap()
+	{
+		TapQuestInTown(211116);
+		EnterBattle();
+		PanelResultLose lose = PartyDown();
 		Assert.True(lose._nullLosePlate.activeSelf);
 		Assert.Equal(BattleManager.eBattleSeq.Result, BattleManager.Get().GetBattleSequence());
+
+		// Revived with a stone: /user/continue, the party back on its feet and the fight on.
+		lose.SendMessage("ContinueGame", "復活する！");
+		StartTests.RunFrames(300, () => BattleManager.Get().GetBattleSequence() == BattleManager.eBattleSeq.Battle);
+		Assert.True(GameServer.Posted.ContainsKey("user/continue"));
+		Assert.Null(Find<PanelResultLose>());
+		Assert.All(Charas(eCharaType.PLAYER), chara => Assert.True(Hp(chara) > 0));
 		// Nothing is sent while the player may still continue.
 		Assert.False(GameServer.Posted.ContainsKey("quest/result"));
 
+		lose = PartyDown();
 		lose.SendMessage("ContinueGame", "あきらめる");
 		lose.SendMessage("QuitGame", "はい");
 		StartTests.RunFrames(1200, () => Application.loadedLevelName == "Map");
