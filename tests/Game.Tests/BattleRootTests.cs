@@ -8,8 +8,8 @@ using Xunit;
 
 // The battle scene's root (SeqBattle): a quest taken in the map's town through /quest/entry into
 // the battle, the fight under the behaviour table, the result through /quest/result and on to
-// Reward; a lost battle continued, then given up; a quest of more stamina than held; a raid ending through
-// /raid/result.
+// Reward; a lost battle continued, then given up; a quest of more stamina than held; a raid
+// ending through /raid/result.
 public class BattleRootTests : IDisposable
 {
 	HttpListener server;
