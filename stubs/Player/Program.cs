@@ -40,10 +40,10 @@ public static class Player
     // The settings that the scenes and prefabs hold and the game's code depends on, one a line: what
     // carries it (a class: each of its components made from scene or prefab data; or a prefab's path),
     // the setting (a member path from the component: fields, properties, array indices, a component
-    // of an object by its class, an array's Length; a prefab's child or component), the value (text, a number, an enum's name, true/false;
-    // for a texture, its Resources path; for an object, the class whose object at or above the
-    // component carries it, else a new child carrying it; for a clip's events, the functions it calls
-    // at its end).
+    // of an object by its class, an array's Length; a prefab's child or component), the value (text, a
+    // number, an enum's name, true/false; for a texture, its Resources path; for an object, the class
+    // whose object at or above the component carries it, or a member path from its component, else a
+    // new child carrying it; for a clip's events, the functions it calls at its end).
     public static readonly string[,] Settings =
     {
         { "PanelOption", "_nullPanels.Length", "OptionType.Max" },
@@ -68,8 +68,6 @@ public static class Player
         { "PanelCommonDialog", "_nullPanel.UITweener.callWhenFinished", "TweenEventReceiver" },
         { "PanelAgeAttestation", "_nullPanel.UITweener.eventReceiver", "PanelAgeAttestation" },
         { "PanelAgeAttestation", "_nullPanel.UITweener.callWhenFinished", "TweenEventReceiver" },
-        { "PanelWebDialog", "_panelTweener.eventReceiver", "PanelWebDialog" },
-        { "PanelWebDialog", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
         { "PanelSearchMaterial", "_tween.eventReceiver", "PanelSearchMaterial" },
         { "PanelSearchMaterial", "_tween.callWhenFinished", "FinishTweenList" },
         { "PanelSearchMaterial", "_baloon.eventReceiver", "PanelSearchMaterial" },
@@ -101,6 +99,9 @@ public static class Player
         { "PanelConquestTurnEnd", "_tweener.callWhenFinished", "TweenEnd" },
         { "PanelUzuOpenInfo", "_tweener.eventReceiver", "PanelUzuOpenInfo" },
         { "PanelUzuOpenInfo", "_tweener.callWhenFinished", "TweenEventReceiver" },
+        { "SeqPartyTutorial", "_panelPartyList", "SeqParty._panelPartyList" },
+        { "SeqPartyTutorial", "_panelCardList", "SeqParty._panelCardList" },
+        { "SeqComposeTutorial", "_panelCardList", "SeqCompose._panelCardList" },
         { "CasinoCard", "_cardBack.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
         { "CasinoCard", "_cardSecret.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
     };
