@@ -39,11 +39,11 @@ public static class Player
 
     // The settings that the scenes and prefabs hold and the game's code depends on, one a line: what
     // carries it (a class: each of its components made from scene or prefab data; or a prefab's path),
-    // the setting (a member path from the component: fields, properties, array indices, an array's
-    // Length; a prefab's child or component), the value (text, a number, an enum's name, true/false;
-    // for a texture, its Resources path; for an object, the class whose object at or above the
-    // component carries it, or a member path from its component; for a clip's events, the functions
-    // it calls at its end).
+    // the setting (a member path from the component: fields, properties, array indices, a component
+    // of an object by its class, an array's Length; a prefab's child or component), the value (text, a
+    // number, an enum's name, true/false; for a texture, its Resources path; for an object, the class
+    // whose object at or above the component carries it, or a member path from its component, else a
+    // new child carrying it; for a clip's events, the functions it calls at its end).
     public static readonly string[,] Settings =
     {
         { "PanelOption", "_nullPanels.Length", "OptionType.Max" },
@@ -54,12 +54,20 @@ public static class Player
         { "EventPlayer", "_charaSprite.Length", "3" },
         { "PanelCoinShop", "_panelTweener.eventReceiver", "PanelCoinShop" },
         { "PanelCoinShop", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
+        { "PanelWebDialog", "_panelTweener.eventReceiver", "PanelWebDialog" },
+        { "PanelWebDialog", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
         { "FilterButtonList", "_grid.maxPerLine", "3" },
         { "PanelFriendNotice", "gameObject.active", "false" },
+        { "PanelFriendNotice", "UITweener.eventReceiver", "PanelFriendNotice" },
+        { "PanelFriendNotice", "UITweener.callWhenFinished", "TweenEventReceiver" },
         { "ArcanaMenuWindow", "_items.2._discriminantValue", "Sell" },
-        { "2D/Prefab/NetEvent/Button_ConquestIcon2", "component", "UIButton" },
+        { "2D/Prefab/NetEvent/Button_ConquestIcon2", "component", "ConquestIcon" },
         { "2D/Prefab/Shop/Panel_DrumRoll_AgeSelect", "child", "DrumRoot01" },
         { "2D/Prefab/Shop/Panel_DrumRoll_AgeSelect", "child", "DrumRoot02" },
+        { "PanelCommonDialog", "_nullPanel.UITweener.eventReceiver", "PanelCommonDialog" },
+        { "PanelCommonDialog", "_nullPanel.UITweener.callWhenFinished", "TweenEventReceiver" },
+        { "PanelAgeAttestation", "_nullPanel.UITweener.eventReceiver", "PanelAgeAttestation" },
+        { "PanelAgeAttestation", "_nullPanel.UITweener.callWhenFinished", "TweenEventReceiver" },
         { "PanelSearchMaterial", "_tween.eventReceiver", "PanelSearchMaterial" },
         { "PanelSearchMaterial", "_tween.callWhenFinished", "FinishTweenList" },
         { "PanelSearchMaterial", "_baloon.eventReceiver", "PanelSearchMaterial" },
@@ -72,6 +80,11 @@ public static class Player
         { "PanelRaidBossWindow", "_tweener.callWhenFinished", "TweenEnd" },
         { "PanelRecoverSelect", "_nullWindow.TweenScale.eventReceiver", "PanelRecoverSelect" },
         { "PanelRecoverSelect", "_nullWindow.TweenScale.callWhenFinished", "TweenEventReceiver" },
+        { "PanelQuickInfo", "_panelMission.Length", "InfoType.PlayerData" },
+        { "PanelQuickInfo", "_panelMission.0", "PanelMissionNormal" },
+        { "PanelQuickInfo", "_panelMission.1", "PanelMissionEvent" },
+        { "PanelQuickInfo", "_tweenPanel.eventReceiver", "PanelQuickInfo" },
+        { "PanelQuickInfo", "_tweenPanel.callWhenFinished", "TweenEventReceiver" },
         { "MissionListItem", "_itemRoot.eventReceiver", "MissionListItem" },
         { "MissionListItem", "_itemRoot.callWhenFinished", "TweenRootEnd" },
         { "MissionListItem", "_dummyObj.TweenScale.eventReceiver", "MissionListItem" },
@@ -86,8 +99,6 @@ public static class Player
         { "PanelConquestTurnEnd", "_tweener.callWhenFinished", "TweenEnd" },
         { "PanelUzuOpenInfo", "_tweener.eventReceiver", "PanelUzuOpenInfo" },
         { "PanelUzuOpenInfo", "_tweener.callWhenFinished", "TweenEventReceiver" },
-        { "PanelWebDialog", "_panelTweener.eventReceiver", "PanelWebDialog" },
-        { "PanelWebDialog", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
         { "SeqPartyTutorial", "_panelPartyList", "SeqParty._panelPartyList" },
         { "SeqPartyTutorial", "_panelCardList", "SeqParty._panelCardList" },
         { "SeqComposeTutorial", "_panelCardList", "SeqCompose._panelCardList" },

@@ -65,7 +65,7 @@ public class FollowThroughTests : IDisposable
 		Object.FindObjectOfType<PanelMainMenu>().SendMessage("OnTapButton_Party");
 		WaitFor("Party");
 		Tap<PanelPartyList>(0, "CardListItem_Main_0");
-		Tap<PanelCardList>(1);
+		Tap<PanelCardList>(2);
 		Tap<PanelPartyList>(0, "CardListItem_Sub_0");
 		Tap<PanelCardList>(3);
 		Assert.Equal(3, Row<PanelPartyList>(0, "CardListItem_Sub_0").GetCardInfo().idx);
@@ -73,7 +73,7 @@ public class FollowThroughTests : IDisposable
 		Tap<PanelCardList>(3);
 		Object.FindObjectOfType<SeqParty>().SendMessage("OnClickMap");
 		WaitFor("Map");
-		Assert.StartsWith("m0=1&sm0=", GameServer.Posted["user/parties"]);
+		Assert.StartsWith("m0=2&sm0=", GameServer.Posted["user/parties"]);
 	}
 
 	[Fact]
@@ -94,5 +94,16 @@ public class FollowThroughTests : IDisposable
 		Assert.True(GameServer.Posted.ContainsKey("card/compose"));
 		Assert.Equal(1, ((CharaLvInfo)StartTests.Field<PanelComposeEffect>("_preInfo")).lv);
 		Assert.Equal(2, ((CharaLvInfo)StartTests.Field<PanelComposeEffect>("_resultInfo")).lv);
+	}
+
+	[Fact]
+	public void AfterLoginATownListsItsQuests()
+	{
+		BootToMap();
+		Object.FindObjectOfType<PanelHome>().SelectArea(1);
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<LandmarkIcon>() != null && SequenceManager.IsFinishTransition(TransitionType.FadeWait));
+		Object.FindObjectsOfType<LandmarkIcon>().First(l => l.GetID() == 1).SendMessage("Tap");
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<QuestListItem>() != null);
+		Assert.Equal(new[] { 211116, 211201 }, Object.FindObjectsOfType<QuestListItem>().Select(q => q.GetQuestDigest().quest_id).OrderBy(id => id));
 	}
 }

@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Xunit;
+
+// The screens that stand on the scene and prefab data of the player's tables (objects found by name,
+// tweeners' receivers, array lengths, a clip's event, panels that start inactive, a prefab's children),
+// each opened from the button a person taps, on the server stand-in's data, without an exception.
+public class SceneDataTests : IDisposable
+{
+	HttpListener server;
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		server?.Close();
+	}
+
+	// Boots to the Map; from here on any exception the game logs is kept in AppInit.logMsg.
+	void Boot()
+	{
+		StartTests.Boot("Map", out server);
+		AppInit.logMsg = string.Empty;
+		StartTests.RunFrames(60);
+	}
+
+	void Open(string name)
+	{
+		SequenceManager.ChangeSequence(name, TransitionType.FadeWait);
+		StartTests.RunFrames(1200, () => Application.loadedLevelName == name && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max);
+		Assert.Equal(name, Application.loadedLevelName);
+		StartTests.RunFrames(60);
+	}
+
+	static void NoException()
+	{
+		Assert.True(AppInit.logMsg.Length == 0, AppInit.logMsg + Environment.NewLine + AppInit.stackMsg);
+	}
+
+	static object Field(object target, string name)
+	{
+		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+	}
+
+	[Fact]
+	public void OptionOpensTheBookAndItsPages()
+	{
+		Boot();
+		Open("Option");
+		StartTests.RunFrames(300, () => StartTests.Field<SeqOption>("_effectState").ToString() == "Done");
+		Assert.Equal("Done", StartTests.Field<SeqOption>("_effectState").ToString());
+		Assert.True(Object.FindObjectOfType<SeqOption>()._panelBook._bookCover.IsReady());
+		PanelOption option = Object.FindObjectOfType<PanelOption>();
+		Assert.Equal((int)PanelOption.OptionType.Max, option._nullPanels.Length);
+		Assert.False(option._objMenus[(int)PanelOption.OptionType.Title].activeSelf);
+		foreach (PanelOption.OptionType page in new[] { PanelOption.OptionType.SoundSetting, PanelOption.OptionType.NameChange })
+		{
+			option.SelectMenu(new GameObject("Button_Menu_" + (int)page));
+			StartTests.RunFrames(30);
+			Assert.Equal(page, StartTests.Field<PanelOption>("_curType"));
+			Assert.True(option._nullPanels[(int)page].activeSelf);
+		}
+		Assert.False(option._nullPanels[(int)PanelOption.OptionType.SoundSetting].activeSelf);
+		Assert.Equal(DataManager.user.player.name, option._inputUserName.text);
+		NoException();
+	}
+
+	[Fact]
+	public void StoneShopListsTheStonesAndItsAgeCheckRecordsTheBirthMonth()
+	{
+		Boot();
+		Open("Shop");
+		Object.FindObjectOfType<SeqShop>().SendMessage("OnSelectCoinShop");
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelCoinShop>().GetPanelState() == PanelCoinShop.PanelState.Select);
+		PanelCoinShop shop = Object.FindObjectOfType<PanelCoinShop>();
+		Assert.Equal(PanelCoinShop.PanelState.Select, shop.GetPanelState());
+		ShopCoinItem[] stones = Object.FindObjectsOfType<ShopCoinItem>();
+		Assert.Equal(DataManager.shop.purchase.GetItems().Length, stones.Length);
+		Assert.Equal("所持精霊石 " + DataManager.user.player.soulStone.ToString("#,0") + " 個", shop._currentCoin.text);
+
+		// A user without a birth month is asked for it before a stone is bought: the notice, the
+		// year and month drums, the confirmation; then the month is posted.
+		Assert.False(DataManager.user.player.CheckBirth());
+		shop.SendMessage("Select", stones[0].gameObject);
+		ShopAgeAttestation age = shop._ageAttestation;
+		foreach (string step in new[] { "Start", "Input", "Check" })
+		{
+			StartTests.RunFrames(120, () => Field(age, "_State").ToString() == step);
+			Assert.Equal(step, Field(age, "_State").ToString());
+			StartTests.RunFrames(60);
+			PanelAgeAttestation drums = (PanelAgeAttestation)Field(age, "_dialogAge");
+			if (step == "Input")
+			{
+				Assert.NotNull(drums.transform.Find("Panel_DrumRoll_AgeSelect/DrumRoot01").GetComponent<DrumRoll>());
+			}
+			((Component)drums ?? (Component)Field(age, "_dialogCommon")).SendMessage("OK");
+		}
+		StartTests.RunFrames(300, () => age.isEnd());
+		Assert.True(age.isEnd());
+		Assert.True(GameServer.Posted.ContainsKey("user/birthday"));
+		Assert.True(DataManager.user.player.CheckBirth());
+		NoException();
+	}
+
+	[Fact]
+	public void SearchMaterialOpensTheDetailWindowAndItsCardList()
+	{
+		Boot();
+		Open("SearchMaterial");
+		PanelSearchMaterial search = Object.FindObjectOfType<PanelSearchMaterial>();
+		search.SendMessage("OnClickDetail", 0);
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelSearchDetail>() != null);
+		PanelSearchDetail detail = Object.FindObjectOfType<PanelSearchDetail>();
+		Assert.NotNull(detail);
+		Assert.False(search._tween.cachedGameObject.activeSelf);
+
+		detail.SendMessage("BringInCardList");
+		StartTests.RunFrames(300, () => (bool)StartTests.Field<PanelCardList>("_isPanelIn"));
+		Assert.True((bool)StartTests.Field<PanelCardList>("_isPanelIn"));
+		Assert.Equal(Array.FindAll(DataManager.user.player.card, c => c.type == CardType.Chara).Length, Object.FindObjectsOfType<CardListItem>().Length);
+		NoException();
+	}
+
+	// The login's news page loads in its web view, and its dialog closes from its close button, as a
+	// person closes it before going on.
+	static void CloseNews()
+	{
+		StartTests.RunFrames(120, () => Object.FindObjectOfType<WebViewer>()._finishLoad);
+		Assert.True(Object.FindObjectOfType<WebViewer>()._finishLoad);
+		PanelWebDialog news = Object.FindObjectOfType<PanelWebDialog>();
+		news.SendMessage("OnClose", news.gameObject);
+		StartTests.RunFrames(300, () => GameObject.Find("Panel_Web") == null);
+		Assert.Null(GameObject.Find("Panel_Web"));
+	}
+
+	[Fact]
+	public void PartySortsAndFiltersItsCardList()
+	{
+		Boot();
+		Open("Party");
+		Object.FindObjectOfType<SeqParty>().SendMessage("Switch");
+		StartTests.RunFrames(60);
+		PanelCardList list = Object.FindObjectOfType<PanelCardList>();
+		list.SendMessage("BringSortList");
+		PanelFilterSelect filter = Object.FindObjectOfType<PanelFilterSelect>();
+		Assert.True(filter.IsPanelIn());
+		Assert.Equal(daHome.GetIndexNameList().Count, filter._filterHomeList._grid.transform.childCount);
+
+		filter.SendMessage("SelectSort", (int)PartyManager.SortType.Lv_High);
+		filter.SendMessage("OnTapExec");
+		StartTests.RunFrames(30);
+		Assert.False(filter.IsPanelIn());
+		Assert.Equal(PartyManager.SortType.Lv_High, PartyManager._cardSortType[(int)PartyManager.ListType.Party_Other]);
+		NoException();
+	}
+
+	[Fact]
+	public void FriendOffersTabShowsTheOffersReceived()
+	{
+		Boot();
+		Open("Friend");
+		Object.FindObjectOfType<SeqFriend>().SendMessage("OnClickFriendNotice");
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelFriendNotice>() != null && Object.FindObjectOfType<PanelFriendNotice>().IsPanelOpen());
+		PanelFriendNotice notice = Object.FindObjectOfType<PanelFriendNotice>();
+		Assert.True(notice.IsPanelOpen());
+		Assert.Equal(1, notice.GetListNum());
+		Assert.Contains("Offerer", Array.ConvertAll(notice.GetComponentsInChildren<FriendListItem>(), f => f._friendName.text));
+		NoException();
+	}
+
+	// The mission panel from the map's mission button, a cleared mission's reward taken, then the
+	// chronicle event's banner: its opening drama with its character, and back to the event's area.
+	[Fact]
+	public void MapMissionPanelAndEventDramaWithACharacter()
+	{
+		Boot();
+		CloseNews();
+		PanelQuickInfo info = Object.FindObjectOfType<SeqMap>()._quickInfo;
+		info.SendMessage("OnClick_MissionInfo", info.gameObject);
+		StartTests.RunFrames(300, () => info.IsPanelIn());
+		Assert.True(info.IsPanelIn());
+		MissionListItem cleared = Array.Find(info._panelMission[0].GetComponentsInChildren<MissionListItem>(), m => Field(m, "_clearState").ToString() == "Cleared");
+		cleared.SendMessage("OnSelectItem");
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelGetItem>() != null && Object.FindObjectOfType<PanelGetItem>().IsEffectEnd() == false && Field(Object.FindObjectOfType<PanelGetItem>(), "_state").ToString() == "TapWait");
+		Assert.True(GameServer.Posted.ContainsKey("mission/get_reward"));
+		Object.FindObjectOfType<PanelGetItem>().SendMessage("Tap");
+		StartTests.RunFrames(300, () => Field(info._panelMission[0], "_state").ToString() == "Update");
+		Assert.Equal("Update", Field(info._panelMission[0], "_state").ToString());
+		info.SendMessage("OnTapClose");
+		StartTests.RunFrames(300, () => !PanelQuickInfo.onShow);
+		Assert.False(PanelQuickInfo.onShow);
+
+		Object.FindObjectOfType<PanelHome>().SendMessage("SelectBanner", new BannerInfo { type = BannerType.CompMapEvent });
+		StartTests.RunFrames(1200, () => Application.loadedLevelName == "Event" && Object.FindObjectOfType<EventPlayer>()._dialogTxt.text.Length > 0);
+		EventPlayer player = Object.FindObjectOfType<EventPlayer>();
+		Assert.Equal("Chara1", player._charaName.text);
+		Assert.Equal(new[] { false, true, false }, Array.ConvertAll(player._charaSprite, s => s.activeSelf));
+		player.SendMessage("Next");
+		player.SendMessage("Next");
+		StartTests.RunFrames(1200, () => Application.loadedLevelName == "Map" && Object.FindObjectOfType<PanelAreaMap>() != null);
+		StartTests.RunFrames(120);
+		Assert.Equal(DataManager.gameinfo.cover.area_id, (int)StartTests.Field<PanelAreaMap>("_areaID"));
+		NoException();
+	}
+
+	// The world map's first area, its towns, and its first town.
+	[Fact]
+	public void WorldMapOpensAnAreaAndItsTown()
+	{
+		Boot();
+		CloseNews();
+		Object.FindObjectOfType<PanelHome>().SelectArea(1);
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelAreaMap>() != null && !Object.FindObjectOfType<PanelAreaMap>().IsLoadingTexture());
+		PanelAreaMap area = Object.FindObjectOfType<PanelAreaMap>();
+		Assert.Equal(1, (int)StartTests.Field<PanelAreaMap>("_areaID"));
+		List<LandmarkIcon> towns = (List<LandmarkIcon>)StartTests.Field<PanelAreaMap>("_landmarkList");
+		Assert.Equal(DataManager.map.getAreaInfo(1).places.Count, towns.Count);
+
+		area.SendMessage("SelectTown", towns.Find(t => t.GetID() == 1));
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelTown>() != null && StartTests.Field<PanelTown>("_state").ToString() == "Update");
+		Assert.Equal("Update", StartTests.Field<PanelTown>("_state").ToString());
+		Assert.Equal(DataManager.map.getAreaInfo(1).getPlace(1).name, Object.FindObjectOfType<PanelTown>()._placeName.text);
+		NoException();
+	}
+
+	// The raid banner opens the raid town; a boss of its list opens the raid window, which closes
+	// from its close button.
+	[Fact]
+	public void RaidWindowOpensFromTheRaidTownAndCloses()
+	{
+		Boot();
+		CloseNews();
+		Object.FindObjectOfType<PanelHome>().SendMessage("SelectBanner", new BannerInfo { type = BannerType.RaidBoss });
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelTown>() != null && StartTests.Field<PanelTown>("_state").ToString() == "Update");
+		Assert.Equal(SeqMap._raidBossTownID, SeqMap._currentTownID);
+		PanelTown town = Object.FindObjectOfType<PanelTown>();
+		town.SendMessage("SelectRaid", DataManager.raid.raidEventList[0]);
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelRaidBossWindow>() != null && !(bool)Field(Object.FindObjectOfType<PanelRaidBossWindow>(), "_isPlayingTween"));
+		PanelRaidBossWindow window = Object.FindObjectOfType<PanelRaidBossWindow>();
+		Assert.Equal(PanelRaidBossWindow.RaidBossWindowType.SelectSoulNum, Field(window, "_windowType"));
+		Assert.False((bool)Field(window, "_isPlayingTween"));
+		window.SendMessage("Close");
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelRaidBossWindow>() == null);
+		Assert.Null(Object.FindObjectOfType<PanelRaidBossWindow>());
+		Assert.Equal("Update", StartTests.Field<PanelTown>("_state").ToString());
+		NoException();
+	}
+}
