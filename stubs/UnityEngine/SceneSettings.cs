@@ -5,7 +5,8 @@
 // fields or properties, array indices, a component of an object by its class; `Length` resizes an
 // array (to a number or an enum member of the class; new rows made as SceneData makes them). Its value
 // is text, a number, an enum's name, true or false; for a texture, its Resources path (a blank texture
-// of that name); for an object, the class whose object at or above the component carries it; for a
+// of that name); for an object, the class whose object at or above the component carries it, or a
+// member path from the component as the setting's (`_nullCounter`, `_panelMission.0.PanelMissionNormal`); for a
 // clip's `events`, the functions it calls at its end. A row whose first column is a prefab's path is
 // set on the prefab's placeholder as it is loaded: `child` makes a named child, `component` adds the
 // named class.
@@ -158,6 +159,15 @@ namespace UnityEngine
 			}
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
+				if (Field(component.GetType(), value.Split('.')[0]) != null)
+				{
+					object found = component;
+					foreach (string member in value.Split('.'))
+					{
+						found = Get(found, member);
+					}
+					return type == typeof(GameObject) ? ((Component)found).gameObject : found;
+				}
 				for (Transform t = component.transform; t != null; t = t.parent)
 				{
 					foreach (Component found in t.gameObject.components)

@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 using Xunit;
 
 // Records that the server sends, taken in and shown by the map's screens: the user's party in a
-// quest's party check.
+// quest's party check, the user's missions in the mission panel, a total war's targets.
 public class RecordsTests : IDisposable
 {
 	HttpListener server;
@@ -64,14 +64,8 @@ public class RecordsTests : IDisposable
 		TapThroughNotices(() => false);
 		((PanelHome)StartTests.Field<SeqMap>("_panelWorldMap")).SelectArea(1);
 		StartTests.RunFrames(600, () => MapState("_state") == "AreaMap");
-		foreach (LandmarkIcon landmark in Object.FindObjectOfType<PanelAreaMap>().GetComponentsInChildren<LandmarkIcon>(true))
-		{
-			if (landmark.GetID() == town)
-			{
-				landmark.SendMessage("Tap");
-			}
-		}
-		StartTests.RunFrames(600, () => MapState("_state") == "SelectQuest" && StartTests.Field<PanelTown>("_state").ToString() == "Update");
+		GameObject.Find("Landmark_" + town).SendMessage("Tap");
+		StartTests.RunFrames(600, () => MapState("_state") == "SelectQuest");
 		Assert.Equal("SelectQuest", MapState("_state"));
 	}
 
@@ -79,6 +73,7 @@ public class RecordsTests : IDisposable
 	public void ThePartyFromTheUserDataGoesIntoAQuestsPartyCheck()
 	{
 		OpenTown(1);
+		StartTests.RunFrames(300, () => StartTests.Field<PanelTown>("_state").ToString() == "Update");
 		GameObject.Find("0000_00_QuestListItem_211116").SendMessage("Execute");
 
 		StartTests.RunFrames(300, () => Object.FindObjectOfType<HelperInfoItem>() != null);
@@ -90,5 +85,58 @@ public class RecordsTests : IDisposable
 		List<PartyCharaItem> main = (List<PartyCharaItem>)Get(party, "_mainPartyItem");
 		long[] shown = main.ConvertAll(item => Get(item, "_cardInfo") is CardInfo card ? card.idx : -1).ToArray();
 		Assert.Equal(new long[] { 1, 2, 3, -1 }, shown);
+	}
+
+	[Fact]
+	public void AClearedMissionAndADailyOneAreListedAndClaimed()
+	{
+		StartTests.Boot("Map", out server);
+		TapThroughNotices(() => false);
+		PanelQuickInfo info = Object.FindObjectOfType<PanelQuickInfo>();
+		info._openMissionData.SendMessage("OnClick");
+		StartTests.RunFrames(120);
+
+		// The user's cleared mission 1 and cleared daily mission 1 are listed to claim, mission 2
+		// as one to play.
+		MissionListItem cleared = GameObject.Find("02_MissionItem_000001").GetComponent<MissionListItem>();
+		MissionListItem daily = GameObject.Find("00_MissionItem_000001").GetComponent<MissionListItem>();
+		Assert.NotNull(GameObject.Find("05_MissionItem_000002"));
+		Assert.Equal("Cleared", Get(cleared, "_clearState").ToString());
+		Assert.Equal("Cleared", Get(daily, "_clearState").ToString());
+
+		cleared.SendMessage("OnSelectItem");
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelGetItem>() != null);
+		Assert.True(GameServer.Posted.ContainsKey("mission/get_reward"));
+		// The reward's popup is tapped away, and the list comes back without the claimed mission.
+		StartTests.RunFrames(60);
+		Object.FindObjectOfType<PanelGetItem>().SendMessage("Tap");
+		StartTests.RunFrames(300, () => !info._panelMission[0].IsEffectPlaying());
+		Assert.Null(GameObject.Find("02_MissionItem_000001"));
+		GameObject.Find("00_MissionItem_000001").SendMessage("OnSelectItem");
+		StartTests.RunFrames(300, () => GameServer.Posted.ContainsKey("repeat_mission/get_reward"));
+		Assert.True(GameServer.Posted.ContainsKey("repeat_mission/get_reward"));
+	}
+
+	[Fact]
+	public void AcceptingATotalWarShowsItsTargetsWithTheirDifficulty()
+	{
+		OpenTown(SeqMap._totalWarTownID);
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelTotalWarMenu>() != null);
+		Object.FindObjectOfType<PanelTotalWarMenu>().OnTapNext();
+		StartTests.RunFrames(300, () => Object.FindObjectsOfType<TotalWarTargetPaperItem>().Length == 3);
+		Assert.True(GameServer.Posted.ContainsKey("totalwar/accept"));
+
+		// One board a row of the accepted targets, the row its difficulty: levels 10, 20, 30 are
+		// difficulties 0, 1, 2, and difficulty 2's level is drawn orange.
+		Assert.Equal(3, Object.FindObjectsOfType<TotalWarTargetBoardItem>().Length);
+		foreach (TotalWarTargetPaperItem paper in Object.FindObjectsOfType<TotalWarTargetPaperItem>())
+		{
+			TotalWarTargetInfo target = (TotalWarTargetInfo)Get(paper, "_targetInfo");
+			Assert.Equal(target.level / 10 - 1, target.difficulty);
+			if (target.difficulty == 2)
+			{
+				Assert.Equal(new Color(1f, 0.6f, 0f, 1f), paper._targetLevel[0].color);
+			}
+		}
 	}
 }
