@@ -20,6 +20,8 @@ public static class Player
         { "Friend", "SeqFriend" }, { "Alchemy", "SeqAlchemy" }, { "Blacksmith", "SeqBlacksmith" }, { "Event", "SeqEvent" },
         { "SearchMaterial", "SeqSearchMaterial" }, { "CasinoRoot", "SeqCasino" }, { "SelectBattle", "SelectBattle" },
         { "CasinoRace", "RaceInterfaceCtrl" }, { "HighAndLow", "" },
+        { "Battle", "SeqBattle BattleManager PlayerManager EnemyManager GroundManager BattleEffectManager InterfaceManager CharaTexManager" },
+        { "Battle6", "SeqBattle BattleManager PlayerManager EnemyManager GroundManager BattleEffectManager InterfaceManager CharaTexManager" },
     };
 
     // The scene's other objects that the game's code depends on: scene name, object name, the
@@ -32,14 +34,16 @@ public static class Player
         { "CasinoRace", "CasinoManager", "CasinoRaceManager" }, { "CasinoRace", "Main Camera", "Camera CameraManager" },
         { "CasinoRace", "GroundManager", "GroundManager" },
         { "HighAndLow", "CasinoManager", "CasinoHighAndLowManager" },
+        { "Battle", "Main Camera", "Camera CameraManager" }, { "Battle6", "Main Camera", "Camera CameraManager" },
     };
 
     // The settings that the scenes and prefabs hold and the game's code depends on, one a line: what
     // carries it (a class: each of its components made from scene or prefab data; or a prefab's path),
-    // the setting (a member path from the component: fields, properties, array indices, an array's
-    // Length; a prefab's child or component), the value (text, a number, an enum's name, true/false;
-    // for a texture, its Resources path; for an object, the class whose object at or above the
-    // component carries it; for a clip's events, the functions it calls at its end).
+    // the setting (a member path from the component: fields, properties, array indices, a component
+    // of an object by its class, an array's Length; a prefab's child or component), the value (text, a
+    // number, an enum's name, true/false; for a texture, its Resources path; for an object, the class
+    // whose object at or above the component carries it, or a member path from its component, else a
+    // new child carrying it; for a clip's events, the functions it calls at its end).
     public static readonly string[,] Settings =
     {
         { "PanelOption", "_nullPanels.Length", "OptionType.Max" },
@@ -52,16 +56,19 @@ public static class Player
         { "PanelCoinShop", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
         { "PanelWebDialog", "_panelTweener.eventReceiver", "PanelWebDialog" },
         { "PanelWebDialog", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
-        { "LandmarkIcon", "_questNum.cachedTransform.parent", "_nullCounter" },
-        { "PanelQuickInfo", "_panelMission.Length", "InfoType.PlayerData" },
-        { "PanelQuickInfo", "_panelMission.0", "_panelMission.0.PanelMissionNormal" },
-        { "PanelQuickInfo", "_panelMission.1", "_panelMission.1.PanelMissionEvent" },
+        { "LandmarkIcon", "_questNum.cachedTransform.parent", "LandmarkIcon._nullCounter" },
         { "FilterButtonList", "_grid.maxPerLine", "3" },
         { "PanelFriendNotice", "gameObject.active", "false" },
+        { "PanelFriendNotice", "UITweener.eventReceiver", "PanelFriendNotice" },
+        { "PanelFriendNotice", "UITweener.callWhenFinished", "TweenEventReceiver" },
         { "ArcanaMenuWindow", "_items.2._discriminantValue", "Sell" },
-        { "2D/Prefab/NetEvent/Button_ConquestIcon2", "component", "UIButton" },
+        { "2D/Prefab/NetEvent/Button_ConquestIcon2", "component", "ConquestIcon" },
         { "2D/Prefab/Shop/Panel_DrumRoll_AgeSelect", "child", "DrumRoot01" },
         { "2D/Prefab/Shop/Panel_DrumRoll_AgeSelect", "child", "DrumRoot02" },
+        { "PanelCommonDialog", "_nullPanel.UITweener.eventReceiver", "PanelCommonDialog" },
+        { "PanelCommonDialog", "_nullPanel.UITweener.callWhenFinished", "TweenEventReceiver" },
+        { "PanelAgeAttestation", "_nullPanel.UITweener.eventReceiver", "PanelAgeAttestation" },
+        { "PanelAgeAttestation", "_nullPanel.UITweener.callWhenFinished", "TweenEventReceiver" },
         { "PanelSearchMaterial", "_tween.eventReceiver", "PanelSearchMaterial" },
         { "PanelSearchMaterial", "_tween.callWhenFinished", "FinishTweenList" },
         { "PanelSearchMaterial", "_baloon.eventReceiver", "PanelSearchMaterial" },
@@ -74,6 +81,11 @@ public static class Player
         { "PanelRaidBossWindow", "_tweener.callWhenFinished", "TweenEnd" },
         { "PanelRecoverSelect", "_nullWindow.TweenScale.eventReceiver", "PanelRecoverSelect" },
         { "PanelRecoverSelect", "_nullWindow.TweenScale.callWhenFinished", "TweenEventReceiver" },
+        { "PanelQuickInfo", "_panelMission.Length", "InfoType.PlayerData" },
+        { "PanelQuickInfo", "_panelMission.0", "PanelMissionNormal" },
+        { "PanelQuickInfo", "_panelMission.1", "PanelMissionEvent" },
+        { "PanelQuickInfo", "_tweenPanel.eventReceiver", "PanelQuickInfo" },
+        { "PanelQuickInfo", "_tweenPanel.callWhenFinished", "TweenEventReceiver" },
         { "MissionListItem", "_itemRoot.eventReceiver", "MissionListItem" },
         { "MissionListItem", "_itemRoot.callWhenFinished", "TweenRootEnd" },
         { "MissionListItem", "_dummyObj.TweenScale.eventReceiver", "MissionListItem" },
@@ -88,6 +100,9 @@ public static class Player
         { "PanelConquestTurnEnd", "_tweener.callWhenFinished", "TweenEnd" },
         { "PanelUzuOpenInfo", "_tweener.eventReceiver", "PanelUzuOpenInfo" },
         { "PanelUzuOpenInfo", "_tweener.callWhenFinished", "TweenEventReceiver" },
+        { "SeqPartyTutorial", "_panelPartyList", "SeqParty._panelPartyList" },
+        { "SeqPartyTutorial", "_panelCardList", "SeqParty._panelCardList" },
+        { "SeqComposeTutorial", "_panelCardList", "SeqCompose._panelCardList" },
         { "CasinoCard", "_cardBack.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
         { "CasinoCard", "_cardSecret.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
     };

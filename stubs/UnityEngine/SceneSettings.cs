@@ -6,10 +6,10 @@
 // array (to a number or an enum member of the class; new rows made as SceneData makes them). Its value
 // is text, a number, an enum's name, true or false; for a texture, its Resources path (a blank texture
 // of that name); for an object, the class whose object at or above the component carries it, or a
-// member path from the component as the setting's (`_nullCounter`, `_panelMission.0.PanelMissionNormal`); for a
-// clip's `events`, the functions it calls at its end. A row whose first column is a prefab's path is
-// set on the prefab's placeholder as it is loaded: `child` makes a named child, `component` adds the
-// named class.
+// member path from that class's component (SeqParty._panelCardList, what the scene wires), else a new
+// child carrying that class (in place of the blank one); for a clip's `events`, the functions it calls
+// at its end. A row whose first column is a prefab's path is set on the prefab's placeholder as it is
+// loaded: `child` makes a named child, `component` adds the named class.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -116,9 +116,16 @@ namespace UnityEngine
 			}
 			else
 			{
-				made = Convert(component, holder, type, value);
+				made = Convert(component, holder, type, value, string.Join(string.Empty, path), depth);
 			}
+			Object replaced = Get(holder, path[last]) as Object;
 			SetMember(holder, path[last], made);
+			// a blank child that the scene data made for the member goes when a new one takes its place
+			GameObject blank = replaced is Component ? ((Component)replaced).gameObject : replaced as GameObject;
+			if (blank && blank.isPlaceholder && blank.transform.parent == component.transform && made is Object && blank != (made as GameObject ?? ((Component)made).gameObject))
+			{
+				blank.DestroyNow();
+			}
 		}
 
 		// A number, or an enum's member named from the component's class (OptionType.Max).
@@ -134,7 +141,7 @@ namespace UnityEngine
 			return System.Convert.ToInt32(Enum.Parse(type, value.Substring(dot + 1)), CultureInfo.InvariantCulture);
 		}
 
-		static object Convert(Component component, object holder, Type type, string value)
+		static object Convert(Component component, object holder, Type type, string value, string name, int depth)
 		{
 			if (type == typeof(string))
 			{
@@ -159,26 +166,28 @@ namespace UnityEngine
 			}
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
-				if (Field(component.GetType(), value.Split('.')[0]) != null)
-				{
-					object found = component;
-					foreach (string member in value.Split('.'))
-					{
-						found = Get(found, member);
-					}
-					return type == typeof(GameObject) ? ((Component)found).gameObject : found;
-				}
+				string[] path = value.Split('.');
 				for (Transform t = component.transform; t != null; t = t.parent)
 				{
 					foreach (Component found in t.gameObject.components)
 					{
-						if (IsNamed(found.GetType(), value))
+						if (IsNamed(found.GetType(), path[0]))
 						{
-							return type == typeof(GameObject) ? found.gameObject : found;
+							object member = found;
+							for (int i = 1; i < path.Length; i++)
+							{
+								member = Get(member, path[i]);
+							}
+							return type == typeof(GameObject) && path.Length == 1 ? found.gameObject : member;
 						}
 					}
 				}
-				throw new InvalidOperationException("No " + value + " at or above " + component.GetType().Name + " for its setting.");
+				Type made = GameType(value);
+				if (!type.IsAssignableFrom(made))
+				{
+					throw new InvalidOperationException("No " + value + " at or above " + component.GetType().Name + " for its setting.");
+				}
+				return SceneData.NewChild(component.gameObject, name).AddComponent(made, Math.Max(depth - 1, 0));
 			}
 			throw new InvalidOperationException("A setting of " + component.GetType().Name + " cannot hold a " + type.Name + ".");
 		}

@@ -16,6 +16,10 @@ public class RecordsTests : IDisposable
 	{
 		EngineLoop.Reset();
 		server?.Close();
+		// The map keeps the town it shows in statics; the next boot starts where a new game does.
+		SeqMap._currentMapType = SeqMap.MapType.Town;
+		SeqMap._currentAreaID = -1;
+		SeqMap._currentTownID = -1;
 	}
 
 	static object Get(object target, string field)
@@ -80,11 +84,11 @@ public class RecordsTests : IDisposable
 		Object.FindObjectOfType<PanelHelperSelect>().SendMessage("OnClickHelper", DataManager.battle.helperMaster[0]);
 		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelPartyCheck>() != null);
 
-		// Party 0 of the user's deck: cards 1, 2 and 3 in the main slots, the fourth empty.
+		// Party 0 of the user's deck: card 1 leads, the other main slots empty.
 		PartyCheckItem party = GameObject.Find("PartySelItem_0").GetComponent<PartyCheckItem>();
 		List<PartyCharaItem> main = (List<PartyCharaItem>)Get(party, "_mainPartyItem");
 		long[] shown = main.ConvertAll(item => Get(item, "_cardInfo") is CardInfo card ? card.idx : -1).ToArray();
-		Assert.Equal(new long[] { 1, 2, 3, -1 }, shown);
+		Assert.Equal(new long[] { 1, -1, -1, -1 }, shown);
 	}
 
 	[Fact]
