@@ -16,10 +16,6 @@ public class RecordsTests : IDisposable
 	{
 		EngineLoop.Reset();
 		server?.Close();
-		// The map keeps the town it shows in statics; the next boot starts where a new game does.
-		SeqMap._currentMapType = SeqMap.MapType.Town;
-		SeqMap._currentAreaID = -1;
-		SeqMap._currentTownID = -1;
 	}
 
 	static object Get(object target, string field)

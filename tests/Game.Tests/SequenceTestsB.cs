@@ -37,8 +37,7 @@ public class SequenceTestsB : IDisposable
 	[Fact]
 	public void EventWithADramaOfNoCharactersGoesOnToTheNextSequence()
 	{
-		SeqEvent.SetDramaInfo(new daDrama { charaList = new string[0] }, "Friend");
-		Open("Event");
+		Open("Event", 300, () => SeqEvent.SetDramaInfo(new daDrama { charaList = new string[0] }, "Friend"));
 		Assert.Equal("Friend", Application.loadedLevelName);
 	}
 

@@ -13,6 +13,7 @@ public class StartTests : IDisposable
 	public static List<string> Boot(string stopAt, out HttpListener server)
 	{
 		EngineLoop.Reset();
+		ResetStatics();
 		string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
 		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
@@ -24,6 +25,34 @@ public class StartTests : IDisposable
 		List<string> seen = new List<string>();
 		Assert.True(Player.Run(3000, stopAt, seen.Add), "the player did not reach " + stopAt);
 		return seen;
+	}
+
+	// The game's static fields as a new process has them, taken before the first test: each boot
+	// starts from them, as the player's launch does (what an earlier test's game left there goes).
+	static readonly Dictionary<System.Reflection.FieldInfo, object> launchStatics = new Dictionary<System.Reflection.FieldInfo, object>();
+
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void TakeLaunchStatics()
+	{
+		const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+		foreach (Type type in typeof(IntegerComparer).Assembly.GetTypes())
+		{
+			foreach (System.Reflection.FieldInfo field in type.ContainsGenericParameters ? new System.Reflection.FieldInfo[0] : type.GetFields(flags))
+			{
+				if (!field.IsInitOnly && !field.IsLiteral)
+				{
+					launchStatics[field] = field.GetValue(null);
+				}
+			}
+		}
+	}
+
+	static void ResetStatics()
+	{
+		foreach (KeyValuePair<System.Reflection.FieldInfo, object> field in launchStatics)
+		{
+			field.Key.SetValue(null, field.Value);
+		}
 	}
 
 	// Runs frames in real time (WWW is real HTTP) until `done` holds or the frames run out.
