@@ -1,0 +1,248 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Xunit;
+
+// Jobs as a person does them from the map: the shop's stones (unpaid) and card box, a friend found
+// and offered and an offer accepted, Option's account transfer and rename, the presents received
+// all at once, a main story's drama replayed.
+public class JobsTestsB : IDisposable
+{
+	HttpListener server;
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		server?.Close();
+	}
+
+	// Boots to the Map and runs frames until its fade is over and it takes taps.
+	void BootToMap()
+	{
+		StartTests.Boot("Map", out server);
+		StartTests.RunFrames(1200, () => SequenceManager.IsFinishTransition(TransitionType.FadeWait));
+		AppInit.logMsg = string.Empty;
+	}
+
+	// Pulls the footer menu in and taps its button `type`, then waits for the sequence `name`.
+	static void Footer(PanelMainMenu.MainMenuType type, string name)
+	{
+		PanelMainMenu menu = Object.FindObjectOfType<PanelMainMenu>();
+		menu.SendMessage("OnTapPullTab");
+		StartTests.RunFrames(30);
+		menu._footerMenuItems[(int)type].SendMessage("OnTapMenu");
+		WaitFor(name);
+	}
+
+	static void WaitFor(string name)
+	{
+		StartTests.RunFrames(1200, () => Application.loadedLevelName == name && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max);
+		Assert.Equal(name, Application.loadedLevelName);
+	}
+
+	// The open dialog whose message holds `text`, once its OK button takes taps.
+	static PanelCommonDialog Dialog(string text)
+	{
+		PanelCommonDialog found = null;
+		StartTests.RunFrames(600, () => (found = Object.FindObjectsOfType<PanelCommonDialog>().FirstOrDefault(d => d._nullPanel.activeSelf && d._buttonOK.isEnabled && d._txtMessage.text.Contains(text))) != null);
+		Assert.True(found != null, "no dialog saying " + text);
+		return found;
+	}
+
+	static void Ok(string text)
+	{
+		Dialog(text).SendMessage("OK");
+		StartTests.RunFrames(30);
+	}
+
+	static object Field(object target, string name)
+	{
+		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+	}
+
+	static void NoException()
+	{
+		Assert.True(AppInit.logMsg.Length == 0, AppInit.logMsg + Environment.NewLine + AppInit.stackMsg);
+	}
+
+	[Fact]
+	public void ShopExtendsTheCardBoxWithAStoneAndBuysNoStoneUnpaid()
+	{
+		BootToMap();
+		Footer(PanelMainMenu.MainMenuType.Shop, "Shop");
+		Ok("");
+		SeqShop shop = Object.FindObjectOfType<SeqShop>();
+		Assert.Equal("x 100", shop._stoneNum.text);
+
+		shop.SendMessage("OnSelectArcanaSlot");
+		Ok("100枚　→　[D61900]105枚");
+		Ok("アルカナ所持枠を最大105枚まで拡張しました！");
+		Assert.True(GameServer.Posted.ContainsKey("card/extend"));
+		Assert.Equal("x 99", shop._stoneNum.text);
+
+		// The stone shop: the age check first (its notice, the drums, the confirmation), then the
+		// stone again; the store answers unpaid and nothing is bought.
+		shop.SendMessage("OnSelectCoinShop");
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelCoinShop>().GetPanelState() == PanelCoinShop.PanelState.Select);
+		PanelCoinShop coin = Object.FindObjectOfType<PanelCoinShop>();
+		Assert.Equal("所持精霊石 99 個", coin._currentCoin.text);
+		GameObject stone = Object.FindObjectsOfType<ShopCoinItem>()[0].gameObject;
+		coin.SendMessage("Select", stone);
+		Ok("年齢認証が必要です");
+		StartTests.RunFrames(120, () => Field(coin._ageAttestation, "_dialogAge") != null);
+		((Component)Field(coin._ageAttestation, "_dialogAge")).SendMessage("OK");
+		Ok("で、よろしいですか？");
+		Ok("年齢認証を完了しました");
+		coin.SendMessage("Select", stone);
+		Ok("購入できませんでした");
+		StartTests.RunFrames(300, () => !coin.gameObject.activeSelf);
+		Assert.False(coin.gameObject.activeSelf);
+		Assert.Equal(PurchaseDelegate.ePurchaseStatus.CANCEL, PurchaseDelegate.GetPurchaseStatus());
+		Assert.False(GameServer.Posted.ContainsKey("shop/stone_purchase"));
+		Assert.Equal(99, DataManager.user.player.soulStone);
+		Assert.Equal("x 99", shop._stoneNum.text);
+		NoException();
+	}
+
+	[Fact]
+	public void FriendFoundByIdIsOfferedAndAReceivedOfferAccepted()
+	{
+		BootToMap();
+		Footer(PanelMainMenu.MainMenuType.Friend, "Friend");
+		SeqFriend friend = Object.FindObjectOfType<SeqFriend>();
+		PanelFriendSearch search = friend._panelSearch;
+		StartTests.RunFrames(120, () => search.IsPanelOpen());
+		Assert.True(search.IsPanelOpen());
+		search._inputID.text = "100000005";
+		search.SendMessage("OnSubmit", search._inputID.text);
+		search.SendMessage("OnClickSearchButton");
+		StartTests.RunFrames(300, () => Field(search, "_targetItem") != null);
+		FriendListItem found = (FriendListItem)Field(search, "_targetItem");
+		Assert.Equal("Searched", found._friendName.text);
+		Assert.True(GameServer.Posted.ContainsKey("friend/search"));
+		found.SendMessage("OnClickAccept");
+		Ok("Searchedさんに申請を送ります。");
+		Ok("このプレイヤーにフレンド申請を送りました");
+		Assert.True(GameServer.Posted.ContainsKey("friend/offer"));
+
+		// The offers tab: the one offer, accepted as its button does; the search tab slides away.
+		friend.SendMessage("OnClickFriendNotice");
+		StartTests.RunFrames(300, () => friend._panelNotice.IsPanelOpen() && !search.gameObject.activeSelf);
+		Assert.False(search.gameObject.activeSelf);
+		Assert.Equal(1, friend._panelNotice.GetListNum());
+		friend._panelNotice.GetComponentsInChildren<FriendListItem>().First(f => f._friendName.text == "Offerer").SendMessage("OnClickAccept");
+		Ok("このプレーヤーの申請を承認します。");
+		StartTests.RunFrames(120, () => friend._panelNotice.GetListNum() == 0);
+		Assert.True(GameServer.Posted.ContainsKey("friend/accept"));
+		Assert.Equal(0, friend._panelNotice.GetListNum());
+		Assert.Equal(0, DataManager.user.offereds);
+		Assert.Equal("フレンド\n1/20", friend._tabTxtManage.text);
+		NoException();
+	}
+
+	// Opens Option from the footer and runs frames until its book is open.
+	static PanelOption OpenOption()
+	{
+		Footer(PanelMainMenu.MainMenuType.Menu, "Option");
+		StartTests.RunFrames(600, () => StartTests.Field<SeqOption>("_effectState").ToString() == "Done");
+		return Object.FindObjectOfType<PanelOption>();
+	}
+
+	static void Page(PanelOption option, PanelOption.OptionType page)
+	{
+		option.SelectMenu(new GameObject("Button_Menu_" + (int)page));
+		StartTests.RunFrames(30);
+	}
+
+	[Fact]
+	public void OptionShowsTheTransferIdSetsItsPasswordAndRenames()
+	{
+		BootToMap();
+		PanelOption option = OpenOption();
+		Page(option, PanelOption.OptionType.IssueID);
+		PanelIssueID issue = Object.FindObjectOfType<PanelIssueID>();
+		StartTests.RunFrames(300, () => issue._btnCopyID.isEnabled);
+		Assert.Equal("AB12CD34", issue._txtID.text);
+		Assert.Equal(string.Empty, issue._passValidTime.text);
+		issue._firstPass.text = "abc123";
+		issue.SendMessage("SetFirstPassword");
+		issue._secondPass.text = "abc123";
+		issue.SendMessage("SetSecondPassword");
+		StartTests.RunFrames(5);
+		Assert.True(issue._btnDecide.isEnabled);
+		issue.SendMessage("Decide");
+		string until = DataManager.getTimeString(1796604800, false);
+		Ok("このパスワードは [000000]" + until);
+		Assert.StartsWith("pass=abc123&", GameServer.Posted["user/trans_password"]);
+		Assert.Equal("現在設定されているパスワードは\n" + until + " まで有効です。", issue._passValidTime.text);
+
+		Page(option, PanelOption.OptionType.NameChange);
+		option._inputUserName.text = "Taro";
+		option._inputHeroName.text = "Hero";
+		option.ReqNameChange();
+		Ok("ユーザー名を『Ｔａｒｏ』");
+		Assert.True(GameServer.Posted.ContainsKey("user/rename"));
+		Assert.Equal("Ｔａｒｏ", DataManager.user.player.name);
+		NoException();
+	}
+
+	[Fact]
+	public void PresentsReceivedAllAtOnceBringTheCardToRewardAndKeepTheRest()
+	{
+		BootToMap();
+		Object.FindObjectOfType<PanelHome>().SendMessage("SelectPresent");
+		WaitFor("Present");
+		SeqPresent present = Object.FindObjectOfType<SeqPresent>();
+		StartTests.RunFrames(300, () => StartTests.Field<SeqPresent>("_state").ToString() == "Selecting");
+		Assert.Equal("3 / 200件", present._numPresent.text);
+		Assert.Equal("  5/100 枚", present._numCard.text);
+
+		present.OnClickReceiveAll();
+		StartTests.RunFrames(300, () => Application.loadedLevelName != "Present");
+		Assert.True(GameServer.Posted.ContainsKey("present/recv"));
+		Assert.Equal(new long[] { 1 }, DataManager.user.player.presentList.Select(p => p.idx));
+		Assert.Equal(11, DataManager.user.player.GetItemNum((ItemCode)1));
+		WaitFor("Reward");
+		StartTests.RunFrames(300, () => StartTests.Field<SeqReward>("_state").ToString() == "CardIn");
+		Assert.Equal(4, ((CardInfo)StartTests.Field<RewardedCard>("_cardInfo")).idx);
+		Object.FindObjectOfType<SeqReward>().SendMessage("Skip");
+		WaitFor("Present");
+		StartTests.RunFrames(300, () => StartTests.Field<SeqPresent>("_state").ToString() == "Selecting");
+		Assert.Equal("  6/100 枚", Object.FindObjectOfType<SeqPresent>()._numCard.text);
+		NoException();
+	}
+
+	[Fact]
+	public void MainStoryReplaysAQuestsDramaFromOption()
+	{
+		BootToMap();
+		PanelOption option = OpenOption();
+		Page(option, PanelOption.OptionType.Scenario);
+		Ok("もう一度見ることができるよ");
+		Object.FindObjectOfType<PanelScenarioTop>().SendMessage("FirstMainStory");
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<MainMenuItem>() != null && !Object.FindObjectOfType<PanelScenario>().IsEffectPlaying());
+		Assert.Equal("Episode1", Object.FindObjectOfType<MainMenuItem>()._txtLabel.text);
+		Object.FindObjectOfType<MainMenuItem>().SendMessage("Select");
+		StartTests.RunFrames(300, () => Object.FindObjectsOfType<MainMenuItem>().Length == 2 && !Object.FindObjectOfType<PanelScenario>().IsEffectPlaying());
+		MainMenuItem[] quests = Object.FindObjectsOfType<MainMenuItem>().OrderBy(m => m.name).ToArray();
+		Assert.Equal(new[] { true, false }, quests.Select(m => m.IsDramaPlayable()));
+
+		quests[0].SendMessage("Select");
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<EventPlayer>() != null && Object.FindObjectOfType<EventPlayer>()._dialogTxt.text.Length > 0);
+		Assert.True(GameServer.Posted.ContainsKey("quest/drama"));
+		EventPlayer player = Object.FindObjectOfType<EventPlayer>();
+		Assert.Equal("Chara1", player._charaName.text);
+		for (int i = 0; i < 4 && player != null && player.gameObject.activeInHierarchy; i++)
+		{
+			player.SendMessage("Next");
+			StartTests.RunFrames(60);
+		}
+		StartTests.RunFrames(600, () => StartTests.Field<PanelScenario>("_effectState").ToString() == "Done" && Object.FindObjectOfType<PanelDrama>() == null);
+		Assert.Null(Object.FindObjectOfType<PanelDrama>());
+		Assert.True(Object.FindObjectOfType<PanelMainStory>().gameObject.activeInHierarchy);
+		NoException();
+	}
+}
