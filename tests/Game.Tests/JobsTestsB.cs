@@ -8,7 +8,7 @@ using Xunit;
 
 // Jobs as a person does them from the map: the shop's stones (unpaid) and card box, a friend found
 // and offered and an offer accepted, Option's account transfer and rename, the presents received
-// all at once, a main story's drama replayed.
+// all at once, a main story's drama replayed and a route's treasure opened.
 public class JobsTestsB : IDisposable
 {
 	HttpListener server;
@@ -216,7 +216,7 @@ public class JobsTestsB : IDisposable
 	}
 
 	[Fact]
-	public void MainStoryReplaysAQuestsDramaFromOption()
+	public void MainStoryReplaysAQuestsDramaAndARoutesTreasureOpens()
 	{
 		BootToMap();
 		PanelOption option = OpenOption();
@@ -243,6 +243,26 @@ public class JobsTestsB : IDisposable
 		StartTests.RunFrames(600, () => StartTests.Field<PanelScenario>("_effectState").ToString() == "Done" && Object.FindObjectOfType<PanelDrama>() == null);
 		Assert.Null(Object.FindObjectOfType<PanelDrama>());
 		Assert.True(Object.FindObjectOfType<PanelMainStory>().gameObject.activeInHierarchy);
+
+		// Back on the map, the first area's route holds a treasure after its battle: tapped, the
+		// box opens on what quest/treasure found, and the route's steps are all done.
+		Object.FindObjectOfType<SeqOption>().SendMessage("Map", Object.FindObjectOfType<SeqOption>()._btnMap);
+		WaitFor("Map");
+		Object.FindObjectOfType<PanelHome>().SelectArea(1);
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelAreaMap>() != null && Object.FindObjectOfType<PanelAreaMap>().GetCurrentState() == PanelAreaMap.AreaMapState.Update);
+		PanelAreaMap area = Object.FindObjectOfType<PanelAreaMap>();
+		TargetIcon treasure = Object.FindObjectsOfType<TargetIcon>().Single(t => t.GetTargetType() == RouteStepType.Treasure);
+		Assert.Equal(TargetIcon.TargetState.Active, Field(treasure, "_state"));
+		treasure.SendMessage("OnClick");
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelGetItem>() != null && Field(Object.FindObjectOfType<PanelGetItem>(), "_state").ToString() == "TapWait");
+		PanelGetItem got = Object.FindObjectOfType<PanelGetItem>();
+		Assert.True(GameServer.Posted.ContainsKey("quest/treasure"));
+		Assert.Equal("宝箱を手に入れました！", Field(got, "_msg"));
+		Assert.EndsWith(" x 1", got._txtItemName[0].text);
+		Assert.Equal(11, DataManager.user.player.GetItemNum((ItemCode)1));
+		got.SendMessage("Tap");
+		StartTests.RunFrames(300, () => area.GetCurrentState() == PanelAreaMap.AreaMapState.Update && StartTests.Field<SeqMap>("_state").ToString() == "AreaMap");
+		Assert.Equal(TargetIcon.TargetState.Done, Field(treasure, "_state"));
 		NoException();
 	}
 }
