@@ -73,7 +73,7 @@ public class JobsTestsB : IDisposable
 	{
 		BootToMap();
 		Footer(PanelMainMenu.MainMenuType.Shop, "Shop");
-		Ok("");
+		Ok("ショップでは、精霊石や回復アイテムを");
 		SeqShop shop = Object.FindObjectOfType<SeqShop>();
 		Assert.Equal("x 100", shop._stoneNum.text);
 
