@@ -1,0 +1,181 @@
+using System;
+using System.Net;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Xunit;
+
+// The battle modes that the map enters besides the quest and the raid, each from its entry on the
+// map through its entry request, the fight in the battle root and its result request to where the
+// code then goes: the uzu from the area map's rift to UzuReward and back to the map; the total war
+// from its target board back to its menu; the conquest from its stage to the base won.
+public class BattleModesTests : IDisposable
+{
+	HttpListener server;
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		server?.Close();
+	}
+
+	const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+	static object Get(object obj, string name)
+	{
+		PropertyInfo property = obj.GetType().GetProperty(name, Members);
+		return property != null ? property.GetValue(obj) : obj.GetType().GetField(name, Members).GetValue(obj);
+	}
+
+	static T Find<T>(Func<T, bool> match = null) where T : Object
+	{
+		return Array.Find(Object.FindObjectsOfType<T>(), o => match == null || match(o));
+	}
+
+	static bool Posted(string path)
+	{
+		lock (GameServer.Posted)
+		{
+			return GameServer.Posted.ContainsKey(path);
+		}
+	}
+
+	// A tap on the screen, as FingerGestures reports it to the screens that wait for one.
+	static void TapScreen()
+	{
+		Delegate tap = (Delegate)typeof(FingerGestures).GetField("OnFingerTap", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		tap?.DynamicInvoke(0, Vector2.zero);
+	}
+
+	// Boots to the map (what an earlier test posted forgotten), closes the news and opens the
+	// first area.
+	void OpenArea()
+	{
+		StartTests.Boot("Map", out server);
+		lock (GameServer.Posted)
+		{
+			GameServer.Posted.Clear();
+		}
+		StartTests.RunFrames(300, () => Find<PanelWebDialog>() != null);
+		Find<PanelWebDialog>().SendMessage("OnClose", null);
+		StartTests.RunFrames(300, () => GameObject.Find("Panel_Web") == null);
+		Find<PanelHome>().SelectArea(1);
+		StartTests.RunFrames(600, () => Find<LandmarkIcon>() != null);
+	}
+
+	// Taps the first helper and decides on the party: the map sends the mode's entry and the
+	// battle starts; then the party wins and the win panel comes up with the mode's result posted.
+	static void FightToTheWinPanel(BattleMode mode, string entry, string result)
+	{
+		StartTests.RunFrames(600, () => Find<HelperInfoItem>() != null);
+		Find<HelperInfoItem>().SendMessage("OnClickItem");
+		StartTests.RunFrames(600, () => Get(Find<PanelHelperSelect>(), "_state").ToString() == "CheckParty");
+		Find<PanelHelperSelect>().SendMessage("OnClickPartyDecide", 0);
+		StartTests.RunFrames(1200, () => BattleManager.Get() != null && BattleManager.Get().GetBattleSequence() == BattleManager.eBattleSeq.Battle);
+		Assert.Equal(BattleManager.eBattleSeq.Battle, BattleManager.Get().GetBattleSequence());
+		Assert.Equal(mode, DataManager.battle.getBattleMode());
+		Assert.True(Posted(entry));
+		Assert.False(Posted(result));
+
+		StartTests.RunFrames(1800, () => Find<PanelResultWin>() != null);
+		Assert.NotNull(Find<PanelResultWin>());
+		Assert.True(Posted(result));
+		Assert.False(Posted("quest/result"));
+	}
+
+	// Taps the screen until the sequence `name` is loaded.
+	static void TapUntil(string name)
+	{
+		StartTests.RunFrames(3000, () =>
+		{
+			TapScreen();
+			return Application.loadedLevelName == name;
+		});
+		Assert.Equal(name, Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void UzuFromTheAreaMapsRiftShowsThePointsAndTheFirstClearBoxThenGoesBackToTheMap()
+	{
+		// The rift on the area map opens the uzu town; its first stage is tapped.
+		OpenArea();
+		Find<LandmarkIcon>(l => l.GetState() == LandmarkIcon.OpenState.Uzu).SendMessage("Tap");
+		StartTests.RunFrames(600, () => Find<UzuListItem>() != null);
+		Find<UzuListItem>(u => (bool)Get(u, "_isPlayable")).SendMessage("OnTapQuest", null);
+		FightToTheWinPanel(BattleMode.Uzu, "uzu/entry", "uzu/result");
+
+		// The uzu result: the points gained counted up from those held before, the first clear's
+		// box with the coins in it.
+		TapUntil("UzuReward");
+		Assert.Equal(0, DataManager.Uzu._uzuResultInfo.PreResultUzuUser.point);
+		StartTests.RunFrames(600, () => Find<PanelGetUzuPoint>().IsFinished());
+		PanelGetUzuPoint point = Find<PanelGetUzuPoint>();
+		Assert.Equal("+10pt", ((UILabel)Get(point, "_addPoint")).text);
+		Assert.Equal("10pt", ((UILabel)Get(point, "_totalPoint")).text);
+		StartTests.RunFrames(600, () => Find<ItemTreasureBox>() != null);
+		Assert.Equal("100", Find<ItemTreasureBox>()._getNum.text);
+
+		TapUntil("Map");
+		Assert.Equal(10100, DataManager.user.player.money);
+		Assert.True(DataManager.Uzu.GetUzuUser(1).IsClear(1));
+	}
+
+	[Fact]
+	public void TotalWarFromItsTargetBoardEndsThroughItsResultBackAtItsMenu()
+	{
+		// The total war's town: its menu accepts the request and opens the target board.
+		OpenArea();
+		Find<LandmarkIcon>(l => l.GetID() == SeqMap._totalWarTownID).SendMessage("Tap");
+		StartTests.RunFrames(600, () => Find<PanelTotalWarMenu>() != null);
+		Find<PanelTotalWarMenu>().SendMessage("OnTapNext");
+		StartTests.RunFrames(600, () => Find<TotalWarTargetPaperItem>() != null && !Find<PanelTotalWar>().isMessagePlay());
+		Assert.True(Posted("totalwar/accept"));
+
+		// A target on the board, its detail decided.
+		Find<TotalWarTargetPaperItem>().SendMessage("Execute");
+		StartTests.RunFrames(600, () => Find<PanelTotalWarTargetDetailList>() != null && !Find<PanelTotalWar>().isMessagePlay());
+		Find<PanelTotalWarTargetDetailList>().SendMessage("OnTapOk");
+		FightToTheWinPanel(BattleMode.TotalWar, "totalwar/entry", "totalwar/result");
+		Assert.Equal(-1, DataManager.totalwar.clientData.selected_target_id);
+
+		// Back in the total war's town, its menu showing the action points left.
+		TapUntil("Map");
+		StartTests.RunFrames(600, () => Find<PanelTotalWarMenu>() != null && ((UILabel[])Get(Find<PanelTotalWarMenu>(), "_labelAP"))[0].text != "");
+		Assert.True(SeqMap.isTotalWarTown);
+		Assert.Equal("90", ((UILabel[])Get(Find<PanelTotalWarMenu>(), "_labelAP"))[0].text);
+		Assert.Equal(10030, DataManager.user.player.money);
+	}
+
+	[Fact]
+	public void ConquestFromItsStageEndsThroughItsResultWithTheBaseWon()
+	{
+		// The conquest's button on the area map opens its stage; the stage is tried.
+		OpenArea();
+		StartTests.RunFrames(300, () => Find<ConquestIcon>() != null);
+		Find<ConquestIcon>().SendMessage("Select");
+		StartTests.RunFrames(600, () => Find<PanelConquestStageSelect>() != null && !(bool)Get(Find<PanelConquestStageSelect>(), "_isPlayingTween"));
+		Find<PanelConquestStageSelect>().SendMessage("OnTapDecide");
+		StartTests.RunFrames(300, () => Get(Find<PanelTown>(), "_commonDialog") != null);
+		((PanelCommonDialog)Get(Find<PanelTown>(), "_commonDialog")).OK();
+		StartTests.RunFrames(600, () => Find<ConquestListItem>(c => !c.isHome()) != null);
+		Assert.True(Posted("subjugation/try"));
+		// The first visit's tips, closed.
+		((PanelCommonDialog)Get(Find<PanelTown>(), "_commonDialog")).OK();
+
+		// The first enemy base, attacked from its window.
+		Find<ConquestListItem>(c => !c.isHome() && c.getBaseID() == 1).SendMessage("Execute");
+		StartTests.RunFrames(300, () => GameObject.Find("ConquestWindow_1") != null);
+		GameObject.Find("ConquestWindow_1").SendMessage("SelectBattleEntry");
+		FightToTheWinPanel(BattleMode.Conquest, "subjugation/entry", "subjugation/result");
+		Assert.Equal(1, DataManager.conquest.getPreBattleBaseId());
+
+		// Back in the conquest's town, the base won is smashed on the map.
+		TapUntil("Map");
+		StartTests.RunFrames(600, () => DataManager.conquest.getPreBattleBaseId() == -1);
+		Assert.True(SeqMap.isConquestTown);
+		ConquestListItem won = Find<ConquestListItem>(c => !c.isHome() && c.getBaseID() == 1);
+		Assert.Equal((int)User_conquestMap.ConquestStatus.WIN_BATTLE, won._conquestInfo.status);
+		Assert.True(won.isEndSmashedEffect());
+		Assert.Equal(10020, DataManager.user.player.money);
+	}
+}
