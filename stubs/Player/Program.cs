@@ -56,6 +56,7 @@ public static class Player
         { "PanelCoinShop", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
         { "PanelWebDialog", "_panelTweener.eventReceiver", "PanelWebDialog" },
         { "PanelWebDialog", "_panelTweener.callWhenFinished", "TweenEventReceiver" },
+        { "LandmarkIcon", "_questNum.cachedTransform.parent", "LandmarkIcon._nullCounter" },
         { "FilterButtonList", "_grid.maxPerLine", "3" },
         { "PanelFriendNotice", "gameObject.active", "false" },
         { "PanelFriendNotice", "UITweener.eventReceiver", "PanelFriendNotice" },
