@@ -103,7 +103,6 @@ public static class Player
         { "SeqPartyTutorial", "_panelPartyList", "SeqParty._panelPartyList" },
         { "SeqPartyTutorial", "_panelCardList", "SeqParty._panelCardList" },
         { "SeqComposeTutorial", "_panelCardList", "SeqCompose._panelCardList" },
-        { "LandmarkIcon", "_questNum.transform.parent", "LandmarkIcon._nullCounter" },
         { "CasinoCard", "_cardBack.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
         { "CasinoCard", "_cardSecret.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
     };
