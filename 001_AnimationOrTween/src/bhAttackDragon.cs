@@ -3,16 +3,10 @@ using System.Collections.Generic;
 using chUtils;
 
 //! 大型ボス(ドラゴン)のなぎ払い攻撃
-public class bhAttackDragon : baseBehavior
+//! A big boss reaches from the edge of its body: every foe within its attack radius of the body
+//! is swept by one blow, which lands once per motion (baseAttackBehavior).
+public class bhAttackDragon : baseAttackBehavior
 {
-	/// <summary>
-	/// A big boss reaches from the edge of its body: every foe within its attack radius of the
-	/// body is swept by one blow, which lands once per motion in ExecActionEvent, guarded by
-	/// _bAttack.
-	/// </summary>
-	bool _bAttack;
-	eDamageType _dmgType;
-
 	//! コンストラクタ
 	public bhAttackDragon(CharaBehavior chr) : base(chr)
 	{
@@ -34,74 +28,26 @@ public class bhAttackDragon : baseBehavior
 			return false;
 		}
 
-		eCharaType findType = (_chara._type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
-		List<Pair<CharaBehavior, float>> list = _battleManager.FindNear(_chara, findType, reach());
+		List<Pair<CharaBehavior, float>> list = _battleManager.FindNear(_chara, enemyType, reach());
 		if (list.Count == 0)
 		{
 			return false;
 		}
 
-		//クリティカル計算
-		BattleParam param = _chara._param;
-		float critical_chance = param.criticalRate
-			 + _chara._charaStatus.GetSupportCritical()
-			 + _chara._charaStatus.GetSupportCritical2();
-		if (UnityEngine.Random.Range(0.0f, 1.0f) <= critical_chance)
-		{
-			_dmgType = eDamageType.Critical;
-			_chara.SetState(eCharaState.SpAttack);
-		}
-		else
-		{
-			_dmgType = eDamageType.Normal;
-			_chara.SetState(eCharaState.Attack);
-		}
+		//クリティカル計算(アビリティの分はない)
+		setAttackState(0.0f, eCharaState.Attack, eCharaState.SpAttack);
 
-		float atk_speed = _chara._charaStatus.GetSupportAtkSpeed() * _chara._charaStatus.GetSupportAtkSpeed2() * param.GetAbilityAtkSpeedRate();
-		_chara.ResetActionTime(param.attackSpeed * atk_speed, 0);
+		resetActionTime(_chara._param.attackSpeed);
 
-		_bAttack = false;
 		_chara._attackTarget = list[0].Chara;
-
-		//モーション終了で終了させる
-		_animetionTime = _chara._animState.length;
+		startMotion(null);
 
 		return true;
 	}
 
-	public override bool Execute()
+	protected override void execAction()
 	{
-		if (_chara.IsAlive() == false)
-		{
-			return true;
-		}
-		_animetionTime -= BattleManager.GetDeltaTime();
-		if (_animetionTime <= 0 || !_chara.isStatePlaying(_chara.GetState()))
-		{
-			ExecActionEvent();
-			return true;
-		}
-		return false;
-	}
-
-	public override void ExecActionEvent()
-	{
-		if (_bAttack)
-		{
-			return;
-		}
-
 		// 当たる瞬間に届いている相手すべて
-		BattleParam param = _chara._param;
-		long attackFlag = param.attackFlag | param.weaponTypeAttackFlag;
-		int atkVal = param.normalAtk;
-		float push_power = _chara._charaStatus.GetSupportAtkPushPower_near();
-		eCharaType findType = (_chara._type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
-		List<Pair<CharaBehavior, float>> list = _battleManager.FindNear(_chara, findType, reach());
-		for (int i = 0; i < list.Count; i++)
-		{
-			_chara.Attack(_dmgType, list[i].Chara, atkVal, push_power, attackFlag);
-		}
-		_bAttack = true;
+		attackAllNear(reach(), _dmgType);
 	}
 }

@@ -3,16 +3,10 @@ using System.Collections.Generic;
 using chUtils;
 
 //! ライン上の敵を射撃
-public class bhAttackLine : baseBehavior
+//! Shoots along its own lane at the first foe on it; the shot leaves once per motion
+//! (baseAttackBehavior). The bullet hits the first foe it passes.
+public class bhAttackLine : baseAttackBehavior
 {
-	/// <summary>
-	/// Shoots along its own lane at the first foe on it; the shot leaves once per motion in
-	/// ExecActionEvent (the motion's action event, or the end of the motion), guarded by _bAttack.
-	/// The bullet hits the first foe it passes.
-	/// </summary>
-	bool _bAttack;
-	eDamageType _dmgType;
-
 	//! コンストラクタ
 	public bhAttackLine(CharaBehavior chr) : base(chr)
 	{
@@ -39,8 +33,7 @@ public class bhAttackLine : baseBehavior
 		}
 
 		// 射線上(前方、地面の端まで)の敵
-		eCharaType findType = (_chara._type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
-		List<Pair<CharaBehavior, float>> list = _battleManager.FindLine(_chara, findType, GroundManager.GetPosXMax(), false, false);
+		List<Pair<CharaBehavior, float>> list = _battleManager.FindLine(_chara, enemyType, GroundManager.GetPosXMax(), false, false);
 		if (list.Count == 0)
 		{
 			return false;
@@ -49,59 +42,21 @@ public class bhAttackLine : baseBehavior
 
 		//クリティカル計算
 		BattleParam param = _chara._param;
-		float critical = param.GetAbilityCritical(_chara._type, target, false, eDamageType.Normal);
-		float critical_chance = critical + param.criticalRate
-			 + _chara._charaStatus.GetSupportCritical()
-			 + _chara._charaStatus.GetSupportCritical2();
-		if (UnityEngine.Random.Range(0.0f, 1.0f) <= critical_chance)
-		{
-			_dmgType = eDamageType.Critical;
-			_chara.SetState(eCharaState.SpShot);
-		}
-		else
-		{
-			_dmgType = eDamageType.Normal;
-			_chara.SetState(eCharaState.Shot);
-		}
+		setAttackState(param.GetAbilityCritical(_chara._type, target, false, eDamageType.Normal), eCharaState.Shot, eCharaState.SpShot);
 
-		float atk_speed = _chara._charaStatus.GetSupportAtkSpeed() * _chara._charaStatus.GetSupportAtkSpeed2() * param.GetAbilityAtkSpeedRate();
-		_chara.ResetActionTime(param.attackSpeed * atk_speed, 0);
+		resetActionTime(param.attackSpeed);
 
 		// 前方を向く
 		_chara.charaMat.SetDirection(_chara._type);
 
-		_bAttack = false;
 		_chara._attackTarget = target;
-
-		//モーション終了で終了させる
-		_animetionTime = _chara._animState.length;
+		startMotion(null);
 
 		return true;
 	}
 
-	public override bool Execute()
+	protected override void execAction()
 	{
-		if (_chara.IsAlive() == false)
-		{
-			return true;
-		}
-		_animetionTime -= BattleManager.GetDeltaTime();
-		// Ends with the motion; the shot is forced if the motion gave no action event.
-		if (_animetionTime <= 0 || !_chara.isStatePlaying(_chara.GetState()))
-		{
-			ExecActionEvent();
-			return true;
-		}
-		return false;
-	}
-
-	public override void ExecActionEvent()
-	{
-		if (_bAttack)
-		{
-			return;
-		}
-
 		BattleParam param = _chara._param;
 		long attackFlag = param.attackFlag | param.weaponTypeAttackFlag;
 		float push_power = _chara._charaStatus.GetSupportAtkPushPower_long();
@@ -120,7 +75,7 @@ public class bhAttackLine : baseBehavior
 		int maxTarget = 1;
 		if (Constants.GetAttackFlag(attackFlag, ATTACK_FLAG.MULTIHIT))
 		{
-			maxTarget = _battleManager.GetMemberCount((_chara._type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER, true, true, false, false);
+			maxTarget = _battleManager.GetMemberCount(enemyType, true, true, false, false);
 		}
 
 		GameObject root = new GameObject("bullet");
@@ -139,7 +94,5 @@ public class bhAttackLine : baseBehavior
 			true,
 			maxTarget
 		);
-
-		_bAttack = true;
 	}
 }

@@ -1,26 +1,13 @@
 using UnityEngine;
 
 //! 近接攻撃
-public class bhAttackNear : baseBehavior
+//! Strikes the nearest foe in attack reach; the hit lands once per swing (baseAttackBehavior).
+public class bhAttackNear : baseAttackBehavior
 {
-	/// <summary>
-	/// Strikes the nearest foe in attack reach; the hit lands once per swing in ExecActionEvent
-	/// (the motion's action event, or the end of the motion), guarded by _bAttack.
-	/// </summary>
-	bool _bAttack;
-	CharaBehavior _targetChara;
-	eDamageType _dmgType;
-
 	//! コンストラクタ
 	public bhAttackNear(CharaBehavior chr) : base(chr)
 	{
 		mode = eBehaviorMode.AttackNear;
-	}
-
-	public override void ClearBaseBehavior()
-	{
-		_targetChara = null;
-		base.ClearBaseBehavior();
 	}
 
 	public override bool CheckEntry()
@@ -64,64 +51,20 @@ public class bhAttackNear : baseBehavior
 
 		//クリティカル計算
 		BattleParam param = _chara._param;
-		float critical = param.GetAbilityCritical(_chara._type, target, false, eDamageType.Normal);
-		float critical_chance = critical + param.criticalRate
-			 + _chara._charaStatus.GetSupportCritical()
-			 + _chara._charaStatus.GetSupportCritical2();
-		if (UnityEngine.Random.Range(0.0f, 1.0f) <= critical_chance)
-		{
-			_dmgType = eDamageType.Critical;
-			_chara.SetState(eCharaState.SpAttack);
-		}
-		else
-		{
-			_dmgType = eDamageType.Normal;
-			_chara.SetState(eCharaState.Attack);
-		}
+		setAttackState(param.GetAbilityCritical(_chara._type, target, false, eDamageType.Normal), eCharaState.Attack, eCharaState.SpAttack);
 
 		// The next swing waits attackSpeed seconds, shortened by the supports and the ability rate.
-		float atk_speed = _chara._charaStatus.GetSupportAtkSpeed() * _chara._charaStatus.GetSupportAtkSpeed2() * param.GetAbilityAtkSpeedRate();
-		_chara.ResetActionTime(param.attackSpeed * atk_speed, 0);
+		resetActionTime(param.attackSpeed);
 
-		float x_len = target.cachedTransform.position.x - _chara.cachedTransform.position.x;
-		if (Mathf.Abs(x_len) > 0.01f)
-		{
-			_chara.charaMat.SetDirection(x_len < 0 ? eCharaType.PLAYER : eCharaType.ENEMY);
-		}
-
-		_bAttack = false;
-		_targetChara = target;
+		faceTarget(target);
 		_chara._attackTarget = target;
-
-		//モーション終了で終了させる
-		_animetionTime = _chara._animState.length;
+		startMotion(target);
 
 		return true;
 	}
 
-	public override bool Execute()
+	protected override void execAction()
 	{
-		if (_chara.IsAlive() == false)
-		{
-			return true;
-		}
-		_animetionTime -= BattleManager.GetDeltaTime();
-		// Ends with the motion; the hit is forced if the motion gave no action event.
-		if (_animetionTime <= 0 || !_chara.isStatePlaying(_chara.GetState()))
-		{
-			ExecActionEvent();
-			return true;
-		}
-		return false;
-	}
-
-	public override void ExecActionEvent()
-	{
-		if (_bAttack)
-		{
-			return;
-		}
-
 		BattleParam param = _chara._param;
 		long attackFlag = param.attackFlag | param.weaponTypeAttackFlag;
 		int atkVal = param.normalAtk;
@@ -149,13 +92,5 @@ public class bhAttackNear : baseBehavior
 				_chara.ResetReturnTime();
 			}
 		}
-		_bAttack = true;
-		_targetChara = null;
-	}
-
-	public override void finishTask()
-	{
-		base.finishTask();
-		_targetChara = null;
 	}
 }

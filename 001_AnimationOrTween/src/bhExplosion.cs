@@ -1,16 +1,10 @@
 using UnityEngine;
-using System.Collections.Generic;
-using chUtils;
 
 //! 敵に近づいたら自爆する
-public class bhExplosion : baseBehavior
+//! Once a foe is in attack reach the character blows up: every foe in reach takes its attack, and
+//! it falls itself. The blast goes off once (baseAttackBehavior).
+public class bhExplosion : baseAttackBehavior
 {
-	/// <summary>
-	/// Once a foe is in attack reach the character blows up: every foe in reach takes its attack,
-	/// and it falls itself. The blast goes off once, in ExecActionEvent, guarded by _bExplode.
-	/// </summary>
-	bool _bExplode;
-
 	//! コンストラクタ
 	public bhExplosion(CharaBehavior chr) : base(chr)
 	{
@@ -37,10 +31,7 @@ public class bhExplosion : baseBehavior
 		}
 
 		_chara.SetState(eCharaState.Attack);
-		_bExplode = false;
-
-		//モーション終了で終了させる
-		_animetionTime = _chara._animState.length;
+		startMotion(null);
 
 		return true;
 	}
@@ -51,37 +42,18 @@ public class bhExplosion : baseBehavior
 		{
 			return true;
 		}
-		_animetionTime -= BattleManager.GetDeltaTime();
-		if (_animetionTime <= 0 || !_chara.isStatePlaying(_chara.GetState()))
-		{
-			ExecActionEvent();
-			// Having fallen in the blast, it stays in this behaviour and picks no other this frame.
-			return _chara.IsAlive();
-		}
-		return false;
+		// Having fallen in the blast, it stays in this behaviour and picks no other this frame.
+		return base.Execute() && _chara.IsAlive();
 	}
 
-	public override void ExecActionEvent()
+	protected override void execAction()
 	{
-		if (_bExplode)
-		{
-			return;
-		}
-		_bExplode = true;
-
 		BattleParam param = _chara._param;
-		long attackFlag = param.attackFlag | param.weaponTypeAttackFlag;
-		float push_power = _chara._charaStatus.GetSupportAtkPushPower_near();
 
 		// 爆発のエフェクト
 		_battleEffectManager.SetParticleSystem(BattleEffectManager.getBombEffect_SPREAD(0, param.effectFlag), _chara.cachedTransform.position + GroundManager.GetOffsetEffect(), Vector3.one);
 
-		eCharaType findType = (_chara._type == eCharaType.PLAYER) ? eCharaType.ENEMY : eCharaType.PLAYER;
-		List<Pair<CharaBehavior, float>> list = _battleManager.FindNear(_chara, findType, param.attackRadius * param.statusAtkRadius);
-		for (int i = 0; i < list.Count; i++)
-		{
-			_chara.Attack(eDamageType.Normal, list[i].Chara, param.normalAtk, push_power, attackFlag);
-		}
+		attackAllNear(param.attackRadius * param.statusAtkRadius, eDamageType.Normal);
 
 		// 自爆
 		CharaBehavior.AttackOther(eDamageType.Force, _chara, param.hp, 0f, 0);

@@ -2,15 +2,11 @@ using UnityEngine;
 using System.Collections.Generic;
 
 //! 回復範囲にいる、いちばん弱っている味方を回復する
-public class bhHeal : baseBehavior
+//! The range and strength come from the healer parameters (the added ones replace the shape and
+//! add to the radius and offset with RengeHealer, as the range marker draws them). The heal lands
+//! once per motion (baseAttackBehavior), on the ally chosen at the start of the motion.
+public class bhHeal : baseAttackBehavior
 {
-	/// <summary>
-	/// The range and strength come from the healer parameters (the added ones replace the shape
-	/// and add to the radius and offset with RengeHealer, as the range marker draws them). The
-	/// heal lands once per motion in ExecActionEvent, guarded by _bHeal.
-	/// </summary>
-	bool _bHeal;
-	CharaBehavior _targetChara;
 	float _healRate;
 	long _healFlag;
 
@@ -18,12 +14,6 @@ public class bhHeal : baseBehavior
 	public bhHeal(CharaBehavior chr) : base(chr)
 	{
 		mode = eBehaviorMode.Heal;
-	}
-
-	public override void ClearBaseBehavior()
-	{
-		_targetChara = null;
-		base.ClearBaseBehavior();
 	}
 
 	public override bool CheckEntry()
@@ -118,41 +108,15 @@ public class bhHeal : baseBehavior
 
 		_chara.SetState(eCharaState.Attack);
 
-		float atk_speed = _chara._charaStatus.GetSupportAtkSpeed() * _chara._charaStatus.GetSupportAtkSpeed2() * param.GetAbilityAtkSpeedRate();
-		_chara.ResetActionTime(heal._healSpeed * atk_speed, 0);
+		resetActionTime(heal._healSpeed);
 
-		_bHeal = false;
-		_targetChara = weakTarget;
-
-		//モーション終了で終了させる
-		_animetionTime = _chara._animState.length;
+		startMotion(weakTarget);
 
 		return true;
 	}
 
-	public override bool Execute()
+	protected override void execAction()
 	{
-		if (_chara.IsAlive() == false)
-		{
-			return true;
-		}
-		_animetionTime -= BattleManager.GetDeltaTime();
-		// Ends with the motion; the heal is forced if the motion gave no action event.
-		if (_animetionTime <= 0 || !_chara.isStatePlaying(_chara.GetState()))
-		{
-			ExecActionEvent();
-			return true;
-		}
-		return false;
-	}
-
-	public override void ExecActionEvent()
-	{
-		if (_bHeal)
-		{
-			return;
-		}
-
 		// 回復量は相手の最大HPの割合に武器回復力を足したもの
 		if (_targetChara != null && _targetChara.IsAlive())
 		{
@@ -160,13 +124,5 @@ public class bhHeal : baseBehavior
 			_targetChara.Heal(value, _healFlag, 0.0f, false, _chara, eDamageType.Normal);
 			_sePlayer.PlaySE("SE_MAGIC_CURE_01");
 		}
-		_bHeal = true;
-		_targetChara = null;
-	}
-
-	public override void finishTask()
-	{
-		base.finishTask();
-		_targetChara = null;
 	}
 }

@@ -1,27 +1,17 @@
 using UnityEngine;
 
 //! 変異した姿(写した相手)で近くの敵を攻撃する
-public class bhMutate : baseBehavior
+//! Only while mutated: the character strikes the nearest foe in reach with the attack of the one
+//! it copied, times the copy's attack rate, at the copied one's pace. The hit lands once per
+//! motion (baseAttackBehavior).
+public class bhMutate : baseAttackBehavior
 {
-	/// <summary>
-	/// Only while mutated: the character strikes the nearest foe in reach with the attack of the
-	/// one it copied, times the copy's attack rate, at the copied one's pace. The hit lands once
-	/// per motion in ExecActionEvent, guarded by _bAttack.
-	/// </summary>
-	bool _bAttack;
-	CharaBehavior _targetChara;
 	int _atkVal;
 
 	//! コンストラクタ
 	public bhMutate(CharaBehavior chr) : base(chr)
 	{
 		mode = eBehaviorMode.Mutate;
-	}
-
-	public override void ClearBaseBehavior()
-	{
-		_targetChara = null;
-		base.ClearBaseBehavior();
 	}
 
 	public override bool CheckEntry()
@@ -52,57 +42,20 @@ public class bhMutate : baseBehavior
 		_chara.SetState(eCharaState.Attack);
 		_chara.ResetActionTime(param.attackSpeed * _chara._charaStatus.GetSupportAtkSpeed() * _chara._charaStatus.GetSupportAtkSpeed2(), 0);
 
-		float x_len = target.cachedTransform.position.x - _chara.cachedTransform.position.x;
-		if (Mathf.Abs(x_len) > 0.01f)
-		{
-			_chara.charaMat.SetDirection(x_len < 0 ? eCharaType.PLAYER : eCharaType.ENEMY);
-		}
-
-		_bAttack = false;
-		_targetChara = target;
+		faceTarget(target);
 		_chara._attackTarget = target;
-
-		//モーション終了で終了させる
-		_animetionTime = _chara._animState.length;
+		startMotion(target);
 
 		return true;
 	}
 
-	public override bool Execute()
+	protected override void execAction()
 	{
-		if (_chara.IsAlive() == false)
-		{
-			return true;
-		}
-		_animetionTime -= BattleManager.GetDeltaTime();
-		if (_animetionTime <= 0 || !_chara.isStatePlaying(_chara.GetState()))
-		{
-			ExecActionEvent();
-			return true;
-		}
-		return false;
-	}
-
-	public override void ExecActionEvent()
-	{
-		if (_bAttack)
-		{
-			return;
-		}
-
 		CharaBehavior target = _chara.GetNearEnemy(_targetChara, 1.0f);
 		if (target)
 		{
 			BattleParam param = _chara._param;
 			_chara.Attack(eDamageType.Normal, target, _atkVal, _chara._charaStatus.GetSupportAtkPushPower_near(), param.attackFlag | param.weaponTypeAttackFlag);
 		}
-		_bAttack = true;
-		_targetChara = null;
-	}
-
-	public override void finishTask()
-	{
-		base.finishTask();
-		_targetChara = null;
 	}
 }
