@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// 相手の少ないレーンを選んで前進する行動(相手を避けて進む)
 /// </summary>
-public class bhMoveAvoid : baseBehavior
+public class bhMoveAvoid : bhMoveToPlayer
 {
     Vector3 _target;
 
@@ -19,25 +19,9 @@ public class bhMoveAvoid : baseBehavior
     //--------------------------------------------------------
     public override bool CheckEntry()
     {
-        // 発進できるようになったか
-        if (_battleManager.GetBattleTime() < _chara._walkTime)
-        {
-            return false;
-        }
-
-        //パラシュート降下中
-        if (_chara.isParachuting())
-        {
-            return false;
-        }
-
-        // 視界に敵がいるなら先にそちらを攻撃する
-        if (_chara.GetNearEnemy() != null)
-        {
-            return false;
-        }
-
-        if (_chara.GroundX() >= GroundManager.groundWidth)
+        // 前進と同じ時(発進できる、降下中でない、視界に敵がいない、奥の端に着いていない)に歩き出し、
+        // 向かうレーンだけを選び直す
+        if (!base.CheckEntry())
         {
             return false;
         }
@@ -74,7 +58,6 @@ public class bhMoveAvoid : baseBehavior
         _target = GroundManager.GetPos(GroundManager.groundWidth, line);
         _chara._moveTarget = _target;
         _chara._returnTarget = _target;
-        _chara.SetState(eCharaState.Walk);
         return true;
     }
 
