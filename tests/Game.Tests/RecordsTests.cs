@@ -6,8 +6,9 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
 
-// Records that the server sends, taken in and shown by the map's screens: the user's party in a
-// quest's party check, the user's missions in the mission panel, a total war's targets.
+// Records that the server sends, taken in and shown by the map's screens: the raid event's boss on
+// the area map, the user's party in a quest's party check, the user's missions in the mission panel,
+// a total war's targets, a teacher's pending disciple reward in the map's notices.
 public class RecordsTests : IDisposable
 {
 	HttpListener server;
@@ -74,6 +75,20 @@ public class RecordsTests : IDisposable
 	}
 
 	[Fact]
+	public void ARaidEventInTheLoginReplyShowsItsBossOnTheAreaMap()
+	{
+		StartTests.Boot("Map", out server);
+		TapThroughNotices(() => false);
+		((PanelHome)StartTests.Field<SeqMap>("_panelWorldMap")).SelectArea(1);
+		StartTests.RunFrames(600, () => MapState("_state") == "AreaMap");
+
+		// The login's raid is open and not yet closed: its boss icon is up on the area map.
+		GameObject icon = GameObject.Find("Button_BossIcon");
+		Assert.NotNull(icon);
+		Assert.True(icon.activeInHierarchy);
+	}
+
+	[Fact]
 	public void ThePartyFromTheUserDataGoesIntoAQuestsPartyCheck()
 	{
 		OpenTown(1);
@@ -84,7 +99,8 @@ public class RecordsTests : IDisposable
 		Object.FindObjectOfType<PanelHelperSelect>().SendMessage("OnClickHelper", DataManager.battle.helperMaster[0]);
 		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelPartyCheck>() != null);
 
-		// Party 0 of the user's deck: card 1 leads, the other main slots empty.
+		// Party 0 of the user's deck (not the user record's stale mainForm, card 2): card 1 leads,
+		// the other main slots empty.
 		PartyCheckItem party = GameObject.Find("PartySelItem_0").GetComponent<PartyCheckItem>();
 		List<PartyCharaItem> main = (List<PartyCharaItem>)Get(party, "_mainPartyItem");
 		long[] shown = main.ConvertAll(item => Get(item, "_cardInfo") is CardInfo card ? card.idx : -1).ToArray();
@@ -142,5 +158,21 @@ public class RecordsTests : IDisposable
 				Assert.Equal(new Color(1f, 0.6f, 0f, 1f), paper._targetLevel[0].color);
 			}
 		}
+	}
+
+	[Fact]
+	public void ATeachersPendingDiscipleRewardStartsItsNoticeOnTheMap()
+	{
+		StartTests.Boot("Map", out server);
+		TapThroughNotices(() => Object.FindObjectOfType<PanelStudentProgress>() != null);
+
+		// The user's one student (uid 9) is listed; OK sends the student's reward.
+		PanelStudentProgress progress = Object.FindObjectOfType<PanelStudentProgress>();
+		Assert.NotNull(progress);
+		Assert.NotNull(GameObject.Find("000_StudentProgressItem"));
+		progress.SendMessage("OnTapOK");
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelGetAlcanaCoin>() != null);
+		Assert.Contains("\"uid\":9", Uri.UnescapeDataString(GameServer.Posted["teacher/rewards_daily"]));
+		Assert.NotNull(Object.FindObjectOfType<PanelGetAlcanaCoin>());
 	}
 }
