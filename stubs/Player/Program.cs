@@ -63,6 +63,7 @@ public static class Player
         { "PanelFriendNotice", "UITweener.callWhenFinished", "TweenEventReceiver" },
         { "ArcanaMenuWindow", "_items.2._discriminantValue", "Sell" },
         { "2D/Prefab/NetEvent/Button_ConquestIcon2", "component", "ConquestIcon" },
+        { "2D/Prefab/NetEvent/Button_BossIcon", "component", "RaidBossIcon" },
         { "2D/Prefab/Shop/Panel_DrumRoll_AgeSelect", "child", "DrumRoot01" },
         { "2D/Prefab/Shop/Panel_DrumRoll_AgeSelect", "child", "DrumRoot02" },
         { "PanelCommonDialog", "_nullPanel.UITweener.eventReceiver", "PanelCommonDialog" },
