@@ -104,6 +104,12 @@ public static class Player
         { "SeqComposeTutorial", "_panelCardList", "SeqCompose._panelCardList" },
         { "CasinoCard", "_cardBack.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
         { "CasinoCard", "_cardSecret.mainTexture", "2D/Texture/Card/card_reverse_v00_00" },
+        { "NormalMaterialListItem", "_labelBonus.Length", "3" },
+        { "PanelCreateDirection", "animation.clip.name", "CreateMessage01" },
+        { "PanelCreateDirection", "animation.clip.length", "2" },
+        { "PanelWeaponStatus", "_labelBonus.Length", "3" },
+        { "PanelSearchDetail", "_startButton.gameObject.name", "Btn_Start_1" },
+        { "PanelSearchDetail", "_startLongButton.gameObject.name", "Btn_Start_2" },
     };
 
     // The person's part: the taps that the screens wait for, each sent as the message that the

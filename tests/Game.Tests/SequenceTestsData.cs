@@ -32,7 +32,7 @@ public class SequenceTestsData : IDisposable
 		StartTests.RunFrames(600, () => result != null);
 		Assert.Equal(DP_RESULT.OK, result);
 		Assert.Equal(1, SeqReward.GetCardListNum());
-		Assert.Equal(6, DataManager.user.player.card.Length);
+		Assert.Equal(9, DataManager.user.player.card.Length);
 		Open("Reward");
 		var shown = (List<CardInfo>)StartTests.Field<SeqReward>("_currentGetCardList");
 		Assert.Equal(2, Assert.Single(shown).ID);
@@ -46,7 +46,7 @@ public class SequenceTestsData : IDisposable
 		DataManager.accessor.execCompose(r => result = r, 1, new long[] { 3 }, 0);
 		StartTests.RunFrames(600, () => result != null);
 		Assert.Equal(DP_RESULT.OK, result);
-		Assert.Equal(4, DataManager.user.player.card.Length);
+		Assert.Equal(7, DataManager.user.player.card.Length);
 		Open("ComposeResult");
 		var info = (CharaResultInfo)StartTests.Field<SeqComposeResult>("_charaResult");
 		Assert.Equal(1, info.prev.lv);

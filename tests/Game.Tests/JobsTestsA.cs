@@ -1,0 +1,216 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Xunit;
+
+// The lottery, the blacksmith, alchemy and the material search, each used as a person uses it: from
+// the map's button through the handlers that the screen's buttons send to where the job ends.
+public class JobsTestsA : IDisposable
+{
+	HttpListener server;
+
+	public void Dispose()
+	{
+		// A test that stops on Reward's card leaves its mode set, as only Reward's end clears it.
+		SeqReward._isLottery = false;
+		SeqReward._isAlchemy = false;
+		EngineLoop.Reset();
+		server?.Close();
+	}
+
+	// Boots to the Map and runs frames until its fade is over and it takes taps.
+	void BootToMap()
+	{
+		StartTests.Boot("Map", out server);
+		StartTests.RunFrames(1200, () => SequenceManager.IsFinishTransition(TransitionType.FadeWait));
+	}
+
+	// Pulls the footer menu in and taps its button `type`, as the map's footer is used.
+	void Footer(PanelMainMenu.MainMenuType type)
+	{
+		BootToMap();
+		PanelMainMenu menu = Object.FindObjectOfType<PanelMainMenu>();
+		menu.SendMessage("OnTapPullTab");
+		StartTests.RunFrames(30);
+		menu._footerMenuItems[(int)type].SendMessage("OnTapMenu");
+	}
+
+	// Runs frames until the sequence `name` is loaded and its transition is over.
+	static void WaitFor(string name)
+	{
+		StartTests.RunFrames(1200, () => Application.loadedLevelName == name && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max);
+		Assert.Equal(name, Application.loadedLevelName);
+	}
+
+	static T Find<T>() where T : Component
+	{
+		return Object.FindObjectOfType<T>();
+	}
+
+	// A tap on the screen, as FingerGestures reports it to the panels that wait for one.
+	static void TapScreen()
+	{
+		Delegate tap = (Delegate)typeof(FingerGestures).GetField("OnFingerTap", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		tap?.DynamicInvoke(0, Vector2.zero);
+	}
+
+	// Presses OK on the open dialog that says `text`.
+	static void Confirm(string text)
+	{
+		StartTests.RunFrames(300, () => Object.FindObjectsOfType<PanelCommonDialog>().Any(d => !d.IsDialogClosed() && d._txtMessage.text.Contains(text)));
+		Object.FindObjectsOfType<PanelCommonDialog>().Last(d => !d.IsDialogClosed() && d._txtMessage.text.Contains(text)).OK();
+		StartTests.RunFrames(30);
+	}
+
+	// Taps the screen through Reward's effects until the card drawn or made is shown.
+	static RewardedCard RewardCard()
+	{
+		WaitFor("Reward");
+		for (int i = 0; i < 40 && StartTests.Field<SeqReward>("_state").ToString() != "CardIn"; i++)
+		{
+			StartTests.RunFrames(20);
+			TapScreen();
+		}
+		return Find<RewardedCard>();
+	}
+
+	[Fact]
+	public void TheLotteryDrawsACardAndRewardShowsIt()
+	{
+		Footer(PanelMainMenu.MainMenuType.Lottery);
+		WaitFor("Lottery");
+		SeqLottery lottery = Find<SeqLottery>();
+		for (int i = 0; i < 40 && !lottery._panelEvent.IsEventEnd(); i++)
+		{
+			TapScreen();
+			StartTests.RunFrames(20);
+		}
+		StartTests.RunFrames(300, () => StartTests.Field<SeqLottery>("_currentState").ToString() == "Idle");
+		// The gacha page's draw button, as the web view hands it on.
+		GameObject.Find("WebViewObject").SendMessage("WebViewCallback", "Gacha?gacha_id=1&text=" + Uri.EscapeDataString("1回引きますか？"));
+		Confirm("1回引きますか？");
+		Assert.Equal(3, RewardCard().GetCardInfo().ID);
+		Assert.True(GameServer.Posted.ContainsKey("gacha"));
+	}
+
+	[Fact]
+	public void TheBlacksmithMakesAWeaponFromItsRecipeAndRewardShowsIt()
+	{
+		BootToMap();
+		// No button of this version's map leads to the blacksmith; its sequence is entered by name.
+		SequenceManager.ChangeSequence("Blacksmith");
+		WaitFor("Blacksmith");
+		Confirm("戦士ギルドからの依頼");
+		StartTests.RunFrames(300, () => !Find<PanelBlacksmith>().isMessagePlay());
+		Find<PanelBlacksmithMenu>().OnTapCreateWeapon();
+		StartTests.RunFrames(300, () => Find<PanelCreateWeapon>() != null);
+		PanelCreateWeapon create = Find<PanelCreateWeapon>();
+		create.OnTapKey();
+		StartTests.RunFrames(300, () => Find<KeyMaterialListItem>() != null);
+		Find<KeyMaterialListItem>().SendMessage("OnTap");
+		StartTests.RunFrames(120);
+		for (int slot = 0; slot < 3; slot++)
+		{
+			create.OnTapMaterial(slot);
+			StartTests.RunFrames(30);
+			Find<NormalMaterialListItem>().OnTapAdd();
+			Assert.Equal("1/1", Find<PanelSelectNormalMaterial>()._materialNum.text);
+			Find<PanelSelectNormalMaterial>().OnTapOk();
+			StartTests.RunFrames(30);
+		}
+		Assert.True(create._buttonCreate.isEnabled);
+		create.OnTapCreate();
+		Confirm("以下の素材を消費して武器を作成します。");
+		RewardedCard card = RewardCard();
+		Assert.Contains("\"1\":[{\"id\":5001,\"num\":1}", Uri.UnescapeDataString(GameServer.Posted["create_weap/create"]));
+		Assert.Equal(102, card.GetCardInfo().ID);
+		StartTests.RunFrames(120, () => Find<PanelWeaponStatus>() != null);
+		Assert.Equal("攻撃ボーナス", Find<PanelWeaponStatus>()._labelBonus[0].text);
+		Assert.Equal("10", Find<PanelWeaponStatus>()._labelGauge[0].text);
+	}
+
+	[Fact]
+	public void AlchemyTurnsFiveWeaponCardsIntoOneAndRewardGoesBackToAlchemy()
+	{
+		Footer(PanelMainMenu.MainMenuType.Alchemy);
+		WaitFor("Alchemy");
+		Confirm("武器進化アルカナ５枚を素材にして");
+		AlchemyBase alchemy = Find<AlchemyBase>();
+		alchemy.OnTapMaterials();
+		StartTests.RunFrames(120);
+		foreach (CardListItem row in alchemy._panelCardList.GetComponentsInChildren<CardListItem>(true).Where(c => c.GetCardInfo() != null).ToArray())
+		{
+			row.SendMessage("OnCardTap");
+			StartTests.RunFrames(10);
+		}
+		Assert.StartsWith("5/5枚", alchemy._selectNumInfoLabel.text);
+		alchemy.SendMessage("OnTapDecide");
+		StartTests.RunFrames(120);
+		Assert.True(alchemy._panelAlchemy._alchemyExecButton.gameObject.activeSelf);
+		alchemy._panelAlchemy.SendMessage("OnTapExec");
+		Confirm("武器錬金を行います。");
+		Assert.Equal(102, RewardCard().GetCardInfo().ID);
+		// The reply's effect_id 1 plays the hammer and anvil of the special pattern.
+		EffectAlchemy effect = (EffectAlchemy)StartTests.Field<SeqReward>("_effectAlchemy");
+		Assert.True(effect._specialHammer.activeSelf);
+		for (int i = 0; i < 20 && StartTests.Field<SeqReward>("_state").ToString() != "ViewCharaInfo"; i++)
+		{
+			PanelCommonDialog desc = Object.FindObjectsOfType<PanelCommonDialog>().LastOrDefault(d => !d.IsDialogClosed());
+			if (desc != null) desc.OK(); else TapScreen();
+			StartTests.RunFrames(30);
+		}
+		StartTests.RunFrames(60);
+		Find<CharaInfo>().Back();
+		WaitFor("Alchemy");
+		Assert.True(GameServer.Posted.ContainsKey("weapon/compose"));
+		Assert.Equal(new long[] { 1, 2, 3, 7 }, DataManager.user.player.card.Select(c => c.idx).OrderBy(i => i));
+	}
+
+	// The search slot `idx` of the list.
+	static SearchListItem Slot(int idx)
+	{
+		FieldInfo listIdx = typeof(SearchListItem).GetField("_listIdx", BindingFlags.Instance | BindingFlags.NonPublic);
+		return Object.FindObjectsOfType<SearchListItem>().First(s => (int)listIdx.GetValue(s) == idx);
+	}
+
+	[Fact]
+	public void ASearchStartsInAnEmptySlotAndAFinishedOneShowsWhatWasFound()
+	{
+		Footer(PanelMainMenu.MainMenuType.Search);
+		WaitFor("SearchMaterial");
+		Confirm("キャラクターを探索に送ると");
+		Slot(3).SendMessage("OnClickPanel");
+		Confirm("探索させたいエリアを選択してください。");
+		Find<SearchAreaItem>().SendMessage("OnTapAreaIcon");
+		Find<PanelSelectSearchArea>().SendMessage("OnTapExec");
+		StartTests.RunFrames(300, () => Find<PanelSearchDetail>() != null);
+		Confirm("キャラクターを選択してください。");
+		PanelSearchDetail detail = Find<PanelSearchDetail>();
+		Assert.Equal("Search1", detail._areaName.text);
+		detail.SendMessage("BringInCardList");
+		StartTests.RunFrames(300, () => (bool)StartTests.Field<PanelCardList>("_isPanelIn"));
+		Find<PanelCardList>().GetComponentsInChildren<CardListItem>(true).First(c => c.GetCardInfo() != null && c.GetCardInfo().idx == 1).SendMessage("OnCardTap");
+		StartTests.RunFrames(120);
+		Assert.True(detail._startButton.isEnabled);
+		detail.SendMessage("SearchStart", detail._startButton.gameObject);
+		StartTests.RunFrames(60);
+		Find<SearchCheckWindow>().SendMessage("OK");
+		StartTests.RunFrames(600, () => detail == null && StartTests.Field<SeqSearchMaterial>("_seq").ToString() == "Wait");
+		Assert.True(GameServer.Posted.ContainsKey("explorer/entry"));
+		Assert.True(detail == null);
+
+		// The first slot's search is over: its result.
+		Slot(1).SendMessage("OnClickResult");
+		for (int i = 0; i < 40 && Find<PanelSearchRewardWindow>() == null; i++)
+		{
+			StartTests.RunFrames(30);
+			TapScreen();
+		}
+		Assert.True(GameServer.Posted.ContainsKey("explorer/result"));
+		Assert.Equal(new[] { "ゴールド×100", "体力草" }, Object.FindObjectsOfType<SearchRewardListItem>().Select(r => r.GetComponentsInChildren<UILabel>(true).First(l => l.name == "_itemName").text).OrderBy(t => t));
+		Assert.Equal(11, DataManager.user.player.GetItemNum((ItemCode)1));
+	}
+}
