@@ -21,11 +21,18 @@ public class JobsTestsA : IDisposable
 		server?.Close();
 	}
 
-	// Boots to the Map and runs frames until its fade is over and it takes taps.
+	// Boots to the Map and runs frames until its fade is over and it takes taps; from here on any
+	// exception the game logs is kept in AppInit.logMsg.
 	void BootToMap()
 	{
 		StartTests.Boot("Map", out server);
 		StartTests.RunFrames(1200, () => SequenceManager.IsFinishTransition(TransitionType.FadeWait));
+		AppInit.logMsg = string.Empty;
+	}
+
+	static void NoException()
+	{
+		Assert.True(AppInit.logMsg.Length == 0, AppInit.logMsg + Environment.NewLine + AppInit.stackMsg);
 	}
 
 	// Pulls the footer menu in and taps its button `type`, as the map's footer is used.
@@ -94,6 +101,7 @@ public class JobsTestsA : IDisposable
 		Confirm("1回引きますか？");
 		Assert.Equal(3, RewardCard().GetCardInfo().ID);
 		Assert.True(GameServer.Posted.ContainsKey("gacha"));
+		NoException();
 	}
 
 	[Fact]
@@ -130,6 +138,7 @@ public class JobsTestsA : IDisposable
 		StartTests.RunFrames(120, () => Find<PanelWeaponStatus>() != null);
 		Assert.Equal("攻撃ボーナス", Find<PanelWeaponStatus>()._labelBonus[0].text);
 		Assert.Equal("10", Find<PanelWeaponStatus>()._labelGauge[0].text);
+		NoException();
 	}
 
 	[Fact]
@@ -167,6 +176,7 @@ public class JobsTestsA : IDisposable
 		WaitFor("Alchemy");
 		Assert.True(GameServer.Posted.ContainsKey("weapon/compose"));
 		Assert.Equal(new long[] { 1, 2, 3, 7 }, DataManager.user.player.card.Select(c => c.idx).OrderBy(i => i));
+		NoException();
 	}
 
 	// The search slot `idx` of the list.
@@ -212,5 +222,6 @@ public class JobsTestsA : IDisposable
 		Assert.True(GameServer.Posted.ContainsKey("explorer/result"));
 		Assert.Equal(new[] { "ゴールド×100", "体力草" }, Object.FindObjectsOfType<SearchRewardListItem>().Select(r => r.GetComponentsInChildren<UILabel>(true).First(l => l.name == "_itemName").text).OrderBy(t => t));
 		Assert.Equal(11, DataManager.user.player.GetItemNum((ItemCode)1));
+		NoException();
 	}
 }
