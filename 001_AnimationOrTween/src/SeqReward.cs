@@ -817,12 +817,10 @@ public class SeqReward : MonoBehaviour
                 }
                 else
                 {
-                    // This branch does not stop the chain below, so a Lottery origin also falls
-                    // through to the Map change at the end.
                     if (_lastSeq == "Lottery") {
                         SequenceManager.ChangeSequence("Lottery");
                     }
-                    if(_lastSeq == AlchemyAssetBundleShortPath)
+                    else if(_lastSeq == AlchemyAssetBundleShortPath)
                     {
                         SequenceManager.ChangeSequence(AlchemyAssetBundleShortPath);
                     }

@@ -14,9 +14,6 @@ public class JobsTestsA : IDisposable
 
 	public void Dispose()
 	{
-		// A test that stops on Reward's card leaves its mode set, as only Reward's end clears it.
-		SeqReward._isLottery = false;
-		SeqReward._isAlchemy = false;
 		EngineLoop.Reset();
 		server?.Close();
 	}
@@ -84,8 +81,21 @@ public class JobsTestsA : IDisposable
 		return Find<RewardedCard>();
 	}
 
+	// Taps on from the card shown (through a first time's note) to its details, and closes them.
+	static void LeaveReward()
+	{
+		for (int i = 0; i < 20 && StartTests.Field<SeqReward>("_state").ToString() != "ViewCharaInfo"; i++)
+		{
+			PanelCommonDialog note = Object.FindObjectsOfType<PanelCommonDialog>().LastOrDefault(d => !d.IsDialogClosed());
+			if (note != null) note.OK(); else TapScreen();
+			StartTests.RunFrames(30);
+		}
+		StartTests.RunFrames(60);
+		Find<CharaInfo>().Back();
+	}
+
 	[Fact]
-	public void TheLotteryDrawsACardAndRewardShowsIt()
+	public void TheLotteryDrawsACardAndRewardShowsItBeforeGoingBack()
 	{
 		Footer(PanelMainMenu.MainMenuType.Lottery);
 		WaitFor("Lottery");
@@ -101,11 +111,14 @@ public class JobsTestsA : IDisposable
 		Confirm("1回引きますか？");
 		Assert.Equal(3, RewardCard().GetCardInfo().ID);
 		Assert.True(GameServer.Posted.ContainsKey("gacha"));
+		LeaveReward();
+		WaitFor("Lottery");
+		Assert.Equal(3, DataManager.user.player.GetCardInfoByIndex(12).ID);
 		NoException();
 	}
 
 	[Fact]
-	public void TheBlacksmithMakesAWeaponFromItsRecipeAndRewardShowsIt()
+	public void TheBlacksmithMakesAWeaponFromItsRecipeAndRewardShowsItBeforeGoingBack()
 	{
 		BootToMap();
 		// No button of this version's map leads to the blacksmith; its sequence is entered by name.
@@ -138,6 +151,8 @@ public class JobsTestsA : IDisposable
 		StartTests.RunFrames(120, () => Find<PanelWeaponStatus>() != null);
 		Assert.Equal("攻撃ボーナス", Find<PanelWeaponStatus>()._labelBonus[0].text);
 		Assert.Equal("10", Find<PanelWeaponStatus>()._labelGauge[0].text);
+		LeaveReward();
+		WaitFor("Blacksmith");
 		NoException();
 	}
 
@@ -165,14 +180,7 @@ public class JobsTestsA : IDisposable
 		// The reply's effect_id 1 plays the hammer and anvil of the special pattern.
 		EffectAlchemy effect = (EffectAlchemy)StartTests.Field<SeqReward>("_effectAlchemy");
 		Assert.True(effect._specialHammer.activeSelf);
-		for (int i = 0; i < 20 && StartTests.Field<SeqReward>("_state").ToString() != "ViewCharaInfo"; i++)
-		{
-			PanelCommonDialog desc = Object.FindObjectsOfType<PanelCommonDialog>().LastOrDefault(d => !d.IsDialogClosed());
-			if (desc != null) desc.OK(); else TapScreen();
-			StartTests.RunFrames(30);
-		}
-		StartTests.RunFrames(60);
-		Find<CharaInfo>().Back();
+		LeaveReward();
 		WaitFor("Alchemy");
 		Assert.True(GameServer.Posted.ContainsKey("weapon/compose"));
 		Assert.Equal(new long[] { 1, 2, 3, 7 }, DataManager.user.player.card.Select(c => c.idx).OrderBy(i => i));
@@ -222,6 +230,10 @@ public class JobsTestsA : IDisposable
 		Assert.True(GameServer.Posted.ContainsKey("explorer/result"));
 		Assert.Equal(new[] { "ゴールド×100", "体力草" }, Object.FindObjectsOfType<SearchRewardListItem>().Select(r => r.GetComponentsInChildren<UILabel>(true).First(l => l.name == "_itemName").text).OrderBy(t => t));
 		Assert.Equal(11, DataManager.user.player.GetItemNum((ItemCode)1));
+		Find<PanelSearchRewardWindow>().SendMessage("OK");
+		StartTests.RunFrames(600, () => Find<PanelSearchRewardWindow>() == null && StartTests.Field<SeqSearchMaterial>("_seq").ToString() == "Wait");
+		Assert.Null(Find<PanelSearchResult>());
+		Assert.Equal(3, Object.FindObjectsOfType<SearchListItem>().Length);
 		NoException();
 	}
 }
