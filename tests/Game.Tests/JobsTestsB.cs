@@ -198,7 +198,7 @@ public class JobsTestsB : IDisposable
 		SeqPresent present = Object.FindObjectOfType<SeqPresent>();
 		StartTests.RunFrames(300, () => StartTests.Field<SeqPresent>("_state").ToString() == "Selecting");
 		Assert.Equal("3 / 200件", present._numPresent.text);
-		Assert.Equal("  5/100 枚", present._numCard.text);
+		Assert.Equal("  8/100 枚", present._numCard.text);
 
 		present.OnClickReceiveAll();
 		StartTests.RunFrames(300, () => Application.loadedLevelName != "Present");
@@ -211,7 +211,7 @@ public class JobsTestsB : IDisposable
 		Object.FindObjectOfType<SeqReward>().SendMessage("Skip");
 		WaitFor("Present");
 		StartTests.RunFrames(300, () => StartTests.Field<SeqPresent>("_state").ToString() == "Selecting");
-		Assert.Equal("  6/100 枚", Object.FindObjectOfType<SeqPresent>()._numCard.text);
+		Assert.Equal("  9/100 枚", Object.FindObjectOfType<SeqPresent>()._numCard.text);
 		NoException();
 	}
 
