@@ -102,6 +102,9 @@ public class SeqCompose : MonoBehaviour
 		// 一覧で素材を選び直したら、数・枠・合成ボタンを合わせる
 		if (_partyManager.GetComposeResourceNum() != _shownResourceNum) {
 			UpdateButtons();
+			if (SequenceManager.IsTutorial()) {
+				_composeTutorial.OnTapGUI();
+			}
 		}
 		if (SequenceManager.IsAndroidBack() && !SequenceManager.GetBlockFlag()) {
 			OnClickBack();
@@ -276,6 +279,9 @@ public class SeqCompose : MonoBehaviour
 			return;
 		}
 		SoundManager.GetSePlayer().PlaySE("SE_FIX");
+		if (SequenceManager.IsTutorial()) {
+			_composeTutorial.OnTapGUI();
+		}
 		long[] materials = new long[resources.Length];
 		SeqComposeResult._resourceCharaNum = resources.Length;
 		_weaponReinforce = false;

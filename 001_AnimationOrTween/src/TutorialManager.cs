@@ -50,8 +50,8 @@ public static class TutorialManager
 		"Intro", "Intro", "Intro", "Intro", "Event", "Event", "Event", "Map", "Map", "Map", "Map", "Map",
 		"Map", "Map", "Map", "Map", "Map", "Party", "Compose", "Lottery", "Map", "Map", "Map", "Map" };
 	private static readonly string[] _partNames = {
-		"A", "A", "A", "A", "A", "B", "B", "C", "C", "C", "C", "C",
-		"C", "C", "C", "C", "C", "D", "D", "D", "D", "D", "D", "D" };
+		"A", "A", "A", "A", "A", "B", "B", "C", "C", "C", "C", "D",
+		"D", "D", "D", "D", "D", "D", "D", "D", "D", "D", "D", "D" };
 
 	public static void StartTutorial(bool changeSequence)
 	{

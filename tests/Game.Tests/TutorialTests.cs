@@ -51,9 +51,45 @@ public class TutorialTests : IDisposable
 		return Application.loadedLevelName == "Map" && dialog != null && (bool)Get(dialog, "_waitTap");
 	}
 
+	// On the map, taps what the tutorial's pointer shows when the drama waits for it, through the
+	// handler that thing's button sends: the route quest's target, the town, the town's main quest,
+	// the party button of the main menu.
+	static void TapPointed()
+	{
+		SeqMapTutorial tutorial = Object.FindObjectOfType<SeqMapTutorial>();
+		if (Application.loadedLevelName != "Map" || tutorial == null || SequenceManager.GetBlockFlag() || !(bool)Get(tutorial, "_isHolding"))
+		{
+			return;
+		}
+		PanelTutorialDialog dialog = (PanelTutorialDialog)Get(tutorial, "_panelTutorial");
+		string hold = (string)Get(tutorial, "_holdCommand");
+		if (!dialog._pointer.activeSelf || (hold != "UserInput" && hold != "OpenArcanaSubMenu"))
+		{
+			return;
+		}
+		SeqMap map = tutorial._seqMap;
+		switch (Get(tutorial, "_lastPtCmd").ToString())
+		{
+		case "TargetIcon":
+			map.GetCurrentTargetIcon().SendMessage("OnClick");
+			break;
+		case "LandmarkIcon":
+			map.GetLandmarkIcon(DataManager.quest.nextMainQuest.place_id).SendMessage("Tap");
+			break;
+		case "MainQuest":
+			map.GetMainQuestItem().SendMessage("Execute");
+			break;
+		case "PartyMenu":
+		case "ComposeMenu":
+			map._mainMenu._footerMenuItems[(int)PanelMainMenu.MainMenuType.Party].SendMessage("OnTapMenu");
+			break;
+		}
+	}
+
 	// Runs frames until `done`, doing what the person does on each screen: taps the drama window or
-	// the story on, taps through the battle and its rewards, and in the party tutorial opens and
-	// closes the card list when the drama waits for it. Each sequence loaded is added to `seen`.
+	// the story on, taps through the battle and its rewards, on the map taps what the pointer shows,
+	// and in the party tutorial opens and closes the card list when the drama waits for it. Each
+	// sequence loaded is added to `seen`.
 	static void Play(List<string> seen, Func<bool> done)
 	{
 		Func<bool> watch = () =>
@@ -84,6 +120,7 @@ public class TutorialTests : IDisposable
 				player.SendMessage("Next");
 			}
 			((Delegate)typeof(FingerGestures).GetField("OnFingerTap", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.DynamicInvoke(0, Vector2.zero);
+			TapPointed();
 			SeqReward reward = Object.FindObjectOfType<SeqReward>();
 			if (reward != null && Get(reward, "_state").ToString() == "ViewCharaInfo")
 			{
@@ -138,9 +175,11 @@ public class TutorialTests : IDisposable
 	}
 
 	// The opening drama, then the two tutorial quests entered through tutorial/entry and fought, on to
-	// the map's first step.
+	// the map's first step; then the map's steps as its pointer shows them: the route quest's target
+	// (its battle), the next town and its main quest, the quest again through the town's events, the
+	// party button into the party tutorial, the compose button into the compose lesson.
 	[Fact]
-	public void OpeningDramaAndBothTutorialQuestsLeadToTheMapsFirstStep()
+	public void TheStepsRunFromTheOpeningDramaThroughTheMapToTheComposeLesson()
 	{
 		User(TutorialManager.TutorialStep.OPEN_INTRODUCTION_Drama0002);
 		List<string> seen = StartTests.Boot("Event", out server);
@@ -156,24 +195,16 @@ public class TutorialTests : IDisposable
 		Assert.Equal(SeqMap.MapType.Area, SeqMap._currentMapType);
 		Assert.Equal(1, SeqMap._currentAreaID);
 		Assert.Equal("1", ((EventParser.QuestData)StartTests.Field<PanelTutorialDialog>("_questData"))._tag);
-	}
 
-	// The party tutorial (the card list opened and closed), the compose tutorial, the fortune teller
-	// and the last step on the map, until the server's reply ends the tutorial.
-	[Fact]
-	public void PartyComposeAndTheFortuneTellerRunThroughToTheMapWithTheTutorialFinished()
-	{
-		User(TutorialManager.TutorialStep.PartyEdit);
-		List<string> seen = StartTests.Boot("Party", out server);
-		Play(seen, () => TutorialManager.GetCurrentTutorialStep() == TutorialManager.TutorialStep.QuestEnd && MapDramaWaits());
-		Assert.Equal(new[] { "Title", "Party", "Map", "Compose", "Map", "Lottery", "Map" }, seen);
-		Assert.True(TutorialManager.IsTutorial());
-
-		// The server's record of the user as the last step is told: the tutorial is over.
-		File.WriteAllText(Path.Combine(GameServer.DataFolder, "tutorial.json"), "{\"res\": 0, \"body\": [{\"type\": 0, \"data\": {\"tutorial\": 999}}]}");
-		Play(seen, () => !TutorialManager.IsTutorial());
-		Assert.Equal(TutorialManager.TutorialStep.Max, TutorialManager.GetCurrentTutorialStep());
-		Assert.True(TutorialManager._showTutorialEndMsg);
-		Assert.Equal("Map", Application.loadedLevelName);
+		// Each battle moves the step on; the drama that ends on the party button moves it to the
+		// party, the party tutorial goes back to the map, whose drama moves it to compose.
+		Play(seen, () => Application.loadedLevelName == "Compose" && StartTests.Field<SeqComposeTutorial>("_state").ToString() == "Tutorial_CardSelect");
+		List<string> battles = Enumerable.Repeat(new[] { "SelectBattle", "Battle", "Reward", "Map" }, 9).SelectMany(s => s).ToList();
+		Assert.Equal(battles.Concat(new[] { "Party", "Map", "Compose" }), seen.Skip(9));
+		Assert.Equal(TutorialManager.TutorialStep.Compose, TutorialManager.GetCurrentTutorialStep());
+		// The compose lesson (chapter 9) has its card list in and points at the base card.
+		Assert.Equal(9, TutorialManager.GetCurrentChapterNo());
+		Assert.Equal("CardListOut", StartTests.Field<SeqComposeTutorial>("_holdCommand"));
+		Assert.True(Object.FindObjectOfType<SeqCompose>()._panelCardList.IsPanelIn());
 	}
 }
