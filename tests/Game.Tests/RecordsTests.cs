@@ -17,10 +17,15 @@ public class RecordsTests : IDisposable
 	{
 		EngineLoop.Reset();
 		server?.Close();
-		// The map keeps the town it shows in statics; the next boot starts where a new game does.
+		// The map keeps the town it shows, the quest chosen and its helper in statics; the next
+		// boot starts where a new game does.
 		SeqMap._currentMapType = SeqMap.MapType.Town;
 		SeqMap._currentAreaID = -1;
 		SeqMap._currentTownID = -1;
+		SeqMap._selectedQuestId = -1;
+		PanelTown.lastMode = PanelTown.LastMode.FromMap;
+		PanelTown._setQuestEffect = true;
+		PanelHelperSelect._isHelperSelected = false;
 	}
 
 	static object Get(object target, string field)
