@@ -1,9 +1,8 @@
 using System;
 using System.Net;
-using System.Reflection;
 using UnityEngine;
-using Object = UnityEngine.Object;
 using Xunit;
+using static StartTests;
 
 // The battle modes that the map enters besides the quest and the raid, each from its entry on the
 // map through its entry request, the fight in the battle root and its result request to where the
@@ -19,60 +18,11 @@ public class BattleModesTests : IDisposable
 		server?.Close();
 	}
 
-	const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-	static object Get(object obj, string name)
-	{
-		PropertyInfo property = obj.GetType().GetProperty(name, Members);
-		return property != null ? property.GetValue(obj) : obj.GetType().GetField(name, Members).GetValue(obj);
-	}
-
-	static T Find<T>(Func<T, bool> match = null) where T : Object
-	{
-		return Array.Find(Object.FindObjectsOfType<T>(), o => match == null || match(o));
-	}
-
-	static bool Posted(string path)
-	{
-		lock (GameServer.Posted)
-		{
-			return GameServer.Posted.ContainsKey(path);
-		}
-	}
-
-	// A tap on the screen, as FingerGestures reports it to the screens that wait for one.
-	static void TapScreen()
-	{
-		Delegate tap = (Delegate)typeof(FingerGestures).GetField("OnFingerTap", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-		tap?.DynamicInvoke(0, Vector2.zero);
-	}
-
-	// Boots to the map (what an earlier test posted forgotten), closes the news and opens the
-	// first area.
-	void OpenArea()
-	{
-		StartTests.Boot("Map", out server);
-		lock (GameServer.Posted)
-		{
-			GameServer.Posted.Clear();
-		}
-		StartTests.RunFrames(300, () => Find<PanelWebDialog>() != null);
-		Find<PanelWebDialog>().SendMessage("OnClose", null);
-		StartTests.RunFrames(300, () => GameObject.Find("Panel_Web") == null);
-		Find<PanelHome>().SelectArea(1);
-		StartTests.RunFrames(600, () => Find<LandmarkIcon>() != null);
-	}
-
 	// Taps the first helper and decides on the party: the map sends the mode's entry and the
 	// battle starts; then the party wins and the win panel comes up with the mode's result posted.
 	static void FightToTheWinPanel(BattleMode mode, string entry, string result)
 	{
-		StartTests.RunFrames(600, () => Find<HelperInfoItem>() != null);
-		Find<HelperInfoItem>().SendMessage("OnClickItem");
-		StartTests.RunFrames(600, () => Get(Find<PanelHelperSelect>(), "_state").ToString() == "CheckParty");
-		Find<PanelHelperSelect>().SendMessage("OnClickPartyDecide", 0);
-		StartTests.RunFrames(1200, () => BattleManager.Get() != null && BattleManager.Get().GetBattleSequence() == BattleManager.eBattleSeq.Battle);
-		Assert.Equal(BattleManager.eBattleSeq.Battle, BattleManager.Get().GetBattleSequence());
+		EnterBattle();
 		Assert.Equal(mode, DataManager.battle.getBattleMode());
 		Assert.True(Posted(entry));
 		Assert.False(Posted(result));
@@ -83,22 +33,11 @@ public class BattleModesTests : IDisposable
 		Assert.False(Posted("quest/result"));
 	}
 
-	// Taps the screen until the sequence `name` is loaded.
-	static void TapUntil(string name)
-	{
-		StartTests.RunFrames(3000, () =>
-		{
-			TapScreen();
-			return Application.loadedLevelName == name;
-		});
-		Assert.Equal(name, Application.loadedLevelName);
-	}
-
 	[Fact]
 	public void UzuFromTheAreaMapsRiftShowsThePointsAndTheFirstClearBoxThenGoesBackToTheMap()
 	{
 		// The rift on the area map opens the uzu town; its first stage is tapped.
-		OpenArea();
+		OpenArea(out server);
 		Find<LandmarkIcon>(l => l.GetState() == LandmarkIcon.OpenState.Uzu).SendMessage("Tap");
 		StartTests.RunFrames(600, () => Find<UzuListItem>() != null);
 		Find<UzuListItem>(u => (bool)Get(u, "_isPlayable")).SendMessage("OnTapQuest", null);
@@ -124,7 +63,7 @@ public class BattleModesTests : IDisposable
 	public void TotalWarFromItsTargetBoardEndsThroughItsResultBackAtItsMenu()
 	{
 		// The total war's town: its menu accepts the request and opens the target board.
-		OpenArea();
+		OpenArea(out server);
 		Find<LandmarkIcon>(l => l.GetID() == SeqMap._totalWarTownID).SendMessage("Tap");
 		StartTests.RunFrames(600, () => Find<PanelTotalWarMenu>() != null);
 		Find<PanelTotalWarMenu>().SendMessage("OnTapNext");
@@ -150,7 +89,7 @@ public class BattleModesTests : IDisposable
 	public void ConquestFromItsStageEndsThroughItsResultWithTheBaseWon()
 	{
 		// The conquest's button on the area map opens its stage; the stage is tried.
-		OpenArea();
+		OpenArea(out server);
 		StartTests.RunFrames(300, () => Find<ConquestIcon>() != null);
 		Find<ConquestIcon>().SendMessage("Select");
 		StartTests.RunFrames(600, () => Find<PanelConquestStageSelect>() != null && !(bool)Get(Find<PanelConquestStageSelect>(), "_isPlayingTween"));

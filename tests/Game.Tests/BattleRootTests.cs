@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Reflection;
 using UnityEngine;
-using Object = UnityEngine.Object;
 using Xunit;
+using static StartTests;
 
 // The battle scene's root (SeqBattle): a quest taken in the map's town through /quest/entry into
 // the battle, the fight under the behaviour table, the result through /quest/result and on to
@@ -20,32 +19,6 @@ public class BattleRootTests : IDisposable
 		server?.Close();
 	}
 
-	const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-	static object Get(object obj, string name)
-	{
-		PropertyInfo property = obj.GetType().GetProperty(name, Members);
-		return property != null ? property.GetValue(obj) : obj.GetType().GetField(name, Members).GetValue(obj);
-	}
-
-	static void Set(object obj, string name, object value)
-	{
-		PropertyInfo property = obj.GetType().GetProperty(name, Members);
-		if (property != null) property.SetValue(obj, value); else obj.GetType().GetField(name, Members).SetValue(obj, value);
-	}
-
-	static T Find<T>(Func<T, bool> match = null) where T : Object
-	{
-		return Array.Find(Object.FindObjectsOfType<T>(), o => match == null || match(o));
-	}
-
-	// A tap on the screen, as FingerGestures reports it to the panels that wait for one.
-	static void TapScreen()
-	{
-		Delegate tap = (Delegate)typeof(FingerGestures).GetField("OnFingerTap", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-		tap?.DynamicInvoke(0, Vector2.zero);
-	}
-
 	static List<CharaBehavior> Charas(eCharaType type)
 	{
 		return BattleManager.Get().GetAllCharaList(type);
@@ -53,28 +26,7 @@ public class BattleRootTests : IDisposable
 
 	static string Behaviour(CharaBehavior chara)
 	{
-		return chara.GetType().GetMethod("GetBehaviorMode", Members).Invoke(chara, null).ToString();
-	}
-
-	static int Hp(CharaBehavior chara)
-	{
-		return (int)Get(Get(chara, "_param"), "hp");
-	}
-
-	// Boots to the map (what an earlier test posted forgotten), closes the news and opens the
-	// first area.
-	void OpenArea()
-	{
-		StartTests.Boot("Map", out server);
-		lock (GameServer.Posted)
-		{
-			GameServer.Posted.Clear();
-		}
-		StartTests.RunFrames(300, () => Find<PanelWebDialog>() != null);
-		Find<PanelWebDialog>().SendMessage("OnClose", null);
-		StartTests.RunFrames(300, () => GameObject.Find("Panel_Web") == null);
-		Find<PanelHome>().SelectArea(1);
-		StartTests.RunFrames(600, () => Find<LandmarkIcon>() != null);
+		return Call(chara, "GetBehaviorMode").ToString();
 	}
 
 	static void WaitForTown()
@@ -85,21 +37,10 @@ public class BattleRootTests : IDisposable
 	// Opens the town and taps the quest in its list.
 	void TapQuestInTown(int questId)
 	{
-		OpenArea();
+		OpenArea(out server);
 		Find<LandmarkIcon>().SendMessage("Tap");
 		WaitForTown();
 		Find<QuestListItem>(q => q.name.EndsWith(questId.ToString())).SendMessage("Execute");
-	}
-
-	// Taps the first helper, then decides on the party: the map enters the battle.
-	void EnterBattle()
-	{
-		StartTests.RunFrames(600, () => Find<HelperInfoItem>() != null);
-		Find<HelperInfoItem>().SendMessage("OnClickItem");
-		StartTests.RunFrames(600, () => Get(Find<PanelHelperSelect>(), "_state").ToString() == "CheckParty");
-		Find<PanelHelperSelect>().SendMessage("OnClickPartyDecide", 0);
-		StartTests.RunFrames(1200, () => BattleManager.Get() != null && BattleManager.Get().GetBattleSequence() == BattleManager.eBattleSeq.Battle);
-		Assert.Equal(BattleManager.eBattleSeq.Battle, BattleManager.Get().GetBattleSequence());
 	}
 
 	[Fact]
@@ -131,12 +72,7 @@ public class BattleRootTests : IDisposable
 		StartTests.RunFrames(1200, () => Find<PanelResultWin>() != null);
 		Assert.Equal(BattleManager.eBattleSeq.Result, BattleManager.Get().GetBattleSequence());
 		Assert.True(GameServer.Posted.ContainsKey("quest/result"));
-		StartTests.RunFrames(3000, () =>
-		{
-			TapScreen();
-			return Application.loadedLevelName == "Reward";
-		});
-		Assert.Equal("Reward", Application.loadedLevelName);
+		TapUntil("Reward");
 		StartTests.RunFrames(300, () => Find<RewardedCard>() != null && Get(Find<RewardedCard>(), "_cardInfo") != null);
 		Assert.Equal(2, ((CardInfo)Get(Find<RewardedCard>(), "_cardInfo")).ID);
 		Assert.Equal(10050, DataManager.user.player.money);
@@ -200,7 +136,7 @@ public class BattleRootTests : IDisposable
 	public void RaidBattleEndsThroughTheRaidResult()
 	{
 		// The raid boss's button on the area map opens the raid town and its bosses.
-		OpenArea();
+		OpenArea(out server);
 		Find<SeqMap>().SendMessage("SelectRaidBoss");
 		WaitForTown();
 		StartTests.RunFrames(600, () => Find<RaidListItem>(r => r._raidInfo.boss_id == 1) != null);

@@ -1,8 +1,8 @@
 using System;
 using System.Net;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static StartTests;
 
 // The battle behaviours that the behaviour table (Constants._BehaviorModeArray) names, through
 // CharaBehavior as a battle makes it: each character's parameters from BattleParam.CreatePlayer (a
@@ -17,31 +17,6 @@ public class BehaviourTests : IDisposable
 	{
 		EngineLoop.Reset();
 		server?.Close();
-	}
-
-	const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-	// The game's internal members, which the tests reach as the game's own code does.
-	static object Get(object obj, string name)
-	{
-		PropertyInfo property = obj.GetType().GetProperty(name, Members);
-		return property != null ? property.GetValue(obj) : obj.GetType().GetField(name, Members).GetValue(obj);
-	}
-
-	static void Set(object obj, string name, object value)
-	{
-		PropertyInfo property = obj.GetType().GetProperty(name, Members);
-		if (property != null) property.SetValue(obj, value); else obj.GetType().GetField(name, Members).SetValue(obj, value);
-	}
-
-	static object Call(object obj, string name, params object[] args)
-	{
-		return obj.GetType().GetMethod(name, Members).Invoke(obj, args);
-	}
-
-	static int Hp(CharaBehavior chara)
-	{
-		return (int)Get(Get(chara, "_param"), "hp");
 	}
 
 	// Boots to the map (the masters and the user's cards), then loads a battle root carrying the

@@ -4,6 +4,7 @@ using System.Net;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
+using static StartTests;
 
 // Jobs that go on from one screen to the next: a received card reaches Reward, a sub-party member
 // comes out again, materials chosen for Compose, a town's quest list after login.
@@ -15,20 +16,6 @@ public class FollowThroughTests : IDisposable
 	{
 		EngineLoop.Reset();
 		server?.Close();
-	}
-
-	// Boots to the Map and runs frames until its fade is over and it takes taps.
-	void BootToMap()
-	{
-		StartTests.Boot("Map", out server);
-		StartTests.RunFrames(1200, () => SequenceManager.IsFinishTransition(TransitionType.FadeWait));
-	}
-
-	// Runs frames until the sequence `name` is loaded and its transition is over.
-	static void WaitFor(string name)
-	{
-		StartTests.RunFrames(1200, () => Application.loadedLevelName == name && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max);
-		Assert.Equal(name, Application.loadedLevelName);
 	}
 
 	// The row of the card `idx` (or the slot named `name`) under the panel T.
@@ -48,7 +35,7 @@ public class FollowThroughTests : IDisposable
 	[Fact]
 	public void ReceivingOneCardPresentShowsTheCardOnReward()
 	{
-		BootToMap();
+		BootToMap(out server);
 		Object.FindObjectOfType<PanelHome>().SendMessage("SelectPresent");
 		StartTests.RunFrames(300, () => Object.FindObjectOfType<PresentInfoItem>() != null);
 		Object.FindObjectsOfType<PresentInfoItem>().First(p => p.GetPresentInfo().data.isCardType).OnClickReceive();
@@ -61,7 +48,7 @@ public class FollowThroughTests : IDisposable
 	[Fact]
 	public void ASubMemberPutInCanBeTakenOutAgain()
 	{
-		BootToMap();
+		BootToMap(out server);
 		Object.FindObjectOfType<PanelMainMenu>().SendMessage("OnTapButton_Party");
 		WaitFor("Party");
 		Tap<PanelPartyList>(0, "CardListItem_Main_0");
@@ -79,7 +66,7 @@ public class FollowThroughTests : IDisposable
 	[Fact]
 	public void ChosenMaterialsEnableComposeAndTheResultShowsTheBaseBeforeAndAfter()
 	{
-		BootToMap();
+		BootToMap(out server);
 		Object.FindObjectOfType<PanelMainMenu>().SendMessage("OnTapButton_Compose");
 		WaitFor("Compose");
 		Tap<PanelCardList>(1);
@@ -99,7 +86,7 @@ public class FollowThroughTests : IDisposable
 	[Fact]
 	public void AfterLoginATownListsItsQuests()
 	{
-		BootToMap();
+		BootToMap(out server);
 		Object.FindObjectOfType<PanelHome>().SelectArea(1);
 		StartTests.RunFrames(600, () => Object.FindObjectOfType<LandmarkIcon>() != null && SequenceManager.IsFinishTransition(TransitionType.FadeWait));
 		Object.FindObjectsOfType<LandmarkIcon>().First(l => l.GetID() == 1).SendMessage("Tap");

@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
+using static StartTests;
 
 // The lottery, the blacksmith, alchemy and the material search, each used as a person uses it: from
 // the map's button through the handlers that the screen's buttons send to where the job ends.
@@ -16,49 +16,6 @@ public class JobsTestsA : IDisposable
 	{
 		EngineLoop.Reset();
 		server?.Close();
-	}
-
-	// Boots to the Map and runs frames until its fade is over and it takes taps; from here on any
-	// exception the game logs is kept in AppInit.logMsg.
-	void BootToMap()
-	{
-		StartTests.Boot("Map", out server);
-		StartTests.RunFrames(1200, () => SequenceManager.IsFinishTransition(TransitionType.FadeWait));
-		AppInit.logMsg = string.Empty;
-	}
-
-	static void NoException()
-	{
-		Assert.True(AppInit.logMsg.Length == 0, AppInit.logMsg + Environment.NewLine + AppInit.stackMsg);
-	}
-
-	// Pulls the footer menu in and taps its button `type`, as the map's footer is used.
-	void Footer(PanelMainMenu.MainMenuType type)
-	{
-		BootToMap();
-		PanelMainMenu menu = Object.FindObjectOfType<PanelMainMenu>();
-		menu.SendMessage("OnTapPullTab");
-		StartTests.RunFrames(30);
-		menu._footerMenuItems[(int)type].SendMessage("OnTapMenu");
-	}
-
-	// Runs frames until the sequence `name` is loaded and its transition is over.
-	static void WaitFor(string name)
-	{
-		StartTests.RunFrames(1200, () => Application.loadedLevelName == name && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max);
-		Assert.Equal(name, Application.loadedLevelName);
-	}
-
-	static T Find<T>() where T : Component
-	{
-		return Object.FindObjectOfType<T>();
-	}
-
-	// A tap on the screen, as FingerGestures reports it to the panels that wait for one.
-	static void TapScreen()
-	{
-		Delegate tap = (Delegate)typeof(FingerGestures).GetField("OnFingerTap", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-		tap?.DynamicInvoke(0, Vector2.zero);
 	}
 
 	// Presses OK on the open dialog that says `text`.
@@ -97,8 +54,8 @@ public class JobsTestsA : IDisposable
 	[Fact]
 	public void TheLotteryDrawsACardAndRewardShowsItBeforeGoingBack()
 	{
-		Footer(PanelMainMenu.MainMenuType.Lottery);
-		WaitFor("Lottery");
+		BootToMap(out server);
+		Footer(PanelMainMenu.MainMenuType.Lottery, "Lottery");
 		SeqLottery lottery = Find<SeqLottery>();
 		for (int i = 0; i < 40 && !lottery._panelEvent.IsEventEnd(); i++)
 		{
@@ -120,7 +77,7 @@ public class JobsTestsA : IDisposable
 	[Fact]
 	public void TheBlacksmithMakesAWeaponFromItsRecipeAndRewardShowsItBeforeGoingBack()
 	{
-		BootToMap();
+		BootToMap(out server);
 		// No button of this version's map leads to the blacksmith; its sequence is entered by name.
 		SequenceManager.ChangeSequence("Blacksmith");
 		WaitFor("Blacksmith");
@@ -159,8 +116,8 @@ public class JobsTestsA : IDisposable
 	[Fact]
 	public void AlchemyTurnsFiveWeaponCardsIntoOneAndRewardGoesBackToAlchemy()
 	{
-		Footer(PanelMainMenu.MainMenuType.Alchemy);
-		WaitFor("Alchemy");
+		BootToMap(out server);
+		Footer(PanelMainMenu.MainMenuType.Alchemy, "Alchemy");
 		Confirm("武器進化アルカナ５枚を素材にして");
 		AlchemyBase alchemy = Find<AlchemyBase>();
 		alchemy.OnTapMaterials();
@@ -190,15 +147,14 @@ public class JobsTestsA : IDisposable
 	// The search slot `idx` of the list.
 	static SearchListItem Slot(int idx)
 	{
-		FieldInfo listIdx = typeof(SearchListItem).GetField("_listIdx", BindingFlags.Instance | BindingFlags.NonPublic);
-		return Object.FindObjectsOfType<SearchListItem>().First(s => (int)listIdx.GetValue(s) == idx);
+		return Object.FindObjectsOfType<SearchListItem>().First(s => (int)Get(s, "_listIdx") == idx);
 	}
 
 	[Fact]
 	public void ASearchStartsInAnEmptySlotAndAFinishedOneShowsWhatWasFound()
 	{
-		Footer(PanelMainMenu.MainMenuType.Search);
-		WaitFor("SearchMaterial");
+		BootToMap(out server);
+		Footer(PanelMainMenu.MainMenuType.Search, "SearchMaterial");
 		Confirm("キャラクターを探索に送ると");
 		Slot(3).SendMessage("OnClickPanel");
 		Confirm("探索させたいエリアを選択してください。");

@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
+using static StartTests;
 
 // Jobs as a person does them from the map: the shop's stones (unpaid) and card box, a friend found
 // and offered and an offer accepted, Option's account transfer and rename, the presents received
@@ -17,30 +17,6 @@ public class JobsTestsB : IDisposable
 	{
 		EngineLoop.Reset();
 		server?.Close();
-	}
-
-	// Boots to the Map and runs frames until its fade is over and it takes taps.
-	void BootToMap()
-	{
-		StartTests.Boot("Map", out server);
-		StartTests.RunFrames(1200, () => SequenceManager.IsFinishTransition(TransitionType.FadeWait));
-		AppInit.logMsg = string.Empty;
-	}
-
-	// Pulls the footer menu in and taps its button `type`, then waits for the sequence `name`.
-	static void Footer(PanelMainMenu.MainMenuType type, string name)
-	{
-		PanelMainMenu menu = Object.FindObjectOfType<PanelMainMenu>();
-		menu.SendMessage("OnTapPullTab");
-		StartTests.RunFrames(30);
-		menu._footerMenuItems[(int)type].SendMessage("OnTapMenu");
-		WaitFor(name);
-	}
-
-	static void WaitFor(string name)
-	{
-		StartTests.RunFrames(1200, () => Application.loadedLevelName == name && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max);
-		Assert.Equal(name, Application.loadedLevelName);
 	}
 
 	// The open dialog whose message holds `text`, once its OK button takes taps.
@@ -58,20 +34,10 @@ public class JobsTestsB : IDisposable
 		StartTests.RunFrames(30);
 	}
 
-	static object Field(object target, string name)
-	{
-		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
-	}
-
-	static void NoException()
-	{
-		Assert.True(AppInit.logMsg.Length == 0, AppInit.logMsg + Environment.NewLine + AppInit.stackMsg);
-	}
-
 	[Fact]
 	public void ShopExtendsTheCardBoxWithAStoneAndBuysNoStoneUnpaid()
 	{
-		BootToMap();
+		BootToMap(out server);
 		Footer(PanelMainMenu.MainMenuType.Shop, "Shop");
 		Ok("ショップでは、精霊石や回復アイテムを");
 		SeqShop shop = Object.FindObjectOfType<SeqShop>();
@@ -92,8 +58,8 @@ public class JobsTestsB : IDisposable
 		GameObject stone = Object.FindObjectsOfType<ShopCoinItem>()[0].gameObject;
 		coin.SendMessage("Select", stone);
 		Ok("年齢認証が必要です");
-		StartTests.RunFrames(120, () => Field(coin._ageAttestation, "_dialogAge") != null);
-		((Component)Field(coin._ageAttestation, "_dialogAge")).SendMessage("OK");
+		StartTests.RunFrames(120, () => Get(coin._ageAttestation, "_dialogAge") != null);
+		((Component)Get(coin._ageAttestation, "_dialogAge")).SendMessage("OK");
 		Ok("で、よろしいですか？");
 		Ok("年齢認証を完了しました");
 		coin.SendMessage("Select", stone);
@@ -110,7 +76,7 @@ public class JobsTestsB : IDisposable
 	[Fact]
 	public void FriendFoundByIdIsOfferedAndAReceivedOfferAccepted()
 	{
-		BootToMap();
+		BootToMap(out server);
 		Footer(PanelMainMenu.MainMenuType.Friend, "Friend");
 		SeqFriend friend = Object.FindObjectOfType<SeqFriend>();
 		PanelFriendSearch search = friend._panelSearch;
@@ -119,8 +85,8 @@ public class JobsTestsB : IDisposable
 		search._inputID.text = "100000005";
 		search.SendMessage("OnSubmit", search._inputID.text);
 		search.SendMessage("OnClickSearchButton");
-		StartTests.RunFrames(300, () => Field(search, "_targetItem") != null);
-		FriendListItem found = (FriendListItem)Field(search, "_targetItem");
+		StartTests.RunFrames(300, () => Get(search, "_targetItem") != null);
+		FriendListItem found = (FriendListItem)Get(search, "_targetItem");
 		Assert.Equal("Searched", found._friendName.text);
 		Assert.True(GameServer.Posted.ContainsKey("friend/search"));
 		found.SendMessage("OnClickAccept");
@@ -160,7 +126,7 @@ public class JobsTestsB : IDisposable
 	[Fact]
 	public void OptionShowsTheTransferIdSetsItsPasswordAndRenames()
 	{
-		BootToMap();
+		BootToMap(out server);
 		PanelOption option = OpenOption();
 		Page(option, PanelOption.OptionType.IssueID);
 		PanelIssueID issue = Object.FindObjectOfType<PanelIssueID>();
@@ -192,7 +158,7 @@ public class JobsTestsB : IDisposable
 	[Fact]
 	public void PresentsReceivedAllAtOnceBringTheCardToRewardAndKeepTheRest()
 	{
-		BootToMap();
+		BootToMap(out server);
 		Object.FindObjectOfType<PanelHome>().SendMessage("SelectPresent");
 		WaitFor("Present");
 		SeqPresent present = Object.FindObjectOfType<SeqPresent>();
@@ -218,7 +184,7 @@ public class JobsTestsB : IDisposable
 	[Fact]
 	public void MainStoryReplaysAQuestsDramaAndARoutesTreasureOpens()
 	{
-		BootToMap();
+		BootToMap(out server);
 		PanelOption option = OpenOption();
 		Page(option, PanelOption.OptionType.Scenario);
 		Ok("もう一度見ることができるよ");
@@ -252,17 +218,17 @@ public class JobsTestsB : IDisposable
 		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelAreaMap>() != null && Object.FindObjectOfType<PanelAreaMap>().GetCurrentState() == PanelAreaMap.AreaMapState.Update);
 		PanelAreaMap area = Object.FindObjectOfType<PanelAreaMap>();
 		TargetIcon treasure = Object.FindObjectsOfType<TargetIcon>().Single(t => t.GetTargetType() == RouteStepType.Treasure);
-		Assert.Equal(TargetIcon.TargetState.Active, Field(treasure, "_state"));
+		Assert.Equal(TargetIcon.TargetState.Active, Get(treasure, "_state"));
 		treasure.SendMessage("OnClick");
-		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelGetItem>() != null && Field(Object.FindObjectOfType<PanelGetItem>(), "_state").ToString() == "TapWait");
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelGetItem>() != null && Get(Object.FindObjectOfType<PanelGetItem>(), "_state").ToString() == "TapWait");
 		PanelGetItem got = Object.FindObjectOfType<PanelGetItem>();
 		Assert.True(GameServer.Posted.ContainsKey("quest/treasure"));
-		Assert.Equal("宝箱を手に入れました！", Field(got, "_msg"));
+		Assert.Equal("宝箱を手に入れました！", Get(got, "_msg"));
 		Assert.EndsWith(" x 1", got._txtItemName[0].text);
 		Assert.Equal(11, DataManager.user.player.GetItemNum((ItemCode)1));
 		got.SendMessage("Tap");
 		StartTests.RunFrames(300, () => area.GetCurrentState() == PanelAreaMap.AreaMapState.Update && StartTests.Field<SeqMap>("_state").ToString() == "AreaMap");
-		Assert.Equal(TargetIcon.TargetState.Done, Field(treasure, "_state"));
+		Assert.Equal(TargetIcon.TargetState.Done, Get(treasure, "_state"));
 		NoException();
 	}
 }

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
+using static StartTests;
 
 // Records that the server sends, taken in and shown by the map's screens: the raid event's boss on
 // the area map, the user's party in a quest's party check, the user's missions in the mission panel,
@@ -17,11 +17,6 @@ public class RecordsTests : IDisposable
 	{
 		EngineLoop.Reset();
 		server?.Close();
-	}
-
-	static object Get(object target, string field)
-	{
-		return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 	}
 
 	static string MapState(string field)

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
+using static StartTests;
 
 // The screens that stand on the scene and prefab data of the player's tables (objects found by name,
 // tweeners' receivers, array lengths, a clip's event, panels that start inactive, a prefab's children),
@@ -30,19 +30,8 @@ public class SceneDataTests : IDisposable
 	void Open(string name)
 	{
 		SequenceManager.ChangeSequence(name, TransitionType.FadeWait);
-		StartTests.RunFrames(1200, () => Application.loadedLevelName == name && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max);
-		Assert.Equal(name, Application.loadedLevelName);
+		WaitFor(name);
 		StartTests.RunFrames(60);
-	}
-
-	static void NoException()
-	{
-		Assert.True(AppInit.logMsg.Length == 0, AppInit.logMsg + Environment.NewLine + AppInit.stackMsg);
-	}
-
-	static object Field(object target, string name)
-	{
-		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
 	}
 
 	[Fact]
@@ -88,15 +77,15 @@ public class SceneDataTests : IDisposable
 		ShopAgeAttestation age = shop._ageAttestation;
 		foreach (string step in new[] { "Start", "Input", "Check" })
 		{
-			StartTests.RunFrames(120, () => Field(age, "_State").ToString() == step);
-			Assert.Equal(step, Field(age, "_State").ToString());
+			StartTests.RunFrames(120, () => Get(age, "_State").ToString() == step);
+			Assert.Equal(step, Get(age, "_State").ToString());
 			StartTests.RunFrames(60);
-			PanelAgeAttestation drums = (PanelAgeAttestation)Field(age, "_dialogAge");
+			PanelAgeAttestation drums = (PanelAgeAttestation)Get(age, "_dialogAge");
 			if (step == "Input")
 			{
 				Assert.NotNull(drums.transform.Find("Panel_DrumRoll_AgeSelect/DrumRoot01").GetComponent<DrumRoll>());
 			}
-			((Component)drums ?? (Component)Field(age, "_dialogCommon")).SendMessage("OK");
+			((Component)drums ?? (Component)Get(age, "_dialogCommon")).SendMessage("OK");
 		}
 		StartTests.RunFrames(300, () => age.isEnd());
 		Assert.True(age.isEnd());
@@ -182,13 +171,13 @@ public class SceneDataTests : IDisposable
 		info.SendMessage("OnClick_MissionInfo", info.gameObject);
 		StartTests.RunFrames(300, () => info.IsPanelIn());
 		Assert.True(info.IsPanelIn());
-		MissionListItem cleared = Array.Find(info._panelMission[0].GetComponentsInChildren<MissionListItem>(), m => Field(m, "_clearState").ToString() == "Cleared");
+		MissionListItem cleared = Array.Find(info._panelMission[0].GetComponentsInChildren<MissionListItem>(), m => Get(m, "_clearState").ToString() == "Cleared");
 		cleared.SendMessage("OnSelectItem");
-		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelGetItem>() != null && Object.FindObjectOfType<PanelGetItem>().IsEffectEnd() == false && Field(Object.FindObjectOfType<PanelGetItem>(), "_state").ToString() == "TapWait");
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelGetItem>() != null && Object.FindObjectOfType<PanelGetItem>().IsEffectEnd() == false && Get(Object.FindObjectOfType<PanelGetItem>(), "_state").ToString() == "TapWait");
 		Assert.True(GameServer.Posted.ContainsKey("mission/get_reward"));
 		Object.FindObjectOfType<PanelGetItem>().SendMessage("Tap");
-		StartTests.RunFrames(300, () => Field(info._panelMission[0], "_state").ToString() == "Update");
-		Assert.Equal("Update", Field(info._panelMission[0], "_state").ToString());
+		StartTests.RunFrames(300, () => Get(info._panelMission[0], "_state").ToString() == "Update");
+		Assert.Equal("Update", Get(info._panelMission[0], "_state").ToString());
 		info.SendMessage("OnTapClose");
 		StartTests.RunFrames(300, () => !PanelQuickInfo.onShow);
 		Assert.False(PanelQuickInfo.onShow);
@@ -238,10 +227,10 @@ public class SceneDataTests : IDisposable
 		Assert.Equal(SeqMap._raidBossTownID, SeqMap._currentTownID);
 		PanelTown town = Object.FindObjectOfType<PanelTown>();
 		town.SendMessage("SelectRaid", DataManager.raid.raidEventList[0]);
-		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelRaidBossWindow>() != null && !(bool)Field(Object.FindObjectOfType<PanelRaidBossWindow>(), "_isPlayingTween"));
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelRaidBossWindow>() != null && !(bool)Get(Object.FindObjectOfType<PanelRaidBossWindow>(), "_isPlayingTween"));
 		PanelRaidBossWindow window = Object.FindObjectOfType<PanelRaidBossWindow>();
-		Assert.Equal(PanelRaidBossWindow.RaidBossWindowType.SelectSoulNum, Field(window, "_windowType"));
-		Assert.False((bool)Field(window, "_isPlayingTween"));
+		Assert.Equal(PanelRaidBossWindow.RaidBossWindowType.SelectSoulNum, Get(window, "_windowType"));
+		Assert.False((bool)Get(window, "_isPlayingTween"));
 		window.SendMessage("Close");
 		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelRaidBossWindow>() == null);
 		Assert.Null(Object.FindObjectOfType<PanelRaidBossWindow>());

@@ -72,6 +72,124 @@ public class StartTests : IDisposable
 		return typeof(T).GetField(field, flags).GetValue(UnityEngine.Object.FindObjectOfType<T>());
 	}
 
+	const System.Reflection.BindingFlags Members = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+
+	// The game's internal members (a property, else a field), which the tests reach as the game's
+	// own code does.
+	public static object Get(object obj, string name)
+	{
+		System.Reflection.PropertyInfo property = obj.GetType().GetProperty(name, Members);
+		return property != null ? property.GetValue(obj) : obj.GetType().GetField(name, Members).GetValue(obj);
+	}
+
+	public static void Set(object obj, string name, object value)
+	{
+		System.Reflection.PropertyInfo property = obj.GetType().GetProperty(name, Members);
+		if (property != null) property.SetValue(obj, value); else obj.GetType().GetField(name, Members).SetValue(obj, value);
+	}
+
+	public static object Call(object obj, string name, params object[] args)
+	{
+		return obj.GetType().GetMethod(name, Members).Invoke(obj, args);
+	}
+
+	// The first object of type T (that `match` holds for).
+	public static T Find<T>(Func<T, bool> match = null) where T : UnityEngine.Object
+	{
+		return Array.Find(UnityEngine.Object.FindObjectsOfType<T>(), o => match == null || match(o));
+	}
+
+	// Whether the server stand-in was sent `path`, read under its lock.
+	public static bool Posted(string path)
+	{
+		lock (GameServer.Posted)
+		{
+			return GameServer.Posted.ContainsKey(path);
+		}
+	}
+
+	// A tap on the screen, as FingerGestures reports it to the panels that wait for one.
+	public static void TapScreen()
+	{
+		Delegate tap = (Delegate)typeof(FingerGestures).GetField("OnFingerTap", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+		tap?.DynamicInvoke(0, Vector2.zero);
+	}
+
+	// Taps the screen until the sequence `name` is loaded.
+	public static void TapUntil(string name)
+	{
+		RunFrames(3000, () =>
+		{
+			TapScreen();
+			return Application.loadedLevelName == name;
+		});
+		Assert.Equal(name, Application.loadedLevelName);
+	}
+
+	// Boots to the Map and runs frames until its fade is over and it takes taps; from here on any
+	// exception the game logs is kept in AppInit.logMsg.
+	public static void BootToMap(out HttpListener server)
+	{
+		Boot("Map", out server);
+		RunFrames(1200, () => SequenceManager.IsFinishTransition(TransitionType.FadeWait));
+		AppInit.logMsg = string.Empty;
+	}
+
+	public static void NoException()
+	{
+		Assert.True(AppInit.logMsg.Length == 0, AppInit.logMsg + Environment.NewLine + AppInit.stackMsg);
+	}
+
+	// Runs frames until the sequence `name` is loaded and its transition is over.
+	public static void WaitFor(string name)
+	{
+		RunFrames(1200, () => Application.loadedLevelName == name && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max);
+		Assert.Equal(name, Application.loadedLevelName);
+	}
+
+	// Pulls the map's footer menu in and taps its button `type`, then waits for the sequence `name`.
+	public static void Footer(PanelMainMenu.MainMenuType type, string name)
+	{
+		PanelMainMenu menu = UnityEngine.Object.FindObjectOfType<PanelMainMenu>();
+		menu.SendMessage("OnTapPullTab");
+		RunFrames(30);
+		menu._footerMenuItems[(int)type].SendMessage("OnTapMenu");
+		WaitFor(name);
+	}
+
+	// Boots to the map (what an earlier test posted forgotten), closes the news and opens the
+	// first area.
+	public static void OpenArea(out HttpListener server)
+	{
+		Boot("Map", out server);
+		lock (GameServer.Posted)
+		{
+			GameServer.Posted.Clear();
+		}
+		RunFrames(300, () => Find<PanelWebDialog>() != null);
+		Find<PanelWebDialog>().SendMessage("OnClose", null);
+		RunFrames(300, () => GameObject.Find("Panel_Web") == null);
+		Find<PanelHome>().SelectArea(1);
+		RunFrames(600, () => Find<LandmarkIcon>() != null);
+	}
+
+	// Taps the first helper, then decides on the party: the map enters the battle.
+	public static void EnterBattle()
+	{
+		RunFrames(600, () => Find<HelperInfoItem>() != null);
+		Find<HelperInfoItem>().SendMessage("OnClickItem");
+		RunFrames(600, () => Get(Find<PanelHelperSelect>(), "_state").ToString() == "CheckParty");
+		Find<PanelHelperSelect>().SendMessage("OnClickPartyDecide", 0);
+		RunFrames(1200, () => BattleManager.Get() != null && BattleManager.Get().GetBattleSequence() == BattleManager.eBattleSeq.Battle);
+		Assert.Equal(BattleManager.eBattleSeq.Battle, BattleManager.Get().GetBattleSequence());
+	}
+
+	// A battle character's HP.
+	public static int Hp(CharaBehavior chara)
+	{
+		return (int)Get(Get(chara, "_param"), "hp");
+	}
+
 	HttpListener server;
 
 	public void Dispose()
