@@ -52,14 +52,20 @@ public class RecordsTests : IDisposable
 		}
 	}
 
-	// Boots to the map, taps the login's notices away and opens town `town` of area 1 as the
-	// world map's area and the area map's landmark are tapped.
-	void OpenTown(int town)
+	// Boots to the map, taps the login's notices away and opens area 1 as the world map's area is
+	// tapped.
+	void OpenAreaMap()
 	{
 		StartTests.Boot("Map", out server);
 		TapThroughNotices(() => false);
 		((PanelHome)StartTests.Field<SeqMap>("_panelWorldMap")).SelectArea(1);
 		StartTests.RunFrames(600, () => MapState("_state") == "AreaMap");
+	}
+
+	// Opens town `town` of area 1 as the area map's landmark is tapped.
+	void OpenTown(int town)
+	{
+		OpenAreaMap();
 		GameObject.Find("Landmark_" + town).SendMessage("Tap");
 		StartTests.RunFrames(600, () => MapState("_state") == "SelectQuest");
 		Assert.Equal("SelectQuest", MapState("_state"));
@@ -68,10 +74,7 @@ public class RecordsTests : IDisposable
 	[Fact]
 	public void ARaidEventInTheLoginReplyShowsItsBossOnTheAreaMap()
 	{
-		StartTests.Boot("Map", out server);
-		TapThroughNotices(() => false);
-		((PanelHome)StartTests.Field<SeqMap>("_panelWorldMap")).SelectArea(1);
-		StartTests.RunFrames(600, () => MapState("_state") == "AreaMap");
+		OpenAreaMap();
 
 		// The login's raid is open and not yet closed: its boss icon is up on the area map.
 		GameObject icon = GameObject.Find("Button_BossIcon");
