@@ -115,7 +115,7 @@ public class SeqCompose : MonoBehaviour
 	// 一覧からの知らせ
 
 	/// <summary>
-	/// ベースを選んだら素材の一覧にする
+	/// ベースを選んだら一覧をしまう. 素材の一覧は素材の枠から出す
 	/// </summary>
 	public void SetBaseCharacter(CardInfo card)
 	{
@@ -126,8 +126,7 @@ public class SeqCompose : MonoBehaviour
 		_baseCharaIdx = card.idx;
 		_composeBase.SetCardInfo(card, _partyManager.GetCharaType(_partyManager.MainPartyIdx, card.idx), _partyManager.GetMainPartyIdx(_partyManager.MainPartyIdx, card.idx));
 		_composeBase.SetCardTex();
-		_panelCardList.CreateCardList(PartyManager.ListType.Compose_Resource, _partyManager.MainPartyIdx);
-		_panelCardList.SetCardTex();
+		_panelCardList.Dismiss();
 		UpdateButtons();
 	}
 
@@ -265,6 +264,54 @@ public class SeqCompose : MonoBehaviour
 
 	//=====================================================================
 	// ボタン
+
+	/// <summary>
+	/// ベースの枠: ベースの一覧を出す
+	/// </summary>
+	private void OnTapBaseFrame()
+	{
+		if (_state != State.Wait) {
+			return;
+		}
+		SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
+		BringCardListIn(PartyManager.ListType.Compose_Base);
+	}
+
+	/// <summary>
+	/// 素材の枠: ベースが決まっていれば素材の一覧を出す
+	/// </summary>
+	private void OnTapResourceFrame()
+	{
+		if (_state != State.Wait || _baseCharaIdx <= 0) {
+			return;
+		}
+		SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
+		BringCardListIn(PartyManager.ListType.Compose_Resource);
+	}
+
+	/// <summary>
+	/// 素材の決定: 一覧をしまう
+	/// </summary>
+	private void OnTapDecide()
+	{
+		if (_state != State.Wait) {
+			return;
+		}
+		SoundManager.GetSePlayer().PlaySE("SE_FIX");
+		_panelCardList.Dismiss();
+		if (SequenceManager.IsTutorial()) {
+			_composeTutorial.OnTapGUI();
+		}
+	}
+
+	private void BringCardListIn(PartyManager.ListType type)
+	{
+		_panelCardList.CreateCardList(type, _partyManager.MainPartyIdx);
+		_panelCardList.BringIn();
+		if (SequenceManager.IsTutorial()) {
+			_composeTutorial.OnTapGUI();
+		}
+	}
 
 	/// <summary>
 	/// 合成の実行. 結果は SeqComposeResult が見せる

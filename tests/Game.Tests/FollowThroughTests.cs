@@ -83,9 +83,12 @@ public class FollowThroughTests : IDisposable
 		Object.FindObjectOfType<PanelMainMenu>().SendMessage("OnTapButton_Compose");
 		WaitFor("Compose");
 		Tap<PanelCardList>(1);
+		SeqCompose compose = Object.FindObjectOfType<SeqCompose>();
+		compose.SendMessage("OnTapResourceFrame");
+		StartTests.RunFrames(30);
 		Tap<PanelCardList>(2);
 		Tap<PanelCardList>(3);
-		SeqCompose compose = Object.FindObjectOfType<SeqCompose>();
+		compose.SendMessage("OnTapDecide");
 		Assert.Equal("2/10", compose._txtResourceNum.text);
 		Assert.True(compose._btnCompose.isEnabled);
 		compose.SendMessage("OnClickCompose");
