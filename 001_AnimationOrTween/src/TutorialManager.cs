@@ -156,8 +156,8 @@ public static class TutorialManager
 	/// <summary>
 	/// Starts the step's sequence as its callers start it: a tutorial quest by its entry, then its
 	/// drama in Event or SelectBattle (as the title does); the opening drama by the tutorial quest's
-	/// drama in Event; another step by changing to its sequence when that is not the one playing
-	/// (the map first shows the tutorial's area).
+	/// drama in Event; another step by changing to its sequence, again when it is the one playing
+	/// (the map reloads and plays the step's chapter; the map first shows the tutorial's area).
 	/// </summary>
 	private static void StartTutorialSequence(TutorialStep step)
 	{
@@ -206,7 +206,7 @@ public static class TutorialManager
 			ShowTutorialArea();
 		}
 		string seqName = GetTutorialSeqName(step);
-		if (seqName != null && seqName != Application.loadedLevelName)
+		if (seqName != null)
 		{
 			SequenceManager.ChangeSequence(seqName);
 		}

@@ -88,8 +88,8 @@ public class TutorialTests : IDisposable
 
 	// Runs frames until `done`, doing what the person does on each screen: taps the drama window or
 	// the story on, taps through the battle and its rewards, on the map taps what the pointer shows,
-	// and in the party tutorial opens and closes the card list when the drama waits for it. Each
-	// sequence loaded is added to `seen`.
+	// in the party tutorial opens and closes the card list when the drama waits for it, and in the
+	// compose lesson does what its drama waits for (Lesson). Each sequence loaded is added to `seen`.
 	static void Play(List<string> seen, Func<bool> done)
 	{
 		Func<bool> watch = () =>
@@ -131,6 +131,46 @@ public class TutorialTests : IDisposable
 			{
 				party._seqParty.SendMessage("Switch");
 			}
+			Lesson();
+		}
+	}
+
+	// In the compose lesson, when its drama waits: the base card it points at (the list goes out),
+	// the materials' frame (the list comes in), a material the base takes, the decide button (the
+	// list goes out), then Compose.
+	static void Lesson()
+	{
+		SeqComposeTutorial lesson = Object.FindObjectOfType<SeqComposeTutorial>();
+		if (lesson == null || !(bool)Get(lesson, "_isHolding"))
+		{
+			return;
+		}
+		SeqCompose compose = Object.FindObjectOfType<SeqCompose>();
+		bool baseDecided = (bool)Get(lesson, "_isBaseDecided");
+		switch ((string)Get(lesson, "_holdCommand"))
+		{
+		case "CardListIn":
+			if (baseDecided)
+			{
+				compose.SendMessage("OnTapResourceFrame");
+			}
+			break;
+		case "CardListOut":
+			if (baseDecided)
+			{
+				compose.SendMessage("OnTapDecide");
+			}
+			else
+			{
+				compose._panelCardList.GetCardItem(0).SendMessage("OnCardTap");
+			}
+			break;
+		case "SelectResource":
+			compose._panelCardList.GetComponentsInChildren<CardListItem>().First(c => c.GetSelectState() == CardSelectState.SelectState.None).SendMessage("OnCardTap");
+			break;
+		case "UserInput":
+			compose.SendMessage("OnClickCompose");
+			break;
 		}
 	}
 
@@ -177,9 +217,11 @@ public class TutorialTests : IDisposable
 	// The opening drama, then the two tutorial quests entered through tutorial/entry and fought, on to
 	// the map's first step; then the map's steps as its pointer shows them: the route quest's target
 	// (its battle), the next town and its main quest, the quest again through the town's events, the
-	// party button into the party tutorial, the compose button into the compose lesson.
+	// party button into the party tutorial, the compose button into the compose lesson; the lesson,
+	// the fortune teller's comment in the lottery, the map's last steps, and the map with the
+	// tutorial finished.
 	[Fact]
-	public void TheStepsRunFromTheOpeningDramaThroughTheMapToTheComposeLesson()
+	public void TheStepsRunFromTheOpeningDramaToTheMapWithTheTutorialFinished()
 	{
 		User(TutorialManager.TutorialStep.OPEN_INTRODUCTION_Drama0002);
 		List<string> seen = StartTests.Boot("Event", out server);
@@ -206,5 +248,20 @@ public class TutorialTests : IDisposable
 		Assert.Equal(9, TutorialManager.GetCurrentChapterNo());
 		Assert.Equal("CardListOut", StartTests.Field<SeqComposeTutorial>("_holdCommand"));
 		Assert.True(Object.FindObjectOfType<SeqCompose>()._panelCardList.IsPanelIn());
+
+		// The lesson composes and its result goes back to Compose, whose comment goes to the map;
+		// the map's chapter moves the step to the fortune teller, whose comment moves it to the map.
+		// There each chapter moves the step on and the map plays the next one.
+		Play(seen, () => TutorialManager.GetCurrentTutorialStep() == TutorialManager.TutorialStep.REMAIN_LOOK_SEASONAL_BOSS && MapDramaWaits());
+		Assert.Equal(new[] { "ComposeResult", "Compose", "Map", "Lottery", "Map" }, seen.Skip(48));
+		Assert.Equal(14, TutorialManager.GetCurrentChapterNo());
+
+		// The server's reply to the last step carries a finished user's tutorial value.
+		string reply = Path.Combine(GameServer.DataFolder, "tutorial.json");
+		File.WriteAllText(reply, File.ReadAllText(reply).Replace("\"tutorial\": 1", "\"tutorial\": 999"));
+		Play(seen, () => !TutorialManager.IsTutorial() && Object.FindObjectOfType<PanelCommonDialog>() != null);
+		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.Equal(TutorialManager.TutorialStep.Max, TutorialManager.GetCurrentTutorialStep());
+		Assert.StartsWith("以上でチュートリアルは終了となります。", AnswerDialog());
 	}
 }
