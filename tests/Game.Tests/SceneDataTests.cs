@@ -237,4 +237,75 @@ public class SceneDataTests : IDisposable
 		Assert.Equal("Update", StartTests.Field<PanelTown>("_state").ToString());
 		NoException();
 	}
+
+	// Option's menu rows, as their buttons send them: the Sound page's push button and slider are
+	// shown at once and saved (prefs, the option flag posted) as the page is left for the Name page,
+	// which renames.
+	[Fact]
+	public void OptionMenuRowsOpenTheSoundPageWhoseChangesAreSavedAndTheNamePageWhichRenames()
+	{
+		BootToMap(out server);
+		Footer(PanelMainMenu.MainMenuType.Menu, "Option");
+		StartTests.RunFrames(600, () => StartTests.Field<SeqOption>("_effectState").ToString() == "Done");
+		PanelOption option = Object.FindObjectOfType<PanelOption>();
+		option.SelectMenu(option._objMenus[(int)PanelOption.OptionType.SoundSetting]);
+		StartTests.RunFrames(30);
+		PanelSoundSetting sound = Find<PanelSoundSetting>();
+		sound.SendMessage("SelectPushAP", sound._btnPushAp[1].gameObject);
+		sound._volBGM.sliderValue = 0.3f;
+		Assert.Equal(new[] { true, false }, new[] { sound._btnPushAp[0].isEnabled, sound._btnPushAp[1].isEnabled });
+		Assert.Equal("3", sound._volBGMLabel.text);
+		lock (GameServer.Posted)
+		{
+			GameServer.Posted.Clear();
+		}
+
+		option.SelectMenu(option._objMenus[(int)PanelOption.OptionType.NameChange]);
+		StartTests.RunFrames(120, () => Posted("user/set_option"));
+		Assert.True(Posted("user/set_option"));
+		Assert.False(DataManager.user.player.CheckOptionFlag(OPTION_FLAGS.NOTIFY_FULL_RECOVER));
+		Assert.Equal(0, PlayerPrefs.GetInt("PushRecover"));
+		Assert.Equal(0.3f, PlayerPrefs.GetFloat("BGMVol"));
+		Assert.True(option._nullPanels[(int)PanelOption.OptionType.NameChange].activeSelf);
+		option._inputUserName.text = "Mika";
+		option._inputHeroName.text = "Ren";
+		option.ReqNameChange();
+		StartTests.RunFrames(300, () => DataManager.user.player.name == "Ｍｉｋａ");
+		Assert.True(Posted("user/rename"));
+		Assert.Equal(new[] { "Ｍｉｋａ", "Ｒｅｎ" }, new[] { DataManager.user.player.name, DataManager.user.player.heroName });
+		NoException();
+	}
+
+	// The world map shows every area's icon; the footer's Party opens its sub menu (the map stays),
+	// whose Party entry opens the party screen; the blacksmith's create panel has a slot for each of
+	// a recipe's three materials.
+	[Fact]
+	public void MapShowsEveryAreaItsSubMenuOpensPartyAndTheBlacksmithHasThreeSlots()
+	{
+		BootToMap(out server);
+		string[] areas = Array.ConvertAll(Object.FindObjectsOfType<AreaIcon>(), a => a.name);
+		Array.Sort(areas);
+		Assert.Equal(new[] { "AreaIcon_0001", "AreaIcon_0002", "AreaIcon_1000" }, areas);
+
+		Footer(PanelMainMenu.MainMenuType.Party, "Map");
+		FooterMenuItem party = Find<PanelMainMenu>()._footerMenuItems[(int)PanelMainMenu.MainMenuType.Party];
+		Assert.True(party.IsSubMenuOpen());
+		party.GetSubMenu()._items[(int)PanelMainMenu.ArcanaSubMenu.Party].SendMessage("OnTapButton");
+		WaitFor("Party");
+
+		SequenceManager.ChangeSequence("Blacksmith");
+		WaitFor("Blacksmith");
+		StartTests.RunFrames(300, () => Find<PanelCommonDialog>() != null);
+		Find<PanelCommonDialog>().OK();
+		StartTests.RunFrames(300, () => !Find<PanelBlacksmith>().isMessagePlay());
+		Find<PanelBlacksmithMenu>().OnTapCreateWeapon();
+		StartTests.RunFrames(300, () => Find<PanelCreateWeapon>() != null);
+		Find<PanelCreateWeapon>().OnTapKey();
+		StartTests.RunFrames(300, () => Find<KeyMaterialListItem>() != null);
+		Find<KeyMaterialListItem>().SendMessage("OnTap");
+		StartTests.RunFrames(120);
+		PanelMaterialSlot[] slots = Find<PanelCreateWeapon>().GetComponentsInChildren<PanelMaterialSlot>();
+		Assert.Equal(new[] { true, true, true }, Array.ConvertAll(slots, s => s._button.isEnabled));
+		NoException();
+	}
 }
