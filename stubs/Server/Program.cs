@@ -1,8 +1,9 @@
-// Stand-in for the game server: answers each API path with the JSON of data/<path>.json, or
-// {"res":0} where there is none, signs the reply the way the native-library stand-in checks it
-// (DATA-CHECKSUM: Base64 of the SHA-1 of the body without its "res" field) and keeps what the game
-// posts (the last form of each path, under GAME_SERVER_STATE). Listens on 127.0.0.1 at the port of
-// GAME_SERVER_PORT (default 8931).
+// Stand-in for the game server: answers each API path with the JSON of data/<path>.json (the data
+// folder of GAME_SERVER_DATA, default data/ beside it), filled in from what the request sent where
+// Replies says, or {"res":0} where there is none, signs the reply the way the native-library
+// stand-in checks it (DATA-CHECKSUM: Base64 of the SHA-1 of the body without its "res" field) and
+// keeps what the game posts (the last form of each path, under GAME_SERVER_STATE). Listens on
+// 127.0.0.1 at the port of GAME_SERVER_PORT (default 8931).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,7 +17,7 @@ public static class GameServer
 {
     static readonly Regex ResField = new Regex(",+\"res\":-?\\d+|\"res\":-?\\d+,+");
 
-    public static string DataFolder = Path.Combine(AppContext.BaseDirectory, "data");
+    public static string DataFolder = Environment.GetEnvironmentVariable("GAME_SERVER_DATA") ?? Path.Combine(AppContext.BaseDirectory, "data");
 
     public static readonly Dictionary<string, string> Posted = new Dictionary<string, string>();
 
@@ -34,11 +35,12 @@ public static class GameServer
         HttpListener listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         listener.Start();
+        Replies.HandedOut.Clear();
         new Thread(() => { while (listener.IsListening) { try { Answer(listener.GetContext()); } catch (Exception) { } } }) { IsBackground = true }.Start();
         return listener;
     }
 
-    public static string Reply(string path, string posted)
+    public static string Reply(string path, string query, string posted)
     {
         string name = path.Trim('/');
         if (posted != null)
@@ -53,7 +55,7 @@ public static class GameServer
             }
         }
         string json = Path.Combine(DataFolder, name + ".json");
-        return File.Exists(json) ? File.ReadAllText(json).Trim() : "{\"res\":0}";
+        return File.Exists(json) ? Replies.Answer(name, File.ReadAllText(json).Trim(), query, posted) : "{\"res\":0}";
     }
 
     public static string Checksum(string body)
@@ -69,7 +71,7 @@ public static class GameServer
             using StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
             posted = reader.ReadToEnd();
         }
-        string body = Reply(context.Request.Url.AbsolutePath, posted);
+        string body = Reply(context.Request.Url.AbsolutePath, context.Request.Url.Query, posted);
         Console.WriteLine("GameServer: " + context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath);
         byte[] bytes = Encoding.UTF8.GetBytes(body);
         context.Response.ContentType = "application/json";

@@ -256,11 +256,10 @@ public class TutorialTests : IDisposable
 		Assert.Equal(new[] { "ComposeResult", "Compose", "Map", "Lottery", "Map" }, seen.Skip(48));
 		Assert.Equal(14, TutorialManager.GetCurrentChapterNo());
 
-		// The server's reply to the last step carries a finished user's tutorial value.
-		string reply = Path.Combine(GameServer.DataFolder, "tutorial.json");
-		File.WriteAllText(reply, File.ReadAllText(reply).Replace("\"tutorial\": 1", "\"tutorial\": 999"));
+		// The server answers the last step sent with a finished user's tutorial value, which ends it.
 		Play(seen, () => !TutorialManager.IsTutorial() && Object.FindObjectOfType<PanelCommonDialog>() != null);
 		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.True(DataManager.user.player.tutorial > 256);
 		Assert.Equal(TutorialManager.TutorialStep.Max, TutorialManager.GetCurrentTutorialStep());
 		Assert.StartsWith("以上でチュートリアルは終了となります。", AnswerDialog());
 	}

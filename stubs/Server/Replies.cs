@@ -1,0 +1,117 @@
+// Stand-in for the game server's answers that follow what the request sent (its query and form):
+// the data file of the path is the reply, filled in from the request.
+// - A card handed out as new (a card record that appends, proc 2) keeps the idx its data file gives
+//   unless the user (user/all_data.json) holds that idx or this run handed it out already; then it
+//   takes the next idx above both. The card's other copies in the reply (a battle's earns) follow.
+// - /tutorial?tid=N: the user record with the step sent (and the name and hero name, when sent);
+//   the last step (the game's TutorialStep.Max) with a finished user's value, above 256.
+// - /user/parties?pt=N: the user-deck record (type 20) of the forms posted (m, s, sm, ss and the
+//   form's number), the form N the one in use.
+// - /card/compose: the deleted card record holds the materials sent (mt), each as the data file's.
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Web;
+
+public static class Replies
+{
+    // The step the game sends as its tutorial ends, and the value a finished user has for it.
+    const int LastTutorialStep = 23;
+    const int TutorialFinished = 999;
+
+    // The form fields of a party, the user-deck record's names for them and their slots.
+    static readonly (string field, string name, int slots)[] PartySlots = { ("m", "mainForm", 4), ("s", "subForm", 2), ("sm", "supportersMain", 4), ("ss", "supportersSub", 2) };
+
+    static readonly JsonSerializerOptions Options = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
+    // The idx of the cards handed out as new in this server's run.
+    public static readonly List<long> HandedOut = new List<long>();
+
+    public static string Answer(string name, string json, string query, string posted)
+    {
+        NameValueCollection sent = HttpUtility.ParseQueryString(query ?? string.Empty);
+        sent.Add(HttpUtility.ParseQueryString(posted ?? string.Empty));
+        JsonNode reply = JsonNode.Parse(json);
+        List<JsonNode> body = (reply["body"] as JsonArray)?.ToList() ?? new List<JsonNode>();
+        switch (name)
+        {
+            case "tutorial":
+                JsonNode user = body.First(r => (int)r["type"] == 0)["data"];
+                user["tutorial"] = int.Parse(sent["tid"]) == LastTutorialStep ? TutorialFinished : int.Parse(sent["tid"]);
+                if (sent["name"] != null) user["name"] = sent["name"];
+                if (sent["hero"] != null) user["heroName"] = sent["hero"];
+                break;
+            case "user/parties":
+                JsonNode deck = body.First(r => (int)r["type"] == 20)["data"];
+                deck["nowFormIdx"] = int.Parse(sent["pt"]);
+                for (int i = 0; i < 10; i++)
+                {
+                    if (sent["m" + i] == null) continue;
+                    foreach (var party in PartySlots)
+                    {
+                        long[] slots = Enumerable.Repeat(-1L, party.slots).ToArray();
+                        string[] cards = sent.GetValues(party.field + i) ?? new string[0];
+                        for (int j = 0; j < cards.Length; j++) slots[j] = long.Parse(cards[j]);
+                        deck[party.name + i] = new JsonArray(slots.Select(s => (JsonNode)s).ToArray());
+                    }
+                }
+                break;
+            case "card/compose":
+                JsonArray deleted = (JsonArray)body.First(r => (int)r["type"] == 1 && (int?)r["proc"] == 3)["data"];
+                JsonNode material = deleted[0];
+                deleted.Clear();
+                foreach (string mt in sent.GetValues("mt") ?? new string[0])
+                {
+                    JsonNode card = material.DeepClone();
+                    card["idx"] = long.Parse(mt);
+                    deleted.Add(card);
+                }
+                break;
+        }
+        return NewCards(reply, body) || name == "tutorial" || name == "user/parties" || name == "card/compose" ? reply.ToJsonString(Options) : json;
+    }
+
+    // Gives each card handed out as new an idx that the user does not hold yet, in all its copies;
+    // true when the reply hands one out.
+    static bool NewCards(JsonNode reply, List<JsonNode> body)
+    {
+        Dictionary<long, long> given = new Dictionary<long, long>();
+        foreach (JsonNode record in body.Where(r => (int)r["type"] == 1 && (int?)r["proc"] == 2))
+        {
+            foreach (JsonNode card in record["data"].AsArray())
+            {
+                long idx = (long)card["idx"];
+                if (given.ContainsKey(idx)) continue;
+                List<long> held = Held().Concat(HandedOut).ToList();
+                given[idx] = held.Contains(idx) ? held.Max() + 1 : idx;
+                HandedOut.Add(given[idx]);
+            }
+        }
+        Renumber(reply, given);
+        return given.Count > 0;
+    }
+
+    static void Renumber(JsonNode node, Dictionary<long, long> given)
+    {
+        if (node is JsonArray array)
+        {
+            foreach (JsonNode item in array) Renumber(item, given);
+        }
+        else if (node is JsonObject obj)
+        {
+            if (obj["idx"] != null && obj["id"] != null && given.ContainsKey((long)obj["idx"])) obj["idx"] = given[(long)obj["idx"]];
+            foreach (KeyValuePair<string, JsonNode> field in obj.ToList()) Renumber(field.Value, given);
+        }
+    }
+
+    // The idx of the user's cards (the card records of user/all_data.json).
+    static IEnumerable<long> Held()
+    {
+        JsonNode all = JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.DataFolder, "user/all_data.json")));
+        return all["body"].AsArray().Where(r => (int)r["type"] == 1).SelectMany(r => r["data"].AsArray()).Select(c => (long)c["idx"]).ToList();
+    }
+}
