@@ -273,6 +273,7 @@ public class PartyManager
 	private CardListItem _changeTarget = null;
 	private CardListItem _preChangeTarget = null;
 	private Dictionary<long, ComposeType> _composeState = new Dictionary<long, ComposeType>();
+	private List<MemberData> _listed = new List<MemberData>();	// 最後に作った一覧(選択状態を映す)
 	private HashSet<long> _lockedCards = new HashSet<long>();	// 最後に保存したロック状態
 	private Dictionary<long, int> _weaponChange = new Dictionary<long, int>();
 	private Dictionary<long, int> _weaponLockChange = new Dictionary<long, int>();
@@ -613,6 +614,7 @@ public class PartyManager
 			if (_composeState.TryGetValue(card.idx, out ct)) { m._composeType = ct; }
 			list.Add(m);
 		}
+		_listed = list;
 		return list;
 	}
 
@@ -920,6 +922,7 @@ public class PartyManager
 		else {
 			_composeState[card.idx] = type;
 		}
+		foreach (MemberData m in _listed) { m._composeType = GetComposeType(m._cardInfo.idx); }
 	}
 
 	private MemberData[] GetComposed(ComposeType type)

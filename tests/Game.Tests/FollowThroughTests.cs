@@ -7,7 +7,8 @@ using Xunit;
 using static StartTests;
 
 // Jobs that go on from one screen to the next: a received card reaches Reward, a sub-party member
-// comes out again, materials chosen for Compose, a town's quest list after login.
+// comes out again, materials chosen for Compose, alchemy's materials on the list's second visit, a
+// town's quest list after login.
 public class FollowThroughTests : IDisposable
 {
 	HttpListener server;
@@ -84,6 +85,38 @@ public class FollowThroughTests : IDisposable
 		Assert.True(GameServer.Posted.ContainsKey("card/compose"));
 		Assert.Equal(1, ((CharaLvInfo)StartTests.Field<PanelComposeEffect>("_preInfo")).lv);
 		Assert.Equal(2, ((CharaLvInfo)StartTests.Field<PanelComposeEffect>("_resultInfo")).lv);
+	}
+
+	[Fact]
+	public void AlchemyMaterialsChosenStayChosenWhenTheListIsOpenedAgain()
+	{
+		BootToMap(out server);
+		Footer(PanelMainMenu.MainMenuType.Alchemy, "Alchemy");
+		StartTests.RunFrames(300, () => Object.FindObjectsOfType<PanelCommonDialog>().Any(d => !d.IsDialogClosed()));
+		Object.FindObjectsOfType<PanelCommonDialog>().First(d => !d.IsDialogClosed()).OK();
+		AlchemyBase alchemy = Find<AlchemyBase>();
+		alchemy.OnTapMaterials();
+		StartTests.RunFrames(120);
+		CardListItem[] rows = alchemy._panelCardList.GetComponentsInChildren<CardListItem>(true).Where(c => c.GetCardInfo() != null).ToArray();
+		foreach (CardListItem row in rows.Take(3))
+		{
+			row.SendMessage("OnCardTap");
+			StartTests.RunFrames(10);
+		}
+		alchemy.SendMessage("OnTapDecide");
+		StartTests.RunFrames(120);
+
+		// Back on the list: the three still chosen, a fourth added, the first taken out.
+		alchemy.OnTapMaterials();
+		StartTests.RunFrames(120);
+		Assert.StartsWith("3/5枚", alchemy._selectNumInfoLabel.text);
+		Assert.All(rows.Take(3), row => Assert.Equal(CardSelectState.SelectState.Selecting, row.GetSelectState()));
+		rows[3].SendMessage("OnCardTap");
+		rows[0].SendMessage("OnCardTap");
+		StartTests.RunFrames(10);
+		Assert.StartsWith("3/5枚", alchemy._selectNumInfoLabel.text);
+		Assert.Equal(CardSelectState.SelectState.None, rows[0].GetSelectState());
+		NoException();
 	}
 
 	[Fact]
