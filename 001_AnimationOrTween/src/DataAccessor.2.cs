@@ -536,6 +536,10 @@ public partial class DataAccessor : MonoBehaviour
 			if (result == DP_RESULT.OK) {
 				dispatchServerData(dic);
 				UpdateTeacherData(dic);
+				if (dic.ContainsKey("cheer_reward") && DataManager.teacher.clientData != null) {
+					DataManager.teacher.clientData.cheer_reward = new ItemDetail();
+					Json.ToObject(DataManager.teacher.clientData.cheer_reward, dic["cheer_reward"]);
+				}
 			}
 			resultCallBack(result);
 		}, form));

@@ -168,5 +168,7 @@ public class RecordsTests : IDisposable
 		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelGetAlcanaCoin>() != null);
 		Assert.Contains("\"uid\":9", Uri.UnescapeDataString(GameServer.Posted["teacher/rewards_daily"]));
 		Assert.NotNull(Object.FindObjectOfType<PanelGetAlcanaCoin>());
+		// The reply's cheer reward is the coins the panel shows.
+		Assert.Contains("5枚", Object.FindObjectOfType<PanelGetAlcanaCoin>()._labelReward.text);
 	}
 }
