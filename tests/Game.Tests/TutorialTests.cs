@@ -184,8 +184,16 @@ public class TutorialTests : IDisposable
 		return text;
 	}
 
-	// The intro's name entry refuses an empty name and takes "Taro" (the server's record comes back
-	// with it), then the opening drama plays in Event with the tutorial quest's drama.
+	// Types into the intro's name field as the keyboard does: the text there cleared, then `name`.
+	static void Type(SeqIntro intro, string name)
+	{
+		intro._inputName.SendMessage("OnSelect", true);
+		intro._inputName.SendMessage("OnInput", new string('\b', intro._inputName.text.Length) + name);
+	}
+
+	// The intro's drama tells of the name and brings its name input in with a name drawn for the
+	// player; the entry refuses an empty name and takes "Taro" typed there (the server's record
+	// comes back with it), then the opening drama plays in Event with the tutorial quest's drama.
 	[Fact]
 	public void NewUserEntersANameAndGoesOnToTheOpeningDrama()
 	{
@@ -196,12 +204,19 @@ public class TutorialTests : IDisposable
 		lock (GameServer.Posted) { GameServer.Posted.Remove("tutorial"); }
 
 		SeqIntro intro = Object.FindObjectOfType<SeqIntro>();
-		intro._inputName.text = "";
+		Assert.False(intro._nullTxtInput.activeSelf);
+		Object.FindObjectOfType<PanelTutorialDialog>().SendMessage("OnTap");
+		Object.FindObjectOfType<PanelTutorialDialog>().SendMessage("OnTap");
+		Assert.StartsWith("名前を６文字以内で入力しましょう。", AnswerDialog());
+		Assert.True(intro._nullTxtInput.activeSelf);
+		Assert.NotEqual("", intro._inputName.text);
+
+		Type(intro, "");
 		intro.SendMessage("DecideInput");
 		Assert.StartsWith("入力された名前は、使用できません。", AnswerDialog());
 		Assert.False(GameServer.Posted.ContainsKey("tutorial"));
 
-		intro._inputName.text = "Taro";
+		Type(intro, "Taro");
 		intro.SendMessage("DecideInput");
 		Assert.Contains("「Ｔａｒｏ」で", AnswerDialog());
 		StartTests.RunFrames(2400, () => Application.loadedLevelName == "Event" && StartTests.Field<SeqEvent>("_state").ToString() == "PlayingDrama");
