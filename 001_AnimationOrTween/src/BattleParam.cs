@@ -2190,6 +2190,7 @@ public partial class BattleParam : IComparer<ABILITY_TYPE>
 		{
 			dispName = _CharaParameter.name;
 			jobType = _CharaParameter.jobtype;
+			skillCost = _CharaParameter.skill_cost;
 			// 行動表(Constants._BehaviorModeArray)の行: 戦い方は職業から、味方は移動なし、敵は近接なら歩き、遠距離・回復はその場
 			battleType = (jobType == JOB_TYPE.HEALER) ? BATTLE_TYPE.HEAL : (jobType == JOB_TYPE.WARRIOR || jobType == JOB_TYPE.SHIELD) ? BATTLE_TYPE.SHORT_ATTACK : BATTLE_TYPE.LONG_ATTACK;
 			moveType = !_CharaParameter.is_enemy ? MOVE_TYPE.NONE : (battleType == BATTLE_TYPE.SHORT_ATTACK) ? MOVE_TYPE.WALK : MOVE_TYPE.STOP;

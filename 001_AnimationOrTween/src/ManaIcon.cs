@@ -342,6 +342,7 @@ public class ManaIcon : MonoBehaviour
 	{
 		GameObject.Destroy(_activeEffect.gameObject);
 		_activeEffect = null;
+		_showActiveEffect = false;
 		GameObject.Destroy(this.cachedGameObject);
 	}
 	

@@ -6,7 +6,9 @@ using System.Collections.Generic;
 /*!
 読み込み時に戦場・アセット・パーティ・最初のウェーブを用意してバトルを始め、
 毎フレーム、ウェーブの全滅で次のウェーブ(最後はボス)、最後のウェーブの全滅で勝ち、
-パーティの全滅か制限時間切れで負けを決める。決着後は結果をサーバへ送り、勝ち負けのパネルを出して、
+パーティの全滅か敵の突破(フィールドの端に着く)か制限時間切れで負けを決める。
+戦闘中はマナスロットがバトル時間でたまってマナが入り、倒れた敵からもマナのボーナスが出る。
+決着後は結果をサーバへ送り、勝ち負けのパネルを出して、
 報酬(獲得カード)の画面かバトルモードの行き先へ進む。
 */
 public class SeqBattle : MonoBehaviour
@@ -27,6 +29,11 @@ public class SeqBattle : MonoBehaviour
 	BattleResult _result;
 	float _preTime;
 	int _enemyIdx;
+	float _manaSlotTime;		//!< マナスロットに次のマナがたまるまでのバトル時間
+	bool _overLine;			//!< 敵にフィールドの端まで突破された
+	List<CharaBehavior> _fallenEnemies = new List<CharaBehavior>();	//!< マナのボーナスを出した倒れた敵
+
+	const float ManaSlotTime = 3.0f;	//!< マナスロットに1つたまるバトル時間(味方の集中で縮む)
 
 	BattleManager _battleManager;
 	PlayerManager _playerManager;
@@ -128,6 +135,17 @@ public class SeqBattle : MonoBehaviour
 		}
 		_preTime = battleTime;
 
+		// 倒れた敵はその場からマナのボーナスを出し、生きた敵がフィールドの端に着いたら突破される
+		_overLine = false;
+		List<CharaBehavior> enemies = _battleManager.GetAllCharaList(eCharaType.ENEMY);
+		for (int i = 0; i < enemies.Count; i++) {
+			if (!enemies[i].IsAlive() && !_fallenEnemies.Contains(enemies[i])) {
+				_fallenEnemies.Add(enemies[i]);
+				_playerManager.GenerateManaBonus(enemies[i].cachedTransform.position);
+			}
+			_overLine |= enemies[i].IsAlive() && enemies[i].GroundX() >= GroundManager.groundWidth;
+		}
+
 		int partyNum = _battleManager.GetMemberList(eCharaType.PLAYER, false, false, false, false).Count;
 		if (_playerManager.GetDeadNum() >= partyNum) {
 			Finish(BattleResult.LOSE);
@@ -135,12 +153,23 @@ public class SeqBattle : MonoBehaviour
 		else if (timeLimit > 0 && battleTime >= timeLimit) {
 			Finish(BattleResult.TIMEUP);
 		}
+		else if (_overLine) {
+			Finish(BattleResult.LOSE);
+		}
 		else if (_battleManager.GetMemberCount(eCharaType.ENEMY, true, true, false, false) == 0) {
 			if (_enemyManager.IsBossMode()) {
 				Finish(BattleResult.WIN);
 			} else {
 				_playerManager.ExecWaveBonus();
 				NextWave();
+			}
+		}
+		else {
+			// マナスロット: バトル時間でたまり、たまるごとにマナが1つ入る
+			_manaSlotTime += BattleManager.GetDeltaTime();
+			if (_manaSlotTime >= ManaSlotTime * _playerManager.getManaSlotSpeedRate()) {
+				_manaSlotTime = 0.0f;
+				_interfaceManager.GetManaGagePanel().ProduceRandomMana(1);
 			}
 		}
 	}
@@ -162,7 +191,7 @@ public class SeqBattle : MonoBehaviour
 		GameObject obj = NGUITools.AddChild(_interfaceManager._rootPanel, Resources.Load("2D/Prefab/Battle/Panel_ResultLose") as GameObject);
 		_panelResultLose = obj.GetComponent<PanelResultLose>();
 		// 時間切れは戻る時間がないのでコンティニューできない
-		_panelResultLose.SetResult(false, DataManager.user.player.GetItemNum(ItemCode.REVIVAL_01), DataManager.user.player.soulStone,
+		_panelResultLose.SetResult(_overLine, DataManager.user.player.GetItemNum(ItemCode.REVIVAL_01), DataManager.user.player.soulStone,
 			mode == BattleMode.RaidBoss, 0.0f, result != BattleResult.TIMEUP && !_battleManager.isAngerRaid);
 		_state = eState.ResultLose;
 	}
