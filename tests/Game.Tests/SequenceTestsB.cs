@@ -48,7 +48,7 @@ public class SequenceTestsB : IDisposable
 		Assert.Equal("Intro", Application.loadedLevelName);
 		EventParser.QuestData chapter = (EventParser.QuestData)StartTests.Field<PanelTutorialDialog>("_questData");
 		Assert.Equal("1", chapter._tag);
-		Assert.Single(chapter._eventList);
+		Assert.Equal(5, chapter._eventList.Count);
 	}
 
 	[Fact]
