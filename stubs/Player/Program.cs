@@ -149,6 +149,7 @@ public static class Player
         { "FooterSubMenu", "_items.2._discriminantValue", "Compose" },
         { "AreaIcon", "_questNum.cachedTransform.parent", "AreaIcon._nullCounter" },
         { "PanelCreateWeapon", "_nullSlot.Length", "3" },
+        { "PanelCharaInfo", "_nullSkillButton", "InterfaceManager._panelBattleGUI._skillButton" },
     };
 
     // The person's part: the taps that the screens wait for, each sent as the message that the

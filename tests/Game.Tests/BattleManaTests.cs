@@ -35,10 +35,6 @@ public class BattleManaTests : IDisposable
 		PanelCharaInfo info = Find<PanelCharaInfo>();
 		CharaBehavior leader = info.GetCurrentChara();
 		CharaBehavior enemy = Assert.Single(BattleManager.Get().GetAllCharaList(eCharaType.ENEMY));
-		// The battle GUI's skill button is the chara info's (the scene's one button; a Settings row
-		// { "PanelCharaInfo", "_nullSkillButton", "InterfaceManager._panelBattleGUI._skillButton" }
-		// would make it so from the scene data).
-		InterfaceManager.Get()._panelBattleGUI._skillButton = info._nullSkillButton;
 		Assert.Equal(0, mana.GetCurrentManaNum());
 		Assert.False(info._nullSkillButton.isEnabled);
 
