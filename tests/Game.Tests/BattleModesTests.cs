@@ -39,7 +39,15 @@ public class BattleModesTests : IDisposable
 		// The rift on the area map opens the uzu town; its first stage is tapped.
 		OpenArea(out server);
 		Find<LandmarkIcon>(l => l.GetState() == LandmarkIcon.OpenState.Uzu).SendMessage("Tap");
-		StartTests.RunFrames(600, () => Find<UzuListItem>() != null);
+		// The first visit plays the rift's opening, whose reply hands on the user's record of it.
+		StartTests.RunFrames(1200, () => Application.loadedLevelName == "Event" && Find<EventPlayer>() != null && Find<EventPlayer>()._dialogTxt.text.Length > 0);
+		Assert.True(Posted("uzu/opening"));
+		Assert.NotNull(DataManager.Uzu.GetUzuUser(1));
+		Find<EventPlayer>().SendMessage("Next");
+		Find<EventPlayer>().SendMessage("Next");
+		StartTests.RunFrames(1200, () => Application.loadedLevelName == "Map" && Find<UzuListItem>() != null);
+		// The map's notices, closed as they come up.
+		StartTests.RunFrames(1200, () => { Find<PanelCommonDialog>(d => !d.IsDialogClosed())?.OK(); return Get(Find<SeqMap>(), "_notifyMode").ToString() == "None"; });
 		Find<UzuListItem>(u => (bool)Get(u, "_isPlayable")).SendMessage("OnTapQuest", null);
 		FightToTheWinPanel(BattleMode.Uzu, "uzu/entry", "uzu/result");
 

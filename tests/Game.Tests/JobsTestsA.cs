@@ -94,6 +94,7 @@ public class JobsTestsA : IDisposable
 		{
 			create.OnTapMaterial(slot);
 			StartTests.RunFrames(30);
+			Assert.Equal("鉱石", Find<NormalMaterialListItem>()._labelName.text);
 			Find<NormalMaterialListItem>().OnTapAdd();
 			Assert.Equal("1/1", Find<PanelSelectNormalMaterial>()._materialNum.text);
 			Find<PanelSelectNormalMaterial>().OnTapOk();
@@ -132,7 +133,7 @@ public class JobsTestsA : IDisposable
 		StartTests.RunFrames(120);
 		Assert.True(alchemy._panelAlchemy._alchemyExecButton.gameObject.activeSelf);
 		alchemy._panelAlchemy.SendMessage("OnTapExec");
-		Confirm("武器錬金を行います。");
+		Confirm("武器錬金を行います。\n消費ゴールド：" + NGUIFontColorTag.red + "1,000G");
 		Assert.Equal(102, RewardCard().GetCardInfo().ID);
 		// The reply's effect_id 1 plays the hammer and anvil of the special pattern.
 		EffectAlchemy effect = (EffectAlchemy)StartTests.Field<SeqReward>("_effectAlchemy");
@@ -164,6 +165,9 @@ public class JobsTestsA : IDisposable
 		Confirm("キャラクターを選択してください。");
 		PanelSearchDetail detail = Find<PanelSearchDetail>();
 		Assert.Equal("Search1", detail._areaName.text);
+		// What the area yields, and the friend searching there.
+		Assert.Contains("鉱石", detail._txtItemLarge.text);
+		Assert.True(detail._nullFriend_1.activeSelf);
 		detail.SendMessage("BringInCardList");
 		StartTests.RunFrames(300, () => (bool)StartTests.Field<PanelCardList>("_isPanelIn"));
 		Find<PanelCardList>().GetComponentsInChildren<CardListItem>(true).First(c => c.GetCardInfo() != null && c.GetCardInfo().idx == 1).SendMessage("OnCardTap");

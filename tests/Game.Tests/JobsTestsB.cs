@@ -77,10 +77,16 @@ public class JobsTestsB : IDisposable
 	public void FriendFoundByIdIsOfferedAndAReceivedOfferAccepted()
 	{
 		BootToMap(out server);
+		// The offer that came with the login: the footer's badge counts it and the screen opens on it.
+		Assert.Equal("1", Object.FindObjectOfType<PanelMainMenu>()._friendReqNum.text);
 		Footer(PanelMainMenu.MainMenuType.Friend, "Friend");
 		SeqFriend friend = Object.FindObjectOfType<SeqFriend>();
+		StartTests.RunFrames(120, () => friend._panelNotice.IsPanelOpen());
+		Assert.True(friend._panelNotice.IsPanelOpen());
+		Assert.Equal("フレンド\n1/20", friend._tabTxtManage.text);
 		PanelFriendSearch search = friend._panelSearch;
-		StartTests.RunFrames(120, () => search.IsPanelOpen());
+		friend.SendMessage("OnClickFriendSearch");
+		StartTests.RunFrames(300, () => search.IsPanelOpen());
 		Assert.True(search.IsPanelOpen());
 		search._inputID.text = "100000005";
 		search.SendMessage("OnSubmit", search._inputID.text);
@@ -105,7 +111,7 @@ public class JobsTestsB : IDisposable
 		Assert.True(GameServer.Posted.ContainsKey("friend/accept"));
 		Assert.Equal(0, friend._panelNotice.GetListNum());
 		Assert.Equal(0, DataManager.user.offereds);
-		Assert.Equal("フレンド\n1/20", friend._tabTxtManage.text);
+		Assert.Equal("フレンド\n2/20", friend._tabTxtManage.text);
 		NoException();
 	}
 
@@ -146,8 +152,8 @@ public class JobsTestsB : IDisposable
 		Assert.Equal("現在設定されているパスワードは\n" + until + " まで有効です。", issue._passValidTime.text);
 
 		Page(option, PanelOption.OptionType.NameChange);
+		// The hero's name is left as it is.
 		option._inputUserName.text = "Taro";
-		option._inputHeroName.text = "Hero";
 		option.ReqNameChange();
 		Ok("ユーザー名を『Ｔａｒｏ』");
 		Assert.True(GameServer.Posted.ContainsKey("user/rename"));
@@ -159,6 +165,7 @@ public class JobsTestsB : IDisposable
 	public void PresentsReceivedAllAtOnceBringTheCardToRewardAndKeepTheRest()
 	{
 		BootToMap(out server);
+		Assert.Equal("3", Object.FindObjectOfType<PanelGameInfo>()._presentNum.text);
 		Object.FindObjectOfType<PanelHome>().SendMessage("SelectPresent");
 		WaitFor("Present");
 		SeqPresent present = Object.FindObjectOfType<SeqPresent>();

@@ -48,6 +48,15 @@ public class RecordsTests : IDisposable
 			{
 				teacher.SendMessage("OnTapCancel");
 			}
+			// The student's guide leads on to the teacher list, closed without a choice.
+			foreach (PanelStudentOpenInfo student in Object.FindObjectsOfType<PanelStudentOpenInfo>())
+			{
+				student.SendMessage("OnTapOK");
+			}
+			foreach (PanelSelectTeacher list in Object.FindObjectsOfType<PanelSelectTeacher>())
+			{
+				if (((System.Collections.IList)StartTests.Get(list, "_itemList")).Count == 3) list.SendMessage("OnTapOK");
+			}
 			StartTests.RunFrames(60, until);
 		}
 	}
@@ -167,6 +176,8 @@ public class RecordsTests : IDisposable
 		progress.SendMessage("OnTapOK");
 		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelGetAlcanaCoin>() != null);
 		Assert.Contains("\"uid\":9", Uri.UnescapeDataString(GameServer.Posted["teacher/rewards_daily"]));
+		// On the way the user, below the graduation rank, was shown the teacher list.
+		Assert.True(GameServer.Posted.ContainsKey("teacher/candidate"));
 		Assert.NotNull(Object.FindObjectOfType<PanelGetAlcanaCoin>());
 	}
 }
