@@ -173,7 +173,7 @@ public partial class DataAccessor : MonoBehaviour
 			Json.ToObject(DataManager.raid, data);
 			break;
 		case RES_TYPE.EVENT_USER_DATA:
-			Json.ToObject(DataManager.gameinfo, data);
+			Json.ToObject(DataManager.cover, data);
 			break;
 		case RES_TYPE.ROULETTE_LIST:
 			DataManager.casino.time_attack.SetResult(type, list);
