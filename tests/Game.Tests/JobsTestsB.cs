@@ -8,7 +8,8 @@ using static StartTests;
 
 // Jobs as a person does them from the map: the shop's stones (unpaid) and card box, a friend found
 // and offered and an offer accepted, Option's account transfer and rename, the presents received
-// all at once, a main story's drama replayed and a route's treasure opened.
+// all at once, a main story's drama replayed, a route's treasure opened and the chronicle event
+// entered from its banner, its opening once.
 public class JobsTestsB : IDisposable
 {
 	HttpListener server;
@@ -237,5 +238,47 @@ public class JobsTestsB : IDisposable
 		StartTests.RunFrames(300, () => area.GetCurrentState() == PanelAreaMap.AreaMapState.Update && StartTests.Field<SeqMap>("_state").ToString() == "AreaMap");
 		Assert.Equal(TargetIcon.TargetState.Done, Get(treasure, "_state"));
 		NoException();
+	}
+
+	// The chronicle event's banner on the map: the first tap asks for the event's data and its
+	// opening, whose drama plays and ends in the event's area; out to the map again, a second tap
+	// opens the area at once, the opening not asked again.
+	[Fact]
+	public void CoverEventBannerPlaysTheOpeningOnceThenOpensTheEventsArea()
+	{
+		BootToMap(out server);
+		Banner(BannerType.CompMapEvent).SendMessage("OnClick");
+		StartTests.RunFrames(1200, () => Application.loadedLevelName == "Event" && Object.FindObjectOfType<EventPlayer>() != null && Object.FindObjectOfType<EventPlayer>()._dialogTxt.text.Length > 0);
+		Assert.True(Posted("event/data"));
+		Assert.True(Posted("event/opening"));
+		Assert.Equal("Chara1", Object.FindObjectOfType<EventPlayer>()._charaName.text);
+		Object.FindObjectOfType<EventPlayer>().SendMessage("Next");
+		Object.FindObjectOfType<EventPlayer>().SendMessage("Next");
+		WaitFor("Map");
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelAreaMap>() != null && Object.FindObjectOfType<PanelAreaMap>().GetCurrentState() == PanelAreaMap.AreaMapState.Update);
+		Assert.Equal(DataManager.gameinfo.cover.area_id, (int)StartTests.Field<PanelAreaMap>("_areaID"));
+
+		Object.FindObjectOfType<SeqMap>().SendMessage("OnTapExit");
+		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelHome>() != null && StartTests.Field<SeqMap>("_state").ToString() == "WorldMap");
+		lock (GameServer.Posted)
+		{
+			GameServer.Posted.Clear();
+		}
+		Banner(BannerType.CompMapEvent).SendMessage("OnClick");
+		StartTests.RunFrames(600, () => Application.loadedLevelName != "Map" || StartTests.Field<SeqMap>("_state").ToString() == "AreaMap" && Object.FindObjectOfType<PanelAreaMap>().GetCurrentState() == PanelAreaMap.AreaMapState.Update);
+		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.Equal(DataManager.gameinfo.cover.area_id, (int)StartTests.Field<PanelAreaMap>("_areaID"));
+		Assert.False(Posted("event/data"));
+		Assert.False(Posted("event/opening"));
+		NoException();
+	}
+
+	// The home's banner of type `type`, once the banner list has come and shows it.
+	static TopBannerItem Banner(BannerType type)
+	{
+		StartTests.RunFrames(300, () => Find<TopBannerItem>(b => b.getBannerType() == type && b._nullBanner.activeInHierarchy) != null);
+		TopBannerItem banner = Find<TopBannerItem>(b => b.getBannerType() == type && b._nullBanner.activeInHierarchy);
+		Assert.True(banner != null, "no banner " + type + " on the map");
+		return banner;
 	}
 }
