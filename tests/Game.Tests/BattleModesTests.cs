@@ -6,8 +6,9 @@ using static StartTests;
 
 // The battle modes that the map enters besides the quest and the raid, each from its entry on the
 // map through its entry request, the fight in the battle root and its result request to where the
-// code then goes: the uzu from the area map's rift to UzuReward and back to the map; the total war
-// from its target board back to its menu; the conquest from its stage to the base won.
+// code then goes: the uzu from the area map's rift to UzuReward and back to the map, its next stage
+// played; the total war from its target board back to its menu; the conquest from its stage to the
+// base won.
 public class BattleModesTests : IDisposable
 {
 	HttpListener server;
@@ -34,7 +35,7 @@ public class BattleModesTests : IDisposable
 	}
 
 	[Fact]
-	public void UzuFromTheAreaMapsRiftShowsThePointsAndTheFirstClearBoxThenGoesBackToTheMap()
+	public void UzuFromTheAreaMapsRiftShowsThePointsAndTheFirstClearBoxThenGoesBackToItsNextStage()
 	{
 		// The rift on the area map opens the uzu town; its first stage is tapped.
 		OpenArea(out server);
@@ -65,6 +66,27 @@ public class BattleModesTests : IDisposable
 		TapUntil("Map");
 		Assert.Equal(10100, DataManager.user.player.money);
 		Assert.True(DataManager.Uzu.GetUzuUser(1).IsClear(1));
+
+		// Back in the uzu's town the list slides on to the stage it opened, the town takes taps
+		// again and the new stage is played.
+		StartTests.RunFrames(1200, () => Find<PanelUzuQuest>() != null && StartTests.Field<PanelUzuQuest>("_state").ToString() == "Wait");
+		Assert.Equal("Wait", StartTests.Field<PanelUzuQuest>("_state").ToString());
+		Assert.False(((GameObject)StartTests.Field<PanelUzu>("_allTouchBlock")).activeSelf);
+		Assert.Equal(2, DataManager.Uzu.SelectedStageNo);
+		UzuListItem next = Find<UzuListItem>(u => (bool)Get(u, "_isPlayable"));
+		Assert.Equal(2, ((UzuMasterStage)Get(next, "_masterStage")).stage);
+		lock (GameServer.Posted)
+		{
+			GameServer.Posted.Clear();
+		}
+		next.SendMessage("OnTapQuest", null);
+		// Its one key went on the first stage: the recovery item the panel offers is used
+		// (/user/recover_uzu), then the helpers.
+		StartTests.RunFrames(600, () => Find<PanelRecoverSelect>() != null);
+		Find<SeqMap>().SendMessage("RecoverChallengeKey", SeqMap.RecoverChallengeKeyItem.Use_ChallengeRecover);
+		EnterBattle();
+		Assert.True(Posted("user/recover_uzu"));
+		Assert.True(Posted("uzu/entry"));
 	}
 
 	[Fact]
@@ -98,13 +120,7 @@ public class BattleModesTests : IDisposable
 	{
 		// The conquest's button on the area map opens its stage; the stage is tried.
 		OpenArea(out server);
-		StartTests.RunFrames(300, () => Find<ConquestIcon>() != null);
-		Find<ConquestIcon>().SendMessage("Select");
-		StartTests.RunFrames(600, () => Find<PanelConquestStageSelect>() != null && !(bool)Get(Find<PanelConquestStageSelect>(), "_isPlayingTween"));
-		Find<PanelConquestStageSelect>().SendMessage("OnTapDecide");
-		StartTests.RunFrames(300, () => Get(Find<PanelTown>(), "_commonDialog") != null);
-		((PanelCommonDialog)Get(Find<PanelTown>(), "_commonDialog")).OK();
-		StartTests.RunFrames(600, () => Find<ConquestListItem>(c => !c.isHome()) != null);
+		EnterConquestStage();
 		Assert.True(Posted("subjugation/try"));
 		// The first visit's tips, closed.
 		((PanelCommonDialog)Get(Find<PanelTown>(), "_commonDialog")).OK();

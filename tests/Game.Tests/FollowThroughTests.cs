@@ -7,8 +7,9 @@ using Xunit;
 using static StartTests;
 
 // Jobs that go on from one screen to the next: a received card reaches Reward, a sub-party member
-// comes out again, materials chosen for Compose, alchemy's materials on the list's second visit, a
-// town's quest list after login.
+// comes out again and a party saved shows again on the party screen's next visit, materials chosen
+// for Compose composed away, alchemy's materials on the list's second visit, a town's quest list
+// after login.
 public class FollowThroughTests : IDisposable
 {
 	HttpListener server;
@@ -46,12 +47,28 @@ public class FollowThroughTests : IDisposable
 		Assert.Equal(4, ((CardInfo)StartTests.Field<RewardedCard>("_cardInfo")).idx);
 	}
 
-	[Fact]
-	public void ASubMemberPutInCanBeTakenOutAgain()
+	// The map's menu opens the party screen.
+	static void OpenParty()
 	{
-		BootToMap(out server);
 		Object.FindObjectOfType<PanelMainMenu>().SendMessage("OnTapButton_Party");
 		WaitFor("Party");
+	}
+
+	// The party screen's map button: back on the map, what was posted to save the party.
+	static string SaveParty()
+	{
+		Object.FindObjectOfType<SeqParty>().SendMessage("OnClickMap");
+		WaitFor("Map");
+		return GameServer.Posted["user/parties"];
+	}
+
+	// The party screen: a sub-party member put in comes out again; what is saved on the way back
+	// to the map shows again when the screen reopens.
+	[Fact]
+	public void ASubMemberPutInComesOutAgainAndAPartySavedShowsAgainWhenThePartyScreenReopens()
+	{
+		BootToMap(out server);
+		OpenParty();
 		Tap<PanelPartyList>(0, "CardListItem_Main_0");
 		Tap<PanelCardList>(2);
 		Tap<PanelPartyList>(0, "CardListItem_Sub_0");
@@ -59,9 +76,20 @@ public class FollowThroughTests : IDisposable
 		Assert.Equal(3, Row<PanelPartyList>(0, "CardListItem_Sub_0").GetCardInfo().idx);
 		Tap<PanelPartyList>(0, "CardListItem_Sub_0");
 		Tap<PanelCardList>(3);
-		Object.FindObjectOfType<SeqParty>().SendMessage("OnClickMap");
-		WaitFor("Map");
-		Assert.StartsWith("m0=2&sm0=", GameServer.Posted["user/parties"]);
+		Assert.StartsWith("m0=2&sm0=", SaveParty());
+
+		// Card 1 leads again with card 3 beside it: saved, and shown on the next visit.
+		OpenParty();
+		Tap<PanelPartyList>(0, "CardListItem_Main_0");
+		Tap<PanelCardList>(1);
+		Tap<PanelPartyList>(0, "CardListItem_Main_1");
+		Tap<PanelCardList>(3);
+		Assert.StartsWith("m0=1&m0=3&", SaveParty());
+
+		OpenParty();
+		Assert.Equal(3, Row<PanelPartyList>(0, "CardListItem_Main_1").GetCardInfo().idx);
+		Assert.Equal(new long[] { 1, 3, -1, -1 }, DataManager.user.player.forms[0].mainForm);
+		NoException();
 	}
 
 	[Fact]
@@ -85,6 +113,8 @@ public class FollowThroughTests : IDisposable
 		Assert.True(GameServer.Posted.ContainsKey("card/compose"));
 		Assert.Equal(1, ((CharaLvInfo)StartTests.Field<PanelComposeEffect>("_preInfo")).lv);
 		Assert.Equal(2, ((CharaLvInfo)StartTests.Field<PanelComposeEffect>("_resultInfo")).lv);
+		// The materials sent are gone from the user's cards.
+		Assert.Equal(new long[] { 1, 5, 6, 9, 10, 11 }, DataManager.user.player.card.Select(c => c.idx).OrderBy(i => i));
 	}
 
 	[Fact]

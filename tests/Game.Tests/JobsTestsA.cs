@@ -18,14 +18,6 @@ public class JobsTestsA : IDisposable
 		server?.Close();
 	}
 
-	// Presses OK on the open dialog that says `text`.
-	static void Confirm(string text)
-	{
-		StartTests.RunFrames(300, () => Object.FindObjectsOfType<PanelCommonDialog>().Any(d => !d.IsDialogClosed() && d._txtMessage.text.Contains(text)));
-		Object.FindObjectsOfType<PanelCommonDialog>().Last(d => !d.IsDialogClosed() && d._txtMessage.text.Contains(text)).OK();
-		StartTests.RunFrames(30);
-	}
-
 	// Taps the screen through Reward's effects until the card drawn or made is shown.
 	static RewardedCard RewardCard()
 	{
@@ -52,7 +44,7 @@ public class JobsTestsA : IDisposable
 	}
 
 	[Fact]
-	public void TheLotteryDrawsACardAndRewardShowsItBeforeGoingBack()
+	public void TheLotteryDrawsTwoCardsInARowAndRewardShowsEachBeforeGoingBack()
 	{
 		BootToMap(out server);
 		Footer(PanelMainMenu.MainMenuType.Lottery, "Lottery");
@@ -62,15 +54,21 @@ public class JobsTestsA : IDisposable
 			TapScreen();
 			StartTests.RunFrames(20);
 		}
-		StartTests.RunFrames(300, () => StartTests.Field<SeqLottery>("_currentState").ToString() == "Idle");
-		// The gacha page's draw button, as the web view hands it on.
-		GameObject.Find("WebViewObject").SendMessage("WebViewCallback", "Gacha?gacha_id=1&text=" + Uri.EscapeDataString("1回引きますか？"));
-		Confirm("1回引きますか？");
-		Assert.Equal(3, RewardCard().GetCardInfo().ID);
-		Assert.True(GameServer.Posted.ContainsKey("gacha"));
-		LeaveReward();
-		WaitFor("Lottery");
-		Assert.Equal(3, DataManager.user.player.GetCardInfoByIndex(12).ID);
+		// Two draws in a row, each showing its own new card in Reward.
+		for (long idx = 12; idx <= 13; idx++)
+		{
+			StartTests.RunFrames(300, () => StartTests.Field<SeqLottery>("_currentState").ToString() == "Idle");
+			// The gacha page's draw button, as the web view hands it on.
+			GameObject.Find("WebViewObject").SendMessage("WebViewCallback", "Gacha?gacha_id=1&text=" + Uri.EscapeDataString("1回引きますか？"));
+			Confirm("1回引きますか？");
+			CardInfo card = RewardCard().GetCardInfo();
+			Assert.Equal(idx, card.idx);
+			Assert.Equal(3, card.ID);
+			Assert.True(GameServer.Posted.ContainsKey("gacha"));
+			LeaveReward();
+			WaitFor("Lottery");
+			Assert.Equal(3, DataManager.user.player.GetCardInfoByIndex(idx).ID);
+		}
 		NoException();
 	}
 
@@ -152,7 +150,7 @@ public class JobsTestsA : IDisposable
 	}
 
 	[Fact]
-	public void ASearchStartsInAnEmptySlotAndAFinishedOneShowsWhatWasFound()
+	public void ASearchStartsInAnEmptySlotAFinishedOneShowsWhatWasFoundAndARunningOneIsCancelled()
 	{
 		BootToMap(out server);
 		Footer(PanelMainMenu.MainMenuType.Search, "SearchMaterial");
@@ -173,11 +171,24 @@ public class JobsTestsA : IDisposable
 		Find<PanelCardList>().GetComponentsInChildren<CardListItem>(true).First(c => c.GetCardInfo() != null && c.GetCardInfo().idx == 1).SendMessage("OnCardTap");
 		StartTests.RunFrames(120);
 		Assert.True(detail._startButton.isEnabled);
+		// The check window's OK and Cancel come alive once it has come in; its Cancel takes it away
+		// and the start button is back, its OK sends the entry.
 		detail.SendMessage("SearchStart", detail._startButton.gameObject);
-		StartTests.RunFrames(60);
-		Find<SearchCheckWindow>().SendMessage("OK");
-		StartTests.RunFrames(600, () => detail == null && StartTests.Field<SeqSearchMaterial>("_seq").ToString() == "Wait");
+		SearchCheckWindow check = Find<SearchCheckWindow>();
+		Assert.False(check._btnOK.isEnabled);
+		StartTests.RunFrames(300, () => check._btnCancel.isEnabled);
+		Assert.True(check._btnOK.isEnabled);
+		check.SendMessage("Cancel");
+		StartTests.RunFrames(300, () => check == null);
+		Assert.True(check == null);
+		Assert.True(detail._startButton.isEnabled);
+		detail.SendMessage("SearchStart", detail._startButton.gameObject);
+		check = Find<SearchCheckWindow>();
+		StartTests.RunFrames(300, () => check._btnOK.isEnabled);
+		check.SendMessage("OK");
+		StartTests.RunFrames(600, () => check == null && detail == null && StartTests.Field<SeqSearchMaterial>("_seq").ToString() == "Wait");
 		Assert.True(GameServer.Posted.ContainsKey("explorer/entry"));
+		Assert.True(check == null);
 		Assert.True(detail == null);
 
 		// The first slot's search is over: its result.
@@ -194,6 +205,19 @@ public class JobsTestsA : IDisposable
 		StartTests.RunFrames(600, () => Find<PanelSearchRewardWindow>() == null && StartTests.Field<SeqSearchMaterial>("_seq").ToString() == "Wait");
 		Assert.Null(Find<PanelSearchResult>());
 		Assert.Equal(3, Object.FindObjectsOfType<SearchListItem>().Length);
+
+		// Back on the list, the second slot's search is running: its detail's cancel, confirmed in
+		// the check window.
+		StartTests.RunFrames(600, () => Find<PanelSearchDetail>() == null);
+		Slot(2).SendMessage("OnClickDetail");
+		StartTests.RunFrames(300, () => Find<PanelSearchDetail>() != null);
+		detail = Find<PanelSearchDetail>();
+		detail.SendMessage("Cancel", detail._btnCancel.gameObject);
+		check = Find<SearchCheckWindow>();
+		StartTests.RunFrames(300, () => check._btnOK.isEnabled);
+		check.SendMessage("OK");
+		Confirm("探索を中止しました。");
+		Assert.True(GameServer.Posted.ContainsKey("explorer/cancel"));
 		NoException();
 	}
 }

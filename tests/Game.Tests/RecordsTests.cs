@@ -8,7 +8,8 @@ using static StartTests;
 
 // Records that the server sends, taken in and shown by the map's screens: the raid event's boss on
 // the area map, the user's party in a quest's party check, the user's missions in the mission panel,
-// a total war's targets, a teacher's pending disciple reward in the map's notices.
+// a total war's targets, a teacher's pending disciple reward in the map's notices (its panels gone
+// once answered).
 public class RecordsTests : IDisposable
 {
 	HttpListener server;
@@ -22,43 +23,6 @@ public class RecordsTests : IDisposable
 	static string MapState(string field)
 	{
 		return StartTests.Field<SeqMap>(field).ToString();
-	}
-
-	// Closes what the login's notice chain puts up, as a person taps them away (the news page's
-	// close, the dialogs' OK, the info panels' buttons), until the chain is done or `until` holds.
-	static void TapThroughNotices(Func<bool> until)
-	{
-		for (int i = 0; i < 30 && !until() && MapState("_notifyMode") != "None"; i++)
-		{
-			PanelWebDialog web = Object.FindObjectOfType<PanelWebDialog>();
-			if (web != null && web.gameObject.activeInHierarchy)
-			{
-				web.SendMessage("OnClose", web._closeButton.gameObject);
-			}
-			PanelCommonDialog dialog = (PanelCommonDialog)StartTests.Field<SeqMap>("_commonDialog");
-			if (dialog != null)
-			{
-				dialog.OK();
-			}
-			foreach (PanelUzuOpenInfo uzu in Object.FindObjectsOfType<PanelUzuOpenInfo>())
-			{
-				uzu.SendMessage("OnTapOK");
-			}
-			foreach (PanelTeacherOpenInfo teacher in Object.FindObjectsOfType<PanelTeacherOpenInfo>())
-			{
-				teacher.SendMessage("OnTapCancel");
-			}
-			// The student's guide leads on to the teacher list, closed without a choice.
-			foreach (PanelStudentOpenInfo student in Object.FindObjectsOfType<PanelStudentOpenInfo>())
-			{
-				student.SendMessage("OnTapOK");
-			}
-			foreach (PanelSelectTeacher list in Object.FindObjectsOfType<PanelSelectTeacher>())
-			{
-				if (((System.Collections.IList)StartTests.Get(list, "_itemList")).Count == 3) list.SendMessage("OnTapOK");
-			}
-			StartTests.RunFrames(60, until);
-		}
 	}
 
 	// Boots to the map, taps the login's notices away and opens area 1 as the world map's area is
@@ -167,19 +131,33 @@ public class RecordsTests : IDisposable
 	public void ATeachersPendingDiscipleRewardStartsItsNoticeOnTheMap()
 	{
 		StartTests.Boot("Map", out server);
+		AppInit.logMsg = string.Empty;
+		// The teacher's open info, cancelled, leaves the screen.
+		TapThroughNotices(() => Object.FindObjectOfType<PanelTeacherOpenInfo>() != null);
+		PanelTeacherOpenInfo info = Object.FindObjectOfType<PanelTeacherOpenInfo>();
+		info.SendMessage("OnTapCancel");
+		StartTests.RunFrames(300, () => info == null);
+		Assert.True(info == null);
 		TapThroughNotices(() => Object.FindObjectOfType<PanelStudentProgress>() != null);
 
-		// The user's one student (uid 9) is listed; OK sends the student's reward.
+		// The user's one student (uid 9) is listed; OK sends the student's reward and the list
+		// leaves the screen.
 		PanelStudentProgress progress = Object.FindObjectOfType<PanelStudentProgress>();
 		Assert.NotNull(progress);
 		Assert.NotNull(GameObject.Find("000_StudentProgressItem"));
 		progress.SendMessage("OnTapOK");
 		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelGetAlcanaCoin>() != null);
+		Assert.True(progress == null);
 		Assert.Contains("\"uid\":9", Uri.UnescapeDataString(GameServer.Posted["teacher/rewards_daily"]));
 		// On the way the user, below the graduation rank, was shown the teacher list.
 		Assert.True(GameServer.Posted.ContainsKey("teacher/candidate"));
-		Assert.NotNull(Object.FindObjectOfType<PanelGetAlcanaCoin>());
-		// The reply's cheer reward is the coins the panel shows.
-		Assert.Contains("5枚", Object.FindObjectOfType<PanelGetAlcanaCoin>()._labelReward.text);
+		PanelGetAlcanaCoin coins = Object.FindObjectOfType<PanelGetAlcanaCoin>();
+		Assert.NotNull(coins);
+		// The reply's cheer reward is the coins the panel shows; its OK takes the panel away.
+		Assert.Contains("5枚", coins._labelReward.text);
+		coins.SendMessage("OnTapOK");
+		StartTests.RunFrames(300, () => coins == null);
+		Assert.True(coins == null);
+		NoException();
 	}
 }

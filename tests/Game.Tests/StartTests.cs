@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using UnityEngine;
 using Xunit;
@@ -173,6 +174,43 @@ public class StartTests : IDisposable
 		RunFrames(600, () => Find<LandmarkIcon>() != null);
 	}
 
+	// Closes what the login's notice chain puts up, as a person taps them away (the news page's
+	// close, the dialogs' OK, the info panels' buttons), until the chain is done or `until` holds.
+	public static void TapThroughNotices(Func<bool> until)
+	{
+		for (int i = 0; i < 30 && !until() && Field<SeqMap>("_notifyMode").ToString() != "None"; i++)
+		{
+			PanelWebDialog web = UnityEngine.Object.FindObjectOfType<PanelWebDialog>();
+			if (web != null && web.gameObject.activeInHierarchy)
+			{
+				web.SendMessage("OnClose", web._closeButton.gameObject);
+			}
+			PanelCommonDialog dialog = (PanelCommonDialog)Field<SeqMap>("_commonDialog");
+			if (dialog != null)
+			{
+				dialog.OK();
+			}
+			foreach (PanelUzuOpenInfo uzu in UnityEngine.Object.FindObjectsOfType<PanelUzuOpenInfo>())
+			{
+				uzu.SendMessage("OnTapOK");
+			}
+			foreach (PanelTeacherOpenInfo teacher in UnityEngine.Object.FindObjectsOfType<PanelTeacherOpenInfo>())
+			{
+				teacher.SendMessage("OnTapCancel");
+			}
+			// The student's guide leads on to the teacher list, closed without a choice.
+			foreach (PanelStudentOpenInfo student in UnityEngine.Object.FindObjectsOfType<PanelStudentOpenInfo>())
+			{
+				student.SendMessage("OnTapOK");
+			}
+			foreach (PanelSelectTeacher list in UnityEngine.Object.FindObjectsOfType<PanelSelectTeacher>())
+			{
+				if (((System.Collections.IList)Get(list, "_itemList")).Count == 3) list.SendMessage("OnTapOK");
+			}
+			RunFrames(60, until);
+		}
+	}
+
 	// Taps the first helper, then decides on the party: the map enters the battle.
 	public static void EnterBattle()
 	{
@@ -182,6 +220,27 @@ public class StartTests : IDisposable
 		Find<PanelHelperSelect>().SendMessage("OnClickPartyDecide", 0);
 		RunFrames(1200, () => BattleManager.Get() != null && BattleManager.Get().GetBattleSequence() == BattleManager.eBattleSeq.Battle);
 		Assert.Equal(BattleManager.eBattleSeq.Battle, BattleManager.Get().GetBattleSequence());
+	}
+
+	// Presses OK on the open dialog that says `text`.
+	public static void Confirm(string text)
+	{
+		RunFrames(300, () => UnityEngine.Object.FindObjectsOfType<PanelCommonDialog>().Any(d => !d.IsDialogClosed() && d._txtMessage.text.Contains(text)));
+		UnityEngine.Object.FindObjectsOfType<PanelCommonDialog>().Last(d => !d.IsDialogClosed() && d._txtMessage.text.Contains(text)).OK();
+		RunFrames(30);
+	}
+
+	// The area map's conquest button opens its stage select; the stage is decided and its dialog
+	// OKed: the conquest's base list comes up.
+	public static void EnterConquestStage()
+	{
+		RunFrames(600, () => Find<ConquestIcon>() != null);
+		Find<ConquestIcon>().SendMessage("Select");
+		RunFrames(600, () => Find<PanelConquestStageSelect>() != null && !(bool)Get(Find<PanelConquestStageSelect>(), "_isPlayingTween"));
+		Find<PanelConquestStageSelect>().SendMessage("OnTapDecide");
+		RunFrames(300, () => Get(Find<PanelTown>(), "_commonDialog") != null);
+		((PanelCommonDialog)Get(Find<PanelTown>(), "_commonDialog")).OK();
+		RunFrames(600, () => Find<ConquestListItem>(c => !c.isHome()) != null);
 	}
 
 	// A battle character's HP.
