@@ -80,14 +80,16 @@ public static class Replies
     static bool NewCards(JsonNode reply, List<JsonNode> body)
     {
         Dictionary<long, long> given = new Dictionary<long, long>();
+        List<long> held = null;
         foreach (JsonNode record in body.Where(r => (int)r["type"] == 1 && (int?)r["proc"] == 2))
         {
             foreach (JsonNode card in record["data"].AsArray())
             {
                 long idx = (long)card["idx"];
                 if (given.ContainsKey(idx)) continue;
-                List<long> held = Held().Concat(HandedOut).ToList();
+                held ??= Held().Concat(HandedOut).ToList();
                 given[idx] = held.Contains(idx) ? held.Max() + 1 : idx;
+                held.Add(given[idx]);
                 HandedOut.Add(given[idx]);
             }
         }
