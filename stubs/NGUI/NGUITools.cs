@@ -56,14 +56,14 @@ public static class NGUITools
 		Object.Destroy(obj);
 	}
 
-	/// <summary>The nearest T on go or one of its parents.</summary>
+	/// <summary>The nearest T on go or one of its parents (looked up: a placeholder adds none).</summary>
 	internal static T FindInParents<T>(GameObject go) where T : Component
 	{
 		if (go == null) return null;
 		for (Transform t = go.transform; t != null; t = t.parent)
 		{
-			T comp = t.GetComponent<T>();
-			if (comp != null) return comp;
+			T[] comps = t.GetComponents<T>();
+			if (comps.Length > 0) return comps[0];
 		}
 		return null;
 	}

@@ -17,6 +17,9 @@ namespace UnityEngine
 		// A blank placeholder for a prefab that is not here: GetComponent adds what is asked for.
 		internal bool isPlaceholder;
 
+		// A placeholder holding the script that its prefab's row names: it adds no other game script.
+		internal bool holdsPrefabScript;
+
 		internal bool keepOnLoad;
 
 		Transform ownTransform;
@@ -207,11 +210,24 @@ namespace UnityEngine
 		}
 
 		// A placeholder prefab (or a copy of one) has whatever component is asked of it (for an abstract
-		// type, the concrete one a scene field would get).
+		// type, the concrete one a scene field would get); one holding its prefab's own script has no
+		// other game script (a MonoBehaviour neither the engine's nor NGUI's), as on the engine.
 		Component AddToPlaceholder(Type type)
 		{
 			Type made = isPlaceholder && typeof(Component).IsAssignableFrom(type) ? SceneData.Concrete(type) : null;
-			return made == null ? null : AddComponent(made, SceneData.MaxDepth);
+			return made == null || holdsPrefabScript && IsGameScript(made) ? null : AddComponent(made, SceneData.MaxDepth);
+		}
+
+		static bool IsGameScript(Type type)
+		{
+			for (Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				if (t == null || t.Name == "NGUIBehaviour" || t.Assembly == typeof(Object).Assembly)
+				{
+					return false;
+				}
+			}
+			return true;
 		}
 
 		public Component GetComponent(string type)

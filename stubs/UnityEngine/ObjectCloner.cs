@@ -84,6 +84,7 @@ namespace UnityEngine
 			GameObject copy = new GameObject(source.name, false);
 			copy.activeFlag = source.activeFlag;
 			copy.isPlaceholder = source.isPlaceholder;
+			copy.holdsPrefabScript = source.holdsPrefabScript;
 			copy.layer = source.layer;
 			copy.tag = source.tag;
 			map[source] = copy;

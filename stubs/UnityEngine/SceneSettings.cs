@@ -9,7 +9,8 @@
 // member path from that class's component (SeqParty._panelCardList, what the scene wires), else a new
 // child carrying that class (in place of the blank one); for a clip's `events`, the functions it calls
 // at its end. A row whose first column is a prefab's path is set on the prefab's placeholder as it is
-// loaded: `child` makes a named child, `component` adds the named class.
+// loaded: `child` makes a named child, `component` adds the named class (and then the placeholder adds
+// no other game script).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -72,6 +73,7 @@ namespace UnityEngine
 				else if (row.Key == "component")
 				{
 					placeholder.AddComponent(GameType(row.Value), SceneData.MaxDepth);
+					placeholder.holdsPrefabScript = true;
 				}
 				else
 				{

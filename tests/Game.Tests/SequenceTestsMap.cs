@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using UnityEngine;
 using Xunit;
@@ -25,5 +26,25 @@ public class SequenceTestsMap : IDisposable
 		Assert.Equal("Player", map._gameInfo._playerName.text);
 		Assert.Equal("100", map._gameInfo._playerLv.text);
 		Assert.True(GameServer.Posted.ContainsKey("event/banner"));
+
+		// The banner tabs, tapped as their buttons do: the event tab shows the banners of a limited
+		// time, the quest tab the others; a second tap on the chosen tab changes nothing.
+		PanelHome home = StartTests.Find<PanelHome>();
+		AppInit.logMsg = string.Empty;
+		home.SendMessage("OnTapTabEvent", home._bannerTab[0]);
+		Assert.Equal(new[] { "RaidBoss", "CompMapEvent", "Conquest" }, Shown(home));
+		home.SendMessage("OnTapTabQuest", home._bannerTab[1]);
+		Assert.Equal(new[] { "Information", "MainStory", "Uzu" }, Shown(home));
+		home.SendMessage("OnTapTabQuest", home._bannerTab[1]);
+		Assert.Equal(new[] { "Information", "MainStory", "Uzu" }, Shown(home));
+		StartTests.NoException();
+	}
+
+	// The home's banners that show, by their type, in their order.
+	static string[] Shown(PanelHome home)
+	{
+		return home._nullEventBanner.transform.Cast<Transform>().Select(t => t.GetComponent<TopBannerItem>() != null
+			? (t.GetComponent<TopBannerItem>()._nullBanner.activeSelf ? t.GetComponent<TopBannerItem>().getBannerType().ToString() : null)
+			: (t.GetComponent<TopBannerConquest>()._nullBanner.activeSelf ? "Conquest" : null)).Where(s => s != null).ToArray();
 	}
 }
