@@ -205,6 +205,7 @@ public class JobsTestsA : IDisposable
 		StartTests.RunFrames(600, () => Find<PanelSearchRewardWindow>() == null && StartTests.Field<SeqSearchMaterial>("_seq").ToString() == "Wait");
 		Assert.Null(Find<PanelSearchResult>());
 		Assert.Equal(3, Object.FindObjectsOfType<SearchListItem>().Length);
+		Assert.Equal(3, Find<PanelSearchMaterial>()._gridList.transform.childCount);
 
 		// Back on the list, the second slot's search is running: its detail's cancel, confirmed in
 		// the check window.
