@@ -36,6 +36,8 @@ public static class GameServer
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         listener.Start();
         Replies.HandedOut.Clear();
+        Replies.Received.Clear();
+        Replies.GivenUp.Clear();
         new Thread(() => { while (listener.IsListening) { try { Answer(listener.GetContext()); } catch (Exception) { } } }) { IsBackground = true }.Start();
         return listener;
     }

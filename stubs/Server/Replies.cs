@@ -8,6 +8,12 @@
 // - /user/parties?pt=N: the user-deck record (type 20) of the forms posted (m, s, sm, ss and the
 //   form's number), the form N the one in use.
 // - /card/compose: the deleted card record holds the materials sent (mt), each as the data file's.
+// - /present/recv?p=...: a new card for each card present sent and the count held (the user's plus
+//   this run's presents) of each item present's item; it and /present/list list the presents of
+//   present/list.json not received in this run.
+// - /casino/entry_hal: the stage sent. /teacher/acceptance: the accept and friend values sent.
+//   /user/birthday: the year and month sent.
+// - /raid/give_up?bid=N removes the boss N, which /raid/list leaves out from then on in this run.
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
@@ -30,6 +36,10 @@ public static class Replies
 
     // The idx of the cards handed out as new in this server's run.
     public static readonly List<long> HandedOut = new List<long>();
+
+    // The idx of the presents received and the boss_id of the raid bosses given up in this run.
+    public static readonly List<long> Received = new List<long>();
+    public static readonly List<long> GivenUp = new List<long>();
 
     public static string Answer(string name, string json, string query, string posted)
     {
@@ -71,6 +81,56 @@ public static class Replies
                     deleted.Add(card);
                 }
                 break;
+            case "present/list":
+            case "present/recv":
+                string[] asked = sent.GetValues("p") ?? new string[0];
+                JsonNode[] presents = Data("present/list")["body"][0]["data"].AsArray().ToArray();
+                JsonNode[] got = presents.Where(p => asked.Contains(p["idx"].ToString()) && !Received.Contains((long)p["idx"])).ToArray();
+                Received.AddRange(got.Select(p => (long)p["idx"]));
+                JsonNode[] kept = presents.Where(p => !Received.Contains((long)p["idx"])).Select(p => p.DeepClone()).ToArray();
+                body.First(r => (int)r["type"] == 13)["data"] = new JsonArray(kept);
+                if (name == "present/list") return reply.ToJsonString(Options);
+                JsonArray handed = body.First(r => (int)r["type"] == 1)["data"].AsArray();
+                JsonNode template = handed[0];
+                handed.Clear();
+                foreach (JsonNode present in got.Where(p => (int)p["data"]["type"] == 0))
+                {
+                    JsonNode card = template.DeepClone();
+                    card["idx"] = (long)template["idx"] + handed.Count;
+                    card["id"] = (int)present["data"]["id"];
+                    handed.Add(card);
+                }
+                JsonArray items = body.First(r => (int)r["type"] == 2)["data"].AsArray();
+                items.Clear();
+                foreach (int id in got.Where(p => (int)p["data"]["type"] == 4).Select(p => (int)p["data"]["id"]).Distinct())
+                {
+                    int received = presents.Where(p => Received.Contains((long)p["idx"]) && (int)p["data"]["type"] == 4 && (int)p["data"]["id"] == id).Sum(p => (int)p["data"]["val"]);
+                    items.Add(new JsonObject { ["item_id"] = id, ["cnt"] = HeldItem(id) + received });
+                }
+                foreach (JsonNode record in body.Where(r => r["data"] is JsonArray list && list.Count == 0 && (int)r["type"] != 13)) reply["body"].AsArray().Remove(record);
+                NewCards(reply, body);
+                return reply.ToJsonString(Options);
+            case "casino/entry_hal":
+                reply["entry"]["stage"] = int.Parse(sent["stage"]);
+                return reply.ToJsonString(Options);
+            case "teacher/acceptance":
+                JsonNode acceptance = body.First(r => (int)r["type"] == 0)["data"];
+                acceptance["accept_disciple"] = sent["accept"] == "1";
+                acceptance["only_friend_disciple"] = sent["friend"] == "1";
+                return reply.ToJsonString(Options);
+            case "user/birthday":
+                JsonNode birth = body.First(r => (int)r["type"] == 0)["data"];
+                birth["birth_year"] = sent["year"];
+                birth["birth_month"] = sent["month"];
+                return reply.ToJsonString(Options);
+            case "raid/give_up":
+                GivenUp.Add(long.Parse(sent["bid"]));
+                body.First(r => (int)r["type"] == 10)["data"][0]["boss_id"] = GivenUp.Last();
+                return reply.ToJsonString(Options);
+            case "raid/list":
+                JsonArray bosses = body.First(r => (int)r["type"] == 10)["data"].AsArray();
+                foreach (JsonNode boss in bosses.Where(b => GivenUp.Contains((long)b["boss_id"])).ToList()) bosses.Remove(boss);
+                return reply.ToJsonString(Options);
         }
         return NewCards(reply, body) || name == "tutorial" || name == "user/parties" || name == "card/compose" ? reply.ToJsonString(Options) : json;
     }
@@ -115,5 +175,17 @@ public static class Replies
     {
         JsonNode all = JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.DataFolder, "user/all_data.json")));
         return all["body"].AsArray().Where(r => (int)r["type"] == 1).SelectMany(r => r["data"].AsArray()).Select(c => (long)c["idx"]).ToList();
+    }
+
+    // The count of the item `id` that the user holds (the item records of user/all_data.json).
+    static int HeldItem(int id)
+    {
+        return Data("user/all_data")["body"].AsArray().Where(r => (int)r["type"] == 2).SelectMany(r => r["data"].AsArray()).Where(i => (int)i["item_id"] == id).Sum(i => (int)i["cnt"]);
+    }
+
+    // The data file of the path `name`.
+    static JsonNode Data(string name)
+    {
+        return JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.DataFolder, name + ".json")));
     }
 }

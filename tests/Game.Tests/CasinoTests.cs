@@ -58,8 +58,9 @@ public class CasinoTests : IDisposable
 		Assert.True(SeqMap.isNormalCasinoTown);
 	}
 
+	// High and Low: a stage won and continued deals the next stage, whose win is taken.
 	[Fact]
-	public void HighAndLowWinsAStageStopsAndTakesTheCoinsTheServerGives()
+	public void HighAndLowWinsAStageContinuesToTheNextStopsAndTakesTheCoinsTheServerGives()
 	{
 		PanelTown town = OpenCasinoTown();
 		town.SendMessage("Casino", CasinoGame.HighAndLow);
@@ -76,11 +77,17 @@ public class CasinoTests : IDisposable
 		Assert.Equal("WIN  20枚", game._resultLabel.text);
 		Assert.Equal(3, game._closeCard.GetCardNumber());
 
+		game.SendMessage("OnTapNext");
+		StartTests.RunFrames(300, () => game._btnHighLow.activeSelf);
+		Assert.Equal("STAGE 2/5", game._stageLabel.text);
+		game.SendMessage("OnTapHigh");
+		StartTests.RunFrames(300, () => game._btnNextEnd.activeSelf);
+		Assert.Equal("WIN  50枚", game._resultLabel.text);
+
 		game.SendMessage("OnTapEnd");
 		StartTests.RunFrames(300, () => game._btnBack.activeSelf);
 		Assert.True(GameServer.Posted.ContainsKey("casino/end_hal"));
 		Assert.Equal(1010, Coins);
-		Assert.Equal("カジノコイン20枚獲得！", game._resultLabel.text);
 		Assert.Equal("1010枚", game._coinLabel.text);
 
 		game.SendMessage("OnTapBack");

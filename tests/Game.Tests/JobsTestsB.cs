@@ -162,8 +162,10 @@ public class JobsTestsB : IDisposable
 		NoException();
 	}
 
+	// All three presents received at once: the card shown on Reward, the items counted, the box
+	// back with its list emptied and no error, then the map without the badge.
 	[Fact]
-	public void PresentsReceivedAllAtOnceBringTheCardToRewardAndKeepTheRest()
+	public void PresentsReceivedAllAtOnceBringTheCardToRewardAndEmptyTheBox()
 	{
 		BootToMap(out server);
 		Assert.Equal("3", Object.FindObjectOfType<PanelGameInfo>()._presentNum.text);
@@ -177,15 +179,23 @@ public class JobsTestsB : IDisposable
 		present.OnClickReceiveAll();
 		StartTests.RunFrames(300, () => Application.loadedLevelName != "Present");
 		Assert.True(GameServer.Posted.ContainsKey("present/recv"));
-		Assert.Equal(new long[] { 1 }, DataManager.user.player.presentList.Select(p => p.idx));
+		Assert.Empty(DataManager.user.player.presentList);
 		Assert.Equal(11, DataManager.user.player.GetItemNum((ItemCode)1));
+		Assert.Equal(6, DataManager.user.player.GetItemNum((ItemCode)2));
 		WaitFor("Reward");
 		StartTests.RunFrames(300, () => StartTests.Field<SeqReward>("_state").ToString() == "CardIn");
 		Assert.Equal(4, ((CardInfo)StartTests.Field<RewardedCard>("_cardInfo")).idx);
 		Object.FindObjectOfType<SeqReward>().SendMessage("Skip");
 		WaitFor("Present");
-		StartTests.RunFrames(300, () => StartTests.Field<SeqPresent>("_state").ToString() == "Selecting");
-		Assert.Equal("  9/100 枚", Object.FindObjectOfType<SeqPresent>()._numCard.text);
+		present = Object.FindObjectOfType<SeqPresent>();
+		Assert.Equal("0 / 200件", present._numPresent.text);
+		Assert.Equal("  9/100 枚", present._numCard.text);
+		Ok("プレゼントを受け取りました！");
+		// The emptied box says so and goes back to the map.
+		Ok("プレゼントはありません。");
+		WaitFor("Map");
+		StartTests.RunFrames(30);
+		Assert.False(Object.FindObjectOfType<PanelGameInfo>()._presentNumIcon.activeSelf);
 		NoException();
 	}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -57,6 +58,19 @@ public class SceneDataTests : IDisposable
 		NoException();
 	}
 
+	// Opens the drum that the button `input` sends and picks its row `text` as taps do: the first
+	// turns the row to the middle, the second picks it.
+	static void Pick(PanelAgeAttestation drums, string input, string drum, string text)
+	{
+		drums.SendMessage(input);
+		DrumRoll roll = drums.transform.Find("Panel_DrumRoll_AgeSelect/" + drum).GetComponent<DrumRoll>();
+		DrumRollItem row = roll.GetComponentsInChildren<DrumRollItem>().First(r => r.GetText() == text);
+		row.SendMessage("OnClick");
+		StartTests.RunFrames(300, () => roll.GetSnappedItem() == row);
+		row.SendMessage("OnClick");
+		StartTests.RunFrames(60);
+	}
+
 	[Fact]
 	public void StoneShopListsTheStonesAndItsAgeCheckRecordsTheBirthMonth()
 	{
@@ -71,7 +85,8 @@ public class SceneDataTests : IDisposable
 		Assert.Equal("所持精霊石 " + DataManager.user.player.soulStone.ToString("#,0") + " 個", shop._currentCoin.text);
 
 		// A user without a birth month is asked for it before a stone is bought: the notice, the
-		// year and month drums, the confirmation; then the month is posted.
+		// year and month drums (turned to 2000 and 5), the confirmation; then the month is posted
+		// and kept.
 		Assert.False(DataManager.user.player.CheckBirth());
 		shop.SendMessage("Select", stones[0].gameObject);
 		ShopAgeAttestation age = shop._ageAttestation;
@@ -84,6 +99,12 @@ public class SceneDataTests : IDisposable
 			if (step == "Input")
 			{
 				Assert.NotNull(drums.transform.Find("Panel_DrumRoll_AgeSelect/DrumRoot01").GetComponent<DrumRoll>());
+				Pick(drums, "InputAgeAttestationYear", "DrumRoot01", "2000年");
+				Pick(drums, "InputAgeAttestationMonth", "DrumRoot02", "5月");
+			}
+			if (step == "Check")
+			{
+				Assert.Contains("2000[-]年", ((PanelCommonDialog)Get(age, "_dialogCommon"))._txtMessage.text);
 			}
 			((Component)drums ?? (Component)Get(age, "_dialogCommon")).SendMessage("OK");
 		}
@@ -91,6 +112,7 @@ public class SceneDataTests : IDisposable
 		Assert.True(age.isEnd());
 		Assert.True(GameServer.Posted.ContainsKey("user/birthday"));
 		Assert.True(DataManager.user.player.CheckBirth());
+		Assert.Equal(("2000", "5"), (DataManager.user.player.birth_year, DataManager.user.player.birth_month));
 		NoException();
 	}
 
@@ -216,9 +238,10 @@ public class SceneDataTests : IDisposable
 	}
 
 	// The raid banner opens the raid town; a boss of its list opens the raid window, which closes
-	// from its close button.
+	// from its close button. A raging boss not yet fought, given up from its first window, leaves
+	// the list.
 	[Fact]
-	public void RaidWindowOpensFromTheRaidTownAndCloses()
+	public void RaidWindowOpensFromTheRaidTownAndClosesAndABossGivenUpLeavesTheList()
 	{
 		Boot();
 		CloseNews();
@@ -235,6 +258,15 @@ public class SceneDataTests : IDisposable
 		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelRaidBossWindow>() == null);
 		Assert.Null(Object.FindObjectOfType<PanelRaidBossWindow>());
 		Assert.Equal("Update", StartTests.Field<PanelTown>("_state").ToString());
+
+		town.SendMessage("SelectRaid", DataManager.raid.raidEventList.First(r => r.boss_id == 2));
+		StartTests.RunFrames(300, () => Object.FindObjectOfType<PanelCoopRaidFirstWindow>() != null);
+		Object.FindObjectOfType<PanelCoopRaidFirstWindow>().SendMessage("OnTapRetire");
+		Confirm("暴走魔神に挑むのをあきらめますか？");
+		StartTests.RunFrames(600, () => StartTests.Field<PanelTown>("_state").ToString() == "Update" && Object.FindObjectOfType<RaidListItem>() != null);
+		Assert.True(GameServer.Posted.ContainsKey("raid/give_up"));
+		Assert.Equal(new[] { 1, 3, 4 }, DataManager.raid.raidEventList.Select(r => r.boss_id));
+		Assert.Equal(new[] { 1, 3, 4 }, Object.FindObjectsOfType<RaidListItem>().Select(r => r._raidInfo.boss_id).OrderBy(b => b));
 		NoException();
 	}
 

@@ -16,8 +16,9 @@ public class TweenReceiverTests : IDisposable
 		server?.Close();
 	}
 
-	// Answered panels leave the screen: the Friend screen's sign-up confirmation, the total war's
-	// target detail cancelled, the conquest's base list closed.
+	// Answered panels leave the screen: the Friend screen's sign-up confirmation (cancelled, then
+	// answered friends only, the range it shows), the total war's target detail cancelled, the
+	// conquest's base list closed.
 	[Fact]
 	public void ACancelledSignUpAndTargetDetailAndAClosedBaseListLeaveTheScreen()
 	{
@@ -36,6 +37,13 @@ public class TweenReceiverTests : IDisposable
 		confirm.SendMessage("OnTapCancel");
 		StartTests.RunFrames(300, () => confirm == null);
 		Assert.True(confirm == null);
+		regist.OnClickRegist();
+		confirm = Find<PanelConfirmTeacherRegist>();
+		confirm.SendMessage("OnTapFriend");
+		Confirm("弟子の募集を開始しました。");
+		Assert.True(confirm == null);
+		Assert.True(regist._nullOption.activeSelf);
+		Assert.Equal("フレンドから募集", regist._labelOption.text);
 		Find<SeqFriend>().SendMessage("OnClickMap");
 		WaitFor("Map");
 
