@@ -28,7 +28,7 @@ public class SequenceTestsData : IDisposable
 	{
 		StartTests.Boot("Map", out server);
 		DP_RESULT? result = null;
-		DataManager.accessor.receivePresent(r => result = r, new long[] { 1, 2 });
+		DataManager.accessor.receivePresent(r => result = r, new long[] { 2, 3 });
 		StartTests.RunFrames(600, () => result != null);
 		Assert.Equal(DP_RESULT.OK, result);
 		Assert.Equal(1, SeqReward.GetCardListNum());
