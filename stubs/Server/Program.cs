@@ -36,6 +36,7 @@ public static class GameServer
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         listener.Start();
         Replies.HandedOut.Clear();
+        Replies.TutorialStep = null;
         new Thread(() => { while (listener.IsListening) { try { Answer(listener.GetContext()); } catch (Exception) { } } }) { IsBackground = true }.Start();
         return listener;
     }

@@ -4,7 +4,9 @@
 //   unless the user (user/all_data.json) holds that idx or this run handed it out already; then it
 //   takes the next idx above both. The card's other copies in the reply (a battle's earns) follow.
 // - /tutorial?tid=N: the user record with the step sent (and the name and hero name, when sent);
-//   the last step (the game's TutorialStep.Max) with a finished user's value, above 256.
+//   the last step (the game's TutorialStep.Max) with a finished user's value, above 256. The
+//   fortune teller's step sent again while the user is at it (the last step sent in this run, else
+//   the user's) is the tutorial's draw: the reply also hands out data/tutorial/gacha.json's card.
 // - /user/parties?pt=N: the user-deck record (type 20) of the forms posted (m, s, sm, ss and the
 //   form's number), the form N the one in use.
 // - /card/compose: the deleted card record holds the materials sent (mt), each as the data file's.
@@ -22,6 +24,9 @@ public static class Replies
     // The step the game sends as its tutorial ends, and the value a finished user has for it.
     const int LastTutorialStep = 23;
     const int TutorialFinished = 999;
+    // The fortune teller's step, whose own request is the tutorial's draw, and the last step sent.
+    const int DrawTutorialStep = 19;
+    public static int? TutorialStep;
 
     // The form fields of a party, the user-deck record's names for them and their slots.
     static readonly (string field, string name, int slots)[] PartySlots = { ("m", "mainForm", 4), ("s", "subForm", 2), ("sm", "supportersMain", 4), ("ss", "supportersSub", 2) };
@@ -44,6 +49,18 @@ public static class Replies
                 user["tutorial"] = int.Parse(sent["tid"]) == LastTutorialStep ? TutorialFinished : int.Parse(sent["tid"]);
                 if (sent["name"] != null) user["name"] = sent["name"];
                 if (sent["hero"] != null) user["heroName"] = sent["hero"];
+                int step = int.Parse(sent["tid"]);
+                if (step == DrawTutorialStep && step == (TutorialStep ?? UserStep()))
+                {
+                    JsonArray draw = (JsonArray)JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.DataFolder, "tutorial/gacha.json")))["body"];
+                    foreach (JsonNode record in draw.ToList())
+                    {
+                        draw.Remove(record);
+                        reply["body"].AsArray().Add(record);
+                        body.Add(record);
+                    }
+                }
+                TutorialStep = step;
                 break;
             case "user/parties":
                 JsonNode deck = body.First(r => (int)r["type"] == 20)["data"];
@@ -115,5 +132,12 @@ public static class Replies
     {
         JsonNode all = JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.DataFolder, "user/all_data.json")));
         return all["body"].AsArray().Where(r => (int)r["type"] == 1).SelectMany(r => r["data"].AsArray()).Select(c => (long)c["idx"]).ToList();
+    }
+
+    // The user's tutorial step (the user record of user/all_data.json).
+    static int UserStep()
+    {
+        JsonNode all = JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.DataFolder, "user/all_data.json")));
+        return (int)all["body"].AsArray().First(r => (int)r["type"] == 0)["data"]["tutorial"];
     }
 }
