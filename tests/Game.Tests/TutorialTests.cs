@@ -119,7 +119,7 @@ public class TutorialTests : IDisposable
 			{
 				player.SendMessage("Next");
 			}
-			((Delegate)typeof(FingerGestures).GetField("OnFingerTap", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.DynamicInvoke(0, Vector2.zero);
+			StartTests.TapScreen();
 			TapPointed();
 			SeqReward reward = Object.FindObjectOfType<SeqReward>();
 			if (reward != null && Get(reward, "_state").ToString() == "ViewCharaInfo")
@@ -233,8 +233,8 @@ public class TutorialTests : IDisposable
 	// the map's first step; then the map's steps as its pointer shows them: the route quest's target
 	// (its battle), the next town and its main quest, the quest again through the town's events, the
 	// party button into the party tutorial, the compose button into the compose lesson; the lesson,
-	// the fortune teller's comment in the lottery, the map's last steps, and the map with the
-	// tutorial finished.
+	// the fortune teller's comment in the lottery and the tutorial's draw there, its card in Reward,
+	// the map's last steps, and the map with the tutorial finished.
 	[Fact]
 	public void TheStepsRunFromTheOpeningDramaToTheMapWithTheTutorialFinished()
 	{
@@ -265,11 +265,22 @@ public class TutorialTests : IDisposable
 		Assert.True(Object.FindObjectOfType<SeqCompose>()._panelCardList.IsPanelIn());
 
 		// The lesson composes and its result goes back to Compose, whose comment goes to the map;
-		// the map's chapter moves the step to the fortune teller, whose comment moves it to the map.
-		// There each chapter moves the step on and the map plays the next one.
+		// the map's chapter moves the step to the fortune teller, whose comment offers the draw.
+		Play(seen, () => Application.loadedLevelName == "Lottery" && StartTests.Field<SeqLottery>("_currentState").ToString() == "TutorialLot");
+		Assert.Equal(new[] { "ComposeResult", "Compose", "Map", "Lottery" }, seen.Skip(48));
+		Assert.Equal(TutorialManager.TutorialStep.FortuneTellerComment, TutorialManager.GetCurrentTutorialStep());
+
+		// The draw button, then the dialog's OK: the draw's card goes to the user and shows in
+		// Reward, which moves the step to the map. There each chapter moves the step on and the map
+		// plays the next one.
+		int cards = DataManager.user.player.card.Length;
+		((GameObject)StartTests.Field<SeqLottery>("_panelTutorialGacha")).GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick");
+		Assert.Equal("ノーマルガチャを引きますか？", AnswerDialog());
 		Play(seen, () => TutorialManager.GetCurrentTutorialStep() == TutorialManager.TutorialStep.REMAIN_LOOK_SEASONAL_BOSS && MapDramaWaits());
-		Assert.Equal(new[] { "ComposeResult", "Compose", "Map", "Lottery", "Map" }, seen.Skip(48));
-		Assert.Equal(14, TutorialManager.GetCurrentChapterNo());
+		Assert.Equal(new[] { "Reward", "Map" }, seen.Skip(52));
+		Assert.Equal(cards + 1, DataManager.user.player.card.Length);
+		Assert.True(DataManager.user.player.card.Last().is_new);
+		Assert.Equal(15, TutorialManager.GetCurrentChapterNo());
 
 		// The server answers the last step sent with a finished user's tutorial value, which ends it.
 		Play(seen, () => !TutorialManager.IsTutorial() && Object.FindObjectOfType<PanelCommonDialog>() != null);
