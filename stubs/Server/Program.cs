@@ -38,6 +38,7 @@ public static class GameServer
         Replies.HandedOut.Clear();
         Replies.Received.Clear();
         Replies.GivenUp.Clear();
+        Replies.TutorialStep = null;
         new Thread(() => { while (listener.IsListening) { try { Answer(listener.GetContext()); } catch (Exception) { } } }) { IsBackground = true }.Start();
         return listener;
     }
