@@ -2,8 +2,9 @@
 // blank objects, from the Player's table (one a line: what carries it, the setting, the value). A row
 // whose first column names a class is set on each component of that class (or of a class built on it)
 // made from scene or prefab data, before its Awake. Its setting is a member path from the component:
-// fields or properties, array indices, a component of an object by its class; `Length` resizes an
-// array (to a number or an enum member of the class; new rows made as SceneData makes them). Its value
+// fields or properties, array indices, a child of an object by its name, a component of an object by
+// its class; `Length` resizes an array (to a number or an enum member of the class; new rows made
+// as SceneData makes them). Its value
 // is text, a number, an enum's name, true or false; for a texture, its Resources path (a blank texture
 // of that name); for an object, the class whose object at or above the component carries it, or a
 // member path from that class's component (SeqParty._panelCardList, what the scene wires), else a new
@@ -214,7 +215,9 @@ namespace UnityEngine
 			FieldInfo field = Field(holder.GetType(), member);
 			if (field == null && (holder is GameObject || holder is Component) && holder.GetType().GetProperty(member, Flags) == null)
 			{
-				return (holder as GameObject ?? ((Component)holder).gameObject).GetComponent(GameType(member));
+				GameObject owner = holder as GameObject ?? ((Component)holder).gameObject;
+				Transform child = owner.transform.Find(member);
+				return child != null ? child.gameObject : owner.GetComponent(GameType(member));
 			}
 			return field != null ? field.GetValue(holder) : Property(holder.GetType(), member).GetValue(holder);
 		}

@@ -276,6 +276,58 @@ public class SceneDataTests : IDisposable
 		NoException();
 	}
 
+	// Option's book open from the footer, as a person reaches it.
+	static PanelOption OpenOption()
+	{
+		Footer(PanelMainMenu.MainMenuType.Menu, "Option");
+		StartTests.RunFrames(600, () => StartTests.Field<SeqOption>("_effectState").ToString() == "Done");
+		return Object.FindObjectOfType<PanelOption>();
+	}
+
+	// Option's character list entry turns the book to the character list: one row a character of
+	// the master, the user's own counted.
+	[Fact]
+	public void OptionCharacterListShowsTheUsersCharacters()
+	{
+		BootToMap(out server);
+		PanelOption option = OpenOption();
+		option.SelectMenu(option._objMenus[(int)PanelOption.OptionType.CharaList]);
+		StartTests.RunFrames(600, () => Find<CharaListItem>() != null);
+		int[] shown = Array.ConvertAll(Object.FindObjectsOfType<CharaListItem>(), c => c.GetCharaID());
+		Array.Sort(shown);
+		Assert.Equal(new[] { 1, 2, 3 }, shown);
+		Assert.All(shown, cid => Assert.True(DataManager.user.player.IsOwnedCard(cid)));
+		Assert.Equal("3/3", Find<PanelCharacter>()._txtCardNum.text);
+		NoException();
+	}
+
+	// Option's record page saves the record function tapped; the Sound page's swap mode checkbox
+	// saves its mode; a web links entry opens its page in the web dialog.
+	[Fact]
+	public void OptionRecordAndSwapChoicesAreSavedAndAWebLinkOpensItsPage()
+	{
+		BootToMap(out server);
+		PanelOption option = OpenOption();
+		option.SelectMenu(option._objMenus[(int)PanelOption.OptionType.RecordSetting]);
+		StartTests.RunFrames(30);
+		PanelRecordOption record = Find<PanelRecordOption>();
+		record.SendMessage("SelectRecordFunction", record._btnRecordFunction[1].gameObject);
+		Assert.Equal(2, PlayerPrefs.GetInt("RecordEnabled"));
+
+		option.SelectMenu(option._objMenus[(int)PanelOption.OptionType.SoundSetting]);
+		StartTests.RunFrames(30);
+		Find<PanelSoundSetting>()._btnChangeSetting[1].SendMessage("OnClick");
+		Assert.Equal((int)DragMarker.ePlayerSwapMode.kNoUse, PlayerPrefs.GetInt("BST_SWAP"));
+
+		option.SelectMenu(option._objMenus[(int)PanelOption.OptionType.WebLink]);
+		StartTests.RunFrames(30);
+		Find<PanelWebLinks>().transform.Find("Button_WebPage_3").SendMessage("OnClick");
+		StartTests.RunFrames(120, () => Find<WebViewer>() != null && Find<WebViewer>()._finishLoad);
+		Assert.True(Find<WebViewer>()._finishLoad);
+		Assert.EndsWith("web/support/credit", ((List<string>)Get(Find<WebViewObject>(), "_history"))[0]);
+		NoException();
+	}
+
 	// The world map shows every area's icon; the footer's Party opens its sub menu (the map stays),
 	// whose Party entry opens the party screen; the blacksmith's create panel has a slot for each of
 	// a recipe's three materials.
