@@ -270,6 +270,16 @@ public class JobsTestsB : IDisposable
 		Assert.Equal(DataManager.gameinfo.cover.area_id, (int)StartTests.Field<PanelAreaMap>("_areaID"));
 		Assert.False(Posted("event/data"));
 		Assert.False(Posted("event/opening"));
+
+		// The event's town lists the event's quest, entered as the other towns' quests are.
+		Find<LandmarkIcon>(l => l.GetID() == 1001).SendMessage("Tap");
+		StartTests.RunFrames(600, () => Find<PanelTown>() != null && Get(Find<PanelTown>(), "_state").ToString() == "Update");
+		QuestListItem quest = Assert.Single(Object.FindObjectsOfType<QuestListItem>());
+		Assert.Equal(QuestType.Event, quest.GetQuestDigest().type);
+		quest.SendMessage("Execute");
+		EnterBattle();
+		Assert.True(Posted("quest/entry"));
+		Assert.Equal(611001, DataManager.quest.lastPlayedQuest.quest_id);
 		NoException();
 	}
 
