@@ -7,6 +7,9 @@
 //   the last step (the game's TutorialStep.Max) with a finished user's value, above 256.
 // - /user/parties?pt=N: the user-deck record (type 20) of the forms posted (m, s, sm, ss and the
 //   form's number), the form N the one in use.
+// - /card/sell: the gold (item 10) the user holds plus the sale price (sellPrice) of the user's
+//   cards sent (c).
+// - /friend/release: the user's friend count one less.
 // - /card/compose: the deleted card record holds the materials sent (mt), each as the data file's.
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -60,6 +63,14 @@ public static class Replies
                     }
                 }
                 break;
+            case "card/sell":
+                string[] sold = sent.GetValues("c") ?? new string[0];
+                int price = UserRecord(1).AsArray().Where(c => sold.Contains(c["idx"].ToString())).Sum(c => (int)c["sellPrice"]);
+                body.First(r => (int)r["type"] == 2)["data"][0]["cnt"] = (int)UserRecord(2).AsArray().First(i => (int)i["item_id"] == 10)["cnt"] + price;
+                return reply.ToJsonString(Options);
+            case "friend/release":
+                body.First(r => (int)r["type"] == 0)["data"]["friendCnt"] = (int)UserRecord(0)["friendCnt"] - 1;
+                return reply.ToJsonString(Options);
             case "card/compose":
                 JsonArray deleted = (JsonArray)body.First(r => (int)r["type"] == 1 && (int?)r["proc"] == 3)["data"];
                 JsonNode material = deleted[0];
@@ -108,6 +119,13 @@ public static class Replies
             if (obj["idx"] != null && obj["id"] != null && given.ContainsKey((long)obj["idx"])) obj["idx"] = given[(long)obj["idx"]];
             foreach (KeyValuePair<string, JsonNode> field in obj.ToList()) Renumber(field.Value, given);
         }
+    }
+
+    // The data of the user's record of `type` in user/all_data.json.
+    static JsonNode UserRecord(int type)
+    {
+        JsonNode all = JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.DataFolder, "user/all_data.json")));
+        return all["body"].AsArray().First(r => (int)r["type"] == type)["data"];
     }
 
     // The idx of the user's cards (the card records of user/all_data.json).

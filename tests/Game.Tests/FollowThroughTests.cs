@@ -8,8 +8,8 @@ using static StartTests;
 
 // Jobs that go on from one screen to the next: a received card reaches Reward, a sub-party member
 // comes out again and a party saved shows again on the party screen's next visit, materials chosen
-// for Compose composed away, alchemy's materials on the list's second visit, a town's quest list
-// after login.
+// for Compose composed away and cards sold paying their price, alchemy's materials on the list's
+// second visit, a town's quest list after login.
 public class FollowThroughTests : IDisposable
 {
 	HttpListener server;
@@ -115,6 +115,26 @@ public class FollowThroughTests : IDisposable
 		Assert.Equal(2, ((CharaLvInfo)StartTests.Field<PanelComposeEffect>("_resultInfo")).lv);
 		// The materials sent are gone from the user's cards.
 		Assert.Equal(new long[] { 1, 5, 6, 9, 10, 11 }, DataManager.user.player.card.Select(c => c.idx).OrderBy(i => i));
+
+		// Out through Compose to the map, whose footer's sub menu opens Sell: two cards sold pay
+		// their price.
+		TapUntil("Compose");
+		WaitFor("Compose");
+		Object.FindObjectOfType<SeqCompose>().SendMessage("OnClickBack");
+		WaitFor("Map");
+		Footer(PanelMainMenu.MainMenuType.Party, "Map");
+		Find<PanelMainMenu>()._footerMenuItems[(int)PanelMainMenu.MainMenuType.Party].GetSubMenu()._items[(int)PanelMainMenu.ArcanaSubMenu.Sell].SendMessage("OnTapButton");
+		WaitFor("Compose");
+		Tap<PanelCardList>(5);
+		Tap<PanelCardList>(6);
+		compose = Object.FindObjectOfType<SeqCompose>();
+		Assert.Equal("100G", compose._txtSellPrice.text);
+		Assert.Equal(10000, DataManager.user.player.money);
+		compose.SendMessage("OnClickSell");
+		StartTests.RunFrames(300, () => StartTests.Field<SeqCompose>("_state").ToString() == "Wait");
+		Assert.True(Posted("card/sell"));
+		Assert.Equal(10100, DataManager.user.player.money);
+		Assert.Equal(new long[] { 1, 9, 10, 11 }, DataManager.user.player.card.Select(c => c.idx).OrderBy(i => i));
 	}
 
 	[Fact]

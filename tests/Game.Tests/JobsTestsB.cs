@@ -6,10 +6,10 @@ using Object = UnityEngine.Object;
 using Xunit;
 using static StartTests;
 
-// Jobs as a person does them from the map: the shop's stones (unpaid) and card box, a friend found
-// and offered and an offer accepted, Option's account transfer and rename, the presents received
-// all at once, a main story's drama replayed, a route's treasure opened and the chronicle event
-// entered from its banner, its opening once.
+// Jobs as a person does them from the map: the shop's stones (unpaid) and card box, a friend
+// released, a friend found and offered and an offer accepted, Option's account transfer and
+// rename, the presents received all at once, a main story's drama replayed, a route's treasure
+// opened and the chronicle event entered from its banner, its opening once, and its town's quest.
 public class JobsTestsB : IDisposable
 {
 	HttpListener server;
@@ -85,6 +85,15 @@ public class JobsTestsB : IDisposable
 		StartTests.RunFrames(120, () => friend._panelNotice.IsPanelOpen());
 		Assert.True(friend._panelNotice.IsPanelOpen());
 		Assert.Equal("フレンド\n1/20", friend._tabTxtManage.text);
+
+		// The friends tab: the one friend released, the count one less.
+		friend.SendMessage("OnClickFriendManage");
+		StartTests.RunFrames(300, () => friend._panelManage.IsPanelOpen() && friend._panelManage.GetListNum() == 1);
+		friend._panelManage.GetComponentsInChildren<FriendListItem>().First(f => f._friendName.text == "Friend").SendMessage("OnClickReject");
+		Ok("このフレンドを解除します。");
+		StartTests.RunFrames(120, () => friend._panelManage.GetListNum() == 0);
+		Assert.True(Posted("friend/release"));
+		Assert.Equal("フレンド\n0/20", friend._tabTxtManage.text);
 		PanelFriendSearch search = friend._panelSearch;
 		friend.SendMessage("OnClickFriendSearch");
 		StartTests.RunFrames(300, () => search.IsPanelOpen());
