@@ -16,7 +16,7 @@
 // - /present/recv?p=...: a new card for each card present sent and the count held (the user's plus
 //   this run's presents) of each item present's item; it and /present/list list the presents of
 //   present/list.json not received in this run.
-// - /casino/entry_hal: the stage sent. /teacher/acceptance: the accept and friend values sent.
+// - /casino/entry_hal: the stage sent; /casino/start_hal: the stage after it. /teacher/acceptance: the accept and friend values sent.
 //   /user/birthday: the year and month sent.
 // - /raid/give_up?bid=N removes the boss N, which /raid/list leaves out from then on in this run.
 using System.Collections.Generic;
@@ -63,7 +63,7 @@ public static class Replies
                 if (sent["name"] != null) user["name"] = sent["name"];
                 if (sent["hero"] != null) user["heroName"] = sent["hero"];
                 int step = int.Parse(sent["tid"]);
-                if (step == DrawTutorialStep && step == (TutorialStep ?? UserStep()))
+                if (step == DrawTutorialStep && step == (TutorialStep ?? (int)UserRecord(0)["tutorial"]))
                 {
                     JsonArray draw = (JsonArray)Data("tutorial/gacha")["body"];
                     foreach (JsonNode record in draw.ToList())
@@ -93,7 +93,7 @@ public static class Replies
             case "card/sell":
                 string[] sold = sent.GetValues("c") ?? new string[0];
                 int price = UserRecord(1).AsArray().Where(c => sold.Contains(c["idx"].ToString())).Sum(c => (int)c["sellPrice"]);
-                body.First(r => (int)r["type"] == 2)["data"][0]["cnt"] = (int)UserRecord(2).AsArray().First(i => (int)i["item_id"] == 10)["cnt"] + price;
+                body.First(r => (int)r["type"] == 2)["data"][0]["cnt"] = HeldItem(10) + price;
                 return reply.ToJsonString(Options);
             case "friend/release":
                 body.First(r => (int)r["type"] == 0)["data"]["friendCnt"] = (int)UserRecord(0)["friendCnt"] - 1;
@@ -140,6 +140,9 @@ public static class Replies
                 return reply.ToJsonString(Options);
             case "casino/entry_hal":
                 reply["entry"]["stage"] = int.Parse(sent["stage"]);
+                return reply.ToJsonString(Options);
+            case "casino/start_hal":
+                reply["game_result"]["next_stage"] = int.Parse(sent["stage"]) + 1;
                 return reply.ToJsonString(Options);
             case "teacher/acceptance":
                 JsonNode acceptance = body.First(r => (int)r["type"] == 0)["data"];
@@ -201,15 +204,13 @@ public static class Replies
     // The data of the user's record of `type` in user/all_data.json.
     static JsonNode UserRecord(int type)
     {
-        JsonNode all = JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.DataFolder, "user/all_data.json")));
-        return all["body"].AsArray().First(r => (int)r["type"] == type)["data"];
+        return Data("user/all_data")["body"].AsArray().First(r => (int)r["type"] == type)["data"];
     }
 
     // The idx of the user's cards (the card records of user/all_data.json).
     static IEnumerable<long> Held()
     {
-        JsonNode all = JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.DataFolder, "user/all_data.json")));
-        return all["body"].AsArray().Where(r => (int)r["type"] == 1).SelectMany(r => r["data"].AsArray()).Select(c => (long)c["idx"]).ToList();
+        return Data("user/all_data")["body"].AsArray().Where(r => (int)r["type"] == 1).SelectMany(r => r["data"].AsArray()).Select(c => (long)c["idx"]).ToList();
     }
 
     // The count of the item `id` that the user holds (the item records of user/all_data.json).
@@ -222,11 +223,5 @@ public static class Replies
     static JsonNode Data(string name)
     {
         return JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.DataFolder, name + ".json")));
-    }
-
-    // The user's tutorial step (the user record of user/all_data.json).
-    static int UserStep()
-    {
-        return (int)Data("user/all_data")["body"].AsArray().First(r => (int)r["type"] == 0)["data"]["tutorial"];
     }
 }

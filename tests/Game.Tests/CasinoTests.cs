@@ -83,6 +83,11 @@ public class CasinoTests : IDisposable
 		game.SendMessage("OnTapHigh");
 		StartTests.RunFrames(300, () => game._btnNextEnd.activeSelf);
 		Assert.Equal("WIN  50枚", game._resultLabel.text);
+		game.SendMessage("OnTapNext");
+		StartTests.RunFrames(300, () => game._btnHighLow.activeSelf);
+		Assert.Equal("STAGE 3/5", game._stageLabel.text);
+		game.SendMessage("OnTapHigh");
+		StartTests.RunFrames(300, () => game._btnNextEnd.activeSelf);
 
 		game.SendMessage("OnTapEnd");
 		StartTests.RunFrames(300, () => game._btnBack.activeSelf);
