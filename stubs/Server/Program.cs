@@ -39,6 +39,7 @@ public static class GameServer
         Replies.Received.Clear();
         Replies.GivenUp.Clear();
         Replies.TutorialStep = null;
+        Replies.Friends = null;
         new Thread(() => { while (listener.IsListening) { try { Answer(listener.GetContext()); } catch (Exception) { } } }) { IsBackground = true }.Start();
         return listener;
     }

@@ -11,7 +11,7 @@
 //   form's number), the form N the one in use.
 // - /card/sell: the gold (item 10) the user holds plus the sale price (sellPrice) of the user's
 //   cards sent (c).
-// - /friend/release: the user's friend count one less.
+// - /friend/release, /friend/accept: the user's friend count (as this run left it) one less, one more.
 // - /card/compose: the deleted card record holds the materials sent (mt), each as the data file's.
 // - /present/recv?p=...: a new card for each card present sent and the count held (the user's plus
 //   this run's presents) of each item present's item; it and /present/list list the presents of
@@ -48,6 +48,9 @@ public static class Replies
     // The idx of the presents received and the boss_id of the raid bosses given up in this run.
     public static readonly List<long> Received = new List<long>();
     public static readonly List<long> GivenUp = new List<long>();
+
+    // The user's friend count as this run's releases and accepts left it.
+    public static int? Friends;
 
     public static string Answer(string name, string json, string query, string posted)
     {
@@ -96,7 +99,9 @@ public static class Replies
                 body.First(r => (int)r["type"] == 2)["data"][0]["cnt"] = HeldItem(10) + price;
                 return reply.ToJsonString(Options);
             case "friend/release":
-                body.First(r => (int)r["type"] == 0)["data"]["friendCnt"] = (int)UserRecord(0)["friendCnt"] - 1;
+            case "friend/accept":
+                Friends = (Friends ?? (int)UserRecord(0)["friendCnt"]) + (name == "friend/release" ? -1 : 1);
+                body.First(r => (int)r["type"] == 0)["data"]["friendCnt"] = Friends;
                 return reply.ToJsonString(Options);
             case "card/compose":
                 JsonArray deleted = (JsonArray)body.First(r => (int)r["type"] == 1 && (int?)r["proc"] == 3)["data"];

@@ -121,7 +121,7 @@ public class JobsTestsB : IDisposable
 		Assert.True(GameServer.Posted.ContainsKey("friend/accept"));
 		Assert.Equal(0, friend._panelNotice.GetListNum());
 		Assert.Equal(0, DataManager.user.offereds);
-		Assert.Equal("フレンド\n2/20", friend._tabTxtManage.text);
+		Assert.Equal("フレンド\n1/20", friend._tabTxtManage.text);
 		NoException();
 	}
 
