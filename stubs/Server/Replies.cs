@@ -16,7 +16,8 @@
 // - /present/recv?p=...: a new card for each card present sent and the count held (the user's plus
 //   this run's presents) of each item present's item; it and /present/list list the presents of
 //   present/list.json not received in this run.
-// - /casino/entry_hal: the stage sent; /casino/start_hal: the stage after it. /teacher/acceptance: the accept and friend values sent.
+// - /casino/entry_hal: the stage sent; /casino/start_hal: the stage after it;
+//   /casino/end_hal: the coins after the entry plus the deck's rate of the stage sent. /teacher/acceptance: the accept and friend values sent.
 //   /user/birthday: the year and month sent.
 // - /raid/give_up?bid=N removes the boss N, which /raid/list leaves out from then on in this run.
 using System.Collections.Generic;
@@ -148,6 +149,10 @@ public static class Replies
                 return reply.ToJsonString(Options);
             case "casino/start_hal":
                 reply["game_result"]["next_stage"] = int.Parse(sent["stage"]) + 1;
+                return reply.ToJsonString(Options);
+            case "casino/end_hal":
+                JsonNode hal = Data("master/casinoinfo")["high_and_low"].AsArray().First(d => d["deck_id"].ToString() == sent["deck_id"]);
+                body[0]["data"][0]["cnt"] = (int)Data("casino/entry_hal")["body"][0]["data"][0]["cnt"] + (int)hal["rate"][int.Parse(sent["stage"])];
                 return reply.ToJsonString(Options);
             case "teacher/acceptance":
                 JsonNode acceptance = body.First(r => (int)r["type"] == 0)["data"];

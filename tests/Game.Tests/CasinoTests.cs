@@ -92,8 +92,9 @@ public class CasinoTests : IDisposable
 		game.SendMessage("OnTapEnd");
 		StartTests.RunFrames(300, () => game._btnBack.activeSelf);
 		Assert.True(GameServer.Posted.ContainsKey("casino/end_hal"));
-		Assert.Equal(1010, Coins);
-		Assert.Equal("1010枚", game._coinLabel.text);
+		Assert.Equal(1090, Coins);
+		Assert.Equal("1090枚", game._coinLabel.text);
+		Assert.Equal("カジノコイン100枚獲得！", game._resultLabel.text);
 
 		game.SendMessage("OnTapBack");
 		BackInTheCasinoTown();
