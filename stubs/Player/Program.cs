@@ -321,6 +321,7 @@ public static class Player
         { "2D/Prefab/Scenario/PanelChronicle", "component", "PanelChronicle" },
         { "2D/Prefab/Scenario/PanelCampaign", "component", "PanelCampaign" },
         { "2D/Prefab/Scenario/PanelCharacter", "component", "PanelCharacter" },
+        { "2D/Prefab/Scenario/PanelCharacter", "component", "CardResourceManager" },
         { "2D/Prefab/Scenario/PanelEventQuest", "component", "PanelEvent" },
         { "2D/Prefab/Scenario/PanelCollaborationQuest", "component", "PanelCollaboration" },
         { "2D/Prefab/Scenario/PanelCollaboStory", "component", "PanelCollaboStory" },
