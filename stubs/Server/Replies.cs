@@ -16,9 +16,9 @@
 // - /present/recv?p=...: a new card for each card present sent and the count held (the user's plus
 //   this run's presents) of each item present's item; it and /present/list list the presents of
 //   present/list.json not received in this run.
-// - /casino/entry_hal: the stage sent; /casino/start_hal: the stage after it;
-//   /casino/end_hal: the coins after the entry plus the deck's rate of the stage sent. /teacher/acceptance: the accept and friend values sent.
-//   /user/birthday: the year and month sent.
+// - /casino/entry_hal: the stage sent; /casino/start_hal: the stage after it; /casino/end_hal: the
+//   coins after the entry plus the deck's rate of the stage sent.
+// - /teacher/acceptance: the accept and friend values sent. /user/birthday: the year and month sent.
 // - /raid/give_up?bid=N removes the boss N, which /raid/list leaves out from then on in this run.
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -62,11 +62,11 @@ public static class Replies
         switch (name)
         {
             case "tutorial":
+                int step = int.Parse(sent["tid"]);
                 JsonNode user = body.First(r => (int)r["type"] == 0)["data"];
-                user["tutorial"] = int.Parse(sent["tid"]) == LastTutorialStep ? TutorialFinished : int.Parse(sent["tid"]);
+                user["tutorial"] = step == LastTutorialStep ? TutorialFinished : step;
                 if (sent["name"] != null) user["name"] = sent["name"];
                 if (sent["hero"] != null) user["heroName"] = sent["hero"];
-                int step = int.Parse(sent["tid"]);
                 if (step == DrawTutorialStep && step == (TutorialStep ?? (int)UserRecord(0)["tutorial"]))
                 {
                     JsonArray draw = (JsonArray)Data("tutorial/gacha")["body"];
