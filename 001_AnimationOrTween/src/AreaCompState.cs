@@ -39,12 +39,13 @@ public class AreaCompState : MonoBehaviour
 	/// </summary>
 	public void SetVictoryPoint(int point, int rewardPt)
 	{
-		if (this._point != point)
+		bool pointChanged = this._point != point;
+		if (pointChanged)
 		{
 			this._winPoint.text = point.ToString() + "pt";
 			this._point = point;
 		}
-		if (this._rewardPt != rewardPt)
+		if (this._rewardPt != rewardPt || pointChanged)
 		{
 			int num = rewardPt - point;
 			if (rewardPt > 0 && num > 0)
