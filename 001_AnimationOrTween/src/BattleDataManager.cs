@@ -304,10 +304,11 @@ public class BattleDataManager : ScriptableObject {
 			enesetlist_native.boss = enesetlist_cs.boss == true ? 1 : 0;
 
 			// enemylist 分の EnemyInfoNative のポインタ
-			IntPtr[] enemylist = new IntPtr[enesetlist_cs.enemy.Length];
+			int enemyNum = enesetlist_cs.enemy != null ? enesetlist_cs.enemy.Length : 0;
+			IntPtr[] enemylist = new IntPtr[enemyNum];
 
 			// enesetlist 毎の enemylist のポインタ
-			for (int j = 0; j < enesetlist_cs.enemy.Length; ++j)
+			for (int j = 0; j < enemyNum; ++j)
 			{
 				// enemylist の構造体
 				EnemyInfoNative enemylist_native = new EnemyInfoNative();
@@ -325,7 +326,7 @@ public class BattleDataManager : ScriptableObject {
 			IntPtr hEni = handle_Eni.AddrOfPinnedObject();
 
 			enesetlist_native.enemy = hEni;
-			enesetlist_native.enemy_num = enesetlist_cs.enemy.Length;
+			enesetlist_native.enemy_num = enemyNum;
 
 			GCHandle handle_Enes = GCHandle.Alloc(enesetlist_native, GCHandleType.Pinned);
 			handleList.Add(handle_Enes);
