@@ -606,7 +606,7 @@ public class BattleEffectManager :MonoBehaviour
 
 	internal Transform SetParticleSystem (bool bHighPriority, string prefabName, Vector3 position, Vector3 scale, float start_time, bool bDirForward, bool bSetTime) 
 	{
-		return SetParticleSystem (bHighPriority, prefabName, position, scale, true, start_time, bSetTime, true);
+		return SetParticleSystem (bHighPriority, prefabName, position, scale, bDirForward, start_time, bSetTime, true);
 	}
 
 	/// <summary>
@@ -883,7 +883,8 @@ public class BattleEffectManager :MonoBehaviour
 		try {
 			string file_name = Path.GetFileNameWithoutExtension(prefabName);
 		
-			bool download_flag = BattleManager.Get().isAssetBundleLoadEffect( file_name ) || DataManager.file.isServerFileExists("BattleEffect", file_name);
+			BattleManager bm = BattleManager.Get();
+			bool download_flag = (bm != null && bm.isAssetBundleLoadEffect( file_name )) || DataManager.file.isServerFileExists("BattleEffect", file_name);
 			UnityEngine.Object prefab = null;
 
 			if(download_flag){
