@@ -185,9 +185,8 @@ public class BgmPlayer : MonoBehaviour
 			audioIntro.clip = introClip;
 			audioIntro.pitch = speed;
 			audioIntro.Play();
-			// The loop starts when the intro ends; this uses the clip length in seconds, so it is
-			// not scaled by pitch, and any speed other than 1 leaves a gap or an overlap.
-			audioMain.PlayDelayed( audioIntro.clip.length );
+			// The loop starts when the intro ends; the clip length is scaled by the playback speed.
+			audioMain.PlayDelayed( audioIntro.clip.length / speed );
 		}
 		else
 		{
@@ -207,12 +206,16 @@ public class BgmPlayer : MonoBehaviour
 	/// </summary>
 	public void changeSpeed(float speed)
 	{
-		// Only the source that is playing gets the new pitch, so during the intro, the main source
-		// keeps its old speed.
+		// During the intro, the main source also gets the new pitch and its start is rescheduled.
 		if((audioIntro != null) && (audioIntro.isPlaying))
 		{
 			_currentSpeed = speed;
 			audioIntro.pitch = speed;
+			if( audioMain != null )
+			{
+				audioMain.pitch = speed;
+				audioMain.PlayDelayed( ( audioIntro.clip.length - audioIntro.time ) / speed );
+			}
 		}
 		else
 		if( (audioMain != null) && (audioMain.isPlaying))

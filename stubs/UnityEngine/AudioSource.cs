@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.AudioSource: keeps its settings and play state (Play, Pause, Stop);
+// Stand-in for UnityEngine.AudioSource: keeps its settings and play state (Play, Pause, Stop) and
+// the play position (time);
 // a clip that does not loop counts as playing until its length has passed. Nothing is heard.
 namespace UnityEngine
 {
@@ -27,6 +28,11 @@ namespace UnityEngine
 				if (!loop && (Time.time - startedAt) * Mathf.Abs(pitch) > clip.length) playing = false;
 				return playing;
 			}
+		}
+
+		public float time
+		{
+			get { return playing ? Mathf.Max(0f, (Time.time - startedAt) * Mathf.Abs(pitch)) : 0f; }
 		}
 
 		public void Play()
