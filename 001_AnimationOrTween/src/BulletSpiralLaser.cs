@@ -558,6 +558,8 @@ public class BulletSpiralLaser : Bullet
 
 		{
 			LinkedListNode<cPBullet> node = _PointList.Last;
+			for (int i = _PointList.Count; i > _bulletNowNum && node != null; i--)
+				node = node.Previous;
 			while (node!=null) {
 				LinkedListNode<cPBullet> next = node.Previous;
 
