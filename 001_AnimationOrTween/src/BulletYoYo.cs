@@ -161,7 +161,7 @@ public class BulletYoYo : Bullet
 					// The pass length is capped at the direction's length, which after normalizing
 					// is 1.
 					if(pass * pass >= _velocity.sqrMagnitude){
-						pass = _velocity.magnitude;
+						pass = Mathf.Sign(pass) * _velocity.magnitude;
 					}
 				}
 			
