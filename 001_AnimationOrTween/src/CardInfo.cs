@@ -598,9 +598,9 @@ public class CardInfo{
 			int uzuId = selectInfo._uzuId;
 			for(int n=0;n<abilityIDs.Length;n++){
 				skillParameter subSkill = DataManager.skill.get(abilityIDs[n]);
-				// The card's own skills are checked as well as the weapon skill; skill rows found
-				// here are used without a null check.
-				if(subSkill.ability == ABILITY_TYPE.UzuID){
+				// The card's own skills are checked as well as the weapon skill; ids with no skill
+				// row are skipped.
+				if(subSkill != null && subSkill.ability == ABILITY_TYPE.UzuID){
 					int targetUzuTypeId = (int)subSkill.param0;
 					if(targetUzuTypeId == -1 || uzuId == targetUzuTypeId){
 						return true;
@@ -644,7 +644,7 @@ public class CardInfo{
 			int uzuId = selectInfo._uzuId;
 			for(int n=0;n<abilityIDs.Length;n++){
 				skillParameter subSkill = DataManager.skill.get(abilityIDs[n]);
-				if(subSkill.ability == ABILITY_TYPE.UzuID){
+				if(subSkill != null && subSkill.ability == ABILITY_TYPE.UzuID){
 					int targetUzuTypeId = (int)subSkill.param0;
 					if(targetUzuTypeId == -1 || uzuId == targetUzuTypeId){
 						point += (int)subSkill.param1;
