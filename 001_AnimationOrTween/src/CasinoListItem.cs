@@ -395,8 +395,8 @@ public class CasinoListItem : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Only High and Low and race data are sent to the parent; a row built from CasinoData has its
-	/// game type set to CasinoRace but sends the unset race data.
+	/// High and Low, race or quest data is sent to the parent; a row built from CasinoData has its
+	/// game type set to CasinoRace and sends its quest digest, since no race data is set.
 	/// </summary>
 	private void Execute() {
 		SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
@@ -406,7 +406,7 @@ public class CasinoListItem : MonoBehaviour {
 			_parentObj.SendMessage("SelectCasino", _casinoHighAndLowData );
 		}else if( CasinoGame.CasinoRace == _gameType )
 		{
-			_parentObj.SendMessage("SelectCasino", _casinoRaceData );
+			_parentObj.SendMessage("SelectCasino", _casinoRaceData != null ? (object)_casinoRaceData : _questDigest );
 		}
 	}
 
