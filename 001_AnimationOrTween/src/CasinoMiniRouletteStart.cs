@@ -17,8 +17,8 @@ public class CasinoMiniRouletteStart : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Destroys once the out clip has started; clearing _bHide stops a second destroy.
-		if ( _bHide && _anim.IsPlaying("Roulette_Chance_CutIn_03") ) {
+		// Destroys once the out clip has finished; clearing _bHide stops a second destroy.
+		if ( _bHide && !_anim.IsPlaying("Roulette_Chance_CutIn_03") ) {
 			_bHide = false;		// 何回も呼ばれないように念のため_bHideで制御します
 			DestroyObject( this.gameObject );
 		}
