@@ -75,7 +75,8 @@ public class CharaIcon : MonoBehaviour {
 		
 		_myTrans.localPosition = pos;
 		
-		AnimateCharacter();
+		if(animate)
+			AnimateCharacter();
 	}
 	//右か左へ向かせる
 	public void SetCharaDirection(int direction)
