@@ -61,6 +61,7 @@ public class CharaListItem : MonoBehaviour
 		}
 		else
 		{
+			StopCoroutine( "SetTexture" );
 			_selectable = false;
 			_buttonOffset.enabled = false;
 			_charaIcon.enabled = false;
