@@ -2103,10 +2103,10 @@ public class CharaMarker : MonoBehaviour {
 								for (int i = 0; i < s_skillRangeMarkerList.Count; ++i) {
 									Transform destroy_area_transform = s_skillRangeMarkerList [i];
 									if (destroy_area_transform == null) {
-										return;
+										continue;
 									}
 									if (destroy_area_transform.gameObject == null) {
-										return;
+										continue;
 									}
 									Destroy (destroy_area_transform.gameObject);
 								}
@@ -2546,10 +2546,10 @@ public class CharaMarker : MonoBehaviour {
 		for (int j = 0; j < s_skillRangeMarkerList.Count; ++j) {
 			Transform destroy_area_transform = s_skillRangeMarkerList [j];
 			if (destroy_area_transform == null) {
-				return;
+				continue;
 			}
 			if (destroy_area_transform.gameObject == null) {
-				return;
+				continue;
 			}
 			Destroy (destroy_area_transform.gameObject);
 		}
@@ -2567,10 +2567,10 @@ public class CharaMarker : MonoBehaviour {
 		for (int i = 0; i < s_skillRangeMarkerList.Count; ++i) {
 			Transform skill_range_marker = s_skillRangeMarkerList[i];
 			if (skill_range_marker == null) {
-				return;
+				continue;
 			}
 			if (skill_range_marker.gameObject == null) {
-				return;
+				continue;
 			}
 			Destroy (skill_range_marker.gameObject);
 		}
