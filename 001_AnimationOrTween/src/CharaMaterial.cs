@@ -340,6 +340,7 @@ public class CharaMaterial : MonoBehaviour
 		_dmgPoison = false;
 
 		_isVisible = true;
+		_renderer.enabled = true;
 		_visibleTimer = 0.0f;
 		_bTransVisible = false;
 		
@@ -838,6 +839,10 @@ public class CharaMaterial : MonoBehaviour
 			_isVisible = flag;
 			_visibleTimer = 1.0f;
 			_visibleTimerStart = _visibleTimer;
+			if (flag && _bTransVisible)
+			{
+				changeInvisibleShader(true);
+			}
 			_bTransVisible = false;
 		}
 	}
@@ -871,6 +876,10 @@ public class CharaMaterial : MonoBehaviour
 			_isVisible = flag;
 			_visibleTimer = 0;
 			_visibleTimerStart = _visibleTimer;
+			if (flag && _bTransVisible)
+			{
+				changeInvisibleShader(true);
+			}
 			_bTransVisible = false;
 		}
 	}
