@@ -291,10 +291,10 @@ public partial class DataAccessor : MonoBehaviour
 
 		String	request	= "/tutorial?tid=" + step;
 		if (userName != null) {
-			request	+= "&name=" + Uri.EscapeUriString(userName);
+			request	+= "&name=" + Uri.EscapeDataString(userName);
 		}
 		if (heroName != null) {
-			request	+= "&hero=" + Uri.EscapeUriString(heroName);
+			request	+= "&hero=" + Uri.EscapeDataString(heroName);
 		}
 
 		StartCoroutine(_provider.callAPI(request, (object data) =>
@@ -987,10 +987,11 @@ public partial class DataAccessor : MonoBehaviour
 			Dictionary<string, object>	dic	= data as Dictionary<string, object>;
 			
 			DP_RESULT	result	= getAPIResult(dic);
-			// This method never calls resultCallBack.
+			// resultCallBack is given a null earning.
 			if (result == DP_RESULT.OK) {
 				dispatchServerData(dic);
 			}
+			resultCallBack(result, null);
 		}));
 	}
 

@@ -942,14 +942,12 @@ public partial class DataAccessor : MonoBehaviour
 		{
 			if (userName != null)
 			{
-				// EscapeUriString leaves characters such as '&' and '=' as they are, so they pass
-				// through into the query unescaped.
-				param += "?name=" + Uri.EscapeUriString(userName);
+				param += "?name=" + Uri.EscapeDataString(userName);
 				isAddParamSplit = false;
 			}
 			if (heroName != null)
 			{
-				param += (isAddParamSplit ? "?" : "&") + "hero=" + Uri.EscapeUriString(heroName);
+				param += (isAddParamSplit ? "?" : "&") + "hero=" + Uri.EscapeDataString(heroName);
 			}
 		}
 
