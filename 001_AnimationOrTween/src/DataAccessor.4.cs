@@ -720,7 +720,7 @@ public partial class DataAccessor : MonoBehaviour
 			// The offered list is refetched when its own expiry passes, when the offered count's
 			// validtime passes, or when the count differs from the cached list length.
 			invalid = ( (now > DataManager.user.OfferedListExpire) 
-   					 || (now > DataManager.user.offeredCount.validtime) 
+   					 || ( (DataManager.user.offeredCount != null) && (now > DataManager.user.offeredCount.validtime) ) 
    				       || ( (DataManager.user.offeredCount != null) && (DataManager.user.offeredCount.cnt != DataManager.user.offeredList.Length) ) );
 		}
     		    
