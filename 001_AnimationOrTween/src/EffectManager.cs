@@ -51,7 +51,7 @@ public class EffectManager : ScriptableObject
 		}
 
 		// 終了時間＋マージンで破棄
-		float judgeTime = pfSystem.duration + 1.0f;
+		float judgeTime = ( pfSystem != null ? pfSystem.duration : 0.0f ) + 1.0f;
 
 		Destroy( effectObj, judgeTime );
 
