@@ -1417,15 +1417,15 @@ public class EventPlayer : MonoBehaviour
 			// イベント用カラー指定文字列記法
 			string add = string.Empty;
 			// A colour tag is copied in one step so half a tag never reaches the label. "[-]" is 3
-			// characters; any other tag is taken as 8 characters, as in "[FFCC00]". A line holding
+			// characters; any other tag is taken as up to 8 characters, as in "[FFCC00]". A line holding
 			// only "[-]" also gets its line break here.
 			if ( lineStrArray[0].Length > 0 && lineStrArray[0][0] == '[' )
 			{
-				// This indexes [1] without a length check, so a line made of a single "[" would
-				// fail here.
-				if ( lineStrArray[0][1] == '-' )
+				// The length is checked before [1] is read, so a line made of a single "[" is
+				// taken as it is.
+				if ( lineStrArray[0].Length > 1 && lineStrArray[0][1] == '-' )
 				{// ［-］で色コードを終了させる対応
-					add = lineStrArray[0].Substring( 0, 3 );
+					add = lineStrArray[0].Substring( 0, Math.Min( 3, lineStrArray[0].Length ) );
 					if ( lineStrArray[0].Length == 3 )
 					{
 						add += Environment.NewLine;
@@ -1433,7 +1433,7 @@ public class EventPlayer : MonoBehaviour
 				}
 				else
 				{
-					add = lineStrArray[0].Substring( 0, 8 );
+					add = lineStrArray[0].Substring( 0, Math.Min( 8, lineStrArray[0].Length ) );
 				}
 				_counter = 0;
 			}
@@ -1730,7 +1730,7 @@ public class EventPlayer : MonoBehaviour
 		
 		// Putting the index past the end makes later Next and SetEvent calls stop at their bounds
 		// checks.
-		_currentDramaIdx = _questData._eventList.Count;
+		_currentDramaIdx = ( _questData != null ) ? _questData._eventList.Count : 0;
 		_normalCommand = EventParser.Normal_CommandType.Max;
 		_charaCommand = EventParser.Chara_CommandType.Max;
 		_spCommand = EventParser.SP_CommandType.Max;
@@ -2805,7 +2805,7 @@ public class EventPlayer : MonoBehaviour
 					TweenCharaColor( (EventParser.CharaPosType)i, _colorClear, 0.4f );
 				}
 			}
-			skipChange = false;
+			skipChange = ( _mulOutNum == 0 );
 			break;
 
 		case EventParser.Normal_CommandType.Flash:

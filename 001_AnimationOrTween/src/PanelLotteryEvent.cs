@@ -73,9 +73,9 @@ public class PanelLotteryEvent : MonoBehaviour
 			// three characters, a colour tag such as "[ff0000]" is eight.
 			if (array[0].Length > 0 && array[0][0] == '[')
 			{
-				if (array[0][1] == '-')
+				if (array[0].Length > 1 && array[0][1] == '-')
 				{
-					text2 = array[0].Substring(0, 3);
+					text2 = array[0].Substring(0, System.Math.Min(3, array[0].Length));
 					if (array[0].Length == 3)
 					{
 						text2 += System.Environment.NewLine;
@@ -83,7 +83,7 @@ public class PanelLotteryEvent : MonoBehaviour
 				}
 				else
 				{
-					text2 = array[0].Substring(0, 8);
+					text2 = array[0].Substring(0, System.Math.Min(8, array[0].Length));
 				}
 				_counter = 0f;
 			}
