@@ -51,7 +51,7 @@ public class NGUIColorAnimation : MonoBehaviour {
                 {
                     // A child is overwritten only while it still matches the color pushed last
                     // frame, so a child whose color was set elsewhere is left alone.
-                    if (!_lastColor.a.Equals(widget.alpha))
+                    if (_lastColor.a.Equals(widget.alpha))
                     {
                         widget.alpha = color.a;
                         widget.MarkAsChangedLite();
@@ -59,10 +59,10 @@ public class NGUIColorAnimation : MonoBehaviour {
                 }
                 else
                 {
-                    if (!_lastColor.r.Equals(widget.color.r) ||
-                        !_lastColor.g.Equals(widget.color.g) ||
-                        !_lastColor.b.Equals(widget.color.b) ||
-                        !_lastColor.a.Equals(widget.color.a))
+                    if (_lastColor.r.Equals(widget.color.r) &&
+                        _lastColor.g.Equals(widget.color.g) &&
+                        _lastColor.b.Equals(widget.color.b) &&
+                        _lastColor.a.Equals(widget.color.a))
                     {
                         widget.color = color;
                         widget.MarkAsChangedLite();
