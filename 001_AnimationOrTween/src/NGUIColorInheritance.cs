@@ -51,8 +51,8 @@ public class NGUIColorInheritance : MonoBehaviour {
         if( ch == 0 ) {
             enabled = false;
         } else {
-            // The list is reused and never cleared, so each extra OnEnable (including
-            // ForceUpdateColor) appends the same children again.
+            // The list is reused; OnDisable empties it, so each OnEnable (including
+            // ForceUpdateColor) collects the children afresh.
             if( _children == null ) _children = new List<ChildWidget>( ch );
             for( int i = 0; i < ch; ++i ) {
                 AddChild( cachedTransform.GetChild( i ) );
@@ -81,7 +81,7 @@ public class NGUIColorInheritance : MonoBehaviour {
                 child._label.effectColor = child._labelCol;
             }
         }
-        
+        _children.Clear();
     }
 
     // Update is called once per frame
@@ -98,6 +98,7 @@ public class NGUIColorInheritance : MonoBehaviour {
     /// </summary>
     public void ForceUpdateColor()
     {
+        OnDisable();
         OnEnable();
     }
 
