@@ -583,8 +583,9 @@ public class PanelAgeAttestation : MonoBehaviour {
 		Vector3		vPos;
 		float titleWidth = 0;
 
-		// The suffixed items are appended to the lists, which are never cleared here, so opening
-		// this dialog again on the same instance grows them and shifts what each index names.
+		// The lists are cleared and refilled with the suffixed items on each opening.
+		_selectItemList1.Clear();
+		_selectItemList2.Clear();
 		for(int i = 0; i < itemList_1.Count; i++) {
 			_selectItemList1.Add( itemList_1[i] + "年");
 		}
