@@ -44,7 +44,7 @@ public class PanelAlchemyFilterSelect : MonoBehaviour {
 	private Action<bool> _callback;		// アプリケーション側から指定されるコールバック
 	/// <summary>
 	/// Set by whichever of OnTapExec or OnTapCancel runs first, so the callback fires at most once
-	/// per window.
+	/// per BringIn.
 	/// </summary>
 	private bool _selected;				// 選択済み。2回目以降の選択をブロック
 	private bool _destroy;
@@ -124,6 +124,7 @@ public class PanelAlchemyFilterSelect : MonoBehaviour {
 	public void BringIn(Action<bool> callback)
 	{
 		this._callback = callback;
+		this._selected = false;
 		this._touchBlock.SetActive(true);
 		this._tweener.ResetForward();
 		this._tweener.Play(true);
