@@ -532,6 +532,14 @@ public class PanelAreaMap : MonoBehaviour
 			_nullPath = NGUITools.AddChild(_rootPath);
 			_nullPath.name = "Null_Path";
 		}
+		else
+		{
+			for (int p = 0; p < _pathList.Count; p++)
+			{
+				NGUITools.Destroy(_pathList[p].gameObject);
+			}
+			_pathList.Clear();
+		}
 
 		// Target Icons
 		if (_nullTargetIcon == null)
@@ -1463,7 +1471,7 @@ public class PanelAreaMap : MonoBehaviour
 
 	/// <summary>
 	/// Asks the server for the treasure. The state changes to TreasureGet only in the callback, and
-	/// the callback does not look at the result code.
+	/// only when the request succeeds.
 	/// </summary>
 	private void ExecTreasure()
 	{
@@ -1474,6 +1482,17 @@ public class PanelAreaMap : MonoBehaviour
 				SequenceManager.ShowProgressIcon(false);
 				DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
 				if (this == null) {
+					return;
+				}
+				if (result != DP_RESULT.OK) {
+					SequenceManager.SetErrorWindow(
+						(r) => {},
+						"エラーが発生したため宝箱を取得できませんでした。\n(Err:" + (int)result + ")",
+						"OK",
+						null);
+					_currentTarget.SetState(TargetIcon.TargetState.Active);
+					_currentTarget.EnableCollider(true);
+					ClearSelectedState();
 					return;
 				}
 				_state = AreaMapState.TreasureGet;
