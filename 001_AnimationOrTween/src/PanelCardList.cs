@@ -1450,10 +1450,10 @@ public class PanelCardList : MonoBehaviour
 				else if (cardInfo.type == CardType.WeaponEvolve)
 				{
 					CardInfo baseCard = DataManager.user.player.GetCardInfoByIndex(SeqCompose._baseCharaIdx);
-					// If nothing is selected as the base, baseCard may be null here; there is no
-					// guard before .ID.
-					charaParameter baseChara = DataManager.chara.get(baseCard.ID);
-					if (baseChara.master_flag == 4)
+					// If nothing is selected as the base, baseCard is null here and the card is
+					// shown as unusable.
+					charaParameter baseChara = (baseCard != null) ? DataManager.chara.get(baseCard.ID) : null;
+					if (baseChara != null && baseChara.master_flag == 4)
 					{
 						string message = "装備中の武器は\n進化できません";
 						cardListItem.SetSelectState(CardSelectState.SelectState.DifferentWeapon, message);
@@ -2080,7 +2080,11 @@ public class PanelCardList : MonoBehaviour
 		{
 			List<string> curFilterTxt = PartyManager._cardFilterTxt[(int)this._listType];
 			selectedFilterTxt = this._panelFilter.GetSelectedFilterTxt();
-			for (int k = 0; k < selectedFilterTxt.Count; k++)
+			if (curFilterTxt.Count != selectedFilterTxt.Count)
+			{
+				changed = true;
+			}
+			for (int k = 0; k < selectedFilterTxt.Count && k < curFilterTxt.Count; k++)
 			{
 				if (!curFilterTxt[k].Equals(selectedFilterTxt[k]))
 				{
@@ -2159,7 +2163,11 @@ public class PanelCardList : MonoBehaviour
 		{
 			List<string> curFilterTxt = PartyManager._cardFilterTxt[(int)this._listType];
 			selectedFilterTxt = this._panelSearchFilter.GetSelectedFilterTxt();
-			for (int k = 0; k < selectedFilterTxt.Count; k++)
+			if (curFilterTxt.Count != selectedFilterTxt.Count)
+			{
+				changed = true;
+			}
+			for (int k = 0; k < selectedFilterTxt.Count && k < curFilterTxt.Count; k++)
 			{
 				if (!curFilterTxt[k].Equals(selectedFilterTxt[k]))
 				{
