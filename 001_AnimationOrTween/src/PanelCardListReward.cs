@@ -308,11 +308,11 @@ public class PanelCardListReward : MonoBehaviour
 			{
 				// When the list reaches an end, the button pointing that way is hidden. When it
 				// leaves the end, both are shown again. Only one branch runs per frame.
-				if(_autoScrollBtn[1].activeSelf && locX < _scrollPosMax+10.0f)
+				if(locX < _scrollPosMax+10.0f)
 				{					
 					_autoScrollBtn[1].SetActive(false);
 				}
-				else if(_autoScrollBtn[0].activeSelf && locX > -10.0f)
+				else if(locX > -10.0f)
 				{					
 					_autoScrollBtn[0].SetActive(false);
 				}
@@ -1318,9 +1318,12 @@ public class PanelCardListReward : MonoBehaviour
 			List<string> listTxt = PartyManager._cardFilterTxt[(int)_listType];
 			
 			selectedTxt = _panelFilter.GetSelectedFilterTxt();
-			// The stored text list is indexed by the selected positions, so it must be at least as
-			// long as the selection.
-			for(int i=0; i<selectedTxt.Count; i++)
+			// The stored text list is compared by position; a different length counts as a change.
+			if(listTxt.Count != selectedTxt.Count)
+			{
+				changed = true;
+			}
+			for(int i=0; i<selectedTxt.Count && i<listTxt.Count; i++)
 			{
 				if(!listTxt[i].Equals(selectedTxt[i]))
 				{
