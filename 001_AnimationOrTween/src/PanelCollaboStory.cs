@@ -64,6 +64,7 @@ public class PanelCollaboStory : PanelScenarioBase
 				CreateEpisodeList();
 			}
 			else {
+				_type = MenuType.SelectQuest;
 				CreateQuestList();
 			}
 		}
@@ -470,7 +471,7 @@ public class PanelCollaboStory : PanelScenarioBase
 		int count = 0;
 		for (int i = 0; i < episodeLists.Length; i++) {
 			episode = episodeLists[i].episode[0];
-			for (int j = 0; j < episode.quest.Length; j++) {
+			for (int j = 0; episode.quest != null && j < episode.quest.Length; j++) {
 				if ( episode.quest[j] == questID ) {
 					return count;
 				}
