@@ -102,6 +102,11 @@ public class PanelConquestHome : MonoBehaviour
 		_isShowingFirstDesc = false;
 
 
+		for( int i = 0; i < _button.Length; ++i )
+		{
+			_button[i].isEnabled = true;
+		}
+
 		_changeButton.isEnabled = dispChange;
 
 		//パーティ表示.
@@ -175,6 +180,11 @@ public class PanelConquestHome : MonoBehaviour
 	/// </summary>
 	public void EnableButtons()
 	{
+		for( int i = 0; i < _button.Length; ++i )
+		{
+			_button[i].isEnabled = true;
+		}
+
 		_decided = false;
 	}
 
