@@ -80,7 +80,7 @@ public class PanelDrama : MonoBehaviour
 			}
 			else {
 				//	終エピが存在したら再生する
-				if ( null != _dramaData[_curChapter].ending ) {
+				if ( null != _dramaData[_curChapter].ending && 0 < _dramaData[_curChapter].ending.Length ) {
 					_isEnding = true;
 
 					// Ending scenes are named by the chapter number plus "E", so chapter 2's
