@@ -230,7 +230,7 @@ public class PanelFriendList : MonoBehaviour
 						_listItems[i]._movieButton.GetComponent<UIButton>().isEnabled = flag;
 					}
 					if (_listItems[i]._btnFavorite != null) {
-						_listItems[i]._btnFavorite.isEnabled = false;
+						_listItems[i]._btnFavorite.isEnabled = flag;
 					}
 				}
 			}
