@@ -27,7 +27,7 @@ public class PanelFriendNotice : MonoBehaviour {
     // Use this for initialization
     void Awake()
     {
-    	_isPanelIn = true;
+    	_isPanelIn = false;
     	_myTweener = GetComponent<UITweener>();
     	_btnRejectAll.cachedGameObject.SetActive(false);
     	_adjustBtnFlg = false;
@@ -326,7 +326,8 @@ public class PanelFriendNotice : MonoBehaviour {
 						if (this == null) {
 							return;
 						}
-						return;
+						_state = SeqState.Update;
+						_btnRejectAll.isEnabled = true;
 					}, SeqFriend.GetFriendErrMsg(res, "承認拒否"), "OK", null);
 				}
 
