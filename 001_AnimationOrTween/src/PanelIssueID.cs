@@ -215,6 +215,14 @@ public class PanelIssueID : MonoBehaviour
 			return;
 		}
 
+		if(!System.Text.RegularExpressions.Regex.IsMatch(_password1, "^[a-zA-Z0-9]+$") || _password1.Length < 6 || _password1.Length > 12)
+		{
+			SetCommonDialog(string.Empty,
+			                "パスワードは、半角英数字\n"+NGUIFontColorTag.red+"6文字以上、12文字以内[-]で\n設定してください。");
+			Initialize();
+			return;
+		}
+
 		SoundManager.GetSePlayer().PlaySE("SE_FIX");
 		// The inputs are locked during the request so the password cannot change before the reply
 		// arrives.
