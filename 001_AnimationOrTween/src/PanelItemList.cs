@@ -738,6 +738,7 @@ public class PanelItemList : MonoBehaviour {
 	/// </summary>
 	/// <param name="itemCode">アイテムコード</param>
 	private void UseItem( int itemCode ) {
+		SequenceManager.ShowProgressIcon( true );
 		// レスポンスの内容に関わらず処理を終了したいのでクロージャを作る
 		DataManager.accessor.useItem( (DP_RESULT res) => {
 			// インジケータを非表示にして操作可に戻す
@@ -896,6 +897,14 @@ public class PanelItemList : MonoBehaviour {
 					_commonDialog = null;
 				}, PanelCommonDialog.TitleType.None, string.Empty, "討伐戦イベントの参加条件を満たしていません。\n指定のクエストをクリアして\n討伐戦の参加条件を満たしてください。", true, false);
 				_commonDialog.SetOKButtonTxt("OK");
+			}
+			else {
+				// それ以外のエラー
+				SequenceManager.SetErrorWindow( (bool isOK) => {
+					DebugUtils.Assert( this != null, "Lambda中にオブジェクトが無効になった模様" );
+					if( this == null ) { return; }
+					InitItemList();
+				}, "エラーが発生しました。\n再度選択してみてください。", "OK", null );
 			}
 		} );
 	}
