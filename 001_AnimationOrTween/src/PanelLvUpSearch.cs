@@ -355,6 +355,7 @@ public class PanelLvUpSearch : MonoBehaviour
 	public void SetLevelUpInfo(CharaResultInfo info)
 	{
 		_info = info;
+		_isSupAbiOpened = false;
 
 		CardInfo cardInfo = DataManager.user.player.GetCardInfoByIndex(info.cardIdx);
 		charaParameter charaParm = (cardInfo != null) ? DataManager.chara.get(cardInfo.ID) : null;
