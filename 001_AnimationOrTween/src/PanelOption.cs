@@ -270,8 +270,8 @@ public class PanelOption : MonoBehaviour
 			_panelScenarioMenu = obj.GetComponent<PanelScenarioTop>();
 		}
 
-		// Played progress is fetched at most once. The scenario panel is shown and initialized
-		// only after the fetch returns, so it always sees _isScenarioReady as true.
+		// Played progress is fetched until a request succeeds. The scenario panel is shown and
+		// initialized only after a successful fetch, so it always sees _isScenarioReady as true.
 		if(!_isScenarioReady)
 		{
 			SequenceManager.ShowProgressIcon(true);
@@ -282,6 +282,14 @@ public class PanelOption : MonoBehaviour
 
 				DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
 				if(this == null) {  return; }
+
+				if(res != DP_RESULT.OK)
+				{
+					_topTxt.SetActive(true);
+					_curType = OptionType.Top;
+					SetSelectBase();
+					return;
+				}
 
 				_isScenarioReady = true;
 				_nullPanels[(int)OptionType.Scenario].SetActive(true);
@@ -297,7 +305,7 @@ public class PanelOption : MonoBehaviour
 
 	private void SetCharaMenu()
 	{
-		// Same one-time progress fetch as the scenario page. The parent then switches to the
+		// Same progress fetch as the scenario page. The parent then switches to the
 		// character scenario view instead of this panel showing a page.
 		if(!_isScenarioReady)
 		{
@@ -309,6 +317,14 @@ public class PanelOption : MonoBehaviour
 
 				DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
 				if(this == null) {  return; }
+
+				if(res != DP_RESULT.OK)
+				{
+					_topTxt.SetActive(true);
+					_curType = OptionType.Top;
+					SetSelectBase();
+					return;
+				}
 
 				_isScenarioReady = true;
 				_parentObj.SendMessage("SelectScenario",PanelScenario.ScenarioType.Character);
