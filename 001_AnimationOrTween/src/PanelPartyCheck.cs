@@ -579,8 +579,8 @@ public class PanelPartyCheck : MonoBehaviour
 		}
 		_disableInput = false;
 		
-		// Assumes _listIdx for _curPartyIdx is valid. If the setup methods had to fall back,
-		// _curPartyIdx is not updated, so this index can differ from the item that is focused.
+		// Assumes _listIdx for _curPartyIdx is valid. If SetupPartySelect had to fall back,
+		// _curPartyIdx is moved to the form of the item that is focused.
 		int listIdx = _listIdx[_curPartyIdx];
 		if( _limitEntry != null && ! _partyCheckItems[listIdx].IsLimitEntryOK() ) {
 			SetLimitWarning(true);
@@ -666,6 +666,7 @@ public class PanelPartyCheck : MonoBehaviour
 			// 不正な値の場合 指定されたパーティに移動
 			int newIdx = DataManager.user.player.nowFormIdx;
 			PlayerPrefs.SetInt("BattlePartyIdx", newIdx);
+			_curPartyIdx = newIdx;
 			listIdx = _listIdx[newIdx];
 		}
 		SetFocus( listIdx );
