@@ -79,6 +79,7 @@ public class PanelQuestDigest : MonoBehaviour
             bChara = true;
             i1 = -1;
             i2 = -1;
+            dyCollabo = false;
 
             // Branch order matters. A casino quest must be tested before the general Other case.
             // An Event quest with a treasure set falls through to the infinite or free checks.
