@@ -810,7 +810,7 @@ public class PanelRaidBossWindow : MonoBehaviour
 		
         // With no attackers, a single "none" row is shown and the right and time columns are
         // hidden.
-        if (_raidInfo.attacker.Length == 0)
+        if (_raidInfo.attacker == null || _raidInfo.attacker.Length == 0)
         {
             name += "\nなし\n";
             _scrollText_R.cachedGameObject.SetActive(false);
@@ -1033,7 +1033,7 @@ public class PanelRaidBossWindow : MonoBehaviour
 
                                                       // Declining reopens the window to input so the
                                                       // player can choose again.
-                                                      _decided = false;
+                                                      EnableButtons();
                                                   }
                                               }, PanelCommonDialog.TitleType.CommonBase, "確認", "暴走した魔神と戦うのをあきらめますか？\n" + NGUIFontColorTag.red + "※暴走魔神はいなくなります。[-]", true, true);
                 _commonDialog.SetOKButtonTxt("はい");
@@ -1232,6 +1232,7 @@ public class PanelRaidBossWindow : MonoBehaviour
         {
             _button[i].isEnabled = false;
         }
+        _decided = true;
 
 
         // On first use, the description is shown before reporting. The choice is reported only
@@ -1324,7 +1325,7 @@ public class PanelRaidBossWindow : MonoBehaviour
                                                       _commonDialog = null;
                                                   }
 
-                                                  _decided = false;
+                                                  EnableButtons();
                                               }
                                           }, PanelCommonDialog.TitleType.CommonBase, "確認", "暴走した魔神と戦うのをあきらめますか？\n" + NGUIFontColorTag.red + "※暴走魔神はいなくなります。[-]", true, true);
             _commonDialog.SetOKButtonTxt("はい");
