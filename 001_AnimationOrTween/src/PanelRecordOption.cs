@@ -316,6 +316,10 @@ public class PanelRecordOption : MonoBehaviour
 			// 録画範囲を有効に
 			_colRecordArea[0].enabled = true;
 			_colRecordArea[1].enabled = true;
+			_btnRecordArea[0].enabled = true;
+			_btnRecordArea[1].enabled = true;
+			_recordAreaBase[0].color = _baseColorON;
+			_recordAreaBase[1].color = _baseColorON;
 
 			// With no saved choice (0), index 0 stays clickable and index 1 is shown as selected.
 			if(recordArea == 0) {
@@ -374,6 +378,10 @@ public class PanelRecordOption : MonoBehaviour
 			// 実況ボタンを有効に
 			_colCommentary[0].enabled = true;
 			_colCommentary[1].enabled = true;
+			_btnCommentary[0].enabled = true;
+			_btnCommentary[1].enabled = true;
+			_recordCommentaryBase[0].color = _baseColorON;
+			_recordCommentaryBase[1].color = _baseColorON;
 
 			// With no saved choice (0), index 0 stays clickable and index 1 is shown as selected.
 			if(commentary == 0) {
