@@ -1584,11 +1584,12 @@ public class PanelSearchDetail : MonoBehaviour
 			return;
 		}
 
-		// No rewards sends the "nothing found" dialog straight away, but execution falls through
-		// and still builds the result scene.
+		// No rewards sends the "nothing found" dialog straight away, and the result scene is not
+		// built.
 		if (DataManager.search.explorer_reward == null || DataManager.search.explorer_reward.Length <= 0 )
 		{
 			ResultSceneFinish();
+			return;
 		}
 
 		if (_nullResult == null)
