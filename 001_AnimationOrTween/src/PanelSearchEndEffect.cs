@@ -87,6 +87,13 @@ public class PanelSearchEndEffect : MonoBehaviour
 						chrIconCount++;
 					}
 
+					// With no finished explorer there is no icon to wait for, so go straight to Out.
+					if (chrIconCount == 0)
+					{
+						_animState = AnimState.Out;
+						break;
+					}
+
 					// Icons are spaced 85 units apart and centred. Three sit at -85, 0 and 85, two
 					// at -42 and 42, and any other count shows one icon at 0.
 					if ( chrIconCount == 3 )
