@@ -266,12 +266,9 @@ public class PanelFilterSelect : FilterSelectBase
 			case PartyManager.FilterCategoryType.Filter_Normal:
 				for ( int i = 0; i < _normalFilterItems.Length; i++ )
 				{
-					// オブジェクトがなければ0を登録
+					// オブジェクトがなければ飛ばす
 					if ( _normalFilterItems[i] == null )
 					{
-						// Null slots still add 0, so the result is not always a list of selected
-						// indices and cannot be told apart from a real selection of item 0.
-						selected.Add(0);
 						continue;
 					}
 					// 選択されていれば登録

@@ -38,15 +38,15 @@ public class PanelSearchFilterSelect : FilterSelectBase
     {
         SetFilterTab(tabType);
 
-        // Either selection list may be null, but the Normal branch also indexes
-        // selectedHomeFilter, so it must not be null whenever that branch runs.
+        // Either selection list may be null; the Normal branch only reads
+        // selectedHomeFilter when it is not null.
         if ((selectedFilter != null && selectedFilter.Count > 0) || (selectedHomeFilter != null && selectedHomeFilter.Count > 0))
         {
             switch(tabType)
             {
                 case PartyManager.FilterCategoryType.Filter_Normal:
                 SetAssignedImtesState(selectedFilter, _normalFilterItems, true);
-                for (int i = 0; i < selectedHomeFilter.Count; i++)
+                for (int i = 0; selectedHomeFilter != null && i < selectedHomeFilter.Count; i++)
                 {
                     _filterHomeList.SetButtonEnable(selectedHomeFilter[i]);
                 }
@@ -129,11 +129,10 @@ public class PanelSearchFilterSelect : FilterSelectBase
             case PartyManager.FilterCategoryType.Filter_Normal:
                 for (int i = 0; i < _normalFilterItems.Length; i++)
                 {
-					// A missing item adds index 0, not its own index, so the result can contain 0
-					// even when nothing at 0 was chosen.
+					// A missing item is skipped, so it adds no index to the result.
 					if (_normalFilterItems[i] == null)
 					{
-						selectedFilters.Add(0);
+						continue;
 					}
 					else
 					{
@@ -171,8 +170,8 @@ public class PanelSearchFilterSelect : FilterSelectBase
             case PartyManager.FilterCategoryType.Filter_Normal:
                 for (int i = 0; i < _normalFilterItems.Length; i++)
                 {
-					// Unlike GetSelectedFilter, missing items are skipped here, so text entries do
-					// not line up one-to-one with those indices.
+					// As in GetSelectedFilter, missing items are skipped here, so text entries
+					// line up one-to-one with those indices.
 					if ( _normalFilterItems[i] == null)
 					{
 						continue;
