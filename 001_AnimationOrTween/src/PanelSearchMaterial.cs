@@ -833,12 +833,12 @@ public class PanelSearchMaterial : MonoBehaviour
 		bool flag = this._searchResultWindow != null;
 		if (!flag)
 		{
-			// With no rewards, ResultSceneFinish is called but execution goes on, so the result
-			// panel is still built below.
+			// With no rewards, ResultSceneFinish is called and the result panel is not built.
 			bool flag2 = DataManager.search.explorer_reward == null || DataManager.search.explorer_reward.Length <= 0;
 			if (flag2)
 			{
 				this.ResultSceneFinish();
+				return;
 			}
 			bool flag3 = this._nullResult == null;
 			if (flag3)
