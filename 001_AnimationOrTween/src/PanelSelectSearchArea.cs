@@ -246,8 +246,8 @@ public class PanelSelectSearchArea : MonoBehaviour
 			}
 			else
 			{
-				for(int i = 0; i < 2; i++)
-				{_autoScrollBtn[i].SetActive(true);}
+				_autoScrollBtn[0].SetActive(xPos <= -10f);
+				_autoScrollBtn[1].SetActive(xPos >= _scrollPosMax + 10f);
 			}
 		}
 		//アイテム一覧のリポジションを行う処理--------------------------
@@ -267,6 +267,11 @@ public class PanelSelectSearchArea : MonoBehaviour
 		_curAreaID					= curAreaID;
 
 		//エリアアイコンリストをクリア
+		for(int i = 0; i < _curAreaDataList.Count; i++)
+		{
+			if(_curAreaDataList[i] != null)
+				NGUITools.Destroy(_curAreaDataList[i].gameObject);
+		}
 		_curAreaDataList.Clear();
 
 		_txtEventItem.text			= string.Empty;
@@ -287,6 +292,9 @@ public class PanelSelectSearchArea : MonoBehaviour
 		{
 			for(int i=0;i<DataManager.search.explorer_location.Length;i++)
 			{
+				if(DataManager.search.explorer_location[i] == null)
+					continue;
+
 				//開催中でないイベント場所エリアは除く
 				if(DataManager.search.explorer_location[i].isEventArea()
 				&& DataManager.search.explorer_location[i].isEventAreaOpen() == false)
@@ -528,22 +536,22 @@ public class PanelSelectSearchArea : MonoBehaviour
 	//探索エリアアイテムのキャッシュ
 	private void createGetItemList()
 	{
+		//エリアのアイテムリストが作成済なら破棄
+		if(_curSearchMaterialList.Count > 0)
+		{
+			for(int i = 0; i < _curSearchMaterialList.Count; i++)
+			{
+				UnityEngine.Object.DestroyObject(_curSearchMaterialList[i].gameObject);
+				_curSearchMaterialList[i] = null;
+			}
+			_curSearchMaterialList.Clear();
+		}
+
 		if(_curAreaID >= 0)
 		{
 			//アイテムエリアが初期化されてない対策
 			_isRepositionNow		= false;
 			SearchAreaData		areaData				= DataManager.search.getCurrentAreaData(_curAreaID);
-
-			//エリアのアイテムリストが作成済なら破棄
-			if(_curSearchMaterialList.Count > 0)
-			{
-				for(int i = 0; i < _curSearchMaterialList.Count; i++)
-				{
-					UnityEngine.Object.DestroyObject(_curSearchMaterialList[i].gameObject);
-					_curSearchMaterialList[i] = null;
-				}
-				_curSearchMaterialList.Clear();
-			}
 
 			if(areaData != null)
 			{
@@ -756,7 +764,7 @@ public class PanelSelectSearchArea : MonoBehaviour
 			List<int>	arrayList			= new List<int>();
 			List<int>	sortedList			= new List<int>();
 			//アイテム配列からプライオリティを全てリストにしてソートする
-			for(int i = 0; i < areaData.get_item.Length; i++)
+			for(int i = 0; item != null && i < areaData.get_item.Length; i++)
 			{
 				sortedList.Add(areaData.get_item[i].priority);
 			}
