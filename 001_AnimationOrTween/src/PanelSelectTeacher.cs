@@ -139,6 +139,8 @@ public class PanelSelectTeacher : MonoBehaviour
 						if(this == null){
 							return;
 						}
+						// 取得失敗時も表示を取りやめてコールバックを呼ぶ
+						_callback( false );
 						return;
 					}, kMsgRetry, "OK", null );
 				}
