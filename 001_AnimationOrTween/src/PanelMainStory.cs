@@ -85,6 +85,7 @@ public class PanelMainStory : PanelScenarioBase
 		if (_targetEpisodeIdx >= 0)
 		{
 			if(_targetEpisodeIdx >= 10) { _targetMainStory = 2; }
+			_type = MenuType.SelectQuest;
 			CreateQuestList();
 		}
 		else

@@ -89,6 +89,7 @@ public class PanelSideStory : PanelScenarioBase
 			}
 			else
 			{
+				_type = MenuType.SelectQuest;
 				CreateQuestList();
 			}
 		}
@@ -669,7 +670,7 @@ public class PanelSideStory : PanelScenarioBase
 		for (int i = 0; i < episodes.Length; i++)
 		{
 			infoEpi = episodes[i].episode[0];
-			for (int q = 0; q < infoEpi.quest.Length; q++)
+			for (int q = 0; (infoEpi.quest != null) && (q < infoEpi.quest.Length); q++)
 			{
 				if (infoEpi.quest[q] == questID)
 				{
