@@ -74,7 +74,12 @@ public class PanelSupAbiEffect : MonoBehaviour
 
 	public void SetEffectOut()
 	{
+		bool fromStay = (_curState == AnimState.Stay);
 		_effectAnim.Play();
+		var state = _effectAnim["SupAbi_Active"];
+		if (fromStay && state != null) {
+			state.time = 2.0f;
+		}
 		_curState = AnimState.Out;
 	}
 
