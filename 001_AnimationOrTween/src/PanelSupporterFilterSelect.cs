@@ -109,9 +109,8 @@ public class PanelSupporterFilterSelect : FilterSelectBase
                 {
                     if (_normalFilterItems[i] == null)
                     {
-                        // A missing item adds 0 instead of its own index, so callers can get index
-                        // 0 more than once.
-                        list.Add(0);
+                        // A missing item is skipped and adds no index.
+                        continue;
                     }
                     else if (_normalFilterItems[i].IsFilterSelected())
                     {
