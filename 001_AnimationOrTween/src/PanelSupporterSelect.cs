@@ -395,8 +395,8 @@ public class PanelSupporterSelect : MonoBehaviour
 			}
 			else if( _autoScrollBtn[0].activeSelf == false || _autoScrollBtn[1].activeSelf == false )
 			{
-				_autoScrollBtn[0].SetActive(true);
-				_autoScrollBtn[1].SetActive(true);
+				_autoScrollBtn[0].SetActive( scrollPos <= -10 );
+				_autoScrollBtn[1].SetActive( scrollPos >= _scrollPosMax + 10 );
 			}		
 			
 			for( int ii=0; ii<2; ++ii )
