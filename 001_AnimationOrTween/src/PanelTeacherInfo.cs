@@ -105,14 +105,19 @@ public class PanelTeacherInfo : MonoBehaviour
 
     private void UpdateInfo()
     {
-        // 師匠
-        _friendListItem.Initialize(
-                DataManager.teacher.data.teacherInfo,
-                this.gameObject,
-                SeqFriend.PageType.TeacherInfo,
-                _texManager,
-                _root3D);
-        _friendListItem.SetNullCharaInfo(_nullCommonDialog);
+        if (DataManager.teacher != null &&
+            DataManager.teacher.data != null &&
+            DataManager.teacher.data.teacherInfo != null)
+        {
+            // 師匠
+            _friendListItem.Initialize(
+                    DataManager.teacher.data.teacherInfo,
+                    this.gameObject,
+                    SeqFriend.PageType.TeacherInfo,
+                    _texManager,
+                    _root3D);
+            _friendListItem.SetNullCharaInfo(_nullCommonDialog);
+        }
         // 時間表記だけ更新したかったので
         for (int i = 0; i < _itemList.Count; i++)
         {
