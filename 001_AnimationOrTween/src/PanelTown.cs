@@ -2152,7 +2152,6 @@ public class PanelTown : MonoBehaviour
                     {
                         data.quest_stage = string.Empty;
                     }
-                    data.quest_stage = DataManager.battleinfo.GetBgName(quest.bg_list[idx]);
                 }
                 else
                 {
@@ -2550,7 +2549,6 @@ public class PanelTown : MonoBehaviour
                 {
                     data.quest_stage = string.Empty;
                 }
-                data.quest_stage = DataManager.battleinfo.GetBgName(quest.bg_list[idx]);
             }
             else
             {
@@ -4005,6 +4003,7 @@ public class PanelTown : MonoBehaviour
                 }
                 else
                 {
+                    DataManager.conquest.useBraveNum = 0;
                     ExecConquest();
                 }
             }
