@@ -156,6 +156,7 @@ public class PanelUzuOpenInfo : MonoBehaviour
     public void BringIn(System.Action<bool> callback)
     {
         _callback = callback;
+        _touchBlock.SetActive(true);
         _tweener.ResetForward();
         _tweener.Play(true);
         // A new BringIn allows a new choice to be made.
