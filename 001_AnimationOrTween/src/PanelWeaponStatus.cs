@@ -38,8 +38,8 @@ public class PanelWeaponStatus : MonoBehaviour
         return (!gameObject.GetComponent<Animation>().IsPlaying(clipName));
     }
     /// <summary>
-    /// Jumps the clip to its end; the sequence states in Update then fire their remaining steps,
-    /// because only time thresholds are checked.
+    /// Jumps the clip to its end and runs the remaining sequence steps at once, because only time
+    /// thresholds are checked.
     /// </summary>
     public void SkipAnimation()
     {
@@ -49,6 +49,10 @@ public class PanelWeaponStatus : MonoBehaviour
         if (gameObject.GetComponent<Animation>()[clipName].time < time)
         {
             gameObject.GetComponent<Animation>()[clipName].time = time;
+            for (int i = 0; i < 3; i++)
+            {
+                Update();
+            }
         }
 
     }
