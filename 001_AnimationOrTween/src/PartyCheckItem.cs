@@ -314,6 +314,7 @@ public class PartyCheckItem : MonoBehaviour {
 		_texManager		= texManager;
 		_partyIdx		= partyIdx;
 		_isConquest		= isConquest;
+		_helperInfo		= null;
 
 		// ヘルパーＩＤデータ
 		_helperTypeTxt.text	= "SPゲスト";
@@ -326,7 +327,7 @@ public class PartyCheckItem : MonoBehaviour {
 		HelperData	helperData;
 		helperData._cid				= spGuest.cid;
 		// The SP guest has no level, so -1 is stored both here and on the new card. _helperInfo is
-		// not set in this overload.
+		// cleared in this overload.
 		helperData._lv				= -1;
 		helperData._supCid			= -1;
 		helperData._showSupporter	= false;
@@ -553,7 +554,7 @@ public class PartyCheckItem : MonoBehaviour {
 		// 助っ人のパワーアップ　みんチャラは助っ人でもパワーアッポ一つ
 		if ( selectInfo != null ) {
 			// フレンド助っ人のみ有効
-			if ( _helperInfo.isFriend || _helperInfo.isTeacher || _helperInfo.isStudent ) {
+			if ( _helperInfo != null && ( _helperInfo.isFriend || _helperInfo.isTeacher || _helperInfo.isStudent ) ) {
 				charaParameter			helperCharaData	= DataManager.chara.get ( helper._cardInfo.ID );
 				if ( selectInfo._home == helperCharaData.home ) {
 					totalUzu += homeRate;
