@@ -125,6 +125,9 @@ public class PartySelItem : MonoBehaviour
 					_charaJob[i].spriteName = _jobIconTable[(int)cData.jobtype];
 					_charaJob[i].MakePixelPerfect();
 					_charaLevel[i].text = cInfo.lv.ToString();
+					_charaJob[i].gameObject.SetActive(true);
+					_charaLevel[i].gameObject.SetActive(true);
+					_charaStat[i].gameObject.SetActive(true);
 					// A blank texture is shown until SetTexture loads the real icon.
 					_charaIcon[i].mainTexture = _texBlank;
 				}
@@ -155,6 +158,9 @@ public class PartySelItem : MonoBehaviour
 					_charaJob[i+mainNum].spriteName = _jobIconTable[(int)cData.jobtype];
 					_charaJob[i+mainNum].MakePixelPerfect();
 					_charaLevel[i+mainNum].text = cInfo.lv.ToString();
+					_charaJob[i+mainNum].gameObject.SetActive(true);
+					_charaLevel[i+mainNum].gameObject.SetActive(true);
+					_charaStat[i+mainNum].gameObject.SetActive(true);
 					_charaIcon[i+mainNum].mainTexture = _texBlank;
 				}
 			}
