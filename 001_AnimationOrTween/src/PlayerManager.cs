@@ -584,7 +584,7 @@ public class PlayerManager : MonoBehaviour
 		Transform tmpTransform = _battleManager.Group_Chara;
 
 		// パーティのユニットを生成
-		bool isConquest = true;
+		bool isConquest = false;
 		PartyForm pform = null;
 		if (DataManager.battle.getBattleMode() == BattleMode.Conquest)
 		{
