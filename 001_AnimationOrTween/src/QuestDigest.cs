@@ -374,8 +374,9 @@ public class QuestDigest
 			int		chapter = this.currentChapterIdx;
 			if( chapter < 0 )		chapter = 0;
 
-			// Reached also when only fixed_help has data for this chapter; then helpers may be
-			// null or too short and this line throws.
+			// Reached also when only fixed_help has data for this chapter; then there are no guest
+			// helpers to count.
+			if( this.helpers == null || chapter >= this.helpers.Length || this.helpers[chapter] == null || this.helpers[chapter]._helperData == null )		return 0;
 			return this.helpers[chapter]._helperData.Length;
 		}
 
@@ -389,7 +390,8 @@ public class QuestDigest
 		{
 			int		chapter = this.currentChapterIdx;
 			if( chapter < 0 )		chapter = 0;
-			// Same condition as getHelpersNum: assumes the true result came from helpers.
+			// Same condition as getHelpersNum: the true result may come from fixed_help alone.
+			if( this.helpers == null || chapter >= this.helpers.Length || this.helpers[chapter] == null )		return null;
 			return this.helpers[chapter]._helperData;
 		}
 		return null;
@@ -404,6 +406,7 @@ public class QuestDigest
 			if( chapter < 0 )		chapter = 0;
 
 			// A negative idx is not checked.
+			if( this.helpers == null || chapter >= this.helpers.Length || this.helpers[chapter] == null || this.helpers[chapter]._helperData == null )		return null;
 			if( idx >= helpers[chapter]._helperData.Length )		return null;
 			return this.helpers[chapter]._helperData[idx];
 		}
