@@ -188,6 +188,7 @@ public class QuestJumpSelectFilter : MonoBehaviour
 	{
 		// コールバックを記録
 		_callback = callback;
+		_selected = false;
 
 		// パネル演出開始
 		_touchBlock.SetActive(true);
@@ -235,8 +236,8 @@ public class QuestJumpSelectFilter : MonoBehaviour
 
 	private void OnTapExec()
 	{
-		// The first exec or cancel wins; _selected is never reset, so later taps on this panel do
-		// nothing.
+		// The first exec or cancel wins; _selected is reset only by BringIn, so later taps until
+		// then do nothing.
 		if ( _selected ) return;
 		_selected = true;
 
