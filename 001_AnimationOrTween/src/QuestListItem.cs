@@ -401,6 +401,14 @@ public class QuestListItem : MonoBehaviour {
         _cleared = false;
 
         _effectState = ClearEffectState.Max;
+        if( _dispSubType == DispSubType.Stage ){
+            _tweenDifficulty.Play(false);
+            _tweenDifficultyAt.Play(false);
+            _tweenStage.Play(false);
+            _tweenStageAt.Play(false);
+        }
+        _dispSubType = DispSubType.Difficulty;
+        _fDispCounter = 0.0f;
         _inheritColor.enabled = false;
         _baseSprite.color = Color.white;
         _isPlayable = true;
