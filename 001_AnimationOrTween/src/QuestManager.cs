@@ -51,7 +51,7 @@ public class QuestManager: ScriptableObject {
 		
 		// Linear search; with duplicate ids the first row wins.
 		for(int qLoop=0; qLoop<_questList.Length; qLoop++){
-			if(_questList[qLoop]._id == id){
+			if(_questList[qLoop] != null && _questList[qLoop]._id == id){
 				return _questList[qLoop];
 			}
 		}
@@ -71,7 +71,7 @@ public class QuestManager: ScriptableObject {
 		ArrayList quests = new ArrayList();
 		
 		for(int qLoop=0; qLoop<_questList.Length; qLoop++){
-			if(_questList[qLoop]._place == id){
+			if(_questList[qLoop] != null && _questList[qLoop]._place == id){
 				quests.Add(_questList[qLoop]);
 			}
 		}
@@ -90,7 +90,7 @@ public class QuestManager: ScriptableObject {
 	    int    typeNum  = QuestList._dataType.Length;
 		
         // The array always has 27 slots; a file with fewer rows leaves the remaining slots null,
-        // and those break the loops in GetQuest and GetQuestListByTown.
+        // and the loops in GetQuest and GetQuestListByTown skip those.
         _questList  = new QuestList[dataSize];
         string[]     sArray   = data.Split(',');
         int          pos      = 0;
