@@ -1994,6 +1994,7 @@ public class PanelTown : MonoBehaviour
             {
                 // 討伐した事があるか？
                 bool haveAttuck = false;
+                if (currentRaid.attacker != null)
                 foreach (RaidAttacker attacker in currentRaid.attacker)
                 {
                     if (DataManager.session.uid == attacker.uid)
@@ -3093,6 +3094,7 @@ public class PanelTown : MonoBehaviour
     private void ShowRaidViewLog(RaidInfo info)
     {
         bool attacked = false;
+        if (info.attacker != null)
         foreach (RaidAttacker attacker in info.attacker)
         {
             if (DataManager.session.uid == attacker.uid)
@@ -4522,6 +4524,7 @@ public class PanelTown : MonoBehaviour
         {
             //討伐したか
             bool isAttacked = false;
+            if (currentRaidInfo.attacker != null)
             foreach (RaidAttacker attcker in currentRaidInfo.attacker)
             {
                 if (DataManager.session.uid == attcker.uid)

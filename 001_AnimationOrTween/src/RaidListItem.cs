@@ -143,13 +143,16 @@ public class RaidListItem : MonoBehaviour
             // 討伐されていた場合
             bool isJoin = false;
 
-            // attacker is not null-checked here, unlike in setTime.
-            foreach( var attacker in info.attacker )
+            // attacker is null-checked here, as in setTime.
+            if( info.attacker != null )
             {
-                if( DataManager.session.uid == attacker.uid )
+                foreach( var attacker in info.attacker )
                 {
-                    isJoin = true;
-                    break;
+                    if( DataManager.session.uid == attacker.uid )
+                    {
+                        isJoin = true;
+                        break;
+                    }
                 }
             }
 
