@@ -120,6 +120,8 @@ public class RewardedCard : MonoBehaviour
 			//攻撃力・HPラベル表記
 			_txtAtk.text = charaParam.iniap.ToString();
 			_txtHP.text = charaParam.inihp.ToString();
+			_txtAtk.cachedGameObject.SetActive(true);
+			_txtHP.cachedGameObject.SetActive(true);
 		}
 		else
 		{
