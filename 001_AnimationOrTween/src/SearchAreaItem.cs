@@ -106,7 +106,7 @@ public class SearchAreaItem : MonoBehaviour
 		}
 
 		// イベントエリアか判定.
-		if ( _searchAreaData.isEventArea() )
+		if ( _searchAreaData != null && _searchAreaData.isEventArea() )
 		{
 			// イベントエリアならエフェクト表示🌟
 			_eventEffect.SetActive( true );
@@ -115,6 +115,17 @@ public class SearchAreaItem : MonoBehaviour
 		{
 			// イベントエリユ以外はエフェクト非表示.
 			_eventEffect.SetActive( false );
+		}
+
+		// エリアデータ無しは選択不可.
+		if ( _searchAreaData == null )
+		{
+			_isSelected = false;
+			_button.isEnabled = false;
+			_infoLabel.cachedGameObject.SetActive( false );
+			_infoLabel.text = string.Empty;
+			_selectingArea.SetActive( false );
+			return;
 		}
 
 
