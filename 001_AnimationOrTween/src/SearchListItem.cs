@@ -264,8 +264,8 @@ public class SearchListItem : MonoBehaviour
 	//お題の登録無し時の状態
 	void SetSeachData(bool isSearching)
 	{
-		int iconID = 0;
-		// slotIndex is never read, and iconID stays 0.
+		int iconID = _cardID;
+		// slotIndex is never read.
 		int slotIndex = -1;
 
 		if(_texManager == null)
@@ -344,7 +344,7 @@ public class SearchListItem : MonoBehaviour
 		}	
 		else
 		{
-			// With a texture manager, the character icon name comes from iconID 0 and a dummy
+			// With a texture manager, the character icon name comes from the character id and a dummy
 			// texture is shown until it is ready.
 			_spriteName = _texManager.GetIconTexName(iconID);
 			//取得できない場合は真っ白のテクスチャを貼る
