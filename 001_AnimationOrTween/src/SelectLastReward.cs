@@ -82,6 +82,8 @@ public class SelectLastReward : MonoBehaviour
 		if(rewardList == null) {return;}
 		if(rewardList.list == null) {return;}
 		_teacherRewardList = rewardList;
+		_texManager = texManager;
+		_dummyIcon = dummyIcon;
 		for(int i = 0; i < ITEM_NUM; i++)
 		{
 			if(rewardPrefab == null)
