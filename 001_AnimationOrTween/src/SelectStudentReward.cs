@@ -92,6 +92,8 @@ public class SelectStudentReward : MonoBehaviour
 		if(rewardList.list == null) {return;}
 		
 		_teacherRewardList = rewardList;
+		_texManager = texManager;
+		_dummyIcon = dummyIcon;
 		for(int i = 0; i < ITEM_NUM; i++)
 		{
 			if(rewardPrefab == null)
