@@ -633,8 +633,8 @@ public class SeqIntro : MonoBehaviour {
 
 	void SetPlayerNameOnly(string input)
 	{
-		// Unlike SetPlayerName, a failed server result shows no dialog and leaves the state at
-		// Proceed.
+		// Proceed holds the state while the server call runs; a failed result opens the name
+		// input with the error dialog, as in SetPlayerName.
 		_state = SeqState.Proceed;
 		
 		_nullDLIcon.SetActive(false);
@@ -669,6 +669,12 @@ public class SeqIntro : MonoBehaviour {
 				
 				Kayac.Lobi.SDK.LobiCoreAPIBridge.SignupWithBaseName(this.name, "DummyLobiSignupWithBaseNameCallback", input);
 				Kayac.Lobi.SDK.LobiCoreAPIBridge.UpdateUserName(this.name, "DummyLobiSignupWithBaseNameCallback", input);
+			}
+			else
+			{
+				_state = SeqState.NameEntry;
+				_nullTxtInput.SetActive(true);
+				SetNameErrorDialog();
 			}
 		}, 1, input, input);
 	}
