@@ -638,6 +638,21 @@ public partial class SeqMap : MonoBehaviour
 					true, false);
 					_commonDialog.SetOKButtonTxt("OK");
 				}
+				else
+				{
+					SequenceManager.SetErrorWindow(isOK =>
+					{
+						DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+						if (this == null)
+						{
+							return;
+						}
+
+						RecoverBraveCancel();
+
+					}, itemName + "が使えなかったため、\n" + "ブレイブの回復ができませんでした。"
+					+ "\nもう一度選択してください", "OK");
+				}
 			});
 		}
 		else
