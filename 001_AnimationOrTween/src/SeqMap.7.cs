@@ -444,6 +444,7 @@ public partial class SeqMap : MonoBehaviour
 					{
 						//何か失敗。
 						//signupにはバリエーションはあるが、あきらめて何もしない。
+						SequenceManager.ShowProgressIcon(false);
 					}
 				});
 				
