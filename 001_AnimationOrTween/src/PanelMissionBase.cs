@@ -713,12 +713,21 @@ public class PanelMissionBase : MonoBehaviour
           SequenceManager.ShowProgressIcon(true);
 
           DataManager.accessor.updateCoverData((ret) => {
+            if (ret != DP_RESULT.OK)
+            {
+              SequenceManager.ShowProgressIcon(false);
+              return;
+            }
             DataManager.accessor.getCoverOpeninng((res, dramaData) => {
               // オーバーレイOFF
               SequenceManager.ShowProgressIcon(false);
 
               DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
               if (this == null)
+              {
+                return;
+              }
+              if (res != DP_RESULT.OK)
               {
                 return;
               }

@@ -837,10 +837,17 @@ public partial class SeqMap : MonoBehaviour
 			if (DataManager.cover.point < 0) {
 				SequenceManager.ShowProgressIcon( true );
 				DataManager.accessor.updateCoverData(delegate(DP_RESULT ret) {
+					if (ret != DP_RESULT.OK) {
+						SequenceManager.ShowProgressIcon( false );
+						return;
+					}
 					DataManager.accessor.getCoverOpeninng(delegate(DP_RESULT res, daDrama dramaData) {
 						SequenceManager.ShowProgressIcon( false );
 						DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
 						if (this == null) {
+							return;
+						}
+						if (res != DP_RESULT.OK) {
 							return;
 						}
 						SeqEvent.SetDramaInfo(dramaData, "Map");

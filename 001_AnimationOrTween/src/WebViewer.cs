@@ -647,10 +647,17 @@ public class WebViewer : MonoBehaviour {
 					if(DataManager.cover.point < 0) {
 						SequenceManager.ShowProgressIcon(true);
 						DataManager.accessor.updateCoverData( (DP_RESULT ret) => {
+							if( ret != DP_RESULT.OK ){
+								SequenceManager.ShowProgressIcon(false);
+								return;
+							}
 							DataManager.accessor.getCoverOpeninng( (DP_RESULT res, daDrama dramaData) => {
 								SequenceManager.ShowProgressIcon(false);
 								DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
 								if( this == null ){
+									return;
+								}
+								if( res != DP_RESULT.OK ){
 									return;
 								}
 
