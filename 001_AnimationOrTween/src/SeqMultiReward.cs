@@ -148,6 +148,20 @@ public class SeqMultiReward : MonoBehaviour
 								{
 									SetSequence(Sequense.StartBox02);
 								}
+								break;
+							}
+						}
+						if (_seq == Sequense.WaitBox01)
+						{
+							if (isPlayMovie)
+							{
+								SeqReward.RefineList(rewardList);
+								SequenceManager.ChangeSequence("Reward");
+								SetSequence(Sequense.End);
+							}
+							else
+							{
+								SetSequence(Sequense.StartBox02);
 							}
 						}
 					}
