@@ -336,7 +336,7 @@ public class SeqOption : MonoBehaviour
 					return;
 				}
 				SetSkipScenarioPage();
-				if (_panelOption != null) {
+				if (_panelOption != null && res == DP_RESULT.OK) {
 					_panelOption.SetScenarioReady();
 				}
 			});
@@ -418,8 +418,9 @@ public class SeqOption : MonoBehaviour
 		{
 			_selectedScenario = _skipScenario;
 			SequenceManager.ShowProgressIcon(true);
-			// The scenario page is built only after played progress arrives; the state stays
-			// FlipPage until then.
+			// The scenario page is built only after played progress arrives; the state waits at
+			// Max until then so Update does not send the request again.
+			_effectState = EffectState.Max;
 			DataManager.accessor.getUserPlayedProgress((DP_RESULT res) => {
 				SequenceManager.ShowProgressIcon(false);
 				DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
