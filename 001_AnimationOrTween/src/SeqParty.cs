@@ -708,8 +708,11 @@ public class SeqParty : MonoBehaviour {
 						newEnable &= !DataManager.conquest.isExpeditionParty(_curPartyIdx);
 					}
 
-					// Only the label colour is refreshed here, not _btnReset.isEnabled. The button
-					// itself is hidden when entering the other-cards list.
+					// The button was hidden when entering the other-cards list, so it is shown
+					// again here and its state and label colour are refreshed.
+					_btnReset.cachedGameObject.SetActive(true);
+					_btnReset.isEnabled = newEnable;
+					_btnReset.UpdateColor( newEnable, true );
 					if( newEnable ) {
 						_txtReset.color = Color.white;
 					}else{
@@ -1132,10 +1135,10 @@ public class SeqParty : MonoBehaviour {
 	private void PasteTargetParty( int[] partyIdx ) {
 		SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
 
-		// partyIdx[0] is the destination and partyIdx[1] is the source passed to
-		// CopyPartyToTarget.
-		int dest = partyIdx[0];
-		int source = partyIdx[1];
+		// PartyMenuCopy sends the source (copy base) first and the destination (the party
+		// overwritten) second.
+		int source = partyIdx[0];
+		int dest = partyIdx[1];
 
 		string msg = string.Empty;
 		string ok = string.Empty;
@@ -1145,10 +1148,10 @@ public class SeqParty : MonoBehaviour {
 
 		bool isSuccess = _partyManager.CopyPartyToTarget(dest,source);
 		// カレントタグを上書きしたらリスト更新
-		if( _curPartyIdx == source) {
-			SetTargetPartyCostInfo(source);
-			_panelPartyList.SetTargetMainPartyTagState(source);
-			_panelPartyList.CreatePartyList( source );
+		if( _curPartyIdx == dest) {
+			SetTargetPartyCostInfo(dest);
+			_panelPartyList.SetTargetMainPartyTagState(dest);
+			_panelPartyList.CreatePartyList( dest );
 		}
 		if( isSuccess ) {
 			CreateCommonDialog();
