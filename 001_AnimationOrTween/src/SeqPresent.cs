@@ -98,7 +98,7 @@ public class SeqPresent : MonoBehaviour
 		if (_state == PresentMenuState.Selecting)
 		{
 			//プレゼントがない場合
-			if(DataManager.user.player.presentList.Length == 0) {
+			if(DataManager.user.player.presentList == null || DataManager.user.player.presentList.Length == 0) {
 				//コモンダイアログが出ていないなら
 				if (_commonDialog == null) {
 					_state = PresentMenuState.WaitExit;
