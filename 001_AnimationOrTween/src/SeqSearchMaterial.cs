@@ -184,6 +184,21 @@ public class SeqSearchMaterial : MonoBehaviour
 					{
 						_isNotOpen = true;
 					}
+					else
+					{
+						CreateCommonDialog();
+						_commonDialog.SetCommonDialog(
+								(ret) => {
+							SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
+							SequenceManager.ChangeSequence("Map");
+							SeqMap.ClearMapStaticValues();
+						},
+								PanelCommonDialog.TitleType.None,
+								"ネットワークエラー",
+								this.networkErrorString(result),
+								false, true);
+						_commonDialog.SetCancelButtonTxt("戻る");
+					}
 				}
 			});
 			_seq = Sequense.LoadWait;
