@@ -355,11 +355,12 @@ public class ShieldBreakCtrl : MonoBehaviour
 		
 		if (_bReverse)
 			{
+			if (_fShieldBreakPassTime <= 0.0f)	{	return;	}
 			_fShieldBreakPassTime-=delta_time;
 			
 			// On reaching the start the piece snaps back to its start pose and its y scale is
 			// negated, once, since pass time is then held at 0 and stays non-negative.
-			if (_fShieldBreakPassTime < 0.0f)
+			if (_fShieldBreakPassTime <= 0.0f)
 				{
 				//位置と回転
 				_fShieldBreakPassTime = 0.0f;
