@@ -147,7 +147,7 @@ public class ShopAgeAttestation : MonoBehaviour
             _dialogAge = obj.GetComponent<PanelAgeAttestation>();
             if (obj == null || _dialogAge == null) return;
         }
-        else
+        else if (_State != AgeAttestationState.Verify && _State != AgeAttestationState.Wait)
         {
             // パネル初期化
             obj = NGUITools.AddChild( _parent, Resources.Load( "2D/Prefab/Common/Panel_Common")  as GameObject);
@@ -156,7 +156,7 @@ public class ShopAgeAttestation : MonoBehaviour
         }
 
         // Negative z pulls the dialog in front of the shop panel it is attached to.
-        obj.transform.localPosition = new Vector3(0f, 0f, -40f);
+        if (obj != null) obj.transform.localPosition = new Vector3(0f, 0f, -40f);
 
         string characterTxt = string.Empty;
         string textarea = string.Empty;
@@ -246,6 +246,10 @@ public class ShopAgeAttestation : MonoBehaviour
                 else
                 {
                     SoundManager.GetSePlayer().PlaySE("SE_CANCEL");
+                    if (_State == AgeAttestationState.Input)
+                    {
+                        _State = AgeAttestationState.Start;
+                    }
                 }
             }, PanelAgeAttestation.TitleType.CommonBase, characterTxt, textarea, true, false, true, true, _YearList, _MonthList, _curYearIdx, _curMonthIdx);
             _dialogAge.SetOKButtonTxt("ＯＫ");
