@@ -63,6 +63,7 @@ public class ShopCoinItem : MonoBehaviour
         _transSaleBase.gameObject.SetActive(false);
         _saleMsg = string.Empty;
         _saleEndTime = 0;
+        _btnItem.isEnabled = true;
     }
 
     // おすすめ情報セット
