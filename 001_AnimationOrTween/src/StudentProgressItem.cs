@@ -120,7 +120,7 @@ public class StudentProgressItem : MonoBehaviour
 		}
 
 		// 報酬受け取り期間内の生徒なら
-		if(info.achievement_hist != null && info.achievement_hist.GetSum() > 0 && DataManager.teacher.masterData.GetRewardList(info.table_id) != null)
+		if(info.achievement_hist != null && info.achievement_hist.GetSum() > 0 && DataManager.teacher != null && DataManager.teacher.masterData != null && DataManager.teacher.masterData.GetRewardList(info.table_id) != null)
 		{
 			// Created once and reused, so a later call with a different student re-initializes the
 			// same selector.
