@@ -139,7 +139,7 @@ public class SystemWindow : MonoBehaviour
 		// The longest-line count is never read after this loop; the width comes from the measured
 		// text below.
 		int maxCount = 10;	// 最低10文字幅
-		string[] contents = message.Split('\n');
+		string[] contents = message.Replace("\\n", "\n").Split('\n');
 		foreach (string tmpContent in contents) {
 			int wordLength = tmpContent.Length;
 			if (maxCount < wordLength) {
@@ -150,7 +150,7 @@ public class SystemWindow : MonoBehaviour
 		// With a 300 px line, px is 360 and the base is 440 wide, then raised to the 550 minimum;
 		// the result always falls between 550 and 850.
 		float px = PanelCommonDialog.GetMaxTxtWidth(_message, message) + 60f;
-		// Height is one line slot, the label scale plus 5, for each line split on a real newline.
+		// Height is one line slot, the label scale plus 5, for each line split on a newline.
 		float py = (_message.cachedTransform.localScale.y + 5f) * contents.Length; // _message.cachedTransform.localScale.y == 文字サイズ
 
 		Vector3 baseSize = new Vector3(px + 80, py + 70, 1);
@@ -178,8 +178,7 @@ public class SystemWindow : MonoBehaviour
 		Vector3 messagePosition = _message.cachedTransform.localPosition;	// メッセージの高さを調整
 		messagePosition.y = -40;
 		_message.cachedTransform.localPosition = messagePosition;
-		// A literal backslash-n is turned into a line break only after the sizing above, which
-		// split on real newlines alone.
+		// A literal backslash-n is turned into a line break, as the sizing above also counted it.
 		_message.text = message.Replace("\\n", "\n");
 
 		if (withButton) {
@@ -202,8 +201,7 @@ public class SystemWindow : MonoBehaviour
 	public static void SetErrorWindow(Action<bool> callback, string message, string okButton, string cancelButton)
 	{
 		if (!_onShow) {
-			// Only the first window is kept across scene loads; the ones made from the queue later
-			// are not.
+			// Every window, including the ones made from the queue later, is kept across scene loads.
 			GameObject window = Instantiate(Resources.Load("2D/Prefab/System/SystemWindow")) as GameObject;
 			window.name = "SystemWindow";
 			DontDestroyOnLoad(window);
@@ -228,6 +226,7 @@ public class SystemWindow : MonoBehaviour
 			WindowElement nextElem = _windowList.Dequeue();
 			GameObject window = Instantiate(Resources.Load("2D/Prefab/System/SystemWindow")) as GameObject;
 			window.name = "SystemWindow";
+			DontDestroyOnLoad(window);
 			SystemWindow win = window.GetComponent<SystemWindow>();
 			win.ShowErrorWindow(nextElem);
 		}
@@ -261,7 +260,7 @@ public class SystemWindow : MonoBehaviour
 			// With OK hidden, Cancel moves to the centre; the next branch does the same for OK.
 			_btnCancel.cachedTransform.localPosition = Vector3.zero;
 		}
-		else if (elem.cancelButton == null) {
+		if (elem.cancelButton == null) {
 			_btnCancel.cachedGameObject.SetActive(false);
 			_btnOK.cachedTransform.localPosition = Vector3.zero;
 		}
