@@ -138,6 +138,8 @@ public class TextureManager : MonoBehaviour
                 if (bundle == null)
                 {
                     DebugUtils.Assert(bundle != null, "AssetBundle == null ( " + name + ")\n");
+                    wwwLoader.Dispose();
+                    yield break;
                 }
 
                 string texName = name.Substring(0, name.LastIndexOf('.'));
@@ -145,8 +147,11 @@ public class TextureManager : MonoBehaviour
                 yield return req;
 
                 Texture2D data = req.asset as Texture2D;
-                data.name = texName;
-                _textureList.Add(data);
+                if (data != null)
+                {
+                    data.name = texName;
+                    _textureList.Add(data);
+                }
 
                 // false keeps the loaded texture alive while freeing the bundle's own data.
                 bundle.Unload(false);
