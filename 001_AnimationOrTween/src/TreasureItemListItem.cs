@@ -58,6 +58,7 @@ public class TreasureItemListItem : MonoBehaviour {
 	/// </summary>
 	public void Initialize(GameObject owner, ItemDetail itemDetail, bool reverse) {
 		_ownerObject				= owner;
+		_getItem					= itemDetail;
 		AssetBundleManager bundleManager	= AssetBundleManager.Get();
 
 		// A reversed tile always shows the generic item icon with no count or name, whatever the
@@ -69,6 +70,7 @@ public class TreasureItemListItem : MonoBehaviour {
 			_commonItemIcon.Initialize(itemDetail.type, itemDetail.id, null, null);
 			_labelNum.cachedGameObject.SetActive(false);
 			_labelItem.cachedGameObject.SetActive(false);
+			_isTextureReady		= true;
 		}
 		else
 		{
