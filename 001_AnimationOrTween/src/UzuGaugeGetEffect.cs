@@ -41,7 +41,7 @@ public class UzuGaugeGetEffect : MonoBehaviour
 
     void Update()
     {
-        if( !_initialized )
+        if( !_initialized || !_playAction )
         {
             return;
         }
