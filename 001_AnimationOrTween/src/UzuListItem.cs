@@ -309,6 +309,11 @@ public class UzuListItem : MonoBehaviour
                 areaCpNo = masterSchedule.data.home;
             }
             var content = DataManager.Uzu.GetMasterContent(uzuId, scheduleId);
+            // Without content for the current schedule there is no key setting, so the tap is ignored.
+            if (content == null)
+            {
+                return;
+            }
             DataManager.Uzu.SetSelectedUzuInfo(uzuId, areaId, scheduleId, _questName, _masterStage.stage, areaCpNo, _masterStage.home_rate, content.use_key);
             _parent.SendMessage("SelectUzuQuest");
         }
