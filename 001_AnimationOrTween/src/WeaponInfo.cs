@@ -174,10 +174,10 @@ public class WeaponInfo : MonoBehaviour
 		// 色の決定
 		bool isPara = isParaWeapon(id);
 		spr.color = isPara ? basePara : baseNorm;
-		label.effectColor = isPara ? colPara : colNorm;
-		// effectColor takes the col* values and color takes the outl* values, so for a special id
-		// the text is black with a white outline.
-		label.color = isPara ? outlPara : outlNorm;
+		label.color = isPara ? colPara : colNorm;
+		// color takes the col* values and effectColor takes the outl* values, so for a special id
+		// the text is white with a black outline.
+		label.effectColor = isPara ? outlPara : outlNorm;
 	}
 	
 	// Use this for initialization
