@@ -148,6 +148,7 @@ public class bhManaBreak : baseBehavior
 		//近くで敵が見えたら終了
 		if(_chara.GetNearEnemy() != null)
 		{
+			_state = 0;
 			return true;
 		}
 		
@@ -158,6 +159,7 @@ public class bhManaBreak : baseBehavior
 		//マナが一つも無くなったら終了
 		if(manaNum <= 0)
 		{
+			_state = 0;
 			return true;
 		}
 	
