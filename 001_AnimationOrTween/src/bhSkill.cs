@@ -1343,8 +1343,8 @@ public class bhSkill : baseBehavior
 			
 			BattleParam bparam = this._chara._param;
 			// Type 0 faces toward negative x, so the range is negated. The count keeps targets
-			// whose x offset is below the signed range. For a type-0 caster with range 5, that
-			// means offset less than -5.
+			// whose x offset is within the signed range. For a type-0 caster with range 5, that
+			// means offset greater than -5.
 			float fTargetRange = (int)this._chara._type ==  0 ? -bparam.skillparam2 : bparam.skillparam2;
 			
 			float fXpos = this._chara.cachedTransform.position.x;
@@ -1360,7 +1360,7 @@ public class bhSkill : baseBehavior
 				}
 				
 				float xdiff = target.cachedTransform.position.x - fXpos;
-				if ( xdiff < fTargetRange )
+				if ( (int)this._chara._type == 0 ? xdiff > fTargetRange : xdiff < fTargetRange )
 				{
 					get_cnt ++;
 				}
