@@ -158,9 +158,13 @@ public partial class bhSkillUtil
 				}
 				// If no living member was found, the bits circle the attacker instead. The
 				// attacker's BitBulletCtrl is not rebuilt on this path, so an existing controller
-				// is used as it stands.
+				// is used as it stands, and one is created only when missing.
 				if(targets.Count <= 0)
                 {
+					if (baseChara.BitBulletCtrl == null)
+					{
+						baseChara.createBitBulletCtrl(bitRadius, lifeTime, bitVelocity, baseChara);
+					}
 					targets.Add(baseChara);
 				}
 
