@@ -194,7 +194,7 @@ public class daAlchemyEvent {
         if (nowData != null && nowData.IsEvent(AlchemyEventData.EventType.SpecialEvent))
         {
             AlchemySpecialEvent nowEvent = nowData.collabo;
-            if (nowEvent != null)
+            if (nowEvent != null && !string.IsNullOrEmpty(nowEvent.img_name))
             {
                 char[] separator = { ':' };
                 string[] strNames = nowEvent.img_name.Split(separator);
@@ -217,7 +217,7 @@ public class daAlchemyEvent {
         if (nowData != null && nowData.IsEvent(AlchemyEventData.EventType.SpecialEvent))
         {
             AlchemySpecialEvent nowEvent = nowData.collabo;
-            if (nowEvent != null)
+            if (nowEvent != null && !string.IsNullOrEmpty(nowEvent.img_name))
             {
                 char[] separator = { ':' };
                 string[] strNames = nowEvent.img_name.Split(separator);
