@@ -173,6 +173,7 @@ public class daEpisode
 					break;	
 				}
 			}
+			if(isExit) break;
 		}
 		
 		return num;
@@ -259,6 +260,7 @@ public class daEpisode
 					break;	
 				}
 			}
+			if(isExit) break;
 		}
 		
 		return num;
@@ -274,7 +276,7 @@ public class daEpisode
 		// 探索
 		for(int i=0;i<episodeMaster.Length;i++){																										// エピソード
 			for(int j=0;j<episodeMaster[i].episode.Length;j++){																									// セクション/サブセクション
-				for(int k=0;k<episodeMaster[i].episode[j].quest.Length;k++){
+				for(int k=0;episodeMaster[i].episode[j].quest != null && k<episodeMaster[i].episode[j].quest.Length;k++){
 					
 					// 見つかった
 					if(episodeMaster[i].episode[j].quest[k] == questID){
@@ -345,6 +347,7 @@ public class daEpisode
 		foreach(List<EpisodeList> lst in _episodeMaster){
 			for(int i=0;i<lst.Count;i++){
 				for(int j=0;j<lst[i].episode.Length; j++){
+					if(lst[i].episode[j].quest == null) continue;
 					int last = lst[i].episode[j].quest.Length;
 					if(last > 0 && lst[i].episode[j].quest[last-1] == questid){
 						return true;
@@ -367,7 +370,7 @@ public class daEpisode
 		if(_episodeMaster[(int)dig.type] != null){
 			foreach(EpisodeList ep in _episodeMaster[(int)dig.type]){
 				for(int i=0;i<ep.episode.Length;i++){
-					for(int j=0;j<ep.episode[i].quest.Length;j++){
+					for(int j=0;ep.episode[i].quest != null && j<ep.episode[i].quest.Length;j++){
 						if(ep.episode[i].quest[j] == questid){
 							desc = new EpisodeDesc();
 							desc.id = ep.id;
