@@ -180,6 +180,10 @@ public class daRouteInfo
 						return;
 					}
 				}
+				else if( nowDigest.type == QuestType.Main )
+				{
+					return;
+				}
 			}
 			applyQuestInfo( questID );
 		}
