@@ -879,7 +879,8 @@ public class daMission
 		int now = DataManager.getServerTime();
 		
 		// 達成ミッションは延長期間があるのでend値を一時的に加算する
-		end += DataManager.config.mission_grace_period;
+		if(end != 0)
+			end += DataManager.config.mission_grace_period;
 		
 		if(start == 0 && now < end || start <= now && end == 0)
 		{
