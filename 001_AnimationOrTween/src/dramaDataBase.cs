@@ -49,6 +49,7 @@ public class dramaDataBase
 					if(drama.ending != null) {
 						list[i].ending = drama.ending;	
 					}
+					list[i].ver = drama.ver;
 					update = true;
 				}
 			}
