@@ -55,10 +55,9 @@ public class supAbilityParameter
 
 	private MemShuffle.ParamS_long _flag = new MemShuffle.ParamS_long(0);
 	/// <summary>
-	/// The incoming long is cast to int before it is stored, so values outside the int range lose
-	/// their high bits.
+	/// The incoming long is stored at its full width.
 	/// </summary>
-	public long flag { get {return _flag.Value;} set {_flag.Value=(int)value;}  }
+	public long flag { get {return _flag.Value;} set {_flag.Value=value;}  }
 
 
 
