@@ -333,6 +333,44 @@ public class SceneDataTests : IDisposable
 		NoException();
 	}
 
+	// The character list's played progress not got (the server answers an error): the menu stays on
+	// its top page, and the entry tapped again asks again and turns the book to the list.
+	[Fact]
+	public void OptionCharacterListAsksForTheProgressAgainAfterAFailedFetch()
+	{
+		BootToMap(out server);
+		PanelOption option = OpenOption();
+		string data = GameServer.DataFolder;
+		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "book-test-" + Guid.NewGuid().ToString("N"));
+		foreach (string file in System.IO.Directory.GetFiles(data, "*.json", System.IO.SearchOption.AllDirectories))
+		{
+			string copy = System.IO.Path.Combine(folder, System.IO.Path.GetRelativePath(data, file));
+			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy));
+			System.IO.File.Copy(file, copy);
+		}
+		System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "user/book.json"), "{\"res\": " + (int)DP_RESULT.ERR_API_NOT_USABLE + "}");
+		try
+		{
+			GameServer.DataFolder = folder;
+			option.SelectMenu(option._objMenus[(int)PanelOption.OptionType.CharaList]);
+			StartTests.RunFrames(600, () => Find<CharaListItem>() != null || StartTests.Field<PanelOption>("_curType").ToString() == "Top");
+		}
+		finally
+		{
+			GameServer.DataFolder = data;
+		}
+		StartTests.RunFrames(30);
+		Assert.Null(Find<CharaListItem>());
+		Assert.Equal(PanelOption.OptionType.Top, StartTests.Field<PanelOption>("_curType"));
+		Assert.False(option.IsScenarioReady());
+
+		option.SelectMenu(option._objMenus[(int)PanelOption.OptionType.CharaList]);
+		StartTests.RunFrames(600, () => Find<CharaListItem>() != null);
+		Assert.True(option.IsScenarioReady());
+		Assert.Equal(3, Object.FindObjectsOfType<CharaListItem>().Length);
+		NoException();
+	}
+
 	// Option's record page saves the record function tapped; the Sound page's swap mode checkbox
 	// saves its mode; a web links entry opens its page in the web dialog.
 	[Fact]

@@ -16,6 +16,27 @@ public class TweenReceiverTests : IDisposable
 		server?.Close();
 	}
 
+	// Two error windows at once: the second waits for the first, whose OK leaves for another screen;
+	// the second still comes up there, and once it is answered the screen takes input again.
+	[Fact]
+	public void AnErrorWindowWaitingInTheQueueOutlastsTheScreenChangeOfTheOneBefore()
+	{
+		BootToMap(out server);
+		SequenceManager.SetErrorWindow(ok => SequenceManager.ChangeSequence("Option"), "first", "OK", null);
+		SequenceManager.SetErrorWindow(ok => { }, "second", "OK", null);
+		Find<SystemWindow>().SendMessage("Execute");
+		WaitFor("Option");
+		StartTests.RunFrames(300, () => Find<SystemWindow>() != null);
+		SystemWindow second = Find<SystemWindow>();
+		Assert.NotNull(second);
+		Assert.Equal("second", second._message.text);
+		second.SendMessage("Execute");
+		StartTests.RunFrames(300, () => !SystemWindow.isWindowExist);
+		Assert.False(SystemWindow.isWindowExist);
+		Assert.False(SequenceManager.GetBlockFlag());
+		NoException();
+	}
+
 	// Answered panels leave the screen: the Friend screen's sign-up confirmation (cancelled, then
 	// answered friends only, the range it shows), the total war's target detail cancelled, the
 	// conquest's base list closed.
