@@ -270,6 +270,41 @@ public class SceneDataTests : IDisposable
 		NoException();
 	}
 
+	// A boss the player found, defeated and sent without its attacker list, shows in the raid
+	// town's list as defeated, not joined: its row offers to delete it.
+	[Fact]
+	public void ADefeatedRaidSentWithoutItsAttackersShowsInTheRaidTownsList()
+	{
+		string data = GameServer.DataFolder;
+		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "raid-test-" + Guid.NewGuid().ToString("N"));
+		foreach (string file in System.IO.Directory.GetFiles(data, "*.json", System.IO.SearchOption.AllDirectories))
+		{
+			string copy = System.IO.Path.Combine(folder, System.IO.Path.GetRelativePath(data, file));
+			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy));
+			System.IO.File.Copy(file, copy);
+		}
+		string list = System.IO.Path.Combine(folder, "raid/list.json");
+		System.IO.File.WriteAllText(list, System.IO.File.ReadAllText(list).Replace("\"attacker\": [{\"uid\": 1, \"name\": \"Player\", \"damage\": 2000, \"combo_cnt\": 1}], \"validtime\": 2000000000, \"own\": true, \"smashed\": false", "\"validtime\": 2000000000, \"own\": true, \"smashed\": true"));
+		GameServer.DataFolder = folder;
+		try
+		{
+			Boot();
+			CloseNews();
+			Object.FindObjectOfType<PanelHome>().SendMessage("SelectBanner", new BannerInfo { type = BannerType.RaidBoss });
+			StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelTown>() != null && StartTests.Field<PanelTown>("_state").ToString() == "Update" && Find<RaidListItem>(r => r._raidInfo.boss_id == 1) != null);
+			RaidListItem row = Find<RaidListItem>(r => r._raidInfo.boss_id == 1);
+			Assert.True(row._raidInfo.smashed);
+			Assert.Null(row._raidInfo.attacker);
+			Assert.Equal("履歴を削除", row._txtEndInfo[0].text);
+			Assert.False(row._timeLeft[0].cachedGameObject.activeSelf);
+			NoException();
+		}
+		finally
+		{
+			GameServer.DataFolder = data;
+		}
+	}
+
 	// Option's menu rows, as their buttons send them: the Sound page's push button and slider are
 	// shown at once and saved (prefs, the option flag posted) as the page is left for the Name page,
 	// which renames.
