@@ -92,6 +92,47 @@ public class FollowThroughTests : IDisposable
 		NoException();
 	}
 
+	// The party screen's "other cards" list and back: the Reset button shows again.
+	[Fact]
+	public void ThePartyScreensResetButtonShowsAgainAfterTheOtherCardsList()
+	{
+		BootToMap(out server);
+		OpenParty();
+		SeqParty party = Find<SeqParty>();
+		party.SendMessage("Switch");
+		StartTests.RunFrames(60);
+		Assert.False(party._btnReset.gameObject.activeSelf);
+		party.SendMessage("Switch");
+		StartTests.RunFrames(60);
+		Assert.True(party._btnReset.gameObject.activeSelf);
+		Assert.True(party._btnReset.isEnabled);
+		NoException();
+	}
+
+	// The party menu's copy, with the second party shown: the first party's members are copied over
+	// it, shown at once and saved.
+	[Fact]
+	public void APartyCopiedOverTheShownPartyShowsItsMembersAndIsSaved()
+	{
+		BootToMap(out server);
+		OpenParty();
+		SeqParty party = Find<SeqParty>();
+		party.SendMessage("ShowPartyMenu");
+		StartTests.RunFrames(60);
+		Find<PanelPartyMenu>().Close(1);
+		StartTests.RunFrames(30);
+		Assert.Null(Row<PanelPartyList>(0, "CardListItem_Main_0").GetCardInfo());
+		party.SendMessage("ShowPartyMenu");
+		StartTests.RunFrames(60);
+		// What the copy window sends once its dialog is OKed: the copy's source, then its target.
+		Find<PanelPartyMenu>().SendMessage("Copy", new int[] { 0, 1 });
+		Confirm("上書きしました。");
+		Assert.Equal(1, Row<PanelPartyList>(0, "CardListItem_Main_0").GetCardInfo().idx);
+		Find<PanelPartyMenu>().Close(1);
+		StartTests.RunFrames(30);
+		Assert.Contains("m1=1&", SaveParty());
+	}
+
 	[Fact]
 	public void ChosenMaterialsEnableComposeAndTheResultShowsTheBaseBeforeAndAfter()
 	{
