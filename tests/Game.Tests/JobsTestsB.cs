@@ -259,6 +259,54 @@ public class JobsTestsB : IDisposable
 		NoException();
 	}
 
+	// Points the server at a copy of its data where the API `path` answers `json`; returns the
+	// folder it served before.
+	static string ServeWith(string path, string json)
+	{
+		string data = GameServer.DataFolder;
+		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jobs-test-" + Guid.NewGuid().ToString("N"));
+		foreach (string file in System.IO.Directory.GetFiles(data, "*.json", System.IO.SearchOption.AllDirectories))
+		{
+			string copy = System.IO.Path.Combine(folder, System.IO.Path.GetRelativePath(data, file));
+			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy));
+			System.IO.File.Copy(file, copy);
+		}
+		System.IO.File.WriteAllText(System.IO.Path.Combine(folder, path + ".json"), json);
+		GameServer.DataFolder = folder;
+		return data;
+	}
+
+	// The route's treasure refused by the server (no treasure there): the error says so, no box
+	// opens, and the treasure stays to be taken again.
+	[Fact]
+	public void RouteTreasureRefusedByTheServerStaysToBeTaken()
+	{
+		string data = ServeWith("quest/treasure", "{\"res\": " + (int)DP_RESULT.ERR_QUEST_NON_TREASURE + "}");
+		try
+		{
+			BootToMap(out server);
+			Object.FindObjectOfType<PanelHome>().SelectArea(1);
+			StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelAreaMap>() != null && Object.FindObjectOfType<PanelAreaMap>().GetCurrentState() == PanelAreaMap.AreaMapState.Update);
+			PanelAreaMap area = Object.FindObjectOfType<PanelAreaMap>();
+			TargetIcon treasure = Object.FindObjectsOfType<TargetIcon>().Single(t => t.GetTargetType() == RouteStepType.Treasure);
+			treasure.SendMessage("OnClick");
+			StartTests.RunFrames(600, () => Object.FindObjectOfType<SystemWindow>() != null);
+			Assert.True(GameServer.Posted.ContainsKey("quest/treasure"));
+			Assert.StartsWith("エラーが発生したため宝箱を取得できませんでした。", Object.FindObjectOfType<SystemWindow>()._message.text);
+			Object.FindObjectOfType<SystemWindow>().SendMessage("Execute");
+			StartTests.RunFrames(300, () => Object.FindObjectOfType<SystemWindow>() == null);
+			Assert.Null(Object.FindObjectOfType<PanelGetItem>());
+			Assert.Equal(PanelAreaMap.AreaMapState.Update, area.GetCurrentState());
+			Assert.Equal(TargetIcon.TargetState.Active, Get(treasure, "_state"));
+			Assert.Equal(10, DataManager.user.player.GetItemNum((ItemCode)1));
+			NoException();
+		}
+		finally
+		{
+			GameServer.DataFolder = data;
+		}
+	}
+
 	// The chronicle event's banner on the map: the first tap asks for the event's data and its
 	// opening, whose drama plays and ends in the event's area; out to the map again, a second tap
 	// opens the area at once, the opening not asked again.
@@ -300,6 +348,31 @@ public class JobsTestsB : IDisposable
 		Assert.True(Posted("quest/entry"));
 		Assert.Equal(611001, DataManager.quest.lastPlayedQuest.quest_id);
 		NoException();
+	}
+
+	// The chronicle event's opening whose script first sends all off stage while no one is on it,
+	// then a line of a short bracketed text: both play and the drama ends in the event's area.
+	[Fact]
+	public void CoverEventOpeningWithNoOneToSendOffAndABracketedLinePlaysThrough()
+	{
+		string data = ServeWith("event/opening", "{\"res\": 0, \"drama\": {\"dramaID\": 1, \"chapter\": 0, \"charaList\": [\"Chara1,1,chara_1\"], \"opening\": [\"MulCharaOut,0,all,C,0\", \"Chara1,1,[笑],C,0\"], \"ending\": [], \"ver\": 1}}");
+		try
+		{
+			BootToMap(out server);
+			Banner(BannerType.CompMapEvent).SendMessage("OnClick");
+			StartTests.RunFrames(1200, () => Application.loadedLevelName == "Event" && Object.FindObjectOfType<EventPlayer>() != null && Object.FindObjectOfType<EventPlayer>()._dialogTxt.text.Length > 0);
+			Assert.Equal("Chara1", Object.FindObjectOfType<EventPlayer>()._charaName.text);
+			Assert.StartsWith("[笑]", Object.FindObjectOfType<EventPlayer>()._dialogTxt.text);
+			Object.FindObjectOfType<EventPlayer>().SendMessage("Next");
+			Object.FindObjectOfType<EventPlayer>().SendMessage("Next");
+			WaitFor("Map");
+			Assert.Equal(DataManager.gameinfo.cover.area_id, SeqMap._currentAreaID);
+			NoException();
+		}
+		finally
+		{
+			GameServer.DataFolder = data;
+		}
 	}
 
 	// The home's banner of type `type`, once the banner list has come and shows it.
