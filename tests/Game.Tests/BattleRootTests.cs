@@ -78,6 +78,38 @@ public class BattleRootTests : IDisposable
 		Assert.Equal(10050, DataManager.user.player.money);
 	}
 
+	[Fact]
+	public void AWaveThatListsNoEnemiesIsEnteredAndTheNextWaveComes()
+	{
+		// A copy of the server's data whose quest entry's first wave comes without an enemy list.
+		string dataFolder = GameServer.DataFolder;
+		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "battle-test-" + Guid.NewGuid().ToString("N"));
+		foreach (string file in System.IO.Directory.GetFiles(dataFolder, "*.json", System.IO.SearchOption.AllDirectories))
+		{
+			string copy = System.IO.Path.Combine(folder, System.IO.Path.GetRelativePath(dataFolder, file));
+			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy));
+			System.IO.File.Copy(file, copy);
+		}
+		string entryFile = System.IO.Path.Combine(folder, "quest/entry.json");
+		string entry = System.IO.File.ReadAllText(entryFile);
+		int from = entry.IndexOf(",\\\"enemy\\\":[");
+		entry = entry.Remove(from, entry.IndexOf("]},{\\\"seq\\\":2") + 1 - from);
+		System.IO.File.WriteAllText(entryFile, entry);
+		GameServer.DataFolder = folder;
+		try
+		{
+			TapQuestInTown(211116);
+			EnterBattle();
+			Assert.Equal(2, BattleDataManager.GetEnemyList().Length);
+			StartTests.RunFrames(600, () => EnemyManager.Get().GetCurrentWave() == 2);
+			Assert.Equal(30, Hp(Assert.Single(Charas(eCharaType.ENEMY))));
+		}
+		finally
+		{
+			GameServer.DataFolder = dataFolder;
+		}
+	}
+
 	// Puts the party down and waits for the lose panel to offer the continue.
 	static PanelResultLose PartyDown()
 	{
