@@ -157,6 +157,11 @@ public class JobsTestsA : IDisposable
 		Confirm("キャラクターを探索に送ると");
 		Slot(3).SendMessage("OnClickPanel");
 		Confirm("探索させたいエリアを選択してください。");
+		// A tab builds the area buttons again in place of the ones shown.
+		int areas = Object.FindObjectsOfType<SearchAreaItem>().Length;
+		Find<PanelSelectSearchArea>().SendMessage("OnClickTab", Find<PanelSelectSearchArea>()._btnTab[0].gameObject);
+		StartTests.RunFrames(10);
+		Assert.Equal(areas, Object.FindObjectsOfType<SearchAreaItem>().Length);
 		Find<SearchAreaItem>().SendMessage("OnTapAreaIcon");
 		Find<PanelSelectSearchArea>().SendMessage("OnTapExec");
 		StartTests.RunFrames(300, () => Find<PanelSearchDetail>() != null);
@@ -220,5 +225,67 @@ public class JobsTestsA : IDisposable
 		Confirm("探索を中止しました。");
 		Assert.True(GameServer.Posted.ContainsKey("explorer/cancel"));
 		NoException();
+	}
+
+	// Runs `test` with the server stand-in answering `path` with `json`, from a copy of its data.
+	public static void ServerAnswers(string path, string json, Action test)
+	{
+		string data = GameServer.DataFolder;
+		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jobs-test-" + Guid.NewGuid().ToString("N"));
+		foreach (string file in System.IO.Directory.GetFiles(data, "*.json", System.IO.SearchOption.AllDirectories))
+		{
+			string copy = System.IO.Path.Combine(folder, System.IO.Path.GetRelativePath(data, file));
+			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy));
+			System.IO.File.Copy(file, copy);
+		}
+		System.IO.File.WriteAllText(System.IO.Path.Combine(folder, path + ".json"), json);
+		GameServer.DataFolder = folder;
+		try
+		{
+			test();
+		}
+		finally
+		{
+			GameServer.DataFolder = data;
+		}
+	}
+
+	[Fact]
+	public void AFinishedSearchThatFoundNothingSaysSoAndGoesBackToTheList()
+	{
+		ServerAnswers("explorer/result", "{\"res\": 0, \"explorer_reward\": [], \"earns\": {\"interval_id\": 1, \"exp\": 50}, \"result_text\": \"\"}", () =>
+		{
+			BootToMap(out server);
+			Footer(PanelMainMenu.MainMenuType.Search, "SearchMaterial");
+			Confirm("キャラクターを探索に送ると");
+			Slot(1).SendMessage("OnClickResult");
+			// The notice is read a while before its OK.
+			StartTests.RunFrames(300, () => Object.FindObjectsOfType<PanelCommonDialog>().Any(d => !d.IsDialogClosed() && d._txtMessage.text.Contains("何も発見することができませんでした。")));
+			StartTests.RunFrames(120);
+			Assert.Null(Find<PanelSearchResult>());
+			Confirm("何も発見することができませんでした。");
+			StartTests.RunFrames(300);
+			// No result scene is left behind the list, and no second notice follows a tap.
+			Assert.Null(Find<PanelSearchResult>());
+			TapScreen();
+			StartTests.RunFrames(60);
+			Assert.DoesNotContain(Object.FindObjectsOfType<PanelCommonDialog>(), d => !d.IsDialogClosed() && d._txtMessage.text.Contains("何も発見することができませんでした。"));
+			Assert.Equal(3, Object.FindObjectsOfType<SearchListItem>().Length);
+			NoException();
+		});
+	}
+
+	[Fact]
+	public void ASearchListTheServerRefusesSaysSoAndItsBackGoesToTheMap()
+	{
+		ServerAnswers("explorer/list", "{\"res\": 2308}", () =>
+		{
+			BootToMap(out server);
+			Footer(PanelMainMenu.MainMenuType.Search, "SearchMaterial");
+			StartTests.RunFrames(300, () => Object.FindObjectsOfType<PanelCommonDialog>().Any(d => !d.IsDialogClosed() && d._txtMessage.text.Contains("(Err:2308)")));
+			Object.FindObjectsOfType<PanelCommonDialog>().Single(d => !d.IsDialogClosed() && d._txtMessage.text.Contains("(Err:2308)")).Cancel();
+			WaitFor("Map");
+			NoException();
+		});
 	}
 }

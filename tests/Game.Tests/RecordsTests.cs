@@ -160,4 +160,23 @@ public class RecordsTests : IDisposable
 		Assert.True(coins == null);
 		NoException();
 	}
+
+	[Fact]
+	public void ATeacherListTheServerRefusesLetsTheMapsNoticesGoOn()
+	{
+		JobsTestsA.ServerAnswers("teacher/candidate", "{\"res\": 2500}", () =>
+		{
+			StartTests.Boot("Map", out server);
+			AppInit.logMsg = string.Empty;
+			// The student's guide leads on to the teacher list, whose request the server refuses:
+			// the error's OK lets the notices go on to the student's progress.
+			TapThroughNotices(() => Object.FindObjectOfType<SystemWindow>() != null);
+			SystemWindow error = Object.FindObjectOfType<SystemWindow>();
+			Assert.Contains("師匠候補の取得に失敗しました。", error._message.text);
+			error.SendMessage("Execute");
+			TapThroughNotices(() => Object.FindObjectOfType<PanelStudentProgress>() != null);
+			Assert.NotNull(Object.FindObjectOfType<PanelStudentProgress>());
+			NoException();
+		});
+	}
 }
