@@ -62,28 +62,13 @@ public class BattleManaTests : IDisposable
 	[Fact]
 	public void AQuestBattleStartsWithNoManaEvenWhenItsRulePresetsMana()
 	{
-		string data = GameServer.DataFolder;
-		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mana-test-" + Guid.NewGuid().ToString("N"));
-		foreach (string file in System.IO.Directory.GetFiles(data, "*.json", System.IO.SearchOption.AllDirectories))
-		{
-			string copy = System.IO.Path.Combine(folder, System.IO.Path.GetRelativePath(data, file));
-			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy));
-			System.IO.File.Copy(file, copy);
-		}
-		string entry = System.IO.Path.Combine(folder, "quest/entry.json");
-		System.IO.File.WriteAllText(entry, System.IO.File.ReadAllText(entry).Replace("\"battleInfo\": {\"id\": 1,", "\"battleInfo\": {\"rule\": {\"preset_mana\": 1}, \"id\": 1,"));
-		GameServer.DataFolder = folder;
-		try
+		ServerAnswers("quest/entry", reply => reply.Replace("\"battleInfo\": {\"id\": 1,", "\"battleInfo\": {\"rule\": {\"preset_mana\": 1}, \"id\": 1,"), () =>
 		{
 			EnterQuest();
 			Assert.Equal(BattleMode.Quest, DataManager.battle.getBattleMode());
 			Assert.Equal(1, DataManager.battle.rule.preset_mana);
 			Assert.Equal(0, InterfaceManager.Get().GetManaGagePanel().GetCurrentManaNum());
-		}
-		finally
-		{
-			GameServer.DataFolder = data;
-		}
+		});
 	}
 
 	[Fact]

@@ -81,33 +81,19 @@ public class BattleRootTests : IDisposable
 	[Fact]
 	public void AWaveThatListsNoEnemiesIsEnteredAndTheNextWaveComes()
 	{
-		// A copy of the server's data whose quest entry's first wave comes without an enemy list.
-		string dataFolder = GameServer.DataFolder;
-		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "battle-test-" + Guid.NewGuid().ToString("N"));
-		foreach (string file in System.IO.Directory.GetFiles(dataFolder, "*.json", System.IO.SearchOption.AllDirectories))
+		// The server's quest entry with its first wave sent without an enemy list.
+		ServerAnswers("quest/entry", reply =>
 		{
-			string copy = System.IO.Path.Combine(folder, System.IO.Path.GetRelativePath(dataFolder, file));
-			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy));
-			System.IO.File.Copy(file, copy);
-		}
-		string entryFile = System.IO.Path.Combine(folder, "quest/entry.json");
-		string entry = System.IO.File.ReadAllText(entryFile);
-		int from = entry.IndexOf(",\\\"enemy\\\":[");
-		entry = entry.Remove(from, entry.IndexOf("]},{\\\"seq\\\":2") + 1 - from);
-		System.IO.File.WriteAllText(entryFile, entry);
-		GameServer.DataFolder = folder;
-		try
+			int from = reply.IndexOf(",\\\"enemy\\\":[");
+			return reply.Remove(from, reply.IndexOf("]},{\\\"seq\\\":2") + 1 - from);
+		}, () =>
 		{
 			TapQuestInTown(211116);
 			EnterBattle();
 			Assert.Equal(2, BattleDataManager.GetEnemyList().Length);
 			StartTests.RunFrames(600, () => EnemyManager.Get().GetCurrentWave() == 2);
 			Assert.Equal(30, Hp(Assert.Single(Charas(eCharaType.ENEMY))));
-		}
-		finally
-		{
-			GameServer.DataFolder = dataFolder;
-		}
+		});
 	}
 
 	// Puts the party down and waits for the lose panel to offer the continue.

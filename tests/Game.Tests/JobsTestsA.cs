@@ -227,33 +227,10 @@ public class JobsTestsA : IDisposable
 		NoException();
 	}
 
-	// Runs `test` with the server stand-in answering `path` with `json`, from a copy of its data.
-	public static void ServerAnswers(string path, string json, Action test)
-	{
-		string data = GameServer.DataFolder;
-		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jobs-test-" + Guid.NewGuid().ToString("N"));
-		foreach (string file in System.IO.Directory.GetFiles(data, "*.json", System.IO.SearchOption.AllDirectories))
-		{
-			string copy = System.IO.Path.Combine(folder, System.IO.Path.GetRelativePath(data, file));
-			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy));
-			System.IO.File.Copy(file, copy);
-		}
-		System.IO.File.WriteAllText(System.IO.Path.Combine(folder, path + ".json"), json);
-		GameServer.DataFolder = folder;
-		try
-		{
-			test();
-		}
-		finally
-		{
-			GameServer.DataFolder = data;
-		}
-	}
-
 	[Fact]
 	public void AFinishedSearchThatFoundNothingSaysSoAndGoesBackToTheList()
 	{
-		ServerAnswers("explorer/result", "{\"res\": 0, \"explorer_reward\": [], \"earns\": {\"interval_id\": 1, \"exp\": 50}, \"result_text\": \"\"}", () =>
+		ServerAnswers("explorer/result", reply => "{\"res\": 0, \"explorer_reward\": [], \"earns\": {\"interval_id\": 1, \"exp\": 50}, \"result_text\": \"\"}", () =>
 		{
 			BootToMap(out server);
 			Footer(PanelMainMenu.MainMenuType.Search, "SearchMaterial");
@@ -278,7 +255,7 @@ public class JobsTestsA : IDisposable
 	[Fact]
 	public void ASearchListTheServerRefusesSaysSoAndItsBackGoesToTheMap()
 	{
-		ServerAnswers("explorer/list", "{\"res\": 2308}", () =>
+		ServerAnswers("explorer/list", reply => "{\"res\": 2308}", () =>
 		{
 			BootToMap(out server);
 			Footer(PanelMainMenu.MainMenuType.Search, "SearchMaterial");

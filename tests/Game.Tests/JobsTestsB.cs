@@ -259,30 +259,12 @@ public class JobsTestsB : IDisposable
 		NoException();
 	}
 
-	// Points the server at a copy of its data where the API `path` answers `json`; returns the
-	// folder it served before.
-	static string ServeWith(string path, string json)
-	{
-		string data = GameServer.DataFolder;
-		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jobs-test-" + Guid.NewGuid().ToString("N"));
-		foreach (string file in System.IO.Directory.GetFiles(data, "*.json", System.IO.SearchOption.AllDirectories))
-		{
-			string copy = System.IO.Path.Combine(folder, System.IO.Path.GetRelativePath(data, file));
-			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy));
-			System.IO.File.Copy(file, copy);
-		}
-		System.IO.File.WriteAllText(System.IO.Path.Combine(folder, path + ".json"), json);
-		GameServer.DataFolder = folder;
-		return data;
-	}
-
 	// The route's treasure refused by the server (no treasure there): the error says so, no box
 	// opens, and the treasure stays to be taken again.
 	[Fact]
 	public void RouteTreasureRefusedByTheServerStaysToBeTaken()
 	{
-		string data = ServeWith("quest/treasure", "{\"res\": " + (int)DP_RESULT.ERR_QUEST_NON_TREASURE + "}");
-		try
+		ServerAnswers("quest/treasure", reply => "{\"res\": " + (int)DP_RESULT.ERR_QUEST_NON_TREASURE + "}", () =>
 		{
 			BootToMap(out server);
 			Object.FindObjectOfType<PanelHome>().SelectArea(1);
@@ -300,11 +282,7 @@ public class JobsTestsB : IDisposable
 			Assert.Equal(TargetIcon.TargetState.Active, Get(treasure, "_state"));
 			Assert.Equal(10, DataManager.user.player.GetItemNum((ItemCode)1));
 			NoException();
-		}
-		finally
-		{
-			GameServer.DataFolder = data;
-		}
+		});
 	}
 
 	// The chronicle event's banner on the map: the first tap asks for the event's data and its
@@ -355,8 +333,7 @@ public class JobsTestsB : IDisposable
 	[Fact]
 	public void CoverEventOpeningWithNoOneToSendOffAndABracketedLinePlaysThrough()
 	{
-		string data = ServeWith("event/opening", "{\"res\": 0, \"drama\": {\"dramaID\": 1, \"chapter\": 0, \"charaList\": [\"Chara1,1,chara_1\"], \"opening\": [\"MulCharaOut,0,all,C,0\", \"Chara1,1,[笑],C,0\"], \"ending\": [], \"ver\": 1}}");
-		try
+		ServerAnswers("event/opening", reply => "{\"res\": 0, \"drama\": {\"dramaID\": 1, \"chapter\": 0, \"charaList\": [\"Chara1,1,chara_1\"], \"opening\": [\"MulCharaOut,0,all,C,0\", \"Chara1,1,[笑],C,0\"], \"ending\": [], \"ver\": 1}}", () =>
 		{
 			BootToMap(out server);
 			Banner(BannerType.CompMapEvent).SendMessage("OnClick");
@@ -368,11 +345,7 @@ public class JobsTestsB : IDisposable
 			WaitFor("Map");
 			Assert.Equal(DataManager.gameinfo.cover.area_id, SeqMap._currentAreaID);
 			NoException();
-		}
-		finally
-		{
-			GameServer.DataFolder = data;
-		}
+		});
 	}
 
 	// The home's banner of type `type`, once the banner list has come and shows it.

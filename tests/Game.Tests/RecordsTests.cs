@@ -164,7 +164,7 @@ public class RecordsTests : IDisposable
 	[Fact]
 	public void ATeacherListTheServerRefusesLetsTheMapsNoticesGoOn()
 	{
-		JobsTestsA.ServerAnswers("teacher/candidate", "{\"res\": 2500}", () =>
+		ServerAnswers("teacher/candidate", reply => "{\"res\": 2500}", () =>
 		{
 			StartTests.Boot("Map", out server);
 			AppInit.logMsg = string.Empty;

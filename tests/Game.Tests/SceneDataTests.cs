@@ -275,18 +275,7 @@ public class SceneDataTests : IDisposable
 	[Fact]
 	public void ADefeatedRaidSentWithoutItsAttackersShowsInTheRaidTownsList()
 	{
-		string data = GameServer.DataFolder;
-		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "raid-test-" + Guid.NewGuid().ToString("N"));
-		foreach (string file in System.IO.Directory.GetFiles(data, "*.json", System.IO.SearchOption.AllDirectories))
-		{
-			string copy = System.IO.Path.Combine(folder, System.IO.Path.GetRelativePath(data, file));
-			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy));
-			System.IO.File.Copy(file, copy);
-		}
-		string list = System.IO.Path.Combine(folder, "raid/list.json");
-		System.IO.File.WriteAllText(list, System.IO.File.ReadAllText(list).Replace("\"attacker\": [{\"uid\": 1, \"name\": \"Player\", \"damage\": 2000, \"combo_cnt\": 1}], \"validtime\": 2000000000, \"own\": true, \"smashed\": false", "\"validtime\": 2000000000, \"own\": true, \"smashed\": true"));
-		GameServer.DataFolder = folder;
-		try
+		ServerAnswers("raid/list", reply => reply.Replace("\"attacker\": [{\"uid\": 1, \"name\": \"Player\", \"damage\": 2000, \"combo_cnt\": 1}], \"validtime\": 2000000000, \"own\": true, \"smashed\": false", "\"validtime\": 2000000000, \"own\": true, \"smashed\": true"), () =>
 		{
 			Boot();
 			CloseNews();
@@ -298,11 +287,7 @@ public class SceneDataTests : IDisposable
 			Assert.Equal("履歴を削除", row._txtEndInfo[0].text);
 			Assert.False(row._timeLeft[0].cachedGameObject.activeSelf);
 			NoException();
-		}
-		finally
-		{
-			GameServer.DataFolder = data;
-		}
+		});
 	}
 
 	// Option's menu rows, as their buttons send them: the Sound page's push button and slider are
@@ -375,25 +360,11 @@ public class SceneDataTests : IDisposable
 	{
 		BootToMap(out server);
 		PanelOption option = OpenOption();
-		string data = GameServer.DataFolder;
-		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "book-test-" + Guid.NewGuid().ToString("N"));
-		foreach (string file in System.IO.Directory.GetFiles(data, "*.json", System.IO.SearchOption.AllDirectories))
+		ServerAnswers("user/book", reply => "{\"res\": " + (int)DP_RESULT.ERR_API_NOT_USABLE + "}", () =>
 		{
-			string copy = System.IO.Path.Combine(folder, System.IO.Path.GetRelativePath(data, file));
-			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy));
-			System.IO.File.Copy(file, copy);
-		}
-		System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "user/book.json"), "{\"res\": " + (int)DP_RESULT.ERR_API_NOT_USABLE + "}");
-		try
-		{
-			GameServer.DataFolder = folder;
 			option.SelectMenu(option._objMenus[(int)PanelOption.OptionType.CharaList]);
 			StartTests.RunFrames(600, () => Find<CharaListItem>() != null || StartTests.Field<PanelOption>("_curType").ToString() == "Top");
-		}
-		finally
-		{
-			GameServer.DataFolder = data;
-		}
+		});
 		StartTests.RunFrames(30);
 		Assert.Null(Find<CharaListItem>());
 		Assert.Equal(PanelOption.OptionType.Top, StartTests.Field<PanelOption>("_curType"));

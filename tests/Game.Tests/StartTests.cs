@@ -109,6 +109,31 @@ public class StartTests : IDisposable
 		}
 	}
 
+	// Runs `test` with the server stand-in on a copy of its data whose reply to `path` is what
+	// `reply` makes of the data's reply; the data it served before is served again afterwards.
+	public static void ServerAnswers(string path, Func<string, string> reply, Action test)
+	{
+		string data = GameServer.DataFolder;
+		string folder = Path.Combine(Path.GetTempPath(), "reply-test-" + Guid.NewGuid().ToString("N"));
+		foreach (string file in Directory.GetFiles(data, "*.json", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(folder, Path.GetRelativePath(data, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy);
+		}
+		string answer = Path.Combine(folder, path + ".json");
+		File.WriteAllText(answer, reply(File.Exists(answer) ? File.ReadAllText(answer) : null));
+		GameServer.DataFolder = folder;
+		try
+		{
+			test();
+		}
+		finally
+		{
+			GameServer.DataFolder = data;
+		}
+	}
+
 	// A tap on the screen, as FingerGestures reports it to the panels that wait for one.
 	public static void TapScreen()
 	{
