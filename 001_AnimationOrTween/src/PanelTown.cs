@@ -1994,6 +1994,7 @@ public class PanelTown : MonoBehaviour
             {
                 // 討伐した事があるか？
                 bool haveAttuck = false;
+                if (currentRaid.attacker != null)
                 foreach (RaidAttacker attacker in currentRaid.attacker)
                 {
                     if (DataManager.session.uid == attacker.uid)
@@ -2152,7 +2153,6 @@ public class PanelTown : MonoBehaviour
                     {
                         data.quest_stage = string.Empty;
                     }
-                    data.quest_stage = DataManager.battleinfo.GetBgName(quest.bg_list[idx]);
                 }
                 else
                 {
@@ -2550,7 +2550,6 @@ public class PanelTown : MonoBehaviour
                 {
                     data.quest_stage = string.Empty;
                 }
-                data.quest_stage = DataManager.battleinfo.GetBgName(quest.bg_list[idx]);
             }
             else
             {
@@ -3095,6 +3094,7 @@ public class PanelTown : MonoBehaviour
     private void ShowRaidViewLog(RaidInfo info)
     {
         bool attacked = false;
+        if (info.attacker != null)
         foreach (RaidAttacker attacker in info.attacker)
         {
             if (DataManager.session.uid == attacker.uid)
@@ -4005,6 +4005,7 @@ public class PanelTown : MonoBehaviour
                 }
                 else
                 {
+                    DataManager.conquest.useBraveNum = 0;
                     ExecConquest();
                 }
             }
@@ -4523,6 +4524,7 @@ public class PanelTown : MonoBehaviour
         {
             //討伐したか
             bool isAttacked = false;
+            if (currentRaidInfo.attacker != null)
             foreach (RaidAttacker attcker in currentRaidInfo.attacker)
             {
                 if (DataManager.session.uid == attcker.uid)

@@ -57,6 +57,20 @@ public class BattleManaTests : IDisposable
 		NoException();
 	}
 
+	// The rule's preset mana is conquest's: a quest battle whose entry rule has it on still
+	// starts with an empty mana slot.
+	[Fact]
+	public void AQuestBattleStartsWithNoManaEvenWhenItsRulePresetsMana()
+	{
+		ServerAnswers("quest/entry", reply => reply.Replace("\"battleInfo\": {\"id\": 1,", "\"battleInfo\": {\"rule\": {\"preset_mana\": 1}, \"id\": 1,"), () =>
+		{
+			EnterQuest();
+			Assert.Equal(BattleMode.Quest, DataManager.battle.getBattleMode());
+			Assert.Equal(1, DataManager.battle.rule.preset_mana);
+			Assert.Equal(0, InterfaceManager.Get().GetManaGagePanel().GetCurrentManaNum());
+		});
+	}
+
 	[Fact]
 	public void AnEnemyReachingTheFieldsEndLosesWithTheBrokenThroughTitle()
 	{

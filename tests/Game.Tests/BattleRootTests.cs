@@ -78,6 +78,24 @@ public class BattleRootTests : IDisposable
 		Assert.Equal(10050, DataManager.user.player.money);
 	}
 
+	[Fact]
+	public void AWaveThatListsNoEnemiesIsEnteredAndTheNextWaveComes()
+	{
+		// The server's quest entry with its first wave sent without an enemy list.
+		ServerAnswers("quest/entry", reply =>
+		{
+			int from = reply.IndexOf(",\\\"enemy\\\":[");
+			return reply.Remove(from, reply.IndexOf("]},{\\\"seq\\\":2") + 1 - from);
+		}, () =>
+		{
+			TapQuestInTown(211116);
+			EnterBattle();
+			Assert.Equal(2, BattleDataManager.GetEnemyList().Length);
+			StartTests.RunFrames(600, () => EnemyManager.Get().GetCurrentWave() == 2);
+			Assert.Equal(30, Hp(Assert.Single(Charas(eCharaType.ENEMY))));
+		});
+	}
+
 	// Puts the party down and waits for the lose panel to offer the continue.
 	static PanelResultLose PartyDown()
 	{

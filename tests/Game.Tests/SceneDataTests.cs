@@ -270,6 +270,26 @@ public class SceneDataTests : IDisposable
 		NoException();
 	}
 
+	// A boss the player found, defeated and sent without its attacker list, shows in the raid
+	// town's list as defeated, not joined: its row offers to delete it.
+	[Fact]
+	public void ADefeatedRaidSentWithoutItsAttackersShowsInTheRaidTownsList()
+	{
+		ServerAnswers("raid/list", reply => reply.Replace("\"attacker\": [{\"uid\": 1, \"name\": \"Player\", \"damage\": 2000, \"combo_cnt\": 1}], \"validtime\": 2000000000, \"own\": true, \"smashed\": false", "\"validtime\": 2000000000, \"own\": true, \"smashed\": true"), () =>
+		{
+			Boot();
+			CloseNews();
+			Object.FindObjectOfType<PanelHome>().SendMessage("SelectBanner", new BannerInfo { type = BannerType.RaidBoss });
+			StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelTown>() != null && StartTests.Field<PanelTown>("_state").ToString() == "Update" && Find<RaidListItem>(r => r._raidInfo.boss_id == 1) != null);
+			RaidListItem row = Find<RaidListItem>(r => r._raidInfo.boss_id == 1);
+			Assert.True(row._raidInfo.smashed);
+			Assert.Null(row._raidInfo.attacker);
+			Assert.Equal("履歴を削除", row._txtEndInfo[0].text);
+			Assert.False(row._timeLeft[0].cachedGameObject.activeSelf);
+			NoException();
+		});
+	}
+
 	// Option's menu rows, as their buttons send them: the Sound page's push button and slider are
 	// shown at once and saved (prefs, the option flag posted) as the page is left for the Name page,
 	// which renames.
@@ -330,6 +350,30 @@ public class SceneDataTests : IDisposable
 		Assert.Equal(new[] { 1, 2, 3 }, shown);
 		Assert.All(shown, cid => Assert.True(DataManager.user.player.IsOwnedCard(cid)));
 		Assert.Equal("3/3", Find<PanelCharacter>()._txtCardNum.text);
+		NoException();
+	}
+
+	// The character list's played progress not got (the server answers an error): the menu stays on
+	// its top page, and the entry tapped again asks again and turns the book to the list.
+	[Fact]
+	public void OptionCharacterListAsksForTheProgressAgainAfterAFailedFetch()
+	{
+		BootToMap(out server);
+		PanelOption option = OpenOption();
+		ServerAnswers("user/book", reply => "{\"res\": " + (int)DP_RESULT.ERR_API_NOT_USABLE + "}", () =>
+		{
+			option.SelectMenu(option._objMenus[(int)PanelOption.OptionType.CharaList]);
+			StartTests.RunFrames(600, () => Find<CharaListItem>() != null || StartTests.Field<PanelOption>("_curType").ToString() == "Top");
+		});
+		StartTests.RunFrames(30);
+		Assert.Null(Find<CharaListItem>());
+		Assert.Equal(PanelOption.OptionType.Top, StartTests.Field<PanelOption>("_curType"));
+		Assert.False(option.IsScenarioReady());
+
+		option.SelectMenu(option._objMenus[(int)PanelOption.OptionType.CharaList]);
+		StartTests.RunFrames(600, () => Find<CharaListItem>() != null);
+		Assert.True(option.IsScenarioReady());
+		Assert.Equal(3, Object.FindObjectsOfType<CharaListItem>().Length);
 		NoException();
 	}
 
