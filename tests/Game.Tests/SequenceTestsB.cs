@@ -3,8 +3,9 @@ using System.Net;
 using UnityEngine;
 using Xunit;
 
-// The sequences of issue 11 (second share): each one opened from the map through the game's own
-// SequenceManager, run for a few hundred frames against the server stand-in.
+// The sequences Option, Event, Intro, UzuReward, SelectBattle, Alchemy and SearchMaterial, each
+// opened from the map through the game's own SequenceManager, run for a few hundred frames against
+// the server stand-in.
 public class SequenceTestsB : IDisposable
 {
 	HttpListener server;

@@ -4,7 +4,7 @@ using System.Net;
 using UnityEngine;
 using Xunit;
 
-// The sequences reached after getting or changing a card (issue 11, the server data): the card
+// The sequences reached after getting or changing a card (Reward and ComposeResult): the card
 // comes through DataAccessor from the server stand-in's reply, then the sequence opens on it.
 public class SequenceTestsData : IDisposable
 {
