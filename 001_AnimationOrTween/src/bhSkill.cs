@@ -1360,7 +1360,7 @@ public class bhSkill : baseBehavior
 				}
 				
 				float xdiff = target.cachedTransform.position.x - fXpos;
-				if ( (int)this._chara._type == 0 ? xdiff > fTargetRange : xdiff < fTargetRange )
+				if ( this._chara._type == eCharaType.PLAYER ? xdiff > fTargetRange : xdiff < fTargetRange )
 				{
 					get_cnt ++;
 				}
