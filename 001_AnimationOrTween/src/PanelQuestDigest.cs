@@ -117,7 +117,7 @@ public class PanelQuestDigest : MonoBehaviour
                 hTextureId = MapTextureManager._iconIdSpQuest;
                 sortId = 5;
             }
-            else if ((int)digestList[i].type == (int)QuestType.Chara)          //Daily/Weekly
+            else if (digestList[i].type == QuestType.Chara)          //Daily/Weekly
             {
                 var info = DataManager.episode.getEpisodeDesc(digestList[i].quest_id);
                 hTextureId = info.id;
