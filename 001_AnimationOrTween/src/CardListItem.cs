@@ -232,8 +232,8 @@ public class CardListItem : MonoBehaviour
 					float atkUp;
 					float hpUp;
 					PartyManager.GetSupParaUpRate(supCard, chara.home == supChara.home, out atkUp, out hpUp);
-					atk += (int)((float)atk * (float)(int)atkUp / 100f);
-					hp += (int)((float)hp * (float)(int)hpUp / 100f);
+					atk += (int)((float)atk * (int)atkUp / 100f);
+					hp += (int)((float)hp * (int)hpUp / 100f);
 					_cost.text = NGUIFontColorTag.green + _costVal + "[-]";
 					_hp.text = NGUIFontColorTag.green + hp + "[-]";
 					_attack.text = NGUIFontColorTag.green + atk + "[-]";
@@ -247,7 +247,7 @@ public class CardListItem : MonoBehaviour
 			}
 			_lv.text = cardInfo.LevelPerMaxText(true);
 			_lvShadow.text = cardInfo.LevelPerMaxText(false);
-			_growthGage.fillAmount = (cardInfo.next_exp != 0) ? (float)cardInfo.disp_exp / (float)cardInfo.next_exp : 0f;
+			_growthGage.fillAmount = (cardInfo.next_exp != 0) ? (float)cardInfo.disp_exp / cardInfo.next_exp : 0f;
 		}
 		else {
 			int rarity = cardInfo.rarity;
@@ -271,7 +271,7 @@ public class CardListItem : MonoBehaviour
 		}
 		_name.text = memberData._cardName;
 		Vector3 scale = _name.cachedTransform.localScale;
-		scale.x = (_name.text.Length > _maxNameTxtNum) ? _defNameFontSize * (float)_maxNameTxtNum / (float)_name.text.Length : _defNameFontSize;
+		scale.x = (_name.text.Length > _maxNameTxtNum) ? _defNameFontSize * _maxNameTxtNum / _name.text.Length : _defNameFontSize;
 		_name.cachedTransform.localScale = scale;
 		_sellPrice = cardInfo.sellPrice;
 		_ringEquivalence = cardInfo.GetRingEquvalent();

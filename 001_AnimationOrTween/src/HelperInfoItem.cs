@@ -79,8 +79,8 @@ public class HelperInfoItem : MonoBehaviour
 			float atkRate;
 			float hpRate;
 			PartyManager.GetSupParaUpRate(sup, charaMaster != null && supMaster != null && charaMaster.home == supMaster.home, out atkRate, out hpRate);
-			_atkVal += (int)((float)_atkVal * (float)(int)atkRate / 100f);
-			_hpVal += (int)((float)_hpVal * (float)(int)hpRate / 100f);
+			_atkVal += (int)((float)_atkVal * (int)atkRate / 100f);
+			_hpVal += (int)((float)_hpVal * (int)hpRate / 100f);
 		}
 		_txtName.text = (info != null) ? info.name : string.Empty;
 		_txtComment.text = (info != null) ? info.comment : string.Empty;
