@@ -406,7 +406,7 @@ public class CasinoListItem : MonoBehaviour {
 			_parentObj.SendMessage("SelectCasino", _casinoHighAndLowData );
 		}else if( CasinoGame.CasinoRace == _gameType )
 		{
-			_parentObj.SendMessage("SelectCasino", _casinoRaceData != null ? (object)_casinoRaceData : _questDigest );
+			_parentObj.SendMessage("SelectCasino", _casinoRaceData != null ? _casinoRaceData : _questDigest );
 		}
 	}
 
