@@ -205,7 +205,7 @@ public class JobsTestsA : IDisposable
 		}
 		Assert.True(GameServer.Posted.ContainsKey("explorer/result"));
 		Assert.Equal(new[] { "ゴールド×100", "体力草" }, Object.FindObjectsOfType<SearchRewardListItem>().Select(r => r.GetComponentsInChildren<UILabel>(true).First(l => l.name == "_itemName").text).OrderBy(t => t));
-		Assert.Equal(11, DataManager.user.player.GetItemNum((ItemCode)1));
+		Assert.Equal(11, DataManager.user.player.GetItemNum(ItemCode.STAMINA_01));
 		Find<PanelSearchRewardWindow>().SendMessage("OK");
 		StartTests.RunFrames(600, () => Find<PanelSearchRewardWindow>() == null && StartTests.Field<SeqSearchMaterial>("_seq").ToString() == "Wait");
 		Assert.Null(Find<PanelSearchResult>());

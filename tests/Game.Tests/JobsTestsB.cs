@@ -189,8 +189,8 @@ public class JobsTestsB : IDisposable
 		StartTests.RunFrames(300, () => Application.loadedLevelName != "Present");
 		Assert.True(GameServer.Posted.ContainsKey("present/recv"));
 		Assert.Empty(DataManager.user.player.presentList);
-		Assert.Equal(11, DataManager.user.player.GetItemNum((ItemCode)1));
-		Assert.Equal(6, DataManager.user.player.GetItemNum((ItemCode)2));
+		Assert.Equal(11, DataManager.user.player.GetItemNum(ItemCode.STAMINA_01));
+		Assert.Equal(6, DataManager.user.player.GetItemNum(ItemCode.GUTS_01));
 		WaitFor("Reward");
 		StartTests.RunFrames(300, () => StartTests.Field<SeqReward>("_state").ToString() == "CardIn");
 		Assert.Equal(4, ((CardInfo)StartTests.Field<RewardedCard>("_cardInfo")).idx);
@@ -252,7 +252,7 @@ public class JobsTestsB : IDisposable
 		Assert.True(GameServer.Posted.ContainsKey("quest/treasure"));
 		Assert.Equal("宝箱を手に入れました！", Get(got, "_msg"));
 		Assert.EndsWith(" x 1", got._txtItemName[0].text);
-		Assert.Equal(11, DataManager.user.player.GetItemNum((ItemCode)1));
+		Assert.Equal(11, DataManager.user.player.GetItemNum(ItemCode.STAMINA_01));
 		got.SendMessage("Tap");
 		StartTests.RunFrames(300, () => area.GetCurrentState() == PanelAreaMap.AreaMapState.Update && StartTests.Field<SeqMap>("_state").ToString() == "AreaMap");
 		Assert.Equal(TargetIcon.TargetState.Done, Get(treasure, "_state"));
@@ -280,7 +280,7 @@ public class JobsTestsB : IDisposable
 			Assert.Null(Object.FindObjectOfType<PanelGetItem>());
 			Assert.Equal(PanelAreaMap.AreaMapState.Update, area.GetCurrentState());
 			Assert.Equal(TargetIcon.TargetState.Active, Get(treasure, "_state"));
-			Assert.Equal(10, DataManager.user.player.GetItemNum((ItemCode)1));
+			Assert.Equal(10, DataManager.user.player.GetItemNum(ItemCode.STAMINA_01));
 			NoException();
 		});
 	}
