@@ -106,7 +106,7 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			return (T)Instantiate((Object)original, position, rotation, null);
+			return (T)Instantiate(original, position, rotation, null);
 		}
 
 		public static void Destroy(Object obj)

@@ -40,7 +40,7 @@ public class EngineTests : IDisposable
 		life._particle = particle.GetComponent<ParticleSystem>();
 		life._LifeTime = 0.2f;
 
-		GameObject copy = (GameObject)UnityEngine.Object.Instantiate(prefab);
+		GameObject copy = UnityEngine.Object.Instantiate(prefab);
 		BattleEffectParticleLifeCtrl copyLife = copy.GetComponent<BattleEffectParticleLifeCtrl>();
 		Assert.Same(copy.transform.GetChild(0).GetComponent<ParticleSystem>(), copyLife._particle);
 
@@ -95,7 +95,7 @@ public class EngineTests : IDisposable
 		GameObject effectObject = NGUITools.AddChild(new GameObject("panel"), prefab);
 		PanelSearchStartEffect effect = effectObject.GetComponent<PanelSearchStartEffect>();
 		Assert.Same(effectObject.transform, effect._animation.transform.parent);
-		GameObject sequence = (GameObject)UnityEngine.Object.Instantiate(prefab);
+		GameObject sequence = UnityEngine.Object.Instantiate(prefab);
 		sequence.GetComponent<PanelSearchStartEffect>();
 		effect.Initialize(sequence, "Dismiss");
 

@@ -22,7 +22,7 @@ public class ScreensTests : IDisposable
 
 	static GameObject FromPrefab(string path)
 	{
-		return (GameObject)UnityEngine.Object.Instantiate(Resources.Load(path) as GameObject);
+		return UnityEngine.Object.Instantiate(Resources.Load(path) as GameObject);
 	}
 
 	[Fact]
