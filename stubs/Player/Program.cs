@@ -371,7 +371,7 @@ public static class Player
         { "SeqTitle", "OnTouchScreen" }, { "PanelAgreement", "Accept" },
     };
 
-    // The Game assembly, found through a class of the first commit that every build holds.
+    // The Game assembly, found through one of its classes.
     static readonly System.Reflection.Assembly Game = typeof(IntegerComparer).Assembly;
 
     public static void RegisterScenes()
