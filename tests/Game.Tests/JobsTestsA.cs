@@ -255,7 +255,7 @@ public class JobsTestsA : IDisposable
 	[Fact]
 	public void ASearchListTheServerRefusesSaysSoAndItsBackGoesToTheMap()
 	{
-		ServerAnswers("explorer/list", reply => "{\"res\": 2308}", () =>
+		ServerAnswers("explorer/list", reply => "{\"res\": " + (int)DP_RESULT.ERR_NO_EXPLORER_DATA + "}", () =>
 		{
 			BootToMap(out server);
 			Footer(PanelMainMenu.MainMenuType.Search, "SearchMaterial");
