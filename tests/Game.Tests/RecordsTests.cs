@@ -97,7 +97,7 @@ public class RecordsTests : IDisposable
 		// The reward's popup is tapped away, and the list comes back without the claimed mission.
 		StartTests.RunFrames(60);
 		Object.FindObjectOfType<PanelGetItem>().SendMessage("Tap");
-		StartTests.RunFrames(300, () => !info._panelMission[0].IsEffectPlaying());
+		StartTests.RunFrames(300, () => !info._panelMission[(int)PanelQuickInfo.InfoType.NormalMission].IsEffectPlaying());
 		Assert.Null(GameObject.Find("02_MissionItem_000001"));
 		GameObject.Find("00_MissionItem_000001").SendMessage("OnSelectItem");
 		StartTests.RunFrames(300, () => GameServer.Posted.ContainsKey("repeat_mission/get_reward"));

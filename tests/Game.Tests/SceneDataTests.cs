@@ -193,13 +193,13 @@ public class SceneDataTests : IDisposable
 		info.SendMessage("OnClick_MissionInfo", info.gameObject);
 		StartTests.RunFrames(300, () => info.IsPanelIn());
 		Assert.True(info.IsPanelIn());
-		MissionListItem cleared = Array.Find(info._panelMission[0].GetComponentsInChildren<MissionListItem>(), m => Get(m, "_clearState").ToString() == "Cleared");
+		MissionListItem cleared = Array.Find(info._panelMission[(int)PanelQuickInfo.InfoType.NormalMission].GetComponentsInChildren<MissionListItem>(), m => Get(m, "_clearState").ToString() == "Cleared");
 		cleared.SendMessage("OnSelectItem");
 		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelGetItem>() != null && Object.FindObjectOfType<PanelGetItem>().IsEffectEnd() == false && Get(Object.FindObjectOfType<PanelGetItem>(), "_state").ToString() == "TapWait");
 		Assert.True(GameServer.Posted.ContainsKey("mission/get_reward"));
 		Object.FindObjectOfType<PanelGetItem>().SendMessage("Tap");
-		StartTests.RunFrames(300, () => Get(info._panelMission[0], "_state").ToString() == "Update");
-		Assert.Equal("Update", Get(info._panelMission[0], "_state").ToString());
+		StartTests.RunFrames(300, () => Get(info._panelMission[(int)PanelQuickInfo.InfoType.NormalMission], "_state").ToString() == "Update");
+		Assert.Equal("Update", Get(info._panelMission[(int)PanelQuickInfo.InfoType.NormalMission], "_state").ToString());
 		info.SendMessage("OnTapClose");
 		StartTests.RunFrames(300, () => !PanelQuickInfo.onShow);
 		Assert.False(PanelQuickInfo.onShow);

@@ -31,11 +31,11 @@ public class SequenceTestsMap : IDisposable
 		// time, the quest tab the others; a second tap on the chosen tab changes nothing.
 		PanelHome home = StartTests.Find<PanelHome>();
 		AppInit.logMsg = string.Empty;
-		home.SendMessage("OnTapTabEvent", home._bannerTab[0]);
+		home.SendMessage("OnTapTabEvent", home._bannerTab[(int)PanelHome.BannerTabType.BannerTab_Event]);
 		Assert.Equal(new[] { "RaidBoss", "CompMapEvent", "Conquest" }, Shown(home));
-		home.SendMessage("OnTapTabQuest", home._bannerTab[1]);
+		home.SendMessage("OnTapTabQuest", home._bannerTab[(int)PanelHome.BannerTabType.BannerTab_Quest]);
 		Assert.Equal(new[] { "Information", "MainStory", "Uzu" }, Shown(home));
-		home.SendMessage("OnTapTabQuest", home._bannerTab[1]);
+		home.SendMessage("OnTapTabQuest", home._bannerTab[(int)PanelHome.BannerTabType.BannerTab_Quest]);
 		Assert.Equal(new[] { "Information", "MainStory", "Uzu" }, Shown(home));
 		StartTests.NoException();
 	}
