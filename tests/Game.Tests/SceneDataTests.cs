@@ -392,7 +392,7 @@ public class SceneDataTests : IDisposable
 
 		option.SelectMenu(option._objMenus[(int)PanelOption.OptionType.SoundSetting]);
 		StartTests.RunFrames(30);
-		Find<PanelSoundSetting>()._btnChangeSetting[1].SendMessage("OnClick");
+		Find<PanelSoundSetting>()._btnChangeSetting[(int)DragMarker.ePlayerSwapMode.kNoUse].SendMessage("OnClick");
 		Assert.Equal((int)DragMarker.ePlayerSwapMode.kNoUse, PlayerPrefs.GetInt("BST_SWAP"));
 
 		option.SelectMenu(option._objMenus[(int)PanelOption.OptionType.WebLink]);
