@@ -89,7 +89,7 @@ namespace UnityEngine
 				{
 					Type element = fieldType.GetElementType();
 					Array array = Array.CreateInstance(element, 0);
-					field.SetValue(target, Resize(array, element, Made(element) != null && depth > 0 ? ArrayLength : 0, owner, field.Name, depth));
+					field.SetValue(target, Resize(array, element, RowType(element) != null && depth > 0 ? ArrayLength : 0, owner, field.Name, depth));
 				}
 				else if (fieldType.IsGenericType)
 				{
@@ -126,7 +126,7 @@ namespace UnityEngine
 		}
 
 		// What an array of this element type holds a child for: GameObject or a concrete component; else null.
-		static Type Made(Type element)
+		static Type RowType(Type element)
 		{
 			return element == typeof(GameObject) ? element : typeof(Component).IsAssignableFrom(element) ? Concrete(element) : null;
 		}
@@ -135,7 +135,7 @@ namespace UnityEngine
 		// index; the blank children of rows cut off go.
 		internal static Array Resize(Array old, Type element, int length, GameObject owner, string name, int depth)
 		{
-			Type made = Made(element);
+			Type rowType = RowType(element);
 			Array array = Array.CreateInstance(element, length);
 			Array.Copy(old, array, Math.Min(old.Length, length));
 			for (int i = length; i < old.Length; i++)
@@ -147,10 +147,10 @@ namespace UnityEngine
 					child.DestroyNow();
 				}
 			}
-			for (int i = old.Length; i < length && made != null; i++)
+			for (int i = old.Length; i < length && rowType != null; i++)
 			{
 				GameObject child = NewChild(owner, name + i);
-				array.SetValue(made == typeof(GameObject) ? child : made == typeof(Transform) ? child.transform : child.AddComponent(made, depth - 1), i);
+				array.SetValue(rowType == typeof(GameObject) ? child : rowType == typeof(Transform) ? child.transform : child.AddComponent(rowType, depth - 1), i);
 			}
 			return array;
 		}
