@@ -250,59 +250,58 @@ public class SearchDetailCharaItem : MonoBehaviour
 			_nullItemRoot.SetActive(value: true);
 			if (cardInfo.type == CardType.Chara)
 			{
-				charaParameter charaParameter = DataManager.chara.get(iD);
-				DebugUtils.Assert(charaParameter != null, "charaParameter == NULL! id = " + iD);
-				SetRarity(charaParameter.rarity);
+				charaParameter chara = DataManager.chara.get(iD);
+				DebugUtils.Assert(chara != null, "charaParameter == NULL! id = " + iD);
+				SetRarity(chara.rarity);
 				_jobIcon.cachedGameObject.SetActive(value: true);
-				_jobIcon.spriteName = $"main_gui_icon_type_{(int)charaParameter.jobtype:D2}";
-				_costVal = charaParameter.cost;
-				int num = cardInfo.HP;
-				int num2 = cardInfo.ATK;
-				bool flag = false;
+				_jobIcon.spriteName = $"main_gui_icon_type_{(int)chara.jobtype:D2}";
+				_costVal = chara.cost;
+				int hp = cardInfo.HP;
+				int atk = cardInfo.ATK;
+				bool supAdded = false;
 				// The supporter bonus applies only when both the supporter's chara row and its
 				// card are found. Otherwise the plain, uncoloured values are shown further down.
 				if (addSupPara && memberData._supporterCharaId > 0)
 				{
-					charaParameter charaParameter2 = DataManager.chara.get(memberData._supporterCharaId);
-					CardInfo cardInfoByIndex = DataManager.user.player.GetCardInfoByIndex(memberData._supporterCardIdx);
-					if (charaParameter2 != null && cardInfoByIndex != null)
+					charaParameter supChara = DataManager.chara.get(memberData._supporterCharaId);
+					CardInfo supCard = DataManager.user.player.GetCardInfoByIndex(memberData._supporterCardIdx);
+					if (supChara != null && supCard != null)
 					{
-						_costVal += charaParameter2.sup_cost;
-						float hpUp = 0f;
+						_costVal += supChara.sup_cost;
 						float atkUp = 0f;
-						bool isEqualHome = charaParameter.home == charaParameter2.home;
-						PartyManager.GetSupParaUpRate(cardInfoByIndex, isEqualHome, out hpUp, out atkUp);
-						int num3 = (int)hpUp;
-						int num4 = (int)atkUp;
-						// The supporter's HP rate scales the attack value and the ATK rate scales
-						// the hit points, because num2 holds ATK and num holds HP. Rates are cut
-						// to whole percents first: with ATK 1000 and an HP rate of 12.7, attack
-						// gains 1000 * 12 / 100 = 120.
-						hpUp = (float)num2 * (float)num3 / 100f;
-						atkUp = (float)num * (float)num4 / 100f;
+						float hpUp = 0f;
+						bool isEqualHome = chara.home == supChara.home;
+						PartyManager.GetSupParaUpRate(supCard, isEqualHome, out atkUp, out hpUp);
+						int atkPercent = (int)atkUp;
+						int hpPercent = (int)hpUp;
+						// The supporter's ATK rate scales the attack value and its HP rate the hit
+						// points. Rates are cut to whole percents first: with ATK 1000 and an ATK
+						// rate of 12.7, attack gains 1000 * 12 / 100 = 120.
+						atkUp = (float)atk * atkPercent / 100f;
+						hpUp = (float)hp * hpPercent / 100f;
 						// Bonuses are truncated to int, so a bonus under 1 point adds nothing.
-						num2 += (int)hpUp;
-						num += (int)atkUp;
+						atk += (int)atkUp;
+						hp += (int)hpUp;
 						// The green colour tag marks boosted values. "[-]" closes the tag so the
 						// colour does not spill into later text.
 						_cost.text = NGUIFontColorTag.green + _costVal + "[-]";
-						_hp.text = NGUIFontColorTag.green + num + "[-]";
-						_attack.text = NGUIFontColorTag.green + num2 + "[-]";
-						flag = true;
+						_hp.text = NGUIFontColorTag.green + hp + "[-]";
+						_attack.text = NGUIFontColorTag.green + atk + "[-]";
+						supAdded = true;
 					}
 				}
-				if (!flag)
+				if (!supAdded)
 				{
 					_cost.text = _costVal.ToString();
-					_hp.text = num.ToString();
-					_attack.text = num2.ToString();
+					_hp.text = hp.ToString();
+					_attack.text = atk.ToString();
 				}
 				_name.text = memberData._cardName;
 				_lv.text = cardInfo.LevelPerMaxText(isColored: true);
 				_lvShadow.text = cardInfo.LevelPerMaxText(isColored: false);
-				// Both experience values are cast to int before dividing. If next_exp is 0, the
-				// float division yields infinity or NaN instead of throwing.
-				_growthGage.fillAmount = (float)(int)cardInfo.disp_exp / (float)(int)cardInfo.next_exp;
+				// The experience values are divided as floats. If next_exp is 0, the division
+				// yields infinity or NaN instead of throwing.
+				_growthGage.fillAmount = (float)cardInfo.disp_exp / cardInfo.next_exp;
 			}
 			else
 			{
@@ -389,7 +388,7 @@ public class SearchDetailCharaItem : MonoBehaviour
 			{
 				// Long names are squeezed horizontally so they fit the width of seven characters.
 				// For a 10-character name the x scale becomes 30 * 7 / 10 = 21.
-				localScale.x = _defNameFontSize * (float)_maxNameTxtNum / (float)_name.text.Length;
+				localScale.x = _defNameFontSize * _maxNameTxtNum / _name.text.Length;
 			}
 			else
 			{
@@ -668,15 +667,15 @@ public class SearchDetailCharaItem : MonoBehaviour
 		}
 		else
 		{
-			Vector3 localPosition2 = _nullCardData.transform.localPosition;
-			localPosition2.y = _normalDataPosY;
-			_nullCardData.transform.localPosition = localPosition2;
-			localPosition2 = _nullCardItem.transform.localPosition;
-			localPosition2.y = 0f;
-			_nullCardItem.transform.localPosition = localPosition2;
-			localPosition2 = _spriteCard.cachedTransform.localPosition;
-			localPosition2.y = _normalCardPosY;
-			_spriteCard.cachedTransform.localPosition = localPosition2;
+			Vector3 localPosition = _nullCardData.transform.localPosition;
+			localPosition.y = _normalDataPosY;
+			_nullCardData.transform.localPosition = localPosition;
+			localPosition = _nullCardItem.transform.localPosition;
+			localPosition.y = 0f;
+			_nullCardItem.transform.localPosition = localPosition;
+			localPosition = _spriteCard.cachedTransform.localPosition;
+			localPosition.y = _normalCardPosY;
+			_spriteCard.cachedTransform.localPosition = localPosition;
 			_btnInfo.cachedGameObject.SetActive(value: true);
 		}
 	}
@@ -857,21 +856,21 @@ public class SearchDetailCharaItem : MonoBehaviour
 	private void SetRarity(int rarity)
 	{
 		// Frame sprite numbers run in reverse of the rarity index: index 0 maps to frame 03.
-		int num = 3 - CardInfo.GetRarityIndex(rarity);
-		_cardFrameTop.spriteName = $"main_gui_CharaPlateU_{num:D2}";
-		_cardFrameBtm.spriteName = $"main_gui_CharaPlateD_{num:D2}";
+		int frameNo = 3 - CardInfo.GetRarityIndex(rarity);
+		_cardFrameTop.spriteName = $"main_gui_CharaPlateU_{frameNo:D2}";
+		_cardFrameBtm.spriteName = $"main_gui_CharaPlateD_{frameNo:D2}";
 		// The star count is clamped to 1 to 6 so the sprite name always matches an existing
 		// "main_gui_star_0N".
-		int num2 = rarity;
-		if (num2 < 1)
+		int starCount = rarity;
+		if (starCount < 1)
 		{
-			num2 = 1;
+			starCount = 1;
 		}
-		else if (num2 > 6)
+		else if (starCount > 6)
 		{
-			num2 = 6;
+			starCount = 6;
 		}
-		_rarityStar.spriteName = "main_gui_star_0" + num2;
+		_rarityStar.spriteName = "main_gui_star_0" + starCount;
 		_rarityStar.MakePixelPerfect();
 	}
 
