@@ -588,12 +588,12 @@ public partial class SeqMap : MonoBehaviour
         {
             // With no current event data, close is set to now + 1, so the event counts as not yet
             // closed.
-            int num = DataManager.getServerTime() + 1;
+            int closeTime = DataManager.getServerTime() + 1;
             if (DataManager.conquest.getCurrentCoquestEventData() != null)
             {
-                num = DataManager.conquest.getCurrentCoquestEventData().close;
+                closeTime = DataManager.conquest.getCurrentCoquestEventData().close;
             }
-            bool flag2 = DataManager.getServerTime() >= num;
+            bool isClosed = DataManager.getServerTime() >= closeTime;
             if (SeqMap.isConquestTown)
             {
                 this.CreateConquestIcon();
@@ -612,7 +612,7 @@ public partial class SeqMap : MonoBehaviour
                     }
                 }
             }
-            else if (!flag2)
+            else if (!isClosed)
             {
                 this.CreateConquestIcon();
                 this._conquestIcon.ShowButton(true);
@@ -627,15 +627,15 @@ public partial class SeqMap : MonoBehaviour
         }
         else
         {
-            int num2 = DataManager.getServerTime() + 1;
+            int closeTime = DataManager.getServerTime() + 1;
             if (DataManager.conquest.getCurrentCoquestEventData() != null)
             {
-                num2 = DataManager.conquest.getCurrentCoquestEventData().close;
+                closeTime = DataManager.conquest.getCurrentCoquestEventData().close;
             }
-            bool flag3 = DataManager.getServerTime() >= num2;
+            bool isClosed = DataManager.getServerTime() >= closeTime;
             // When conquest is not playable, the icon is removed only after close time and only
             // outside the conquest town.
-            if (flag3 && this._conquestIcon != null && !SeqMap.isConquestTown)
+            if (isClosed && this._conquestIcon != null && !SeqMap.isConquestTown)
             {
                 this._conquestIcon.ShowButton(false);
                 NGUITools.Destroy(this._conquestIcon.gameObject);
