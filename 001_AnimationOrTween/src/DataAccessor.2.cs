@@ -999,7 +999,7 @@ public partial class DataAccessor : MonoBehaviour
 	// MemoCraft API
 	//===========================================================================
 	public void createWeapon(Action<DP_RESULT> resultCallBack, int key_material_id,
-		List<UseMaterialData> list1, List<UseMaterialData> list2, List<UseMaterialData> list3 )
+		List<UseMaterialData> slot1Materials, List<UseMaterialData> slot2Materials, List<UseMaterialData> slot3Materials )
 	{
 		CheckInstance();
 
@@ -1020,9 +1020,9 @@ public partial class DataAccessor : MonoBehaviour
 			{
 				strJson += ",";
 			}
-			if ( n < list1.Count )
+			if ( n < slot1Materials.Count )
 			{
-				UseMaterialData item = list1[n];
+				UseMaterialData item = slot1Materials[n];
 				strJson += "{\"id\":" + item.material_id + ",\"num\":" + item.use_num + "}";
 			}
 			else
@@ -1039,9 +1039,9 @@ public partial class DataAccessor : MonoBehaviour
 			{
 				strJson += ",";
 			}
-			if ( n < list2.Count )
+			if ( n < slot2Materials.Count )
 			{
-				UseMaterialData item = list2[n];
+				UseMaterialData item = slot2Materials[n];
 				strJson += "{\"id\":" + item.material_id + ",\"num\":" + item.use_num + "}";
 			}
 			else
@@ -1058,9 +1058,9 @@ public partial class DataAccessor : MonoBehaviour
 			{
 				strJson += ",";
 			}
-			if ( n < list3.Count )
+			if ( n < slot3Materials.Count )
 			{
-				UseMaterialData item = list3[n];
+				UseMaterialData item = slot3Materials[n];
 				strJson += "{\"id\":" + item.material_id + ",\"num\":" + item.use_num + "}";
 			}
 			else
@@ -1327,8 +1327,7 @@ public partial class DataAccessor : MonoBehaviour
 
 				// The chara text is wrapped as {"body": ...} so it can go through the same
 				// dispatch path as a full server reply.
-				string		str2	= "{\"body\":" + strCh + "}";
-				Dictionary<string, object>	d	= Json.Deserialize(str2) as Dictionary<string,object>;
+				Dictionary<string, object>	d	= Json.Deserialize("{\"body\":" + strCh + "}") as Dictionary<string,object>;
 
 				// 強引だけど、ここでキャラデータを更新する
 				dispatchServerData(d);
