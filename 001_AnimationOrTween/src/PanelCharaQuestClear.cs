@@ -104,19 +104,18 @@ public class PanelCharaQuestClear : MonoBehaviour
 	public void SetClearEffect(int charaID, global::UnityEngine.Texture2D charaTex, QuestDigest digest)
 	{
 		this._charaID = charaID;
-		int num = 0;
-		int[] array = new int[3];
+		int jemCount = 0;
+		int[] questIds = new int[3];
 		int quest_id = digest.quest_id;
 		this._targetIdx = 0;
 		EpisodeInfo[] charaEpisode = DataManager.episode.getCharaEpisode(charaID);
 		if (charaEpisode != null)
 		{
-			EpisodeInfo[] array2 = charaEpisode;
-			foreach (EpisodeInfo episodeInfo in array2)
+			foreach (EpisodeInfo episodeInfo in charaEpisode)
 			{
 				// At most three gems exist (_nullClearIcon3 has three anchors), so collection
 				// stops after the third quest id, even mid-episode.
-				if (num >= 3)
+				if (jemCount >= 3)
 				{
 					break;
 				}
@@ -125,7 +124,7 @@ public class PanelCharaQuestClear : MonoBehaviour
 				{
 					for (int j = 0; j < quest.Length; j++)
 					{
-						if (num >= 3)
+						if (jemCount >= 3)
 						{
 							break;
 						}
@@ -133,28 +132,28 @@ public class PanelCharaQuestClear : MonoBehaviour
 						// and the quest title label is left unchanged.
 						if (quest[j] == digest.quest_id)
 						{
-							this._targetIdx = num;
+							this._targetIdx = jemCount;
 							this._questTitle.text = episodeInfo.name;
 						}
-						array[num] = quest[j];
-						num++;
+						questIds[jemCount] = quest[j];
+						jemCount++;
 					}
 				}
 			}
 		}
-		this._jemIcons = new ClearJemIcon[num];
+		this._jemIcons = new ClearJemIcon[jemCount];
 		global::UnityEngine.GameObject gameObject = null;
-		string text = "2D/Prefab/Event/ClearJem";
-		if (num == 1)
+		string jemPrefab = "2D/Prefab/Event/ClearJem";
+		if (jemCount == 1)
 		{
-			gameObject = NGUITools.AddChild(this._nullClearIcon3[1], global::UnityEngine.Resources.Load(text) as global::UnityEngine.GameObject);
+			gameObject = NGUITools.AddChild(this._nullClearIcon3[1], global::UnityEngine.Resources.Load(jemPrefab) as global::UnityEngine.GameObject);
 			this._jemIcons[0] = gameObject.GetComponent<ClearJemIcon>();
 		}
-		else if (num == 2)
+		else if (jemCount == 2)
 		{
 			for (int k = 0; k < 2; k++)
 			{
-				gameObject = NGUITools.AddChild(this._nullClearIcon2[k], global::UnityEngine.Resources.Load(text) as global::UnityEngine.GameObject);
+				gameObject = NGUITools.AddChild(this._nullClearIcon2[k], global::UnityEngine.Resources.Load(jemPrefab) as global::UnityEngine.GameObject);
 				this._jemIcons[k] = gameObject.GetComponent<ClearJemIcon>();
 			}
 		}
@@ -162,47 +161,47 @@ public class PanelCharaQuestClear : MonoBehaviour
 		{
 			for (int l = 0; l < 3; l++)
 			{
-				gameObject = NGUITools.AddChild(this._nullClearIcon3[l], global::UnityEngine.Resources.Load(text) as global::UnityEngine.GameObject);
+				gameObject = NGUITools.AddChild(this._nullClearIcon3[l], global::UnityEngine.Resources.Load(jemPrefab) as global::UnityEngine.GameObject);
 				this._jemIcons[l] = gameObject.GetComponent<ClearJemIcon>();
 			}
 		}
 		// Slot index per gem. One gem uses slot 1 of the three-slot layout; two gems use 0 and 2;
 		// three use 0, 1, 2.
-		int num2 = 1;
-		if (num > 1)
+		int posType = 1;
+		if (jemCount > 1)
 		{
-			num2 = 0;
+			posType = 0;
 		}
-		bool flag = false;
-		for (int m = 0; m < num; m++)
+		bool cleared = false;
+		for (int m = 0; m < jemCount; m++)
 		{
 			if (m > 0)
 			{
-				if (num == 2)
+				if (jemCount == 2)
 				{
-					num2 = 2;
+					posType = 2;
 				}
 				else
 				{
-					num2++;
+					posType++;
 				}
 			}
 			// The gem being cleared now is marked Target; the others show their stored cleared
 			// state.
 			if (m == this._targetIdx)
 			{
-				this._jemIcons[m].Initialize(ClearJemIcon.IconState.Target, (ClearJemIcon.JemPosType)num2);
+				this._jemIcons[m].Initialize(ClearJemIcon.IconState.Target, (ClearJemIcon.JemPosType)posType);
 			}
 			else
 			{
-				flag = DataManager.quest.isCleared(array[m]);
-				if (flag)
+				cleared = DataManager.quest.isCleared(questIds[m]);
+				if (cleared)
 				{
-					this._jemIcons[m].Initialize(ClearJemIcon.IconState.Filled, (ClearJemIcon.JemPosType)num2);
+					this._jemIcons[m].Initialize(ClearJemIcon.IconState.Filled, (ClearJemIcon.JemPosType)posType);
 				}
 				else
 				{
-					this._jemIcons[m].Initialize(ClearJemIcon.IconState.Empty, (ClearJemIcon.JemPosType)num2);
+					this._jemIcons[m].Initialize(ClearJemIcon.IconState.Empty, (ClearJemIcon.JemPosType)posType);
 				}
 			}
 		}
@@ -211,27 +210,27 @@ public class PanelCharaQuestClear : MonoBehaviour
 		if (digest.append_skill != null && charaID == digest.append_skill.cid)
 		{
 			this._appendSkill = true;
-			string text2 = "仲間たちとの絆を深め新たなる力に目覚めた！";
-			charaParameter charaParameter = DataManager.chara.get(charaID);
+			string abilityText = "仲間たちとの絆を深め新たなる力に目覚めた！";
+			charaParameter chara = DataManager.chara.get(charaID);
 			int idx = digest.append_skill.idx;
 			// An out-of-range index or a skill id of 0 or less keeps the generic message instead
 			// of naming the skill.
-			if (idx >= 0 && idx < charaParameter.skillid.Length)
+			if (idx >= 0 && idx < chara.skillid.Length)
 			{
-				int num3 = charaParameter.skillid[idx];
-				if (num3 > 0)
+				int skillId = chara.skillid[idx];
+				if (skillId > 0)
 				{
-					skillParameter skillParameter = DataManager.skill.get(num3);
-					if (skillParameter != null)
+					skillParameter skill = DataManager.skill.get(skillId);
+					if (skill != null)
 					{
 						// Strips the literal two-character sequence backslash-n from the skill
 						// name, not a newline character.
-						string text3 = skillParameter.name.Replace("\\n", string.Empty);
-						text2 = "仲間との絆を深め「" + text3 + "」が覚醒した！";
+						string skillName = skill.name.Replace("\\n", string.Empty);
+						abilityText = "仲間との絆を深め「" + skillName + "」が覚醒した！";
 					}
 				}
 			}
-			this._abilityInfo.text = text2;
+			this._abilityInfo.text = abilityText;
 		}
 		this._clearEffect = NGUITools.AddChild(base.gameObject, global::UnityEngine.Resources.Load("2D/Prefab/Common/Clear_Logo") as global::UnityEngine.GameObject);
 		global::UnityEngine.Vector3 localPosition = this._clearEffect.transform.localPosition;
@@ -251,9 +250,9 @@ public class PanelCharaQuestClear : MonoBehaviour
 		else
 		{
 			string bundlename = "Bundle/Trimmed_Whole";
-			string text4 = string.Format("cha_2d_whole_{0:D5}", charaID);
-			global::AssetBundleManager.Get().LoadRequest(typeof(global::UnityEngine.Texture2D), bundlename, text4);
-			base.StartCoroutine("LoadCharaTexture", text4);
+			string texName = string.Format("cha_2d_whole_{0:D5}", charaID);
+			global::AssetBundleManager.Get().LoadRequest(typeof(global::UnityEngine.Texture2D), bundlename, texName);
+			base.StartCoroutine("LoadCharaTexture", texName);
 		}
 	}
 
