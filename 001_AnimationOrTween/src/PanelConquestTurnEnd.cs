@@ -43,9 +43,9 @@ public class PanelConquestTurnEnd : MonoBehaviour
 			}
 			int braveryTime = DataManager.conquest.braveryTime;
 			// {0,2} pads minutes to width 2, so 125 seconds shows " 2:05".
-			int num = braveryTime / 60;
-			int num2 = braveryTime % 60;
-			_braveryRestTime.text = string.Format("{0,2}:{1:D2}", num, num2);
+			int minutes = braveryTime / 60;
+			int seconds = braveryTime % 60;
+			_braveryRestTime.text = string.Format("{0,2}:{1:D2}", minutes, seconds);
 		}
 		else
 		{
@@ -68,45 +68,45 @@ public class PanelConquestTurnEnd : MonoBehaviour
 				}
 				else
 				{
-					int num3 = 0;
+					int restTime = 0;
 					if (DataManager.conquest.getCurrentCoquestEventData() != null)
 					{
 						// Shows the time until the next single point rather than until full. With
 						// recovery_time 300, a fill time of 700 shows 100 and 600 shows 300,
 						// because a remainder of 0 means a whole interval is left. Without current
 						// event data the time stays 0 and shows " 0:00".
-						num3 = braveFillTime % DataManager.conquest.getCurrentCoquestEventData().recovery_time;
-						if (num3 == 0)
+						restTime = braveFillTime % DataManager.conquest.getCurrentCoquestEventData().recovery_time;
+						if (restTime == 0)
 						{
-							num3 = DataManager.conquest.getCurrentCoquestEventData().recovery_time;
+							restTime = DataManager.conquest.getCurrentCoquestEventData().recovery_time;
 						}
 					}
-					int num4 = 0;
-					int num5 = 0;
-					int num6 = 0;
-					num4 = num3 / 3600;
-					num5 = num3 % 3600 / 60;
-					num6 = num3 % 60;
-					if (num4 > 0)
+					int hours = 0;
+					int minutes = 0;
+					int seconds = 0;
+					hours = restTime / 3600;
+					minutes = restTime % 3600 / 60;
+					seconds = restTime % 60;
+					if (hours > 0)
 					{
-						_txtRefreshTime.text = string.Format("{0,2}:{1:D2}:{2:D2}", num4, num5, num6);
+						_txtRefreshTime.text = string.Format("{0,2}:{1:D2}:{2:D2}", hours, minutes, seconds);
 					}
 					else
 					{
 						// Under an hour the minutes are taken from the whole total, so 3599 shows
 						// "59:59".
-						num5 = num3 / 60;
-						num6 = num3 % 60;
-						_txtRefreshTime.text = string.Format("{0,2}:{1:D2}", num5, num6);
+						minutes = restTime / 60;
+						seconds = restTime % 60;
+						_txtRefreshTime.text = string.Format("{0,2}:{1:D2}", minutes, seconds);
 					}
 				}
 				_braveFillTime = braveFillTime;
 			}
 			int braveNow = DataManager.conquest.braveNow;
 			// The gauge grows linearly with braveNow, using the per-point size fixed in Awake.
-			float num7 = _soulSize * (float)braveNow;
+			float gaugeWidth = _soulSize * braveNow;
 			Vector3 localScale = _braveGage.cachedTransform.localScale;
-			localScale.x = num7;
+			localScale.x = gaugeWidth;
 			_braveGage.cachedTransform.localScale = localScale;
 			if (DataManager.conquest.getCoquestEventData() != null)
 			{
@@ -117,8 +117,7 @@ public class PanelConquestTurnEnd : MonoBehaviour
 				_braveLabel.text = braveNow.ToString() + "/" + braveNow.ToString();
 			}
 		}
-		int num8 = 19;
-		int itemNum = DataManager.user.player.GetItemNum((ItemCode)num8);
+		int itemNum = DataManager.user.player.GetItemNum(ItemCode.PIPE_02);
 		if (itemNum > 0)
 		{
 			if (!_nullUseItem.activeSelf)
@@ -130,8 +129,7 @@ public class PanelConquestTurnEnd : MonoBehaviour
 			_useItemIcon.color = color;
 			_useItemText.color = color;
 			_useItemButton.isEnabled = true;
-			Vector3 localPosition = new Vector3(-212f, -3f, -1f);
-			_useItemText.cachedTransform.localPosition = localPosition;
+			_useItemText.cachedTransform.localPosition = new Vector3(-212f, -3f, -1f);
 			_useItemText.text = "目覚めの黄金笛を使う";
 			_useItemNumText.text = "（残り：" + itemNum.ToString() + "個）";
 		}
@@ -141,19 +139,18 @@ public class PanelConquestTurnEnd : MonoBehaviour
 			{
 				_nullUseItem.SetActive(true);
 			}
-			Color color2 = new Color(1f, 1f, 1f, 1f);
-			color2.r *= 0.5f;
-			color2.g *= 0.5f;
-			color2.b *= 0.5f;
-			_useItemIcon.color = color2;
-			_useItemText.color = color2;
-			color2 = useItemBaseDefault;
-			color2.r *= 0.5f;
-			color2.g *= 0.5f;
-			color2.b *= 0.5f;
-			_useItemBase.color = color2;
-			Vector3 localPosition2 = new Vector3(-190f, -3f, -1f);
-			_useItemText.cachedTransform.localPosition = localPosition2;
+			Color color = new Color(1f, 1f, 1f, 1f);
+			color.r *= 0.5f;
+			color.g *= 0.5f;
+			color.b *= 0.5f;
+			_useItemIcon.color = color;
+			_useItemText.color = color;
+			color = useItemBaseDefault;
+			color.r *= 0.5f;
+			color.g *= 0.5f;
+			color.b *= 0.5f;
+			_useItemBase.color = color;
+			_useItemText.cachedTransform.localPosition = new Vector3(-190f, -3f, -1f);
 			_useItemButton.isEnabled = false;
 			_useItemText.text = "目覚めの黄金笛をもっていません";
 			_useItemNumText.text = string.Empty;
@@ -171,8 +168,7 @@ public class PanelConquestTurnEnd : MonoBehaviour
 				_bgTexture.enabled = false;
 				_bgTexture.mainTexture = texture2D;
 				_bgTexture.enabled = true;
-				Color color3 = new Color(1f, 1f, 1f, 1f);
-				_bgTexture.color = color3;
+				_bgTexture.color = new Color(1f, 1f, 1f, 1f);
 			}
 		}
 	}
