@@ -14,20 +14,19 @@ public class CoverIcon : MonoBehaviour
 	{
 		// Remaining points = next - point, for example 1000 - 750 = 250pt. A negative point total
 		// shows the initial state. A remainder of zero or less shows the disabled badge.
-		int num = DataManager.cover.next - DataManager.cover.point;
-		int num2 = DataManager.cover.point;
-		if (num2 < 0)
+		int restPoint = DataManager.cover.next - DataManager.cover.point;
+		if (DataManager.cover.point < 0)
 		{
 			this._nullNextEnable.SetActive(false);
 			this._nullNextDisable.SetActive(false);
 			this._nullInit.SetActive(true);
 		}
-		else if (num > 0)
+		else if (restPoint > 0)
 		{
 			this._nullNextEnable.SetActive(true);
 			this._nullNextDisable.SetActive(false);
 			this._nullInit.SetActive(false);
-			this._labelPoint.text = num + "pt";
+			this._labelPoint.text = restPoint + "pt";
 		}
 		else
 		{
