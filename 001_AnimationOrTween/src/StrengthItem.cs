@@ -97,68 +97,68 @@ public class StrengthItem : MonoBehaviour
 		}
 		_btnItem.isEnabled = isEnabled;
 		_btnItem.UpdateColor(isEnabled, true);
-		string text = string.Empty;
-		string text2 = string.Empty;
+		string infoText = string.Empty;
+		string useNumText = string.Empty;
 		if (itemType == TreasureKind.item)
 		{
 			if (id == 26)
 			{
 				// The wording depends on the current cap. Below 70 it reads as a rise to 70, and
 				// at 70 or above it reads as +1.
-				text = ((DataManager.user.player.costMax < 70) ? "3日間、コスト上限が70にUP！" : "3日間、コスト上限が1増加！");
+				infoText = ((DataManager.user.player.costMax < 70) ? "3日間、コスト上限が70にUP！" : "3日間、コスト上限が1増加！");
 			}
 			else if (id == 27)
 			{
-				text = ((DataManager.user.player.costMax < 70) ? "7日間、コスト上限が70にUP！" : "7日間、コスト上限が1増加！");
+				infoText = ((DataManager.user.player.costMax < 70) ? "7日間、コスト上限が70にUP！" : "7日間、コスト上限が1増加！");
 			}
 			else if (id == 28)
 			{
-				text = ((DataManager.user.player.costMax < 70) ? "30日間、コスト上限が70にUP！" : "30日間、コスト上限が1増加！");
+				infoText = ((DataManager.user.player.costMax < 70) ? "30日間、コスト上限が70にUP！" : "30日間、コスト上限が1増加！");
 			}
 			else if (id == 29)
 			{
-				text = ((DataManager.user.player.costMax < 110) ? "3日間、コスト上限が110にUP！" : "3日間、コスト上限が1増加！");
+				infoText = ((DataManager.user.player.costMax < 110) ? "3日間、コスト上限が110にUP！" : "3日間、コスト上限が1増加！");
 			}
 			else if (id == 30)
 			{
-				text = ((DataManager.user.player.costMax < 110) ? "7日間、コスト上限が110にUP！" : "7日間、コスト上限が1増加！");
+				infoText = ((DataManager.user.player.costMax < 110) ? "7日間、コスト上限が110にUP！" : "7日間、コスト上限が1増加！");
 			}
 			else if (id == 31)
 			{
-				text = ((DataManager.user.player.costMax < 110) ? "30日間、コスト上限が110にUP！" : "30日間、コスト上限が1増加！");
+				infoText = ((DataManager.user.player.costMax < 110) ? "30日間、コスト上限が110にUP！" : "30日間、コスト上限が1増加！");
 			}
 			else if (id == 23)
 			{
-				text = "パーティ全体のATKがUP！";
+				infoText = "パーティ全体のATKがUP！";
 			}
 			else if (id == 24)
 			{
-				text = "パーティ全体のHPがUP！";
+				infoText = "パーティ全体のHPがUP！";
 			}
 			else if (id == 25)
 			{
-				text = "パーティ全体の移動速度がUP！";
+				infoText = "パーティ全体の移動速度がUP！";
 			}
 			else if (id == 21)
 			{
-				text = "指定キャラクターの獲得経験値UP！";
+				infoText = "指定キャラクターの獲得経験値UP！";
 			}
 			else if (id == 22)
 			{
-				text = "指定キャラクターの獲得経験値UP！";
+				infoText = "指定キャラクターの獲得経験値UP！";
 			}
 			else if (id == 4)
 			{
-				text = ((DataManager.cover == null || !DataManager.cover.isPlayable) ? "イベント期間外です" : "AP回復とフィーバータイムが発生！");
+				infoText = ((DataManager.cover == null || !DataManager.cover.isPlayable) ? "イベント期間外です" : "AP回復とフィーバータイムが発生！");
 			}
 			// Red is set for every item kind even when no text matched, and it overrides _infoCol.
 			_txtInfo.color = Color.red;
 		}
-		_txtInfo.text = text;
-		_txtUseNum.text = text2;
+		_txtInfo.text = infoText;
+		_txtUseNum.text = useNumText;
 		Vector3 localPosition = _nullItemName.localPosition;
 		// When both texts are empty, the name moves down 10 units to sit centered on its own.
-		if (text.Length > 0 || text2.Length > 0)
+		if (infoText.Length > 0 || useNumText.Length > 0)
 		{
 			localPosition.y = 0f;
 		}
