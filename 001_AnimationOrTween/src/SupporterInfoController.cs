@@ -48,16 +48,15 @@ public class SupporterInfoController : MonoBehaviour
 		}
 		this._supporter = supporter;
 		this._nullSupporter.SetActive(true);
-		float num = 35f;
-		num += 82f;
+		float height = 35f;
+		height += 82f;
 		int iD = supporter.ID;
 		// The icon name is derived from the card ID, which is also used as the chara lookup key.
 		this._iconName = MapTextureManager.GetIconTexNameImpl(iD);
 		if (this._iconTex.mainTexture == null || this._iconTex.mainTexture.name != this._iconName)
 		{
-			AssetBundleManager assetBundleManager = AssetBundleManager.Get();
 			// Asynchronous request; Update picks up the result once it is available.
-			assetBundleManager.LoadRequest(typeof(Texture2D), "Bundle/Card_Icon", this._iconName);
+			AssetBundleManager.Get().LoadRequest(typeof(Texture2D), "Bundle/Card_Icon", this._iconName);
 			if (this._dummyIconTex == null)
 			{
 				this._dummyIconTex = (Resources.Load("2D/Texture/Common/cha_2d_icon_Blank") as Texture2D);
@@ -66,14 +65,14 @@ public class SupporterInfoController : MonoBehaviour
 			this._iconTex.enabled = true;
 			this._iconTexDone = false;
 		}
-		string text = string.Empty;
-		string text2 = string.Empty;
-		string text3 = string.Empty;
+		string charaName = string.Empty;
+		string lvText = string.Empty;
+		string abilityName = string.Empty;
 		charaParameter charaParameter = DataManager.chara.get(iD);
 		if (charaParameter != null)
 		{
-			text = charaParameter.name;
-			text2 = "Lv. " + supporter.lv.ToString();
+			charaName = charaParameter.name;
+			lvText = "Lv. " + supporter.lv.ToString();
 			// The ability name is filled only when the jobs match. Otherwise the block below shows
 			// the inactive or none message.
 			if (charaParameter.jobtype == baseJobType)
@@ -81,35 +80,35 @@ public class SupporterInfoController : MonoBehaviour
 				supAbilityParameter supAbilityParameter = DataManager.superterAbility.get(charaParameter.sup1);
 				if (charaParameter.sup1 > 0 && supAbilityParameter != null)
 				{
-					text3 = supAbilityParameter.name;
+					abilityName = supAbilityParameter.name;
 				}
 			}
 		}
-		this._txtCharaName.text = text;
-		this._txtLv.text = text2;
+		this._txtCharaName.text = charaName;
+		this._txtLv.text = lvText;
 		Vector3 localScale = this._txtCharaName.cachedTransform.localScale;
-		Vector2 vector = this._txtCharaName.font.CalculatePrintedSize(text, true, UIFont.SymbolStyle.None);
-		float num2 = localScale.y * vector.x;
-		if (num2 > this._maxNameWidth)
+		Vector2 vector = this._txtCharaName.font.CalculatePrintedSize(charaName, true, UIFont.SymbolStyle.None);
+		float printedWidth = localScale.y * vector.x;
+		if (printedWidth > this._maxNameWidth)
 		{
-			localScale.x = localScale.y * (this._maxNameWidth / num2);
+			localScale.x = localScale.y * (this._maxNameWidth / printedWidth);
 		}
 		else
 		{
 			localScale.x = localScale.y;
 		}
 		this._txtCharaName.cachedTransform.localScale = localScale;
-		if (text3.Length > 0)
+		if (abilityName.Length > 0)
 		{
 			this._txtAbilityName.cachedGameObject.SetActive(true);
-			this._txtAbilityName.text = text3;
+			this._txtAbilityName.text = abilityName;
 			this._nonActiveAbiInfo.cachedGameObject.SetActive(false);
 			localScale = this._txtAbilityName.cachedTransform.localScale;
-			vector = this._txtAbilityName.font.CalculatePrintedSize(text3, true, UIFont.SymbolStyle.None);
-			num2 = localScale.y * vector.x;
-			if (num2 > this._maxAbiNameWidth)
+			vector = this._txtAbilityName.font.CalculatePrintedSize(abilityName, true, UIFont.SymbolStyle.None);
+			printedWidth = localScale.y * vector.x;
+			if (printedWidth > this._maxAbiNameWidth)
 			{
-				localScale.x = localScale.y * (this._maxAbiNameWidth / num2);
+				localScale.x = localScale.y * (this._maxAbiNameWidth / printedWidth);
 			}
 			else
 			{
@@ -131,7 +130,7 @@ public class SupporterInfoController : MonoBehaviour
 			}
 			this._txtAbilityName.cachedGameObject.SetActive(false);
 		}
-		return num;
+		return height;
 	}
 
 	private void OnClickDetail()
