@@ -82,22 +82,22 @@ public class SupporterDetailController : MonoBehaviour
 		}
 		this._labelName.text = charaParam.name;
 		this._labelLv.text = "Lv. " + supporter.lv.ToString();
-		string text = string.Empty;
+		string homeName = string.Empty;
 		if (DataManager.home != null)
 		{
-			text = DataManager.home.GetName(charaParam.home);
+			homeName = DataManager.home.GetName(charaParam.home);
 		}
-		this._labelHome.text = text;
+		this._labelHome.text = homeName;
 		Vector3 localScale = this._labelHome.cachedTransform.localScale;
-		Vector2 vector = this._labelHome.font.CalculatePrintedSize(text, false, UIFont.SymbolStyle.None);
+		Vector2 vector = this._labelHome.font.CalculatePrintedSize(homeName, false, UIFont.SymbolStyle.None);
 		// Printed width in screen units. For example, a y scale of 20 and a glyph width of 5 give
 		// 100.
-		float num = localScale.y * vector.x;
-		if (num > this._maxHomeNameWidth)
+		float printedWidth = localScale.y * vector.x;
+		if (printedWidth > this._maxHomeNameWidth)
 		{
 			// Squeezes only horizontally, to fit 80. From 100, x becomes 20 * 0.8 = 16 while y
 			// stays 20.
-			localScale.x = localScale.y * (this._maxHomeNameWidth / num);
+			localScale.x = localScale.y * (this._maxHomeNameWidth / printedWidth);
 		}
 		else
 		{
@@ -108,8 +108,7 @@ public class SupporterDetailController : MonoBehaviour
 		// Reloads only when the shown portrait differs from this character's icon.
 		if (this._charaIcon.mainTexture == null || this._charaIcon.mainTexture.name != this._iconTexName)
 		{
-			AssetBundleManager assetBundleManager = AssetBundleManager.Get();
-			Texture2D texture2D = assetBundleManager.GetObject(typeof(Texture2D), this._iconTexName, null) as Texture2D;
+			Texture2D texture2D = AssetBundleManager.Get().GetObject(typeof(Texture2D), this._iconTexName, null) as Texture2D;
 			if (texture2D != null)
 			{
 				this._charaIcon.mainTexture = texture2D;
@@ -131,8 +130,8 @@ public class SupporterDetailController : MonoBehaviour
 			this._iconTexDone = true;
 		}
 		this._charaIcon.enabled = true;
-		bool flag = charaParam.home == baseHomeId;
-		if (flag)
+		bool isSameHome = charaParam.home == baseHomeId;
+		if (isSameHome)
 		{
 			this._labelHomeBonus.text = "所属BONUS発動中";
 			this._labelHomeBonus.color = this._homeBonusCol;
@@ -142,28 +141,28 @@ public class SupporterDetailController : MonoBehaviour
 			this._labelHomeBonus.text = "所属BONUS未発動";
 			this._labelHomeBonus.color = Color.gray;
 		}
-		float num2 = 0f;
-		float num3 = 0f;
+		float atkRate = 0f;
+		float hpRate = 0f;
 		// Rates arrive as floats and are truncated for display, so 12.9 shows as "+12%".
-		PartyManager.GetSupParaUpRate(supporter, flag, out num2, out num3);
-		int num4 = (int)num2;
-		int num5 = (int)num3;
-		this._labelAtk.text = "+" + num4 + "%";
-		this._labelHP.text = "+" + num5 + "%";
-		Vector3 localScale2 = this._baseTrans.localScale;
+		PartyManager.GetSupParaUpRate(supporter, isSameHome, out atkRate, out hpRate);
+		int atkPercent = (int)atkRate;
+		int hpPercent = (int)hpRate;
+		this._labelAtk.text = "+" + atkPercent + "%";
+		this._labelHP.text = "+" + hpPercent + "%";
+		Vector3 baseScale = this._baseTrans.localScale;
 		// A sup1 of zero or less means there is no ability. The panel is then shortened from 395
 		// to 225.
 		if (charaParam.sup1 > 0)
 		{
 			this._nullAbility.SetActive(true);
-			localScale2.y = 395f;
+			baseScale.y = 395f;
 			// Indexes the table directly by job type. The last entry is null, which leaves the
 			// sprite with no name.
 			this._jobIcon.spriteName = SupporterDetailController._jobIconTable[(int)charaParam.jobtype];
 			this._jobIcon.MakePixelPerfect();
 			// The ability counts as active only when the supporter's job matches the leader's job.
-			bool flag2 = charaParam.jobtype == baseJobType;
-			if (flag2)
+			bool isSameJob = charaParam.jobtype == baseJobType;
+			if (isSameJob)
 			{
 				this._abiActiveIconBase.color = Color.white;
 				this._labelAbiActiveState.text = "発動中";
@@ -175,44 +174,44 @@ public class SupporterDetailController : MonoBehaviour
 				this._labelAbiActiveState.text = "未発動";
 				this._labelAbiActiveState.color = this._nonActiveAbiIconCol;
 			}
-			string text2 = "なし";
-			string text3 = "なし";
+			string abilityName = "なし";
+			string abilityText = "なし";
 			supAbilityParameter supAbilityParameter = DataManager.superterAbility.get(charaParam.sup1);
 			if (supAbilityParameter != null)
 			{
-				text2 = supAbilityParameter.name;
-				if (flag2)
+				abilityName = supAbilityParameter.name;
+				if (isSameJob)
 				{
 					// Stored text holds a literal backslash-n, which is turned into a real line
 					// break.
-					text3 = supAbilityParameter.text.Replace("\\n", "\n");
+					abilityText = supAbilityParameter.text.Replace("\\n", "\n");
 					this._labelAbilityName.color = this._activeAbiCol;
 				}
 				else
 				{
-					text3 = NGUIFontColorTag.red + "職業が異なるため\n効果未発動[-]";
+					abilityText = NGUIFontColorTag.red + "職業が異なるため\n効果未発動[-]";
 					this._labelAbilityName.color = Color.gray;
 				}
 			}
-			this._labelAbilityName.text = text2;
+			this._labelAbilityName.text = abilityName;
 			this._labelAbilityExplaination.lineWidth = 345;
-			this._labelAbilityExplaination.text = text3;
+			this._labelAbilityExplaination.text = abilityText;
 			string processedText = this._labelAbilityExplaination.processedText;
 			processedText = StringExtensions.ReProcessText(processedText);
 			// If reprocessing changed the wrapped text, the line width grows by 0.7 of the label's
 			// x scale and the reprocessed text is applied.
 			if (this._labelAbilityExplaination.processedText != processedText)
 			{
-				this._labelAbilityExplaination.lineWidth += (int)((float)this._labelAbilityExplaination.cachedTransform.localScale.x * 0.7f);
+				this._labelAbilityExplaination.lineWidth += (int)(this._labelAbilityExplaination.cachedTransform.localScale.x * 0.7f);
 				this._labelAbilityExplaination.text = processedText;
 			}
 			localScale = this._labelAbilityName.cachedTransform.localScale;
 			// Measures with encoding enabled, so colour tags do not count toward the width.
 			vector = this._labelAbilityName.font.CalculatePrintedSize(this._labelAbilityName.text, true, UIFont.SymbolStyle.None);
-			num = localScale.y * vector.x;
-			if (num > this._maxAbiNameWidth)
+			printedWidth = localScale.y * vector.x;
+			if (printedWidth > this._maxAbiNameWidth)
 			{
-				localScale.x = localScale.y * (this._maxAbiNameWidth / num);
+				localScale.x = localScale.y * (this._maxAbiNameWidth / printedWidth);
 			}
 			else
 			{
@@ -223,9 +222,9 @@ public class SupporterDetailController : MonoBehaviour
 		else
 		{
 			this._nullAbility.SetActive(false);
-			localScale2.y = 225f;
+			baseScale.y = 225f;
 		}
-		this._baseTrans.localScale = localScale2;
+		this._baseTrans.localScale = baseScale;
 		this._isDataExist = true;
 	}
 
