@@ -102,13 +102,13 @@ public class PartyMenuTop : MonoBehaviour
 		}
 		// The six cost-up item counts are summed. Here a total of 0 only disables the Item button;
 		// enabling it is left to setEnableButton.
-		int num2 = DataManager.user.player.GetItemNum(ItemCode.COST_UP_SILVER_01);
-		num2 += DataManager.user.player.GetItemNum(ItemCode.COST_UP_SILVER_02);
-		num2 += DataManager.user.player.GetItemNum(ItemCode.COST_UP_SILVER_03);
-		num2 += DataManager.user.player.GetItemNum(ItemCode.COST_UP_GOLD_01);
-		num2 += DataManager.user.player.GetItemNum(ItemCode.COST_UP_GOLD_02);
-		num2 += DataManager.user.player.GetItemNum(ItemCode.COST_UP_GOLD_03);
-		if (num2 == 0)
+		int costUpItemNum = DataManager.user.player.GetItemNum(ItemCode.COST_UP_SILVER_01);
+		costUpItemNum += DataManager.user.player.GetItemNum(ItemCode.COST_UP_SILVER_02);
+		costUpItemNum += DataManager.user.player.GetItemNum(ItemCode.COST_UP_SILVER_03);
+		costUpItemNum += DataManager.user.player.GetItemNum(ItemCode.COST_UP_GOLD_01);
+		costUpItemNum += DataManager.user.player.GetItemNum(ItemCode.COST_UP_GOLD_02);
+		costUpItemNum += DataManager.user.player.GetItemNum(ItemCode.COST_UP_GOLD_03);
+		if (costUpItemNum == 0)
 		{
 			this._buttons[(int)PartyMenuTop.ButtonType.Item].isEnabled = false;
 		}
@@ -129,14 +129,14 @@ public class PartyMenuTop : MonoBehaviour
 			long[] supSubMemberArray = this._partyManager.GetSupSubMemberArray(i);
 			for (int j = 0; j < mainMemberArray.Length; j++)
 			{
-				CardInfo cardInfoByIndex = DataManager.user.player.GetCardInfoByIndex(mainMemberArray[j]);
-				int cardIDByIndex = DataManager.user.player.GetCardIDByIndex(mainMemberArray[j]);
-				if (cardIDByIndex > 0)
+				CardInfo cardInfo = DataManager.user.player.GetCardInfoByIndex(mainMemberArray[j]);
+				int cardId = DataManager.user.player.GetCardIDByIndex(mainMemberArray[j]);
+				if (cardId > 0)
 				{
 					// The icon name is the card id padded to five digits. For example, id 42 gives
 					// "cha_2d_icon_00042". An id of 0 or below adds an empty entry, which the load
 					// loops skip.
-					this._spriteName.Add(string.Format("cha_2d_icon_{0:D5}", cardIDByIndex));
+					this._spriteName.Add(string.Format("cha_2d_icon_{0:D5}", cardId));
 				}
 				else
 				{
@@ -145,11 +145,11 @@ public class PartyMenuTop : MonoBehaviour
 			}
 			for (int k = 0; k < subMemberArray.Length; k++)
 			{
-				CardInfo cardInfoByIndex2 = DataManager.user.player.GetCardInfoByIndex(subMemberArray[k]);
-				int cardIDByIndex2 = DataManager.user.player.GetCardIDByIndex(subMemberArray[k]);
-				if (cardIDByIndex2 > 0)
+				CardInfo cardInfo = DataManager.user.player.GetCardInfoByIndex(subMemberArray[k]);
+				int cardId = DataManager.user.player.GetCardIDByIndex(subMemberArray[k]);
+				if (cardId > 0)
 				{
-					this._spriteName.Add(string.Format("cha_2d_icon_{0:D5}", cardIDByIndex2));
+					this._spriteName.Add(string.Format("cha_2d_icon_{0:D5}", cardId));
 				}
 				else
 				{
@@ -158,10 +158,10 @@ public class PartyMenuTop : MonoBehaviour
 			}
 			for (int l = 0; l < supMainMemberArray.Length; l++)
 			{
-				int cardIDByIndex3 = DataManager.user.player.GetCardIDByIndex(supMainMemberArray[l]);
-				if (cardIDByIndex3 > 0)
+				int cardId = DataManager.user.player.GetCardIDByIndex(supMainMemberArray[l]);
+				if (cardId > 0)
 				{
-					this._spriteSupName.Add(string.Format("cha_2d_icon_{0:D5}", cardIDByIndex3));
+					this._spriteSupName.Add(string.Format("cha_2d_icon_{0:D5}", cardId));
 				}
 				else
 				{
@@ -170,10 +170,10 @@ public class PartyMenuTop : MonoBehaviour
 			}
 			for (int m = 0; m < supSubMemberArray.Length; m++)
 			{
-				int cardIDByIndex4 = DataManager.user.player.GetCardIDByIndex(supSubMemberArray[m]);
-				if (cardIDByIndex4 > 0)
+				int cardId = DataManager.user.player.GetCardIDByIndex(supSubMemberArray[m]);
+				if (cardId > 0)
 				{
-					this._spriteSupName.Add(string.Format("cha_2d_icon_{0:D5}", cardIDByIndex4));
+					this._spriteSupName.Add(string.Format("cha_2d_icon_{0:D5}", cardId));
 				}
 				else
 				{
@@ -405,7 +405,7 @@ public class PartyMenuTop : MonoBehaviour
 	/// </summary>
 	private int getCurrentPartyNum()
 	{
-		int num = 0;
+		int count = 0;
 		long[] mainMemberArray = this._partyManager.GetMainMemberArray(this._partyIndex);
 		long[] subMemberArray = this._partyManager.GetSubMemberArray(this._partyIndex);
 		if (mainMemberArray != null)
@@ -414,19 +414,19 @@ public class PartyMenuTop : MonoBehaviour
 			{
 				if (mainMemberArray[i] > 0L)
 				{
-					num++;
+					count++;
 				}
 			}
 		}
 		if (subMemberArray != null)
 		{
-			int num2 = 0;
-			if (num2 < subMemberArray.Length && subMemberArray[num2] > 0L)
+			int subIdx = 0;
+			if (subIdx < subMemberArray.Length && subMemberArray[subIdx] > 0L)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public void SetLeaderLabel()
