@@ -91,7 +91,7 @@ public class PanelGetUzuReward : MonoBehaviour
 		_getBand = getBand;
 		int treasureBoxNum = resultData.GetTreasureBoxNum();
 		_uzuTreasureBoxList = new List<UzuTreasureBox>();
-		int num = 0;
+		int boxCount = 0;
 		List<UzuResultReward> firstRewardList = resultData.GetFirstRewardList(10);
 		// The reward cap is 10 boxes in total, and first rewards take their share before point
 		// rewards. For example, 3 first rewards leave room for at most 7 point rewards.
@@ -104,16 +104,16 @@ public class PanelGetUzuReward : MonoBehaviour
 		{
 			for (int i = 0; i < pointRewardList.Count; i++)
 			{
-				UzuResultReward uzuResultReward = pointRewardList[i];
-				GameObject gameObject = NGUITools.AddChild(_nullTreasureBoxes, Resources.Load("2D/Prefab/Uzu/UzuTreasureBox") as GameObject);
-				if (!(gameObject == null))
+				UzuResultReward reward = pointRewardList[i];
+				GameObject boxObj = NGUITools.AddChild(_nullTreasureBoxes, Resources.Load("2D/Prefab/Uzu/UzuTreasureBox") as GameObject);
+				if (!(boxObj == null))
 				{
-					UzuTreasureBox component = gameObject.GetComponent<UzuTreasureBox>();
-					if (!(component == null))
+					UzuTreasureBox box = boxObj.GetComponent<UzuTreasureBox>();
+					if (!(box == null))
 					{
-						component.Initialize(uzuResultReward, false);
-						_uzuTreasureBoxList.Add(component);
-						num++;
+						box.Initialize(reward, false);
+						_uzuTreasureBoxList.Add(box);
+						boxCount++;
 					}
 				}
 			}
@@ -122,30 +122,30 @@ public class PanelGetUzuReward : MonoBehaviour
 		{
 			for (int j = 0; j < firstRewardList.Count; j++)
 			{
-				UzuResultReward uzuResultReward2 = firstRewardList[j];
-				GameObject gameObject2 = NGUITools.AddChild(_nullTreasureBoxes, Resources.Load("2D/Prefab/Uzu/UzuTreasureBox") as GameObject);
-				if (!(gameObject2 == null))
+				UzuResultReward reward = firstRewardList[j];
+				GameObject boxObj = NGUITools.AddChild(_nullTreasureBoxes, Resources.Load("2D/Prefab/Uzu/UzuTreasureBox") as GameObject);
+				if (!(boxObj == null))
 				{
-					UzuTreasureBox component2 = gameObject2.GetComponent<UzuTreasureBox>();
-					if (!(component2 == null))
+					UzuTreasureBox box = boxObj.GetComponent<UzuTreasureBox>();
+					if (!(box == null))
 					{
-						component2.Initialize(uzuResultReward2, true);
-						_uzuTreasureBoxList.Add(component2);
-						num++;
+						box.Initialize(reward, true);
+						_uzuTreasureBoxList.Add(box);
+						boxCount++;
 					}
 				}
 			}
 		}
 		if (_uzuTreasureBoxList != null)
 		{
-			int num2 = 0;
+			int boxNo = 0;
 			using (List<UzuTreasureBox>.Enumerator enumerator = _uzuTreasureBoxList.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
 					UzuTreasureBox current = enumerator.Current;
 					// The index passed here counts only boxes that were added to the list.
-					SetTreasureBoxPos(current.gameObject, totalDropCount, num2);
+					SetTreasureBoxPos(current.gameObject, totalDropCount, boxNo);
 					// A single box is 1.3, five or more are 0.9, and two to four are 1.1.
 					if (totalDropCount == 1)
 					{
@@ -156,19 +156,19 @@ public class PanelGetUzuReward : MonoBehaviour
 					}
 					else if (totalDropCount >= 5)
 					{
-						Vector3 localScale2 = current.transform.localScale;
-						localScale2.x = 0.9f;
-						localScale2.y = 0.9f;
-						current.transform.localScale = localScale2;
+						Vector3 localScale = current.transform.localScale;
+						localScale.x = 0.9f;
+						localScale.y = 0.9f;
+						current.transform.localScale = localScale;
 					}
 					else
 					{
-						Vector3 localScale3 = current.transform.localScale;
-						localScale3.x = 1.1f;
-						localScale3.y = 1.1f;
-						current.transform.localScale = localScale3;
+						Vector3 localScale = current.transform.localScale;
+						localScale.x = 1.1f;
+						localScale.y = 1.1f;
+						current.transform.localScale = localScale;
 					}
-					num2++;
+					boxNo++;
 				}
 			}
 		}
@@ -195,33 +195,33 @@ public class PanelGetUzuReward : MonoBehaviour
 		float y = 0f;
 		if (boxNum > 5)
 		{
-			int num = boxNo / 5;
-			int num2 = boxNo % 5;
-			if (num == 0)
+			int row = boxNo / 5;
+			int col = boxNo % 5;
+			if (row == 0)
 			{
 				y = TwoRowPosY[0];
-				x = BoxSSNum5PosX[num2];
+				x = BoxSSNum5PosX[col];
 			}
-			else if (num == 1)
+			else if (row == 1)
 			{
-				int num3 = boxNum % 5;
+				int bottomRowNum = boxNum % 5;
 				y = TwoRowPosY[1];
-				switch (num3)
+				switch (bottomRowNum)
 				{
 				case 0:
-					x = BoxSSNum5PosX[num2];
+					x = BoxSSNum5PosX[col];
 					break;
 				case 1:
 					x = BoxSSNum1PosX;
 					break;
 				case 2:
-					x = BoxSSNum2PosX[num2];
+					x = BoxSSNum2PosX[col];
 					break;
 				case 3:
-					x = BoxSSNum3PosX[num2];
+					x = BoxSSNum3PosX[col];
 					break;
 				case 4:
-					x = BoxSSNum4PosX[num2];
+					x = BoxSSNum4PosX[col];
 					break;
 				}
 			}
@@ -229,24 +229,23 @@ public class PanelGetUzuReward : MonoBehaviour
 		else
 		{
 			y = OneRowPosY;
-			int num4 = boxNo % 5;
-			int num5 = boxNum % 5;
-			switch (num5)
+			int col = boxNo % 5;
+			switch (boxNum % 5)
 			{
 			case 0:
-				x = BoxSSNum5PosX[num4];
+				x = BoxSSNum5PosX[col];
 				break;
 			case 1:
 				x = BoxLNum1PosX;
 				break;
 			case 2:
-				x = BoxMNum2PosX[num4];
+				x = BoxMNum2PosX[col];
 				break;
 			case 3:
-				x = BoxMNum3PosX[num4];
+				x = BoxMNum3PosX[col];
 				break;
 			case 4:
-				x = BoxSNum4PosX[num4];
+				x = BoxSNum4PosX[col];
 				break;
 			}
 		}
@@ -276,20 +275,20 @@ public class PanelGetUzuReward : MonoBehaviour
 			break;
 		case Sequense.StartReward:
 		{
-			bool flag = false;
-			int num = 0;
-			foreach (UzuTreasureBox uzuTreasureBox in _uzuTreasureBoxList)
+			bool isFirstFound = false;
+			int boxIdx = 0;
+			foreach (UzuTreasureBox box in _uzuTreasureBoxList)
 			{
-				float num2 = 0f;
-				if (uzuTreasureBox.IsFirst && !flag)
+				float delay = 0f;
+				if (box.IsFirst && !isFirstFound)
 				{
-					flag = true;
-					num2 = 0f;
+					isFirstFound = true;
+					delay = 0f;
 				}
 				// Each box starts 0.1 s after the one before it, so the fourth box starts at 0.3
 				// s.
-				uzuTreasureBox.StartAnimation(num2 + 0.1f * (float)num);
-				num++;
+				box.StartAnimation(delay + 0.1f * boxIdx);
+				boxIdx++;
 			}
 			// One sound plays for the whole group, not one per box.
 			SoundManager.GetSePlayer().PlaySE("SE_HOUSHU_OPEN_01");
@@ -305,21 +304,21 @@ public class PanelGetUzuReward : MonoBehaviour
 			// each frame until all of them report that they have ended.
 			if (_isTouch)
 			{
-				foreach (UzuTreasureBox uzuTreasureBox2 in _uzuTreasureBoxList)
+				foreach (UzuTreasureBox box in _uzuTreasureBoxList)
 				{
-					uzuTreasureBox2.SkipAnimation();
+					box.SkipAnimation();
 				}
 			}
-			bool flag2 = true;
-			foreach (UzuTreasureBox uzuTreasureBox3 in _uzuTreasureBoxList)
+			bool allEnded = true;
+			foreach (UzuTreasureBox box in _uzuTreasureBoxList)
 			{
-				if (!uzuTreasureBox3.IsAnimationEnd())
+				if (!box.IsAnimationEnd())
 				{
-					flag2 = false;
+					allEnded = false;
 					break;
 				}
 			}
-			if (flag2)
+			if (allEnded)
 			{
 				_timer = 0f;
 				SetSequence(Sequense.WaitReward);
