@@ -61,11 +61,11 @@ public void BringIn()
 	}
 
 	// プレイヤーIDの表示
-	int id2 = 0;
+	int openIdNum = 0;
 	// A numeric open_id is shown with thousands separators, e.g. "123456789" becomes
 	// "123,456,789"; anything that fails int parsing is shown as stored.
-	if( int.TryParse( DataManager.user.player.open_id, out id2 ) ) {
-		_myIDText.text = id2.ToString("#,0");
+	if( int.TryParse( DataManager.user.player.open_id, out openIdNum ) ) {
+		_myIDText.text = openIdNum.ToString("#,0");
 	} else {
 		_myIDText.text = DataManager.user.player.open_id;
 	}
@@ -130,8 +130,7 @@ void OnClickSearchButton()
 
 	// 自分自身がIDでに入力されたら未処理で「検索できない」ダイアログ表示  #35567
 	if (_inputID.text == DataManager.user.player.open_id) {
-		GameObject obj = NGUITools.AddChild(gameObject, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject);
-		_cmnDialog = obj.GetComponent<PanelCommonDialog>();
+		_cmnDialog = NGUITools.AddChild(gameObject, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject).GetComponent<PanelCommonDialog>();
 		_cmnDialog.SetCommonDialog(
 			(bool result) => {
 				// The callback can arrive after this panel is destroyed; Unity's overloaded ==
@@ -183,8 +182,7 @@ void OnClickSearchButton()
 			}
 			else
 			{
-				GameObject obj2 = NGUITools.AddChild(gameObject, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject);
-				_cmnDialog = obj2.GetComponent<PanelCommonDialog>();
+				_cmnDialog = NGUITools.AddChild(gameObject, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject).GetComponent<PanelCommonDialog>();
 					_cmnDialog.SetCommonDialog(
 						(bool result) => {
 							if(this == null)
