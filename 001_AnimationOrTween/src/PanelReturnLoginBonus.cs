@@ -114,67 +114,65 @@ public class PanelReturnLoginBonus : MonoBehaviour
 		_labelMessage.text = DataManager.session.login_bonus.return_bonus.text;
 		// Squeeze the message horizontally so its printed width stays within 440; e.g. 550 wide at
 		// scale 1 gives x scale 440/550 = 0.8.
-		Vector2 vector = _labelMessage.font.CalculatePrintedSize(_labelMessage.text, true, UIFont.SymbolStyle.None);
-		Vector3 localScale = _labelMessage.cachedTransform.localScale;
-		float num = localScale.y * vector.x;
-		if (num > _maxMessageWidth)
+		Vector2 messageSize = _labelMessage.font.CalculatePrintedSize(_labelMessage.text, true, UIFont.SymbolStyle.None);
+		Vector3 messageScale = _labelMessage.cachedTransform.localScale;
+		float messageWidth = messageScale.y * messageSize.x;
+		if (messageWidth > _maxMessageWidth)
 		{
-			localScale.x = localScale.y * (_maxMessageWidth / num);
+			messageScale.x = messageScale.y * (_maxMessageWidth / messageWidth);
 		}
 		else
 		{
 			// Short text gets x equal to y, which undoes any squeeze from earlier use.
-			localScale.x = localScale.y;
+			messageScale.x = messageScale.y;
 		}
-		_labelMessage.cachedTransform.localScale = localScale;
+		_labelMessage.cachedTransform.localScale = messageScale;
 		SetDate(DataManager.session.login_bonus.return_bonus.total_day);
 		SetToday(DataManager.session.login_bonus.return_bonus.index, DataManager.session.login_bonus.return_bonus.end_time);
-		int num2 = 0;
-		float num3 = 0f;
+		int bonusNum = 0;
+		float textHeight = 0f;
 		// Element 0 is the headline reward and gets the large text; it is read without a length
 		// check, so crnt_bonus must hold at least one entry.
-		ItemDetail itemDetail = DataManager.session.login_bonus.return_bonus.crnt_bonus[0];
-		if (itemDetail != null)
+		ItemDetail headBonus = DataManager.session.login_bonus.return_bonus.crnt_bonus[0];
+		if (headBonus != null)
 		{
-			GameObject gameObject = NGUITools.AddChild(_nullBonusText_L, Resources.Load("2D/Prefab/LoginBonus/LoginBonusText_L") as GameObject);
-			LoginBonusText component = gameObject.GetComponent<LoginBonusText>();
-			component.Initialize(itemDetail.type, itemDetail.id, itemDetail.val, _texManager, _dummyIcon);
+			LoginBonusText bonusText = NGUITools.AddChild(_nullBonusText_L, Resources.Load("2D/Prefab/LoginBonus/LoginBonusText_L") as GameObject).GetComponent<LoginBonusText>();
+			bonusText.Initialize(headBonus.type, headBonus.id, headBonus.val, _texManager, _dummyIcon);
 			// Height totals feed the base sprite: one large (43.2) plus two small (36 each) gives
 			// 115.2, plus 120 padding is 235.2, capped at 240.
-			num3 += 43.2f;
-			num2++;
+			textHeight += 43.2f;
+			bonusNum++;
 		}
 		for (int i = 1; i < DataManager.session.login_bonus.return_bonus.crnt_bonus.Length; i++)
 		{
-			ItemDetail itemDetail2 = DataManager.session.login_bonus.return_bonus.crnt_bonus[i];
-			if (itemDetail2 != null)
+			ItemDetail bonus = DataManager.session.login_bonus.return_bonus.crnt_bonus[i];
+			if (bonus != null)
 			{
-				GameObject gameObject2 = NGUITools.AddChild(_nullBonusText_S.gameObject, Resources.Load("2D/Prefab/LoginBonus/LoginBonusText_S") as GameObject);
-				LoginBonusText component2 = gameObject2.GetComponent<LoginBonusText>();
-				component2.Initialize(itemDetail2.type, itemDetail2.id, itemDetail2.val, _texManager, _dummyIcon);
-				num3 += 36f;
-				num2++;
+				LoginBonusText bonusText = NGUITools.AddChild(_nullBonusText_S.gameObject, Resources.Load("2D/Prefab/LoginBonus/LoginBonusText_S") as GameObject).GetComponent<LoginBonusText>();
+				bonusText.Initialize(bonus.type, bonus.id, bonus.val, _texManager, _dummyIcon);
+				textHeight += 36f;
+				bonusNum++;
 			}
 		}
 		_nullBonusText_S.Reposition();
-		Vector3 localScale2 = _spriteBonus_Base.cachedTransform.localScale;
-		localScale2.y = Mathf.Min(240f, num3 + 120f);
-		_spriteBonus_Base.cachedTransform.localScale = localScale2;
+		Vector3 baseScale = _spriteBonus_Base.cachedTransform.localScale;
+		baseScale.y = Mathf.Min(240f, textHeight + 120f);
+		_spriteBonus_Base.cachedTransform.localScale = baseScale;
 		// Four or five rewards overflow the box, so the item group is scaled down, and shifted up
 		// when there are five.
-		if (num2 == 4)
+		if (bonusNum == 4)
 		{
-			Vector3 localScale3 = _nullBonus_Item.transform.localScale;
-			localScale3.x = 0.9f;
-			localScale3.y = 0.9f;
-			_nullBonus_Item.transform.localScale = localScale3;
+			Vector3 itemGroupScale = _nullBonus_Item.transform.localScale;
+			itemGroupScale.x = 0.9f;
+			itemGroupScale.y = 0.9f;
+			_nullBonus_Item.transform.localScale = itemGroupScale;
 		}
-		else if (num2 == 5)
+		else if (bonusNum == 5)
 		{
-			Vector3 localScale4 = _nullBonus_Item.transform.localScale;
-			localScale4.x = 0.75f;
-			localScale4.y = 0.75f;
-			_nullBonus_Item.transform.localScale = localScale4;
+			Vector3 itemGroupScale = _nullBonus_Item.transform.localScale;
+			itemGroupScale.x = 0.75f;
+			itemGroupScale.y = 0.75f;
+			_nullBonus_Item.transform.localScale = itemGroupScale;
 			Vector3 localPosition = _nullBonus_Item.transform.localPosition;
 			localPosition.y = 30f;
 			_nullBonus_Item.transform.localPosition = localPosition;
@@ -183,13 +181,13 @@ public class PanelReturnLoginBonus : MonoBehaviour
 		{
 			_nullNext.SetActive(true);
 			// Only the first entry of next_bonus is shown, and only when the array is non-null.
-			ItemDetail itemDetail3 = DataManager.session.login_bonus.return_bonus.next_bonus[0];
+			ItemDetail nextBonus = DataManager.session.login_bonus.return_bonus.next_bonus[0];
 			string filename = string.Empty;
 			string itemName = string.Empty;
-			ItemTreasureBox.GetIconName(itemDetail3.type, itemDetail3.id, itemDetail3.val, out filename, out itemName);
-			_commonItemIcon.Initialize(itemDetail3.type, itemDetail3.id, _texManager, _dummyIcon);
+			ItemTreasureBox.GetIconName(nextBonus.type, nextBonus.id, nextBonus.val, out filename, out itemName);
+			_commonItemIcon.Initialize(nextBonus.type, nextBonus.id, _texManager, _dummyIcon);
 			string text = string.Empty;
-			switch (itemDetail3.type)
+			switch (nextBonus.type)
 			{
 			case TreasureKind.card:
 			case TreasureKind.chara_rf:
@@ -200,7 +198,7 @@ public class PanelReturnLoginBonus : MonoBehaviour
 				text = "枚";
 				break;
 			case TreasureKind.item:
-				text = DataManager.item.GetUnit(itemDetail3.id);
+				text = DataManager.item.GetUnit(nextBonus.id);
 				break;
 			case TreasureKind.stone:
 				text = "個";
@@ -210,19 +208,19 @@ public class PanelReturnLoginBonus : MonoBehaviour
 				break;
 			}
 			// Name and amount are separated by an ideographic (full-width) space.
-			_labelItem.text = itemName + "\u3000" + itemDetail3.val + text;
-			Vector2 vector2 = _labelItem.font.CalculatePrintedSize(_labelItem.text, true, UIFont.SymbolStyle.None);
-			Vector3 localScale5 = _labelItem.cachedTransform.localScale;
-			float num4 = localScale5.y * vector2.x;
-			if (num4 > _maxTextWidth)
+			_labelItem.text = itemName + "\u3000" + nextBonus.val + text;
+			Vector2 itemTextSize = _labelItem.font.CalculatePrintedSize(_labelItem.text, true, UIFont.SymbolStyle.None);
+			Vector3 itemTextScale = _labelItem.cachedTransform.localScale;
+			float itemTextWidth = itemTextScale.y * itemTextSize.x;
+			if (itemTextWidth > _maxTextWidth)
 			{
-				localScale5.x = localScale5.y * (_maxTextWidth / num4);
+				itemTextScale.x = itemTextScale.y * (_maxTextWidth / itemTextWidth);
 			}
 			else
 			{
-				localScale5.x = localScale5.y;
+				itemTextScale.x = itemTextScale.y;
 			}
-			_labelItem.cachedTransform.localScale = localScale5;
+			_labelItem.cachedTransform.localScale = itemTextScale;
 		}
 		else
 		{
