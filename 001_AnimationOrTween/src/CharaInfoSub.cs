@@ -37,14 +37,13 @@ public class CharaInfoSub : MonoBehaviour
 		{
 			return;
 		}
-		string text = skill.name.Replace("\\n", string.Empty);
-		_txtInfoTitle.text = text;
+		_txtInfoTitle.text = skill.name.Replace("\\n", string.Empty);
 		Vector3 localScale = _base.localScale;
 		// Locked skill: shows the quest that unlocks it. If there is no requirement or no episode
 		// data, the text stays empty.
 		if (!isActive)
 		{
-			string text2 = string.Empty;
+			string unlockText = string.Empty;
 			if (requirement != null)
 			{
 				EpisodeDesc episodeDesc = null;
@@ -54,11 +53,11 @@ public class CharaInfoSub : MonoBehaviour
 				}
 				if (episodeDesc != null)
 				{
-					text2 = episodeDesc.name + "「" + requirement.name + "」\n";
-					text2 += "クリアで覚醒！";
+					unlockText = episodeDesc.name + "「" + requirement.name + "」\n";
+					unlockText += "クリアで覚醒！";
 				}
 			}
-			_txtInfoTop.text = text2;
+			_txtInfoTop.text = unlockText;
 			localScale.y = _windowHeightS;
 		}
 		else
@@ -76,13 +75,12 @@ public class CharaInfoSub : MonoBehaviour
 				_txtInfoTop.lineWidth += (int)(_txtInfoTop.cachedTransform.localScale.x * 0.7f);
 				_txtInfoTop.text = txt;
 			}
-			char[] separator = new char[2] { '\r', '\n' };
-			string[] array = txt.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+			string[] lines = txt.Split(new char[2] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 			// Up to three lines keeps the fixed height. Beyond that, the height is line scale
 			// times (lines - 1) plus 135. For example, 5 lines at scale 26 gives 26*4+135 = 239.
-			if (array.Length > 3)
+			if (lines.Length > 3)
 			{
-				localScale.y = _txtInfoTop.cachedTransform.localScale.y * (float)(array.Length - 1) + 135f;
+				localScale.y = _txtInfoTop.cachedTransform.localScale.y * (lines.Length - 1) + 135f;
 			}
 			else
 			{
