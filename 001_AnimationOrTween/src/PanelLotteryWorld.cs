@@ -45,14 +45,14 @@ public class PanelLotteryWorld : MonoBehaviour
 
 	public void ActivatePanel(bool b)
 	{
-		Vector3 localPosition = _nullItems.localPosition;
+		Vector3 itemsPos = _nullItems.localPosition;
 		// The active panel moves forward in z so it draws over the others, and its tab slides out
 		// of the offset.
-		localPosition.z = ((!b) ? 0f : (-1f));
-		_nullItems.localPosition = localPosition;
-		Vector3 localPosition2 = _transTab.localPosition;
-		localPosition2.x = ((!b) ? 30f : 0f);
-		_transTab.localPosition = localPosition2;
+		itemsPos.z = ((!b) ? 0f : (-1f));
+		_nullItems.localPosition = itemsPos;
+		Vector3 tabPos = _transTab.localPosition;
+		tabPos.x = ((!b) ? 30f : 0f);
+		_transTab.localPosition = tabPos;
 	}
 
 	public void ActivateBarCursor(int areaId, int placeId)
@@ -108,15 +108,14 @@ public class PanelLotteryWorld : MonoBehaviour
 	{
 		// Grid four icons wide, 120 apart across and 128 apart down; e.g. index 5 sits at column
 		// 1, row 1, i.e. (120, -128).
-		int num = 4;
-		int num2 = 120;
-		int num3 = 128;
-		float num4 = 0f;
-		float num5 = 0f;
+		int columns = 4;
+		int columnSpacing = 120;
+		int rowSpacing = 128;
+		float originX = 0f;
+		float originY = 0f;
 		daAreaInfo[] areas = DataManager.map.getAreas();
 		List<daPlaceInfo> list = new List<daPlaceInfo>();
-		daAreaInfo[] array = areas;
-		foreach (daAreaInfo daAreaInfo in array)
+		foreach (daAreaInfo daAreaInfo in areas)
 		{
 			if (daAreaInfo.worldId != worldID)
 			{
@@ -140,8 +139,8 @@ public class PanelLotteryWorld : MonoBehaviour
 		GameObject gameObject = null;
 		for (int j = 0; j < list.Count; j++)
 		{
-			daPlaceInfo pos = list[j];
-			Vector3 pos2 = new Vector3(num4 + (float)(j % num * num2), num5 - (float)(j / num * num3), 0f);
+			daPlaceInfo placeInfo = list[j];
+			Vector3 iconPos = new Vector3(originX + (float)(j % columns * columnSpacing), originY - (float)(j / columns * rowSpacing), 0f);
 			// Icons are reused from earlier calls; new ones are made only beyond the existing
 			// count, and leftovers are hidden below.
 			if (j >= count)
@@ -156,15 +155,15 @@ public class PanelLotteryWorld : MonoBehaviour
 				barIconItem.gameObject.SetActive(true);
 			}
 			barIconItem.gameObject.name = "btnBarIcon_" + j;
-			barIconItem.Initialize(pos, _parentObj, pos2);
+			barIconItem.Initialize(placeInfo, _parentObj, iconPos);
 			if (!_bEnableWorld)
 			{
 				_bEnableWorld = barIconItem.IsGachaOpen();
 			}
 		}
-		for (int num6 = count - 1; num6 >= list.Count; num6--)
+		for (int k = count - 1; k >= list.Count; k--)
 		{
-			_iconBarList[num6].gameObject.SetActive(false);
+			_iconBarList[k].gameObject.SetActive(false);
 		}
 	}
 
