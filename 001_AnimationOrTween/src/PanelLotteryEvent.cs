@@ -60,50 +60,48 @@ public class PanelLotteryEvent : MonoBehaviour
 		}
 		else if (_counter <= 0f)
 		{
-			string text = _curDialogTxt.Substring(0, _curOffset);
+			string shown = _curDialogTxt.Substring(0, _curOffset);
 			if (_curOffset == 0)
 			{
-				text = string.Empty;
+				shown = string.Empty;
 			}
-			string s = _curDialogTxt.Substring(_curOffset);
-			char[] separator = new char[2] { '\r', '\n' };
-			string[] array = s.Split(separator, System.StringSplitOptions.RemoveEmptyEntries);
-			string text2 = string.Empty;
+			string[] lines = _curDialogTxt.Substring(_curOffset).Split(new char[2] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+			string chunk = string.Empty;
 			// Markup tags are copied whole so a partial tag never reaches the label: "[-]" is
 			// three characters, a colour tag such as "[ff0000]" is eight.
-			if (array[0].Length > 0 && array[0][0] == '[')
+			if (lines[0].Length > 0 && lines[0][0] == '[')
 			{
-				if (array[0].Length > 1 && array[0][1] == '-')
+				if (lines[0].Length > 1 && lines[0][1] == '-')
 				{
-					text2 = array[0].Substring(0, System.Math.Min(3, array[0].Length));
-					if (array[0].Length == 3)
+					chunk = lines[0].Substring(0, System.Math.Min(3, lines[0].Length));
+					if (lines[0].Length == 3)
 					{
-						text2 += System.Environment.NewLine;
+						chunk += System.Environment.NewLine;
 					}
 				}
 				else
 				{
-					text2 = array[0].Substring(0, System.Math.Min(8, array[0].Length));
+					chunk = lines[0].Substring(0, System.Math.Min(8, lines[0].Length));
 				}
 				_counter = 0f;
 			}
 			else
 			{
-				int num = EventPlayer._msgAddNum;
-				string text3 = string.Empty;
+				int chunkLength = EventPlayer._msgAddNum;
+				string lineEnd = string.Empty;
 				// Last chunk of a line: take the rest and add the newline that the split removed.
-				if (array[0].Length <= num)
+				if (lines[0].Length <= chunkLength)
 				{
-					num = array[0].Length;
-					text3 = System.Environment.NewLine;
+					chunkLength = lines[0].Length;
+					lineEnd = System.Environment.NewLine;
 				}
-				text2 = array[0].Substring(0, num) + text3;
+				chunk = lines[0].Substring(0, chunkLength) + lineEnd;
 				_counter = EventPlayer._msgWaitTimeFast;
 			}
-			text += text2;
-			_curOffset += text2.Length;
-			EventPlayer.rubiTextUpdate(ref _curDialogTxt, ref _curOffset, ref text);
-			_dialogTxt.text = text;
+			shown += chunk;
+			_curOffset += chunk.Length;
+			EventPlayer.rubiTextUpdate(ref _curDialogTxt, ref _curOffset, ref shown);
+			_dialogTxt.text = shown;
 		}
 		else
 		{
