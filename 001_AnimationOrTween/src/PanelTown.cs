@@ -3213,11 +3213,11 @@ public class PanelTown : MonoBehaviour
         {
             if (init)
             {
-                List<FriendInfo> list = new List<FriendInfo>(clone);
-                if (list != null)
+                List<FriendInfo> sorted = new List<FriendInfo>(clone);
+                if (sorted != null)
                 {
-                    list.Sort(CompareLastTime);
-                    clone = list.ToArray();
+                    sorted.Sort(CompareLastTime);
+                    clone = sorted.ToArray();
                 }
             }
             else
@@ -3243,31 +3243,31 @@ public class PanelTown : MonoBehaviour
             }
         }
 
-        FriendInfo[] list2 = (FriendInfo[])DataManager.user.friendList.Clone();
-        if (list2 != null)
+        FriendInfo[] friends = (FriendInfo[])DataManager.user.friendList.Clone();
+        if (friends != null)
         {
             if (init)
             {
-                List<FriendInfo> list = new List<FriendInfo>(list2);
-                if (list != null)
+                List<FriendInfo> sorted = new List<FriendInfo>(friends);
+                if (sorted != null)
                 {
-                    list.Sort(CompareLastTime);
-                    list2 = list.ToArray();
+                    sorted.Sort(CompareLastTime);
+                    friends = sorted.ToArray();
                 }
             }
             else
             {
                 System.Random rng = new System.Random();
-                rng.Shuffle(list2);
+                rng.Shuffle(friends);
             }
 
             int maxCall = (anger) ? DataManager.config.raid_anger_rescue_max : DataManager.config.raid_rescue_max;
-            if (list2.Length > maxCall)
+            if (friends.Length > maxCall)
             {
-                Array.Resize(ref list2, maxCall);
+                Array.Resize(ref friends, maxCall);
             }
         }
-        return list2;
+        return friends;
     }
 
     private void RaidRescueCall(RaidInfo info)
@@ -6050,9 +6050,9 @@ public class PanelTown : MonoBehaviour
                         int min = timer / 60;
                         int sec = timer % 60;
                         string remainingTime = string.Format("{0,2}：{1:D2}", min, sec);
-                        string message1 = "ＢＲＡＶＥＬＹ　ＴＩＭＥが発動しました！\n";
-                        message1 += "この間に討伐戦をどんどん進めましょう！\n\n";
-                        message1 += "残りＢＲＡＶＥＬＹ　ＴＩＭＥ　" + remainingTime;
+                        string startedMessage = "ＢＲＡＶＥＬＹ　ＴＩＭＥが発動しました！\n";
+                        startedMessage += "この間に討伐戦をどんどん進めましょう！\n\n";
+                        startedMessage += "残りＢＲＡＶＥＬＹ　ＴＩＭＥ　" + remainingTime;
 
                         CreateCommonDialog();
                         _commonDialog.SetCommonDialog((bool ok) =>
@@ -6066,7 +6066,7 @@ public class PanelTown : MonoBehaviour
                         },
                             PanelCommonDialog.TitleType.CommonBase,
                             "ＢＲＡＶＥＬＹ　ＴＩＭＥ発動！",
-                            message1,
+                            startedMessage,
                             true, false);
                         _commonDialog.SetOKButtonTxt("OK");
                     }
