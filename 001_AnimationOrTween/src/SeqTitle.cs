@@ -158,15 +158,15 @@ public class SeqTitle : MonoBehaviour
 
 	private void CreateLobi()
 	{
-		GameObject gameObject = (GameObject)Resources.Load("2D/Prefab/Lobi/LobiRec");
-		if (gameObject != null)
+		GameObject recPrefab = (GameObject)Resources.Load("2D/Prefab/Lobi/LobiRec");
+		if (recPrefab != null)
 		{
-			UnityEngine.Object.Instantiate(gameObject, new Vector3(0f, 0f, 0f), Quaternion.identity);
+			UnityEngine.Object.Instantiate(recPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity);
 		}
-		GameObject gameObject2 = (GameObject)Resources.Load("2D/Prefab/Lobi/LobiEventReceiver");
-		if (gameObject2 != null)
+		GameObject receiverPrefab = (GameObject)Resources.Load("2D/Prefab/Lobi/LobiEventReceiver");
+		if (receiverPrefab != null)
 		{
-			UnityEngine.Object.Instantiate(gameObject2, new Vector3(0f, 0f, 0f), Quaternion.identity);
+			UnityEngine.Object.Instantiate(receiverPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity);
 		}
 	}
 
@@ -178,58 +178,57 @@ public class SeqTitle : MonoBehaviour
 	/// </summary>
 	private void CheckVersion()
 	{
-		bool flag = false;
-		string text = "AppVer";
+		bool wipe = false;
+		string key = "AppVer";
 		string s = ((SystemInfo.deviceModel != null) ? ("VC" + SystemInfo.deviceModel + "CC") : "CC___VC");
-		string text2 = NativePlugin.HMACSHA1(s, AppInit.relVersion);
-		if (!PlayerPrefs.HasKey(text))
+		string versionHash = NativePlugin.HMACSHA1(s, AppInit.relVersion);
+		if (!PlayerPrefs.HasKey(key))
 		{
-			flag = true;
+			wipe = true;
 		}
 		else
 		{
-			string @string = PlayerPrefs.GetString(text);
-			if (@string != text2)
+			if (PlayerPrefs.GetString(key) != versionHash)
 			{
-				flag = true;
+				wipe = true;
 			}
 		}
-		if (flag)
+		if (wipe)
 		{
 			string documentsPath = FileLoader.GetDocumentsPath();
 			// Only the top level of the documents folder is searched. "*.dat*" also matches every
 			// pattern above it, so it removes any file the earlier passes left.
-			string[] files = Directory.GetFiles(documentsPath, "*.data4*", SearchOption.TopDirectoryOnly);
-			for (int i = 0; i < files.Length; i++)
+			string[] data4Files = Directory.GetFiles(documentsPath, "*.data4*", SearchOption.TopDirectoryOnly);
+			for (int i = 0; i < data4Files.Length; i++)
 			{
-				File.Delete(files[i]);
+				File.Delete(data4Files[i]);
 			}
-			string[] files2 = Directory.GetFiles(documentsPath, "*.data3*", SearchOption.TopDirectoryOnly);
-			for (int i = 0; i < files2.Length; i++)
+			string[] data3Files = Directory.GetFiles(documentsPath, "*.data3*", SearchOption.TopDirectoryOnly);
+			for (int i = 0; i < data3Files.Length; i++)
 			{
-				File.Delete(files2[i]);
+				File.Delete(data3Files[i]);
 			}
-			string[] files3 = Directory.GetFiles(documentsPath, "*.data2*", SearchOption.TopDirectoryOnly);
-			for (int i = 0; i < files3.Length; i++)
+			string[] data2Files = Directory.GetFiles(documentsPath, "*.data2*", SearchOption.TopDirectoryOnly);
+			for (int i = 0; i < data2Files.Length; i++)
 			{
-				File.Delete(files3[i]);
+				File.Delete(data2Files[i]);
 			}
-			string[] files4 = Directory.GetFiles(documentsPath, "*.data*", SearchOption.TopDirectoryOnly);
-			for (int i = 0; i < files4.Length; i++)
+			string[] dataFiles = Directory.GetFiles(documentsPath, "*.data*", SearchOption.TopDirectoryOnly);
+			for (int i = 0; i < dataFiles.Length; i++)
 			{
-				File.Delete(files4[i]);
+				File.Delete(dataFiles[i]);
 			}
-			string[] files5 = Directory.GetFiles(documentsPath, "*.bin*", SearchOption.TopDirectoryOnly);
-			for (int i = 0; i < files5.Length; i++)
+			string[] binFiles = Directory.GetFiles(documentsPath, "*.bin*", SearchOption.TopDirectoryOnly);
+			for (int i = 0; i < binFiles.Length; i++)
 			{
-				File.Delete(files5[i]);
+				File.Delete(binFiles[i]);
 			}
-			string[] files6 = Directory.GetFiles(documentsPath, "*.dat*", SearchOption.TopDirectoryOnly);
-			for (int i = 0; i < files6.Length; i++)
+			string[] datFiles = Directory.GetFiles(documentsPath, "*.dat*", SearchOption.TopDirectoryOnly);
+			for (int i = 0; i < datFiles.Length; i++)
 			{
-				File.Delete(files6[i]);
+				File.Delete(datFiles[i]);
 			}
-			PlayerPrefs.SetString(text, text2);
+			PlayerPrefs.SetString(key, versionHash);
 			PlayerPrefs.Save();
 		}
 	}
@@ -241,12 +240,12 @@ public class SeqTitle : MonoBehaviour
 	/// </summary>
 	private void ShowNoahBanner()
 	{
-		bool flag = Screen.width > 1366;
-		int num = Math.Max(Screen.width - 960 * ((!flag) ? 1 : 2), 0) / 2;
-		int num2 = 0;
+		bool wide = Screen.width > 1366;
+		int x = Math.Max(Screen.width - 960 * ((!wide) ? 1 : 2), 0) / 2;
+		int y = 0;
 		NoahUnity.Noah.BannerSize widthHeight = NoahUnity.Noah.BannerSize.BANNER_SIZE_480_320_ADJUST_HEIGHT;
 		NoahUnity.Noah.Instance.SetBannerEffect((NoahUnity.Noah.BannerEffect)1);
-		NoahUnity.Noah.Instance.GetBannerView(widthHeight, num, num2, null);
+		NoahUnity.Noah.Instance.GetBannerView(widthHeight, x, y, null);
 	}
 
 	/// <summary>
@@ -327,8 +326,8 @@ public class SeqTitle : MonoBehaviour
 	/// </summary>
 	private void Update()
 	{
-		string text = string.Empty;
-		long num = 0L;
+		string waitText = string.Empty;
+		long lastDot = 0L;
 		switch (this._mode)
 		{
 		case SeqTitle.TitleSeq.CheckStorage:
@@ -381,8 +380,7 @@ public class SeqTitle : MonoBehaviour
 			this._enableNextSequence = false;
 			if (this._panelTransAcnt == null)
 			{
-				GameObject gameObject2 = NGUITools.AddChild(this._nullDialog, Resources.Load("2D/Prefab/Common/Panel_TransAccount") as GameObject);
-				this._panelTransAcnt = gameObject2.GetComponent<PanelTransAccount>();
+				this._panelTransAcnt = NGUITools.AddChild(this._nullDialog, Resources.Load("2D/Prefab/Common/Panel_TransAccount") as GameObject).GetComponent<PanelTransAccount>();
 			}
 			this._panelTransAcnt.Initialize(base.gameObject);
 			this._mode = SeqTitle.TitleSeq.OnTransAccount;
@@ -402,15 +400,15 @@ public class SeqTitle : MonoBehaviour
 		case SeqTitle.TitleSeq.WaitResponse:
 		{
 			NoahUnity.Noah.Instance.CloseBanner();
-			text = "ログインしています";
+			waitText = "ログインしています";
 			// DateTime ticks are 100 ns, so ticks/1,000,000 counts tenths of a second. Mod 3 gives
 			// 0 to 2, so the label shows 1, 2 or 3 dots in a cycle that lasts 0.3 s.
-			num = DateTime.Now.Ticks / 1000000 % 3;
+			lastDot = DateTime.Now.Ticks / 1000000 % 3;
 			for (int i = 0; i < 3; i++)
 			{
-				text += ((i <= num) ? "・" : "　");
+				waitText += ((i <= lastDot) ? "・" : "　");
 			}
-			this._waitMessage.text = text;
+			this._waitMessage.text = waitText;
 			break;
 		}
 		case SeqTitle.TitleSeq.QueryRetry:
@@ -476,14 +474,14 @@ public class SeqTitle : MonoBehaviour
 							PlayerPrefs.SetInt("PushSearch", DataManager.user.player.CheckOptionFlag(OPTION_FLAGS.NOTIFY_SEARCH_FINISH) ? 1 : 0);
 							PlayerPrefs.SetInt("PushTeacher", DataManager.user.player.CheckOptionFlag(OPTION_FLAGS.NOTIFY_TEACHER) ? 1 : 0);
 						}
-						int result2 = 0;
-						if (int.TryParse(DataManager.user.player.open_id, out result2))
+						int openId = 0;
+						if (int.TryParse(DataManager.user.player.open_id, out openId))
 						{
 							// The "#,0" format groups digits, so 1234567 shows as "ID:1,234,567".
 							// If open_id is not an int, the stored ID is left as it was.
-							string text = "ID:" + result2.ToString("#,0");
-							PlayerPrefs.SetString("YourID", text);
-							this._txtYourID.text = text;
+							string idText = "ID:" + openId.ToString("#,0");
+							PlayerPrefs.SetString("YourID", idText);
+							this._txtYourID.text = idText;
 						}
 						if (SequenceManager.IsTutorial())
 						{
@@ -510,9 +508,9 @@ public class SeqTitle : MonoBehaviour
 			}
 			// The dialog callback moves the flow on, and the flow waits in CheckRewardWait until
 			// then.
-			GameObject gameObject3 = NGUITools.AddChild(this._nullDialog, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject);
+			GameObject rewardDialogObject = NGUITools.AddChild(this._nullDialog, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject);
 			this._mode = SeqTitle.TitleSeq.CheckRewardWait;
-			ATOMUtil.CheckReward(gameObject3.GetComponent<PanelCommonDialog>(), delegate
+			ATOMUtil.CheckReward(rewardDialogObject.GetComponent<PanelCommonDialog>(), delegate
 			{
 				this._mode = SeqTitle.TitleSeq.CommonDownload;
 			});
@@ -599,10 +597,9 @@ public class SeqTitle : MonoBehaviour
 		case SeqTitle.TitleSeq.CacheClearDialog:
 		{
 			NoahUnity.Noah.Instance.CloseBanner();
-			GameObject gameObject4 = NGUITools.AddChild(this._nullDialog, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject);
-			PanelCommonDialog clear_dialog = gameObject4.GetComponent<PanelCommonDialog>();
-			string message = "キャッシュデータの削除を行います。\nログインできない、ゲームの動作がおかしい\nなどの場合に症状が改善されることがあります。\n\n[FF0000]※本操作により、ユーザーアカウントは削除されません。[-]\n削除後は一括ダウンロードをすることをお勧めします。";
-			clear_dialog.SetCommonDialog(delegate(bool res)
+			PanelCommonDialog confirmDialog = NGUITools.AddChild(this._nullDialog, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject).GetComponent<PanelCommonDialog>();
+			string confirmMessage = "キャッシュデータの削除を行います。\nログインできない、ゲームの動作がおかしい\nなどの場合に症状が改善されることがあります。\n\n[FF0000]※本操作により、ユーザーアカウントは削除されません。[-]\n削除後は一括ダウンロードをすることをお勧めします。";
+			confirmDialog.SetCommonDialog(delegate(bool res)
 			{
 				DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
 				if (!(this == null))
@@ -610,19 +607,19 @@ public class SeqTitle : MonoBehaviour
 					if (res)
 					{
 						SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
-						clear_dialog.Dismiss(true);
+						confirmDialog.Dismiss(true);
 						this._mode = SeqTitle.TitleSeq.CacheClear;
 					}
 					else
 					{
 						SoundManager.GetSePlayer().PlaySE("SE_CANCEL");
-						clear_dialog.Dismiss(true);
+						confirmDialog.Dismiss(true);
 						this._mode = SeqTitle.TitleSeq.WaitEntry;
 					}
 				}
-			}, PanelCommonDialog.TitleType.None, string.Empty, message, true, true);
-			clear_dialog.SetOKButtonTxt("削除");
-			clear_dialog.SetCancelButtonTxt("戻る");
+			}, PanelCommonDialog.TitleType.None, string.Empty, confirmMessage, true, true);
+			confirmDialog.SetOKButtonTxt("削除");
+			confirmDialog.SetCancelButtonTxt("戻る");
 			this._mode = SeqTitle.TitleSeq.CacheClearDialogWait;
 			break;
 		}
@@ -637,12 +634,11 @@ public class SeqTitle : MonoBehaviour
 				this._panelCacheClearDialog.Dismiss();
 				this._panelCacheClearDialog = null;
 			}
-			GameObject gameObject5 = NGUITools.AddChild(this._nullDialog, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject);
-			this._panelCacheClearDialog = gameObject5.GetComponent<PanelCommonDialog>();
-			string message2 = "キャッシュデータを削除中です。\nしばらくお待ちください。";
+			this._panelCacheClearDialog = NGUITools.AddChild(this._nullDialog, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject).GetComponent<PanelCommonDialog>();
+			string progressMessage = "キャッシュデータを削除中です。\nしばらくお待ちください。";
 			this._panelCacheClearDialog.SetCommonDialog(delegate
 			{
-			}, PanelCommonDialog.TitleType.None, string.Empty, message2, false, false);
+			}, PanelCommonDialog.TitleType.None, string.Empty, progressMessage, false, false);
 			string documentsPath = FileLoader.GetDocumentsPath();
 			// The delete runs on a worker thread so frames keep drawing during the "please wait"
 			// dialog. Exceptions are only logged, so the thread always ends, and CacheClearWait
@@ -687,20 +683,19 @@ public class SeqTitle : MonoBehaviour
 			break;
 		case SeqTitle.TitleSeq.CacheClearFinish:
 		{
-			GameObject gameObject6 = NGUITools.AddChild(this._nullDialog, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject);
-			PanelCommonDialog clear_dialog2 = gameObject6.GetComponent<PanelCommonDialog>();
-			string message3 = "キャッシュデータを削除しました。";
-			clear_dialog2.SetCommonDialog(delegate(bool res)
+			PanelCommonDialog doneDialog = NGUITools.AddChild(this._nullDialog, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject).GetComponent<PanelCommonDialog>();
+			string doneMessage = "キャッシュデータを削除しました。";
+			doneDialog.SetCommonDialog(delegate(bool res)
 			{
 				DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
 				if (!(this == null))
 				{
 					SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
-					clear_dialog2.Dismiss(true);
+					doneDialog.Dismiss(true);
 					this._mode = SeqTitle.TitleSeq.WaitEntry;
 				}
-			}, PanelCommonDialog.TitleType.None, string.Empty, message3, true, false);
-			clear_dialog2.SetOKButtonTxt("OK");
+			}, PanelCommonDialog.TitleType.None, string.Empty, doneMessage, true, false);
+			doneDialog.SetOKButtonTxt("OK");
 			this._mode = SeqTitle.TitleSeq.CacheClearFinishWait;
 			break;
 		}
@@ -798,9 +793,8 @@ public class SeqTitle : MonoBehaviour
 		else
 		{
 			SequenceManager.ShowProgressIcon(false);
-			string text = "[D61900]ログインエラー[-]\nログイン中に不明なエラーが発生しました\n";
-			string text2 = text;
-			text = text2 + "(Err: " + (int)result + ")";
+			string errorText = "[D61900]ログインエラー[-]\nログイン中に不明なエラーが発生しました\n";
+			errorText = errorText + "(Err: " + (int)result + ")";
 			bool needUpdate = false;
 			if (AppInit.needSoftUpdate)
 			{
@@ -808,7 +802,7 @@ public class SeqTitle : MonoBehaviour
 			}
 			if (WebClient.isServerError(result))
 			{
-				text = AppInit.serverErrorMsg;
+				errorText = AppInit.serverErrorMsg;
 				AppInit.serverErrorMsg = string.Empty;
 				if (result == DP_RESULT.ERR_API_INVALID_VERSION)
 				{
@@ -827,7 +821,7 @@ public class SeqTitle : MonoBehaviour
 					}
 					this._mode = SeqTitle.TitleSeq.StartEntry;
 				}
-			}, text, (!needUpdate) ? "OK" : "アップデート", null);
+			}, errorText, (!needUpdate) ? "OK" : "アップデート", null);
 			this._mode = SeqTitle.TitleSeq.QueryRetry;
 		}
 	}
@@ -844,23 +838,22 @@ public class SeqTitle : MonoBehaviour
 			daAreaInfo[] areas = DataManager.map.getAreas();
 			if (areas != null)
 			{
-				daAreaInfo[] array = areas;
-				foreach (daAreaInfo daAreaInfo in array)
+				foreach (daAreaInfo daAreaInfo in areas)
 				{
-					string key = "LastFrom" + daAreaInfo.areaId.ToString();
-					if (PlayerPrefs.HasKey(key))
+					string areaKey = "LastFrom" + daAreaInfo.areaId.ToString();
+					if (PlayerPrefs.HasKey(areaKey))
 					{
-						PlayerPrefs.DeleteKey(key);
+						PlayerPrefs.DeleteKey(areaKey);
 					}
-					key = "LastTo" + daAreaInfo.areaId.ToString();
-					if (PlayerPrefs.HasKey(key))
+					areaKey = "LastTo" + daAreaInfo.areaId.ToString();
+					if (PlayerPrefs.HasKey(areaKey))
 					{
-						PlayerPrefs.DeleteKey(key);
+						PlayerPrefs.DeleteKey(areaKey);
 					}
-					key = "LastRatio" + daAreaInfo.areaId.ToString();
-					if (PlayerPrefs.HasKey(key))
+					areaKey = "LastRatio" + daAreaInfo.areaId.ToString();
+					if (PlayerPrefs.HasKey(areaKey))
 					{
-						PlayerPrefs.DeleteKey(key);
+						PlayerPrefs.DeleteKey(areaKey);
 					}
 				}
 			}
@@ -892,38 +885,38 @@ public class SeqTitle : MonoBehaviour
 				PlayerPrefs.DeleteKey("ConquestPartyName" + j);
 			}
 		}
-		string key2 = string.Empty;
+		string cardKey = string.Empty;
 		for (int k = 0; k < 10; k++)
 		{
-			key2 = "CardSortNormal_" + k;
-			if (PlayerPrefs.HasKey(key2))
+			cardKey = "CardSortNormal_" + k;
+			if (PlayerPrefs.HasKey(cardKey))
 			{
-				PlayerPrefs.DeleteKey(key2);
+				PlayerPrefs.DeleteKey(cardKey);
 			}
-			if (PlayerPrefs.HasKey(key2 + "_Conquest"))
+			if (PlayerPrefs.HasKey(cardKey + "_Conquest"))
 			{
-				PlayerPrefs.DeleteKey(key2 + "_Conquest");
+				PlayerPrefs.DeleteKey(cardKey + "_Conquest");
 			}
 		}
 		for (int l = 0; l < 30; l++)
 		{
-			key2 = "CardFilter2_" + l;
-			if (PlayerPrefs.HasKey(key2))
+			cardKey = "CardFilter2_" + l;
+			if (PlayerPrefs.HasKey(cardKey))
 			{
-				PlayerPrefs.DeleteKey(key2);
+				PlayerPrefs.DeleteKey(cardKey);
 			}
-			if (PlayerPrefs.HasKey(key2 + "_Conquest"))
+			if (PlayerPrefs.HasKey(cardKey + "_Conquest"))
 			{
-				PlayerPrefs.DeleteKey(key2 + "_Conquest");
+				PlayerPrefs.DeleteKey(cardKey + "_Conquest");
 			}
-			key2 = "CardFilter2Home_" + l;
-			if (PlayerPrefs.HasKey(key2))
+			cardKey = "CardFilter2Home_" + l;
+			if (PlayerPrefs.HasKey(cardKey))
 			{
-				PlayerPrefs.DeleteKey(key2);
+				PlayerPrefs.DeleteKey(cardKey);
 			}
-			if (PlayerPrefs.HasKey(key2 + "_Conquest"))
+			if (PlayerPrefs.HasKey(cardKey + "_Conquest"))
 			{
-				PlayerPrefs.DeleteKey(key2 + "_Conquest");
+				PlayerPrefs.DeleteKey(cardKey + "_Conquest");
 			}
 		}
 		if (PlayerPrefs.HasKey("HighAndLowFirstIn"))
@@ -937,10 +930,10 @@ public class SeqTitle : MonoBehaviour
 		SoundManager.SetDefaultVolume();
 		for (int m = 0; m < 5; m++)
 		{
-			string key3 = PanelTotalWar._playerPrefs + m;
-			if (PlayerPrefs.HasKey(key3))
+			string totalWarKey = PanelTotalWar._playerPrefs + m;
+			if (PlayerPrefs.HasKey(totalWarKey))
 			{
-				PlayerPrefs.DeleteKey(key3);
+				PlayerPrefs.DeleteKey(totalWarKey);
 			}
 		}
 		if (PlayerPrefs.HasKey(PanelTotalWarTargetSelect._playerPrefs))
@@ -1027,40 +1020,40 @@ public class SeqTitle : MonoBehaviour
 		{
 			Directory.Delete(documentsPath + "/Bundle", true);
 		}
-		string[] files = Directory.GetFiles(documentsPath, "*.dat", SearchOption.TopDirectoryOnly);
-		string[] files2 = Directory.GetFiles(documentsPath, "*.bin", SearchOption.TopDirectoryOnly);
-		string[] files3 = Directory.GetFiles(documentsPath, "*.data", SearchOption.TopDirectoryOnly);
-		string[] files4 = Directory.GetFiles(documentsPath, "*.data2", SearchOption.TopDirectoryOnly);
-		string[] files5 = Directory.GetFiles(documentsPath, "*.data3", SearchOption.TopDirectoryOnly);
-		string[] files6 = Directory.GetFiles(documentsPath, "*.data4", SearchOption.TopDirectoryOnly);
-		string[] files7 = Directory.GetFiles(documentsPath, "*.data5", SearchOption.TopDirectoryOnly);
-		foreach (string text in files)
+		string[] datFiles = Directory.GetFiles(documentsPath, "*.dat", SearchOption.TopDirectoryOnly);
+		string[] binFiles = Directory.GetFiles(documentsPath, "*.bin", SearchOption.TopDirectoryOnly);
+		string[] dataFiles = Directory.GetFiles(documentsPath, "*.data", SearchOption.TopDirectoryOnly);
+		string[] data2Files = Directory.GetFiles(documentsPath, "*.data2", SearchOption.TopDirectoryOnly);
+		string[] data3Files = Directory.GetFiles(documentsPath, "*.data3", SearchOption.TopDirectoryOnly);
+		string[] data4Files = Directory.GetFiles(documentsPath, "*.data4", SearchOption.TopDirectoryOnly);
+		string[] data5Files = Directory.GetFiles(documentsPath, "*.data5", SearchOption.TopDirectoryOnly);
+		foreach (string path in datFiles)
 		{
-			File.Delete(text);
+			File.Delete(path);
 		}
-		foreach (string text2 in files2)
+		foreach (string path in binFiles)
 		{
-			File.Delete(text2);
+			File.Delete(path);
 		}
-		foreach (string text3 in files3)
+		foreach (string path in dataFiles)
 		{
-			File.Delete(text3);
+			File.Delete(path);
 		}
-		foreach (string text4 in files4)
+		foreach (string path in data2Files)
 		{
-			File.Delete(text4);
+			File.Delete(path);
 		}
-		foreach (string text5 in files5)
+		foreach (string path in data3Files)
 		{
-			File.Delete(text5);
+			File.Delete(path);
 		}
-		foreach (string text6 in files6)
+		foreach (string path in data4Files)
 		{
-			File.Delete(text6);
+			File.Delete(path);
 		}
-		foreach (string text7 in files7)
+		foreach (string path in data5Files)
 		{
-			File.Delete(text7);
+			File.Delete(path);
 		}
 		if (DataManager.file != null)
 		{
