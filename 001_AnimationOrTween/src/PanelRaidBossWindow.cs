@@ -234,10 +234,9 @@ public class PanelRaidBossWindow : MonoBehaviour
 							_labelCoopRaidComboAtk.text = "味方の攻撃力＋" + _raidInfo.anger_strength + "％\n" + "開始時マナ＋" + _raidInfo.anger_preset_mana_num;
 
 			                // A new list instance is added under the holder on every call.
-			                Object resName1 = Resources.Load("2D/Prefab/NetEvent/Raid/Panel_CoopRaidMessageItemList");
-			                GameObject obj1 = (GameObject)NGUITools.AddChild(_nullPanelCoopRaidMessageItemList1, resName1 as GameObject);
-			                PanelCoopRaidMessageItemList itemList1 = obj1.GetComponent<PanelCoopRaidMessageItemList>();
-							itemList1.Initialize(info);
+			                Object listPrefab = Resources.Load("2D/Prefab/NetEvent/Raid/Panel_CoopRaidMessageItemList");
+			                PanelCoopRaidMessageItemList itemList = NGUITools.AddChild(_nullPanelCoopRaidMessageItemList1, listPrefab as GameObject).GetComponent<PanelCoopRaidMessageItemList>();
+							itemList.Initialize(info);
 							
 		                    _nullBase[0].SetActive(false);
 		                    _nullBase[1].SetActive(true);
@@ -303,10 +302,9 @@ public class PanelRaidBossWindow : MonoBehaviour
 						// ソウルの獲得数.
 						_labelCoopRaidCoinNum.text = "＆ " + NGUIFontColorTag.red + DataManager.raid.record.result + "[-]";
 						
-						Object resName2 = Resources.Load("2D/Prefab/NetEvent/Raid/Panel_CoopRaidMessageItemList");
-						GameObject obj2 = (GameObject)NGUITools.AddChild(_nullPanelCoopRaidMessageItemList2, resName2 as GameObject);
-						PanelCoopRaidMessageItemList itemList2 = obj2.GetComponent<PanelCoopRaidMessageItemList>();
-						itemList2.Initialize(info);
+						Object listPrefab = Resources.Load("2D/Prefab/NetEvent/Raid/Panel_CoopRaidMessageItemList");
+						PanelCoopRaidMessageItemList itemList = NGUITools.AddChild(_nullPanelCoopRaidMessageItemList2, listPrefab as GameObject).GetComponent<PanelCoopRaidMessageItemList>();
+						itemList.Initialize(info);
 
 	                    _nullBase[0].SetActive(false);
 	                    _nullBase[1].SetActive(true);
@@ -429,9 +427,9 @@ public class PanelRaidBossWindow : MonoBehaviour
         GetHelperFriends(friends);
 
         // ウィンドウの位置まわりをいじる
-        Vector3 sizeTxt = _transTxtBase.localScale;
-        sizeTxt.y = _txtBaseSizeS;
-        _transTxtBase.localScale = sizeTxt;
+        Vector3 shortTxtScale = _transTxtBase.localScale;
+        shortTxtScale.y = _txtBaseSizeS;
+        _transTxtBase.localScale = shortTxtScale;
         Vector4 clipRange = _panelScrollText.clipRange;
         clipRange.y = 35f;
         clipRange.w = 240f;
@@ -467,9 +465,9 @@ public class PanelRaidBossWindow : MonoBehaviour
             label.cachedTransform.localPosition = pos;
         }
         _transTxtBase.localPosition = new Vector3(0, 73, 0);
-        Vector3 sizeTxt2 = _transTxtBase.localScale;
-        sizeTxt2.y = 220;
-        _transTxtBase.localScale = sizeTxt2;
+        Vector3 rescueTxtScale = _transTxtBase.localScale;
+        rescueTxtScale.y = 220;
+        _transTxtBase.localScale = rescueTxtScale;
         _destroyOnDismiss = false;
 
 		_nullCoopRaidEntry.SetActive(false);
