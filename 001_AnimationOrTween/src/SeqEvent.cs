@@ -215,25 +215,24 @@ public class SeqEvent : MonoBehaviour
 
 	private bool InitEvent()
 	{
-		string text = this._chapterIdx.ToString();
-		bool flag = false;
+		string chapterKey = this._chapterIdx.ToString();
+		bool showClearLabel = false;
 		if (this._isBattleAfter && DataManager.battle.hasEndingDrama)
 		{
 			// Ending dramas after a battle use an "E" suffix, so chapter 2 becomes "2E". Only that
 			// case can show the clear label.
-			text += "E";
+			chapterKey += "E";
 			if (this._questDigest != null && this._questDigest.isLastChapter())
 			{
-				flag = true;
+				showClearLabel = true;
 			}
 		}
-		bool flag2 = this._eventPlayer.Initialize(text);
-		if (!flag2)
+		if (!this._eventPlayer.Initialize(chapterKey))
 		{
 			return false;
 		}
 		this._eventPlayer.SetPartyCharacter(SeqEvent._info.ptCharaIds);
-		this._eventPlayer.SetClearLabel(flag);
+		this._eventPlayer.SetClearLabel(showClearLabel);
 		return true;
 	}
 
