@@ -972,16 +972,14 @@ public class SeqReward : MonoBehaviour
         SequenceManager.ShowTouchPlease(false);
         SequenceManager.ShowProgressIcon(false);
 
-        GameObject obj = NGUITools.AddChild(_nullGetList, Resources.Load("2D/Prefab/Reward/Panel_GetCardList") as GameObject);
-        _panelGetList  = obj.GetComponent<PanelGetCardList>();
+        _panelGetList = NGUITools.AddChild(_nullGetList, Resources.Load("2D/Prefab/Reward/Panel_GetCardList") as GameObject).GetComponent<PanelGetCardList>();
         _panelGetList.CreateCardList(gameObject, _currentGetCardList);
 
         // The sell list is only built when coming from Present, and it starts dismissed until the
         // switch button brings it in.
         if (_lastSeq == "Present")
         {
-            GameObject obj2 = NGUITools.AddChild(_nullGetList, Resources.Load("2D/Prefab/Reward/RewardCharaListPanels") as GameObject);
-            _panelSellList = obj2.GetComponent<PanelCardListReward>();
+            _panelSellList = NGUITools.AddChild(_nullGetList, Resources.Load("2D/Prefab/Reward/RewardCharaListPanels") as GameObject).GetComponent<PanelCardListReward>();
             _panelSellList.InitCardList(this.gameObject, PartyManager.ListType.PresentBoxSelling);
             _panelSellList.CreateCardList(PartyManager.ListType.PresentBoxSelling, _currentGetCardList);
             _panelSellList.Dismiss();
@@ -1538,8 +1536,7 @@ public class SeqReward : MonoBehaviour
                 // The sell list is built on first use if the list view did not build it.
                 if (_panelSellList == null && _lastSeq == "Present")
                 {
-                    GameObject obj2 = NGUITools.AddChild(_nullGetList, Resources.Load("2D/Prefab/Reward/RewardCharaListPanels") as GameObject);
-                    _panelSellList = obj2.GetComponent<PanelCardListReward>();
+                    _panelSellList = NGUITools.AddChild(_nullGetList, Resources.Load("2D/Prefab/Reward/RewardCharaListPanels") as GameObject).GetComponent<PanelCardListReward>();
                     _panelSellList.InitCardList(this.gameObject, PartyManager.ListType.PresentBoxSelling);
                     _panelSellList.CreateCardList(PartyManager.ListType.PresentBoxSelling, _currentGetCardList);
                     _panelSellList.Dismiss();
