@@ -9,14 +9,14 @@ public partial class SeqMap : MonoBehaviour
       return;
     if (SequenceManager.IsAndroidBack())
     {
-      GameObject gameObject1 = GameObject.Find("Panel_Web");
-      GameObject gameObject2 = GameObject.Find("Panel_MissionInfo");
-      GameObject gameObject3 = GameObject.Find("Panel_ExpUpWindow");
+      GameObject webPanel = GameObject.Find("Panel_Web");
+      GameObject missionInfoPanel = GameObject.Find("Panel_MissionInfo");
+      GameObject expUpWindow = GameObject.Find("Panel_ExpUpWindow");
       // The back key is only acted on with no block flag, no transition running, no quick info,
       // and no dialog, web, mission, exp-up, login bonus, teacher, student or cut-in panel open.
       // Any open overlay swallows the back press here. A new overlay panel field must be added to
       // this check, or back will act on the map underneath it.
-      if (!SequenceManager.GetBlockFlag() && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max && (!PanelQuickInfo.onShow && !((UnityEngine.Object) this._commonDialog != (UnityEngine.Object) null) && !((UnityEngine.Object) gameObject1 != (UnityEngine.Object) null) && !((UnityEngine.Object) gameObject2 != (UnityEngine.Object) null) && !((UnityEngine.Object) gameObject3 != (UnityEngine.Object) null)) && !((UnityEngine.Object) this._panelTotalWarCutIn != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelLoginBonus != (UnityEngine.Object) null) && (!((UnityEngine.Object) this._panelEventLoginBonus != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelReturnLoginBonus != (UnityEngine.Object) null)) && (!((UnityEngine.Object) this._panelTeacherOpenInfo != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelStudentOpenInfo != (UnityEngine.Object) null) && (!((UnityEngine.Object) this._panelSelectTeacher != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelLostStudent != (UnityEngine.Object) null)) && (!((UnityEngine.Object) this._panelGetStudent != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelStudentAchievementT != (UnityEngine.Object) null) && (!((UnityEngine.Object) this._panelStudentProgress != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelGetRewaradItem != (UnityEngine.Object) null)) && (!((UnityEngine.Object) this._panelStudentAchievementS != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelGetAlcanaCoin != (UnityEngine.Object) null) && (!((UnityEngine.Object) this._panelDiscHisReward != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelReleaseConnection01 != (UnityEngine.Object) null))))) && (!((UnityEngine.Object) this._panelTeacherNotLogin != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelUzuOpenInfo != (UnityEngine.Object) null)))
+      if (!SequenceManager.GetBlockFlag() && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max && (!PanelQuickInfo.onShow && !((UnityEngine.Object) this._commonDialog != (UnityEngine.Object) null) && !((UnityEngine.Object) webPanel != (UnityEngine.Object) null) && !((UnityEngine.Object) missionInfoPanel != (UnityEngine.Object) null) && !((UnityEngine.Object) expUpWindow != (UnityEngine.Object) null)) && !((UnityEngine.Object) this._panelTotalWarCutIn != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelLoginBonus != (UnityEngine.Object) null) && (!((UnityEngine.Object) this._panelEventLoginBonus != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelReturnLoginBonus != (UnityEngine.Object) null)) && (!((UnityEngine.Object) this._panelTeacherOpenInfo != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelStudentOpenInfo != (UnityEngine.Object) null) && (!((UnityEngine.Object) this._panelSelectTeacher != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelLostStudent != (UnityEngine.Object) null)) && (!((UnityEngine.Object) this._panelGetStudent != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelStudentAchievementT != (UnityEngine.Object) null) && (!((UnityEngine.Object) this._panelStudentProgress != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelGetRewaradItem != (UnityEngine.Object) null)) && (!((UnityEngine.Object) this._panelStudentAchievementS != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelGetAlcanaCoin != (UnityEngine.Object) null) && (!((UnityEngine.Object) this._panelDiscHisReward != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelReleaseConnection01 != (UnityEngine.Object) null))))) && (!((UnityEngine.Object) this._panelTeacherNotLogin != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelUzuOpenInfo != (UnityEngine.Object) null)))
       {
         if (this._state == SeqMap.MapSeqState.WorldMap)
         {
@@ -96,12 +96,12 @@ public partial class SeqMap : MonoBehaviour
           break;
         }
         this._touchBlock.enabled = false;
-        PanelHome.HomeState currentState = this._panelWorldMap.GetCurrentState();
+        PanelHome.HomeState homeState = this._panelWorldMap.GetCurrentState();
         // The recording follow-up runs only in the panel's Update state, in this order. A
         // cancelled recording shows one dialog, opened only while no other dialog is present. A
         // running recording is stopped and offered for posting. A finished post or skip result is
         // reported once. Notifications are checked only when none of these apply.
-        if (currentState == PanelHome.HomeState.Update)
+        if (homeState == PanelHome.HomeState.Update)
         {
           RecWrapper recWrapper = DataManager.record.getRecWrapper();
           // The OK callback checks for a destroyed this because Unity's overloaded equality can
@@ -141,9 +141,9 @@ public partial class SeqMap : MonoBehaviour
               DataManager.record.postType = PostType.Wait;
               this.CreateCommonDialog();
               // The result dialogs are moved 3 units left along x from their default position.
-              Vector3 vector3 = this._commonDialog.transform.localPosition;
-              vector3.x += -3f;
-              this._commonDialog.transform.localPosition = vector3;
+              Vector3 dialogPos = this._commonDialog.transform.localPosition;
+              dialogPos.x += -3f;
+              this._commonDialog.transform.localPosition = dialogPos;
               this._commonDialog.SetCommonDialog((Action<bool>) (result =>
               {
                 DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
@@ -160,9 +160,9 @@ public partial class SeqMap : MonoBehaviour
             {
               DataManager.record.postType = PostType.Wait;
               this.CreateCommonDialog();
-              Vector3 vector3 = this._commonDialog.transform.localPosition;
-              vector3.x += -3f;
-              this._commonDialog.transform.localPosition = vector3;
+              Vector3 dialogPos = this._commonDialog.transform.localPosition;
+              dialogPos.x += -3f;
+              this._commonDialog.transform.localPosition = dialogPos;
               this._commonDialog.SetCommonDialog((Action<bool>) (result =>
               {
                 DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
@@ -179,15 +179,15 @@ public partial class SeqMap : MonoBehaviour
           else
             this.CheckNotification();
         }
-        this.UpdateWorldMap(currentState);
+        this.UpdateWorldMap(homeState);
         break;
       case SeqMap.MapSeqState.AreaMap:
         if ((UnityEngine.Object) this._panelAreaMap == (UnityEngine.Object) null)
           break;
-        PanelAreaMap.AreaMapState currentState1 = this._panelAreaMap.GetCurrentState();
+        PanelAreaMap.AreaMapState areaMapState = this._panelAreaMap.GetCurrentState();
         // While fading, loading textures, or with no panel state, touches stay blocked. Recording
         // is still handled in that window, but only when the last quest is incomplete.
-        if (!SequenceManager.IsFinishTransition(TransitionType.FadeWait) || this._panelAreaMap.IsLoadingTexture() || currentState1 == PanelAreaMap.AreaMapState.Max)
+        if (!SequenceManager.IsFinishTransition(TransitionType.FadeWait) || this._panelAreaMap.IsLoadingTexture() || areaMapState == PanelAreaMap.AreaMapState.Max)
         {
           if (DataManager.quest.lastPlayedQuest != null && !DataManager.quest.lastPlayedQuest.isComplete)
           {
@@ -227,9 +227,9 @@ public partial class SeqMap : MonoBehaviour
               {
                 DataManager.record.postType = PostType.Wait;
                 this.CreateCommonDialog();
-                Vector3 vector3 = this._commonDialog.transform.localPosition;
-                vector3.x += -3f;
-                this._commonDialog.transform.localPosition = vector3;
+                Vector3 dialogPos = this._commonDialog.transform.localPosition;
+                dialogPos.x += -3f;
+                this._commonDialog.transform.localPosition = dialogPos;
                 this._commonDialog.SetCommonDialog((Action<bool>) (result =>
                 {
                   DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
@@ -246,9 +246,9 @@ public partial class SeqMap : MonoBehaviour
               {
                 DataManager.record.postType = PostType.Wait;
                 this.CreateCommonDialog();
-                Vector3 vector3 = this._commonDialog.transform.localPosition;
-                vector3.x += -3f;
-                this._commonDialog.transform.localPosition = vector3;
+                Vector3 dialogPos = this._commonDialog.transform.localPosition;
+                dialogPos.x += -3f;
+                this._commonDialog.transform.localPosition = dialogPos;
                 this._commonDialog.SetCommonDialog((Action<bool>) (result =>
                 {
                   DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
@@ -268,9 +268,9 @@ public partial class SeqMap : MonoBehaviour
         }
         // In the CheckAP state the touch block is left as it is, so input stays blocked during the
         // stamina check.
-        if (currentState1 != PanelAreaMap.AreaMapState.CheckAP)
+        if (areaMapState != PanelAreaMap.AreaMapState.CheckAP)
           this._touchBlock.enabled = false;
-        if (currentState1 == PanelAreaMap.AreaMapState.Update)
+        if (areaMapState == PanelAreaMap.AreaMapState.Update)
         {
           RecWrapper recWrapper = DataManager.record.getRecWrapper();
           if (DataManager.record.isRecordCancel())
@@ -306,9 +306,9 @@ public partial class SeqMap : MonoBehaviour
             {
               DataManager.record.postType = PostType.Wait;
               this.CreateCommonDialog();
-              Vector3 vector3 = this._commonDialog.transform.localPosition;
-              vector3.x += -3f;
-              this._commonDialog.transform.localPosition = vector3;
+              Vector3 dialogPos = this._commonDialog.transform.localPosition;
+              dialogPos.x += -3f;
+              this._commonDialog.transform.localPosition = dialogPos;
               this._commonDialog.SetCommonDialog((Action<bool>) (result =>
               {
                 DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
@@ -325,9 +325,9 @@ public partial class SeqMap : MonoBehaviour
             {
               DataManager.record.postType = PostType.Wait;
               this.CreateCommonDialog();
-              Vector3 vector3 = this._commonDialog.transform.localPosition;
-              vector3.x += -3f;
-              this._commonDialog.transform.localPosition = vector3;
+              Vector3 dialogPos = this._commonDialog.transform.localPosition;
+              dialogPos.x += -3f;
+              this._commonDialog.transform.localPosition = dialogPos;
               this._commonDialog.SetCommonDialog((Action<bool>) (result =>
               {
                 DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
@@ -394,15 +394,15 @@ public partial class SeqMap : MonoBehaviour
             }
           }
         }
-        this.UpdateAreaMap(currentState1);
+        this.UpdateAreaMap(areaMapState);
         break;
       case SeqMap.MapSeqState.SelectQuest:
         if ((UnityEngine.Object) this._panelTown == (UnityEngine.Object) null)
           break;
-        PanelTown.LandmarkState currentState2 = this._panelTown.GetCurrentState();
+        PanelTown.LandmarkState townState = this._panelTown.GetCurrentState();
         // In the quest screen the recording follow-up also runs during a fade, with no panel
         // state, or during the RaidResult state, whenever a quest or raid was last played.
-        if (!SequenceManager.IsFinishTransition(TransitionType.FadeWait) || currentState2 == PanelTown.LandmarkState.Max || currentState2 == PanelTown.LandmarkState.RaidResult)
+        if (!SequenceManager.IsFinishTransition(TransitionType.FadeWait) || townState == PanelTown.LandmarkState.Max || townState == PanelTown.LandmarkState.RaidResult)
         {
           if (DataManager.quest.lastPlayedQuest != null || DataManager.record.lastPlayedRaid != null)
           {
@@ -458,9 +458,9 @@ public partial class SeqMap : MonoBehaviour
               {
                 DataManager.record.postType = PostType.Wait;
                 this.CreateCommonDialog();
-                Vector3 vector3 = this._commonDialog.transform.localPosition;
-                vector3.x += -3f;
-                this._commonDialog.transform.localPosition = vector3;
+                Vector3 dialogPos = this._commonDialog.transform.localPosition;
+                dialogPos.x += -3f;
+                this._commonDialog.transform.localPosition = dialogPos;
                 this._commonDialog.SetCommonDialog((Action<bool>) (result =>
                 {
                   DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
@@ -477,9 +477,9 @@ public partial class SeqMap : MonoBehaviour
               {
                 DataManager.record.postType = PostType.Wait;
                 this.CreateCommonDialog();
-                Vector3 vector3 = this._commonDialog.transform.localPosition;
-                vector3.x += -3f;
-                this._commonDialog.transform.localPosition = vector3;
+                Vector3 dialogPos = this._commonDialog.transform.localPosition;
+                dialogPos.x += -3f;
+                this._commonDialog.transform.localPosition = dialogPos;
                 this._commonDialog.SetCommonDialog((Action<bool>) (result =>
                 {
                   DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
@@ -517,7 +517,7 @@ public partial class SeqMap : MonoBehaviour
         // In a raid town, with a playable cover, the area info button is hidden.
         if (SeqMap.isRaidTown && DataManager.gameinfo.cover != null && (DataManager.gameinfo.cover.isPlayable && (UnityEngine.Object) this._areaCompState != (UnityEngine.Object) null))
           this._areaCompState.HideInfoButton(true);
-        if (currentState2 == PanelTown.LandmarkState.Update)
+        if (townState == PanelTown.LandmarkState.Update)
         {
           RecWrapper recWrapper = DataManager.record.getRecWrapper();
           if (DataManager.record.isRecordCancel())
@@ -553,9 +553,9 @@ public partial class SeqMap : MonoBehaviour
             {
               DataManager.record.postType = PostType.Wait;
               this.CreateCommonDialog();
-              Vector3 vector3 = this._commonDialog.transform.localPosition;
-              vector3.x += -3f;
-              this._commonDialog.transform.localPosition = vector3;
+              Vector3 dialogPos = this._commonDialog.transform.localPosition;
+              dialogPos.x += -3f;
+              this._commonDialog.transform.localPosition = dialogPos;
               this._commonDialog.SetCommonDialog((Action<bool>) (result =>
               {
                 DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
@@ -572,9 +572,9 @@ public partial class SeqMap : MonoBehaviour
             {
               DataManager.record.postType = PostType.Wait;
               this.CreateCommonDialog();
-              Vector3 vector3 = this._commonDialog.transform.localPosition;
-              vector3.x += -3f;
-              this._commonDialog.transform.localPosition = vector3;
+              Vector3 dialogPos = this._commonDialog.transform.localPosition;
+              dialogPos.x += -3f;
+              this._commonDialog.transform.localPosition = dialogPos;
               this._commonDialog.SetCommonDialog((Action<bool>) (result =>
               {
                 DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
@@ -648,7 +648,7 @@ public partial class SeqMap : MonoBehaviour
             this._quickInfo._updateMissionIcon = false;
           }
         }
-        this.UpdateTown(currentState2);
+        this.UpdateTown(townState);
         break;
       case SeqMap.MapSeqState.SelectHelper:
         if ((UnityEngine.Object) this._panelHelperSelect == (UnityEngine.Object) null)
@@ -779,10 +779,10 @@ public partial class SeqMap : MonoBehaviour
         if ((UnityEngine.Object) this._panelTown == (UnityEngine.Object) null)
           break;
         this._touchBlock.enabled = true;
-        PanelTown.LandmarkState currentState3 = this._panelTown.GetCurrentState();
+        PanelTown.LandmarkState landmarkState = this._panelTown.GetCurrentState();
         // Touches stay blocked until the town panel leaves the None state. The raid boss town and
         // the conquest town then open their own selection, ahead of the normal town map.
-        if (currentState3 != PanelTown.LandmarkState.Max)
+        if (landmarkState != PanelTown.LandmarkState.Max)
         {
           this._touchBlock.enabled = false;
           if (SeqMap._currentTownID == SeqMap._raidBossTownID)
