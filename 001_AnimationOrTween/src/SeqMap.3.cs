@@ -16,7 +16,7 @@ public partial class SeqMap : MonoBehaviour
       // and no dialog, web, mission, exp-up, login bonus, teacher, student or cut-in panel open.
       // Any open overlay swallows the back press here. A new overlay panel field must be added to
       // this check, or back will act on the map underneath it.
-      if (!SequenceManager.GetBlockFlag() && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max && (!PanelQuickInfo.onShow && !((UnityEngine.Object) this._commonDialog != (UnityEngine.Object) null) && !((UnityEngine.Object) webPanel != (UnityEngine.Object) null) && !((UnityEngine.Object) missionInfoPanel != (UnityEngine.Object) null) && !((UnityEngine.Object) expUpWindow != (UnityEngine.Object) null)) && !((UnityEngine.Object) this._panelTotalWarCutIn != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelLoginBonus != (UnityEngine.Object) null) && (!((UnityEngine.Object) this._panelEventLoginBonus != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelReturnLoginBonus != (UnityEngine.Object) null)) && (!((UnityEngine.Object) this._panelTeacherOpenInfo != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelStudentOpenInfo != (UnityEngine.Object) null) && (!((UnityEngine.Object) this._panelSelectTeacher != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelLostStudent != (UnityEngine.Object) null)) && (!((UnityEngine.Object) this._panelGetStudent != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelStudentAchievementT != (UnityEngine.Object) null) && (!((UnityEngine.Object) this._panelStudentProgress != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelGetRewaradItem != (UnityEngine.Object) null)) && (!((UnityEngine.Object) this._panelStudentAchievementS != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelGetAlcanaCoin != (UnityEngine.Object) null) && (!((UnityEngine.Object) this._panelDiscHisReward != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelReleaseConnection01 != (UnityEngine.Object) null))))) && (!((UnityEngine.Object) this._panelTeacherNotLogin != (UnityEngine.Object) null) && !((UnityEngine.Object) this._panelUzuOpenInfo != (UnityEngine.Object) null)))
+      if (!SequenceManager.GetBlockFlag() && SequenceManager.GetTransitionState() == LoadingTransition.TransitionState.Max && (!PanelQuickInfo.onShow && !(this._commonDialog != null) && !(webPanel != null) && !(missionInfoPanel != null) && !(expUpWindow != null)) && !(this._panelTotalWarCutIn != null) && !(this._panelLoginBonus != null) && (!(this._panelEventLoginBonus != null) && !(this._panelReturnLoginBonus != null)) && (!(this._panelTeacherOpenInfo != null) && !(this._panelStudentOpenInfo != null) && (!(this._panelSelectTeacher != null) && !(this._panelLostStudent != null)) && (!(this._panelGetStudent != null) && !(this._panelStudentAchievementT != null) && (!(this._panelStudentProgress != null) && !(this._panelGetRewaradItem != null)) && (!(this._panelStudentAchievementS != null) && !(this._panelGetAlcanaCoin != null) && (!(this._panelDiscHisReward != null) && !(this._panelReleaseConnection01 != null))))) && (!(this._panelTeacherNotLogin != null) && !(this._panelUzuOpenInfo != null)))
       {
         if (this._state == SeqMap.MapSeqState.WorldMap)
         {
@@ -38,13 +38,13 @@ public partial class SeqMap : MonoBehaviour
         {
           // In area or quest state, back first closes an open digest panel, then a casino quest
           // list in a normal casino town. Only after that does it act as the exit button.
-          if (this._state == SeqMap.MapSeqState.AreaMap && (UnityEngine.Object) this._panelAreaMap != (UnityEngine.Object) null && this._panelAreaMap.IsDigestPanelIn())
+          if (this._state == SeqMap.MapSeqState.AreaMap && this._panelAreaMap != null && this._panelAreaMap.IsDigestPanelIn())
           {
             SoundManager.GetSePlayer().PlaySE("SE_CANCEL");
             this._panelAreaMap.DismissDigestPanel();
             return;
           }
-          if ((UnityEngine.Object) this._panelTown != (UnityEngine.Object) null && this._panelTown.IsCasinoQuestListShow() && SeqMap.isNormalCasinoTown)
+          if (this._panelTown != null && this._panelTown.IsCasinoQuestListShow() && SeqMap.isNormalCasinoTown)
           {
             this._panelTown.OnTapBack();
           }
@@ -52,16 +52,16 @@ public partial class SeqMap : MonoBehaviour
           {
             if (this._btnExit.cachedGameObject.activeSelf && this._btnExit.isEnabled)
             {
-              UnityEngine.Debug.Log((object) "ExitButton Enabled");
+              UnityEngine.Debug.Log("ExitButton Enabled");
               RaycastHit hitInfo;
               // A ray is cast at the exit button's own screen position. Exit runs only if the
               // first collider hit is named Button_Exit, so a panel covering the button blocks the
               // back key as well as taps.
               if (Physics.Raycast(this._camera.ScreenPointToRay(this._camera.WorldToScreenPoint(this._btnExit.cachedTransform.position)), out hitInfo))
               {
-                if ((UnityEngine.Object) hitInfo.collider != (UnityEngine.Object) null)
-                  UnityEngine.Debug.Log((object) ("ColliderName:" + hitInfo.collider.name));
-                if ((UnityEngine.Object) hitInfo.collider != (UnityEngine.Object) null && hitInfo.collider.name == "Button_Exit")
+                if (hitInfo.collider != null)
+                  UnityEngine.Debug.Log("ColliderName:" + hitInfo.collider.name);
+                if (hitInfo.collider != null && hitInfo.collider.name == "Button_Exit")
                 {
                   SoundManager.GetSePlayer().PlaySE("SE_FIX");
                   this.Exit();
@@ -86,7 +86,7 @@ public partial class SeqMap : MonoBehaviour
     switch (this._state)
     {
       case SeqMap.MapSeqState.WorldMap:
-        if ((UnityEngine.Object) this._panelWorldMap == (UnityEngine.Object) null)
+        if (this._panelWorldMap == null)
           break;
         // Until the FadeWait transition ends, touches stay blocked and the world map is not
         // updated.
@@ -108,19 +108,19 @@ public partial class SeqMap : MonoBehaviour
           // report a destroyed object as null after the sequence changes.
           if (DataManager.record.isRecordCancel())
           {
-            if ((UnityEngine.Object) this._commonDialog == (UnityEngine.Object) null)
+            if (this._commonDialog == null)
             {
               this.CreateCommonDialog();
-              this._commonDialog.SetCommonDialog((Action<bool>) (result =>
+              this._commonDialog.SetCommonDialog(result =>
               {
                 SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
-                DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
-                if ((UnityEngine.Object) this == (UnityEngine.Object) null)
+                DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+                if (this == null)
                   return;
                 this._commonDialog.Dismiss(true);
-                this._commonDialog = (PanelCommonDialog) null;
+                this._commonDialog = null;
                 DataManager.record.ClearProgress();
-              }), PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。", true, false);
+              }, PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
           }
@@ -144,16 +144,16 @@ public partial class SeqMap : MonoBehaviour
               Vector3 dialogPos = this._commonDialog.transform.localPosition;
               dialogPos.x += -3f;
               this._commonDialog.transform.localPosition = dialogPos;
-              this._commonDialog.SetCommonDialog((Action<bool>) (result =>
+              this._commonDialog.SetCommonDialog(result =>
               {
-                DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
-                if ((UnityEngine.Object) this == (UnityEngine.Object) null)
+                DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+                if (this == null)
                   return;
                 this._commonDialog.Dismiss();
-                this._commonDialog = (PanelCommonDialog) null;
+                this._commonDialog = null;
                 DataManager.record.ClearProgress();
                 this.DismissCommonDialog("SE_TOUCH");
-              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。", true, false);
+              }, PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
             else if (DataManager.record.postType == PostType.NotPost)
@@ -163,16 +163,16 @@ public partial class SeqMap : MonoBehaviour
               Vector3 dialogPos = this._commonDialog.transform.localPosition;
               dialogPos.x += -3f;
               this._commonDialog.transform.localPosition = dialogPos;
-              this._commonDialog.SetCommonDialog((Action<bool>) (result =>
+              this._commonDialog.SetCommonDialog(result =>
               {
-                DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
-                if ((UnityEngine.Object) this == (UnityEngine.Object) null)
+                DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+                if (this == null)
                   return;
                 this._commonDialog.Dismiss();
-                this._commonDialog = (PanelCommonDialog) null;
+                this._commonDialog = null;
                 DataManager.record.ClearProgress();
                 this.DismissCommonDialog("SE_TOUCH");
-              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。", true, false);
+              }, PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
           }
@@ -182,7 +182,7 @@ public partial class SeqMap : MonoBehaviour
         this.UpdateWorldMap(homeState);
         break;
       case SeqMap.MapSeqState.AreaMap:
-        if ((UnityEngine.Object) this._panelAreaMap == (UnityEngine.Object) null)
+        if (this._panelAreaMap == null)
           break;
         PanelAreaMap.AreaMapState areaMapState = this._panelAreaMap.GetCurrentState();
         // While fading, loading textures, or with no panel state, touches stay blocked. Recording
@@ -194,19 +194,19 @@ public partial class SeqMap : MonoBehaviour
             RecWrapper recWrapper = DataManager.record.getRecWrapper();
             if (DataManager.record.isRecordCancel())
             {
-              if ((UnityEngine.Object) this._commonDialog == (UnityEngine.Object) null)
+              if (this._commonDialog == null)
               {
                 this.CreateCommonDialog();
-                this._commonDialog.SetCommonDialog((Action<bool>) (result =>
+                this._commonDialog.SetCommonDialog(result =>
                 {
                   SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
-                  DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
-                  if ((UnityEngine.Object) this == (UnityEngine.Object) null)
+                  DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+                  if (this == null)
                     return;
                   this._commonDialog.Dismiss(true);
-                  this._commonDialog = (PanelCommonDialog) null;
+                  this._commonDialog = null;
                   DataManager.record.ClearProgress();
-                }), PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。", true, false);
+                }, PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。", true, false);
                 this._commonDialog.SetOKButtonTxt("OK");
               }
             }
@@ -230,16 +230,16 @@ public partial class SeqMap : MonoBehaviour
                 Vector3 dialogPos = this._commonDialog.transform.localPosition;
                 dialogPos.x += -3f;
                 this._commonDialog.transform.localPosition = dialogPos;
-                this._commonDialog.SetCommonDialog((Action<bool>) (result =>
+                this._commonDialog.SetCommonDialog(result =>
                 {
-                  DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
-                  if ((UnityEngine.Object) this == (UnityEngine.Object) null)
+                  DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+                  if (this == null)
                     return;
                   this._commonDialog.Dismiss();
-                  this._commonDialog = (PanelCommonDialog) null;
+                  this._commonDialog = null;
                   DataManager.record.ClearProgress();
                   this.DismissCommonDialog("SE_TOUCH");
-                }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。", true, false);
+                }, PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。", true, false);
                 this._commonDialog.SetOKButtonTxt("OK");
               }
               else if (DataManager.record.postType == PostType.NotPost)
@@ -249,16 +249,16 @@ public partial class SeqMap : MonoBehaviour
                 Vector3 dialogPos = this._commonDialog.transform.localPosition;
                 dialogPos.x += -3f;
                 this._commonDialog.transform.localPosition = dialogPos;
-                this._commonDialog.SetCommonDialog((Action<bool>) (result =>
+                this._commonDialog.SetCommonDialog(result =>
                 {
-                  DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
-                  if ((UnityEngine.Object) this == (UnityEngine.Object) null)
+                  DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+                  if (this == null)
                     return;
                   this._commonDialog.Dismiss();
-                  this._commonDialog = (PanelCommonDialog) null;
+                  this._commonDialog = null;
                   DataManager.record.ClearProgress();
                   this.DismissCommonDialog("SE_TOUCH");
-                }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。", true, false);
+                }, PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。", true, false);
                 this._commonDialog.SetOKButtonTxt("OK");
               }
             }
@@ -275,19 +275,19 @@ public partial class SeqMap : MonoBehaviour
           RecWrapper recWrapper = DataManager.record.getRecWrapper();
           if (DataManager.record.isRecordCancel())
           {
-            if ((UnityEngine.Object) this._commonDialog == (UnityEngine.Object) null)
+            if (this._commonDialog == null)
             {
               this.CreateCommonDialog();
-              this._commonDialog.SetCommonDialog((Action<bool>) (result =>
+              this._commonDialog.SetCommonDialog(result =>
               {
                 SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
-                DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
-                if ((UnityEngine.Object) this == (UnityEngine.Object) null)
+                DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+                if (this == null)
                   return;
                 this._commonDialog.Dismiss(true);
-                this._commonDialog = (PanelCommonDialog) null;
+                this._commonDialog = null;
                 DataManager.record.ClearProgress();
-              }), PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。", true, false);
+              }, PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
           }
@@ -309,16 +309,16 @@ public partial class SeqMap : MonoBehaviour
               Vector3 dialogPos = this._commonDialog.transform.localPosition;
               dialogPos.x += -3f;
               this._commonDialog.transform.localPosition = dialogPos;
-              this._commonDialog.SetCommonDialog((Action<bool>) (result =>
+              this._commonDialog.SetCommonDialog(result =>
               {
-                DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
-                if ((UnityEngine.Object) this == (UnityEngine.Object) null)
+                DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+                if (this == null)
                   return;
                 this._commonDialog.Dismiss();
-                this._commonDialog = (PanelCommonDialog) null;
+                this._commonDialog = null;
                 DataManager.record.ClearProgress();
                 this.DismissCommonDialog("SE_TOUCH");
-              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。", true, false);
+              }, PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
             else if (DataManager.record.postType == PostType.NotPost)
@@ -328,16 +328,16 @@ public partial class SeqMap : MonoBehaviour
               Vector3 dialogPos = this._commonDialog.transform.localPosition;
               dialogPos.x += -3f;
               this._commonDialog.transform.localPosition = dialogPos;
-              this._commonDialog.SetCommonDialog((Action<bool>) (result =>
+              this._commonDialog.SetCommonDialog(result =>
               {
-                DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
-                if ((UnityEngine.Object) this == (UnityEngine.Object) null)
+                DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+                if (this == null)
                   return;
                 this._commonDialog.Dismiss();
-                this._commonDialog = (PanelCommonDialog) null;
+                this._commonDialog = null;
                 DataManager.record.ClearProgress();
                 this.DismissCommonDialog("SE_TOUCH");
-              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。", true, false);
+              }, PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
           }
@@ -368,7 +368,7 @@ public partial class SeqMap : MonoBehaviour
             // A pending conquest battle end (an id above 0) is finished on the town panel unless
             // its window is already showing. This reads _panelTown without a null check whenever
             // _showConquestBattleEnd is above 0.
-            if (this._showConquestBattleEnd > 0L || (UnityEngine.Object) this._panelTown != (UnityEngine.Object) null && this._panelTown.isShowConquestWindow())
+            if (this._showConquestBattleEnd > 0L || this._panelTown != null && this._panelTown.isShowConquestWindow())
             {
               if (!this._panelTown.isShowConquestWindow())
               {
@@ -397,7 +397,7 @@ public partial class SeqMap : MonoBehaviour
         this.UpdateAreaMap(areaMapState);
         break;
       case SeqMap.MapSeqState.SelectQuest:
-        if ((UnityEngine.Object) this._panelTown == (UnityEngine.Object) null)
+        if (this._panelTown == null)
           break;
         PanelTown.LandmarkState townState = this._panelTown.GetCurrentState();
         // In the quest screen the recording follow-up also runs during a fade, with no panel
@@ -409,19 +409,19 @@ public partial class SeqMap : MonoBehaviour
             RecWrapper recWrapper = DataManager.record.getRecWrapper();
             if (DataManager.record.isRecordCancel())
             {
-              if ((UnityEngine.Object) this._commonDialog == (UnityEngine.Object) null)
+              if (this._commonDialog == null)
               {
                 this.CreateCommonDialog();
-                this._commonDialog.SetCommonDialog((Action<bool>) (result =>
+                this._commonDialog.SetCommonDialog(result =>
                 {
                   SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
-                  DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
-                  if ((UnityEngine.Object) this == (UnityEngine.Object) null)
+                  DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+                  if (this == null)
                     return;
                   this._commonDialog.Dismiss(true);
-                  this._commonDialog = (PanelCommonDialog) null;
+                  this._commonDialog = null;
                   DataManager.record.ClearProgress();
-                }), PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。", true, false);
+                }, PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。", true, false);
                 this._commonDialog.SetOKButtonTxt("OK");
               }
             }
@@ -461,16 +461,16 @@ public partial class SeqMap : MonoBehaviour
                 Vector3 dialogPos = this._commonDialog.transform.localPosition;
                 dialogPos.x += -3f;
                 this._commonDialog.transform.localPosition = dialogPos;
-                this._commonDialog.SetCommonDialog((Action<bool>) (result =>
+                this._commonDialog.SetCommonDialog(result =>
                 {
-                  DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
-                  if ((UnityEngine.Object) this == (UnityEngine.Object) null)
+                  DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+                  if (this == null)
                     return;
                   this._commonDialog.Dismiss();
-                  this._commonDialog = (PanelCommonDialog) null;
+                  this._commonDialog = null;
                   DataManager.record.ClearProgress();
                   this.DismissCommonDialog("SE_TOUCH");
-                }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。", true, false);
+                }, PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。", true, false);
                 this._commonDialog.SetOKButtonTxt("OK");
               }
               else if (DataManager.record.postType == PostType.NotPost)
@@ -480,16 +480,16 @@ public partial class SeqMap : MonoBehaviour
                 Vector3 dialogPos = this._commonDialog.transform.localPosition;
                 dialogPos.x += -3f;
                 this._commonDialog.transform.localPosition = dialogPos;
-                this._commonDialog.SetCommonDialog((Action<bool>) (result =>
+                this._commonDialog.SetCommonDialog(result =>
                 {
-                  DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
-                  if ((UnityEngine.Object) this == (UnityEngine.Object) null)
+                  DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+                  if (this == null)
                     return;
                   this._commonDialog.Dismiss();
-                  this._commonDialog = (PanelCommonDialog) null;
+                  this._commonDialog = null;
                   DataManager.record.ClearProgress();
                   this.DismissCommonDialog("SE_TOUCH");
-                }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。", true, false);
+                }, PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。", true, false);
                 this._commonDialog.SetOKButtonTxt("OK");
               }
             }
@@ -515,26 +515,26 @@ public partial class SeqMap : MonoBehaviour
             this._btnCharaQuest.cachedGameObject.SetActive(false);
         }
         // In a raid town, with a playable cover, the area info button is hidden.
-        if (SeqMap.isRaidTown && DataManager.gameinfo.cover != null && (DataManager.gameinfo.cover.isPlayable && (UnityEngine.Object) this._areaCompState != (UnityEngine.Object) null))
+        if (SeqMap.isRaidTown && DataManager.gameinfo.cover != null && (DataManager.gameinfo.cover.isPlayable && this._areaCompState != null))
           this._areaCompState.HideInfoButton(true);
         if (townState == PanelTown.LandmarkState.Update)
         {
           RecWrapper recWrapper = DataManager.record.getRecWrapper();
           if (DataManager.record.isRecordCancel())
           {
-            if ((UnityEngine.Object) this._commonDialog == (UnityEngine.Object) null)
+            if (this._commonDialog == null)
             {
               this.CreateCommonDialog();
-              this._commonDialog.SetCommonDialog((Action<bool>) (result =>
+              this._commonDialog.SetCommonDialog(result =>
               {
                 SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
-                DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
-                if ((UnityEngine.Object) this == (UnityEngine.Object) null)
+                DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+                if (this == null)
                   return;
                 this._commonDialog.Dismiss(true);
-                this._commonDialog = (PanelCommonDialog) null;
+                this._commonDialog = null;
                 DataManager.record.ClearProgress();
-              }), PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。", true, false);
+              }, PanelCommonDialog.TitleType.None, string.Empty, "アプリケーションが一時中断されたため、\n録画機能がキャンセルされました。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
           }
@@ -556,16 +556,16 @@ public partial class SeqMap : MonoBehaviour
               Vector3 dialogPos = this._commonDialog.transform.localPosition;
               dialogPos.x += -3f;
               this._commonDialog.transform.localPosition = dialogPos;
-              this._commonDialog.SetCommonDialog((Action<bool>) (result =>
+              this._commonDialog.SetCommonDialog(result =>
               {
-                DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
-                if ((UnityEngine.Object) this == (UnityEngine.Object) null)
+                DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+                if (this == null)
                   return;
                 this._commonDialog.Dismiss();
-                this._commonDialog = (PanelCommonDialog) null;
+                this._commonDialog = null;
                 DataManager.record.ClearProgress();
                 this.DismissCommonDialog("SE_TOUCH");
-              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。", true, false);
+              }, PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しました。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
             else if (DataManager.record.postType == PostType.NotPost)
@@ -575,16 +575,16 @@ public partial class SeqMap : MonoBehaviour
               Vector3 dialogPos = this._commonDialog.transform.localPosition;
               dialogPos.x += -3f;
               this._commonDialog.transform.localPosition = dialogPos;
-              this._commonDialog.SetCommonDialog((Action<bool>) (result =>
+              this._commonDialog.SetCommonDialog(result =>
               {
-                DebugUtils.Assert((UnityEngine.Object) this != (UnityEngine.Object) null, "Lambda中にオブジェクトが無効になった模様");
-                if ((UnityEngine.Object) this == (UnityEngine.Object) null)
+                DebugUtils.Assert(this != null, "Lambda中にオブジェクトが無効になった模様");
+                if (this == null)
                   return;
                 this._commonDialog.Dismiss();
-                this._commonDialog = (PanelCommonDialog) null;
+                this._commonDialog = null;
                 DataManager.record.ClearProgress();
                 this.DismissCommonDialog("SE_TOUCH");
-              }), PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。", true, false);
+              }, PanelCommonDialog.TitleType.None, string.Empty, "動画を投稿しませんでした。", true, false);
               this._commonDialog.SetOKButtonTxt("OK");
             }
           }
@@ -600,7 +600,7 @@ public partial class SeqMap : MonoBehaviour
               this.ShowCoverFeverEffect(false);
               break;
             }
-            if (this._showConquestBattleEnd > 0L || (UnityEngine.Object) this._panelTown != (UnityEngine.Object) null && this._panelTown.isShowConquestWindow())
+            if (this._showConquestBattleEnd > 0L || this._panelTown != null && this._panelTown.isShowConquestWindow())
             {
               if (!this._panelTown.isShowConquestWindow())
               {
@@ -651,7 +651,7 @@ public partial class SeqMap : MonoBehaviour
         this.UpdateTown(townState);
         break;
       case SeqMap.MapSeqState.SelectHelper:
-        if ((UnityEngine.Object) this._panelHelperSelect == (UnityEngine.Object) null)
+        if (this._panelHelperSelect == null)
           break;
         PanelHelperSelect.eHelperSelectState state = this._panelHelperSelect.GetState();
         // Decide starts the run for the chosen mode and records where the town should return
@@ -721,15 +721,15 @@ public partial class SeqMap : MonoBehaviour
           if (treasureItem.isCardType)
           {
             this._touchBlock.enabled = false;
-            this._selectedQuest = (QuestDigest) null;
+            this._selectedQuest = null;
             this._state = SeqMap.MapSeqState.Max;
             SequenceManager.ChangeSequence("Reward");
             break;
           }
           this.CreateItemGetEffect(treasureItem);
           this._treasureBox.gameObject.SetActive(false);
-          NGUITools.Destroy((UnityEngine.Object) this._treasureBox.gameObject);
-          this._treasureBox = (ItemTreasureBox) null;
+          NGUITools.Destroy(this._treasureBox.gameObject);
+          this._treasureBox = null;
           break;
         }
         break;
@@ -738,7 +738,7 @@ public partial class SeqMap : MonoBehaviour
         {
           this._touchBlock.enabled = false;
           this._panelGetItem.DestroyEffect();
-          this._panelGetItem = (PanelGetItem) null;
+          this._panelGetItem = null;
           // After the item effect ends, control returns to the area or town view, depending on
           // _currentMapType, with the selection cleared.
           if (SeqMap._currentMapType == SeqMap.MapType.Area)
@@ -751,7 +751,7 @@ public partial class SeqMap : MonoBehaviour
             this._panelTown.ClearSelectedState();
             this._state = SeqMap.MapSeqState.SelectQuest;
           }
-          this._selectedQuest = (QuestDigest) null;
+          this._selectedQuest = null;
           break;
         }
         break;
@@ -776,7 +776,7 @@ public partial class SeqMap : MonoBehaviour
       case SeqMap.MapSeqState.SearchEndEffect:
         break;
       case SeqMap.MapSeqState.TownAnimWait:
-        if ((UnityEngine.Object) this._panelTown == (UnityEngine.Object) null)
+        if (this._panelTown == null)
           break;
         this._touchBlock.enabled = true;
         PanelTown.LandmarkState landmarkState = this._panelTown.GetCurrentState();
@@ -799,7 +799,7 @@ public partial class SeqMap : MonoBehaviour
           }
           if (SeqMap._currentMapType == SeqMap.MapType.Area)
           {
-            if ((UnityEngine.Object) this._conquestIcon != (UnityEngine.Object) null)
+            if (this._conquestIcon != null)
             {
               // The conquest icon and exp-up icon are refreshed before the town map is built, so
               // they match the current playable and bonus state.
@@ -807,7 +807,7 @@ public partial class SeqMap : MonoBehaviour
               this._conquestIcon.SetButtonActive(flag);
               this._conquestIcon.SetInactiveMode(!flag);
             }
-            if ((UnityEngine.Object) this._expUpIcon != (UnityEngine.Object) null)
+            if (this._expUpIcon != null)
             {
               bool flag = DataManager.navigation.data.exp_bonus.isValid();
               if (this._expUpIcon.gameObject.activeSelf != flag)
