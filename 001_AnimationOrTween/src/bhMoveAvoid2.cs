@@ -353,8 +353,8 @@ public class bhMoveAvoid2 : baseBehavior, IComparer<bhMoveAvoid2.tmpWork1>
         // attack value
         Vector3 myPos = _chara.cachedTransform.position;
         int myGX = GroundManager.GetGroundX(myPos.x);
-        eCharaType type = _chara._type == eCharaType.PLAYER ? eCharaType.ENEMY : eCharaType.PLAYER;
-        List<CharaBehavior> target = _battleManager.GetMemberList(type, true, true, true, true);
+        eCharaType targetType = _chara._type == eCharaType.PLAYER ? eCharaType.ENEMY : eCharaType.PLAYER;
+        List<CharaBehavior> target = _battleManager.GetMemberList(targetType, true, true, true, true);
         for (int targetIndex = 0; targetIndex < target.Count; targetIndex++)
         {
             CharaBehavior charaBehavior = target[targetIndex];
@@ -380,8 +380,8 @@ public class bhMoveAvoid2 : baseBehavior, IComparer<bhMoveAvoid2.tmpWork1>
                 ulong attackVal = charaBehavior.attackVal;
                 _scoreTmp_kType1[targetGZ]._val += attackVal;
 
-                JOB_TYPE type2 = charaBehavior._param.jobType;
-                if (type2 == JOB_TYPE.ARCHERY || type2 == JOB_TYPE.SHIELD)
+                JOB_TYPE jobType = charaBehavior._param.jobType;
+                if (jobType == JOB_TYPE.ARCHERY || jobType == JOB_TYPE.SHIELD)
                 {
                     _scoreTmp_kType1[targetGZ]._bSt = true;
                 }
@@ -391,51 +391,51 @@ public class bhMoveAvoid2 : baseBehavior, IComparer<bhMoveAvoid2.tmpWork1>
         System.Array.Sort(_scoreTmp_kType1, this);
         // After the ascending sort, walking down from the top assigns a rank. The strongest value
         // gets rank Length-1, and each new distinct value lowers the rank by one.
-        int num = _scoreTmp_kType1.Length - 1;
-        ulong sum = _scoreTmp_kType1[num]._val;
+        int rank = _scoreTmp_kType1.Length - 1;
+        ulong sum = _scoreTmp_kType1[rank]._val;
 
         for (int i = _scoreTmp_kType1.Length - 1; i >= 0; i--)
         {
-            int num2 = _scoreTmp_kType1[i]._line;
+            int lane = _scoreTmp_kType1[i]._line;
 
             if (sum != _scoreTmp_kType1[i]._val)
             {
                 sum = _scoreTmp_kType1[i]._val;
-                num--;
+                rank--;
             }
 
-            int num3 = 20;
+            int weight = 20;
 
             // The top rank is weighted 30 per step and the others 20. Example with depth 5: the
             // top lane gets 4*30=120, the next distinct value 3*20=60. Lanes with zero attack get
             // nothing.
-            if (num == _scoreTmp_kType1.Length - 1)
+            if (rank == _scoreTmp_kType1.Length - 1)
             {
-                num3 = 30;
+                weight = 30;
             }
             else
             {
-                num3 = 20;
+                weight = 20;
             }
-            int num4 = num * num3;
+            int laneScore = rank * weight;
             if (sum <= 0)
             {
-                num4 = 0;
+                laneScore = 0;
             }
 
-            score[num2] += num4;
+            score[lane] += laneScore;
 
             // Archers and shields also spread half their weight onto the neighbouring lanes.
             if (_scoreTmp_kType1[i]._bSt)
             {
-                if (num2 - 1 >= 0)
+                if (lane - 1 >= 0)
                 {
-                    score[num2 - 1] += num4 / 2;
+                    score[lane - 1] += laneScore / 2;
                 }
 
-                if (num2 + 1 < score.Length)
+                if (lane + 1 < score.Length)
                 {
-                    score[num2 + 1] += num4 / 2;
+                    score[lane + 1] += laneScore / 2;
                 }
             }
         }
@@ -491,8 +491,8 @@ public class bhMoveAvoid2 : baseBehavior, IComparer<bhMoveAvoid2.tmpWork1>
             {
                 if (isNear(myGX, myGZ, targetGX, targetGZ))
                 {
-                    int num = targetGZ * GroundManager.groundWidth + targetGX;
-                    _scoreTmp_kType2[num] += 5;
+                    int index = targetGZ * GroundManager.groundWidth + targetGX;
+                    _scoreTmp_kType2[index] += 5;
                 }
 
 
@@ -505,29 +505,29 @@ public class bhMoveAvoid2 : baseBehavior, IComparer<bhMoveAvoid2.tmpWork1>
                         // above and below, when those cells are near this unit.
                         if (isNear(myGX, myGZ, (targetGX + dirX), targetGZ ))
                         {
-                            int num = targetGZ * GroundManager.groundWidth + (targetGX + dirX);
-                            if (num >= 0 && num < _scoreTmp_kType2.Length)
+                            int index = targetGZ * GroundManager.groundWidth + (targetGX + dirX);
+                            if (index >= 0 && index < _scoreTmp_kType2.Length)
                             {
-                                _scoreTmp_kType2[num] += 10;
+                                _scoreTmp_kType2[index] += 10;
                             }
                         }
 
                         if (isNear(myGX, myGZ, targetGX, targetGZ + 1) )
                         {
-                            int num2 = (targetGZ + 1) * GroundManager.groundWidth + targetGX;
-                            if (num2 >= 0 && num2 < _scoreTmp_kType2.Length)
+                            int index = (targetGZ + 1) * GroundManager.groundWidth + targetGX;
+                            if (index >= 0 && index < _scoreTmp_kType2.Length)
                             {
-                                _scoreTmp_kType2[num2] += 10;
+                                _scoreTmp_kType2[index] += 10;
                             }
                         }
 
 
                         if (isNear(myGX, myGZ, targetGX, targetGZ - 1) )
                         {
-                            int num3 = (targetGZ - 1) * GroundManager.groundWidth + targetGX;
-                            if (num3 >= 0 && num3 < _scoreTmp_kType2.Length)
+                            int index = (targetGZ - 1) * GroundManager.groundWidth + targetGX;
+                            if (index >= 0 && index < _scoreTmp_kType2.Length)
                             {
-                                _scoreTmp_kType2[num3] += 10;
+                                _scoreTmp_kType2[index] += 10;
                             }
                         }
 
@@ -538,10 +538,10 @@ public class bhMoveAvoid2 : baseBehavior, IComparer<bhMoveAvoid2.tmpWork1>
 
                         if (isNear(myGX, myGZ, (targetGX + dirX ), targetGZ ) )
                         {
-                            int num = targetGZ * GroundManager.groundWidth + (targetGX + dirX);
-                            if (num >= 0 && num < _scoreTmp_kType2.Length)
+                            int index = targetGZ * GroundManager.groundWidth + (targetGX + dirX);
+                            if (index >= 0 && index < _scoreTmp_kType2.Length)
                             {
-                                _scoreTmp_kType2[num] += 5;
+                                _scoreTmp_kType2[index] += 5;
                             }
                         }
 
@@ -581,10 +581,10 @@ public class bhMoveAvoid2 : baseBehavior, IComparer<bhMoveAvoid2.tmpWork1>
             int x = myGX;
             while (x >= 0 && x < GroundManager.groundWidth )
             {
-                int num = i * GroundManager.groundWidth + x;
-                if (num >= 0 && num < _scoreTmp_kType2.Length)
+                int index = i * GroundManager.groundWidth + x;
+                if (index >= 0 && index < _scoreTmp_kType2.Length)
                 {
-                    score[i] += _scoreTmp_kType2[num];
+                    score[i] += _scoreTmp_kType2[index];
                 }
 
                 x += -dirX;
