@@ -638,52 +638,52 @@ public partial class bhSkillUtil
     /// </summary>
     internal static long AttackSkill_AttackFlag(CharaBehavior chara, long skill_flag, bool bCheckArtsFlag)
     {
-        long num = skill_flag;
+        long flags = skill_flag;
         if (chara == null || chara._param == null)
         {
-            return num;
+            return flags;
         }
         BattleParam param = chara._param;
         if (param.isAbilityAttackFlagSkill_OW())
         {
-            num = param.getAbilityAttackFlagSkill_OW();
-            return num;
+            flags = param.getAbilityAttackFlagSkill_OW();
+            return flags;
         }
         // At most one MULTIHIT roll can succeed per list, because of the break. param0 is the
         // chance: for example, 0.25 adds MULTIHIT about one call in four.
         if (bCheckArtsFlag)
         {
-            List<skillParameter> aBilityList = param.GetAbilityList(ABILITY_TYPE.ArtsFlag);
-            if (aBilityList != null && aBilityList.Count > 0)
+            List<skillParameter> artsList = param.GetAbilityList(ABILITY_TYPE.ArtsFlag);
+            if (artsList != null && artsList.Count > 0)
             {
-                for (int i = 0; i < aBilityList.Count; i++)
+                for (int i = 0; i < artsList.Count; i++)
                 {
-                    skillParameter skillParameter = aBilityList[i];
-                    if (skillParameter != null && Constants.GetAttackFlag(skillParameter.flag, ATTACK_FLAG.MULTIHIT) && UnityEngine.Random.Range(0f, 1f) <= skillParameter.param0)
+                    skillParameter artsAbility = artsList[i];
+                    if (artsAbility != null && Constants.GetAttackFlag(artsAbility.flag, ATTACK_FLAG.MULTIHIT) && UnityEngine.Random.Range(0f, 1f) <= artsAbility.param0)
                     {
-                        num = Constants.AddAttackFlag(num, ATTACK_FLAG.MULTIHIT);
+                        flags = Constants.AddAttackFlag(flags, ATTACK_FLAG.MULTIHIT);
                         break;
                     }
                 }
             }
-            List<skillParameter> aBilityList2 = param.GetAbilityList(ABILITY_TYPE.ManaArtsFlag);
-            if (aBilityList2 != null && aBilityList2.Count > 0)
+            List<skillParameter> manaArtsList = param.GetAbilityList(ABILITY_TYPE.ManaArtsFlag);
+            if (manaArtsList != null && manaArtsList.Count > 0)
             {
-                for (int j = 0; j < aBilityList2.Count; j++)
+                for (int j = 0; j < manaArtsList.Count; j++)
                 {
-                    skillParameter skillParameter2 = aBilityList2[j];
-                    if (skillParameter2 != null && Constants.GetAttackFlag(skillParameter2.flag, ATTACK_FLAG.MULTIHIT))
+                    skillParameter manaAbility = manaArtsList[j];
+                    if (manaAbility != null && Constants.GetAttackFlag(manaAbility.flag, ATTACK_FLAG.MULTIHIT))
                     {
                         // iParam0 and param2 name the two mana jobs. param3 == 0 means either job
                         // counts; any other value means both must be current.
-                        int iParam = skillParameter2.iParam0;
-                        int iParam2 = (int)skillParameter2.param2;
-                        bool flag = (int)skillParameter2.param3 == 0;
+                        int jobA = manaAbility.iParam0;
+                        int jobB = (int)manaAbility.param2;
+                        bool eitherJob = (int)manaAbility.param3 == 0;
                         PanelManaGage manaGagePanel = InterfaceManager.Get().GetManaGagePanel();
-                        bool flag2 = flag ? manaGagePanel.isCurrentManaJob_or(iParam, iParam2) : manaGagePanel.isCurrentManaJob_and(iParam, iParam2);
-                        if (flag2 && UnityEngine.Random.Range(0f, 1f) <= skillParameter2.param0)
+                        bool jobsCurrent = eitherJob ? manaGagePanel.isCurrentManaJob_or(jobA, jobB) : manaGagePanel.isCurrentManaJob_and(jobA, jobB);
+                        if (jobsCurrent && UnityEngine.Random.Range(0f, 1f) <= manaAbility.param0)
                         {
-                            num = Constants.AddAttackFlag(num, ATTACK_FLAG.MULTIHIT);
+                            flags = Constants.AddAttackFlag(flags, ATTACK_FLAG.MULTIHIT);
                             break;
                         }
                     }
@@ -692,8 +692,8 @@ public partial class bhSkillUtil
         }
         // Always-on ability attack flags are ORed in last, so they are added whether or not a roll
         // succeeded.
-        num |= param.getAbilityAttackFlagSkill();
-        return num;
+        flags |= param.getAbilityAttackFlagSkill();
+        return flags;
     }
 
     /// <summary>
@@ -706,40 +706,40 @@ public partial class bhSkillUtil
         long result = skill_flag;
         heal_reg_time = 0f;
         BattleParam param = chara._param;
-        List<skillParameter> aBilityList = param.GetAbilityList(ABILITY_TYPE.ArtsHealFlag);
-        for (int i = 0; i < aBilityList.Count; i++)
+        List<skillParameter> artsList = param.GetAbilityList(ABILITY_TYPE.ArtsHealFlag);
+        for (int i = 0; i < artsList.Count; i++)
         {
-            skillParameter skillParameter = aBilityList[i];
-            if (skillParameter != null && UnityEngine.Random.Range(0f, 1f) <= skillParameter.param0)
+            skillParameter artsAbility = artsList[i];
+            if (artsAbility != null && UnityEngine.Random.Range(0f, 1f) <= artsAbility.param0)
             {
-                float param2 = skillParameter.param1;
-                result |= skillParameter.flag;
-                if (heal_reg_time < param2)
+                float regTime = artsAbility.param1;
+                result |= artsAbility.flag;
+                if (heal_reg_time < regTime)
                 {
-                    heal_reg_time = param2;
+                    heal_reg_time = regTime;
                 }
             }
         }
-        List<skillParameter> aBilityList2 = param.GetAbilityList(ABILITY_TYPE.ManaArtsHealFlag);
-        for (int j = 0; j < aBilityList2.Count; j++)
+        List<skillParameter> manaArtsList = param.GetAbilityList(ABILITY_TYPE.ManaArtsHealFlag);
+        for (int j = 0; j < manaArtsList.Count; j++)
         {
-            skillParameter skillParameter2 = aBilityList2[j];
-            if (skillParameter2 != null)
+            skillParameter manaAbility = manaArtsList[j];
+            if (manaAbility != null)
             {
-                int iParam = skillParameter2.iParam0;
-                int iParam2 = (int)skillParameter2.param2;
-                bool flag = (int)skillParameter2.param3 == 0;
+                int jobA = manaAbility.iParam0;
+                int jobB = (int)manaAbility.param2;
+                bool eitherJob = (int)manaAbility.param3 == 0;
                 PanelManaGage manaGagePanel = InterfaceManager.Get().GetManaGagePanel();
-                bool flag2 = flag ? manaGagePanel.isCurrentManaJob_or(iParam, iParam2) : manaGagePanel.isCurrentManaJob_and(iParam, iParam2);
-                if (flag2 && UnityEngine.Random.Range(0f, 1f) <= skillParameter2.param0)
+                bool jobsCurrent = eitherJob ? manaGagePanel.isCurrentManaJob_or(jobA, jobB) : manaGagePanel.isCurrentManaJob_and(jobA, jobB);
+                if (jobsCurrent && UnityEngine.Random.Range(0f, 1f) <= manaAbility.param0)
                 {
                     // For mana heal abilities the time comes from param4, because param2 and
                     // param3 already hold the job test.
-                    float param3 = skillParameter2.param4;
-                    result |= skillParameter2.flag;
-                    if (heal_reg_time < param3)
+                    float regTime = manaAbility.param4;
+                    result |= manaAbility.flag;
+                    if (heal_reg_time < regTime)
                     {
-                        heal_reg_time = param3;
+                        heal_reg_time = regTime;
                     }
                 }
             }
@@ -760,49 +760,49 @@ public partial class bhSkillUtil
         // below. The reset must stay after the multiplication, so later calls start from the base
         // values.
         param.calcAbilityChargeAttack();
-        float num = param.weaponSkillAtk + 1f;
-        float num2 = charaStatus.GetSupportAttackSkill2();
-        float num3 = param.getAbilitySkillAttackRate();
-        float num4 = statusAtk;
-        float num5 = _skillChainRate * num4 * num3 * abilityShorcutAttackRate * num2 * num;
+        float weaponRate = param.weaponSkillAtk + 1f;
+        float supportRate = charaStatus.GetSupportAttackSkill2();
+        float abilityRate = param.getAbilitySkillAttackRate();
+        float baseAtk = statusAtk;
+        float damage = _skillChainRate * baseAtk * abilityRate * abilityShorcutAttackRate * supportRate * weaponRate;
         if (bSkillAtk)
         {
-            num5 *= _skillAtk.Value;
+            damage *= _skillAtk.Value;
         }
         param.resetAbilityChargeAttack();
-        skillParameter ability = param.GetAbility(ABILITY_TYPE.BugManaAttack, null);
-        if (ability != null)
+        skillParameter bugManaAbility = param.GetAbility(ABILITY_TYPE.BugManaAttack, null);
+        if (bugManaAbility != null)
         {
-            float param2 = ability.param2;
-            float param3 = ability.param3;
+            float bugMinRate = bugManaAbility.param2;
+            float bugMaxRate = bugManaAbility.param3;
             PanelManaGage manaGagePanel = InterfaceManager.Get().GetManaGagePanel();
-            float currnetJobManaNum = manaGagePanel.GetCurrnetJobManaNum();
+            float jobManaNum = manaGagePanel.GetCurrnetJobManaNum();
             // Mana is capped at 8, so ×0.125 gives a fraction from 0 to 1. The multiplier runs
             // from param2 to param3: with param2 = 1, param3 = 2 and 4 mana, it is 1 + 1 × 0.5 =
             // 1.5.
-            if (currnetJobManaNum > 8f)
+            if (jobManaNum > 8f)
             {
-                currnetJobManaNum = 8f;
+                jobManaNum = 8f;
             }
-            float num6 = param2 + (param3 - param2) * (currnetJobManaNum * 0.125f);
-            num5 *= num6;
+            float bugManaRate = bugMinRate + (bugMaxRate - bugMinRate) * (jobManaNum * 0.125f);
+            damage *= bugManaRate;
         }
         // ManaAttack scales the same way. When both abilities are present their multipliers stack.
-        skillParameter ability2 = param.GetAbility(ABILITY_TYPE.ManaAttack, null);
-        if (ability2 != null)
+        skillParameter manaAbility = param.GetAbility(ABILITY_TYPE.ManaAttack, null);
+        if (manaAbility != null)
         {
-            float param4 = ability2.param2;
-            float param5 = ability2.param3;
-            PanelManaGage manaGagePanel2 = InterfaceManager.Get().GetManaGagePanel();
-            float currnetJobManaNum2 = manaGagePanel2.GetCurrnetJobManaNum();
-            if (currnetJobManaNum2 > 8f)
+            float manaMinRate = manaAbility.param2;
+            float manaMaxRate = manaAbility.param3;
+            PanelManaGage manaGagePanel = InterfaceManager.Get().GetManaGagePanel();
+            float jobManaNum = manaGagePanel.GetCurrnetJobManaNum();
+            if (jobManaNum > 8f)
             {
-                currnetJobManaNum2 = 8f;
+                jobManaNum = 8f;
             }
-            float num7 = param4 + (param5 - param4) * (currnetJobManaNum2 * 0.125f);
-            num5 *= num7;
+            float manaRate = manaMinRate + (manaMaxRate - manaMinRate) * (jobManaNum * 0.125f);
+            damage *= manaRate;
         }
-        return num5;
+        return damage;
     }
 
     /// <summary>
