@@ -145,13 +145,13 @@ public class PanelSearchMaterial : MonoBehaviour
 		{
 			for (int i = 0; i < PanelSearchMaterial._ListNum; i++)
 			{
-				GameObject gameObject = NGUITools.AddChild(this._gridList.gameObject, Resources.Load("2D/Prefab/MaterialSearch/SearchListItem") as GameObject);
-				gameObject.name = gameObject.name + "_" + i;
-				string text = gameObject.name;
+				GameObject itemObject = NGUITools.AddChild(this._gridList.gameObject, Resources.Load("2D/Prefab/MaterialSearch/SearchListItem") as GameObject);
+				itemObject.name = itemObject.name + "_" + i;
+				string text = itemObject.name;
 				text = text.Substring(text.LastIndexOf('_') + 1);
 				int listIdx = 0;
 				listIdx = int.Parse(text) + 1;
-				this._searchList[i] = gameObject.GetComponent<SearchListItem>();
+				this._searchList[i] = itemObject.GetComponent<SearchListItem>();
 				this._searchList[i].InitSearchListItem(base.gameObject, listIdx, false);
 			}
 		}
@@ -159,7 +159,7 @@ public class PanelSearchMaterial : MonoBehaviour
 		{
 			// Holds the slot taken by each row, with -1 for not yet taken. It has three entries to
 			// match _ListNum, so an explorer_list longer than three would overflow it.
-			int[] array = new int[]
+			int[] rowSlots = new int[]
 			{
 				-1,
 				-1,
@@ -167,37 +167,37 @@ public class PanelSearchMaterial : MonoBehaviour
 			};
 			for (int j = 0; j < DataManager.search.explorer_list.Length; j++)
 			{
-				GameObject gameObject2 = NGUITools.AddChild(this._gridList.gameObject, Resources.Load("2D/Prefab/MaterialSearch/SearchListItem") as GameObject);
-				int num = 0;
+				GameObject itemObject = NGUITools.AddChild(this._gridList.gameObject, Resources.Load("2D/Prefab/MaterialSearch/SearchListItem") as GameObject);
+				int slot = 0;
 				if (DataManager.search.explorer_list[j] != null)
 				{
-					num = DataManager.search.explorer_list[j].explorer_id - 1;
-					array[j] = num;
+					slot = DataManager.search.explorer_list[j].explorer_id - 1;
+					rowSlots[j] = slot;
 				}
 				else
 				{
 					// Gives the lowest slot k that no earlier row holds. Rows with explorers that
 					// come later in the list are not reserved yet, so they can end up sharing a
 					// slot with an empty row.
-					bool flag = false;
+					bool found = false;
 					for (int k = 0; k < PanelSearchMaterial._ListNum; k++)
 					{
-						for (int l = 0; l < array.Length; l++)
+						for (int l = 0; l < rowSlots.Length; l++)
 						{
-							int num2 = array[l];
-							if (num2 == k)
+							int rowSlot = rowSlots[l];
+							if (rowSlot == k)
 							{
 								break;
 							}
-							if (num2 != k && num2 < 0)
+							if (rowSlot != k && rowSlot < 0)
 							{
-								array[l] = k;
-								num = k;
-								flag = true;
+								rowSlots[l] = k;
+								slot = k;
+								found = true;
 								break;
 							}
 						}
-						if (flag)
+						if (found)
 						{
 							break;
 						}
@@ -205,20 +205,20 @@ public class PanelSearchMaterial : MonoBehaviour
 				}
 				// The suffix is the zero-based slot, while listIdx passed to the item is
 				// one-based. For example, slot 2 gives the name "..._2" and listIdx 3.
-				gameObject2.name = gameObject2.name + "_" + num;
-				this._searchList[j] = gameObject2.GetComponent<SearchListItem>();
-				bool flag2 = DataManager.search.explorer_list[j] != null;
-				if (flag2)
+				itemObject.name = itemObject.name + "_" + slot;
+				this._searchList[j] = itemObject.GetComponent<SearchListItem>();
+				bool hasExplorer = DataManager.search.explorer_list[j] != null;
+				if (hasExplorer)
 				{
-					int num3 = num + 1;
+					int listIdx = slot + 1;
 					int location = DataManager.search.explorer_list[j].location;
 					int cardID = DataManager.user.player.GetCardIDByIndex(DataManager.search.explorer_list[j].card_idx);
-					this._searchList[j].InitSearchListItem(null, base.gameObject, num3, flag2, cardID, location);
+					this._searchList[j].InitSearchListItem(null, base.gameObject, listIdx, hasExplorer, cardID, location);
 				}
 				else
 				{
-					int listIdx2 = num + 1;
-					this._searchList[j].InitSearchListItem(base.gameObject, listIdx2, false);
+					int listIdx = slot + 1;
+					this._searchList[j].InitSearchListItem(base.gameObject, listIdx, false);
 				}
 			}
 		}
@@ -286,8 +286,7 @@ public class PanelSearchMaterial : MonoBehaviour
 	private void OnClickBack()
 	{
 		// Guard against the button's message arriving while the button is hidden or disabled.
-		bool flag = this._buttonBack.isEnabled && this._buttonBack.cachedGameObject.activeSelf;
-		if (flag)
+		if (this._buttonBack.isEnabled && this._buttonBack.cachedGameObject.activeSelf)
 		{
 			// Initialize adds new rows under the grid. The old rows were destroyed when the list
 			// tweened out in FinishTweenList.
@@ -295,8 +294,7 @@ public class PanelSearchMaterial : MonoBehaviour
 			this.Initialize(this._parent, this._resource);
 			SoundManager.GetSePlayer().PlaySE("SE_CANCEL");
 			this.setWindowActive(true);
-			bool flag2 = this._searchDetail != null;
-			if (flag2)
+			if (this._searchDetail != null)
 			{
 				this._searchDetail.startTweenAnimation(false);
 			}
@@ -304,8 +302,7 @@ public class PanelSearchMaterial : MonoBehaviour
 			this._buttonBack.cachedGameObject.SetActive(false);
 			this._curAreaID = -1;
 			this._parent.SendMessage("resetData");
-			bool flag3 = DataManager.search.isEventOpen();
-			if (flag3)
+			if (DataManager.search.isEventOpen())
 			{
 				this._eventIcon.SetActive(true);
 			}
@@ -320,8 +317,7 @@ public class PanelSearchMaterial : MonoBehaviour
 	{
 		this._isBackAnimation = true;
 		this.setWindowActive(true);
-		bool flag = this._searchDetail != null;
-		if (flag)
+		if (this._searchDetail != null)
 		{
 			this._searchDetail.startTweenAnimation(false);
 		}
@@ -329,8 +325,7 @@ public class PanelSearchMaterial : MonoBehaviour
 		this._buttonBack.cachedGameObject.SetActive(false);
 		this._curAreaID = -1;
 		this._parent.SendMessage("SearchMaterialListReset");
-		bool flag2 = DataManager.search.isEventOpen();
-		if (flag2)
+		if (DataManager.search.isEventOpen())
 		{
 			this._eventIcon.SetActive(true);
 		}
@@ -397,8 +392,7 @@ public class PanelSearchMaterial : MonoBehaviour
 	/// </summary>
 	private void FinishTweenList()
 	{
-		bool flag = this._tween.direction == AnimationOrTween.Direction.Forward;
-		if (flag)
+		if (this._tween.direction == AnimationOrTween.Direction.Forward)
 		{
 			this._curListIdx = 0;
 			this._pilicaAnim.Play("Search_CutIn_01_Start");
@@ -408,8 +402,7 @@ public class PanelSearchMaterial : MonoBehaviour
 		{
 			for (int i = 0; i < this._searchList.Length; i++)
 			{
-				bool flag2 = this._searchList != null && this._searchList[i] != null && this._searchList[i].cachedGameObject != null;
-				if (flag2)
+				if (this._searchList != null && this._searchList[i] != null && this._searchList[i].cachedGameObject != null)
 				{
 					UnityEngine.Object.DestroyObject(this._searchList[i].cachedGameObject);
 				}
@@ -424,18 +417,15 @@ public class PanelSearchMaterial : MonoBehaviour
 	/// </summary>
 	private void FinishTweenBaloon()
 	{
-		bool flag = this._baloon.direction == AnimationOrTween.Direction.Forward;
-		if (flag)
+		if (this._baloon.direction == AnimationOrTween.Direction.Forward)
 		{
 			this._buttonMap.isEnabled = true;
 			this._buttonBack.isEnabled = true;
-			bool isBackAnimation = this._isBackAnimation;
-			if (isBackAnimation)
+			if (this._isBackAnimation)
 			{
 				for (int i = 0; i < this._searchList.Length; i++)
 				{
-					bool flag2 = this._searchList[i] != null;
-					if (flag2)
+					if (this._searchList[i] != null)
 					{
 						this._searchList[i].setButtonEnable(true);
 					}
@@ -495,8 +485,7 @@ public class PanelSearchMaterial : MonoBehaviour
 	/// </summary>
 	private void FinishTweenDetail(AnimationOrTween.Direction direction)
 	{
-		bool flag = direction == AnimationOrTween.Direction.Forward;
-		if (flag)
+		if (direction == AnimationOrTween.Direction.Forward)
 		{
 			this._buttonMap.isEnabled = true;
 			this._buttonBack.isEnabled = true;
@@ -509,8 +498,7 @@ public class PanelSearchMaterial : MonoBehaviour
 			this._searchDetail = null;
 			for (int i = 0; i < this._searchList.Length; i++)
 			{
-				bool flag2 = this._searchList[i] != null;
-				if (flag2)
+				if (this._searchList[i] != null)
 				{
 					this._searchList[i].cachedGameObject.SetActive(true);
 					this._searchList[i].setButtonEnable(false);
@@ -547,54 +535,46 @@ public class PanelSearchMaterial : MonoBehaviour
 	/// </summary>
 	private void createDetailWindow(int listIdx, int curAreaID = -1)
 	{
-		bool flag = this._searchDetail == null;
-		if (flag)
+		if (this._searchDetail == null)
 		{
-			GameObject gameObject = NGUITools.AddChild(this._clippingPanel, Resources.Load("2D/Prefab/MaterialSearch/Panel_SearchDetail") as GameObject);
-			this._searchDetail = gameObject.GetComponent<PanelSearchDetail>();
-			int num = -1;
-			bool flag2 = curAreaID >= 0;
-			if (flag2)
+			this._searchDetail = NGUITools.AddChild(this._clippingPanel, Resources.Load("2D/Prefab/MaterialSearch/Panel_SearchDetail") as GameObject).GetComponent<PanelSearchDetail>();
+			int area = -1;
+			if (curAreaID >= 0)
 			{
-				num = curAreaID;
+				area = curAreaID;
 			}
 			else
 			{
-				bool flag3 = DataManager.search.getSearchList(listIdx) != null;
-				if (flag3)
+				if (DataManager.search.getSearchList(listIdx) != null)
 				{
-					num = DataManager.search.getSearchList(listIdx).location;
+					area = DataManager.search.getSearchList(listIdx).location;
 				}
 			}
-			bool flag4 = num < 0;
-			if (flag4)
+			if (area < 0)
 			{
-				num = 0;
+				area = 0;
 			}
-			this._searchDetail.Initialize(base.gameObject, listIdx, this._resource, num);
+			this._searchDetail.Initialize(base.gameObject, listIdx, this._resource, area);
 		}
 		else
 		{
-			int num2 = 0;
-			bool flag5 = curAreaID > 0;
-			if (flag5)
+			int area = 0;
+			if (curAreaID > 0)
 			{
-				num2 = curAreaID;
+				area = curAreaID;
 			}
 			else
 			{
-				bool flag6 = DataManager.search.getSearchList(listIdx) != null;
-				if (flag6)
+				if (DataManager.search.getSearchList(listIdx) != null)
 				{
-					num2 = DataManager.search.getSearchList(listIdx).location;
+					area = DataManager.search.getSearchList(listIdx).location;
 				}
 			}
-			bool flag7 = num2 < 0;
-			if (flag7)
+			if (area < 0)
 			{
-				num2 = 0;
+				area = 0;
 			}
-			this._searchDetail.Initialize(base.gameObject, listIdx, this._resource, num2);
+			this._searchDetail.Initialize(base.gameObject, listIdx, this._resource, area);
 			this._searchDetail.gameObject.SetActive(true);
 			this._searchDetail.startTweenAnimation(true);
 		}
@@ -606,16 +586,13 @@ public class PanelSearchMaterial : MonoBehaviour
 		// Only one common dialog at a time. Each callback must dismiss it and clear the field
 		// before another can be made.
 		DebugUtils.Assert(this._commonDialog == null, "既に何かのCommonDialogが出ているようですよ！！");
-		bool flag = this._nullCommonDialog == null;
-		if (flag)
+		if (this._nullCommonDialog == null)
 		{
 			this._nullCommonDialog = GameObject.Find("Null_CommonDialog");
 		}
-		bool flag2 = this._commonDialog == null;
-		if (flag2)
+		if (this._commonDialog == null)
 		{
-			GameObject gameObject = NGUITools.AddChild(this._nullCommonDialog, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject);
-			this._commonDialog = gameObject.GetComponent<PanelCommonDialog>();
+			this._commonDialog = NGUITools.AddChild(this._nullCommonDialog, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject).GetComponent<PanelCommonDialog>();
 		}
 	}
 
@@ -644,8 +621,7 @@ public class PanelSearchMaterial : MonoBehaviour
 
 	public void setEventEffect(bool flag)
 	{
-		bool flag2 = this._searchDetail != null;
-		if (flag2)
+		if (this._searchDetail != null)
 		{
 			this._searchDetail.setEventEffect(flag);
 		}
@@ -653,16 +629,13 @@ public class PanelSearchMaterial : MonoBehaviour
 
 	public void setWindowActive(bool flag)
 	{
-		bool flag2 = this._nullWindow.activeSelf != flag;
-		if (flag2)
+		if (this._nullWindow.activeSelf != flag)
 		{
 			this._nullWindow.SetActive(flag);
 		}
-		bool flag3 = flag;
-		if (flag3)
+		if (flag)
 		{
-			bool flag4 = DataManager.search.isEventOpen();
-			if (flag4)
+			if (DataManager.search.isEventOpen())
 			{
 				this._eventIcon.SetActive(true);
 			}
@@ -712,18 +685,15 @@ public class PanelSearchMaterial : MonoBehaviour
 			{
 				return;
 			}
-			bool flag = this._searchDetail != null;
-			if (flag)
+			if (this._searchDetail != null)
 			{
 				this._searchDetail.ResetDecide();
 			}
-			DP_RESULT dp_RESULT = result;
-			if (dp_RESULT == DP_RESULT.OK)
+			if (result == DP_RESULT.OK)
 			{
 				this.setEventEffect(false);
 				this.CreateResultGetEffect(card);
-				bool isTapListResult = PanelSearchMaterial._isTapListResult;
-				if (isTapListResult)
+				if (PanelSearchMaterial._isTapListResult)
 				{
 					this._tween.Play(false);
 					this._baloon.Play(false);
@@ -733,26 +703,24 @@ public class PanelSearchMaterial : MonoBehaviour
 			{
 				// In the tutorial any error is thrown to return to the title instead of showing a
 				// window.
-				bool flag2 = SequenceManager.IsTutorial();
-				if (flag2)
+				if (SequenceManager.IsTutorial())
 				{
 					throw new Exception("ReturnToTitle");
 				}
 				this._curListIdx = 0;
-				string text = string.Empty;
-				DP_RESULT dp_RESULT2 = result;
+				string message = string.Empty;
 				// Only these two results get a message. Others show an empty text, and only
 				// ERR_DIFFERENT_PICKUP_STATE also resets the list.
-				if (dp_RESULT2 != DP_RESULT.ERR_SEARCH_INVALID_SETTING)
+				if (result != DP_RESULT.ERR_SEARCH_INVALID_SETTING)
 				{
-					if (dp_RESULT2 == DP_RESULT.ERR_SHORT_EXPLORER_TIME)
+					if (result == DP_RESULT.ERR_SHORT_EXPLORER_TIME)
 					{
-						text = "探索が終了していません。\nもう一度選びなおしてください。";
+						message = "探索が終了していません。\nもう一度選びなおしてください。";
 					}
 				}
 				else
 				{
-					text = "報酬を受け取ることができませんでした。\nもう一度選びなおしてください。";
+					message = "報酬を受け取ることができませんでした。\nもう一度選びなおしてください。";
 				}
 				SequenceManager.SetErrorWindow(delegate(bool callback)
 				{
@@ -761,12 +729,11 @@ public class PanelSearchMaterial : MonoBehaviour
 					{
 						return;
 					}
-					bool flag3 = result == DP_RESULT.ERR_DIFFERENT_PICKUP_STATE;
-					if (flag3)
+					if (result == DP_RESULT.ERR_DIFFERENT_PICKUP_STATE)
 					{
 						this.ResetSearchList();
 					}
-				}, text, "OK", null);
+				}, message, "OK", null);
 			}
 		}, this._curListIdx);
 		SequenceManager.ShowProgressIcon(true);
@@ -774,13 +741,11 @@ public class PanelSearchMaterial : MonoBehaviour
 
 	private void CreateResultWindow(PanelSearchRewardWindow.WindowType type)
 	{
-		bool flag = this._nullResultWindow == null;
-		if (flag)
+		if (this._nullResultWindow == null)
 		{
 			this._nullResultWindow = GameObject.Find("Null_ResultWindow");
 		}
-		GameObject gameObject = NGUITools.AddChild(this._nullResultWindow, Resources.Load("2D/Prefab/MaterialSearch/Panel_SearchReward") as GameObject);
-		this._searchResultWindow = gameObject.GetComponent<PanelSearchRewardWindow>();
+		this._searchResultWindow = NGUITools.AddChild(this._nullResultWindow, Resources.Load("2D/Prefab/MaterialSearch/Panel_SearchReward") as GameObject).GetComponent<PanelSearchRewardWindow>();
 		// After the normal window closes, valid help data opens a second Friend window. Otherwise
 		// the result panel is torn down and a fade returns to the search home.
 		this._searchResultWindow.InitWindow(type, delegate(PanelSearchRewardWindow.SelectType sel)
@@ -788,18 +753,15 @@ public class PanelSearchMaterial : MonoBehaviour
 			this._searchResultWindow.Dismiss(true);
 			UnityEngine.Object.DestroyObject(this._searchResultWindow.gameObject);
 			this._searchResultWindow = null;
-			bool flag2 = DataManager.search._helpData != null;
-			if (flag2)
+			if (DataManager.search._helpData != null)
 			{
-				bool flag3 = DataManager.search._helpData.isValid();
-				if (flag3)
+				if (DataManager.search._helpData.isValid())
 				{
 					this.CreateResultWindow(PanelSearchRewardWindow.WindowType.Friend);
 				}
 				else
 				{
-					bool flag4 = this._searchResult != null;
-					if (flag4)
+					if (this._searchResult != null)
 					{
 						this._searchResult.Dismiss(true);
 						this._searchResult.DestroyWindow();
@@ -813,8 +775,7 @@ public class PanelSearchMaterial : MonoBehaviour
 			}
 			else
 			{
-				bool flag5 = this._searchResult != null;
-				if (flag5)
+				if (this._searchResult != null)
 				{
 					this._searchResult.Dismiss(true);
 					this._searchResult.DestroyWindow();
@@ -830,29 +791,24 @@ public class PanelSearchMaterial : MonoBehaviour
 
 	private void CreateResultGetEffect(CardInfo card)
 	{
-		bool flag = this._searchResultWindow != null;
-		if (!flag)
+		if (this._searchResultWindow == null)
 		{
 			// With no rewards, ResultSceneFinish is called and the result panel is not built.
-			bool flag2 = DataManager.search.explorer_reward == null || DataManager.search.explorer_reward.Length <= 0;
-			if (flag2)
+			if (DataManager.search.explorer_reward == null || DataManager.search.explorer_reward.Length <= 0)
 			{
 				this.ResultSceneFinish();
 				return;
 			}
-			bool flag3 = this._nullResult == null;
-			if (flag3)
+			if (this._nullResult == null)
 			{
 				this._nullResult = GameObject.Find("Null_SearchResult");
 			}
 			// If a FadeWait is still running the panel is built right away. Otherwise a new fade
 			// is started and the panel is built under it.
-			bool flag4 = !SequenceManager.IsFinishTransition(TransitionType.FadeWait);
-			if (flag4)
+			if (!SequenceManager.IsFinishTransition(TransitionType.FadeWait))
 			{
 				this.setWindowActive(false);
-				GameObject gameObject = NGUITools.AddChild(this._nullResult, Resources.Load("2D/Prefab/MaterialSearch/Search_Result") as GameObject);
-				this._searchResult = gameObject.GetComponent<PanelSearchResult>();
+				this._searchResult = NGUITools.AddChild(this._nullResult, Resources.Load("2D/Prefab/MaterialSearch/Search_Result") as GameObject).GetComponent<PanelSearchResult>();
 				this._searchResult.Initialize(base.gameObject, "ResultSceneFinish", card, DataManager.search.getResultType());
 			}
 			else
@@ -860,8 +816,7 @@ public class PanelSearchMaterial : MonoBehaviour
 				SequenceManager.StartTransition(TransitionType.FadeWait, delegate
 				{
 					this.setWindowActive(false);
-					GameObject gameObject2 = NGUITools.AddChild(this._nullResult, Resources.Load("2D/Prefab/MaterialSearch/Search_Result") as GameObject);
-					this._searchResult = gameObject2.GetComponent<PanelSearchResult>();
+					this._searchResult = NGUITools.AddChild(this._nullResult, Resources.Load("2D/Prefab/MaterialSearch/Search_Result") as GameObject).GetComponent<PanelSearchResult>();
 					this._searchResult.Initialize(base.gameObject, "ResultSceneFinish", card, DataManager.search.getResultType());
 				});
 			}
@@ -875,29 +830,26 @@ public class PanelSearchMaterial : MonoBehaviour
 	public void ResultSceneFinish()
 	{
 		string text = "アイテムを入手しました";
-		string text2 = string.Empty;
-		bool flag = DataManager.search.explorer_reward != null && DataManager.search.explorer_reward.Length > 0;
-		if (flag)
+		string rewardText = string.Empty;
+		if (DataManager.search.explorer_reward != null && DataManager.search.explorer_reward.Length > 0)
 		{
-			text2 = string.Empty;
+			rewardText = string.Empty;
 			for (int i = 0; i < DataManager.search.explorer_reward.Length; i++)
 			{
-				string empty = string.Empty;
-				string empty2 = string.Empty;
-				ItemTreasureBox.GetIconName(DataManager.search.explorer_reward[i].item_type, DataManager.search.explorer_reward[i].item_id, DataManager.search.explorer_reward[i].item_val, out empty2, out empty);
-				string text3 = text2;
-				text2 = string.Concat(new object[]
+				string itemName = string.Empty;
+				string iconName = string.Empty;
+				ItemTreasureBox.GetIconName(DataManager.search.explorer_reward[i].item_type, DataManager.search.explorer_reward[i].item_id, DataManager.search.explorer_reward[i].item_val, out iconName, out itemName);
+				rewardText = string.Concat(new object[]
 				{
-					text3,
-					empty,
+					rewardText,
+					itemName,
 					"×",
 					DataManager.search.explorer_reward[i].item_val
 				});
 				// Newline between entries only, never after the last one.
-				bool flag2 = i < DataManager.search.explorer_reward.Length - 1;
-				if (flag2)
+				if (i < DataManager.search.explorer_reward.Length - 1)
 				{
-					text2 += "\n";
+					rewardText += "\n";
 				}
 			}
 			this.CreateResultWindow(PanelSearchRewardWindow.WindowType.Normal);
@@ -912,8 +864,7 @@ public class PanelSearchMaterial : MonoBehaviour
 				{
 					return;
 				}
-				bool flag2 = this._commonDialog != null;
-				if (flag2)
+				if (this._commonDialog != null)
 				{
 					this._commonDialog.Dismiss(true);
 					this._commonDialog = null;
