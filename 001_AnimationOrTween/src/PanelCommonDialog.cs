@@ -408,8 +408,8 @@ public class PanelCommonDialog : MonoBehaviour
                     _titleSprite.spriteName = title;
                     _titleSprite.MakePixelPerfect();
                     Vector3 localPosition;
-                    Vector3 localScale2 = _titleSprite.cachedTransform.localScale;
-                    titleWidth = localScale2.x;
+                    Vector3 spriteScale = _titleSprite.cachedTransform.localScale;
+                    titleWidth = spriteScale.x;
                     // Sprite titles are capped at 850, the same maximum window content width used
                     // below.
                     if (titleWidth > 850f)
@@ -419,7 +419,7 @@ public class PanelCommonDialog : MonoBehaviour
                     localPosition = _titleSprite.cachedTransform.localPosition;
                     localPosition.y = -20f;
                     _titleSprite.cachedTransform.localPosition = localPosition;
-                    return 20f + localScale2.y + 10f;
+                    return 20f + spriteScale.y + 10f;
                 }
             case TitleType.CommonBase:
                 {
@@ -430,31 +430,31 @@ public class PanelCommonDialog : MonoBehaviour
                     // The common base is stretched to the label width plus 60, never below 200.
                     // Items 1 and 2 are placed at the two ends; for a 300 wide title they sit at x
                     // -150 and 150, and titleWidth becomes 320.
-                    float num = GetMaxTxtWidth(_titleLabel, title) + 60f;
+                    float labelWidth = GetMaxTxtWidth(_titleLabel, title) + 60f;
                     _titleLabel.text = title;
-                    _titleLabel.lineWidth = (int)num;
-                    float num2 = 200f;
-                    if (num > num2)
+                    _titleLabel.lineWidth = (int)labelWidth;
+                    float baseWidth = 200f;
+                    if (labelWidth > baseWidth)
                     {
-                        num2 = num;
+                        baseWidth = labelWidth;
                     }
-                    Vector3 localScale = _titleBaseItems[0].localScale;
-                    localScale.x = num2;
-                    _titleBaseItems[0].localScale = localScale;
+                    Vector3 baseScale = _titleBaseItems[0].localScale;
+                    baseScale.x = baseWidth;
+                    _titleBaseItems[0].localScale = baseScale;
                     Vector3 localPosition = _titleBaseItems[1].localPosition;
-                    localPosition.x = (0f - num2) / 2f;
+                    localPosition.x = (0f - baseWidth) / 2f;
                     _titleBaseItems[1].localPosition = localPosition;
                     localPosition = _titleBaseItems[2].localPosition;
-                    localPosition.x = num2 / 2f;
+                    localPosition.x = baseWidth / 2f;
                     _titleBaseItems[2].localPosition = localPosition;
-                    titleWidth = num2 + 20f;
+                    titleWidth = baseWidth + 20f;
                     localPosition = _nullTitleBase.transform.localPosition;
                     localPosition.y = -20f;
                     _nullTitleBase.transform.localPosition = localPosition;
                     localPosition = _titleLabel.cachedTransform.localPosition;
                     localPosition.y = -27f;
                     _titleLabel.cachedTransform.localPosition = localPosition;
-                    return 20f + localScale.y + 10f;
+                    return 20f + baseScale.y + 10f;
                 }
             case TitleType.TextOnly:
                 {
@@ -462,19 +462,19 @@ public class PanelCommonDialog : MonoBehaviour
                     _nullTitleBase.gameObject.SetActive(false);
                     _titleLabel.cachedGameObject.SetActive(true);
                     _titleTex.cachedGameObject.SetActive(false);
-                    float num4 = GetMaxTxtWidth(_titleLabel, title) + 20f;
-                    titleWidth = num4;
+                    float labelWidth = GetMaxTxtWidth(_titleLabel, title) + 20f;
+                    titleWidth = labelWidth;
                     _titleLabel.text = title;
-                    _titleLabel.lineWidth = (int)num4;
+                    _titleLabel.lineWidth = (int)labelWidth;
                     Vector3 localPosition = _titleLabel.cachedTransform.localPosition;
                     localPosition.y = -27f;
                     _titleLabel.cachedTransform.localPosition = localPosition;
-                    float num5 = 30f;
+                    float titleHeight = 30f;
                     // The height is one line scale per processed line; a two line title at scale
                     // 30 gives 30 + 60 = 90.
-                    string[] array = _titleLabel.processedText.Split('\n');
-                    num5 += _titleLabel.cachedTransform.localScale.y * array.Length;
-                    return num5;
+                    string[] lines = _titleLabel.processedText.Split('\n');
+                    titleHeight += _titleLabel.cachedTransform.localScale.y * lines.Length;
+                    return titleHeight;
                 }
             case TitleType.SimpleTexture:
                 {
@@ -486,15 +486,15 @@ public class PanelCommonDialog : MonoBehaviour
                     // becomes the widget's size.
                     Texture2D texture2D = Resources.Load(title) as Texture2D;
                     _titleTex.mainTexture = texture2D;
-                    Vector3 localScale3 = _titleTex.cachedTransform.localScale;
-                    localScale3.x = texture2D.width;
-                    localScale3.y = texture2D.height;
-                    _titleTex.cachedTransform.localScale = localScale3;
-                    titleWidth = localScale3.x;
+                    Vector3 texScale = _titleTex.cachedTransform.localScale;
+                    texScale.x = texture2D.width;
+                    texScale.y = texture2D.height;
+                    _titleTex.cachedTransform.localScale = texScale;
+                    titleWidth = texScale.x;
                     Vector3 localPosition = _titleTex.cachedTransform.localPosition;
                     localPosition.y = -30f;
                     _titleTex.cachedTransform.localPosition = localPosition;
-                    return 30f + localScale3.y + 10f;
+                    return 30f + texScale.y + 10f;
                 }
             case TitleType.None:
                 _titleSprite.cachedGameObject.SetActive(false);
@@ -509,27 +509,27 @@ public class PanelCommonDialog : MonoBehaviour
     }
 
     /// <summary>
-    /// Builds a fixed message window by accumulating num, the height from the top, while placing
+    /// Builds a fixed message window by accumulating the height from the top while placing
     /// each item below the last. Width starts at 550 and grows with the title and message up to
-    /// 850; the background is then num2 + 50 wide and num tall.
+    /// 850; the background is then width + 50 wide and height tall.
     /// </summary>
     private void CreateMsgWindow(TitleType titleType, string title, string message, bool okButton, bool cancelButton, TextAlignment alignment)
     {
         _nullPanel.SetActive(true);
         _decided = false;
-        float num = 0f;
-        float num2 = 550f;
+        float height = 0f;
+        float width = 550f;
         float titleWidth;
-        num += SetTitle(titleType, title, out titleWidth);
-        if (titleWidth > num2)
+        height += SetTitle(titleType, title, out titleWidth);
+        if (titleWidth > width)
         {
-            num2 = titleWidth;
+            width = titleWidth;
         }
-        if (num2 > 850f)
+        if (width > 850f)
         {
-            num2 = 850f;
+            width = 850f;
         }
-        num += 15f;
+        height += 15f;
         _nullScrollTxtBox.gameObject.SetActive(false);
         _nullScrollBar.gameObject.SetActive(false);
         // Literal backslash-n sequences in the message become real line breaks.
@@ -540,25 +540,25 @@ public class PanelCommonDialog : MonoBehaviour
         {
             _txtMessage.enabled = true;
             localPosition = _txtMessage.cachedTransform.localPosition;
-            localPosition.y = 0f - num;
+            localPosition.y = 0f - height;
             _txtMessage.cachedTransform.localPosition = localPosition;
             float maxTxtWidth = GetMaxTxtWidth(_txtMessage, message);
             // 70 is the side margin; a 600 wide longest line gives 670.
             maxTxtWidth += 70f;
-            if (maxTxtWidth > num2)
+            if (maxTxtWidth > width)
             {
-                num2 = maxTxtWidth;
+                width = maxTxtWidth;
             }
-            if (num2 > 850f)
+            if (width > 850f)
             {
-                num2 = 850f;
+                width = 850f;
             }
             // The line width must be set before processedText is read, because the wrapped line
             // count depends on it.
-            _txtMessage.lineWidth = (int)num2;
-            string[] array = _txtMessage.processedText.Split('\n');
-            num += _txtMessage.cachedTransform.localScale.y * array.Length;
-            num += 15f;
+            _txtMessage.lineWidth = (int)width;
+            string[] lines = _txtMessage.processedText.Split('\n');
+            height += _txtMessage.cachedTransform.localScale.y * lines.Length;
+            height += 15f;
             switch (alignment)
             {
                 case TextAlignment.Left:
@@ -576,7 +576,7 @@ public class PanelCommonDialog : MonoBehaviour
             }
             _txtMessage.cachedTransform.localPosition = localPosition;
         }
-        num += 25f;
+        height += 25f;
         if (okButton)
         {
             _buttonOK.cachedGameObject.SetActive(true);
@@ -600,37 +600,37 @@ public class PanelCommonDialog : MonoBehaviour
         if (okButton || cancelButton)
         {
             localPosition = _nullButtons.localPosition;
-            localPosition.y = 0f - num;
+            localPosition.y = 0f - height;
             _nullButtons.localPosition = localPosition;
-            num += _buttonOK.cachedTransform.localScale.y + 10f;
-            num += 10f;
-            float num3 = 0f;
-            float num4 = 0f;
+            height += _buttonOK.cachedTransform.localScale.y + 10f;
+            height += 10f;
+            float okX = 0f;
+            float cancelX = 0f;
             if (okButton && cancelButton)
             {
                 // With both buttons OK goes to x 120 and Cancel to x -120; a lone button is
                 // centred.
-                float num5 = 120f;
-                num3 = num5;
-                num4 = 0f - num5;
+                float buttonOffset = 120f;
+                okX = buttonOffset;
+                cancelX = 0f - buttonOffset;
             }
             if (okButton)
             {
                 localPosition = _buttonOK.cachedTransform.localPosition;
-                localPosition.x = num3;
+                localPosition.x = okX;
                 _buttonOK.cachedTransform.localPosition = localPosition;
             }
             if (cancelButton)
             {
                 localPosition = _buttonCancel.cachedTransform.localPosition;
-                localPosition.x = num4;
+                localPosition.x = cancelX;
                 _buttonCancel.cachedTransform.localPosition = localPosition;
             }
-            num += 30f;
+            height += 30f;
         }
         Vector3 localScale = _transBase.localScale;
-        localScale.x = num2 + 50f;
-        localScale.y = num;
+        localScale.x = width + 50f;
+        localScale.y = height;
         _transBase.localScale = localScale;
         localPosition = _nullItems.localPosition;
         // The items root is moved up by half the height so the content, laid out downward from y
@@ -653,44 +653,44 @@ public class PanelCommonDialog : MonoBehaviour
     {
         _nullPanel.SetActive(true);
         _decided = false;
-        Vector3 localScale = _transBase.localScale;
-        localScale.x = windowSize.x;
-        localScale.y = windowSize.y;
-        _transBase.localScale = localScale;
-        float num = 0f;
+        Vector3 baseScale = _transBase.localScale;
+        baseScale.x = windowSize.x;
+        baseScale.y = windowSize.y;
+        _transBase.localScale = baseScale;
+        float height = 0f;
         float titleWidth;
-        num += SetTitle(titleType, title, out titleWidth);
-        num += 15f;
+        height += SetTitle(titleType, title, out titleWidth);
+        height += 15f;
         _nullScrollTxtBox.gameObject.SetActive(true);
         _nullScrollBar.gameObject.SetActive(true);
-        float num2 = windowSize.y - num;
+        float textHeight = windowSize.y - height;
         // The button area reserves 70 when either button is shown, otherwise 20; 30 more is taken
         // as a bottom margin.
-        num2 = ((!okButton && !cancelButton) ? (num2 - 20f) : (num2 - 70f));
-        num2 -= 30f;
+        textHeight = ((!okButton && !cancelButton) ? (textHeight - 20f) : (textHeight - 70f));
+        textHeight -= 30f;
         Vector3 localPosition = _nullScrollTxtBox.localPosition;
-        localPosition.y = 0f - num;
+        localPosition.y = 0f - height;
         _nullScrollTxtBox.localPosition = localPosition;
-        Vector3 localScale2 = _txtBase.localScale;
-        localScale2.x = windowSize.x - 50f;
-        localScale2.y = num2;
-        _txtBase.localScale = localScale2;
+        Vector3 txtBaseScale = _txtBase.localScale;
+        txtBaseScale.x = windowSize.x - 50f;
+        txtBaseScale.y = textHeight;
+        _txtBase.localScale = txtBaseScale;
         localPosition = _nullScrollBar.localPosition;
-        localPosition.x = localScale2.x / 2f - 15f;
+        localPosition.x = txtBaseScale.x / 2f - 15f;
         _nullScrollBar.localPosition = localPosition;
-        Vector3 localScale3 = _scrollBarBase.localScale;
-        localScale3.y = num2 - 30f;
-        _scrollBarBase.localScale = localScale3;
+        Vector3 barScale = _scrollBarBase.localScale;
+        barScale.y = textHeight - 30f;
+        _scrollBarBase.localScale = barScale;
         Vector4 clipRange = _scrollPanel.clipRange;
         clipRange.x = 0f;
         // The clip area is centred on the text box, which hangs down from its top, inset by 20 in
         // each direction.
-        clipRange.y = (0f - localScale2.y) / 2f;
-        clipRange.z = localScale2.x - 20f;
-        clipRange.w = localScale2.y - 20f;
+        clipRange.y = (0f - txtBaseScale.y) / 2f;
+        clipRange.z = txtBaseScale.x - 20f;
+        clipRange.w = txtBaseScale.y - 20f;
         _scrollPanel.clipRange = clipRange;
         _txtMessage.enabled = false;
-        _txtScrollMessage.lineWidth = (int)localScale2.x - 50;
+        _txtScrollMessage.lineWidth = (int)txtBaseScale.x - 50;
         localPosition = _txtScrollMessage.cachedTransform.localPosition;
         if (message.Length > 0)
         {
@@ -715,7 +715,7 @@ public class PanelCommonDialog : MonoBehaviour
                 break;
         }
         _txtScrollMessage.cachedTransform.localPosition = localPosition;
-        num += localScale2.y + 30f;
+        height += txtBaseScale.y + 30f;
         if (okButton)
         {
             _buttonOK.cachedGameObject.SetActive(true);
@@ -738,34 +738,34 @@ public class PanelCommonDialog : MonoBehaviour
         }
         if (okButton || cancelButton)
         {
-            num += 20f;
+            height += 20f;
             localPosition = _nullButtons.localPosition;
-            localPosition.y = 0f - num;
+            localPosition.y = 0f - height;
             _nullButtons.localPosition = localPosition;
-            float num3 = 0f;
-            float num4 = 0f;
+            float okX = 0f;
+            float cancelX = 0f;
             if (okButton && cancelButton)
             {
-                float num5 = 120f;
-                num3 = num5;
-                num4 = 0f - num5;
+                float buttonOffset = 120f;
+                okX = buttonOffset;
+                cancelX = 0f - buttonOffset;
             }
             if (okButton)
             {
                 localPosition = _buttonOK.cachedTransform.localPosition;
-                localPosition.x = num3;
+                localPosition.x = okX;
                 _buttonOK.cachedTransform.localPosition = localPosition;
             }
             if (cancelButton)
             {
                 localPosition = _buttonCancel.cachedTransform.localPosition;
-                localPosition.x = num4;
+                localPosition.x = cancelX;
                 _buttonCancel.cachedTransform.localPosition = localPosition;
             }
-            num += 50f;
+            height += 50f;
         }
         localPosition = _nullItems.localPosition;
-        localPosition.y = localScale.y / 2f;
+        localPosition.y = baseScale.y / 2f;
         _nullItems.localPosition = localPosition;
         _fadeBG.enabled = true;
         _touchBlock.enabled = true;
@@ -782,7 +782,7 @@ public class PanelCommonDialog : MonoBehaviour
     /// </summary>
     private void CreateBannerMsgWindow(TitleType titleType, string title, string message, BannerItem bannerItem, bool okButton, bool cancelButton)
     {
-        Vector3 zero = Vector3.zero;
+        Vector3 bannerPos = Vector3.zero;
         // An empty path or file name means no banner: the position is set to Max so neither Top
         // nor Bottom placement applies, and any earlier banner is destroyed. Both strings must be
         // non-null.
@@ -802,31 +802,30 @@ public class PanelCommonDialog : MonoBehaviour
             {
                 // The banner prefab is created once and reused by later banner dialogs from this
                 // instance.
-                GameObject gameObject = NGUITools.AddChild(_nullItems.gameObject, Resources.Load("2D/Prefab/Common/SimpleTexBanner") as GameObject);
-                _texBanner = gameObject.GetComponent<SimpleTexBanner>();
+                _texBanner = NGUITools.AddChild(_nullItems.gameObject, Resources.Load("2D/Prefab/Common/SimpleTexBanner") as GameObject).GetComponent<SimpleTexBanner>();
             }
             _texBanner.Initialize(bannerItem._path, bannerItem._fileName, bannerItem._text);
-            zero = _texBanner.transform.localPosition;
+            bannerPos = _texBanner.transform.localPosition;
         }
         _nullPanel.SetActive(true);
         _decided = false;
-        float num = 0f;
-        float num2 = 550f;
+        float height = 0f;
+        float width = 550f;
         float titleWidth;
-        num += SetTitle(titleType, title, out titleWidth);
-        if (titleWidth > num2)
+        height += SetTitle(titleType, title, out titleWidth);
+        if (titleWidth > width)
         {
-            num2 = titleWidth;
+            width = titleWidth;
         }
-        if (num2 > 850f)
+        if (width > 850f)
         {
-            num2 = 850f;
+            width = 850f;
         }
-        num += 15f;
+        height += 15f;
         if (bannerItem._pos == BannerPosition.Top)
         {
-            zero.y = 0f - num;
-            num += bannerItem._size.y + 15f;
+            bannerPos.y = 0f - height;
+            height += bannerItem._size.y + 15f;
         }
         _nullScrollTxtBox.gameObject.SetActive(false);
         _nullScrollBar.gameObject.SetActive(false);
@@ -837,36 +836,36 @@ public class PanelCommonDialog : MonoBehaviour
         {
             _txtMessage.enabled = true;
             localPosition = _txtMessage.cachedTransform.localPosition;
-            localPosition.y = 0f - num;
+            localPosition.y = 0f - height;
             _txtMessage.cachedTransform.localPosition = localPosition;
-            float num3 = 0f;
+            float messageWidth = 0f;
             _txtMessage.pivot = UIWidget.Pivot.Top;
             localPosition.x = 0f;
-            num3 = GetMaxTxtWidth(_txtMessage, message);
-            num3 += 70f;
-            if (num3 > num2 && num3 < 850f)
+            messageWidth = GetMaxTxtWidth(_txtMessage, message);
+            messageWidth += 70f;
+            if (messageWidth > width && messageWidth < 850f)
             {
-                num2 = num3;
+                width = messageWidth;
             }
-            _txtMessage.lineWidth = (int)num2;
-            string[] array = _txtMessage.processedText.Split('\n');
-            num += _txtMessage.cachedTransform.localScale.y * array.Length;
-            num += 15f;
+            _txtMessage.lineWidth = (int)width;
+            string[] lines = _txtMessage.processedText.Split('\n');
+            height += _txtMessage.cachedTransform.localScale.y * lines.Length;
+            height += 15f;
         }
         if (bannerItem._pos == BannerPosition.Bottom)
         {
-            zero.y = 0f - (num + 5f);
-            num += bannerItem._size.y + 30f;
+            bannerPos.y = 0f - (height + 5f);
+            height += bannerItem._size.y + 30f;
         }
         if (_texBanner != null)
         {
-            _texBanner.transform.localPosition = zero;
-            if (bannerItem._size.x > num2 && bannerItem._size.x < 850f)
+            _texBanner.transform.localPosition = bannerPos;
+            if (bannerItem._size.x > width && bannerItem._size.x < 850f)
             {
-                num2 = bannerItem._size.x;
+                width = bannerItem._size.x;
             }
         }
-        num += 30f;
+        height += 30f;
         if (okButton)
         {
             _buttonOK.cachedGameObject.SetActive(true);
@@ -890,35 +889,35 @@ public class PanelCommonDialog : MonoBehaviour
         if (okButton || cancelButton)
         {
             localPosition = _nullButtons.localPosition;
-            localPosition.y = 0f - num;
+            localPosition.y = 0f - height;
             _nullButtons.localPosition = localPosition;
-            num += _buttonOK.cachedTransform.localScale.y + 10f;
-            num += 10f;
-            float num4 = 0f;
-            float num5 = 0f;
+            height += _buttonOK.cachedTransform.localScale.y + 10f;
+            height += 10f;
+            float okX = 0f;
+            float cancelX = 0f;
             if (okButton && cancelButton)
             {
-                float num6 = 120f;
-                num4 = num6;
-                num5 = 0f - num6;
+                float buttonOffset = 120f;
+                okX = buttonOffset;
+                cancelX = 0f - buttonOffset;
             }
             if (okButton)
             {
                 localPosition = _buttonOK.cachedTransform.localPosition;
-                localPosition.x = num4;
+                localPosition.x = okX;
                 _buttonOK.cachedTransform.localPosition = localPosition;
             }
             if (cancelButton)
             {
                 localPosition = _buttonCancel.cachedTransform.localPosition;
-                localPosition.x = num5;
+                localPosition.x = cancelX;
                 _buttonCancel.cachedTransform.localPosition = localPosition;
             }
-            num += 30f;
+            height += 30f;
         }
         Vector3 localScale = _transBase.localScale;
-        localScale.x = num2 + 50f;
-        localScale.y = num;
+        localScale.x = width + 50f;
+        localScale.y = height;
         _transBase.localScale = localScale;
         localPosition = _nullItems.localPosition;
         localPosition.y = localScale.y / 2f;
