@@ -40,30 +40,30 @@ public class PanelCharaInfo : MonoBehaviour
 			this._fCharaInfo_PassTime += Time.deltaTime;
 			// Linear progress clamped to 1; at 0.15 s of 0.3 s the panel sits halfway, e.g. 500
 			// when sliding from 1000 to 0.
-			float num = this._fCharaInfo_PassTime / this._fCharaInfo_AllTime;
-			if (num >= 1f)
+			float slideProgress = this._fCharaInfo_PassTime / this._fCharaInfo_AllTime;
+			if (slideProgress >= 1f)
 			{
-				num = 1f;
+				slideProgress = 1f;
 				this._bCharaInfoAnim = false;
 			}
-			Vector3 localPosition = this._charaInfoNode.localPosition;
-			localPosition.x = this._fCharaInfo_StartX + (this._fCharaInfo_EndX - this._fCharaInfo_StartX) * num;
-			this._charaInfoNode.localPosition = localPosition;
+			Vector3 nodePos = this._charaInfoNode.localPosition;
+			nodePos.x = this._fCharaInfo_StartX + (this._fCharaInfo_EndX - this._fCharaInfo_StartX) * slideProgress;
+			this._charaInfoNode.localPosition = nodePos;
 		}
 		else if (this._isPanelIn)
 		{
-			Vector3 localPosition2 = this._charaInfoNode.localPosition;
-			localPosition2.x = 0f;
-			this._charaInfoNode.localPosition = localPosition2;
+			Vector3 nodePos = this._charaInfoNode.localPosition;
+			nodePos.x = 0f;
+			this._charaInfoNode.localPosition = nodePos;
 		}
 		else
 		{
-			Vector3 localPosition3 = this._charaInfoNode.localPosition;
-			localPosition3.x = 1000f;
-			this._charaInfoNode.localPosition = localPosition3;
+			Vector3 nodePos = this._charaInfoNode.localPosition;
+			nodePos.x = 1000f;
+			this._charaInfoNode.localPosition = nodePos;
 		}
 		CharaBehavior behavior = this._currentChara._behavior;
-		bool flag = false;
+		bool forceCheck = false;
 		// Nothing to refresh while hidden or with no fighter, which also keeps the fighter
 		// dereferences below from running on null.
 		if (behavior == null || !this._isPanelIn)
@@ -80,7 +80,7 @@ public class PanelCharaInfo : MonoBehaviour
 		{
 			BattleParam param = behavior._param;
 			string name = this._currentChara._defSkillName;
-			int num2 = param.skillCost;
+			int skillCost = param.skillCost;
 			// The current boss pattern can override the skill name and cost; an empty name or a
 			// cost of 0 or less keeps the defaults.
 			BattleBossPattern battleBossPattern = bhExAttack.think_attack(param, true, false, false, true, true);
@@ -92,37 +92,37 @@ public class PanelCharaInfo : MonoBehaviour
 				}
 				if (battleBossPattern.skillcost > 0)
 				{
-					num2 = battleBossPattern.skillcost;
+					skillCost = battleBossPattern.skillcost;
 				}
 			}
-			// When the cost or the ability cut changes, the label is redrawn and flag forces the
+			// When the cost or the ability cut changes, the label is redrawn and forceCheck forces the
 			// button check below to reapply its state.
-			if (this._currentChara._requiredManaNum != num2 || this._currentChara._manaCutNum != param.GetAbilityManaCostCut())
+			if (this._currentChara._requiredManaNum != skillCost || this._currentChara._manaCutNum != param.GetAbilityManaCostCut())
 			{
 				this._currentChara._requiredManaNum = param.skillCost;
 				this._currentChara._manaCutNum = param.GetAbilityManaCostCut();
 				this.SetManaCost(this._currentChara._requiredManaNum, this._currentChara._manaCutNum);
-				flag = true;
+				forceCheck = true;
 			}
 			// A changed name or pattern cost rebuilds the whole info block through SetCharaInfo.
-			if (name != this._currentChara._skillName || num2 != this._currentChara._requiredManaNum)
+			if (name != this._currentChara._skillName || skillCost != this._currentChara._requiredManaNum)
 			{
-				flag = true;
+				forceCheck = true;
 				this.SetCharaInfo(behavior);
 			}
-			string text = this._currentChara._defBtnSpriteName;
+			string btnSpriteName = this._currentChara._defBtnSpriteName;
 			// The SSKILL_FULL pattern flag swaps in the alternate button sprite; the sprite is
 			// written only when it differs.
 			if (battleBossPattern != null && Constants.HasBossPatternFlag(battleBossPattern.flag, BOSS_PATTERN_FLAG.SSKILL_FULL))
 			{
-				text = this._sskillBtbSpriteName;
+				btnSpriteName = this._sskillBtbSpriteName;
 			}
-			if (this._skillBtnSprite.spriteName != text)
+			if (this._skillBtnSprite.spriteName != btnSpriteName)
 			{
-				this._skillBtnSprite.spriteName = text;
+				this._skillBtnSprite.spriteName = btnSpriteName;
 			}
 		}
-		this.CheckSpSkillActiveState(flag);
+		this.CheckSpSkillActiveState(forceCheck);
 		// The button effect follows the enabled state that CheckSpSkillActiveState has just set.
 		this._skillBtnEffect.SetActive(this._nullSkillButton.isEnabled);
 		if (behavior._charaStatus.isSilent())
@@ -155,10 +155,10 @@ public class PanelCharaInfo : MonoBehaviour
 				this._charaIcon.enabled = false;
 				this._bChangeAnimFirst = false;
 			}
-			float num3 = this._fChangeAnimPassTime / this._fChangeAnimAllTime;
+			float flipProgress = this._fChangeAnimPassTime / this._fChangeAnimAllTime;
 			// At completion the surviving texture is set to the full 260 x 260 and the others are
 			// disabled.
-			if (num3 >= 1f)
+			if (flipProgress >= 1f)
 			{
 				this._bChangeAnim = false;
 				this._bChangeAnimFinish = true;
@@ -241,45 +241,45 @@ public class PanelCharaInfo : MonoBehaviour
 				case PanelCharaInfo.eAnimDir.kDIR_RIGHT:
 					if (this._charaIconTL.enabled)
 					{
-						this._charaIconTR.cachedTransform.localScale = new Vector3(260f * (1f - num3), 260f, 1f);
-						this._charaIconTL.cachedTransform.localScale = new Vector3(260f * num3, 260f, 1f);
+						this._charaIconTR.cachedTransform.localScale = new Vector3(260f * (1f - flipProgress), 260f, 1f);
+						this._charaIconTL.cachedTransform.localScale = new Vector3(260f * flipProgress, 260f, 1f);
 					}
 					else
 					{
-						this._charaIconTR.cachedTransform.localScale = new Vector3(260f * (1f + 0.2f * Mathf.Sin(0.017453292f * num3 * -180f)), 260f, 1f);
+						this._charaIconTR.cachedTransform.localScale = new Vector3(260f * (1f + 0.2f * Mathf.Sin(0.017453292f * flipProgress * -180f)), 260f, 1f);
 					}
 					break;
 				case PanelCharaInfo.eAnimDir.kDIR_LEFT:
 					if (this._charaIconTR.enabled)
 					{
-						this._charaIconTL.cachedTransform.localScale = new Vector3(260f * (1f - num3), 260f, 1f);
-						this._charaIconTR.cachedTransform.localScale = new Vector3(260f * num3, 260f, 1f);
+						this._charaIconTL.cachedTransform.localScale = new Vector3(260f * (1f - flipProgress), 260f, 1f);
+						this._charaIconTR.cachedTransform.localScale = new Vector3(260f * flipProgress, 260f, 1f);
 					}
 					else
 					{
-						this._charaIconTL.cachedTransform.localScale = new Vector3(260f * (1f + 0.2f * Mathf.Sin(0.017453292f * num3 * -180f)), 260f, 1f);
+						this._charaIconTL.cachedTransform.localScale = new Vector3(260f * (1f + 0.2f * Mathf.Sin(0.017453292f * flipProgress * -180f)), 260f, 1f);
 					}
 					break;
 				case PanelCharaInfo.eAnimDir.kDIR_UP:
 					if (this._charaIconBL.enabled)
 					{
-						this._charaIconTL.cachedTransform.localScale = new Vector3(260f, 260f * (1f - num3), 1f);
-						this._charaIconBL.cachedTransform.localScale = new Vector3(260f, 260f * num3, 1f);
+						this._charaIconTL.cachedTransform.localScale = new Vector3(260f, 260f * (1f - flipProgress), 1f);
+						this._charaIconBL.cachedTransform.localScale = new Vector3(260f, 260f * flipProgress, 1f);
 					}
 					else
 					{
-						this._charaIconTL.cachedTransform.localScale = new Vector3(260f, 260f * (1f + 0.2f * Mathf.Sin(0.017453292f * num3 * -180f)), 1f);
+						this._charaIconTL.cachedTransform.localScale = new Vector3(260f, 260f * (1f + 0.2f * Mathf.Sin(0.017453292f * flipProgress * -180f)), 1f);
 					}
 					break;
 				case PanelCharaInfo.eAnimDir.kDIR_DOWN:
 					if (this._charaIconTL.enabled)
 					{
-						this._charaIconBL.cachedTransform.localScale = new Vector3(260f, 260f * (1f - num3), 1f);
-						this._charaIconTL.cachedTransform.localScale = new Vector3(260f, 260f * num3, 1f);
+						this._charaIconBL.cachedTransform.localScale = new Vector3(260f, 260f * (1f - flipProgress), 1f);
+						this._charaIconTL.cachedTransform.localScale = new Vector3(260f, 260f * flipProgress, 1f);
 					}
 					else
 					{
-						this._charaIconBL.cachedTransform.localScale = new Vector3(260f, 260f * (1f + 0.2f * Mathf.Sin(0.017453292f * num3 * -180f)), 1f);
+						this._charaIconBL.cachedTransform.localScale = new Vector3(260f, 260f * (1f + 0.2f * Mathf.Sin(0.017453292f * flipProgress * -180f)), 1f);
 					}
 					break;
 				}
@@ -596,65 +596,65 @@ public class PanelCharaInfo : MonoBehaviour
 		this._charaIconTR.enabled = false;
 		this._charaIconBL.enabled = false;
 		this._charaIconBR.enabled = false;
-		UITexture uitexture = null;
-		UITexture uitexture2 = null;
+		UITexture nowTexture = null;
+		UITexture nextTexture = null;
 		switch (dir)
 		{
 		case PanelCharaInfo.eAnimDir.kDIR_RIGHT:
-			uitexture = this._charaIconTR;
-			uitexture2 = this._charaIconTL;
-			uitexture.enabled = true;
-			uitexture2.enabled = true;
-			uitexture.cachedTransform.localScale = new Vector3(260f, 260f, 1f);
-			uitexture2.cachedTransform.localScale = new Vector3(0f, 260f, 1f);
+			nowTexture = this._charaIconTR;
+			nextTexture = this._charaIconTL;
+			nowTexture.enabled = true;
+			nextTexture.enabled = true;
+			nowTexture.cachedTransform.localScale = new Vector3(260f, 260f, 1f);
+			nextTexture.cachedTransform.localScale = new Vector3(0f, 260f, 1f);
 			break;
 		case PanelCharaInfo.eAnimDir.kDIR_LEFT:
-			uitexture = this._charaIconTL;
-			uitexture2 = this._charaIconTR;
-			uitexture.enabled = true;
-			uitexture2.enabled = true;
-			uitexture.cachedTransform.localScale = new Vector3(260f, 260f, 1f);
-			uitexture2.cachedTransform.localScale = new Vector3(0f, 260f, 1f);
+			nowTexture = this._charaIconTL;
+			nextTexture = this._charaIconTR;
+			nowTexture.enabled = true;
+			nextTexture.enabled = true;
+			nowTexture.cachedTransform.localScale = new Vector3(260f, 260f, 1f);
+			nextTexture.cachedTransform.localScale = new Vector3(0f, 260f, 1f);
 			break;
 		case PanelCharaInfo.eAnimDir.kDIR_UP:
-			uitexture = this._charaIconTL;
-			uitexture2 = this._charaIconBL;
-			uitexture.enabled = true;
-			uitexture2.enabled = true;
-			uitexture.cachedTransform.localScale = new Vector3(260f, 260f, 1f);
-			uitexture2.cachedTransform.localScale = new Vector3(260f, 0f, 1f);
+			nowTexture = this._charaIconTL;
+			nextTexture = this._charaIconBL;
+			nowTexture.enabled = true;
+			nextTexture.enabled = true;
+			nowTexture.cachedTransform.localScale = new Vector3(260f, 260f, 1f);
+			nextTexture.cachedTransform.localScale = new Vector3(260f, 0f, 1f);
 			break;
 		case PanelCharaInfo.eAnimDir.kDIR_DOWN:
-			uitexture = this._charaIconBL;
-			uitexture2 = this._charaIconTL;
-			uitexture.enabled = true;
-			uitexture2.enabled = true;
-			uitexture.cachedTransform.localScale = new Vector3(260f, 260f, 1f);
-			uitexture2.cachedTransform.localScale = new Vector3(260f, 0f, 1f);
+			nowTexture = this._charaIconBL;
+			nextTexture = this._charaIconTL;
+			nowTexture.enabled = true;
+			nextTexture.enabled = true;
+			nowTexture.cachedTransform.localScale = new Vector3(260f, 260f, 1f);
+			nextTexture.cachedTransform.localScale = new Vector3(260f, 0f, 1f);
 			break;
 		}
 		if (now_chara != null)
 		{
-			PanelCharaInfo.SetCharacterIconOption setCharacterIconOption = new PanelCharaInfo.SetCharacterIconOption();
-			setCharacterIconOption._id = now_chara._param.cid;
-			setCharacterIconOption._texture = uitexture;
-			setCharacterIconOption._loadedTex = null;
-			base.StartCoroutine("SetCharacterIcon", setCharacterIconOption);
+			PanelCharaInfo.SetCharacterIconOption option = new PanelCharaInfo.SetCharacterIconOption();
+			option._id = now_chara._param.cid;
+			option._texture = nowTexture;
+			option._loadedTex = null;
+			base.StartCoroutine("SetCharacterIcon", option);
 		}
 		else
 		{
-			uitexture.enabled = false;
+			nowTexture.enabled = false;
 		}
 		if (next_chara != null)
 		{
-			PanelCharaInfo.SetCharacterIconOption setCharacterIconOption2 = new PanelCharaInfo.SetCharacterIconOption();
-			setCharacterIconOption2._id = next_chara._param.cid;
-			setCharacterIconOption2._texture = uitexture2;
-			setCharacterIconOption2._loadedTex = null;
-			base.StartCoroutine("SetCharacterIcon", setCharacterIconOption2);
+			PanelCharaInfo.SetCharacterIconOption option = new PanelCharaInfo.SetCharacterIconOption();
+			option._id = next_chara._param.cid;
+			option._texture = nextTexture;
+			option._loadedTex = null;
+			base.StartCoroutine("SetCharacterIcon", option);
 			return;
 		}
-		uitexture2.enabled = false;
+		nextTexture.enabled = false;
 	}
 
 	/// <summary>
