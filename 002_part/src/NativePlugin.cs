@@ -224,21 +224,21 @@ public static class NativePlugin
 		{
 			// The "res" field is stripped before hashing, so a response is checked the same way
 			// whatever its "res" value is. Example: {"a":1,"res":-3} becomes {"a":1}.
-			string text = NativePlugin.s_regex.Replace(data, string.Empty);
-			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(text);
+			string stripped = NativePlugin.s_regex.Replace(data, string.Empty);
+			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(stripped);
 			// serverHash must be valid Base64; anything else throws FormatException here, before
 			// any handle is pinned.
-			byte[] array = Convert.FromBase64String(serverHash);
-			GCHandle gCHandle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
-			GCHandle gCHandle2 = GCHandle.Alloc(array, GCHandleType.Pinned);
-			IntPtr data2 = gCHandle.AddrOfPinnedObject();
-			IntPtr hash_data = gCHandle2.AddrOfPinnedObject();
-			int num = NativePlugin.Native_CheckHashM(data2, bytes.Length, hash_data, array.Length);
-			gCHandle.Free();
-			gCHandle2.Free();
+			byte[] serverHashBytes = Convert.FromBase64String(serverHash);
+			GCHandle dataHandle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+			GCHandle hashHandle = GCHandle.Alloc(serverHashBytes, GCHandleType.Pinned);
+			IntPtr dataPtr = dataHandle.AddrOfPinnedObject();
+			IntPtr hash_data = hashHandle.AddrOfPinnedObject();
+			int nativeResult = NativePlugin.Native_CheckHashM(dataPtr, bytes.Length, hash_data, serverHashBytes.Length);
+			dataHandle.Free();
+			hashHandle.Free();
 			// Any native result other than -1 counts as a match, so a caller sees only true or
 			// false and never the native code.
-			result = ((num != -1) ? true : false);
+			result = ((nativeResult != -1) ? true : false);
 		}
 		return result;
 	}
@@ -253,16 +253,15 @@ public static class NativePlugin
 			string s = str + "&timestamp=" + tm;
 			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(s);
 			// The output buffer is fixed at 20 bytes, and its Base64 form is always 28 characters.
-			byte[] array = new byte[20];
-			GCHandle gCHandle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
-			GCHandle gCHandle2 = GCHandle.Alloc(array, GCHandleType.Pinned);
-			IntPtr data = gCHandle.AddrOfPinnedObject();
-			IntPtr hash_data = gCHandle2.AddrOfPinnedObject();
-			NativePlugin.Native_GetHashEn(data, bytes.Length, hash_data, array.Length);
-			gCHandle.Free();
-			gCHandle2.Free();
-			string str2 = Convert.ToBase64String(array);
-			result = str2;
+			byte[] hash = new byte[20];
+			GCHandle dataHandle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+			GCHandle hashHandle = GCHandle.Alloc(hash, GCHandleType.Pinned);
+			IntPtr data = dataHandle.AddrOfPinnedObject();
+			IntPtr hash_data = hashHandle.AddrOfPinnedObject();
+			NativePlugin.Native_GetHashEn(data, bytes.Length, hash_data, hash.Length);
+			dataHandle.Free();
+			hashHandle.Free();
+			result = Convert.ToBase64String(hash);
 		}
 		return result;
 	}
@@ -274,20 +273,18 @@ public static class NativePlugin
 		{
 			// Unlike GetHashEn, GetHashCh and GetHashCd, no timestamp is appended here. The input
 			// goes straight to the same native routine that GetHashCh uses.
-			string s = str;
-			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(s);
-			byte[] array = new byte[20];
-			GCHandle gCHandle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
-			GCHandle gCHandle2 = GCHandle.Alloc(array, GCHandleType.Pinned);
-			IntPtr data = gCHandle.AddrOfPinnedObject();
-			IntPtr hash_data = gCHandle2.AddrOfPinnedObject();
+			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(str);
+			byte[] hash = new byte[20];
+			GCHandle dataHandle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+			GCHandle hashHandle = GCHandle.Alloc(hash, GCHandleType.Pinned);
+			IntPtr data = dataHandle.AddrOfPinnedObject();
+			IntPtr hash_data = hashHandle.AddrOfPinnedObject();
 			// This is the same native routine GetHashCh calls, so GetHashRace(s + "&timestamp=" +
 			// tm) gives the same result as GetHashCh(s, tm).
-			NativePlugin.Native_GetHashCh(data, bytes.Length, hash_data, array.Length);
-			gCHandle.Free();
-			gCHandle2.Free();
-			string str2 = Convert.ToBase64String(array);
-			result = str2;
+			NativePlugin.Native_GetHashCh(data, bytes.Length, hash_data, hash.Length);
+			dataHandle.Free();
+			hashHandle.Free();
+			result = Convert.ToBase64String(hash);
 		}
 		return result;
 	}
@@ -299,16 +296,15 @@ public static class NativePlugin
 		{
 			string s = str + "&timestamp=" + tm;
 			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(s);
-			byte[] array = new byte[20];
-			GCHandle gCHandle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
-			GCHandle gCHandle2 = GCHandle.Alloc(array, GCHandleType.Pinned);
-			IntPtr data = gCHandle.AddrOfPinnedObject();
-			IntPtr hash_data = gCHandle2.AddrOfPinnedObject();
-			NativePlugin.Native_GetHashCh(data, bytes.Length, hash_data, array.Length);
-			gCHandle.Free();
-			gCHandle2.Free();
-			string str2 = Convert.ToBase64String(array);
-			result = str2;
+			byte[] hash = new byte[20];
+			GCHandle dataHandle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+			GCHandle hashHandle = GCHandle.Alloc(hash, GCHandleType.Pinned);
+			IntPtr data = dataHandle.AddrOfPinnedObject();
+			IntPtr hash_data = hashHandle.AddrOfPinnedObject();
+			NativePlugin.Native_GetHashCh(data, bytes.Length, hash_data, hash.Length);
+			dataHandle.Free();
+			hashHandle.Free();
+			result = Convert.ToBase64String(hash);
 		}
 		return result;
 	}
@@ -320,16 +316,15 @@ public static class NativePlugin
 		{
 			string s = str + "&timestamp=" + tm;
 			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(s);
-			byte[] array = new byte[20];
-			GCHandle gCHandle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
-			GCHandle gCHandle2 = GCHandle.Alloc(array, GCHandleType.Pinned);
-			IntPtr data = gCHandle.AddrOfPinnedObject();
-			IntPtr hash_data = gCHandle2.AddrOfPinnedObject();
-			NativePlugin.Native_GetHashCd(data, bytes.Length, hash_data, array.Length);
-			gCHandle.Free();
-			gCHandle2.Free();
-			string str2 = Convert.ToBase64String(array);
-			result = str2;
+			byte[] hash = new byte[20];
+			GCHandle dataHandle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+			GCHandle hashHandle = GCHandle.Alloc(hash, GCHandleType.Pinned);
+			IntPtr data = dataHandle.AddrOfPinnedObject();
+			IntPtr hash_data = hashHandle.AddrOfPinnedObject();
+			NativePlugin.Native_GetHashCd(data, bytes.Length, hash_data, hash.Length);
+			dataHandle.Free();
+			hashHandle.Free();
+			result = Convert.ToBase64String(hash);
 		}
 		return result;
 	}
@@ -361,8 +356,8 @@ public static class NativePlugin
 			// The bytes stay pinned only for the call, so the native side must copy the session id
 			// if it keeps it.
 			GCHandle gCHandle = GCHandle.Alloc(sid, GCHandleType.Pinned);
-			IntPtr sid2 = gCHandle.AddrOfPinnedObject();
-			NativePlugin.sessionInitialize(sid2, sid.Length, uid);
+			IntPtr sidPtr = gCHandle.AddrOfPinnedObject();
+			NativePlugin.sessionInitialize(sidPtr, sid.Length, uid);
 			gCHandle.Free();
 		}
 		else
@@ -397,8 +392,8 @@ public static class NativePlugin
 		if (data != null)
 		{
 			GCHandle gCHandle = GCHandle.Alloc(data, GCHandleType.Pinned);
-			IntPtr data2 = gCHandle.AddrOfPinnedObject();
-			NativePlugin.saveFile(path, data2, data.Length);
+			IntPtr dataPtr = gCHandle.AddrOfPinnedObject();
+			NativePlugin.saveFile(path, dataPtr, data.Length);
 			gCHandle.Free();
 		}
 	}
@@ -409,19 +404,19 @@ public static class NativePlugin
 		// FileNotFoundException when the file is missing, before the native load runs.
 		System.IO.FileInfo fileInfo = new System.IO.FileInfo(path);
 		// The cast to int limits this to files under 2 GB.
-		int num = (int)fileInfo.Length;
-		byte[] array = new byte[num];
+		int length = (int)fileInfo.Length;
+		byte[] array = new byte[length];
 		GCHandle gCHandle = GCHandle.Alloc(array, GCHandleType.Pinned);
 		IntPtr data = gCHandle.AddrOfPinnedObject();
-		int num2 = NativePlugin.loadFile(path, data, num);
+		int readLength = NativePlugin.loadFile(path, data, length);
 		gCHandle.Free();
 		byte[] result;
 		// A negative native result is treated as a load error code, and null is returned.
-		if (num2 < 0)
+		if (readLength < 0)
 		{
 			if (NativePlugin.debugLogFuncError != null)
 			{
-				NativePlugin.debugLogFuncError("ReadBinary() file load error. code:" + num2 + "  path:" + path);
+				NativePlugin.debugLogFuncError("ReadBinary() file load error. code:" + readLength + "  path:" + path);
 			}
 			result = null;
 		}
@@ -429,19 +424,19 @@ public static class NativePlugin
 		{
 			if (NativePlugin.debugLogFuncError != null)
 			{
-				NativePlugin.debugLogFuncError("ReadBinary() dst_buf null. code:" + num2 + "  path:" + path);
+				NativePlugin.debugLogFuncError("ReadBinary() dst_buf null. code:" + readLength + "  path:" + path);
 			}
 			result = null;
 		}
 		else
 		{
 			// The array is trimmed to the byte count the native loader reports.
-			Array.Resize<byte>(ref array, num2);
+			Array.Resize<byte>(ref array, readLength);
 			if (array == null)
 			{
 				if (NativePlugin.debugLogFuncError != null)
 				{
-					NativePlugin.debugLogFuncError("ReadBinary() dst_buf null............... code:" + num2 + "  path:" + path);
+					NativePlugin.debugLogFuncError("ReadBinary() dst_buf null............... code:" + readLength + "  path:" + path);
 				}
 				result = null;
 			}
@@ -456,8 +451,8 @@ public static class NativePlugin
 	public static ulong WritePackBinary(string path, byte[] data)
 	{
 		ulong result = 0UL;
-		uint num = 0U;
-		uint num2 = 0U;
+		uint high = 0U;
+		uint low = 0U;
 		// Append mode creates the file if needed and always adds data after the existing content.
 		using (System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Append, System.IO.FileAccess.Write))
 		{
@@ -469,7 +464,7 @@ public static class NativePlugin
 			}
 		}
 		// Both halves are zero, so the shown code always returns 0.
-		result = ((ulong)num << 32 | (ulong)num2);
+		result = ((ulong)high << 32 | (ulong)low);
 		return result;
 	}
 
@@ -577,8 +572,8 @@ public static class NativePlugin
 	{
 		byte[] bytes = System.Text.Encoding.UTF8.GetBytes(data);
 		GCHandle gCHandle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
-		IntPtr data2 = gCHandle.AddrOfPinnedObject();
-		NativePlugin.DeviceInfoInitialize_ver(data2, bytes.Length);
+		IntPtr dataPtr = gCHandle.AddrOfPinnedObject();
+		NativePlugin.DeviceInfoInitialize_ver(dataPtr, bytes.Length);
 		gCHandle.Free();
 	}
 
@@ -726,8 +721,8 @@ public static class NativePlugin
 		{
 			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(data);
 			GCHandle gCHandle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
-			IntPtr data2 = gCHandle.AddrOfPinnedObject();
-			NativePlugin.DeviceInfoInitialize_finish(data2, bytes.Length);
+			IntPtr dataPtr = gCHandle.AddrOfPinnedObject();
+			NativePlugin.DeviceInfoInitialize_finish(dataPtr, bytes.Length);
 			gCHandle.Free();
 		}
 	}
@@ -743,14 +738,13 @@ public static class NativePlugin
 		{
 			byte[] array = new byte[2048];
 			GCHandle gCHandle = GCHandle.Alloc(array, GCHandleType.Pinned);
-			IntPtr data2 = gCHandle.AddrOfPinnedObject();
-			int num = NativePlugin.DeviceInfoInitialize_run(data2, array.Length);
+			IntPtr bufferPtr = gCHandle.AddrOfPinnedObject();
+			int length = NativePlugin.DeviceInfoInitialize_run(bufferPtr, array.Length);
 			gCHandle.Free();
 			// The buffer is trimmed to the native length before decoding, so any unused bytes are
 			// not decoded into the string.
-			Array.Resize<byte>(ref array, num);
-			string @string = System.Text.Encoding.UTF8.GetString(array);
-			result = @string;
+			Array.Resize<byte>(ref array, length);
+			result = System.Text.Encoding.UTF8.GetString(array);
 		}
 		return result;
 	}
@@ -841,12 +835,12 @@ public static class NativePlugin
 	{
 		AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.dorbetor.ChronicleUtils.Utils");
 		// Java returns raw HMAC bytes, and they are Base64-encoded here.
-		byte[] data2 = androidJavaClass.CallStatic<byte[]>("HMACSHA1", new object[]
+		byte[] hash = androidJavaClass.CallStatic<byte[]>("HMACSHA1", new object[]
 		{
 			key,
 			data
 		});
-		return Convert.ToBase64String(data2);
+		return Convert.ToBase64String(hash);
 	}
 
 	private static string GetClipBoard_()
