@@ -128,7 +128,7 @@ void OnClickSearchButton()
 {
 	SoundManager.GetSePlayer().PlaySE("SE_TOUCH");
 
-	// 自分自身がIDでに入力されたら未処理で「検索できない」ダイアログ表示  #35567
+	// 自分自身がIDでに入力されたら未処理で「検索できない」ダイアログ表示
 	if (_inputID.text == DataManager.user.player.open_id) {
 		_cmnDialog = NGUITools.AddChild(gameObject, Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject).GetComponent<PanelCommonDialog>();
 		_cmnDialog.SetCommonDialog(

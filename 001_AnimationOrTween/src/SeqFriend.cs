@@ -262,13 +262,13 @@ public class SeqFriend : MonoBehaviour
 		// 反応保護
 		bool isPanel = _isInfoOpen || GameObject.Find("Panel_Common") != null || GameObject.Find("Panel_Common(Clone)") != null || GameObject.Find("UI_Root_CharaInfo") != null || _panelTeacherRegist.isOpenWindow();
 
-		// Android Back Button #6473
+		// Android Back Button
 		if (isPanel == false && SequenceManager.IsAndroidBack() && !SequenceManager.GetBlockFlag())
 		{
 			OnClickMap();
 		}
 
-		// 戻るを押したら反応しないようにする #1716 
+		// 戻るを押したら反応しないようにする
 		if( ( _chatButton != null && _chatButton.activeSelf && !_chatButton.GetComponent<BoxCollider>().enabled ) || 
 		   ( _sortButton != null && _sortButton.activeSelf && !(_sortButton.GetComponent<UIButton>().isEnabled) ) )
 		{
