@@ -1,4 +1,4 @@
-/* Stand-in for the native library ChronicleNUtils that 002_part/src/NativePlugin.cs imports by
+/* Stand-in for the native library ChronicleNUtils that src/NativePlugin.cs imports by
    DllImport. Plain work only: files saved and loaded as they are, SHA-1 checksums that the game
    server stand-in computes the same way, session and device information kept as given. The
    scramble and break functions change nothing: no hidden string or data is decoded here. */
