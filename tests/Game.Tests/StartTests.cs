@@ -109,18 +109,25 @@ public class StartTests : IDisposable
 		}
 	}
 
-	// Runs `test` with the server stand-in on a copy of its data whose reply to `path` is what
-	// `reply` makes of the data's reply; the data it served before is served again afterwards.
-	public static void ServerAnswers(string path, Func<string, string> reply, Action test)
+	// A new folder under the system temp holding a copy of the server data in `data`.
+	public static string CopyServerData(string data)
 	{
-		string data = GameServer.DataFolder;
-		string folder = Path.Combine(Path.GetTempPath(), "reply-test-" + Guid.NewGuid().ToString("N"));
+		string folder = Path.Combine(Path.GetTempPath(), "server-data-" + Guid.NewGuid().ToString("N"));
 		foreach (string file in Directory.GetFiles(data, "*.json", SearchOption.AllDirectories))
 		{
 			string copy = Path.Combine(folder, Path.GetRelativePath(data, file));
 			Directory.CreateDirectory(Path.GetDirectoryName(copy));
 			File.Copy(file, copy);
 		}
+		return folder;
+	}
+
+	// Runs `test` with the server stand-in on a copy of its data whose reply to `path` is what
+	// `reply` makes of the data's reply; the data it served before is served again afterwards.
+	public static void ServerAnswers(string path, Func<string, string> reply, Action test)
+	{
+		string data = GameServer.DataFolder;
+		string folder = CopyServerData(data);
 		string answer = Path.Combine(folder, path + ".json");
 		File.WriteAllText(answer, reply(File.Exists(answer) ? File.ReadAllText(answer) : null));
 		GameServer.DataFolder = folder;

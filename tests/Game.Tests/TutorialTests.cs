@@ -27,13 +27,7 @@ public class TutorialTests : IDisposable
 	// new user).
 	void User(TutorialManager.TutorialStep step)
 	{
-		string folder = Path.Combine(Path.GetTempPath(), "tutorial-test-" + Guid.NewGuid().ToString("N"));
-		foreach (string file in Directory.GetFiles(dataFolder, "*.json", SearchOption.AllDirectories))
-		{
-			string copy = Path.Combine(folder, Path.GetRelativePath(dataFolder, file));
-			Directory.CreateDirectory(Path.GetDirectoryName(copy));
-			File.Copy(file, copy);
-		}
+		string folder = StartTests.CopyServerData(dataFolder);
 		string user = Path.Combine(folder, "user/all_data.json");
 		File.WriteAllText(user, File.ReadAllText(user).Replace("\"tutorial\": 999", "\"tutorial\": " + (int)step));
 		GameServer.DataFolder = folder;
