@@ -276,6 +276,8 @@ public class SlotDrumItem : MonoBehaviour
 	/// </summary>
 	public void ReqRotate() {
 		this._state = eDrumState.Rotate;
+		this._ReqStop = false;
+		this._StopFast = false;
 	}
 
 	/// <summary>
