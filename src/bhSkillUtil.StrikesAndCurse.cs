@@ -305,7 +305,7 @@ public partial class bhSkillUtil
             HomingEffect3 scrpt = eff_obj.gameObject.AddComponent<HomingEffect3>();
             // The homing component makes the projectile follow the target's transform, using the
             // same ground offset as the spawn point.
-            scrpt.init(target_chara.cachedTransform, eff_offset);
+            scrpt.init((target_chara != null) ? target_chara.cachedTransform : null, eff_offset);
         }
         yield return new WaitForSeconds(0.4f);
         attack_pos = ((!(target_chara == null) && target_chara.IsAlive()) ? target_chara.cachedTransform.position : attack_pos);
@@ -530,7 +530,7 @@ public partial class bhSkillUtil
         if (eff_obj != null)
         {
             HomingEffect3 scrpt = eff_obj.gameObject.AddComponent<HomingEffect3>();
-            scrpt.init(target_chara.cachedTransform, eff_offset);
+            scrpt.init((target_chara != null) ? target_chara.cachedTransform : null, eff_offset);
         }
         yield return new WaitForSeconds(0.4f);
         // Validity is taken once here so the explosion position and the direct hit both agree on
