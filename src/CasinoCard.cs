@@ -449,9 +449,8 @@ public class CasinoCard : MonoBehaviour
 	 */
 	public bool isCharacterCard()
 	{
-		// _cardInfo is never assigned in this class, so this needs it set elsewhere before the
-		// call.
-		return _cardInfo.type == CardType.Chara;
+		// _cardInfo is never assigned in this class, so a casino card counts as no character card.
+		return _cardInfo != null && _cardInfo.type == CardType.Chara;
 	}
 	#endregion
 
