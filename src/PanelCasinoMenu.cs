@@ -150,7 +150,7 @@ public class PanelCasinoMenu : MonoBehaviour
 		PanelWebDialog webDialog = obj.GetComponent<PanelWebDialog>();
 
 		string title = string.Empty;
-		string url = "web/casino";
+		string url = "web/casino/shop";
 
 		webDialog.SetWebViewDialog( ( bool sel ) =>
 		{
