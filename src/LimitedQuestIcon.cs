@@ -298,10 +298,10 @@ public class LimitedQuestIcon : MonoBehaviour
 		else
 		{
 			LimitBattleData temp = questDigest.entry_limited;
-			// The order of these branches matters. An "under" compare with a real category is
-			// caught here first, so the next branch only sees "under" with category cost, or any
+			// The order of these branches matters. An "only" compare outside category cost is
+			// caught here first, so the next branch sees "under" with any category, or any
 			// compare with category cost.
-			if ( temp.param.compare == LimitParamType.under && temp.category != LimitBattleType.cost )
+			if ( temp.param.compare == LimitParamType.only && temp.category != LimitBattleType.cost )
 			{
 				string spriteName = "com_Logo_Gentei_01";
 				if ( temp.category == LimitBattleType.job )

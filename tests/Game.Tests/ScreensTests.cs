@@ -1,9 +1,13 @@
 using System;
+using System.Net;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 public class ScreensTests : IDisposable
 {
+	HttpListener server;
+
 	public ScreensTests()
 	{
 		EngineLoop.Reset();
@@ -14,6 +18,7 @@ public class ScreensTests : IDisposable
 	{
 		Environment.SetEnvironmentVariable("GAME_RESOURCES", null);
 		EngineLoop.Reset();
+		server?.Close();
 		UnityEngine.Object data = (UnityEngine.Object)typeof(DataManager).GetField("_inst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
 		if (data != null) {
 			UnityEngine.Object.DestroyImmediate(data);
@@ -136,5 +141,31 @@ public class ScreensTests : IDisposable
 		Assert.False(window._btnNext.isEnabled);
 		Assert.Equal(5, PlayerPrefs.GetInt("ConquestStageNum"));
 		Assert.True(town.isConquestResultEnd());
+	}
+
+	// The stand-in's data has no prison casino (area 12, town 11), so the test serves it with two
+	// time attack quests limited by rarity: one to exactly a rarity, one to a rarity or below.
+	[Fact]
+	public void TimeAttackListShowsTheExactLimitBadgeForAnOnlyLimitAndTheOrBelowBadgeForAnUnderLimit()
+	{
+		string quest = "{\"quest_id\": 90000ID, \"name\": \"TimeAttackID\", \"kind\": 0, \"kind_prm\": 2, \"area_id\": 12, \"place_id\": 11, \"stamina\": 5, \"chapter_cnt\": 1, \"chapter_list\": [1], \"difficulty\": 1, \"wave_cnt\": 1, \"bg_list\": [1], \"field_type\": [0], "
+			+ "\"is_casino\": true, \"casino_reward\": {\"gold_time\": 4500, \"silver_time\": 9000}, \"entry_limited\": {\"category\": \"rarity\", \"param\": {\"border\": 0, \"compare\": \"COMPARE\", \"rarity\": 3}}}, ";
+		StartTests.ServerAnswers("master/worldinfo", reply => reply.Replace("\"place\": [", "\"place\": [{\"areaId\": 12, \"placeId\": 11, \"name\": \"Prison\", \"icon\": 1, \"x\": 0, \"y\": 0, \"bg\": 1, \"battleBg\": 1}, ")
+			.Replace("\"area\": [", "\"area\": [{\"areaId\": 12, \"name\": \"Prison\", \"worldId\": 1, \"tex\": \"\", \"rank\": 0, \"open\": 0, \"xpos\": 0, \"ypos\": 200, \"icon\": 1, \"chara\": 1}, "), () =>
+		StartTests.ServerAnswers("master/questdigest", reply => reply.Replace("[{\"quest_id\": 611001", "[" + quest.Replace("ID", "1").Replace("COMPARE", "only") + quest.Replace("ID", "2").Replace("COMPARE", "under") + "{\"quest_id\": 611001"), () =>
+		StartTests.ServerAnswers("user/all_data", reply => reply.Replace("{\"area_id\": 2, \"place_id\": [21]}", "{\"area_id\": 2, \"place_id\": [21]}, {\"area_id\": 12, \"place_id\": [11]}")
+			.Replace("{\"id\": 611001,", "{\"id\": 900001, \"type\": 6, \"stepNow\": -1, \"isNew\": true}, {\"id\": 900002, \"type\": 6, \"stepNow\": -1, \"isNew\": true}, {\"id\": 611001,"), () =>
+		{
+			StartTests.BootToMap(out server);
+			Object.FindObjectOfType<PanelHome>().SelectArea(SeqMap._prisonCasinoAreaID);
+			StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelAreaMap>() != null && Object.FindObjectOfType<PanelAreaMap>().GetLandmarkIcon(SeqMap._prisonCasinoTownID) != null);
+			PanelAreaMap area = Object.FindObjectOfType<PanelAreaMap>();
+			area.SendMessage("SelectTown", area.GetLandmarkIcon(SeqMap._prisonCasinoTownID));
+			StartTests.RunFrames(600, () => Object.FindObjectsOfType<TimeAttackListItem>().Length == 2);
+		})));
+		Assert.True(SeqMap.isTimeAttackTown);
+		Func<int, string> badge = id => StartTests.Find<TimeAttackListItem>(item => ((QuestDigest)StartTests.Get(item, "_questDigest")).quest_id == id)._limitedQuestIcon._limitedCompare.spriteName;
+		Assert.Equal("com_Logo_Gentei_01", badge(900001));
+		Assert.Equal("com_Logo_IkaGentei_01", badge(900002));
 	}
 }
