@@ -145,16 +145,16 @@ public class CharaTexManager : MonoBehaviour {
         if (pTexObj == null)
         {
             _pAssetBundleManager.LoadRequest(typeof(Texture2D), "Bundle/Trimmed_BustUp", texName);
-            _faceData.Add(new CharaTexData(cid, texName));
         }
+        _faceData.Add(new CharaTexData(cid, texName));
 
         texName = string.Format("cha_2d_whole_{0:D5}", cid);
         pTexObj = _pAssetBundleManager.GetObject(typeof(Texture2D), texName) as Texture2D;
         if (pTexObj == null)
         {
             _pAssetBundleManager.LoadRequest(typeof(Texture2D), "Bundle/Trimmed_Whole", texName);
-            _bodyData.Add(new CharaTexData(cid, texName));
         }
+        _bodyData.Add(new CharaTexData(cid, texName));
     }
 
     /// <summary>
