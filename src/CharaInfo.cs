@@ -3101,14 +3101,14 @@ public class CharaInfo : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The new lock mask is checked against the reserve length like an index, so masks with high
-	/// bits set are rejected.
+	/// The new lock mask (one bit per reserve slot) is rejected only when it sets a bit beyond the
+	/// reserve slots.
 	/// </summary>
 	bool SaveWeaponLockChange() {
 		int oldWeaponIdx = _cardInfo.lockedWeapon;
 		int newWeaponIdx = _weaponInfo.GetCurrentWeaponLock();
 		if (oldWeaponIdx != newWeaponIdx) {
-			if (_cardInfo.weaponReserve == null || _cardInfo.weaponReserve.Length <= newWeaponIdx) {
+			if (_cardInfo.weaponReserve == null || (1 << _cardInfo.weaponReserve.Length) <= newWeaponIdx) {
 				return false;
 			}
 			_cardInfo.lockedWeapon = newWeaponIdx;
