@@ -3143,8 +3143,8 @@ public class CharaInfo : MonoBehaviour {
 			DataManager.accessor.changeCurrentWeapon( (DP_RESULT resChangeWeapon)=>
 			{
 				if (resChangeWeapon == DP_RESULT.OK) {
-					// _cardInfo.locked is updated before the server replies, so a failed request
-					// leaves the local flag already changed.
+					// _cardInfo.locked is updated before the server replies and put back when the
+					// request fails.
 					if( _cardInfo.locked != _isCardLocked ) {
 						_cardInfo.locked = _isCardLocked;
 						DataManager.accessor.changeCardLockState( (DP_RESULT resChangeLock)=>{
@@ -3152,6 +3152,7 @@ public class CharaInfo : MonoBehaviour {
 							if (resChangeLock == DP_RESULT.OK) {
 								callback(true);									
 							} else {
+								_cardInfo.locked = !_isCardLocked;
 								string message = "[D61900]ネットワークエラー[-]\n";
 								message += "カードのロックに失敗しました。\n";
 								message += "再度設定してください。\n";
@@ -3195,6 +3196,7 @@ public class CharaInfo : MonoBehaviour {
 					if (resChangeLock == DP_RESULT.OK) {
 						callback(true);
 					} else {
+						_cardInfo.locked = !_isCardLocked;
 						string message = "[D61900]ネットワークエラー[-]\n";
 						message += "カードのロックに失敗しました。\n";
 						message += "再度設定してください。\n";

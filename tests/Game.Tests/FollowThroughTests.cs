@@ -210,6 +210,33 @@ public class FollowThroughTests : IDisposable
 		NoException();
 	}
 
+	// Compose's card info: the card's lock toggled and the info closed, the server refuses the
+	// lock; once its error is OKed the card is still unlocked, so closing again sends the lock again.
+	[Fact]
+	public void ACardLockTheServerRefusesLeavesTheCardUnlocked()
+	{
+		BootToMap(out server);
+		Object.FindObjectOfType<PanelMainMenu>().SendMessage("OnTapButton_Compose");
+		WaitFor("Compose");
+		CardInfo card = Row<PanelCardList>(2).GetCardInfo();
+		Assert.False(card.locked);
+		Row<PanelCardList>(2).SendMessage("OnButtonSelect");
+		StartTests.RunFrames(60);
+		CharaInfo info = Find<CharaInfo>();
+		info.SendMessage("LockChara");
+		ServerAnswers("user/card_lock", reply => "{\"res\": " + (int)DP_RESULT.ERR_USER_CARD_DATA_NONE + "}", () =>
+		{
+			info.SendMessage("Back");
+			StartTests.RunFrames(600, () => Object.FindObjectOfType<SystemWindow>() != null);
+			SystemWindow error = Object.FindObjectOfType<SystemWindow>();
+			Assert.Contains("カードのロックに失敗しました。", error._message.text);
+			error.SendMessage("Execute");
+			StartTests.RunFrames(60);
+		});
+		Assert.True(Posted("user/card_lock"));
+		Assert.False(card.locked);
+	}
+
 	[Fact]
 	public void AfterLoginATownListsItsQuests()
 	{
