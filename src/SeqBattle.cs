@@ -59,6 +59,7 @@ public class SeqBattle : MonoBehaviour
 		_interfaceManager.ShowTips();
 		_groundManager.Setup((BattleManager.eBattleFieldType)DataManager.battle.field_type, DataManager.battle.bg);
 		_playerManager.RequestAssetBundle();
+		_interfaceManager.GetCharaTexManager().LoadBattleCharaTexture();
 		_playerManager.GenerateParty(false);
 		NextWave();
 		SequenceManager.FinishTransition();

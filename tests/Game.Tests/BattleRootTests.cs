@@ -72,6 +72,9 @@ public class BattleRootTests : IDisposable
 		StartTests.RunFrames(1200, () => Find<PanelResultWin>() != null);
 		Assert.Equal(BattleManager.eBattleSeq.Result, BattleManager.Get().GetBattleSequence());
 		Assert.True(GameServer.Posted.ContainsKey("quest/result"));
+		// The win panel counts the leader's experience up beside the body picture loaded for the battle.
+		StartTests.RunFrames(1800, () => Get(Find<PanelResultWin>(), "_state").ToString() == "ExpChara");
+		Assert.NotNull(Assert.Single(((daBattleEarning)Get(Find<PanelResultWin>(), "_battleEarnings")).chara).charaTex);
 		TapUntil("Reward");
 		StartTests.RunFrames(300, () => Find<RewardedCard>() != null && Get(Find<RewardedCard>(), "_cardInfo") != null);
 		Assert.Equal(2, ((CardInfo)Get(Find<RewardedCard>(), "_cardInfo")).ID);
