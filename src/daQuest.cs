@@ -488,8 +488,9 @@ public class daQuest
 					_nextMainQuest = getDigestProgress(dic.Key);
 				}
 				daAreaInfo areaInfo = DataManager.map.getAreaInfo(digest.area_id);
+				//Assert不要。宿泊情報とクエスト情報の不整合時にNullになる
+				if(areaInfo == null){ continue; }
 				if(digest.kind == QuestKind.Place){
-					// areaInfo is not null-checked; a digest whose area is unknown throws here.
 					daPlaceInfo placeInfo = areaInfo.places.Find(delegate(daPlaceInfo it){return it.placeId == digest.place_id;});
 					//Assert不要。宿泊情報とクエスト情報の不整合時にNullになる
 					if(placeInfo != null){

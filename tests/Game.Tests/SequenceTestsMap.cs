@@ -40,6 +40,24 @@ public class SequenceTestsMap : IDisposable
 		StartTests.NoException();
 	}
 
+	// The Sub quest 211201 lies in an area the world master lacks. The map still comes up with the
+	// other quests placed: the first town lists its quest and the route out of it has its quest.
+	[Fact]
+	public void AQuestInAnAreaTheWorldLacksStillLetsTheMapPlaceTheOtherQuests()
+	{
+		StartTests.ServerAnswers("master/questdigest", reply => reply
+			.Replace("\"Quest3\", \"kind\": 0, \"kind_prm\": 2, \"area_id\": 1,", "\"Quest3\", \"kind\": 0, \"kind_prm\": 2, \"area_id\": 99,"), () =>
+		{
+			StartTests.OpenArea(out server);
+			PanelAreaMap area = StartTests.Find<PanelAreaMap>();
+			area.SendMessage("SelectTown", area.GetLandmarkIcon(1));
+			StartTests.RunFrames(600, () => StartTests.Find<PanelTown>() != null && StartTests.Field<PanelTown>("_state").ToString() == "Update");
+			Assert.NotNull(StartTests.Find<QuestListItem>(q => q.name.EndsWith("211116")));
+			Assert.Equal(1, DataManager.map.getAreaInfo(1).routes.Find(r => r.from == 1 && r.to == 2).events);
+			StartTests.NoException();
+		});
+	}
+
 	// The home's banners that show, by their type, in their order.
 	static string[] Shown(PanelHome home)
 	{
