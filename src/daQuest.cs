@@ -233,10 +233,10 @@ public class daQuest
 			if(episode.quest != null && episode.quest.Length > 0){
 				int qid = episode.quest[0];
 				QuestDigest qd = findDigest(qid);
-				// The assert does not stop execution; a missing digest still throws on qd.area_id
-				// below.
+				// A missing digest is reported and the character gets no meet quest.
 				if(qd == null){
 					DebugUtils.Assert(false, "クエストダイジェスト情報取得失敗 id:" + qid + " CID:" + param.cid + "(" + param.name + ")の「いつか出会う」");
+					continue;
 				}
 				
 				// Keyed by (area_id, place_id); KeyValuePair compares by value, so lookups with a

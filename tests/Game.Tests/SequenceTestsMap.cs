@@ -40,22 +40,32 @@ public class SequenceTestsMap : IDisposable
 		StartTests.NoException();
 	}
 
-	// The Sub quest 211201 lies in an area the world master lacks. The map still comes up with the
-	// other quests placed: the first town lists its quest and the route out of it has its quest.
+	// The master data disagree among themselves: Chara1's story starts with a quest the quest master
+	// lacks, and the Sub quest 211201 lies in an area the world master lacks. The map still comes
+	// up with the other quests placed: the first town lists its quest and Enemy1's meet quest,
+	// the route out of it has its quest, and the episodes have their titles.
 	[Fact]
-	public void AQuestInAnAreaTheWorldLacksStillLetsTheMapPlaceTheOtherQuests()
+	public void AQuestMasterOutOfStepWithTheEpisodesAndTheWorldStillPlacesTheOtherQuests()
 	{
 		StartTests.ServerAnswers("master/questdigest", reply => reply
+			.Replace("[[], [],", "[[{\"quest_id\": 300001, \"name\": \"Meet\", \"kind\": 0, \"kind_prm\": 2, \"area_id\": 1, \"place_id\": 1, \"stamina\": 1, \"chapter_cnt\": 1, \"chapter_list\": [1], \"difficulty\": 1, \"wave_cnt\": 1, \"bg_list\": [1], \"field_type\": [0]}], [],")
 			.Replace("\"Quest3\", \"kind\": 0, \"kind_prm\": 2, \"area_id\": 1,", "\"Quest3\", \"kind\": 0, \"kind_prm\": 2, \"area_id\": 99,"), () =>
+		StartTests.ServerAnswers("master/charainfo", reply => reply
+			.Replace("\"name\": \"Chara1\",", "\"name\": \"Chara1\", \"disp_quest\": true,")
+			.Replace("\"name\": \"Enemy1\",", "\"name\": \"Enemy1\", \"disp_quest\": true,"), () =>
+		StartTests.ServerAnswers("master/episodeinfo", reply => reply
+			.Replace("[{\"id\": 1,", "[{\"id\": 1, \"type\": 0, \"episode\": [{\"name\": \"Chara1\", \"quest\": [999001]}]}, {\"id\": 9001, \"type\": 0, \"episode\": [{\"name\": \"Enemy1\", \"quest\": [300001]}]}, {\"id\": 1,"), () =>
 		{
 			StartTests.OpenArea(out server);
 			PanelAreaMap area = StartTests.Find<PanelAreaMap>();
 			area.SendMessage("SelectTown", area.GetLandmarkIcon(1));
 			StartTests.RunFrames(600, () => StartTests.Find<PanelTown>() != null && StartTests.Field<PanelTown>("_state").ToString() == "Update");
 			Assert.NotNull(StartTests.Find<QuestListItem>(q => q.name.EndsWith("211116")));
+			Assert.NotNull(StartTests.Find<QuestListItem>(q => q.name.EndsWith("300001")));
 			Assert.Equal(1, DataManager.map.getAreaInfo(1).routes.Find(r => r.from == 1 && r.to == 2).events);
+			Assert.Equal("Quest1", DataManager.episode.getMainEpisode()[0].title[0]);
 			StartTests.NoException();
-		});
+		})));
 	}
 
 	// The home's banners that show, by their type, in their order.
