@@ -426,8 +426,9 @@ public class daQuest
 		// master digest.
 		_lastPlayedQuest = getDigestProgress(questID);
 		if(_lastPlayedQuest == null){
-			// The assert does not return; a null digest still throws on the next check.
+			// A missing digest is reported; no quest is entered and lastPlayedQuest stays null.
 			DebugUtils.Assert(false, "スタートするクエストのダイジェストが見つかりません。 qid:" + questID);
+			return;
 		}
 		
 		if(_lastPlayedQuest.chapter_step < 0){
