@@ -22,7 +22,7 @@ public class BattleManaTests : IDisposable
 	{
 		OpenArea(out server);
 		Find<LandmarkIcon>().SendMessage("Tap");
-		StartTests.RunFrames(600, () => Find<PanelTown>() != null && Get(Find<PanelTown>(), "_state").ToString() == "Update");
+		WaitForTown();
 		Find<QuestListItem>(q => q.name.EndsWith("211116")).SendMessage("Execute");
 		EnterBattle();
 	}

@@ -29,11 +29,6 @@ public class BattleRootTests : IDisposable
 		return Call(chara, "GetBehaviorMode").ToString();
 	}
 
-	static void WaitForTown()
-	{
-		StartTests.RunFrames(600, () => Find<PanelTown>() != null && Get(Find<PanelTown>(), "_state").ToString() == "Update");
-	}
-
 	// Opens the town and taps the quest in its list.
 	void TapQuestInTown(int questId)
 	{

@@ -34,10 +34,7 @@ public class CasinoTests : IDisposable
 				notice.OK();
 			}
 		}
-		Object.FindObjectOfType<PanelHome>().SelectArea(SeqMap._casinoAreaID);
-		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelAreaMap>() != null && Object.FindObjectOfType<PanelAreaMap>().GetLandmarkIcon(SeqMap._casinoTownID) != null);
-		PanelAreaMap area = Object.FindObjectOfType<PanelAreaMap>();
-		area.SendMessage("SelectTown", area.GetLandmarkIcon(SeqMap._casinoTownID));
+		StartTests.OpenTown(SeqMap._casinoAreaID, SeqMap._casinoTownID);
 		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelCasinoList>() != null && StartTests.Field<PanelTown>("_state").ToString() == "Update");
 		Assert.True(SeqMap.isNormalCasinoTown);
 		return Object.FindObjectOfType<PanelTown>();

@@ -318,7 +318,7 @@ public class JobsTestsB : IDisposable
 
 		// The event's town lists the event's quest, entered as the other towns' quests are.
 		Find<LandmarkIcon>(l => l.GetID() == 1001).SendMessage("Tap");
-		StartTests.RunFrames(600, () => Find<PanelTown>() != null && Get(Find<PanelTown>(), "_state").ToString() == "Update");
+		WaitForTown();
 		QuestListItem quest = Assert.Single(Object.FindObjectsOfType<QuestListItem>());
 		Assert.Equal(QuestType.Event, quest.GetQuestDigest().type);
 		quest.SendMessage("Execute");

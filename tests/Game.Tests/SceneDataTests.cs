@@ -231,7 +231,7 @@ public class SceneDataTests : IDisposable
 		Assert.Equal(DataManager.map.getAreaInfo(1).places.Count, towns.Count);
 
 		area.SendMessage("SelectTown", towns.Find(t => t.GetID() == 1));
-		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelTown>() != null && StartTests.Field<PanelTown>("_state").ToString() == "Update");
+		WaitForTown();
 		Assert.Equal("Update", StartTests.Field<PanelTown>("_state").ToString());
 		Assert.Equal(DataManager.map.getAreaInfo(1).getPlace(1).name, Object.FindObjectOfType<PanelTown>()._placeName.text);
 		NoException();
@@ -246,7 +246,7 @@ public class SceneDataTests : IDisposable
 		Boot();
 		CloseNews();
 		Object.FindObjectOfType<PanelHome>().SendMessage("SelectBanner", new BannerInfo { type = BannerType.RaidBoss });
-		StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelTown>() != null && StartTests.Field<PanelTown>("_state").ToString() == "Update");
+		WaitForTown();
 		Assert.Equal(SeqMap._raidBossTownID, SeqMap._currentTownID);
 		PanelTown town = Object.FindObjectOfType<PanelTown>();
 		town.SendMessage("SelectRaid", DataManager.raid.raidEventList[0]);

@@ -157,10 +157,7 @@ public class ScreensTests : IDisposable
 			.Replace("{\"id\": 611001,", "{\"id\": 900001, \"type\": 6, \"stepNow\": -1, \"isNew\": true}, {\"id\": 900002, \"type\": 6, \"stepNow\": -1, \"isNew\": true}, {\"id\": 611001,"), () =>
 		{
 			StartTests.BootToMap(out server);
-			Object.FindObjectOfType<PanelHome>().SelectArea(SeqMap._prisonCasinoAreaID);
-			StartTests.RunFrames(600, () => Object.FindObjectOfType<PanelAreaMap>() != null && Object.FindObjectOfType<PanelAreaMap>().GetLandmarkIcon(SeqMap._prisonCasinoTownID) != null);
-			PanelAreaMap area = Object.FindObjectOfType<PanelAreaMap>();
-			area.SendMessage("SelectTown", area.GetLandmarkIcon(SeqMap._prisonCasinoTownID));
+			StartTests.OpenTown(SeqMap._prisonCasinoAreaID, SeqMap._prisonCasinoTownID);
 			StartTests.RunFrames(600, () => Object.FindObjectsOfType<TimeAttackListItem>().Length == 2);
 		})));
 		Assert.True(SeqMap.isTimeAttackTown);

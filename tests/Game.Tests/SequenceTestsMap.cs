@@ -59,7 +59,7 @@ public class SequenceTestsMap : IDisposable
 			StartTests.OpenArea(out server);
 			PanelAreaMap area = StartTests.Find<PanelAreaMap>();
 			area.SendMessage("SelectTown", area.GetLandmarkIcon(1));
-			StartTests.RunFrames(600, () => StartTests.Find<PanelTown>() != null && StartTests.Field<PanelTown>("_state").ToString() == "Update");
+			StartTests.WaitForTown();
 			Assert.NotNull(StartTests.Find<QuestListItem>(q => q.name.EndsWith("211116")));
 			Assert.NotNull(StartTests.Find<QuestListItem>(q => q.name.EndsWith("300001")));
 			Assert.Equal(1, DataManager.map.getAreaInfo(1).routes.Find(r => r.from == 1 && r.to == 2).events);

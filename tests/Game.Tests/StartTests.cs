@@ -206,6 +206,21 @@ public class StartTests : IDisposable
 		RunFrames(600, () => Find<LandmarkIcon>() != null);
 	}
 
+	// Runs frames until the town's panel is up and takes taps.
+	public static void WaitForTown()
+	{
+		RunFrames(600, () => Find<PanelTown>() != null && Get(Find<PanelTown>(), "_state").ToString() == "Update");
+	}
+
+	// Opens the area `areaId` from the map's home, as its button does, and taps its town `townId`.
+	public static void OpenTown(int areaId, int townId)
+	{
+		Find<PanelHome>().SelectArea(areaId);
+		RunFrames(600, () => Find<PanelAreaMap>() != null && Find<PanelAreaMap>().GetLandmarkIcon(townId) != null);
+		PanelAreaMap area = Find<PanelAreaMap>();
+		area.SendMessage("SelectTown", area.GetLandmarkIcon(townId));
+	}
+
 	// Closes what the login's notice chain puts up, as a person taps them away (the news page's
 	// close, the dialogs' OK, the info panels' buttons), until the chain is done or `until` holds.
 	public static void TapThroughNotices(Func<bool> until)
